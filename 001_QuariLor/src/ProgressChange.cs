@@ -1,0 +1,7 @@
+namespace QuariLor
+{
+    /// <summary>
+    /// Raised to report progress, with the details carried in progressDescription.
+    /// </summary>
+    public delegate void ProgressChange(ProgressDescription progressDescription);
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Windows;
+using MyUiLibrary.WPF;
+using TMOS_BLL;
+
+using TMOS_BLL.OperationBLL;
+using TMOS_DAL.SqliteHelper;
+using TMOS_DAL.MODEL;
+namespace TMOS_DATA.Frm
+{
+    /// <summary>
+    /// Team.xaml 的交互逻辑
+    /// </summary>
+    public partial class Frm_Team : System.Windows.Window
+    {
+        public VELVIVIK.Page.TeamPage TeamPage { get; private set; } = null;
+        private TeamController spbll { get; set; } = null;
+
+        public Frm_Team(TMOS_DAL.MODEL.TMOSProject fmosProject)
+        {
+            InitializeComponent();
+            this.SetRenderMode();
+            // The point provider and the controller share the same project, which the page relies
+            // on.
+            SpBLL spBLL = new SpBLL() { CurrentProject = fmosProject };
+            this.Loaded += Frm_Team_Loaded;
+            spbll = new TeamController() { StudyPointProvider = spBLL };
+            spbll.CurrentProject = fmosProject;
+            TeamPage = new VELVIVIK.Page.TeamPage(spbll);
+            AddChild(TeamPage);
+        }
+
+        /// <summary>
+        /// Runs on every Loaded event, so each showing refreshes the team data.
+        /// </summary>
+        private async void Frm_Team_Loaded(object sender, RoutedEventArgs e)
+        {
+            await spbll.Refresh();
+        }
+
+        public Frm_Team()
+        {
+            InitializeComponent();
+        }
+
+
+    }
+}

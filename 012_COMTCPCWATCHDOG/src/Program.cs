@@ -1,0 +1,28 @@
+using System;
+
+namespace COM_TCPC_WATCHDOG
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            AlveTix.OtherModel.APPTool.WatchDog watchDog = new AlveTix.OtherModel.APPTool.WatchDog();
+            watchDog.MsgBroadCastEvent += watchDog_MsgBroadCastEvent;
+            watchDog.HideWindow();//隐藏控制台窗口
+            watchDog.UseFile = true;//启用文件模式
+            watchDog.TargetProgram = "COM-TCPC";//设置要守护的对象
+            // BaseDirectory ends with a separator, so the file name is appended directly.
+            watchDog.TargetProgramActiveFile = AppDomain.CurrentDomain.BaseDirectory + $"COM-TCPC_self_ActiveFile.txt";//设置这个对象的存活文件
+            watchDog.StartWatchDog();
+
+            // Blocks the main thread so the process stays alive while the watchdog runs; any key
+            // press ends the program and stops watching.
+            Console.ReadKey();
+        }
+
+        private static void watchDog_MsgBroadCastEvent(string Msg, object Sender = null)
+        {
+            Console.WriteLine(Msg);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Text.RegularExpressions;
+using QuariLor;
+using TsControlor.CMD;
+
+namespace TMOS_TsControl.CMD
+{
+   public class CMD_ALLAVO : CMD_NS10
+   {
+      protected Match isGetFullMeas(string Receive, ref double Har, ref double Var, ref double CrossIncl,
+ref double LenIncl, ref double AngleAcc, ref double SD, ref int SR, ref float temp)
+      {
+         var match = Regex.Match(Receive, MatchIsGetFullMeas);
+         if (match.Success)
+         {
+            SR = Convert.ToInt32(match.Groups["RC"].Value);
+            Har = MathTool.RadToDeg(Convert.ToDouble(match.Groups["har"].Value));
+            Var = MathTool.RadToDeg(Convert.ToDouble(match.Groups["var"].Value));
+            CrossIncl = MathTool.RadToDeg(Convert.ToDouble(match.Groups["crossincl"].Value));
+            LenIncl = MathTool.RadToDeg(Convert.ToDouble(match.Groups["lenincl"].Value));
+            AngleAcc = MathTool.RadToDeg(Convert.ToDouble(match.Groups["angleacc"].Value));
+            SD = Convert.ToDouble(match.Groups["sd"].Value);
+            temp = Convert.ToSingle(match.Groups["temp"].Value);
+         }
+         return match;
+      }
+      public bool Is_GetFullMeas(string Receive, ref double Har, ref double Var, ref double CrossIncl, ref double LenIncl, ref double AngleAcc, ref double SD, ref int SR, ref float temp)
+      {
+         var b = isGetFullMeas(Receive, ref Har, ref Var, ref CrossIncl, ref LenIncl, ref AngleAcc, ref SD, ref SR, ref temp).Success;
+         if (!b)
+         {
+            if (isExecuteResult(Receive, ref SR).Success)
+            {
+               b = true;
+            }
+         }
+         return b;
+      }
+
+      protected override string CMDGetFullMeasFormat { get; } = "%R1Q,200007:{0},{1}";
+
+      protected override string MatchIsGetFullMeas { get; } = @"%R1P,0,0:(?<RC>\d+),(?<har>\-?\d+(\.\d+)?),(?<var>\-?\d+(\.\d+)?),(?<angleacc>\-?\d+(\.\d+)?),(?<crossincl>\-?\d+(\.\d+)?),(?<lenincl>\-?\d+(\.\d+)?),(?<incl>\-?\d+(\.\d+)?),(?<sd>\-?\d+(\.\d+)?),(?<time>\-?\d+(\.\d+)?),(?<temp>\-?\d+(\.\d+)?)"; 
+   }
+}

@@ -1,0 +1,8 @@
+using TsControl.Manager.TempPressureProvider;
+
+namespace TMOS_TsControl.Manager.HumidityProvider
+{
+   public class BaseHumidityReadSetting : BaseSensorReadingSetting
+   {
+   }
+}

@@ -1,0 +1,10 @@
+namespace TMOS_TsControl.Manager.HumidityProvider
+{
+   public class Humidity
+   {
+      public double Value
+      {
+         get; set;
+      }
+   }
+}

@@ -1,0 +1,6 @@
+namespace TsControlor
+{
+    public static class ConstString
+    {
+    }
+}

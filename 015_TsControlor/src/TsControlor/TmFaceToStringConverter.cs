@@ -1,0 +1,9 @@
+using System.Windows.Data;
+
+namespace TsControlor
+{
+    public class TmFaceToStringConverter : BaseTmFaceToStringConverter, IValueConverter
+    {
+
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace TMOS_DAL.MODEL
+{
+    /// <summary>
+    /// 计算办法
+    /// </summary>
+    [Obsolete]
+    public enum CalculationMethod
+    {
+        /// <summary>
+        /// Value 4 is not used; the stored numbers must be kept as they are.
+        /// </summary>
+        DirectionNet = 0,
+        SimpleQuasiSteady = 1,
+        TraverseInfer = 2,
+        QuasiSteady = 3,
+        TraverseAdjust = 5,
+        SigmaQuasiSteady = 6,
+        FoundationSection = 7,
+        SettlementFitting = 8,
+    }
+}
