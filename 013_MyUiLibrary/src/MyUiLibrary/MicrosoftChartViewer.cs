@@ -17,7 +17,7 @@ namespace MyUiLibrary
         public SeriesChartType SeriesChartType { get { return seriesChartType; } set { seriesChartType = value; } }
         private SeriesChartType seriesChartType=SeriesChartType. Line;
         private IContainer components = null;
-        private Chart DefaultChart;
+        private System.Windows.Forms.DataVisualization.Charting.Chart DefaultChart;
         public Color ChartGridLineColor { get; set; } = Color.White;
         public MicrosoftChartViewer()
         {

@@ -3,7 +3,6 @@ using AlveTix.OtherModel;
 using System.ComponentModel;
 using System.Windows.Controls;
 using System.Collections.Generic;
-using AlveTix.OtherModel.UI;
 
 namespace MyUiLibrary
 {

@@ -1,5 +1,4 @@
 using AlveTix.OtherModel;
-using AlveTix.OtherModel.UI;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -11,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using QuariLor;
-using UIHelper;
 
 namespace MyUiLibrary.Chart
 {
