@@ -5,14 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using LibVLCSharp.Shared;
-using RTSPCS;
-using TmosSupplement.Resources;
-using WpfPlayer;
-using TmosSupplement.Media;
-using LibVLCSharp.WPF;
-using TmosSupplement.Others.Vstar.MediaPlayer;
-using TmosSupplement.Others.Vstar.Converter;
-using TMOS_TsControl.BLL.Media;
 using System.ComponentModel;
 
 namespace TSUI

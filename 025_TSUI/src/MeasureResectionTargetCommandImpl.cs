@@ -1,19 +1,12 @@
 using System;
 using System.Linq;
-using Commands;
 using System.Windows.Input;
 using TMOS_TsControl.BLL.Resection;
-using TMOS_TsControl.Forms.Others;
 using QuariLor;
 using TsControlor.BLL;
 using TsControlor.BLL.Resection;
-using TMOS_TsControl.BLL.Search.Resection;
 using QuariLor.TraverseNet;
-using TMOS_TsControl.BLL.Setting.Others;
-using TsControlor.Const.Query;
 using TsControlor.Manager;
-using TsControlor.BLL.Selection;
-using TMOS_TsControl.Forms.Page.Resection;
 using QuataLor.Async;
 using TsControlor.CMD;
 

@@ -1,20 +1,13 @@
 using System;
 using System.Threading.Tasks;
-using TsControlor.BLL.Selection;
 using TsControlor.BLL.Resection;
 using QuariLor;
 using TMOS_TsControl.BLL.Resection;
-using TsControlor.SearchData.Model;
-using TsControlor.BLL.Search;
 using QuariLor.TraverseNet;
 using TsControlor;
 using TsControlor.CMD;
-using TsControlor.Entity;
-using TMOS_TsControl.BLL.Resection.Operations;
 using QuataLor.Async;
 using TsControlor.Model;
-using TsControlor.BLL.Others.Join;
-using static TsControlor.CMD.ConnectTmosHeiGui;
 
 namespace TSUI
 {

@@ -1,8 +1,5 @@
 using QuariLor;
-using TMOS_TsControl.BLL.Others.Model;
-using TMOS_TsControl.Forms.Others;
 using MyUiLibrary;
-using Prism.Mvvm;
 using AlveTix;
 using System;
 using System.Collections.Generic;
@@ -12,30 +9,15 @@ using System.Windows;
 using System.Windows.Controls;
 using TMOS_TsControl.BLL;
 using TsControlor.BLL.Resection;
-using TMOS_TsControl.Forms;
 using System.Windows.Forms;
-using TsControlor.Entity;
-using ModifyTheOriginalData.DBModel;
 using System.IO;
-using TMOS_TsControl.Forms.Page.Resection;
 using static System.Collections.Specialized.BitVector32;
 using System.Drawing;
-using TmosSupplement.Entity;
-using TMOS_TsControl.Forms.Resection;
-using static HJ212.HJ212;
-using TMOS_TsControl.DBModel;
-using TMOS_TsControl.Others;
-using TMOS_TsControl.BLL.LandCss;
 using TsControlor.Model;
 using TsControlor.Manager;
 using TsControlor.CMD;
 using System.Windows.Threading;
 using TsControlor.BLL;
-using TsControlor.Const.Query;
-using TmosSupplement.Others.Model;
-using TsControlor.BLL.Selection;
-using TsControlor.HJBase;
-using TmosSupplement.Resources;
 
 
 namespace TSUI

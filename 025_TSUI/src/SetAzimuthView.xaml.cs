@@ -1,5 +1,4 @@
 using MyUiLibrary;
-using MyUiLibrary.NumericalValueModule;
 using AlveTix;
 using QuariLor;
 using System;
