@@ -3,7 +3,7 @@ namespace QuariLor
     /// <summary>
     /// 姿态
     /// </summary>
-    public struct Att
+    public partial struct Att
     {
         /// <summary>
         /// Angles are plain doubles whose unit is set by the caller. The PSINS helpers pass

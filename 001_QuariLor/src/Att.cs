@@ -1,8 +1,7 @@
 namespace QuariLor
 {
-    public struct Att
+    public partial struct Att
     {
-        public double Pitch, Roll, Yaw;
 
         public bool IsUseful()
         {

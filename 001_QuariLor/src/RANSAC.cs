@@ -1,4 +1,3 @@
-using Common.Infrastructure;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,7 +8,7 @@ namespace QuariLor
     /// <summary>
     /// 三维向量
     /// </summary>
-    public class XYZ : XY, IXYZ
+    public class XYZ : XY, IXYZ, ICoordinate
     {
         /// <summary>
         /// 3D vector in which X is east, Y is north and Z is height; the N and E properties are

@@ -1,4 +1,3 @@
-using QuariLor.Extend;
 using System;
 
 namespace QuariLor.RoadDesign

@@ -1,4 +1,3 @@
-using DorneVan;
 using System.Diagnostics.CodeAnalysis;
 
 namespace QuariLor.RoadDesign

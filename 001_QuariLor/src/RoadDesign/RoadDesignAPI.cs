@@ -1,4 +1,3 @@
-using QuariLor.Base;
 using QuariLor.RoadDesign;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using DorneVan;
 using QuariLor.RoadDesign;
 using System;
 
@@ -27,7 +26,7 @@ namespace QuariLor.RoadDesign
                 return new CommonExecuteResult<double>(new Exception("未加载平曲线设计参数"));
             }
             // The chainage comes from projecting the point onto the horizontal lines only.
-            var getMileageResult = RoadDesignAPI.GetMileageBias(new DorneVan.NE(N, E), roadLine.HorLines);
+            var getMileageResult = RoadDesignAPI.GetMileageBias(new NE(N, E), roadLine.HorLines);
             if (!getMileageResult.IsSuccess)
             {
                 return new CommonExecuteResult<double>(new Exception($"计算里程时发生错误，输入坐标(N/E)(m)：{N.ToString("F3")},{E.ToString("F3")}。\r\n内部错误：{getMileageResult.InnerException.Message}"));
@@ -52,7 +51,7 @@ namespace QuariLor.RoadDesign
             {
                 return new CommonExecuteResult<(Coordinate coord, double tangentAzimuth, MileageBias mileageBias)>(new Exception("未加载平曲线设计参数"));
             }
-            var getMileageResult = RoadDesignAPI.GetMileageBias(new DorneVan.NE(N, E), roadLine.HorLines);
+            var getMileageResult = RoadDesignAPI.GetMileageBias(new NE(N, E), roadLine.HorLines);
             if (!getMileageResult.IsSuccess)
             {
                 return new CommonExecuteResult<(Coordinate coord, double tangentAzimuth, MileageBias mileageBias)>(new Exception($"计算里程时发生错误，输入坐标(N/E)(m)：{N.ToString("F3")},{E.ToString("F3")}。\r\n内部错误：{getMileageResult.InnerException.Message}"));

@@ -1,4 +1,3 @@
-using QuariLor.Extend;
 
 namespace QuariLor.RoadDesign
 {

@@ -1,4 +1,3 @@
-using QuariLor.Extend;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -1,5 +1,4 @@
 using MathNet.Numerics.LinearAlgebra;
-using QuariLor.CalTool;
 using System.Collections.Generic;
 namespace QuariLor.SurfaceFitting
 { 

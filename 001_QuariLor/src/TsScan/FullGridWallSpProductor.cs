@@ -2,7 +2,7 @@ using QuariLor.SurfaceFitting;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TsControlor.BLL.Scan;
+using TsControlor.BLL.MeasurePoints;
 namespace QuariLor.TsScan
 {
     /// <summary>

@@ -7,14 +7,11 @@ using System.Runtime.CompilerServices;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
 
-using static QuariLor.TraverseNet.Adjust.MathTool;
-using static QuariLor.TraverseNet.Adjust.AngCoordCaculater;
+using static QuariLor.MathTool;
+using static QuariLor.AngCoordCaculater;
 using static QuariLor.TraverseNet.Adjust.TraverseNetAdjustTool;
 using static QuariLor.TraverseNet.Adjust.BaseAdjustor;
-using static QuariLor.TraverseNet.Adjust.ErrorEffect;
 
-using mpoint = QuariLor.TraverseNet.Adjust.PointInfo;
-using obs = QuariLor.TraverseNet.Adjust.AdjData;
 
 namespace QuariLor.TraverseNet.Adjust
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
-using QuariLor.Extend;
 namespace QuariLor.TraverseNet.Adjust
 {
     /// <summary>
