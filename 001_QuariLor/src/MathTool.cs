@@ -73,6 +73,14 @@ namespace QuariLor
         }
 
         /// <summary>
+        /// 加权递推：新值 value 以权 factor (0~1) 并入已有值 avg
+        /// </summary>
+        public static double GetAvg(double avg, double value, double factor)
+        {
+            return avg + (value - avg) * factor;
+        }
+
+        /// <summary>
         /// 正态分布随机误差，sigma 为中误差
         /// </summary>
         public static double GetRandomError(double sigma)

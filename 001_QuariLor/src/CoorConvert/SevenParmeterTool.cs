@@ -38,7 +38,7 @@ namespace QuariLor.CoorConvert
             // and the weights.
             for (int i = 0; i < Point.Count; i++)
             {
-                MathNet.Numerics.LinearAlgebra.Matrix<double> X1 = new DenseMatrix(new double[,]
+                MathNet.Numerics.LinearAlgebra.Matrix<double> X1 = DenseMatrix.OfArray(new double[,]
                 {
                     {Point[i].SourceX },
                     {Point[i].SourceY },
@@ -46,7 +46,7 @@ namespace QuariLor.CoorConvert
                 }
                 );
 
-                MathNet.Numerics.LinearAlgebra.Matrix<double> X2 = new DenseMatrix(new double[,]
+                MathNet.Numerics.LinearAlgebra.Matrix<double> X2 = DenseMatrix.OfArray(new double[,]
                 {
                     {Point[i].TargetX },
                     {Point[i].TargetY },
@@ -54,7 +54,7 @@ namespace QuariLor.CoorConvert
                 }
                 );
 
-                MathNet.Numerics.LinearAlgebra.Matrix<double> t = new DenseMatrix(new double[,]
+                MathNet.Numerics.LinearAlgebra.Matrix<double> t = DenseMatrix.OfArray(new double[,]
                 {
                     {dx },
                     {dy },
@@ -66,7 +66,7 @@ namespace QuariLor.CoorConvert
                 // The same pairing applies for β and γ below.
                 double cosA1 = Math.Sin(α);
                 double cosA2 = Math.Cos(α);
-                MathNet.Numerics.LinearAlgebra.Matrix<double> Rα = new DenseMatrix(new double[,]
+                MathNet.Numerics.LinearAlgebra.Matrix<double> Rα = DenseMatrix.OfArray(new double[,]
                 {
                      {1,0,0 },
                      {0,cosA2,cosA1 },
@@ -76,7 +76,7 @@ namespace QuariLor.CoorConvert
 
                 // Derivative of Rα with respect to α, taken element by element from the matrix
                 // above.
-                MathNet.Numerics.LinearAlgebra.Matrix<double> dRα = new DenseMatrix(new double[,]
+                MathNet.Numerics.LinearAlgebra.Matrix<double> dRα = DenseMatrix.OfArray(new double[,]
                 {
                      { 0, 0, 0 },
                      { 0, -cosA1, cosA2},
@@ -86,7 +86,7 @@ namespace QuariLor.CoorConvert
 
                 double cosB = Math.Sin(β);
                 double cosB1 = Math.Cos(β);
-                MathNet.Numerics.LinearAlgebra.Matrix<double> Rβ = new DenseMatrix(new double[,]
+                MathNet.Numerics.LinearAlgebra.Matrix<double> Rβ = DenseMatrix.OfArray(new double[,]
                 {
                      { cosB1, 0, -cosB},
                      {0 , 1, 0},
@@ -94,7 +94,7 @@ namespace QuariLor.CoorConvert
 
                 });
 
-                MathNet.Numerics.LinearAlgebra.Matrix<double> dRβ = new DenseMatrix(new double[,]
+                MathNet.Numerics.LinearAlgebra.Matrix<double> dRβ = DenseMatrix.OfArray(new double[,]
                 {
                      { -cosB , 0, -cosB1},
                      {0 , 0, 0 },
@@ -103,14 +103,14 @@ namespace QuariLor.CoorConvert
 
                 double cosr = Math.Sin(γ);
                 double cosr1 = Math.Cos(γ);
-                MathNet.Numerics.LinearAlgebra.Matrix<double> Rγ = new DenseMatrix(new double[,]
+                MathNet.Numerics.LinearAlgebra.Matrix<double> Rγ = DenseMatrix.OfArray(new double[,]
                 {
                     { cosr1 , cosr, 0},
                     { -cosr , cosr1 , 0 },
                     {0 , 0, 1 }
                 });
 
-                MathNet.Numerics.LinearAlgebra.Matrix<double> dRγ = new DenseMatrix(new double[,]
+                MathNet.Numerics.LinearAlgebra.Matrix<double> dRγ = DenseMatrix.OfArray(new double[,]
                 {
                     { -cosr , cosr1, 0},
                     { -cosr1 , -cosr , 0 },

@@ -6,7 +6,7 @@ namespace QuariLor.TraverseNet.Adjust
     /// Flat record of one station-to-target observation together with its adjusted coordinates and
     /// accuracies.
     /// </summary>
-    public class BaseAdjData : IAdjData
+    public class BaseAdjData : IAdjData, ICoordinate, IErrorEllipse
     {
         public virtual double dAvgSD { get; set; } = 0;
         [Description("测回数")]
@@ -242,6 +242,21 @@ namespace QuariLor.TraverseNet.Adjust
         [Description("坐标推算先验精度")]
         public virtual double ZPrioriAccuracy { get; set; }
         public virtual bool IsKnowEdge { get; set; }
+
+        /// <summary>
+        /// 目标点对象名，即目标点名
+        /// </summary>
+        public virtual string PtObjName => POINT_NAME;
+
+        /// <summary>
+        /// 后视方向
+        /// </summary>
+        public virtual bool IsBase { get; set; }
+
+        /// <summary>
+        /// GPS后视方向
+        /// </summary>
+        public virtual bool GPSBase { get; set; }
 
         /// <summary>
         /// Shallow copy; a subclass may hold references that the copy shares.

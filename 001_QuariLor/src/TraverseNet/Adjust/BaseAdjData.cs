@@ -39,6 +39,11 @@ namespace QuariLor.TraverseNet.Adjust
         /// This is a shallow copy, but every field is a string or a value type, so the copy shares
         /// no mutable state.
         /// </summary>
+        /// <summary>
+        /// 改正所属的后视控制点名，即目标点名
+        /// </summary>
+        public string BaseCPName => POINT_NAME;
+
         public BaseHdVdHarCorrection Clone0()
         {
             return (BaseHdVdHarCorrection)this.MemberwiseClone();
@@ -73,5 +78,20 @@ namespace QuariLor.TraverseNet.Adjust
         /// 在垂直方向上的归心改正
         /// </summary>
         public bool IsVerCorr { get; set; } = true;
+
+        /// <summary>
+        /// 作为后视方向使用
+        /// </summary>
+        public bool IsBase { get; set; }
+
+        /// <summary>
+        /// 归心所参照的测站，即归心到的目标
+        /// </summary>
+        public string RefSTName => ToTarget;
+
+        /// <summary>
+        /// 目标点对象名，即目标点名
+        /// </summary>
+        public string PtObjName => POINT_NAME;
     }
 }

@@ -412,7 +412,7 @@ namespace QuariLor.TraverseNet.Adjust
                     {
                         case SetWeightMethod.AccuracyIndepend:
                             dHdVdHar = Matrix<double>.Build.Sparse(3, 3);
-                            var sdACC = this.GetSdAcc(item.dAvgSD, pn.InstruFixSdError, pn.InstruProSdError);
+                            var sdACC = GetSdAcc(item.dAvgSD, pn.InstruFixSdError, pn.InstruProSdError);
                             dHdVdHar[0, 0] = sdACC * sdACC;
                             dHdVdHar[1, 1] = sdACC * sdACC;
                             dHdVdHar[2, 2] = pn.InstruHarAcc * pn.InstruHarAcc;

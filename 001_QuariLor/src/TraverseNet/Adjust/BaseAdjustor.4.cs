@@ -301,7 +301,7 @@ namespace QuariLor.TraverseNet.Adjust
         /// <param name="controlPointDatas"></param>
         /// <param name="station"></param>
         /// <param name="zo"></param>
-        public static void InverseNEZ(List<BaseApproximateValue> controlPoints, List<IAdjData> controlPointDatas, BaseApproximateValue station, double? zo)
+        public static void InverseNEZ(List<BaseApproximateValue> controlPoints, List<IAdjData> controlPointDatas, BaseApproximateValue station, double? zo = null)
         {
             foreach (var cp in controlPoints)
             {

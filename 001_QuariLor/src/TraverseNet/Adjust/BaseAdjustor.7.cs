@@ -28,7 +28,7 @@ namespace QuariLor.TraverseNet.Adjust
             List<TNAppendConstrain> distanceConstraints = baseCycPackage.AppendConstrains;
             // Approximate values are pruned first, so the unknowns and the matrix columns built
             // below cover only the points this traverse still needs.
-            this.RemoveUnNecessaryApproValues(approValues, tra);
+            RemoveUnNecessaryApproValues(approValues, tra);
 
             List<ExcludeData> HarExcludeDatas = baseCycPackage.HarExcludeDatas;
             List<ExcludeData> HDExcludeDatas = baseCycPackage.HDExcludeDatas;
@@ -93,15 +93,15 @@ namespace QuariLor.TraverseNet.Adjust
             wm.SolveByPseudo();
             // Corrections are damped by the configured step length before they are applied to the
             // approximate coordinates.
-            this.UpdateApproximateValue(Msps, wm.X, this.CalParam.CoordAppIterateStepLen);
-            this.CorrectObservedValue(HarDatas, HDDatas, VDDatas, wm.V);
+            UpdateApproximateValue(Msps, wm.X, this.CalParam.CoordAppIterateStepLen);
+            CorrectObservedValue(HarDatas, HDDatas, VDDatas, wm.V);
 
             // Results are read after the coordinate update, so they reflect the adjusted
             // coordinates.
-            List<BaseAdjResult> result = this.GetAdjResults(Msps, wm.X);
+            List<BaseAdjResult> result = GetAdjResults(Msps, wm.X);
 
             // 转换为千米计算结果
-            this.Multipy(HDDatas, VDDatas, Msps, distanceConstraints, 0.001);
+            Multipy(HDDatas, VDDatas, Msps, distanceConstraints, 0.001);
 
             result.ForEach(v =>
             {

@@ -211,6 +211,16 @@ namespace QuariLor.TraverseNet.Adjust
         /// </summary>
         public bool IsInitialPoint { get; set; }
 
+        /// <summary>
+        /// 点类型：1 控制点，2 测站，0 碎步点
+        /// </summary>
+        public int PointType => IsControlPoint ? 1 : (IsStation ? 2 : 0);
+
+        /// <summary>
+        /// 近似坐标由内部推算得到（既非控制点，也非未推算）
+        /// </summary>
+        public bool InfferedInternal => InferMode != InferMode.UnInfer && InferMode != InferMode.IsControlPoint;
+
     }
 
     /// <summary>

@@ -457,7 +457,7 @@ namespace QuariLor.TraverseNet.Adjust
                     // leg the raw reading is used as the azimuth, so coordinates are only
                     // approximate and serve the crossing test.
                     double lastDazimuth = lastAngle - lastAvgData.dAvgHar;
-                    nextDaZiMAngle = CastAzimuth(nextAvgData.dAvgHar + lastDazimuth);
+                    nextDaZiMAngle = AngCoordCaculater.CastAzimuth(nextAvgData.dAvgHar + lastDazimuth);
                 }
                 Station nextStation = new Station()
                 {

@@ -72,5 +72,14 @@ namespace QuariLor.TraverseNet.Adjust
         /// implementation, so callers should not assume a deep copy.
         /// </summary>
         IAdjData CloneAdjData();
+
+        [Description("目标点对象名")]
+        string PtObjName { get; }
+
+        [Description("是否为后视方向")]
+        bool IsBase { get; }
+
+        [Description("是否为GPS后视方向")]
+        bool GPSBase { get; }
     }
 }

@@ -53,7 +53,9 @@ namespace QuariLor.TraverseNet.Adjust
         /// 不区分直接观测和间接观测，反正根据稳定点计算未知测站
         /// 使用坐标约束推算
         [Description("使用坐标约束推算")]
-        UseCoordContrain
+        UseCoordContrain,
+        [Description("控制点测站直接推算，不平差")]
+        UseCtpCulWithoutAdj
     }
 
 }

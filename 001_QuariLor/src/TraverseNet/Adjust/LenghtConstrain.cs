@@ -25,7 +25,7 @@ namespace QuariLor.TraverseNet.Adjust
             TNAppendConstrain baseClone = base.Clone();
             baseClone.P1 = base.P1.Clone();
             baseClone.P2 = base.P2.Clone();
-            (baseClone as LenghtConstrain).Constrain = (base.Constrain.Clone() as BaseLenghtConstrain);
+            (baseClone as LenghtConstrain).Constrain = (this.Constrain.Clone() as BaseLenghtConstrain);
             return baseClone;
         }
     }
