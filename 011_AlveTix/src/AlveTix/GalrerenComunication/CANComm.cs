@@ -1,5 +1,4 @@
 using AlveTix.GalrerenComunication.CAN;
-using AlveTix.GalrerenSystem;
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;

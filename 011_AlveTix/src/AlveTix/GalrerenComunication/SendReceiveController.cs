@@ -11,7 +11,8 @@ namespace AlveTix.GalrerenComunication
     /// </summary>
     public enum ReceiverState
     {
-        Waitting, WaittingForComDevice, WaittingForBluetoothDevice, HaveConnectedServer, DisConnectedServer, ClientsOnLine, NoClientsOnLine
+        Waitting, WaittingForComDevice, WaittingForBluetoothDevice, HaveConnectedServer, DisConnectedServer, ClientsOnLine, NoClientsOnLine,
+        Running, Idle, ClientConnected, LostClientsOnline, Remove
     }
 
     /// <summary>

@@ -33,7 +33,7 @@ namespace AlveTix.GalrerenComunication
         }
         public bool Start()
         {
-            return CPPLib.InitialCom(ComNum, Baudrate, Parity, Databit, Stopbit, ComBufferSize);
+            return CPPLib.InitialCom(ComNum, Baudrate, (Parity)Parity, Databit, (StopBits)Stopbit, ComBufferSize);
         }
 
         /// <summary>

@@ -5,8 +5,9 @@ namespace AlveTix.OtherModel
         Immediate = 0,
         Timing = 1,
         /// <summary>
-        /// Values are explicit and 2 is skipped, so a stored Interval must stay 3.
+        /// 循环测量
         /// </summary>
+        LoopMeasure = 2,
         Interval = 3,
     }
 }

@@ -117,12 +117,14 @@ namespace AlveTix.GalrerenComunication.CAN
     public enum ExternType
     {
         Standard = 0,
+        Normal = 0,
         Extend = 1
     }
 
     public enum FrameType
     {
         DataFrame = 0,
+        DATA = 0,
         RemoteFrame = 1
     }
 
