@@ -14,6 +14,13 @@ namespace AlveTix.GalrerenComunication
     {
         private MqttServer mqttServer = null;
 
+        /// <summary>
+        /// 监听地址与端口
+        /// </summary>
+        public System.Net.IPAddress BoundIPAddress { get; set; } = System.Net.IPAddress.Any;
+
+        public int Port { get; set; } = 8080;
+
         public async void Initial()
         {
             MqttServerOptionsBuilder optionBuilder = new MqttServerOptionsBuilder();
@@ -22,7 +29,8 @@ namespace AlveTix.GalrerenComunication
                 .WithDefaultCommunicationTimeout(new TimeSpan(0, 0, 30))
 
                 .WithDefaultEndpoint()
-                .WithDefaultEndpointPort(8080)
+                .WithDefaultEndpointBoundIPAddress(BoundIPAddress)
+                .WithDefaultEndpointPort(Port)
                 .WithClientCertificate(new RemoteCertificateValidationCallback((sender,  certificate,  chain,  sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None),false)
                 .WithRemoteCertificateValidationCallback(new RemoteCertificateValidationCallback((sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None))
                 ;
