@@ -1,0 +1,78 @@
+using AlveTix.GalrerenComunication;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Data;
+
+namespace AlveTix.WPFSource
+{
+    /// <summary>
+    /// 下拉框选中序号与枚举互转：序号为枚举值在Enum.GetValues中的位置
+    /// </summary>
+    public class SelectedIndexToEnumConverter<T> : IValueConverter where T : struct
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is T)
+            {
+                return Array.IndexOf(Enum.GetValues(typeof(T)), value);
+            }
+            return -1;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var values = Enum.GetValues(typeof(T));
+            if (value is int index && index >= 0 && index < values.Length)
+            {
+                return values.GetValue(index);
+            }
+            return Binding.DoNothing;
+        }
+    }
+
+    /// <summary>
+    /// 校验位名称与Parity互转
+    /// </summary>
+    public class BaseStringToParityConverter : IValueConverter
+    {
+        public static List<string> Parities { get; } = Enum.GetNames(typeof(Parity)).ToList();
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value?.ToString();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is string s && Enum.TryParse(s, out Parity parity))
+            {
+                return parity;
+            }
+            return Binding.DoNothing;
+        }
+    }
+
+    /// <summary>
+    /// 停止位名称与StopBits互转
+    /// </summary>
+    public class BaseStringToStopBitsConverter : IValueConverter
+    {
+        public static List<string> StopBitses { get; } = Enum.GetNames(typeof(StopBits)).ToList();
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value?.ToString();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is string s && Enum.TryParse(s, out StopBits stopBits))
+            {
+                return stopBits;
+            }
+            return Binding.DoNothing;
+        }
+    }
+}
