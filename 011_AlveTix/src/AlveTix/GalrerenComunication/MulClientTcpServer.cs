@@ -231,7 +231,8 @@ namespace AlveTix.GalrerenComunication
                 res.InnerException = new Exception("端口被占用");
                 return res;
             }
-            if (!ListAllLocalIP().Contains(LocalIP))
+            // The loopback address is always a local address, though host-name resolution does not list it.
+            if (LocalIP != IPAddress.Loopback.ToString() && !ListAllLocalIP().Contains(LocalIP))
             {
                 MsgBroadCast?.Invoke("本地IP设置无效", false);
                 res.InnerException = new Exception("本地IP设置无效");
