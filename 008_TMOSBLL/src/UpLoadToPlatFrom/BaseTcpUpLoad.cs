@@ -118,7 +118,7 @@ namespace TMOS_BLL.UpLoadToPlatFrom
             bool haveSendOnce = false;
 
             List<byte> receiveBuffer = new List<byte>(2000);
-            var tcpClient = new TMOSTcpClient(Server, Port, false);
+            var tcpClient = new VELVIVIKTcpClient(Server, Port, false);
             tcpClient.ReadyForConnetInstrEvent = (client) =>
             {
                 byte[] oneTime = new byte[SendBytesCountPerTime];

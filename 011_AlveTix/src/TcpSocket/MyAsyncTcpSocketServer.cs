@@ -129,6 +129,8 @@ namespace TcpSocket
             // A client is built for every accepted session; the count limit is applied in
             // AddNewTcpClient.
             var client = new BaseServerClient(this, session.RemoteEndPoint, session.SessionKey);
+            // A client dropped by the server (idle, or over the count limit) closes its session.
+            client.ClientInvalidEvent += c => CloseClient(c.SessionKey);
 
             await AddNewTcpClient(client);
         }

@@ -118,6 +118,8 @@ namespace TcpSocket
             // Each accepted session is wrapped with its session key, which later lets CloseClient
             // and WriteBytesAsync address it.
             BaseServerClient client = new BaseServerClient(this, session.RemoteEndPoint, session.SessionKey);
+            // A client dropped by the server (idle, or over the count limit) closes its session.
+            client.ClientInvalidEvent += c => CloseClient(c.SessionKey);
             await AddNewTcpClient(client);
         }
         #endregion

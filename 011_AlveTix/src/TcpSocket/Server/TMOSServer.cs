@@ -15,7 +15,7 @@ using QuariLor;
 
 namespace TcpSocket.Server
 {
-    public class TMOSServer : ISendReceiveController
+    public class VELVIVIKServer : ISendReceiveController
     {
         #region <当前类中可用于应用程序交互的通信成员>
         /// <summary>
@@ -59,7 +59,7 @@ namespace TcpSocket.Server
         /// </summary>
         private volatile int haveBroadcastLineOn = 0;
 
-        public TMOSServer(string localIp, int localPort, bool timerRefresh)
+        public VELVIVIKServer(string localIp, int localPort, bool timerRefresh)
         {
             TimeRefresh = timerRefresh;
             // The inner server is created without its own timer; silence checks run from the
@@ -350,7 +350,7 @@ namespace TcpSocket.Server
         /// <summary>
         /// Shared across all instances, so one monitor loop serves every server.
         /// </summary>
-        private static List<TMOSServer> _servers { get; } = new List<TMOSServer>();
+        private static List<VELVIVIKServer> _servers { get; } = new List<VELVIVIKServer>();
         private static readonly object _serversLock = new object();
         private static CancellationTokenSource _monitorCts;
         private static Task _monitorTask;
@@ -358,7 +358,7 @@ namespace TcpSocket.Server
         /// <summary>
         /// 添加服务器到监控列表（调用时确保 server != null）
         /// </summary>
-        public static void AddToMonitorList(TMOSServer server)
+        public static void AddToMonitorList(VELVIVIKServer server)
         {
             if (server == null) throw new ArgumentNullException(nameof(server));
 
@@ -399,7 +399,7 @@ namespace TcpSocket.Server
         private static async Task MonitorLoop(CancellationToken ct)
         {
             // 快照列表，每轮重新获取只取需要的部分
-            var snapshot = new List<TMOSServer>(100);
+            var snapshot = new List<VELVIVIKServer>(100);
 
             while (!ct.IsCancellationRequested)
             {
@@ -460,7 +460,7 @@ namespace TcpSocket.Server
             }
         }
 
-        private static async Task HandleRestartListenAsync(TMOSServer server, CancellationToken ct)
+        private static async Task HandleRestartListenAsync(VELVIVIKServer server, CancellationToken ct)
         {
             if (server.haveDisposed || ct.IsCancellationRequested) return;
 
@@ -488,7 +488,7 @@ namespace TcpSocket.Server
             }
         }
 
-        private static async Task HandleDisconnectTimeoutClientsAsync(TMOSServer server, CancellationToken ct)
+        private static async Task HandleDisconnectTimeoutClientsAsync(VELVIVIKServer server, CancellationToken ct)
         {
             if (server.haveDisposed || ct.IsCancellationRequested) return;
 
@@ -509,7 +509,7 @@ namespace TcpSocket.Server
             }
         }
 
-        private static void SetExecutingFlag(TMOSServer server, bool value)
+        private static void SetExecutingFlag(VELVIVIKServer server, bool value)
         {
             server.isExecutingRefreshProcess = value;
             // The finish time is stamped only when clearing the flag, which starts the 60000 ms
