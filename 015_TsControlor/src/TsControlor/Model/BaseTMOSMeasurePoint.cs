@@ -2,12 +2,6 @@ using QuariLor;
 
 namespace TsControlor.Model
 {
-    public enum ReflectorDefine
-    {
-        leica,
-        Mini
-    }
-
     /// <summary>
     /// Measuring point with a name and reflector. The explicit interface members pass straight
     /// through to the position fields in the base class, so writes through IMeasurePoint land in
