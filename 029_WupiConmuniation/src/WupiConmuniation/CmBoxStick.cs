@@ -4,8 +4,6 @@ using System.Text;
 using System.Web.Script.Serialization;
 using CmDemo;
 using CodeMeter;
-using T_MOS.Authority;
-using T_MOS.Authority.WibuModel;
 using System.Linq;
 
 namespace WupiConmuniation
