@@ -4,6 +4,8 @@ using QuariLor;
 
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace AlveTix.OtherModel
@@ -127,13 +129,36 @@ namespace AlveTix.OtherModel
         }
 
         /// <summary>
+        /// The processes named AppName (without ".exe"). Under Mono a program lists as "mono-sgen":
+        /// there the mono-sgen processes whose command line runs AppName.exe are added.
+        /// </summary>
+        public static Process[] GetProcessesByName(string AppName)
+        {
+            Process[] processes = Process.GetProcessesByName(AppName);
+            if (Environment.OSVersion.Platform != PlatformID.Unix) return processes;
+            return processes.Concat(Process.GetProcessesByName("mono-sgen").Where(p =>
+            {
+                try
+                {
+                    // The arguments separated by '\0', e.g. "mono\0/opt/bin/COM-TCPC.exe\0".
+                    return File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0')
+                        .Any(arg => string.Equals(Path.GetFileName(arg), AppName + ".exe", StringComparison.OrdinalIgnoreCase));
+                }
+                catch (IOException)
+                {
+                    return false;//已退出
+                }
+            })).ToArray();
+        }
+
+        /// <summary>
         /// 杀死指定名称的应用程序
         /// </summary>
         /// <param name="AppName"></param>
         public static void killApp(string AppName)
         {
             // 获取所有名为AppName.exe的进程
-            Process[] processes = Process.GetProcessesByName(AppName);
+            Process[] processes = GetProcessesByName(AppName);
 
             // 遍历所有找到的进程
             foreach (Process process in processes)

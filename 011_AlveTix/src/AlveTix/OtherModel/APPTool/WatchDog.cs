@@ -167,13 +167,14 @@ namespace AlveTix.OtherModel.APPTool
         /// <returns></returns>
         private bool IsProgramNoActivityForWhile()
         {
-            Process[] process = Process.GetProcessesByName(TargetProgram);
+            Process[] process = AppTool.GetProcessesByName(TargetProgram);
             if (process.Count() < 1)
             {
                 return true;
             }
-            // Only the first process with the name is checked for responsiveness.
-            if (!process[0].Responding)
+            // Only the first process with the name is checked for responsiveness. A process without a
+            // main window counts as responding (as Responding answers on Windows; Mono answers false).
+            if (process[0].MainWindowHandle != IntPtr.Zero && !process[0].Responding)
             {
                 return true;
             }
@@ -277,7 +278,7 @@ namespace AlveTix.OtherModel.APPTool
 
             try
             {
-                Process[] pro2 = Process.GetProcessesByName(TargetProgram);
+                Process[] pro2 = AppTool.GetProcessesByName(TargetProgram);
                 if (pro2.Length > 0) return CommonExecuteResult.Success;
 
                 Process process = Process.Start(
@@ -304,7 +305,7 @@ namespace AlveTix.OtherModel.APPTool
         private void dogDoor_Elapsed(object sender, ElapsedEventArgs e)
         {
             WriteActiveFile();
-            Process[] pro = Process.GetProcessesByName(TargetProgram);
+            Process[] pro = AppTool.GetProcessesByName(TargetProgram);
             if (pro.Length == 0)
             {
                 StartProgram();
