@@ -323,6 +323,14 @@ namespace QuariLor
             CnmAction(count, list.Count, idx => ret.Add(idx.Select(i => list[i]).ToList()));
             return ret;
         }
+
+        /// <summary>
+        /// 两个序列的元素逐个相等（个数与顺序一致）
+        /// </summary>
+        public static bool IsElementsEqual<T>(IEnumerable<T> list1, IEnumerable<T> list2)
+        {
+            return list1.SequenceEqual(list2);
+        }
         #endregion
 
         #region 平面几何

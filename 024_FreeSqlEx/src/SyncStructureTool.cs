@@ -57,12 +57,13 @@ namespace FreeSqlEx
             // The key is added before the sync, so a failed sync is not retried in the same
             // process.
             haveCheckDbs.Add(dbTableName);
-            // This handler is removed in finally but never added, so the CommandBefore hooks from
-            // the helpers are never called.
+            // The helper's CommandBefore hook (DaMeng renames the table) runs during the sync and is
+            // removed in finally.
             EventHandler<CommandBeforeEventArgs> handler = (s, e) =>
             {
                 helper.GetCommanBeforeHandler(Db, TableName)?.Invoke(e);
             };
+            fsql.Aop.CommandBefore += handler;
             try
             {
                 fsql.CodeFirst.SyncStructure(typeof(T));
@@ -107,6 +108,7 @@ namespace FreeSqlEx
             {
                  sqlHelper.GetCommanBeforeHandler(Db,tableName)?.Invoke(e);
             };
+            fsql.Aop.CommandBefore += handler;
             try
             {
                 fsql.CodeFirst.SyncStructure(typeof(T));

@@ -13,6 +13,9 @@ namespace AlveTix
         int DBType { get; set; }
         string ODBCVersion { get; set; }
         string DBDirectory { get; }
+        bool IsUseSSL { get; set; }
+        bool IsUseCertificate { get; set; }
+        string CAFile { get; set; }
     }
     public interface IDBSetting : IDBAccount
     {
