@@ -15,7 +15,6 @@ namespace FreeSql
     {
         private DataType dataType;
         private string connectionString;
-        private bool autoSyncStructure;
 
         public FreeSqlBuilder UseConnectionString(DataType dataType, string connectionString)
         {
@@ -25,11 +24,11 @@ namespace FreeSql
         }
 
         /// <summary>
-        /// The tree always passes false: tables are made only through CodeFirst.SyncStructure.
+        /// The tree always passes false: tables are made only through CodeFirst.SyncStructure, and this stand-in
+        /// never syncs on its own.
         /// </summary>
         public FreeSqlBuilder UseAutoSyncStructure(bool value)
         {
-            autoSyncStructure = value;
             return this;
         }
 
