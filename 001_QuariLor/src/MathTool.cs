@@ -297,15 +297,15 @@ namespace QuariLor
 
         #region 组合
         /// <summary>
-        /// 从 n 个索引中取 m 个的所有组合，逐个交给 action
+        /// 从 n 个索引中取 m 个的所有组合，逐个交给 action；action 返回 false 时停止
         /// </summary>
-        public static void CnmAction(int m, int n, Action<int[]> action)
+        public static void CnmAction(int m, int n, Func<int[], bool> action)
         {
             if (m <= 0 || m > n) return;
             int[] idx = Enumerable.Range(0, m).ToArray();
             while (true)
             {
-                action((int[])idx.Clone());
+                if (!action((int[])idx.Clone())) break;
                 int i = m - 1;
                 while (i >= 0 && idx[i] == n - m + i) i--;
                 if (i < 0) break;
@@ -320,7 +320,11 @@ namespace QuariLor
         public static List<List<T>> GetGroup<T>(List<T> list, int count)
         {
             List<List<T>> ret = new List<List<T>>();
-            CnmAction(count, list.Count, idx => ret.Add(idx.Select(i => list[i]).ToList()));
+            CnmAction(count, list.Count, idx =>
+            {
+                ret.Add(idx.Select(i => list[i]).ToList());
+                return true;
+            });
             return ret;
         }
         #endregion

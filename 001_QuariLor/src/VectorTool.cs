@@ -152,6 +152,14 @@ namespace QuariLor
         }
 
         /// <summary>
+        /// 平面向量(x1,y1)与(x2,y2)的夹角，单位度
+        /// </summary>
+        public static double GetAngle(double x1, double y1, double x2, double y2)
+        {
+            return GetAngle(new[] { x1, y1 }, new[] { x2, y2 });
+        }
+
+        /// <summary>
         /// 空间向量夹角，单位度
         /// </summary>
         public static double GetAngleBetweenTwoVector(ICoordinate v1, ICoordinate v2)

@@ -38,6 +38,14 @@ namespace QuariLor
             return new double[] { p.X - other[0], p.Y - other[1] };
         }
 
+        /// <summary>
+        /// 平面点转数组 [X,Y]
+        /// </summary>
+        public static double[] ToArray(this IXY p)
+        {
+            return new double[] { p.X, p.Y };
+        }
+
         public static XYZ ConvertBack(this XYZ pt, TMOSCoorsSys currentCoodSys)
         {
             return pt.ConvertBack<XYZ>(currentCoodSys);

@@ -93,7 +93,7 @@ namespace QuariLor.Geometry
         /// <param name="azimuth"></param>
         /// <param name="metelColor"></param>
         /// <returns></returns>
-        public List<BaseFmosGeometry> GetPrism(XYZ center, double azimuth, uint[] metelColor)
+        public List<BaseFmosGeometry> GetPrism(XYZ center, double azimuth, params uint[] metelColor)
         {
             double lenght1 = 0.01;
             uint[] prismColor = new uint[4] { 255, 255, 0, 0 };

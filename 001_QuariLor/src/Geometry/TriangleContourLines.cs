@@ -1,5 +1,4 @@
 using QuariLor.TIN;
-using QuariLor.TIN.OperationType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -469,7 +469,7 @@ namespace QuariLor.RoadDesign
                      return null;
                  }
 
-                 return RoadDesignAPI.CommonGetArray(cols: AddHeightCorrection.PropertiesCount, columns: columns);
+                 return RoadDesignAPI.CommonGetArray(expectLen: AddHeightCorrection.PropertiesCount, columns: columns);
 
              });
             if (!result.IsSuccess)
