@@ -346,6 +346,60 @@ namespace QuariLor
             }
             return new CommonExecuteResult() { IsSuccess = true };
         }
+
+        /// <summary>
+        /// 点 p 沿向量方向移动 dis 后的新点
+        /// </summary>
+        public static Coordinate MovePointAlongVector(ICoordinate vector, ICoordinate p, double dis)
+        {
+            return GetCoordinateAlongVector(vector, p, dis);
+        }
+
+        /// <summary>
+        /// 向量 v 在向量 onto 方向上的投影向量
+        /// </summary>
+        public static Coordinate GetVectorProjectsToVector(ICoordinate v, ICoordinate onto)
+        {
+            double len2 = DotProduct(onto, onto);
+            double k = len2 == 0 ? 0 : DotProduct(v, onto) / len2;
+            return new Coordinate(onto.N * k, onto.E * k, onto.Z * k);
+        }
+
+        /// <summary>
+        /// 向量在平面内的投影向量
+        /// </summary>
+        public static Coordinate GetVectorProjection(FlatSurfaceParmeties plane, ICoordinate vector)
+        {
+            var normal = plane.GetNormal();
+            var vn = GetVectorProjectsToVector(vector, normal);
+            return new Coordinate(vector.N - vn.N, vector.E - vn.E, vector.Z - vn.Z);
+        }
+
+        /// <summary>
+        /// 平面法向量在水平面(XY)上的投影向量
+        /// </summary>
+        public static Coordinate GetNormalVectorXYProjectionVector(FlatSurfaceParmeties plane)
+        {
+            return new Coordinate(plane.B, plane.A, 0);
+        }
+
+        /// <summary>
+        /// 平面与水平面 Z=0 的交线 N = k·E + b
+        /// </summary>
+        public static void GetLineOfPlaneOnXYPlane(FlatSurfaceParmeties plane, out double k, out double b)
+        {
+            k = -plane.A / plane.B;
+            b = -plane.D / plane.B;
+        }
+
+        /// <summary>
+        /// 点 p 沿向量方向移到水平面 Z=0 上
+        /// </summary>
+        public static Coordinate GetCoordinateAlongVectorOnXYPlane(ICoordinate vector, ICoordinate p)
+        {
+            double t = -p.Z / vector.Z;
+            return new Coordinate(p.N + vector.N * t, p.E + vector.E * t, 0);
+        }
         #endregion
 
         #region 局部坐标
