@@ -55,7 +55,9 @@ namespace QuariLor
         /// <summary>
         /// 度°分秒(格式为  **° **′ **.***″)
         /// </summary>
-        SPA_ANGLE = 1
+        SPA_ANGLE = 1,
+        // formats TsControlor asks for; DegreeAngToStringAng writes them as SPA_ANGLE until it formats them
+        DMS, SEC, PointDel, NoSeperator, DegAndCM
     }
 
     /// <summary>

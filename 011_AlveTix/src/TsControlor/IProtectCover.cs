@@ -18,8 +18,8 @@ namespace TsControlor
         /// The caller gets a cancelable handle. timeOutMs bounds the wait, and isEnableWait is a
         /// callback rather than a fixed flag.
         /// </summary>
-        CancelableOperation<TSExecuteResult<Unit>> RiseCoverAsync(int timeOutMs, Func<bool> isEnableWait);
-        CancelableOperation<TSExecuteResult<Unit>> DeclineCoverAsync(int timeOutMs, Func<bool> isEnableWait);
+        CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> RiseCoverAsync(int timeOutMs, Func<bool> isEnableWait);
+        CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> DeclineCoverAsync(int timeOutMs, Func<bool> isEnableWait);
         CommonExecuteResult DeclineCoverAsync();
         Task<CommonExecuteResult> Connect();
         void Dispose();

@@ -64,23 +64,23 @@ namespace TsControlor
             }
         }
 
-        public virtual CancelableOperation<TSExecuteResult<Unit>> RiseCoverAsync(int timeOutMs, Func<bool> isEnableWait)
+        public virtual CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> RiseCoverAsync(int timeOutMs, Func<bool> isEnableWait)
             => setProtectCover(timeOutMs, true, isEnableWait).SetName(nameof(RiseCoverAsync));
-        public virtual CancelableOperation<TSExecuteResult<Unit>> DeclineCoverAsync(int timeOutMs, Func<bool> isEnableWait)
+        public virtual CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> DeclineCoverAsync(int timeOutMs, Func<bool> isEnableWait)
             => setProtectCover(timeOutMs, false, isEnableWait).SetName(nameof(DeclineCoverAsync));
 
-        CancelableOperation<TSExecuteResult<Unit>> setProtectCover(int timeOutMs, bool isRise, Func<bool> shouldWait)
+        CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> setProtectCover(int timeOutMs, bool isRise, Func<bool> shouldWait)
         {
-            var result = new CancelableOperation<TSExecuteResult<Unit>>(async token =>
+            var result = new CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>>(async token =>
             {
                 if (CommManager == null)
-                    return new TSExecuteResult<Unit>(new Exception(FormatHelper.GetWord("Protective_cover_not_connected")));
+                    return new TSExecuteResult<QuataLor.Async.Unit>(new Exception(FormatHelper.GetWord("Protective_cover_not_connected")));
 
                 // 上一次发送的数据
                 byte[] lastSendBytes = new byte[0];
 
                 int index = 0;
-                using (var lastKey = token.RegistComplete<Unit>(out var tcs, out var complete))
+                using (var lastKey = token.RegistComplete<QuataLor.Async.Unit>(out var tcs, out var complete))
                 {
                     // Each pass sends once and waits; the loop stops on a matching reply, a failed
                     // write, cancellation, shouldWait() turning false, or after MaxSendCmdCount
@@ -106,13 +106,13 @@ namespace TsControlor
                                 if (isRise && ProtectCoverProtocol.IsCoverRise(bytes, count, lastSendBytes))
                                 {
                                     Logger?.Invoke(FormatHelper.GetWord("ProtectCover522465AD"), this as IProtectCover);
-                                    tcs.CommonSafeComplete(TSExecuteResult<Unit>.Success, complete);
+                                    tcs.CommonSafeComplete(TSExecuteResult<QuataLor.Async.Unit>.Success, complete);
                                     waitToken.Cancel();
                                 }
                                 else if (!isRise && ProtectCoverProtocol.IsCoverClose(bytes, count, lastSendBytes))
                                 {
                                     Logger?.Invoke(FormatHelper.GetWord("JudgingThatTheProtectiveCoverIsClosed"), this as IProtectCover);
-                                    tcs.CommonSafeComplete(TSExecuteResult<Unit>.Success, complete);
+                                    tcs.CommonSafeComplete(TSExecuteResult<QuataLor.Async.Unit>.Success, complete);
                                     waitToken.Cancel();
                                 }
                                 return Task.CompletedTask;
@@ -125,7 +125,7 @@ namespace TsControlor
                             {
                                 // A write failure ends the operation with that failure instead of
                                 // retrying.
-                                tcs.CommonSafeComplete(new TSExecuteResult<Unit>(res), complete);
+                                tcs.CommonSafeComplete(new TSExecuteResult<QuataLor.Async.Unit>(res), complete);
                                 break;
                             }
                             try

@@ -10,7 +10,6 @@ using QuataLor;
 using AlveTix;
 using QuariLor;
 using QuariLor;
-using TsControlor.Nb;
 
 namespace TsControlor
 {

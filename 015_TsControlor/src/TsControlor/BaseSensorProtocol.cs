@@ -1,6 +1,5 @@
 using System.Runtime.Remoting.Messaging;
 using QuariLor;
-using TsControlor.PublicLib;
 
 
 namespace TsControlor

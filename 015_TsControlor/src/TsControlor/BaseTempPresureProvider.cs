@@ -3,7 +3,6 @@ using QuariLor;
 using TsControl.Manager.TempPressureProvider;
 using TsControlor.Manager;
 
-using TsControlor.Util;
 
 namespace TsControlor
 {

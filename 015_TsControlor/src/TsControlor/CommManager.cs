@@ -1,6 +1,5 @@
 using System;
 using AlveTix.GalrerenComunication;
-using TsControlor.PublicLib;
 using TsControlor.Sensor;
 
 namespace TsControlor

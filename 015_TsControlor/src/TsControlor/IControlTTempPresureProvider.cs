@@ -3,8 +3,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using TsControlor.Manager;
-using TsControlor.PublicLib;
-using TsControlor.Util;
 using static TsControlor.Sensor.BaseCommManager;
 using QuariLor;
 

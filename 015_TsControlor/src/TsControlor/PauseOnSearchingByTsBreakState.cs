@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using QuariLor;
-using TranslationByMarkdown;
 using TsControlor.Manager;
 
 namespace TsControlor

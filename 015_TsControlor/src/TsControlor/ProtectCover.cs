@@ -3,10 +3,9 @@ using System.ComponentModel;
 using System.Linq;
 using AlveTix.GalrerenComunication;
 using TsControlor.Manager;
-using TsControlor.PublicLib;
-using TsControlor.Util;
 using System.Threading.Tasks;
 using System.Timers;
+using TsControlor.Sensor;
 using QuariLor;
 
 namespace TsControlor

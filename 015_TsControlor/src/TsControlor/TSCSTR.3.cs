@@ -116,7 +116,7 @@ namespace TsControlor.Sensor
         {
             TaskCompletionSource<QuataLor.Async.TSExecuteResult<QuataLor.Async.Unit>> tcs = null;
             QuataLor.Async.Completation cmp = default(QuataLor.Async.Completation);
-            using (token.RegistComplete<QuataLor.Async.Unit>(ref tcs, ref cmp))
+            using (token.RegistComplete<QuataLor.Async.Unit>(out tcs, out cmp))
             {
                 OnReadyForReadData = () =>
                 {
@@ -137,7 +137,7 @@ namespace TsControlor.Sensor
         QuariLor.CommonExecuteResult initialComm()
         {
             QuariLor.CommonExecuteResult res = new QuariLor.CommonExecuteResult();
-            if (Param.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.TCPCLIENT)
+            if (Param.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.TcpClient)
             {
                 var com = new TcpSocket.Client.VELVIVIKTcpClient(Param.RemoteIP, Param.RemotePort, Param.TimeRefresh);
                 com.ReadyForConnetInstrEvent = CommReadyForConnetInstrEvent;
@@ -151,7 +151,7 @@ namespace TsControlor.Sensor
                 com.MsgBroadCast = (s, c,b) => { MsgBroadCast?.Invoke(s); };
 
             }
-            else if (Param.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.TCPSERVER)
+            else if (Param.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.TcpServer)
             {
                 var com = new TcpSocket.Server.VELVIVIKServer(Param.LocalIP, Param.Localport, Param.TimeRefresh);
                 com.ReadyForConnetInstrEvent = CommReadyForConnetInstrEvent;
@@ -164,7 +164,7 @@ namespace TsControlor.Sensor
                 comm = com;
                 com.MsgBroadCast = (s, c, b) => { MsgBroadCast?.Invoke(s); };
             }
-            else if (Param.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.BLUTOOTH)
+            else if (Param.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.Bluetooth)
             {
                 var com = new AlveTix.GalrerenComunication.BluetoothManager(BluetoothDeviceInfo, "0000");
                 com.ReadyForConnetInstrEvent = CommReadyForConnetInstrEvent;

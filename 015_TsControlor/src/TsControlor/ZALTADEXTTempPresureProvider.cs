@@ -5,8 +5,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using QuariLor;
 using TsControlor.Manager;
-using TsControlor.PublicLib;
-using TsControlor.Util;
 using static TsControlor.Sensor.BaseCommManager;
 
 namespace TsControlor

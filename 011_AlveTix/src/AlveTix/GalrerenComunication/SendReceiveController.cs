@@ -12,7 +12,10 @@ namespace AlveTix.GalrerenComunication
     public enum ReceiverState
     {
         Waitting, WaittingForComDevice, WaittingForBluetoothDevice, HaveConnectedServer, DisConnectedServer, ClientsOnLine, NoClientsOnLine,
-        Running, Idle, ClientConnected, LostClientsOnline, Remove
+        Running, Idle, ClientConnected, LostClientsOnline, Remove,
+        // states of an instrument link, read by TsControlor's TSComunicationManager.SetTsState
+        Stop, HaveReceive, WaitingForTsResponse, CnnNormalOnPermitTime, CnnNormalOnNotPermitTime, CnnAbnormalOnNotPermitTime,
+        ReceivNormalResponeOnNotPermitTime, ReceivAbnormalResponeOnNotPermitTime
     }
 
     /// <summary>

@@ -364,7 +364,7 @@ namespace TsControlor.BLL
 
             // Validation runs after every field is copied, so the target is already overwritten
             // even when an error result is returned.
-            if (this.ConnM == ConnectMethod.TCP)
+            if (this.ConnM == ConnectMethod.TcpServer)
             {
                 if (FormatHelper.IsNullOrEmpty(this.LocalIp))
                 {

@@ -1,9 +1,7 @@
 using InTheHand.Net.Sockets;
 using AlveTix;
-using AlveTix.COMGalrerenProgress;
 using AlveTix.OtherModel;
 using AlveTix.GalrerenComunication;
-using AlveTix.Res;
 using QuariLor;
 using System;
 using System.Collections.Generic;
@@ -97,7 +95,7 @@ namespace TsControlor.BLL
             {
                 foreach (var i in tempInstrumentList)
                 {
-                    if (i.Connect_METHOD == ConnectMethod.byCom)
+                    if (i.Connect_METHOD == ConnectMethod.COM)
                     {
                         if (!ComList.Contains(i.COM))
                         {
@@ -118,7 +116,7 @@ namespace TsControlor.BLL
                 // from ScanIp; a mismatch is broadcast once per instrument per refresh.
                 foreach (var i in tempInstrumentList)
                 {
-                    if (i.Connect_METHOD == ConnectMethod.byIP)
+                    if (i.Connect_METHOD == ConnectMethod.TcpServer)
                     {
                         if (!IpList.Contains(i.LocalIP))
                         {
@@ -142,7 +140,7 @@ namespace TsControlor.BLL
                 for (int i = 0; i < TsList.Count;)
                 {
                     var ts = TsList[i];
-                    if (ts.Instrument.Connect_METHOD == ConnectMethod.byCom)
+                    if (ts.Instrument.Connect_METHOD == ConnectMethod.COM)
                     {
                         if (!ComList.Contains(ts.Instrument.COM))
                         {

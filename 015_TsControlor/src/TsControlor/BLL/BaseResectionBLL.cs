@@ -1,11 +1,10 @@
 using static QuariLor.FormatHelper;
 using System.Collections.ObjectModel;
 using TsControlor.BLL.Resection;
-using VELVIVIK_TsControl.BLL.Resection;
+using TMOS_TsControl.BLL.Resection;
 using System.Collections.Generic;
 using TsControlor.Model;
 using TsControlor.Manager;
-using QuariLor.Tool;
 using QuataLor.Async;
 using QuariLor;
 using QuariLor.TraverseNet.Adjust;
@@ -232,9 +231,9 @@ namespace TsControlor.BLL
                 if (res1.AvgSdData.GetSdTimes > 1 )
                 {
                     this.risMsgBroadCast(string.Join(" ",
-                 GetFormatString("HarRepeatReadingDifferenceFormat", res1.AvgSdData.MaxHarDiff),
-                 GetFormatString("VarRepeatReadingDifferenceFormat", res1.AvgSdData.MaxVarDiff),
-                 GetFormatString("SdRepeatReadingDifferenceFormat", res1.AvgSdData.MaxSdDiff)
+                 FormatHelper.GetFormatString("HarRepeatReadingDifferenceFormat", res1.AvgSdData.MaxHarDiff),
+                 FormatHelper.GetFormatString("VarRepeatReadingDifferenceFormat", res1.AvgSdData.MaxVarDiff),
+                 FormatHelper.GetFormatString("SdRepeatReadingDifferenceFormat", res1.AvgSdData.MaxSdDiff)
                  ));
                 }
                 //将精密光电测量值，存储到Search对象中，然后自动旋转到下一个控制点上，并且获得初步下一个点坐标数据
@@ -292,7 +291,7 @@ namespace TsControlor.BLL
 
             // Angles are converted to strings with one decimal and parsed back in
             // SetPointOrglValue, so stored values carry that rounding.
-            SetPointOrglValue(msp, DegreeAngToStringAng(leftHar, 1, default(AngleStrFormat)), DegreeAngToStringAng(leftVar, 1, default(AngleStrFormat)), sd);
+            SetPointOrglValue(msp, FormatHelper.DegreeAngToStringAng(leftHar, 1, default(AngleStrFormat)), FormatHelper.DegreeAngToStringAng(leftVar, 1, default(AngleStrFormat)), sd);
             this.ShowMeasureMsg(string.Empty);
             // The flag is true only when exactly two targets carry a distance, which triggers the
             // approximate station computation.
@@ -401,7 +400,7 @@ namespace TsControlor.BLL
                 var refHar = har - AngCoordCaculater.GetAzimuth(ResultStation.N, ResultStation.E, finalTarget.N, finalTarget.E);
                 foreach (ResectionTarget wp in SearchDates)
                 {
-                    AngCoordCaculater.CulTargetAnglePosition(ResultStation, wp, ref x, ref y, refHar, wp.TargetHeight);
+                    AngCoordCaculater.CulTargetAnglePosition(ResultStation, wp, out x, out y, refHar, wp.TargetHeight);
                     wp.ApproHarPosition = x;
                     wp.ApproVarPosition = y;
 
@@ -437,9 +436,9 @@ namespace TsControlor.BLL
             msp.AvgHar = har;
             msp.AvgVar = var;
             msp.dAvgSD = sd;
-            var v = ParseAngleToDegree(var);
+            var v = FormatHelper.ParseAngleToDegree(var);
             msp.AvgHD = AngCoordCaculater.GetHD(sd, v);
-            msp.dAvgHar = ParseAngleToDegree(har);
+            msp.dAvgHar = FormatHelper.ParseAngleToDegree(har);
             msp.dAvgVar = v;
             // reSetAdjustAngle recomputes the derived values from the string fields, so callers
             // editing by hand must set the strings first.
@@ -449,8 +448,8 @@ namespace TsControlor.BLL
         protected void reSetAdjustAngle(ResectionTarget searchData)
         {
             searchData.ReSetOrglValue();
-            double har = ParseAngleToDegree(searchData.AvgHar);
-            double var = ParseAngleToDegree(searchData.AvgVar);
+            double har = FormatHelper.ParseAngleToDegree(searchData.AvgHar);
+            double var = FormatHelper.ParseAngleToDegree(searchData.AvgVar);
             // Readings are reduced to the left face so face-left and face-right observations
             // compare on one scale.
             searchData.dAvgHar = AngCoordCaculater.GetLeftHar(har, var); ;
@@ -478,7 +477,7 @@ namespace TsControlor.BLL
         /// <summary>
         /// 后交测站
         /// </summary>
-        protected VELVIVIK_TsControl.BLL.Resection.ResectionStation resultStation = new ResectionStation { STATION_NAME = "后交测站" };
+        protected TMOS_TsControl.BLL.Resection.ResectionStation resultStation = new ResectionStation { STATION_NAME = "后交测站" };
 
         public ResectionStation ResultStation
         {

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using static XLstRWForLINQ.ExcelPubFunction;
 using System.Windows;
 using TsControlor.Manager;
 using TsControlor.Model;

@@ -107,13 +107,13 @@ namespace TsControlor.CMD
         /// <param name="ExecuteResult"></param>
         /// <param name="language"></param>
         /// <returns></returns>
-        public static String ToErrorString(this ExecuteResult ExecuteResult, Language language = Language.Zh_Cn)
+        public static String ToErrorString(this ExecuteResult ExecuteResult, Language language = Language.SimplifiedChinese)
         {
-            // Only Zh_Cn has a mapping. Any other language returns an empty string, which makes
+            // Only SimplifiedChinese has a mapping. Any other language returns an empty string, which makes
             // ToFullExplainString fall back to the cause or to the unknown template.
             switch (language)
             {
-                case Language.Zh_Cn:
+                case Language.SimplifiedChinese:
                     {
                         switch (ExecuteResult)
                         {

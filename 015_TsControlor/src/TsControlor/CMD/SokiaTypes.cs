@@ -111,11 +111,14 @@ namespace TsControlor.CMD
         Empty = 2,
     }
 
-    /// <summary>Outcome of setting the prism constant on a Sokkia iX, checked by reading it back.</summary>
+    /// <summary>
+    /// Outcome of setting the prism constant on a Sokkia iX, checked by reading it back; the values
+    /// are the ExecuteResult the sender reports for each.
+    /// </summary>
     public enum YkCMDStatus
     {
-        Execute_Success = 0,
-        PrismConst_NotMatch = 1,
+        Execute_Success = ExecuteResult.OK,
+        PrismConst_NotMatch = ExecuteResult.SetReflectorFail,
     }
 
     /// <summary>Distance measuring mode: precise or fast, single or repeated.</summary>

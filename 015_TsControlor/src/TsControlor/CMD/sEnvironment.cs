@@ -1,4 +1,3 @@
-using AlveTix.CheckData;
 using System.Xml.Serialization;
 
 namespace TsControlor.CMD

@@ -33,7 +33,7 @@ namespace TsControlor.Manager
         protected override RainFall getValue(byte[] buffers, int bufferCount)
         {
             int idx;
-            if (buffers.Contains(bufferCount, ResponseSymbol, out idx))
+            if (MathTool.Contains(buffers, bufferCount, ResponseSymbol, out idx))
             {
                 string str = System.Text.Encoding.UTF8.GetString(buffers, idx, buffers.Length - idx);
                 var items = str.Split(new char[] { ',', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);

@@ -1,4 +1,3 @@
-using CorrectionAndMeasuringResult;
 using AlveTix.GalrerenComunication;
 using QuariLor;
 using System;
@@ -70,7 +69,7 @@ namespace TsControlor.Manager
         /// <param name="isPowerOn">处理收到返回命令</param>
         /// <param name="miniSecond">执行超时</param>
         [Description("开机命令发送")]
-        protected CancelableOperation<TSExecuteResult<Unit>> setPowerOn(string CMDPOON, Func<string, bool> isPowerOn, long miniSecond)
+        protected CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> setPowerOn(string CMDPOON, Func<string, bool> isPowerOn, long miniSecond)
         {
             return getPowerOption(CMDPOON, isPowerOn, miniSecond);
         }
@@ -81,15 +80,15 @@ namespace TsControlor.Manager
         /// <param name="CMDPOON">开机命令</param>
         /// <param name="isPowerOn">检测开机动作是否生效的方法</param>
         /// <param name="miniSecond">获取动作超时</param>
-        private CancelableOperation<TSExecuteResult<Unit>> getPowerOption(string CMDPOON, Func<string, bool> isPowerOn, long miniSecond)
+        private CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> getPowerOption(string CMDPOON, Func<string, bool> isPowerOn, long miniSecond)
         {
-            async Task<TSExecuteResult<Unit>> action(InnerToken token)
+            async Task<TSExecuteResult<QuataLor.Async.Unit>> action(InnerToken token)
             {
-                using var registration = token.RegistComplete(out TaskCompletionSource<TSExecuteResult<Unit>> tcs, out var complete);
+                using var registration = token.RegistComplete(out TaskCompletionSource<TSExecuteResult<QuataLor.Async.Unit>> tcs, out var complete);
                 SetCmdStringReceiveCallBack(new Action<string>((cmd) =>
                 {
                     if (isPowerOn(cmd))
-                        tcs.CommonSafeComplete(Unit.Value, complete);
+                        tcs.CommonSafeComplete(QuataLor.Async.Unit.Value, complete);
                 }), false);
                 // Power-on sends the command PONTimesEach times per round, waits PONInterval ms,
                 // and repeats for up to PONTimes rounds. Both loops stop as soon as a reply passes
@@ -104,7 +103,7 @@ namespace TsControlor.Manager
                         {
                             // A failed write completes the operation with that failure; the
                             // complete flag then stops further sends.
-                            tcs.CommonSafeComplete(new TSExecuteResult<Unit>(r), complete);
+                            tcs.CommonSafeComplete(new TSExecuteResult<QuataLor.Async.Unit>(r), complete);
                         }
                     }
                     try
@@ -115,14 +114,14 @@ namespace TsControlor.Manager
                     {
                         // A delay cut short by cancellation or timeout is reported through the
                         // token's cancel reason rather than thrown.
-                        return token.CancelReson.ToTsExecuteResult<Unit>();
+                        return token.CancelReson.ToTsExecuteResult<QuataLor.Async.Unit>();
                     }
                 }
                 // Reached after all rounds even with no matching reply, so the result then depends
                 // on the reply callback or the operation's own timeout.
                 return await tcs.Task;
             }
-            var op = new CancelableOperation<TSExecuteResult<Unit>>(action, miniSecond).SetName(FormatHelper.GetWord("PowerOn"));
+            var op = new CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>>(action, miniSecond).SetName(FormatHelper.GetWord("PowerOn"));
             CurrentOperating = op;
             return op;
         }

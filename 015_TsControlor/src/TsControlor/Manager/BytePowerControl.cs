@@ -1,5 +1,4 @@
 using System;
-using Data;
 using AlveTix;
 using System.Web.Script.Serialization;
 using System.Threading;
@@ -155,7 +154,7 @@ namespace TsControlor.Manager
         /// </summary>
         /// <param name="timeOutMs"></param>
         /// <returns></returns>
-        public CancelableOperation<TSExecuteResult<Unit>> PowerOnAsync(int timeOutMs)
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> PowerOnAsync(int timeOutMs)
         {
             return this.PowerSet(this.PowerOnRequestCmd, PowerOnResponseCmd, timeOutMs).SetName(FormatHelper.GetWord("Power_module_startup"));
         }
@@ -164,7 +163,7 @@ namespace TsControlor.Manager
         /// </summary>
         /// <param name="timeOutMs"></param>
         /// <returns></returns>
-        public CancelableOperation<TSExecuteResult<Unit>> PowerOffAsync(int timeOutMs)
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> PowerOffAsync(int timeOutMs)
         {
             return this.PowerSet(this.PowerOffRequestCmd, PowerOffResponseCmd, timeOutMs).SetName(FormatHelper.GetWord("Power_module_shutdown"));
         }
@@ -176,7 +175,7 @@ namespace TsControlor.Manager
         /// <param name="responseCmd"></param>
         /// <param name="timeOutMs"></param>
         /// <returns></returns>
-        public CancelableOperation<TSExecuteResult<Unit>> PowerSet(byte[] requestCmd, byte[] responseCmd, int timeOutMs)
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> PowerSet(byte[] requestCmd, byte[] responseCmd, int timeOutMs)
         {
             // Clears the protocol state and the receive handler so later bytes are not taken as
             // this operation's reply.
@@ -185,9 +184,9 @@ namespace TsControlor.Manager
                 protocol.Reset();
                 CmdManager.OnNewBytesReceive = null;
             };
-            var current = new CancelableOperation<TSExecuteResult<Unit>>(async token =>
+            var current = new CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>>(async token =>
             {
-                TaskCompletionSource<TSExecuteResult<Unit>> tcs = new TaskCompletionSource<TSExecuteResult<Unit>>();
+                TaskCompletionSource<TSExecuteResult<QuataLor.Async.Unit>> tcs = new TaskCompletionSource<TSExecuteResult<QuataLor.Async.Unit>>();
                 Completation complete = new Completation();
                 using (var ctr = token.RegistComplete(tcs, complete, autoStop))
                 {
@@ -201,7 +200,7 @@ namespace TsControlor.Manager
                          if (protocol.IsCmdReponse(bytes, count, responseCmd))
                          {
                              autoStop?.Invoke();
-                             CancelableOperationExtend.CommonSafeComplete(tcs, TSExecuteResult<Unit>.Success, complete, autoStop);
+                             CancelableOperationExtend.CommonSafeComplete(tcs, TSExecuteResult<QuataLor.Async.Unit>.Success, complete, autoStop);
                          }
                          return Task.CompletedTask;
                      };
@@ -211,7 +210,7 @@ namespace TsControlor.Manager
                     // a reply.
                     if (!res.IsSuccess)
                     {
-                        TSExecuteResult<Unit> r1 = new TSExecuteResult<Unit>(res);
+                        TSExecuteResult<QuataLor.Async.Unit> r1 = new TSExecuteResult<QuataLor.Async.Unit>(res);
                         CancelableOperationExtend.CommonSafeComplete(tcs, r1, complete, autoStop);
                         return r1;
                     }

@@ -1,11 +1,8 @@
 using System;
 using QuataLor.Async;
-using QuataLor.Common.Finders;
 using TsControlor.Model;
 using TsControl.Model;
 using AlveTix.GalrerenComunication;
-using CorrectionAndMeasureResultDownload;
-using CorrectionAndMeasuringResult;
 
 namespace TsControlor.Manager
 {

@@ -21,6 +21,9 @@ namespace TsControlor.Manager
 
         bool IsClosed { get; }
 
+        /// <summary>Average time between a command and its answer (ms).</summary>
+        double AvgResponseInv { get; }
+
         void Close();
     }
 

@@ -83,9 +83,9 @@ namespace TsControlor.Manager
         /// Power-on waits up to the given number of milliseconds and can be cancelled with
         /// CancelPoon.
         /// </summary>
-        CancelableOperation<TSExecuteResult<Unit>> SetPowerOn(long miniSecond);
+        CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> SetPowerOn(long miniSecond);
         void CancelPoon();
-        CancelableOperation<TSExecuteResult<Unit>> SetPowerOFF();
+        CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> SetPowerOFF();
 
         CommonExecuteResult SetLaserLightON();
 

@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using TsControlor.CMD;
 using TsControlor.Model;
 using QuariLor;
-using QuariLor.UI;
-using Map;
 using QuataLor.Async;
 using System.Threading;
 
@@ -1405,7 +1403,7 @@ namespace TsControlor.Manager
         /// 设置上电
         /// </summary>
         /// <returns></returns>
-        public CancelableOperation<TSExecuteResult<Unit>> SetPowerOn(long miniSecond)
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> SetPowerOn(long miniSecond)
         {
             // The power-on request is the literal line "%R1Q,111:1". The reply filter accepts any
             // line.
@@ -1415,17 +1413,17 @@ namespace TsControlor.Manager
         /// 设置断电
         /// </summary>
         /// <returns></returns>
-        public CancelableOperation<TSExecuteResult<Unit>> SetPowerOFF()
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> SetPowerOFF()
         {
             // Power off completes with Unit one second after the command is written, without
             // reading any reply, because the instrument may not answer once it shuts down. The
             // timeout is Instrument.ReceiveTimeOut converted from seconds to ms.
-            return this.Execute<Unit>(callBack =>
+            return this.Execute<QuataLor.Async.Unit>(callBack =>
             {
                 Task.Run(async () =>
                 {
                     await Task.Delay(1000);
-                    callBack(Unit.Value);
+                    callBack(QuataLor.Async.Unit.Value);
                 });
                 return WriteLine(CmdProductor.CMDPowerOff, true);
             }, Instrument.ReceiveTimeOut * 1000);
@@ -1775,7 +1773,7 @@ namespace TsControlor.Manager
                 {
                     // Time between the last send and the last received line. Gaps of 20 s or more
                     // count as timeouts and are left out of the average response interval.
-                    var deltTime = Instrument.LastGetCmdlineTime - this.LastestSendTime;
+                    var deltTime = this.LastGetCmdlineTime - this.LastestSendTime;
                     //如果接受生成较长表示发生了超时
                     if (deltTime.TotalMilliseconds < 20000)
                     {
@@ -1857,7 +1855,7 @@ namespace TsControlor.Manager
             {
                 TaskCompletionSource<TSExecuteResult<TempPressure>> tcs = null;
                 Completation completation = default(Completation);
-                using (token.RegistComplete<TempPressure>(ref tcs, ref completation))
+                using (token.RegistComplete<TempPressure>(out tcs, out completation))
                 {
                     TSExecuteResult<TemperatureAndPressureResult> getTempPressRes;
                     using (var getOpt = this.Execute<TemperatureAndPressureResult>(GetTemperatureAndPressure, timeOutMs).WithToken(token.Token).SetName("GetTemperatureAndPressure"))

@@ -1,7 +1,6 @@
 using QuariLor;
 using AlveTix.GalrerenComunication;
 using System;
-using TSApiHelperXQ.ProgressAlert;
 using TsControlor.CMD;
 using TsControlor.Model;
 

@@ -7,7 +7,6 @@ using sp = AlveTix.StringHelper;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using MathNet.Numerics.LinearAlgebra;
-using static AlveTix.GalrerenComunication.DataClising;
 using QuataLor.Async;
 
 namespace TsControlor.Manager

@@ -1,6 +1,5 @@
 using System;
 using TsControlor.CMD;
-using TsControlor.Communication;
 using TsControlor.Model;
 using MathNet.Numerics.LinearAlgebra;
 using QuariLor;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using TsControlor.CMD;
 using TsControlor.Model;
-using TsControlor.Out;
 
 namespace TsControlor.Manager
 {

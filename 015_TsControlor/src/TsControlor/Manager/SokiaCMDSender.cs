@@ -14,7 +14,6 @@ using QuariLor;
 using QuataLor.Async;
 using TsControlor.Model;
 using TsControlor.CMD;
-using QuataLor.Extensions.Math;
 
 namespace TsControlor.Manager
 {
@@ -135,13 +134,13 @@ namespace TsControlor.Manager
 
         public CommonExecuteResult SetAngle(double angle, Action<ExecuteResult> callBack)
         {
-            var angStr = FormatHelper.DegreeAngToStringAng(angle, outPutWithFormatString: AngleStrFormat.NoSeperator);
+            var angStr = FormatHelper.DegreeAngToStringAng(angle, angleFormat: AngleStrFormat.NoSeperator);
             // The pattern expects degrees, any one separator character, then two-digit minutes and
             // seconds. For example, "123.4530" yields groups "123", "45" and "30".
             var res = Regex.Match(angStr, @"(\d+).(\d\d)(\d\d)");
             // The set command's result is not checked. Success is judged from the angle read back
             // afterwards.
-            WriteLine(SokiaCMDJudger.CMD_SetTelescopeAngle(res.Groups[1].Value, res.Groups[2].Value, res.Groups[3].Value), true);
+            WriteLine(SokiaCMDJudger.CMD_SetTelescopeAngle(new[] { res.Groups[1].Value, res.Groups[2].Value, res.Groups[3].Value }), true);
             Action<AngleData> onSetAngleFinish = o =>
              {
                  var angDate = o;
@@ -635,7 +634,7 @@ namespace TsControlor.Manager
 
         public CommonExecuteResult SetTurnToPosition(double Har, double Var, Action<ExecuteResult> DoAfterTsAlysDataReceive)
         {
-            return SetTurnToPosition(FormatHelper.DegreeAngToStringAng(Har, outPutWithFormatString: AngleStrFormat.NoSeperator), FormatHelper.DegreeAngToStringAng(Var, outPutWithFormatString: AngleStrFormat.NoSeperator), DoAfterTsAlysDataReceive);
+            return SetTurnToPosition(FormatHelper.DegreeAngToStringAng(Har, angleFormat: AngleStrFormat.NoSeperator), FormatHelper.DegreeAngToStringAng(Var, angleFormat: AngleStrFormat.NoSeperator), DoAfterTsAlysDataReceive);
         }
 
         public CommonExecuteResult Do_TurnRange(double H_Range, double V_Range, Action<ExecuteResult> callBack)
@@ -662,22 +661,22 @@ namespace TsControlor.Manager
             return WriteLine(SokiaCMDJudger.CMD_Turn(HDir, HSpeed, VDir, VSpeed), true);
         }
 
-        public CancelableOperation<TSExecuteResult<Unit>> SetPowerOn(long miniSecond)
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> SetPowerOn(long miniSecond)
         {
             // Completion is decided by IsPoon matching a received line within miniSecond.
             return setPowerOn("*PON", cmd => SokiaCMDJudger.IsPoon(cmd), miniSecond);
         }
 
-        public CancelableOperation<TSExecuteResult<Unit>> SetPowerOFF()
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> SetPowerOFF()
         {
-            return this.Execute<Unit>(callBack =>
+            return this.Execute<QuataLor.Async.Unit>(callBack =>
             {
                 Task.Run(async () =>
                 {
                     // Power-off reports success one second after sending, without waiting for any
                     // reply.
                     await Task.Delay(1000);
-                    callBack(Unit.Value);
+                    callBack(QuataLor.Async.Unit.Value);
                 });
                 return WriteLine("*POFF", true);
             }, Instrument.ReceiveTimeOut * 1000);
@@ -839,8 +838,8 @@ namespace TsControlor.Manager
 
         public CommonExecuteResult KeepTurning(KeepTurnParam ktp)
         {
-            return Do_KeepTurn(ktp.HRotDir == RotSetting.NSET_PRM_NRINC ? "+" : "-", SpeedToString(ktp.HorizontalSpeed),
-                               ktp.VRotDir == RotSetting.NSET_PRM_NRINC ? "+" : "-", SpeedToString(ktp.VerticalSpeed));
+            return Do_KeepTurn(ktp.HRotDir == RotationDirection.InCrease ? "+" : "-", SpeedToString(ktp.HorizontalSpeed),
+                               ktp.VRotDir == RotationDirection.InCrease ? "+" : "-", SpeedToString(ktp.VerticalSpeed));
         }
 
         private string SpeedToString(int Speed)
@@ -1028,7 +1027,7 @@ namespace TsControlor.Manager
 
             TaskCompletionSource<TSExecuteResult<TempPressure>> tcs = null;
             var completation = default(Completation);
-            using (token.RegistComplete<TempPressure>(ref tcs, ref completation))
+            using (token.RegistComplete<TempPressure>(out tcs, out completation))
             {
                 TSExecuteResult<BCommand> bcRes;
                 using (var opt = this.Execute<BCommand>(callBack => Get_InstrumentConst(callBack), timeOutMs).SetName("Get_InstrumentConst").WithToken(token.Token))

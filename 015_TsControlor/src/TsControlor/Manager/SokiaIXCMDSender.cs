@@ -43,7 +43,7 @@ namespace TsControlor.Manager
                           {
                               // Counts as a match when the reported constant is within 1 of the
                               // requested one, e.g. requested -30 and read -30.4 is success.
-                              DoAfterAnalyseDataReceive?.Invoke(Math.Abs(bdata.PrismConst - reflector.Prism_Constant)<1?YkCMDStatus.Execute_Success: YkCMDStatus.PrismConst_NotMatch, reflector);
+                              DoAfterAnalyseDataReceive?.Invoke((ExecuteResult)(Math.Abs(bdata.PrismConst - reflector.Prism_Constant)<1?YkCMDStatus.Execute_Success: YkCMDStatus.PrismConst_NotMatch), reflector);
                           }
                       };
                     // The callback is registered before "B" is sent so the reply to that query is

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Threading.Tasks;
-using Data;
 using QuariLor;
 using QuataLor.Async;
 
@@ -64,34 +63,34 @@ namespace TsControlor.Manager
         {
         }
 
-        public CancelableOperation<TSExecuteResult<Unit>> PowerOffAsync(int timeOutMs)
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> PowerOffAsync(int timeOutMs)
         {
-            return new CancelableOperation<TSExecuteResult<Unit>>(async token =>
+            return new CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>>(async token =>
             {
                 try
                 {
                     await Task.Delay(1000, token.Token);
-                    return new TSExecuteResult<Unit>(Unit.Value);
+                    return new TSExecuteResult<QuataLor.Async.Unit>(QuataLor.Async.Unit.Value);
                 }
                 catch (Exception ex)
                 {
-                    return new TSExecuteResult<Unit>(ex);
+                    return new TSExecuteResult<QuataLor.Async.Unit>(ex);
                 }
             });
         }
 
-        public CancelableOperation<TSExecuteResult<Unit>> PowerOnAsync(int timeOutMs)
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> PowerOnAsync(int timeOutMs)
         {
-            return new CancelableOperation<TSExecuteResult<Unit>>(async token =>
+            return new CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>>(async token =>
             {
                 try
                 {
                     await Task.Delay(1000, token.Token);
-                    return new TSExecuteResult<Unit>(Unit.Value);
+                    return new TSExecuteResult<QuataLor.Async.Unit>(QuataLor.Async.Unit.Value);
                 }
                 catch (Exception ex)
                 {
-                    return new TSExecuteResult<Unit>(ex);
+                    return new TSExecuteResult<QuataLor.Async.Unit>(ex);
                 }
             });
         }

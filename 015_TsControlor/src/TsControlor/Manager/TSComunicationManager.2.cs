@@ -8,7 +8,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using QuataLor.Async;
-using VELVIVIK_TsControl.Manager;
+using TMOS_TsControl.Manager;
 using TsControlor.CMD;
 using TsControlor.Manager;
 using TsControlor.Model;
@@ -328,9 +328,9 @@ namespace TsControlor.Manager
             return CmdManager.InitialTs<TSComunicationManager>(this, Instrument.ReceiveTimeOut * 1000);
         }
 
-        public CancelableOperation<TSExecuteResult<Unit>> StartAsync(int timeOut = 10000)
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> StartAsync(int timeOut = 10000)
         {
-            return MathTool.Apply(new CancelableOperation<TSExecuteResult<Unit>>(startOperationAsync, timeOut), setStartOperating);
+            return MathTool.Apply(new CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>>(connectInstrument, timeOut), setCurrentOperating);
         }
 
         public CancelableOperation<TSExecuteResult<T>> Execute<T>(Func<Action<T>, CommonExecuteResult> doSomethingWitchCallBack, long timeOutTime = 10000L)

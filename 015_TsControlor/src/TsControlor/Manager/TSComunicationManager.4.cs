@@ -1,8 +1,4 @@
-using Plugins;
-using GalrerenComC_;
-using GalrerenComD_;
 using AlveTix.GalrerenComunication;
-using AlveTix.GalrerenProFolder;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,12 +13,8 @@ using TsControl.Manager.RainGauge;
 using TsControl.Manager.WindSpeedProvider;
 using QuariLor;
 using TsControlor.Model;
-using TsControlor.Enviroment;
 using TsControlor.CMD;
 using System.Threading;
-using TsControlor.CMD.V30;
-using GALRERENWirelessTool;
-using QuariLor.Model;
 
 namespace TsControlor.Manager
 {
@@ -526,12 +518,12 @@ namespace TsControlor.Manager
         protected IComManager GetComManager()
         {
             InterfaceInfo = Instrument.COM;
-            Parity parity = Parity.None;
+            System.IO.Ports.Parity parity = System.IO.Ports.Parity.None;
             // When parsing fails, TryParse sets the output to default(Parity), which is None, and
             // default(StopBits), which is None rather than the One assigned above.
-            Enum.TryParse<Parity>(Instrument.Parity.ToString(), out parity);
-            StopBits stopBits = StopBits.One;
-            Enum.TryParse<StopBits>(Instrument.StopBits.ToString(), out stopBits);
+            Enum.TryParse<System.IO.Ports.Parity>(Instrument.Parity.ToString(), out parity);
+            System.IO.Ports.StopBits stopBits = System.IO.Ports.StopBits.One;
+            Enum.TryParse<System.IO.Ports.StopBits>(Instrument.StopBits.ToString(), out stopBits);
             var comManager = new ComManager(Instrument.COM, Instrument.BaudRate, parity, Instrument.DataBits, stopBits);
             // On a port IO error, the manager is marked disconnected before the link-break
             // handling runs.

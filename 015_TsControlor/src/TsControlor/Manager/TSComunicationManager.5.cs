@@ -735,11 +735,11 @@ namespace TsControlor.Manager
         /// When the manager is disposed, returns an operation that yields CONNECT_BREAK_RESULT and
         /// stores it as CurrentOperating, instead of sending anything.
         /// </summary>
-        public CancelableOperation<TSExecuteResult<Unit>> PowerOnAsync()
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> PowerOnAsync()
         {
             if (haveDisposed)
             {
-                CancelableOperation<TSExecuteResult<Unit>> res = new CancelableOperation<TSExecuteResult<Unit>>(t => TSExecuteResult<Unit>.CONNECT_BREAK_RESULT.ToResult());
+                CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> res = new CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>>(t => TSExecuteResult<QuataLor.Async.Unit>.CONNECT_BREAK_RESULT.ToResult());
                 CurrentOperating = res;
                 return res;
             }
@@ -747,11 +747,11 @@ namespace TsControlor.Manager
             // is held in seconds; for example, 5 becomes 5000.
             return CmdManager.SetPowerOn(Instrument.ReceiveTimeOut*1000);
         }
-        public CancelableOperation<TSExecuteResult<Unit>> PowerOffAsync()
+        public CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> PowerOffAsync()
         {
             if (haveDisposed)
             {
-                CancelableOperation<TSExecuteResult<Unit>> res = new CancelableOperation<TSExecuteResult<Unit>>(t => TSExecuteResult<Unit>.CONNECT_BREAK_RESULT.ToResult());
+                CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> res = new CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>>(t => TSExecuteResult<QuataLor.Async.Unit>.CONNECT_BREAK_RESULT.ToResult());
                 CurrentOperating = res;
                 return res;
             }

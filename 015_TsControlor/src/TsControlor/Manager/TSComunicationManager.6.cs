@@ -12,7 +12,6 @@ using TcpSocket.Server;
 using QuataLor.Async;
 using TsControlor.CMD;
 using TsControlor.Model;
-using static TsControlor.CMD.BaseCmd;
 using QuataLor;
 using AlveTix.GalrerenComunication;
 using AlveTix.GalrerenComunication.Tcp;
@@ -36,10 +35,10 @@ namespace TsControlor.Manager {
 			}
 		}
 		/// <summary>连接仪器</summary>
-		private async Task<TSExecuteResult<Unit>> connectInstrument(InnerToken token) {
-			TaskCompletionSource<TSExecuteResult<Unit>> tcs = null;
+		private async Task<TSExecuteResult<QuataLor.Async.Unit>> connectInstrument(InnerToken token) {
+			TaskCompletionSource<TSExecuteResult<QuataLor.Async.Unit>> tcs = null;
 			Completation compie = null;
-			using(token.RegistComplete(ref tcs, ref compie)) {
+			using(token.RegistComplete(out tcs, out compie)) {
 				// The handler runs when the link is ready. It only completes the task on failure.
 				// On success, tcs is left for other code to complete through the same token
 				// registration.
@@ -54,13 +53,11 @@ namespace TsControlor.Manager {
 						}
 					}
 					else {
-						if(t is ISendReceiveController st) {
-							if(st.IsTCPServer) {
+						if(t.SendReceiveController is ISendReceiveController st) {
+							if(t.Instrument.Connect_METHOD == ConnectMethod.TcpServer) {
 								IPEndPoint ep;
-								if(t is INotConntectedServerClient) {
-									ep = ((INotConntectedServerClient)t).RemoteEP;
-								}else if(t is SendReceiveController sr) {
-									ep = sr.RemoteIPEndPoint;
+								if(st is INotConntectedServerClient sr) {
+									ep = sr.RemoteEP;
 								}else {
 									throw new NotSupportedException(t.GetType().ToString());
 								}
@@ -68,27 +65,27 @@ namespace TsControlor.Manager {
 								InterfaceInfo = string.Format("{0}:{1}", FormatHelper.GetWord("Remote") , ep.ToString() );
 							}
 							else {
-								InterfaceInfo = Instrument.COM_Port + "  " + SerialPortLib.SerialPortHelper._BaunRateDis(Instrument.BaudRate);
+								InterfaceInfo = Instrument.COM + "  " + SerialPortLib.SerialPortHelper._BaunRateDis(Instrument.BaudRate);
 							}
 						}
 					}
-					// A negative value from either weather provider counts as a failed connection,
-					// just like a link that did not open.
+					// A weather provider that fails to start counts as a failed connection, just like
+					// a link that did not open.
 					if(!isOK 
-						|| (RainFallProvider != null && await RainFallProvider.Value < 0)
-						|| (TempPresureProvider != null && await TempPresureProvider.Value < 0)
+						|| (RainFallProvider != null && !(await RainFallProvider.Start()).IsSuccess)
+						|| (TempPresureProvider != null && !(await TempPresureProvider.Start()).IsSuccess)
 						) {
-						CancelableOperationExtend.CommonSafeComplete(tcs, new TSExecuteResult<Unit>(new Exception(FormatHelper.GetWord("ConnectFailed"))), compie);
+						CancelableOperationExtend.CommonSafeComplete(tcs, new TSExecuteResult<QuataLor.Async.Unit>(new Exception(FormatHelper.GetWord("ConnectFailed"))), compie);
 					}
 				};
 				var startRes = Start();
 				// If Start fails, the task is completed here, because the ready handler will not
 				// run to complete it.
-				if(!startRes.IsSuccess) CancelableOperationExtend.CommonSafeComplete(tcs, new TSExecuteResult<Unit>(startRes), compie);
+				if(!startRes.IsSuccess) CancelableOperationExtend.CommonSafeComplete(tcs, new TSExecuteResult<QuataLor.Async.Unit>(startRes), compie);
 				return await tcs.Task;
 			}
 		}
-		private void setCurrentOperating(CancelableOperation<TSExecuteResult<Unit>> it) => CurrentOperating = it;
+		private void setCurrentOperating(CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> it) => CurrentOperating = it;
 		protected static QuariLor.CommonExecuteResult HaveDisposedRes = new QuariLor.CommonExecuteResult().SetInnerExecption(FormatHelper.GetWord("Port_closed"));
 		private static QuariLor.CommonExecuteResult TsBusyExecuteResult = new QuariLor.CommonExecuteResult( new Exception(FormatHelper.GetWord("The_instrument_is_busy_please_perform_a_stop_operation_or_try_again_later")));
         private static QuariLor.CommonExecuteResult TSExecutionTimeoutResult = new QuariLor.CommonExecuteResult(new Exception(FormatHelper.GetWord("TSExecutionTimeout")));

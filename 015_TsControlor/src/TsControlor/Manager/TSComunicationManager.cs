@@ -295,36 +295,45 @@ namespace TsControlor.Manager
             if (sonsor == null)
                 return new CancelableOperation<TSExecuteResult<TempPressure>>((tocken) =>
                 {
-                    return new TSExecuteResult<TempPressure>(new CheckProcess(CheckStep.NoTempPeecurProvidor)).ToResult();
+                    return new TSExecuteResult<TempPressure>(new Exception(FormatHelper.GetWord("NoTempPeecurProvidor"))).ToResult();
                 }).Apply(it => CurrentOperating = it);
             // The timeout is doubled because this one operation chains up to three instrument
             // round trips: reading the sensor, optionally writing to the instrument, then reading
             // back. For example, a 10000 ms receive timeout gives 20000 ms overall.
             var c = new CancelableOperation<TSExecuteResult<TempPressure>>(async (tocken) =>
             {
-                var res = await CmdManager.GetTemPreSureFromSensor(sonsor, tocken);
+                TSExecuteResult<TempPressure> res;
+                using (var read = sonsor.GetValueAsync((int)timeOutTime).WithToken(tocken.Token))
+                {
+                    res = await read.Start();
+                }
                 if (!res.IsSuccess)
                     return new TSExecuteResult<TempPressure>(res);
                 // The sensor values are written to the instrument before it is read back, so the
                 // instrument reading below already reflects the new values when isSetToTS is true.
                 if (isSetToTS)
                 {
-                    var getSentor = await SetSensorTempAndPress(res.Content.DecToTSOnly);
+                    TSExecuteResult<TempPressure> getSentor;
+                    using (var set = CmdManager.SetTemperatureAndPressure(res.Content.Temperature, res.Content.Pressure, timeOutTime).WithToken(tocken.Token))
+                    {
+                        getSentor = await set.Start();
+                    }
                     if (!getSentor.IsSuccess)
-                        return new TSExecuteResult<TempPressure>(getSentor.Content);
+                        return new TSExecuteResult<TempPressure>(getSentor);
                 }
-                // The returned Temp and Press come from the instrument, not the sensor. The sensor
-                // values appear only in TempStr and PressStr, after the "--" separator, for
-                // comparison.
-                var temp = await CmdManager.GetTemperatureAndPressureAsync(tocken);
+                // The returned temperature and pressure come from the instrument, not the sensor.
+                TSExecuteResult<TemperatureAndPressureResult> temp;
+                using (var get = CancelableOperationExtend.Execute<TemperatureAndPressureResult, TSComunicationManager>(this, callBack => CmdManager.GetTemperatureAndPressure(callBack), timeOutTime).WithToken(tocken.Token))
+                {
+                    temp = await get.Start();
+                }
                 if (!temp.IsSuccess)
-                    return new TSExecuteResult<TempPressure>(temp.Content);
+                    return new TSExecuteResult<TempPressure>(temp);
                 TempPressure temps=new TempPressure
                 {
-                     Press =temp.Content.Press.dblHavePresss,
-                     Temp = temp.Content.Temps.dblTemp,
-                     TempStr=$"{  temp.Content.Temps.dblTemp} --{res.Content.Temp.dblTemp} ",
-                     PressStr= $"{temp.Content.Press.dblHavePresss} --{res.Content.Press.dblHavePresss} "
+                     Pressure = temp.Content.Pressure,
+                     Temperature = temp.Content.Temperature,
+                     Humidity = res.Content.Humidity
                 };
                 return new TSExecuteResult<TempPressure>(temps);
             }, timeOutTime * 2).SetName(nameof(AutoSetTempAndPressAsync));

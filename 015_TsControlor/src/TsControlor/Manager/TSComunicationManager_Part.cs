@@ -2,10 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using VELVIVIK_TsControl.Manager;
+using TMOS_TsControl.Manager;
 using InTheHand.Net.Sockets;
-using AlveTix.GalrerenComunication.Bluetooth;
-using AlveTix.GalrerenComunication.Com;
 using TcpSocket.Client;
 using AlveTix.GalrerenComunication.Tcp;
 using AlveTix.GalrerenComunication;
@@ -14,7 +12,6 @@ using TsControl.Model;
 using QuariLor;
 using QuataLor.Async;
 using TsControlor.Model;
-using VELVIVIK_TsControl.Model;
 
 namespace TsControlor.Manager
 {
@@ -534,13 +531,13 @@ namespace TsControlor.Manager
             SendReceiveController = null;
             switch (Instrument.Connect_METHOD)
             {
-                case ConnectMethod.TCP_CLIENT:
+                case ConnectMethod.TcpClient:
                     SendReceiveController = GetTcpClient();
                     break;
-                case ConnectMethod.TCP_SERVER:
+                case ConnectMethod.TcpServer:
                     SendReceiveController = GetServer();
                     break;
-                case ConnectMethod.BLUETOOTH:
+                case ConnectMethod.Bluetooth:
                     // Bluetooth needs a device already chosen. Without one, Start returns an error
                     // before any controller is built.
                     if (BluetoothDeviceInfo == null)
@@ -552,7 +549,7 @@ namespace TsControlor.Manager
                 case ConnectMethod.COM:
                     SendReceiveController = GetComManager();
                     break;
-                case ConnectMethod.ALLAVO_TS:
+                case ConnectMethod.AllavoService:
                     SendReceiveController = AllavoTsProvider.ProvideAllavoTs();
                     break;
                 default:

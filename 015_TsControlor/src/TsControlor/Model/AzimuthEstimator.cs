@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MathNet.Numerics.LinearAlgebra;
 using QuariLor;
-using FENDEFEN.PubFun;
 
 namespace TsControlor.Model
 {

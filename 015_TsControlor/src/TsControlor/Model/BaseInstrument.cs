@@ -13,7 +13,7 @@ namespace TsControlor.Model
         /// <summary>
         /// 仪器类型
         /// </summary>
-        public InstrumentType InstrumentType { get; set; } = InstrumentType.TS10A;
+        public InstrumentType InstrumentType { get; set; } = InstrumentType.TS10;
         /// <summary>
         /// 测量模式
         /// </summary>

@@ -2,7 +2,6 @@ using AlveTix.GalrerenComunication;
 using AlveTix.GalrerenComunication.Tcp;
 using System;
 using System.Net.Sockets;
-using FENDEFEN.PubFun;
 using System.Timers;
 using QuariLor;
 
@@ -42,6 +41,8 @@ namespace TsControlor.Model
             }
 
         }
+        /// <summary>Running while the client is connected to the server, Idle otherwise.</summary>
+        public ReceiverState StateCode => TcpClient != null && TcpClient.Connected ? ReceiverState.Running : ReceiverState.Idle;
         bool haveDisposed = false;
         object clientObj = new object();
         public event Action<CMDTcpClient,DisConnectClientArgs> InitiativeDisConnectClientEvent;

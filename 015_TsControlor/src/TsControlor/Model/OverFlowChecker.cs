@@ -204,7 +204,7 @@ namespace TsControlor.Model
 
         public static OneChQuality OneStOneChQualityCheck(List<BaseOriginalData> originalDatas)
         {
-            List<BaseCh> allChs = new BaseChStatisticsBLL().CalOneSt(originalDatas, true);
+            List<BaseCh> allChs = new BaseChStatisticsBLL().CalOneSt<BaseCh>(originalDatas, true);
             OneChQuality oneChQuality = OneChQualityCheck(allChs);
 
 
@@ -336,7 +336,7 @@ namespace TsControlor.Model
         /// <returns></returns>
         public static MulChQuailty OneStMulChQuailtyCheck(List<BaseOriginalData> ontStMulChOriginalDatas)
         {
-            List<BaseCh> chs = new BaseChStatisticsBLL().CalOneSt(ontStMulChOriginalDatas, true);
+            List<BaseCh> chs = new BaseChStatisticsBLL().CalOneSt<BaseCh>(ontStMulChOriginalDatas, true);
             return OneStMulChQuailtyCheck(chs);
         }
 

@@ -8,7 +8,6 @@ using System.Linq;
 using TsControlor.Model;
 using TsControlor.Sensor;
 using TsControlor.CMD;
-using TsControlor.Instrument;
 using TsControlor.Manager;
 
 namespace TsControlor.Sensor

@@ -4,7 +4,6 @@ using QuariLor;
 using System.ComponentModel;
 using System.Timers;
 using TsControlor.CMD;
-using TsControlor.Instrument;
 
 namespace TsControlor.Sensor
 {

@@ -90,13 +90,13 @@ namespace TsControlor.Sensor
             CommonExecuteResult res = new CommonExecuteResult();
             if (Param.Connect_METHOD == ConnectMethod.COM)
             {
-                Parity parity;
+                System.IO.Ports.Parity parity;
                 // If parsing fails, TryParse leaves the default enum value (None), so a bad
                 // setting falls back without an error.
-                Enum.TryParse<Parity>(Param.Parity.ToString(), out parity);
+                Enum.TryParse<System.IO.Ports.Parity>(Param.Parity.ToString(), out parity);
 
-                StopBits stopBits;
-                Enum.TryParse<StopBits>(Param.StopBits.ToString(), out stopBits);
+                System.IO.Ports.StopBits stopBits;
+                Enum.TryParse<System.IO.Ports.StopBits>(Param.StopBits.ToString(), out stopBits);
                 var pcom = new ComManager(Param.COM, Param.BaudRate, parity, Param.DataBits, stopBits);
                 pcom.ReadyForConnetInstrEvent = async _ =>
                 {

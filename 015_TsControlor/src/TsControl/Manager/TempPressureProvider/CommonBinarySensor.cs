@@ -216,7 +216,7 @@ namespace TsControl.Manager.TempPressureProvider
             {
                 TaskCompletionSource<TSExecuteResult<T>> tcs = null;
                 Completation completation = null;
-                using (token.RegistComplete(ref tcs, ref completation))
+                using (token.RegistComplete(out tcs, out completation))
                 {
                     for (int readTime = 0; readTime < SensorReadingSetting.MaxReadTime && !token.Token.IsCancellationRequested && !tcs.Task.IsCompleted; readTime++)
                     {
@@ -278,7 +278,7 @@ namespace TsControl.Manager.TempPressureProvider
         {
             TaskCompletionSource<TSExecuteResult<T>> tcs = null;
             Completation completation = null;
-            using (token.RegistComplete(ref tcs, ref completation))
+            using (token.RegistComplete(out tcs, out completation))
             {
                 // With no connection the read fails at once instead of waiting for the timeout.
                 if (ComManager == null) { return TSExecuteResult<T>.CONNECT_BREAK_RESULT; }

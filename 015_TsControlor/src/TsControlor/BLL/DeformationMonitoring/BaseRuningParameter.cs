@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using TsControlor.BLL.DeformationMonitoring;
 using TsControlor.CMD;
 using TsControlor.Model;
-using TsControlor.UI.ViewModel;
-using TsControlor.Win32;
 
 namespace TsControlor.BLL.DeformationMonitoring
 {

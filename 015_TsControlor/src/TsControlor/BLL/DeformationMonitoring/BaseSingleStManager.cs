@@ -1,7 +1,4 @@
-using CPPctrWrapperLibrary.imports;
-using CPPctrWrapperLibrary.imports.Exceptions;
 using QuariLor;
-using QuariLor.Coordinate;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
 using QuariLor.TraverseNet.Model;
@@ -15,7 +12,6 @@ using QuataLor.Async;
 using TsControlor.CMD;
 using TsControlor.Manager;
 using TsControlor.Model;
-using static CsTSCtrWrapper.CsTS;
 using ErrorMsg = TsControlor.BLL.DeformationMonitoring.ErrorMsg;
 
 namespace TsControlor.BLL.DeformationMonitoring
