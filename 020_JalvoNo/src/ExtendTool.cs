@@ -12,6 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using JalvoNo.Visual3DModel;
+using FmosGeometryGroupViusal3D = JalvoNo.Visual3DModel.TaldefenGeometryGroupViusal3D;
 
 namespace JalvoNo
 {

@@ -13,6 +13,8 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
+using TaldefenGeometryGroup = QuariLor.Geometry.FmosGeometryGroup;
+using TaldefenPolygon = QuariLor.Geometry.FmosPolygon;
 
 //对HelixViewport3D进行优化
 namespace JalvoNo

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using QuariLor.CSG_Unlit;
 using System.Linq;
 using MathNet.Numerics.Random;
 using netDxf.Tables;

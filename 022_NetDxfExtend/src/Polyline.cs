@@ -4,7 +4,6 @@ using System.Linq;
 using QuariLor;
 using netDxf;
 using netDxf.Entities;
-using QuariLor.CSG_Unlit;
 
 namespace NetDxfExtend
 {

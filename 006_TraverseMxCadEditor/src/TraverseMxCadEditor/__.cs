@@ -28,7 +28,7 @@ namespace TraverseMxCadEditor
         /// <param name="b">短轴</param>
         /// <param name="aAzimuth">角度</param>
         /// <param name="pointsCount">组成椭圆的点数</param>
-        public MyEllipse(double centerX, double centerY, double a, double b, double aAzimuth, int pointsCount)
+        public MyEllipse(double centerX, double centerY, double a, double b, double aAzimuth, int pointsCount = 100)
         {
             double minA = 0 - a;
 

@@ -9,6 +9,8 @@ using System.Windows.Shapes;
 using HelixToolkit.Wpf;
 using QuariLor;
 using QuariLor.Geometry;
+using TaldefenGeometryGroup = QuariLor.Geometry.FmosGeometryGroup;
+using BaseTaldefenGeometry = QuariLor.Geometry.BaseFmosGeometry;
 
 namespace JalvoNo.Visual3DModel
 {
