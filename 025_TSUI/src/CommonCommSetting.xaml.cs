@@ -71,16 +71,16 @@ namespace TSUI
         {
             switch (InstrumentSettingBLL.ConnM)
             {
-                case ConnectMethod.串口:
+                case ConnectMethod.COM:
                     this.btn_Com.IsChecked = true;
                     break;
-                case ConnectMethod.TCP服务器:
+                case ConnectMethod.TcpServer:
                     this.btn_TCPServer.IsChecked = true;
                     break;
-                case ConnectMethod.TCP客户端:
+                case ConnectMethod.TcpClient:
                     this.btn_TCPClient.IsChecked = true;
                     break;
-                case ConnectMethod.蓝牙:
+                case ConnectMethod.Bluetooth:
                     this.btn_bluethood.IsChecked = true;
                     break;
             }
@@ -97,14 +97,14 @@ namespace TSUI
             updateRadioButton();
         }
 
-        private void btn_bluethood_Click(object sender, RoutedEventArgs e) { InstrumentSettingBLL.ConnM= ConnectMethod.蓝牙; }
+        private void btn_bluethood_Click(object sender, RoutedEventArgs e) { InstrumentSettingBLL.ConnM= ConnectMethod.Bluetooth; }
         
 
-        private void btn_Com_Click(object sender, RoutedEventArgs e) { InstrumentSettingBLL.ConnM = ConnectMethod.串口; }
+        private void btn_Com_Click(object sender, RoutedEventArgs e) { InstrumentSettingBLL.ConnM = ConnectMethod.COM; }
 
-        private void btn_TCPServer_Click(object sender, RoutedEventArgs e) { InstrumentSettingBLL.ConnM = ConnectMethod.TCP服务器; }
+        private void btn_TCPServer_Click(object sender, RoutedEventArgs e) { InstrumentSettingBLL.ConnM = ConnectMethod.TcpServer; }
 
-        private void btn_TCPClient_Click(object sender, RoutedEventArgs e) { InstrumentSettingBLL.ConnM = ConnectMethod.TCP客户端; }
+        private void btn_TCPClient_Click(object sender, RoutedEventArgs e) { InstrumentSettingBLL.ConnM = ConnectMethod.TcpClient; }
 
         /// <summary>
         /// The connection view stops and shows ErrorMessage when this result fails.

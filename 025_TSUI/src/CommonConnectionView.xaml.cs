@@ -56,7 +56,7 @@ namespace TSUI
                 // The device search runs only for Bluetooth without a remembered address. A found
                 // address is stored on both the instrument and the settings, so the next connect
                 // skips the search.
-                if ( Instrument.Connect_METHOD == ConnectMethod.蓝牙 && !commSettingView.InstrumentSettingBLL.IsRememberBluetooth)
+                if ( Instrument.Connect_METHOD == ConnectMethod.Bluetooth && !commSettingView.InstrumentSettingBLL.IsRememberBluetooth)
                 {
                     // Cancelling the search ends the click without connecting.
                     BluetoothDeviceInfo = AlveTix.GalrerenComunication.BluetoothManager.FindBluetoothDevice(); if (BluetoothDeviceInfo == null) return;
@@ -67,9 +67,9 @@ namespace TSUI
                 TSComunicationManager ts = TsConstructor(Instrument,BluetoothDeviceInfo);
 
                 // Only a timeout is reported here; other start failures show no message.
-                using (CancelableOperation<TSExecuteResult<Unit>> opt = ts.StartAsync(10000))
+                using (CancelableOperation<TSExecuteResult<QuataLor.Async.Unit>> opt = ts.StartAsync(10000))
                 {
-                    TSExecuteResult<Unit> startRes = await opt.Start();
+                    TSExecuteResult<QuataLor.Async.Unit> startRes = await opt.Start();
                     // Ts is assigned even when start fails, so its messages reach the log and
                     // Disconnect can stop it.
                     Ts = ts;

@@ -294,8 +294,8 @@ namespace TSUI
 
             msgBox.MessageShow(
                 string.Join("   ",
-                    FormatHelper.GetWord("HorizontalAngleFormat", QuariLor.FormatHelper.ToDMS(res.Content.AvgSdData.Har, showType: 1, strFormat: AngleStrFormat.Auto)),
-                     FormatHelper.GetWord("ZenithAngleFormat", QuariLor.FormatHelper.ToDMS(res.Content.AvgSdData.Var, showType: 1, strFormat: AngleStrFormat.Auto)),
+                    FormatHelper.GetWord("HorizontalAngleFormat", QuariLor.FormatHelper.ToDMS(res.Content.AvgSdData.Har, 1)),
+                     FormatHelper.GetWord("ZenithAngleFormat", QuariLor.FormatHelper.ToDMS(res.Content.AvgSdData.Var, 1)),
                     FormatHelper.GetWord("SlopeDistanceFormat", res.Content.AvgSdData.SD)
                     ), 10);
         }

@@ -189,7 +189,7 @@ namespace TSUI
         {
             // Falls back to the predefined reflector list when the provider is null or returns
             // null.
-            var reflectors = ReflectorProvider?.Let(it => it?.Invoke() ?? new List<ReflectorDefine>(ReflectorDefine.PreReflectorDefines));
+            var reflectors = ReflectorProvider.Let(it => it?.Invoke() ?? new List<ReflectorDefine>(ReflectorDefine.PreReflectorDefines));
             var frm = new Frm_SelectReflector(reflectors);
             frm.AddNewReflectorHandler = this.AddNewReflectorHandler;
             if (frm.ShowDialog() != true || frm.SelectedReflector == null) return;

@@ -119,7 +119,7 @@ namespace TSUI
                 {
                     RemoteIP = "192.168.31.129",
                     RemotePort = 5656,
-                    Connect_METHOD = AlveTix.GalrerenComunication.ConnectMethod.GSI
+                    Connect_METHOD = AlveTix.GalrerenComunication.ConnectMethod.TcpClient
                 };
             }
 

@@ -40,7 +40,7 @@ namespace TSUI
                 }
             }
             // Any text without a matching description falls back to automatic recognition.
-            return ReflectorType.全站仪自动识别;
+            return ReflectorType.AUTO;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using TsControlor.BLL;
 using TsControlor.BLL.Resection;
 using QuariLor;
 using TMOS_TsControl.BLL.Resection;

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TMOS_TsControl.BLL;
 using TsControlor.BLL.Resection;
+using QuariLor.TraverseNet;
 using System.Windows.Forms;
 using System.IO;
 using static System.Collections.Specialized.BitVector32;
@@ -144,7 +145,7 @@ namespace TSUI
             var res = BLL.AdjustCulStation();
             if (!res.IsSuccess) return;
             //详细列表
-            var frm = new TMOS_TsControl.Forms.Resection.Frm_HouJiaoResult(BLL);
+            var frm = new Frm_HouJiaoResult(BLL);
             var dialogRes = frm.ShowDialog();
             // Anything other than confirmation in the dialog leaves the instrument and station
             // unchanged.

@@ -168,6 +168,11 @@ namespace TsControlor.CMD
         REFLECTORLESS = 2,
         [System.ComponentModel.Description("Prism360")]
         _360PRISM = 3,
+        // TSUI's reflector icons and reflector-type picker also name these two
+        [System.ComponentModel.Description("MagneticBase")]
+        MAGNETIC_BASE = 4,
+        [System.ComponentModel.Description("Auto")]
+        AUTO = 5,
         Prism = PRISM,
         Tape = TAPE,
         Refless = REFLECTORLESS,

@@ -14,9 +14,9 @@ namespace VELVIVIK.Page
             }
             switch (refDef.RefressType)
             {
-                case TsControlor.CMD.ReflectorType.棱镜:
+                case TsControlor.CMD.ReflectorType.PRISM:
                     return "\ue674";
-                case TsControlor.CMD.ReflectorType.反射片:
+                case TsControlor.CMD.ReflectorType.TAPE:
                     // Checked before the predefined list so this ID always gets its own glyph.
                     if (refDef.ID == TsControlor.Model.ReflectorDefine.L_MINI_PRISM.ID)
                     {
@@ -28,9 +28,9 @@ namespace VELVIVIK.Page
                     }
                     // Other reflector sheets share the glyph used for no target.
                     return "\ue6a6";
-                case TsControlor.CMD.ReflectorType.无靶:
+                case TsControlor.CMD.ReflectorType.REFLECTORLESS:
                     return "\ue6a6";
-                case TsControlor.CMD.ReflectorType.磁力基座:
+                case TsControlor.CMD.ReflectorType.MAGNETIC_BASE:
                     return "\ue676";
             }
             // Unlisted types yield an empty string, so no glyph shows.
