@@ -37,12 +37,18 @@ namespace AlveTix.Tests
             var server = new WebPortManager("127.0.0.1", port, false, true, true);
             var serverGot = new TaskCompletionSource<string>();
             server.NewBytesReceive = (r, bytes, count) => { serverGot.TrySetResult(Encoding.ASCII.GetString(bytes, 0, count)); return Task.CompletedTask; };
+            var accepted = new TaskCompletionSource<bool>();
+            server.NewClientConnectEvent += c => accepted.TrySetResult(true);
             try
             {
                 var startRes = server.Start();
                 Assert.True(startRes.IsSuccess, startRes.ErrorMessage);
                 Assert.True(await Task.WhenAny(connected.Task, Task.Delay(10000)) == connected.Task, "client did not connect");
                 Assert.Equal(ReceiverState.HaveConnectedServer, client.StateCode);
+                // the server hooks a client's receive after announcing it
+                Assert.True(await Task.WhenAny(accepted.Task, Task.Delay(10000)) == accepted.Task, "server did not accept");
+                await Task.Delay(200);
+                Assert.Equal(ReceiverState.ClientsOnLine, server.StateCode);
 
                 byte[] hello = Encoding.ASCII.GetBytes("hello server");
                 Assert.True(client.WriteBytes(hello, hello.Length).IsSuccess);
