@@ -53,13 +53,13 @@ namespace AlveTix.Tests
                 byte[] hello = Encoding.ASCII.GetBytes("hello server");
                 Assert.True(client.WriteBytes(hello, hello.Length).IsSuccess);
                 Assert.True(await Task.WhenAny(serverGot.Task, Task.Delay(10000)) == serverGot.Task, "server got nothing");
-                Assert.Equal("hello server", serverGot.Task.Result);
+                Assert.Equal("hello server", await serverGot.Task);
 
                 // the server writes to every connected client
                 byte[] reply = Encoding.ASCII.GetBytes("hello client");
                 Assert.True(server.WriteBytes(reply, reply.Length).IsSuccess);
                 Assert.True(await Task.WhenAny(clientGot.Task, Task.Delay(10000)) == clientGot.Task, "client got nothing");
-                Assert.Equal("hello client", clientGot.Task.Result);
+                Assert.Equal("hello client", await clientGot.Task);
             }
             finally
             {

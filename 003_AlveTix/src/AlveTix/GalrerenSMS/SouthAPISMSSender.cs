@@ -13,7 +13,10 @@ namespace AlveTix.GalrerenSMS
             }
         }
 
-        private static string URL = "http://203.0.113.10:8082/短信接口/sms.ashx?name={0}&pass={1}&tel={2}&smstxt={3}";
+        /// <summary>
+        /// 平台接口地址（测试时可指向本机）
+        /// </summary>
+        public static string URL = "http://203.0.113.10:8082/短信接口/sms.ashx?name={0}&pass={1}&tel={2}&smstxt={3}";
 
         public SouthAPISMSSender()
         {

@@ -6,7 +6,10 @@ namespace AlveTix.GalrerenSMS
     public class WangJianAPISMSSender : BaseAPISMSSender, IAPISMSSender
     {
 
-        private static string URL = "http://utf8.api.smschinese.cn/?Uid={0}&key={1}&smsMob={2}&smsText={3}";
+        /// <summary>
+        /// 平台接口地址（测试时可指向本机）
+        /// </summary>
+        public static string URL = "http://utf8.api.smschinese.cn/?Uid={0}&key={1}&smsMob={2}&smsText={3}";
 
         public WangJianAPISMSSender()
         {

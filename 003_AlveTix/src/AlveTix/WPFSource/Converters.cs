@@ -3,14 +3,16 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Windows.Data;
 
 namespace AlveTix.WPFSource
 {
+    // These converters carry the IValueConverter methods but not the WPF interface itself, so that
+    // AlveTix's types load where WPF is absent (Mono), e.g. for the reflection scans of this assembly.
+
     /// <summary>
     /// 下拉框选中序号与枚举互转：序号为枚举值在Enum.GetValues中的位置
     /// </summary>
-    public class SelectedIndexToEnumConverter<T> : IValueConverter where T : struct
+    public class SelectedIndexToEnumConverter<T> where T : struct
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -28,14 +30,14 @@ namespace AlveTix.WPFSource
             {
                 return values.GetValue(index);
             }
-            return Binding.DoNothing;
+            return null;
         }
     }
 
     /// <summary>
     /// 校验位名称与Parity互转
     /// </summary>
-    public class BaseStringToParityConverter : IValueConverter
+    public class BaseStringToParityConverter
     {
         public static List<string> Parities { get; } = Enum.GetNames(typeof(Parity)).ToList();
 
@@ -50,14 +52,14 @@ namespace AlveTix.WPFSource
             {
                 return parity;
             }
-            return Binding.DoNothing;
+            return null;
         }
     }
 
     /// <summary>
     /// 停止位名称与StopBits互转
     /// </summary>
-    public class BaseStringToStopBitsConverter : IValueConverter
+    public class BaseStringToStopBitsConverter
     {
         public static List<string> StopBitses { get; } = Enum.GetNames(typeof(StopBits)).ToList();
 
@@ -72,7 +74,7 @@ namespace AlveTix.WPFSource
             {
                 return stopBits;
             }
-            return Binding.DoNothing;
+            return null;
         }
     }
 }
