@@ -1,6 +1,7 @@
 // Stand-in for Cowboy.Sockets (not served): one TCP connection with framed receive and serialized sends.
 // Written from its callers in TcpSocket; shared by the servers and the client of this stub.
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -104,6 +105,10 @@ namespace Cowboy.Sockets
         {
             if (IsClosed) throw new InvalidOperationException("The connection is closed.");
             _frameBuilder.EncodeFrame(data, offset, count, out byte[] frame, out int frameOffset, out int frameLength);
+            // The bytes are taken over now: callers reuse their buffer as soon as the call returns,
+            // while this send may still wait for the one before it.
+            frame = frame.Skip(frameOffset).Take(frameLength).ToArray();
+            frameOffset = 0;
             await _sendLock.WaitAsync().ConfigureAwait(false);
             try
             {
