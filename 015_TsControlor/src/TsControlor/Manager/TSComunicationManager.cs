@@ -199,9 +199,9 @@ namespace TsControlor.Manager
                 {
                     return new TSExecuteResult<ExecuteResult>(HaveDisposedRes).ToResult();
                 }).Apply(it => { CurrentOperating = it; });
-            // The result is delivered by doAfter_Turning, not by the callBack supplied by Execute,
-            // so this operation completes through the turning handler or through the timeout.
-            return this.Execute<ExecuteResult>(callBack => CmdManager.SetChangeFace(doAfter_Turning), timeOutTime).SetName(nameof(ChangeFaceAsync)).Apply(it => CurrentOperating = it);
+            // The result goes to the turning handlers through doAfter_Turning and completes this
+            // operation through the callBack supplied by Execute.
+            return this.Execute<ExecuteResult>(callBack => CmdManager.SetChangeFace(er => { doAfter_Turning(er); callBack(er); }), timeOutTime).SetName(nameof(ChangeFaceAsync)).Apply(it => CurrentOperating = it);
         }
 
         /// <summary>

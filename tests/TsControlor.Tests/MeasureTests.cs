@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using TsControlor.CMD;
+using TsControlor.Manager;
+using TsControlor.Model;
+using Xunit;
+
+namespace TsControlor.Tests
+{
+    public class MeasureTests : StandInTest
+    {
+        const double Rad = Math.PI / 180;
+
+        void PointNearTarget(double offDeg)
+        {
+            Station.Azimuth = (TargetAzimuth + offDeg) * Rad;
+            Station.Zenith = (TargetZenith - offDeg) * Rad;
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task AnglesBubbleAndSlopeDistance_ComeFromWhereTheTelescopePoints()
+        {
+            await ConnectAsync();
+            PointNearTarget(0);
+            Station.CrossIncline = 2e-5;
+            Station.LengthIncline = -1e-5;
+
+            var angle = await Ts.GetAngleAsync().Start();
+            Assert.True(angle.IsSuccess, angle.ErrorMessage);
+            Assert.Equal(ExecuteResult.OK, angle.Content.ER);
+            Assert.Equal(TargetAzimuth, angle.Content.Har, 4);
+            Assert.Equal(TargetZenith, angle.Content.Var, 4);
+
+            var bubble = await Ts.GetBubbleAsync().Start();
+            Assert.True(bubble.IsSuccess, bubble.ErrorMessage);
+            // the bubble is shown with the sign of the compensator reversed, in degrees
+            Assert.Equal(-2e-5 / Rad, bubble.Content.CrossIncline, 8);
+            Assert.Equal(1e-5 / Rad, bubble.Content.LengthIncline, 8);
+
+            var sd = await Ts.GetRichSdAsync(true).Start();
+            Assert.True(sd.IsSuccess, sd.ErrorMessage);
+            Assert.Equal(ExecuteResult.OK, sd.Content.ER);
+            Assert.Equal(TargetSd, sd.Content.SD, 4);
+            Assert.Contains("%R1Q,2167:7500,1", Station.Received);
+        }
+
+        [Fact(Timeout = 60000)]
+        public async Task MulChSdData_MeasuresEachRoundInBothFaces()
+        {
+            await ConnectAsync();
+            PointNearTarget(0.5);
+            var parmeter = new GetSdParmeter(true);
+            var res = await Ts.GetMulChSdData(ReflectorDefine.LEICA_360_PRISM, parmeter, 2);
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            Assert.Equal(2, res.Content.Count);
+            foreach (var ch in res.Content)
+            {
+                Assert.Equal(TargetAzimuth, ch.LSd.Har, 4);
+                Assert.Equal(TargetAzimuth + 180, ch.RSd.Har, 4);
+                Assert.Equal(360 - TargetZenith, ch.RSd.Var, 4);
+                Assert.Equal(TargetSd, ch.RSd.SD, 4);
+            }
+            var avg = res.Content.GetAvg();
+            Assert.Equal(TargetAzimuth, avg.Har, 4);
+            Assert.Equal(TargetSd, avg.SD, 4);
+            // the 360° prism is chosen by type, ATR is switched on, each face is fine-aimed first
+            Assert.Contains("%R1Q,17008:3", Station.Received);
+            Assert.Equal(2, Station.Received.Count(l => l.StartsWith("%R1Q,9028:")));
+            Assert.True(Station.Received.Count(l => l.StartsWith("%R1Q,9037:")) >= 4);
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using TsControlor.CMD;
+using TsControlor.Manager;
+using TsControlor.Model;
+using Xunit;
+
+namespace TsControlor.Tests
+{
+    public class OperationTests : StandInTest
+    {
+        const double Rad = Math.PI / 180;
+
+        [Fact(Timeout = 30000)]
+        public async Task FineAdjust_FindsThePrismInTheSearchWindowOnly()
+        {
+            await ConnectAsync();
+            var atr = await Ts.SetUserAtrStateAsync(ON_OFF_TYPE.ON).Start();
+            Assert.Equal(ExecuteResult.OK, atr.Content);
+
+            Station.Azimuth = (TargetAzimuth - 3) * Rad;
+            Station.Zenith = (TargetZenith + 2) * Rad;
+            var found = await Ts.FineAdjustAsync().Start();
+            Assert.True(found.IsSuccess, found.ErrorMessage);
+            Assert.Equal(ExecuteResult.OK, found.Content);
+            var angle = await Ts.GetAngleAsync().Start();
+            Assert.Equal(TargetAzimuth, angle.Content.Har, 4);
+            Assert.Equal(TargetZenith, angle.Content.Var, 4);
+
+            // 30° away is outside the 10° window the instrument is set to search
+            Station.Azimuth = (TargetAzimuth + 30) * Rad;
+            var missed = await Ts.FineAdjustAsync().Start();
+            Assert.True(missed.IsSuccess, missed.ErrorMessage);
+            Assert.Equal(ExecuteResult.No_Target_Found, missed.Content);
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task StationAndOrientation_AreSetOnTheInstrument()
+        {
+            await ConnectAsync();
+            var set = new TaskCompletionSource<bool>();
+            Ts.DoAfterSetInstrumentSuccess = t => set.TrySetResult(true);
+            Ts.DoAfterSetInstrumentNEZHAbnormal = (t, er) => set.TrySetResult(false);
+            Assert.True(Ts.SetInstrumentNEZH(3000.5, 500.25, 12.3, 1.6).IsSuccess);
+            Assert.True(await set.Task);
+            Assert.Equal(500.25, Station.StationE, 4);
+            Assert.Equal(3000.5, Station.StationN, 4);
+            Assert.Equal(12.3, Station.StationZ, 4);
+            Assert.Equal(1.6, Station.StationHeight, 4);
+
+            var read = new TaskCompletionSource<Tuple<QuariLor.Coordinate, double>>();
+            Ts.DoAfterGetStationCoord = (t, c, h) => read.TrySetResult(Tuple.Create(c, h));
+            Ts.GetStationCoord();
+            var coord = await read.Task;
+            Assert.Equal(3000.5, coord.Item1.N, 4);
+            Assert.Equal(500.25, coord.Item1.E, 4);
+            Assert.Equal(1.6, coord.Item2, 4);
+
+            // orientation: the current direction reads 90° from now on
+            Station.Azimuth = 200 * Rad;
+            var orient = await Ts.SetAngleAsync(90).Start();
+            Assert.Equal(ExecuteResult.OK, orient.Content);
+            var angle = await Ts.GetAngleAsync().Start();
+            Assert.Equal(90, angle.Content.Har, 3);
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task TurnChangeFaceAndLaser_MoveAndSwitchTheInstrument()
+        {
+            await ConnectAsync();
+            var turn = await Ts.TurnPositionAsync(100, 80).Start();
+            Assert.Equal(ExecuteResult.OK, turn.Content);
+            Assert.Equal(100, Station.HzReading / Rad, 3);
+            Assert.Equal(80, Station.Zenith / Rad, 3);
+
+            var face = await Ts.ChangeFaceAsync(10000).Start();
+            Assert.True(face.IsSuccess, face.ErrorMessage);
+            var angle = await Ts.GetAngleAsync().Start();
+            Assert.Equal(280, angle.Content.Har, 3);
+            Assert.Equal(280, angle.Content.Var, 3);
+            Assert.True(Station.IsFaceTwo);
+
+            Assert.True(Ts.LaserLightON().IsSuccess);
+            for (int i = 0; i < 40 && !Station.LaserOn; i++)
+                await Task.Delay(50);
+            Assert.True(Station.LaserOn);
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task PowerOffAndOn_SwitchTheInstrument()
+        {
+            await ConnectAsync();
+            var off = await Ts.PowerOffAsync().Start();
+            Assert.True(off.IsSuccess, off.ErrorMessage);
+            Assert.False(Station.PoweredOn);
+            var on = await Ts.PowerOnAsync().Start();
+            Assert.True(on.IsSuccess, on.ErrorMessage);
+            Assert.True(Station.PoweredOn);
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task InstrumentErrorCode_ReachesTheCallerAsExecuteResult()
+        {
+            await ConnectAsync();
+            Station.Azimuth = TargetAzimuth * Rad;
+            Station.Zenith = TargetZenith * Rad;
+            Station.ForcedReturnCodes[2167] = 1284;   // GRC_TMC_ACCURACY_GUARANTEE
+            var sd = await Ts.GetRichSdAsync(true).Start();
+            Assert.True(sd.IsSuccess, sd.ErrorMessage);
+            Assert.Equal(ExecuteResult.Leica_Accuracy_Cannot_Be_Guaranteed, sd.Content.ER);
+
+            // in a measured face the warning is an error unless the caller accepts it
+            var face = await Ts.GetSingleFaceSdDatasAsync(ReflectorDefine.LEICA_360_PRISM, new GetSdParmeter(false));
+            Assert.False(face.IsSuccess);
+            Assert.Equal(ExecuteResult.Leica_Accuracy_Cannot_Be_Guaranteed.ToFullExplainString(), face.ErrorMessage);
+        }
+    }
+}
