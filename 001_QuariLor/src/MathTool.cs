@@ -172,7 +172,7 @@ namespace QuariLor
         /// <summary>
         /// 坐标转 [E,N,Z] 数组
         /// </summary>
-        public static double[] ToXYZArray(ICoordinate coordinate)
+        public static double[] ToXYZArray(this ICoordinate coordinate)
         {
             return new double[] { coordinate.E, coordinate.N, coordinate.Z };
         }
@@ -359,7 +359,7 @@ namespace QuariLor
         /// <summary>
         /// 点集中两两之间的最小距离
         /// </summary>
-        public static double GetMinDistance(IEnumerable<IXYZ> points)
+        public static double GetMinDistance(this IEnumerable<IXYZ> points)
         {
             var ps = points.ToList();
             double min = double.MaxValue;

@@ -2,7 +2,6 @@ using AxMxDrawXLib;
 using MxDrawXLib;
 using AlveTix.CadClass;
 using QuariLor;
-using QuariLor.Extend;
 using QuariLor.TIN;
 using QuariLor.TraverseNet.AdjustDataSimulator;
 using System;
