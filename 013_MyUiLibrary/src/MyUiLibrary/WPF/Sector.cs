@@ -67,8 +67,8 @@ namespace MyUiLibrary.WPF
 
         public void SetAngleRange(double startAzi, double endAzi)
         {
-            this.StartAzi = CastAzimuth(startAzi);
-            this.EndAzi = CastAzimuth(endAzi);
+            this.StartAzi = startAzi.CastAzimuth();
+            this.EndAzi = endAzi.CastAzimuth();
             this.Polygon.Points.Clear();
             double X = this.RenderSize.Width / 2;
             double Y = RenderSize.Height / 2;
