@@ -11,10 +11,12 @@ namespace AlveTix.Tests
 {
     public class PlugInTests
     {
-        /// <summary>Compiles a plug-in dll into a fresh folder; its Greeter implements the named interface.</summary>
+        /// <summary>Compiles a plug-in dll into a fresh folder (returned relative to the base directory); its Greeter implements the named interface.</summary>
         private static string MakePlugInFolder(string dllName, string interfaceName)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "alvetix-plugins-" + Guid.NewGuid().ToString("N"));
+            // a folder under the program's own, named relative to it as the program names its plug-in folder
+            string relative = "plugins-" + Guid.NewGuid().ToString("N");
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, relative);
             Directory.CreateDirectory(dir);
             string source = @"
 using System.ComponentModel;
@@ -41,7 +43,7 @@ namespace SamplePlugIn
             }
             // a file that is not an assembly but matches the pattern is skipped
             File.WriteAllText(Path.Combine(dir, "FBroken.dll"), "not an assembly");
-            return dir;
+            return relative;
         }
 
         [Fact]
