@@ -21,8 +21,8 @@ namespace AlveTix.Tests
             public string Parmeters { get; set; }
         }
 
-        /// <summary>Answers one GET with the given text and hands back its query.</summary>
-        private static (string prefix, Task<NameValueCollection> query) Platform(string answer)
+        /// <summary>Answers one GET with the given text and hands back its query; stopped by the test when done.</summary>
+        private static (string prefix, Task<NameValueCollection> query, HttpListener listener) Platform(string answer)
         {
             int port = TcpTests.FreePort();
             string prefix = $"http://127.0.0.1:{port}/";
@@ -37,16 +37,15 @@ namespace AlveTix.Tests
                 ctx.Response.ContentLength64 = body.Length;
                 ctx.Response.OutputStream.Write(body, 0, body.Length);
                 ctx.Response.Close();
-                listener.Stop();
                 return q;
             });
-            return (prefix, query);
+            return (prefix, query, listener);
         }
 
         [Fact]
         public async Task SouthPlatformSendsTheMessageAndReadsTheAnswer()
         {
-            var (prefix, query) = Platform("1#发送成功");
+            var (prefix, query, listener) = Platform("1#发送成功");
             SouthAPISMSSender.URL = prefix + "sms.ashx?name={0}&pass={1}&tel={2}&smstxt={3}";
 
             IAPISMSSender sender = SMSPlatformInfoAtrtibute.GetAPISMSSender("南方测绘", new Param { Uid = "user1", PassWord = "p&w" });
@@ -60,28 +59,31 @@ namespace AlveTix.Tests
             Assert.Equal("p&w", q["pass"]);
             Assert.Equal("13800000000", q["tel"]);
             Assert.Equal("点位 P1 超限", q["smstxt"]);
+            listener.Stop();
         }
 
         [Fact]
         public async Task SouthPlatformFailsOnAnswerWithoutSeparator()
         {
-            var (prefix, query) = Platform("error");
+            var (prefix, query, listener) = Platform("error");
             SouthAPISMSSender.URL = prefix + "sms.ashx?name={0}&pass={1}&tel={2}&smstxt={3}";
             var sender = SMSPlatformInfoAtrtibute.GetAPISMSSender("南方测绘", new Param());
             Assert.False(sender.SendSMS(new SMS { TargetTel = "1", Msg = "m" }));
             Assert.Equal("服务器没有返回正确的消息", sender.ExcuteResult);
             await query;
+            listener.Stop();
         }
 
         [Fact]
         public async Task WangJianPlatformMapsErrorCodes()
         {
-            var (prefix, query) = Platform("-2");
+            var (prefix, query, listener) = Platform("-2");
             WangJianAPISMSSender.URL = prefix + "?Uid={0}&key={1}&smsMob={2}&smsText={3}";
             var sender = SMSPlatformInfoAtrtibute.GetAPISMSSender("网建", new Param { Uid = "u", PassWord = "wrongkey" });
             Assert.False(sender.SendSMS(new SMS { TargetTel = "13800000000", Msg = "m" }));
             Assert.Equal("接口密钥不正确", sender.ExcuteResult);
             Assert.Equal("wrongkey", (await query)["key"]);
+            listener.Stop();
         }
 
         [Fact]
