@@ -18,7 +18,7 @@ namespace AlveTix.Tests
             }
         }
 
-        private static TestClient NewClient(int port, string id, Action<MqttApplicationMessageReceivedEventArgs> onMessage = null)
+        private static TestClient NewClient(int port, string id, Action<MqttApplicationMessageReceivedEventArgs> onMessage = null, MqttVersion version = MqttVersion.V311)
         {
             return new TestClient(onMessage ?? (m => { }))
             {
@@ -26,21 +26,24 @@ namespace AlveTix.Tests
                 Port = port,
                 ClientID = id,
                 IsUseMqtt = true,
-                MqttVersion = MqttVersion.V311
+                MqttVersion = version
             };
         }
 
-        [Fact]
-        public async Task ClientsExchangeMessagesThroughTheBroker()
+        [Theory]
+        [InlineData(MqttVersion.V311)]
+        [InlineData(MqttVersion.V3)]
+        [InlineData(MqttVersion.MQTT5)]
+        public async Task ClientsExchangeMessagesThroughTheBroker(MqttVersion version)
         {
             int port = TcpTests.FreePort();
             var broker = new BaseMqttSever { BoundIPAddress = IPAddress.Loopback, Port = port };
             broker.Initial();
 
             var received = new TaskCompletionSource<string>();
-            var receiver = NewClient(port, "receiver", m => received.TrySetResult(m.ApplicationMessage.Topic + "=" + Encoding.UTF8.GetString(m.ApplicationMessage.Payload)));
+            var receiver = NewClient(port, "receiver", m => received.TrySetResult(m.ApplicationMessage.Topic + "=" + Encoding.UTF8.GetString(m.ApplicationMessage.Payload)), version);
             receiver.ResponseTopic = "news/#";
-            var sender = NewClient(port, "sender");
+            var sender = NewClient(port, "sender", null, version);
             try
             {
                 var res = await receiver.Initial();
