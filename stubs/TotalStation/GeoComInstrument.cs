@@ -37,6 +37,9 @@ namespace TotalStation
 
         public List<StandInTarget> Targets { get; } = new List<StandInTarget>();
 
+        /// <summary>A sensor box on the instrument's line; its requests are answered by it.</summary>
+        public SensorBox Sensors { get; set; }
+
         public double StationE { get; set; }
         public double StationN { get; set; }
         public double StationZ { get; set; }
@@ -84,6 +87,8 @@ namespace TotalStation
                 distanceStarted = false;
                 return new string[0];
             }
+            if (Sensors != null && line.StartsWith("Request,"))
+                return Sensors.Answer(line);
             var m = request.Match(line);
             if (!m.Success)
                 return new string[0];

@@ -1,19 +1,16 @@
-// Stand-in site sensors (not a vendor's firmware): a loopback TCP server answering the ASCII
-// requests of the allavo sensor box — temperature/pressure ("Request,PT"), rain ("Request,rainfall"),
-// wind ("Request,WSD"), the protective cover ("Request,coveron"/"coveroff") and the power relay
-// ("Request,pon"/"poff") — with the values it is set to.
+// Stand-in site sensors (not a vendor's firmware): the allavo sensor box, answering its ASCII
+// requests — temperature/pressure ("Request,PT"), rain ("Request,rainfall"), wind ("Request,WSD"),
+// the protective cover ("Request,coveron"/"coveroff") and the power relay ("Request,pon"/"poff") —
+// with the values it is set to. It sits on its own loopback TCP port (SensorStation) or on the
+// instrument's line (GeoComInstrument.Sensors), as the box does in the field.
 using System.Collections.Generic;
 using System.Globalization;
 
 namespace TotalStation
 {
-    public class SensorStation : LineServer
+    public class SensorBox
     {
         static readonly CultureInfo inv = CultureInfo.InvariantCulture;
-
-        public SensorStation(int port = 0) : base(port)
-        {
-        }
 
         /// <summary>°C</summary>
         public double Temperature { get; set; } = 20;
@@ -25,12 +22,13 @@ namespace TotalStation
         public bool CoverOpen { get; private set; }
         public bool PowerOn { get; private set; }
 
-        protected override IEnumerable<string> Answer(string line)
+        /// <summary>The answer lines to one request; none for a line the box does not know.</summary>
+        public IEnumerable<string> Answer(string line)
         {
             switch (line)
             {
                 case "Request,PT":
-                    return new[] { "Response,PT," + (Temperature).ToString("0.##", inv) + "," + (Pressure * 100).ToString("0.##", inv) + "," + Humidity.ToString("0.##", inv) };
+                    return new[] { "Response,PT," + Temperature.ToString("0.##", inv) + "," + (Pressure * 100).ToString("0.##", inv) + "," + Humidity.ToString("0.##", inv) };
                 case "Request,rainfall":
                     return new[] { "Response,rainfall," + RainFall.ToString("0.##", inv) };
                 case "Request,WSD":
@@ -51,5 +49,17 @@ namespace TotalStation
                     return new string[0];
             }
         }
+    }
+
+    /// <summary>The sensor box on a loopback TCP port of its own.</summary>
+    public class SensorStation : LineServer
+    {
+        public SensorStation(int port = 0) : base(port)
+        {
+        }
+
+        public SensorBox Box { get; } = new SensorBox();
+
+        protected override IEnumerable<string> Answer(string line) => Box.Answer(line);
     }
 }
