@@ -20,6 +20,10 @@ namespace TsControlor.Tests
             Assert.Contains("%R1Q,2006:1", sent);
             Assert.Contains("%R1Q,2020:2", sent);
             Assert.True(Station.AtrOn);
+
+            // the name is everything after the last comma of the answer, quotes included
+            var name = await Ts.GetInstrumentNameAsync().Start();
+            Assert.Equal("\"TM50 0.5\"", name.Content);
         }
     }
 }

@@ -1,0 +1,35 @@
+using System;
+using System.Threading.Tasks;
+using TotalStation;
+using TsControlor.Model;
+using TsControlor.Sensor;
+using Xunit;
+
+namespace TsControlor.Tests
+{
+    public class TargetsTests : StandInTest
+    {
+        [Fact(Timeout = 60000)]
+        public async Task MeasureTargetsManager_MeasuresEachTargetWhereItIsExpected()
+        {
+            // a second prism 20 m south of the station, level with the telescope
+            Station.Targets.Add(new StandInTarget(0, -20, 1.5));
+            await ConnectAsync();
+            var first = new PointPosition("P1") { ExpectedLHar = TargetAzimuth, ExpectedLVar = TargetZenith, ExpectedSd = TargetSd, ReflectorDefine = ReflectorDefine.LEICA_360_PRISM };
+            var second = new PointPosition("P2") { ExpectedLHar = 180, ExpectedLVar = 90, ExpectedSd = 20, ReflectorDefine = ReflectorDefine.LEICA_360_PRISM };
+            var manager = new BaseMeasureTargetsManager<PointPosition> { Ts = Ts };
+            manager.TargetPositions.Add(first);
+            manager.TargetPositions.Add(second);
+            var done = new TaskCompletionSource<bool>();
+            manager.OnFinishTotalMeasure = () => done.TrySetResult(true);
+            manager.OnTargetMsAbormal = a => done.TrySetResult(false);
+
+            Assert.True(manager.Start().IsSuccess);
+            Assert.True(await done.Task);
+            Assert.Equal(TargetSd, first.LSDdata.SD, 4);
+            Assert.Equal(TargetAzimuth, first.LSDdata.Har, 4);
+            Assert.Equal(20, second.LSDdata.SD, 4);
+            Assert.Equal(180, second.LSDdata.Har, 4);
+        }
+    }
+}
