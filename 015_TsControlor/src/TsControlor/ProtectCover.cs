@@ -90,9 +90,7 @@ namespace TsControlor
                 if (value != protectCoverOpenState)
                 {
                     protectCoverOpenState = value;
-                    // nameof yields the field name "ProtectCoverOpenStateArgs", not the property
-                    // name the args object holds, so listeners see that string.
-                    risPropertyChanged(nameof(ProtectCoverOpenStateArgs));
+                    risPropertyChanged(ProtectCoverOpenStateArgs);
                 }
             }
         }
@@ -106,7 +104,7 @@ namespace TsControlor
                 if (value != healthState)
                 {
                     healthState = value;
-                    risPropertyChanged(nameof(HealthStateEventArgs));
+                    risPropertyChanged(HealthStateEventArgs);
                 }
             }
         }
@@ -125,7 +123,7 @@ namespace TsControlor
                 if (totalOpenTimes != value)
                 {
                     totalOpenTimes = value;
-                    risPropertyChanged(nameof(TotalOpenTimesArgs));
+                    risPropertyChanged(TotalOpenTimesArgs);
                 }
             }
         }

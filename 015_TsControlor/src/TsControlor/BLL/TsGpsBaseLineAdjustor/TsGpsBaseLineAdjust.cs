@@ -61,7 +61,7 @@ namespace TsControlor.BLL.TsGpsBaseLineAdjustor
 
                 // x holds the corrections to the approximate coordinates in the same order as the
                 // columns of B.
-                QuariLor.Matrix_Method.GetXV(B, Px, l, ref x, ref v);
+                QuariLor.Matrix_Method.GetXV(B, Px, l, out x, out v, false);
                 foreach (RetangularCoordApproximate ca in approximateValues)
                 {
                     if (!ca.IsControlPoint)
