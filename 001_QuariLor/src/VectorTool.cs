@@ -119,6 +119,19 @@ namespace QuariLor
         }
 
         /// <summary>
+        /// 点集中任意两点间的最大空间距离（少于两点时为0）
+        /// </summary>
+        public static double GetMaxDistance<T>(this IEnumerable<T> points) where T : ICoordinate
+        {
+            var list = points.ToList();
+            double max = 0;
+            for (int i = 0; i < list.Count; i++)
+                for (int j = i + 1; j < list.Count; j++)
+                    max = Math.Max(max, GetTwoCoordinateDistance(list[i], list[j]));
+            return max;
+        }
+
+        /// <summary>
         /// 平面点 p 到过 a、b 的直线的距离（取数组前两维）
         /// </summary>
         public static double GetPointToLineDistance(double[] p, double[] a, double[] b)

@@ -5,7 +5,7 @@ using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL
 {
-    public class AdjustorArgsBLL : TMOS_DAL.TMOSDbManager<AdjustorArgs>
+    public partial class AdjustorArgsBLL : TMOS_DAL.TMOSDbManager<AdjustorArgs>
     {
         /// <summary>
         /// Replaces rather than edits: every row with this task and adjustor name is deleted, then

@@ -64,11 +64,11 @@ namespace TMOS_BLL
             {
                 periods.Add(new Period
                 {
-                    Interval = timeTask.StartTimeType == TimeTaskStartTime.定时开始 ? timeTask.mInterval : 0,
+                    Interval = timeTask.StartTimeType == TimeTaskStartTime.Timing ? timeTask.mInterval : 0,
                     Round = timeTask.CH,
                     TimingHour = timeTask.TimingHour,
                     TimingMinute = timeTask.TimingMinute,
-                    Type = timeTask.StartTimeType == TimeTaskStartTime.立即开始 ? 1 : 2
+                    Type = timeTask.StartTimeType == TimeTaskStartTime.Immediate ? 1 : 2
                 });
             }
             var station = studyPoints.FirstOrDefault(t => t.ID == task.StationId);
@@ -166,7 +166,7 @@ namespace TMOS_BLL
 
             return new CancelableOperation<TSExecuteResult<string>>(async token =>
             {
-                CancellationTokenRegistration registration = token.RegistComplete(out var complete, out var callback);
+                CancellationTokenRegistration registration = token.RegistComplete<string>(out var complete, out var callback);
                 try
                 {
                     // 包含用户名密码的请求体

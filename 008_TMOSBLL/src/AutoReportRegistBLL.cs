@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using TMOS_DAL;
-using TMOS_DAL.ENUM;
-using TMOS_DAL.Helper;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL

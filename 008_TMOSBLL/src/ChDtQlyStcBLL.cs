@@ -33,11 +33,11 @@ namespace TMOS_BLL
             newdt.Columns["MaxIndexErrorDiff"].DataType = typeof(double);
             newdt.Columns["MaxSdDiff"].DataType = typeof(double);
             newdt.Columns["MaxRegZeroDiff"].DataType = typeof(double);
-            newdt.Columns[nameof(ChDtQlyStc.R_SD)].DataType = typeof(double);
+            newdt.Columns[nameof(Ch.R_SD)].DataType = typeof(double);
             newdt.Columns["dSD"].DataType = typeof(double);
-            newdt.Columns[nameof(ChDtQlyStc.dAvgHar)].DataType = typeof(double);
-            newdt.Columns[nameof(ChDtQlyStc.dAvgVar)].DataType = typeof(double);
-            newdt.Columns[nameof(ChDtQlyStc.Azimuth)].DataType = typeof(double);
+            newdt.Columns[nameof(Ch.dAvgHar)].DataType = typeof(double);
+            newdt.Columns[nameof(Ch.dAvgVar)].DataType = typeof(double);
+            newdt.Columns[nameof(Ch.Azimuth)].DataType = typeof(double);
         }
 
         public ChDtQlyStcBLL(string db, AlveTix.IDBAccount dBAccount) : base(db, dBAccount)

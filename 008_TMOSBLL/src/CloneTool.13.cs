@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using TMOS;
 using TMOS_DAL.MODEL;
 using TsControlor.CMD;
 using TsControlor.Model;

@@ -3,7 +3,7 @@ using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL
 {
-    public static  class CloneTool
+    public static partial class CloneTool
     {
         public static I Clone<I>(this Cyc model) where I : Cyc, new()
         {

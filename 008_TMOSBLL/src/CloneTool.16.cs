@@ -10,7 +10,7 @@ namespace TMOS_BLL
     /// Extension helpers that copy instrument, section and survey-point records into a new object
     /// of a chosen subtype, and build instrument and section records from DataRow values.
     /// </summary>
-    public static class CloneTool
+    public static partial class CloneTool
     {
         /// <summary>
         /// 克隆全站仪

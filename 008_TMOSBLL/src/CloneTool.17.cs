@@ -1,12 +1,7 @@
 using System;
 using System.Linq;
 using TMOS_DAL.MODEL;
-using TsControlor.Measure.Confrim;
-using test;
-using TMOS_BLL.StAdjust;
 using System.Data;
-using QuariLor.Coord;
-using TMOS_DAL.ModelBase;
 
 namespace TMOS_BLL
 {

@@ -9,7 +9,7 @@ namespace TMOS_BLL
     /// Extension methods that turn DataRow values into settings objects and copy those objects
     /// field by field into a derived type.
     /// </summary>
-    public static class CloneTool
+    public static partial class CloneTool
     {
         /// <summary>
         /// Builds a TaskInstrument from a row whose columns may be a subset. A column that is

@@ -9,7 +9,7 @@ namespace TMOS_BLL
     /// <summary>
     /// Static holder for DataRow-to-model mapping extensions.
     /// </summary>
-    public static class CloneTool
+    public static partial class CloneTool
     {
         /// <summary>
         /// Builds a CpCyc from one DataRow by column name. Only columns present in the row's table

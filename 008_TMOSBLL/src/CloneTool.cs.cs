@@ -3,7 +3,7 @@ using System.Data;
 
 namespace TMOS_BLL
 {
-    public static class CloneTool
+    public static partial class CloneTool
     {
         /// <summary>
         /// Extension that builds a Cyc from a DataRow by column name. Each column is optional: a

@@ -756,7 +756,7 @@ namespace TMOS_BLL
                 case AlarmLeval.Second:
                     alarmName = "SecondAlarmName";
                     break;
-                case AlarmLeval.Third:
+                case AlarmLeval.Thrid:
                     alarmName = "ThirdAlarmName";
                     break;
                 default:

@@ -662,7 +662,7 @@ namespace TMOS_BLL
                 // StartUseCyc is the lowest cycle that has this key. If that lookup fails, the
                 // record keeps StartUseCyc 0 and InheritAc false.
                 if (!cBBKbll.GetFristAsc((t) => t.CYC, t => t.TaskId == taskId
-                && t.BaseKey == rcd.BaseKey, ref cbbk))
+                && t.BaseKey == rcd.BaseKey, out cbbk))
                 {
                     continue;
                 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using PyDataBaseBasicOperational;
 using AlveTix;
 using TsControlor;
 

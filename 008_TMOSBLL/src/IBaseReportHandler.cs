@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using TMOS_BLL.Model;
 using TMOS_DAL.MODEL;
-using TMOS_TsControl.Device;
 
 namespace TMOS_BLL
 {

@@ -1,7 +1,6 @@
 using AlveTix;
 using AlveTix.IO;
 using QuariLor;
-using QuariLor.Observations;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,5 +1,6 @@
 using AlveTix;
 using AlveTix.OtherModel;
+using APPTool = AlveTix.OtherModel.APPTool;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TMOS_DAL;
-using TMOS_DAL.Helper;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL

@@ -1,8 +1,4 @@
-using PMISLib;
 using QuariLor;
-using T_MOS;
-using T_MOS.BLL;
-using T_MOS.BLL.Common;
 
 namespace TMOS_BLL
 {

@@ -11,7 +11,6 @@ using FreeSql.DataAnnotations;
 using AlveTix.IO;
 using QuariLor;
 using TMOS_DAL;
-using TMOS_DAL.COMMON;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using PyDataBaseBasicOperational;
 using TsControlor;
 using TsControlor.Model;
 using AlveTix;

@@ -1,24 +1,16 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq.Expressions;
-using TMOS_BLL.Args;
-using TMOS_BLL.MathManager;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using static TMOS_BLL.CloundManager.CloundData;
 
 namespace TMOS_BLL
 {
     /// <summary>
     /// 计算参数
     /// </summary>
-    public class AdjustorArgsBLL : TMOSDbManager<AdjustorArgs>
+    public partial class AdjustorArgsBLL : TMOSDbManager<AdjustorArgs>
     {
-        public AdjustorArgsBLL(string db) : base(db)
-        {
-
-        }
-
 
         /// <summary>
         /// Returns every argument row stored for the task, one per adjustor name that has been
@@ -35,12 +27,8 @@ namespace TMOS_BLL
     /// <summary>
     /// 平差任务管理
     /// </summary>
-    public class TMOSTaskBLL : TMOSDbManager<TMOSTask>
+    public partial class TMOSTaskBLL : TMOSDbManager<TMOSTask>
     {
-        public TMOSTaskBLL(string db) : base(db)
-        {
-        }
-
         public long? ParentId { get; set; }
 
         /// <summary>

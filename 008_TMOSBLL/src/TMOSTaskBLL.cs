@@ -8,7 +8,7 @@ namespace TMOS_BLL
     /// <summary>
     /// Business layer for tasks; listing blanks null text fields.
     /// </summary>
-    public class TMOSTaskBLL : TMOSDbManager<TMOSTask>
+    public partial class TMOSTaskBLL : TMOSDbManager<TMOSTask>
     {
         public TMOSTaskBLL(string db, AlveTix.IDBAccount dBAccount) : base(db, dBAccount)
         {

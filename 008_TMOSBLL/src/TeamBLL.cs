@@ -3,11 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using TMOS_DAL;
-using TMOS_DAL.ENUM;
-using TMOS_DAL.Helper;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.OtherModel.Request;
-using TMOS_DAL.specialModel;
 
 namespace TMOS_BLL
 {

@@ -5,7 +5,6 @@ using FreeSqlEx;
 using AlveTix;
 using TMOS_DAL.MODEL;
 using TMOS_BLL;
-using SystemControl;
 
 
 

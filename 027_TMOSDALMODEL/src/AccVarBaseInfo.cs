@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using QuariLor;
 using TsControlor;
-using TMOS_DAL.TMOS_Setting.Tools;
 using System.Runtime.CompilerServices;
 using FreeSql.DataAnnotations;
 

@@ -54,19 +54,19 @@ namespace TMOS_DAL.MODEL
         /// Index sets the display order among the ProAttribute columns. IsMajorProperty false marks
         /// these five as secondary.
         /// </summary>
-        [ProAttribute(DisplayName = " 后验平面精度", IsMajorProperty = false, Index = 25, Unit = Unit.mm)]
+        [ProAttribute(DisplayName = " 后验平面精度", IsMajorProperty = false, Index = 25, Unit = Unit.MM)]
         public double AccXy { get; set; } = 0;
 
-        [ProAttribute(DisplayName = "后验高程精度", IsMajorProperty = false, Index = 26, Unit = Unit.mm)]
+        [ProAttribute(DisplayName = "后验高程精度", IsMajorProperty = false, Index = 26, Unit = Unit.MM)]
         public double AccZ { get; set; } = 0;
 
-        [ProAttribute(DisplayName = "对比学习值dN(mm)", IsMajorProperty = false, Index = 27, Unit = Unit.mm)]
+        [ProAttribute(DisplayName = "对比学习值dN(mm)", IsMajorProperty = false, Index = 27, Unit = Unit.MM)]
         public double SpdN { get; set; } = 0;
 
-        [ProAttribute(DisplayName = "对比学习值dE(mm)", IsMajorProperty = false, Index = 28, Unit = Unit.mm)]
+        [ProAttribute(DisplayName = "对比学习值dE(mm)", IsMajorProperty = false, Index = 28, Unit = Unit.MM)]
         public double SpdE { get; set; } = 0;
 
-        [ProAttribute(DisplayName = "对比学习值dZ(mm)", IsMajorProperty = false, Index = 29, Unit = Unit.mm)]
+        [ProAttribute(DisplayName = "对比学习值dZ(mm)", IsMajorProperty = false, Index = 29, Unit = Unit.MM)]
         public double SpdZ { get; set; } = 0;
     }
 }

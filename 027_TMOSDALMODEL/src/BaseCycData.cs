@@ -1,10 +1,7 @@
 using FreeSql.DataAnnotations;
 using QuariLor;
 using QuariLor.TraverseNet.Adjust;
-using QuariLor.TraverseNet.Extent;
-using QuariLor.TraverseNet.Obs;
 using ProAttribute = QuariLor.ProAttribute;
-using QuariLor.TraverseNet.TraStation;
 using System;
 
 namespace TMOS_DAL.MODEL
@@ -53,11 +50,11 @@ namespace TMOS_DAL.MODEL
         /// <summary>
         /// Ac_ values are accumulated totals. SetAcVer copies them from another cycle.
         /// </summary>
-        [ProAttribute(DisplayName = "Cyc_Ac_dN", IsMajorProperty = true, Index = 5, Unit = Unit.Mm)]
+        [ProAttribute(DisplayName = "Cyc_Ac_dN", IsMajorProperty = true, Index = 5, Unit = Unit.MM)]
         public double Ac_dN { get; set; } = 0d;//01#_SpointName_3_Ac_dN
-        [ProAttribute(DisplayName = "Cyc_Ac_dE", IsMajorProperty = true, Index = 6, Unit = Unit.Mm)]
+        [ProAttribute(DisplayName = "Cyc_Ac_dE", IsMajorProperty = true, Index = 6, Unit = Unit.MM)]
         public double Ac_dE { get; set; } = 0d;//02#_SpointName_3_Ac_dE
-        [ProAttribute(DisplayName = "Cyc_Ac_dZ", IsMajorProperty = true, Index = 7, Unit = Unit.Mm)]
+        [ProAttribute(DisplayName = "Cyc_Ac_dZ", IsMajorProperty = true, Index = 7, Unit = Unit.MM)]
         public double Ac_dZ { get; set; } = 0d;//03#_SpointName_3_Ac_dZ
         /// <summary>
         /// Obsolete and not stored. It is nullable and defaults to 0.
@@ -65,42 +62,42 @@ namespace TMOS_DAL.MODEL
         [Column(IsIgnore = true)]
         [Obsolete]
         public double? Ac_ThreeD { get; set; } = 0d;
-        [ProAttribute(DisplayName = "Cyc_Ac_dNE", IsMajorProperty = true, Index = 8, Unit = Unit.Mm)]
+        [ProAttribute(DisplayName = "Cyc_Ac_dNE", IsMajorProperty = true, Index = 8, Unit = Unit.MM)]
         public double Ac_dNE { get; set; } = 0d;//08#_SpointName_3_Ac_dNE
 
         /// <summary>
         /// This_ values are the changes within this cycle. SetThisVerZero clears them.
         /// </summary>
-        [ProAttribute(DisplayName = "Cyc_This_dN", IsMajorProperty = true, Index = 9, Unit = Unit.Mm)]
+        [ProAttribute(DisplayName = "Cyc_This_dN", IsMajorProperty = true, Index = 9, Unit = Unit.MM)]
         public double This_dN { get; set; } = 0d;//11_SpointName_3_This_dN
-        [ProAttribute(DisplayName = "Cyc_This_dE", IsMajorProperty = true, Index = 10, Unit = Unit.Mm)]
+        [ProAttribute(DisplayName = "Cyc_This_dE", IsMajorProperty = true, Index = 10, Unit = Unit.MM)]
         public double This_dE { get; set; } = 0d;//12_SpointName_3_This_dE
-        [ProAttribute(DisplayName = "Cyc_This_dZ", IsMajorProperty = true, Index = 11, Unit = Unit.Mm)]
+        [ProAttribute(DisplayName = "Cyc_This_dZ", IsMajorProperty = true, Index = 11, Unit = Unit.MM)]
         public double This_dZ { get; set; } = 0d;//13_SpointName_3_This_dZ
         [Column(IsIgnore = true)]
         [Obsolete]
         public double? This_ThreeD { get; set; } = 0d;
-        [ProAttribute(DisplayName = "Cyc_This_dNE", IsMajorProperty = true, Index = 12, Unit = Unit.Mm)]
+        [ProAttribute(DisplayName = "Cyc_This_dNE", IsMajorProperty = true, Index = 12, Unit = Unit.MM)]
         public double This_dNE { get; set; } = 0d;//18_SpointName_3_This_dNE
 
         /// <summary>
         /// 微小变形值
         /// </summary>
-        [ProAttribute(DisplayName = "Cyc_Ac_dNspd", IsMajorProperty = true, Index = 13, Unit = Unit.mOrm)]
+        [ProAttribute(DisplayName = "Cyc_Ac_dNspd", IsMajorProperty = true, Index = 13, Unit = Unit.MMpd)]
         public double Ac_dNspd { get; set; } = 0d;//15_SpointName_3_Ac_dN_spd
-        [ProAttribute(DisplayName = "Cyc_Ac_dEspd", IsMajorProperty = true, Index = 14, Unit = Unit.mOrm)]
+        [ProAttribute(DisplayName = "Cyc_Ac_dEspd", IsMajorProperty = true, Index = 14, Unit = Unit.MMpd)]
         public double Ac_dEspd { get; set; } = 0d;//16_SpointName_3_Ac_dE_spd
-        [ProAttribute(DisplayName = "Cyc_Ac_dZspd", IsMajorProperty = true, Index = 15, Unit = Unit.mOrm)]
+        [ProAttribute(DisplayName = "Cyc_Ac_dZspd", IsMajorProperty = true, Index = 15, Unit = Unit.MMpd)]
         public double Ac_dZspd { get; set; } = 0d;//17_SpointName_3_Ac_dZ_spd
 
         /// <summary>
         /// The spd values use the mOrm unit, unlike the Mm change values above.
         /// </summary>
-        [ProAttribute(DisplayName = "Cyc_This_dNspd", IsMajorProperty = true, Index = 16, Unit = Unit.mOrm)]
+        [ProAttribute(DisplayName = "Cyc_This_dNspd", IsMajorProperty = true, Index = 16, Unit = Unit.MMpd)]
         public double This_dNspd { get; set; } = 0d;//21_SpointName_3_This_dN_spd
-        [ProAttribute(DisplayName = "Cyc_This_dEspd", IsMajorProperty = true, Index = 17, Unit = Unit.mOrm)]
+        [ProAttribute(DisplayName = "Cyc_This_dEspd", IsMajorProperty = true, Index = 17, Unit = Unit.MMpd)]
         public double This_dEspd { get; set; } = 0d;//22_SpointName_3_This_dE_spd
-        [ProAttribute(DisplayName = "Cyc_This_dZspd", IsMajorProperty = true, Index = 18, Unit = Unit.mOrm)]
+        [ProAttribute(DisplayName = "Cyc_This_dZspd", IsMajorProperty = true, Index = 18, Unit = Unit.MMpd)]
         public double This_dZspd { get; set; } = 0d;//23_SpointName_3_This_dZ_spd 
 
 

@@ -1,10 +1,5 @@
 using System.ComponentModel;
 using TsControlor;
-using TsControlor.Coordiante;
-using TsControlor.Instrument;
-using TsControlor.Intrument;
-using TsControlor.LaserTracker;
-using TsControlor.View;
 
 namespace TMOS_DAL.MODEL
 {

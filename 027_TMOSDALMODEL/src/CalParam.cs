@@ -1,11 +1,7 @@
 using QuariLor.TraverseNet.Adjust;
 using FreeSql.DataAnnotations;
 using QuariLor;
-using QuariLor.TraverseNet.Obs;
-using QuariLor.TraverseNet.TraStation;
-using QuariLor.TraverseNet.TraverseNetParam;
 using System.ComponentModel;
-using QuariLor.Extension;
 
 
 

@@ -19,5 +19,17 @@ namespace TMOS_DAL.MODEL
         SigmaQuasiSteady = 6,
         FoundationSection = 7,
         SettlementFitting = 8,
+
+        /// <summary>
+        /// The same values under the adjustor class names (TaskExtend maps between the two).
+        /// </summary>
+        AutoSplitStAdjustor = DirectionNet,
+        TMOSQuasiSteadyAdjustorSimple = SimpleQuasiSteady,
+        TraverInferCalculator = TraverseInfer,
+        TMOSQuasiSteadyAdjustor = QuasiSteady,
+        TraverseAdjustor = TraverseAdjust,
+        TMOSQuasiSteadyAdjustorSigma = SigmaQuasiSteady,
+        CalFoundationSection = FoundationSection,
+        SurfaceFittingAdjustor = SettlementFitting,
     }
 }

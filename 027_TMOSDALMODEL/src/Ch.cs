@@ -39,7 +39,7 @@ namespace TMOS_DAL.MODEL
         /// <summary>
         /// 已被删除
         /// </summary>
-        [Pro(DisplayName = "IsRoundDataDeleted", Index = 9, IsMajorProperty = true, Unit = Unit.cm)]
+        [Pro(DisplayName = "IsRoundDataDeleted", Index = 9, IsMajorProperty = true, Unit = Unit.None)]
         public bool IsDeleted { get; set; } = false;
 
         /// <summary>
@@ -83,11 +83,11 @@ namespace TMOS_DAL.MODEL
         /// Nullable in the database so a row without a 2C figure can be stored; the property itself
         /// is a plain double.
         /// </summary>
-        [Pro(DisplayName = "DoubleC", Index = 5.1, IsMajorProperty = true, Unit = Unit.cm)]
+        [Pro(DisplayName = "DoubleC", Index = 5.1, IsMajorProperty = true, Unit = Unit.Sec)]
         [Column(IsNullable = true)]
         public override double DoubleC { get => base.DoubleC; set => base.DoubleC = value; }
 
-        [Pro(DisplayName = "IndexError", Index = 8.1, IsMajorProperty = true, Unit = Unit.cm)]
+        [Pro(DisplayName = "IndexError", Index = 8.1, IsMajorProperty = true, Unit = Unit.Sec)]
         [Column(IsNullable = true)]
         public override double IndexError { get => base.IndexError; set => base.IndexError = value; }
 

@@ -1,6 +1,5 @@
 using FreeSql.DataAnnotations;
 using FreeSqlEx;
-using QuariLor.Coordinate;
 using System.ComponentModel;
 using System.Reflection;
 

@@ -67,10 +67,10 @@ namespace TMOS_DAL.MODEL
 
                 switch (TimeTasks[0].StartTimeType)
                 {
-                    case TimeTaskStartTime.AppointTime:
+                    case TimeTaskStartTime.Timing:
                         return $"{DateTimeName}[{FormatHelper.GetWord("Timming")}:{TimeTasks[0].CH}]";
 
-                    case TimeTaskStartTime.LoopTime:
+                    case TimeTaskStartTime.LoopMeasure:
                         // mInterval is divided by 60; for example 1800 is shown as 30.
                         return $"{DateTimeName}[{FormatHelper.GetWord("LoopExecuteFormat", TimeTasks[0].mInterval / 60d)}:{TimeTasks[0].CH}]";
 

@@ -1,4 +1,5 @@
 using FreeSql.DataAnnotations;
+using QuariLor;
 using System;
 using TsControlor;
 using TsControlor.CMD;

@@ -1,6 +1,5 @@
 using FreeSql.DataAnnotations;
 using QuariLor;
-using QuariLor.Coordinate;
 
 namespace TMOS_DAL.MODEL
 {

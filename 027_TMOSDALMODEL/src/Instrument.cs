@@ -123,11 +123,11 @@ namespace TMOS_DAL.MODEL
 
                     case  ConnectMethod.COM:
                         return COM;
-                    case  ConnectMethod.BlueTooth:
+                    case  ConnectMethod.Bluetooth:
                         return this.BluetoothDeviceName + ":" + this.BluetoothAddress;
-                    case  ConnectMethod.TCPClient:
+                    case  ConnectMethod.TcpClient:
                         return $"{this.RemoteIP}:{this.RemotePort}";
-                    case  ConnectMethod.UDPCsS:
+                    case  ConnectMethod.TcpServer:
                         return $"localhost:{this.Localport}";
                     default:
                         return string.Empty;

@@ -77,31 +77,31 @@ namespace TMOS_DAL.MODEL
         /// new hides the base N, E and Z, so code holding a BaseOriginalData or ICoordinate
         /// reference reads the base values, not these.
         /// </summary>
-        [Pro(DisplayName = "直测N", IsMajorProperty = true, Index = 7, Unit = Unit.mm)]
+        [Pro(DisplayName = "直测N", IsMajorProperty = true, Index = 7, Unit = Unit.MM)]
         public new double N { get; set; } = 0;
 
-        [Pro(DisplayName = "直测E", IsMajorProperty = true, Index = 8, Unit = Unit.mm)]
+        [Pro(DisplayName = "直测E", IsMajorProperty = true, Index = 8, Unit = Unit.MM)]
         public new double E { get; set; } = 0;
 
-        [Pro(DisplayName = "直测Z", IsMajorProperty = true, Index = 9, Unit = Unit.mm)]
+        [Pro(DisplayName = "直测Z", IsMajorProperty = true, Index = 9, Unit = Unit.MM)]
         public new double Z { get; set; } = 0;
 
         /// <summary>
         /// 本次学习值与上次学习值比较。 dN 算法是  本次学习值-上次学习值
         /// </summary>
-        [Pro(DisplayName = "对比学习值dN(mm)", IsMajorProperty = true, Index = 10, Unit = Unit.none)]
+        [Pro(DisplayName = "对比学习值dN(mm)", IsMajorProperty = true, Index = 10, Unit = Unit.None)]
         public new double dN { get; set; } = 0;
 
         /// <summary>
         /// 本次学习值与上次学习值比较。 dE 算法是 本次学习值-上次学习值
         /// </summary>
-        [Pro(DisplayName = "对比学习值dE(mm)", IsMajorProperty = true, Index = 11, Unit = Unit.none)]
+        [Pro(DisplayName = "对比学习值dE(mm)", IsMajorProperty = true, Index = 11, Unit = Unit.None)]
         public new double dE { get; set; } = 0;
 
         /// <summary>
         /// 本次学习值与上次学习值比较。 dZ 算法是 本次学习值- 上次学习值
         /// </summary>
-        [Pro(DisplayName = "对比学习值dZ(mm)", IsMajorProperty = true, Index = 12, Unit = Unit.none)]
+        [Pro(DisplayName = "对比学习值dZ(mm)", IsMajorProperty = true, Index = 12, Unit = Unit.None)]
         public new double dZ { get; set; } = 0;
 
         /// <summary>

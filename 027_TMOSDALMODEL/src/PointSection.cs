@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using FreeSql.DataAnnotations;
-using LightIOC;
 
 namespace TMOS_DAL.MODEL
 {

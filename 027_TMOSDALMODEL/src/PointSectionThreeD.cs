@@ -1,5 +1,4 @@
 using FreeSql.DataAnnotations;
-using LightIOC;
 
 namespace TMOS_DAL.MODEL
 {

@@ -1,7 +1,5 @@
 using TsControlor;
-using LightIOC;
 using QuariLor;
-using QuariLor.TraverseNet.CoordinateTrans;
 using QuariLor.TraverseNet.Adjust;
 using QuariLor.TraverseNet;
 using FreeSql.DataAnnotations;

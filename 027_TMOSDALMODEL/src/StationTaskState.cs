@@ -3,7 +3,6 @@ using TsControlor.Model;
 using System;
 using TsControl.Model;
 using TsControlor.CMD;
-using PublicDataLayer.PubilcClass;
 using TMOS_DAL.MODEL;
 using FreeSql.Aop;
 using FreeSql.DataAnnotations;
@@ -36,7 +35,7 @@ namespace TMOS_DAL.MODEL
 
         public bool IsLeftSide { get; set; } = true;
 
-        public MsMethod UsedMsMethod { get; set; } = MsMethod.大测回法;
+        public MsMethod UsedMsMethod { get; set; } = MsMethod.FullCircle;
 
         public StationTaskState() { }
 

@@ -214,14 +214,14 @@ namespace TMOS_DAL.MODEL
         /// </summary>
         [ProAttribute(DisplayName = "InitialHarDeg", Alias = "初始Har(°)")]
         [Column(IsIgnore = true)]
-        public double Har { get => FormatHelper.ParseAngleToDegree(orglHar); set => orglHar = FormatHelper.DegreeAngToStringAng(value, 1, AngleStrFormat.U_DEG).ToString(); }
+        public double Har { get => FormatHelper.ParseAngleToDegree(orglHar); set => orglHar = FormatHelper.DegreeAngToStringAng(value, 1, AngleStrFormat.NORMAL_ANGLE).ToString(); }
 
         /// <summary>
         /// 第二次测量之前的初始竖直角
         /// </summary>
         [ProAttribute(DisplayName = "InitialVarDeg", Alias = "初始Var(°)")]
         [Column(IsIgnore = true)]
-        public double Var { get => FormatHelper.ParseAngleToDegree(orglVar); set => orglVar = FormatHelper.DegreeAngToStringAng(value, 1, AngleStrFormat.U_DEG).ToString(); }
+        public double Var { get => FormatHelper.ParseAngleToDegree(orglVar); set => orglVar = FormatHelper.DegreeAngToStringAng(value, 1, AngleStrFormat.NORMAL_ANGLE).ToString(); }
         /// <summary>
         /// 第二次测量之前的初始水平角
         /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using FreeSql.DataAnnotations;
+using FreeSqlEx;
 
 namespace TMOS_DAL.MODEL
 {

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using LightIOC;
 using FreeSql.DataAnnotations;
 
 namespace TMOS_DAL.MODEL

@@ -15,7 +15,7 @@ namespace TMOS_DAL.MODEL
         public string TaskName { get; set; } = string.Empty;
 
         [Description("观测方法")]
-        public MsMethod MeasureMethod { get; set; } = MsMethod.MeaAngleDist;
+        public MsMethod MeasureMethod { get; set; } = MsMethod.FullCircle;
 
         [Description("任务类型")]
         public TaskType TaskType { get; set; } = TaskType.SingleStFxdMs;
@@ -174,7 +174,7 @@ namespace TMOS_DAL.MODEL
         /// </summary>
         void Original()
         {
-            this.MeasureMethod = MsMethod.MeaAngleDist;
+            this.MeasureMethod = MsMethod.FullCircle;
             this.TaskType = TaskType.SingleStFxdMs;
             this.DefaultTeam = null;
         }

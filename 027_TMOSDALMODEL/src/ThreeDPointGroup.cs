@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using PublicDataLayer.PubilcClass;
 using QuariLor;
 using AlveTix;
 using TsControlor;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using FreeSql.DataAnnotations;
 using TMOS_DAL.MODEL;
-using PublicDataLayer.PubilcClass;
 using QuariLor;
 using TMOS_DAL;
 

@@ -5,7 +5,7 @@ using TMOS_BLL.Model.MathMethod.Adjust;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
 
-namespace TMOS_BLL.MathManager
+namespace TMOS_BLL
 {
     public static class TaskExtend
     {

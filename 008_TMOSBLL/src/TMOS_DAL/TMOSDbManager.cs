@@ -130,6 +130,14 @@ namespace TMOS_DAL
             }
         }
 
+        /// <summary>
+        /// 按主键ID取一行
+        /// </summary>
+        public bool ByKey(long id, out T model)
+        {
+            return GetModel(t => t.ID == id, out model);
+        }
+
         public static bool Structure(string db, IDBAccount account)
         {
             // Makes the table structure for T match the model in the given database.

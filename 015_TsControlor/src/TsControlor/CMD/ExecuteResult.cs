@@ -82,5 +82,6 @@ namespace TsControlor.CMD
         AutoStudy_Complete = 100010,
         BlackInfAheadTelescope = 100011,
         RETREAT = 100012,
+        角通常观测模式下的水平角或垂直角绝对值超限 = 100013, // WarmData's default warning (T-MOS.BLL)
     }
 }

@@ -12,5 +12,6 @@ namespace TsControlor.Model
         InstrumentError,//仪器系统错误        
         SdOverFlow,//超范围        
         HardWareError,//铅垂线或悬高测量超出补偿区域
+        未知,//ErrorPoint's default (T-MOS.BLL)
     }
 }
