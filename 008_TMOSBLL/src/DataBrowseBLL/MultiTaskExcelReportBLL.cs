@@ -263,9 +263,9 @@ namespace TMOS_BLL.DataBrowseBLL
         {
 
             List<IBaseReportHandler> list = new List<IBaseReportHandler>(20);
-            // Handlers are discovered only in TMOS_BLL.dll next to the application, limited to
+            // Handlers are discovered only in T-MOS.BLL.dll next to the application, limited to
             // types implementing IMultiTaskExcelReport.
-            list.AddRange(PlugInTool.GetInterfaceInstances<IMultiTaskExcelReport>(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TMOS_BLL.dll")));
+            list.AddRange(PlugInTool.GetInterfaceInstances<IMultiTaskExcelReport>(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "T-MOS.BLL.dll")));
             return list;
         }
 
