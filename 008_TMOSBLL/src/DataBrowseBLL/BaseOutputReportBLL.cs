@@ -1,5 +1,4 @@
 using QuariLor;
-using QuariLor.Output;
 using AlveTix;
 using AlveTix.OtherModel;
 using AlveTix.OtherModel.APPTool;

@@ -1,7 +1,6 @@
 using AlveTix;
 using AlveTix.OtherModel;
 using QuariLor;
-using QuariLor.DocMutilLang;
 using QuariLor.TraverseNet.Adjust;
 using System;
 using System.Collections.Generic;

@@ -8,9 +8,6 @@ using System.Linq;
 using System.Windows;
 
 using QuariLor;
-using QuariLor.Analysis;
-using QuariLor.GNSS.Avp;
-using QuariLor.GNSS;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
 using QuariLor.TraverseNet.Model;
@@ -18,10 +15,8 @@ using QuariLor.TraverseNet.Model;
 using AlveTix;
 using AlveTix.OtherModel;
 
-using AlveTix.ExportExcel;
 using System.Threading.Tasks;
 
-using static TsControl.Model.TsBasicRule;
 using TsControl.Model;
 
 using TMOS_BLL.Model;

@@ -1,7 +1,5 @@
 using AlveTix;
 using AlveTix.Excel;
-using AlveTix.SHM;
-using AlveTix.TaskScheduling;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

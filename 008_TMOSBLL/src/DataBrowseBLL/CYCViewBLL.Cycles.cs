@@ -1,12 +1,8 @@
 using AlveTix.Excel;using System;using System.Collections.Generic;using System.Linq;using System.Threading.Tasks;
 using AlveTix;
 using AlveTix.Excel;
-using AlveTix.SHM;
-using AlveTix.TaskScheduling;
 using Newtonsoft.Json;
-using InTheHand.Net.Bluetooth.AttributeIds;
 using AlveTix.OtherModel;
-using AlveTix.SHM.FiberBase.AxisGathServer.AxisGathServerAddFiber;
 using QuariLor;
 
 namespace TMOS_BLL.DataBrowseBLL

@@ -1,11 +1,7 @@
 using AlveTix;
 using AlveTix.Excel;
-using AlveTix.SHM;
-using AlveTix.TaskScheduling;
 using Newtonsoft.Json;
-using InTheHand.Net.Bluetooth.AttributeIds;
 using AlveTix.OtherModel;
-using AlveTix.SHM.FiberBase.AxisGathServer.AxisGathServerAddFiber;
 using QuariLor;
 using System;using System.Collections.Generic;using System.Linq;using System.Threading.Tasks;
 

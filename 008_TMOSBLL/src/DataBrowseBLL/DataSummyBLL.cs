@@ -2,7 +2,6 @@ using AlveTix.OtherModel;
 using QuariLor;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Model;
-using GalrerenSmart.CSModel.Control;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

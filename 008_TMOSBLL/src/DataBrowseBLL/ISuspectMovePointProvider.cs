@@ -5,7 +5,6 @@ using TMOS_BLL.Model;
 using TMOS_BLL.Model.MathMethod.Adjust;
 using QuariLor;
 using TMOS_DAL.MODEL;
-using TMOS_BLL.MsBLL;
 
 namespace TMOS_BLL.DataBrowseBLL
 {

@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using TMOS_BLL.ExcelReport;
-using TMOS_DAL.Serivces;
 
 namespace TMOS_BLL.DataBrowseBLL
 {

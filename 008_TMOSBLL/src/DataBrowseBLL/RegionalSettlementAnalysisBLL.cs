@@ -1,6 +1,6 @@
 using QuariLor;
-using QuariLor.Matrix;
 using QuariLor.SurfaceFitting;
+using LQSFDescriptionAttribute = QuariLor.SurfaceFitting.LQSFDescriptionAttribute;
 using AlveTix;
 using AlveTix.Excel;
 using AlveTix.Image;
@@ -14,10 +14,8 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using System.IO;
-using TMOS_BLL.DataQueryBLL;
 using TMOS_BLL.Model.MathMethod.Adjust;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.TMOSAnalysisResult.g2o;
 
 namespace TMOS_BLL.DataBrowseBLL
 {

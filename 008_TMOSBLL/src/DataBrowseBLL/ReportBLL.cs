@@ -1,4 +1,3 @@
-using PublicLib.Model.PointDataClass;
 using QuariLor;
 using AlveTix;
 using AlveTix.OtherModel;
@@ -8,7 +7,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using TMOS_BLL.DataAnalysisBLL;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
 

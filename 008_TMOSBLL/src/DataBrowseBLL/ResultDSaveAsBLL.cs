@@ -1,6 +1,3 @@
-using PublicLib.BLL;
-using PublicLib.Model;
-using PublicLib.Model.PointDataClass;
 using QuariLor;
 using AlveTix;
 using AlveTix.OtherModel;

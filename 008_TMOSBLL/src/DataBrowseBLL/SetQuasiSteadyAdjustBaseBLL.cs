@@ -6,8 +6,6 @@ using System.Linq.Expressions;
 using TMOS_BLL.Model;
 using TMOS_BLL;
 using TMOS_DAL.MODEL;
-using TMOS_BLL.DataManagingBLL;
-using static TMOS_BLL.Tool.ProcessFile;
 
 namespace TMOS_BLL.DataBrowseBLL
 {

@@ -2,7 +2,6 @@ using QuariLor;
 using System.Threading.Tasks;
 using TMOS_BLL.ExcelReport;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.Serivces;
 
 namespace TMOS_BLL.DataBrowseBLL
 {

@@ -2,7 +2,6 @@ using QuariLor;
 using QuariLor.Cluster;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
-using QuariLor.TraverseNet.Data;
 using AlveTix;
 using System;
 using System.Collections.Generic;

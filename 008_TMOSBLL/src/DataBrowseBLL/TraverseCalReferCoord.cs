@@ -8,7 +8,6 @@ using TMOS_BLL.Model;
 using TMOS_BLL.Model.MathMethod;
 using TMOS_BLL.Model.MathMethod.Adjust;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.MODEL.IModelConvertExtend;
 
 namespace TMOS_BLL.DataBrowseBLL
 {

@@ -1,5 +1,4 @@
 using AlveTix.GalrerenComunication.Tcp;
-using AlveTix.TCP;
 using QuariLor;
 using System;
 using System.Collections.Generic;
@@ -9,6 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using TMOS_DAL.MODEL;
 using QuataLor.Async;
+using Unit = QuataLor.Async.Unit;
 using TMOS_TsControl.Manager;
 using TsControlor;
 using TsControlor.Manager;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
 
-using TMOS_DAL.Database;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
 using QuataLor;

@@ -1,4 +1,3 @@
-using AlveTix.TCP;
 using System.Collections.Concurrent;
 using System.Management.Instrumentation;
 using QuataLor.Async;

@@ -4,13 +4,12 @@ using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
 using QuataLor.Async;
+using Unit = QuataLor.Async.Unit;
 using TsControlor;
 using TsControlor.BLL.DeformationMonitoring;
 using TMOS_TsControl.Manager;
 using AlveTix.GalrerenComunication.Tcp;
-using TMOS_TsControl.Device;
 using QuariLor.TraverseNet.Model;
-using QuariLor.SevenParameterZone;
 
 namespace TMOS_BLL.Model
 {

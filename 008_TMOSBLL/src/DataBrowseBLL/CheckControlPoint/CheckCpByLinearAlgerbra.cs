@@ -2,7 +2,6 @@ using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
 using QuariLor;
 using QuariLor.CoorConvert;
-using QuariLor.DataConvertHandle;
 using QuariLor.TraverseNet.Adjust;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using QuariLor;
-using QuariLor.DataConvertHandle;
 using QuariLor.HypothesisTest;
 using QuariLor.TraverseNet.Adjust;
 using System;

@@ -2,13 +2,9 @@ using AlveTix;
 using AlveTix.OtherModel;
 using System.Collections.Generic;
 using System.Linq;
-using TMOS_DAL.DBF_model;
 using TMOS_DAL.MODEL;
 using System.Data;
-using TMOS_DAL.MODEL.DTO;
-using TMOS_DAL.DBF_model.Meta;
 using QuariLor.TraverseNet;
-using TMOS_DAL.MODEL.ExMODEL;
 using System.Collections;
 
 namespace TMOS_BLL.DataBrowseBLL.CheckControlPoint

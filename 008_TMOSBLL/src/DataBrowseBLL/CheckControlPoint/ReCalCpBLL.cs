@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using TMOS_BLL.Model;
 using TMOS_BLL.Model.MathMethod;
 using TMOS_BLL.Model.MathMethod.Adjust;
-using TMOS_BLL.ProjectBLL;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.DataBrowseBLL.CheckControlPoint

@@ -2,7 +2,7 @@ using QuariLor.HypothesisTest;
 using AlveTix.OtherModel;
 using System.Collections.Generic;
 using System.Linq;
-using TMOS_BLL.CycBLL;
+using TMOS_BLL.Model.MathMethod;
 using TMOS_BLL.Model;
 using TMOS_BLL.Model.MathMethod.Adjust;
 using TMOS_DAL.MODEL;

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using TMOS_BLL.Model.TraverseNetBLL.TraverseAdjust;
 using TMOS_DAL.MODEL;
 using static QuariLor.AngCoordCaculater;
 using static QuariLor.FormatHelper;
 using static QuariLor.MathTool;
 using static QuariLor.TraverseNet.BaseCycStaticBLL;
-using static TMOS_BLL.ModelBLL.DeformationAnalysisBLL.DeformationDataManager;
 
 namespace TMOS_BLL.Model.MathMethod
 {

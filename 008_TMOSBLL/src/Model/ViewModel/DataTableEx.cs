@@ -4,8 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using QuariLor;
-using TMOS_BLL.TMOSText;
-using TMOS_DAL.Database;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.Model.ViewModel

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using TMOS_BLL.MsBLL;
 using TsControlor.BLL.DeformationMonitoring;
 
 namespace TMOS_BLL.Model.ViewModel

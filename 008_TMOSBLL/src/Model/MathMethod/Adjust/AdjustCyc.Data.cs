@@ -3,7 +3,6 @@ using QuariLor;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
 using TMOS_DAL.MODEL;
-using QuariLor.RegisterEntities;
 using MathNet.Numerics.LinearAlgebra;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TMOS_BLL;
 using TMOS_BLL.Model.MathMethod.Adjust;
-using QuariLor.TraverseNet.Base;
 
 namespace TMOS_BLL.Model.MathMethod.Adjust
 {

@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TMOS_DAL.MODEL;
-using TMOSMath.ALLMethod;
 using System.Linq;
 using System.Linq.Expressions;
-using TMOS_BLL.Model.MathMethod.HeightAdjust;
-using TMOS_DAL.FreeSqlEx;
-using QuataLor.Model;
-using QuataLor.Common;
 
 namespace TMOS_BLL.Model.MathMethod.Adjust
 {

@@ -1,4 +1,3 @@
-using Authority;
 using FreeSqlEx;
 using QuariLor;
 using QuariLor.TraverseNet;

@@ -8,11 +8,9 @@ using System.Collections.Generic;
 using System.Linq;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using static QuariLor.StatisticsAnalysis;
 using System.ComponentModel;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
-using QuariLor.Matrixes;
 using System.Threading.Tasks;
 using TsControl.Model;
 

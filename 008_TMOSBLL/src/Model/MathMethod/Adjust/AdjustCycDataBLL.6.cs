@@ -9,8 +9,6 @@ using QuariLor.TraverseNet.Adjust;
 using TMOS_BLL.Model.MathMethod.Adjust;
 using System.Threading.Tasks;
 using System.ComponentModel;
-using QuariLor.TraverseNet.Adjust.TwoC;
-using TMOS_BLL.PublicMoudle.PublicClass;
 using MathNet.Numerics.Statistics;
 
 namespace TMOS_BLL.Model.MathMethod.Adjust

@@ -1,8 +1,6 @@
 using QuariLor;
-using QuariLor.MapCoordTransform;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
-using GALRERENUtility.DbFilter;
 using System;
 using System.Collections.Generic;
 using System.Collections;

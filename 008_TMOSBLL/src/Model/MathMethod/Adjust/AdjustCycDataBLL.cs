@@ -9,12 +9,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Web.Script.Serialization;
-using TMOS_BLL.Model.AdjustExtendProvider;
-using TMOS_BLL.Model.AdjustExtendProvider.ChangeStPointAdjust;
-using TMOS_BLL.Model.HeightAdjust;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using static QuariLor.TraverseNet.Adjust.HeightStudyPointsProvider;
 
 namespace TMOS_BLL.Model.MathMethod.Adjust
 {

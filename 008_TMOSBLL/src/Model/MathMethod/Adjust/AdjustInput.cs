@@ -6,7 +6,6 @@ using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
 using TMOS_DAL.MODEL;
 using QuariLor;
-using QuariLor.TraverseNet.NetWorksRedundancyAnalysis;
 
 namespace TMOS_BLL.Model.MathMethod.Adjust
 {

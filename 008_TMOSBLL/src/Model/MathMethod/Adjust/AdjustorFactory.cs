@@ -1,8 +1,6 @@
 using QuariLor;
 using System;
 using System.Linq;
-using TMOS_DAL.Common;
-using TMOS_DAL.DBServers;
 
 namespace TMOS_BLL.Model.MathMethod.Adjust
 {

@@ -1,6 +1,4 @@
 using QuariLor;
-using TMOS_DAL.Common;
-using TMOS_DAL.DBServers;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.Model.MathMethod.Adjust

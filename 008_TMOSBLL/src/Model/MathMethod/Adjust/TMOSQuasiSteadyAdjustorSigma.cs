@@ -10,9 +10,6 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
     using System.Linq;
     using System.Text;
     using TMOS_DAL.MODEL;
-    using TMOS_DAL.Msg.MsgHelper;
-    using static TMOS_BLL.Model.MathMethod.Adjust.AdjustCalHelper;
-    using static TMOS_BLL.Model.MathMethod.Adjust.TMOS_BLL_AdjustCalLoger;
 
     public class TMOSQuasiSteadyAdjustorSigma : TMOSQuasiSteadyAdjustor
     {

@@ -3,7 +3,6 @@ using QuariLor.TraverseNet.Adjust;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using TMOS_BLL.Model.Execution.Result;
 using TMOS_DAL.MODEL;
 using static TMOS_BLL.Model.MathMethod.Adjust.TMOSQuasiSteadyAdjustorSigma;
 

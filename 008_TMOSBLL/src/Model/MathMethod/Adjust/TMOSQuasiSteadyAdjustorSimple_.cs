@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using TMOS_BLL.Model.Execution.Result;
 using TMOS_DAL.MODEL;
 using static TMOS_BLL.Model.MathMethod.Adjust.TMOSQuasiSteadyAdjustorSigma;
 

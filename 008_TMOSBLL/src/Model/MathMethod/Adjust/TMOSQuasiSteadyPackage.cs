@@ -4,8 +4,6 @@ using QuariLor.TraverseNet.Adjust;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMOS_DAL.Common;
-using TMOS_DAL.DBServers;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.Model.MathMethod.Adjust

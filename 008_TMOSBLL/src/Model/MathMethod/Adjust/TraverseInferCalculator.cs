@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TMOS_BLL.Model.Execution.Result;
 using TMOS_BLL.OperationBLL.SaveAs;
 using TMOS_DAL.MODEL;
 
