@@ -12,14 +12,14 @@ namespace QuariLor
             this.Events = new string[eventDeepth];
         }
 
-        public ProgressDescription(string[] events)
+        public ProgressDescription(params string[] events)
         {
            this.Events = events;
         }
 
 
         /// <param name="events">事件链0-n 第n事件为第n-1事件的子事件</param>
-        public ProgressDescription(int max, int value, string[] events)
+        public ProgressDescription(int max, int value, params string[] events)
         {
             this.Max = max;
             this.Value = value;

@@ -27,6 +27,8 @@ namespace TMOS_DAL.MODEL
         Ellipse =3,
         Line =4,
         Tunnel =5,
+        Rigid =6,
+        Cylinder =7,
     }
 
     public enum CancelUpdLoadCondition

@@ -138,7 +138,7 @@ namespace TMOS_BLL.DataBrowseBLL
         /// <summary>
         /// New constraints default to a distance constraint.
         /// </summary>
-        private AppendConstrainType appendConstrainType = AppendConstrainType.Distance_Constrain;
+        private AppendConstrainType appendConstrainType = AppendConstrainType.DistanceRestrict;
         public AppendConstrainType AppendConstrainType
         {
             get { return appendConstrainType; }

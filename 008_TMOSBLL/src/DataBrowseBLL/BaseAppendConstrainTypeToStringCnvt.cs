@@ -15,9 +15,9 @@ namespace TMOS_BLL.DataBrowseBLL
         {
             switch ((AppendConstrainType)value)
             {
-                case AppendConstrainType.Coordinate_Constrain:
+                case AppendConstrainType.CoordDiffRestrict:
                     return FormatHelper.GetWord("Coordinate_difference_constraint");
-                case AppendConstrainType.Distance_Constrain:
+                case AppendConstrainType.DistanceRestrict:
                     return FormatHelper.GetWord("Distance_difference_constraint");
                 default:
                     return FormatHelper.GetWord("Distance_difference_constraint");

@@ -81,7 +81,7 @@ namespace TMOS_BLL.DataBrowseBLL
         #region 其他设置
         private bool isOnlyCalEnoughStCyc = true;
         private bool isAutoUpdateSp = false;
-        private SetWeightMethod setWeightMethod = SetWeightMethod.指数法;
+        private SetWeightMethod setWeightMethod = SetWeightMethod.Covariance;
         private double qsAdjdNEThreshold = 3;
         private int assessStblePointMethod = 0;
         private int maxIterationTimes = 15;

@@ -116,13 +116,13 @@ namespace TMOS_BLL.DataBrowseBLL {
                         }
                     }
 
-                    // Single-station tasks use the task's own station and team; InOutSt tasks add
+                    // Single-station tasks use the task's own station and team; multi-station tasks add
                     // one station per instrument.
-                    if (task.TaskType == TaskType.Traverse || task.TaskType == TaskType.Indoor)
+                    if (task.TaskType == TaskType.Traverse || task.TaskType == TaskType.SingleStFxdMs)
                     {
                         AddStPoint(task.StationId, task.DefaultTeam);
                     }
-                    else if (task.TaskType == TaskType.InOutSt)
+                    else if (task.TaskType == TaskType.MultiStFxdMs)
                     {
                         TaskInstrumentBLL tibll = new TaskInstrumentBLL(Project.DBName);
                         List<TaskInstrument> tis;

@@ -1,6 +1,7 @@
 using QuariLor;
 using AlveTix;
 using AlveTix.OtherModel;
+using APPTool = AlveTix.OtherModel.APPTool;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,3 +1,4 @@
+using QuariLor;
 using FreeSql.DataAnnotations;
 using FreeSqlEx;
 using AlveTix;

@@ -352,7 +352,7 @@ namespace TMOS_BLL.DataBrowseBLL
         {
             var alreadyAdded = Convergences.ToList();
             var newConvergence = new List<ConvergenceMate>();
-            var sections = Sections.Where(s => s.FitType == FitType.隧道拟合);
+            var sections = Sections.Where(s => s.FitType == FitType.Tunnel);
             foreach (var section in sections)
             {//计算收敛
                 if (!GetTunnelCenter(section, out Coordinate tennelCenter, out Tunnel tunnel))
@@ -1568,7 +1568,7 @@ namespace TMOS_BLL.DataBrowseBLL
             {
                 // Only sections marked for centered-ellipse fitting and currently chosen are
                 // fitted.
-                if (s.FitType != FitType.定心椭圆拟合 || !s.IsChoosed)
+                if (s.FitType != FitType.Ellipse || !s.IsChoosed)
                 {
                     continue;
                 }
@@ -1648,7 +1648,7 @@ namespace TMOS_BLL.DataBrowseBLL
             Dictionary<string, Ellipse3D> result = new Dictionary<string, Ellipse3D>();
             foreach (var s in Sections)
             {
-                if (s.FitType != FitType.定心椭圆拟合 || !s.IsChoosed)
+                if (s.FitType != FitType.Ellipse || !s.IsChoosed)
                 {
                     continue;
                 }
@@ -1711,7 +1711,7 @@ namespace TMOS_BLL.DataBrowseBLL
             Dictionary<string, Ellipse2D<Cyc>> result = new Dictionary<string, Ellipse2D<Cyc>>();
             foreach (var s in Sections)
             {
-                if (s.FitType != FitType.定心椭圆拟合 || !s.IsChoosed)
+                if (s.FitType != FitType.Ellipse || !s.IsChoosed)
                 {
                     continue;
                 }
@@ -1767,7 +1767,7 @@ namespace TMOS_BLL.DataBrowseBLL
             Dictionary<string, Ellipse2D<StudyPoint>> result = new Dictionary<string, Ellipse2D<StudyPoint>>();
             foreach (var s in Sections)
             {
-                if (s.FitType != FitType.定心椭圆拟合 || !s.IsChoosed)
+                if (s.FitType != FitType.Ellipse || !s.IsChoosed)
                 {
                     continue;
                 }
@@ -1815,7 +1815,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 return;
             }
 
-            foreach (var s in Sections.Where(s => s.FitType == FitType.隧道拟合))
+            foreach (var s in Sections.Where(s => s.FitType == FitType.Tunnel))
             {
                 var te = GetTunnel(s.PointMembers.Select(pm => pm.StudyPoint).ToList());
                 if (!te.IsSuccess)
@@ -1842,7 +1842,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 }
             }
 
-            risVectorsUpdated(Sections.Where(s => s.FitType == FitType.隧道拟合));
+            risVectorsUpdated(Sections.Where(s => s.FitType == FitType.Tunnel));
         }
 
         private void risVectorsUpdated(IEnumerable<ThreeDPointGroup> sections)

@@ -340,7 +340,7 @@ namespace TMOS_BLL.DataBrowseBLL.PlaneAnalysis
 
         private List<CulCyc> CalChDatas(List<Ch> chs, List<StudyPoint> sps, List<CycInfo> sts)
         {
-            List<CulCyc> newList = MathMethod.CycStatistics.GetAvgCYCbyStGroup(chs);
+            List<CulCyc> newList = CycStatistics.GetAvgCYCbyStGroup(chs);
 
             var stGroups = from c in newList
                            group c by c.StationId;

@@ -1,3 +1,4 @@
+using QuariLor;
 using AlveTix;
 using AlveTix.OtherModel;
 using System.Collections.Generic;

@@ -372,7 +372,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
         /// </summary>
         /// <param name="cyc"></param>
         /// <returns></returns>
-        public List<Ch> GetChDatas(int cyc, bool isBaseOrInheritCyc)
+        public List<Ch> GetChDatas(int cyc, bool isBaseOrInheritCyc = false)
         {
             long taskId = Task.ID;
             lock (ChDatasBufferLocker)
@@ -470,7 +470,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
 
             }
         }
-        private List<Cyc> GetCycAdjustedDatas(int cyc, bool isBaseOrInheritCyc)
+        private List<Cyc> GetCycAdjustedDatas(int cyc, bool isBaseOrInheritCyc = false)
         {
             long taskId;
             // A cycle number below 1 stands for no cycle and gives an empty list without a

@@ -161,8 +161,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 CalParam.ReCalStudyPoint ? "重新推算" : "不重新推算",
                 CalParam.NezCombAdj ? "三维联合平差" : "平面高程分离平差",
                 CalParam.IsUseAppendConstrain ? "使用" : "不使用",
-                CalParam.SetWeightMethod == SetWeightMethod.IndependentWeight ? "协方差定权" :
-                CalParam.SetWeightMethod == SetWeightMethod.EquableWeight ? "等权" : "独立精度定权",
+                CalParam.SetWeightMethod == SetWeightMethod.Covariance ? "协方差定权" :
+                CalParam.SetWeightMethod == SetWeightMethod.EqualRights ? "等权" : "独立精度定权",
                 CalParam.CalAdjustAcc ? "计算" : "不计算", input.Csps.Count.ToString(),
                 input.UnAdjustCycData.Count.ToString());
             AdjustLogMsgBroadCast(msg.ToString());

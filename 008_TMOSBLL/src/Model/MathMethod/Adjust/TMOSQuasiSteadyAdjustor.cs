@@ -241,10 +241,10 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             // carrying an exception is returned.
             if (input.UnAdjustCycData.Count < 2)
             {
-                var res = new CommonExecuteResult<List<CulCyc>>() { Content = new List<CulCyc>() };
+                var emptyRes = new CommonExecuteResult<List<CulCyc>>() { Content = new List<CulCyc>() };
                 var stStr = input.StInfos.Count > 0 ? string.Join(",", input.StInfos.Select(t => t.STATION_NAME)) : string.Empty;
-                res.SetInnerExecption(new Exception("测站" + stStr + "数据不足2个"));
-                return res;
+                emptyRes.SetInnerExecption(new Exception("测站" + stStr + "数据不足2个"));
+                return emptyRes;
             }
             DirectionNetAdjustor directionNetAdjustor = new DirectionNetAdjustor(input.CalParam);
             #region 将数据中点的坐标赋值上去
