@@ -1,14 +1,13 @@
-using PublicLib.Model.PointDataClass;
 using QuariLor;
 using AlveTix;
 using AlveTix.OtherModel;
+using APPTool = AlveTix.OtherModel.APPTool;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using TMOS_BLL.DataAnalysisBLL;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
 
