@@ -119,6 +119,17 @@ namespace AlveTix
         }
 
         /// <summary>
+        /// 依次添加多个对象
+        /// </summary>
+        public static void AddRange<T>(this ObservableCollection<T> list, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                list.Add(item);
+            }
+        }
+
+        /// <summary>
         /// 转换为可观测列表
         /// </summary>
         /// <typeparam name="T"></typeparam>
