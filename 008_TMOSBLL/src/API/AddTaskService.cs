@@ -1,20 +1,14 @@
 using System.Collections.Generic;
-using GPRIS_DAL.MODEL;
 using Newtonsoft.Json;
 using AlveTix.OtherModel;
 using AlveTix.GalrerenComunication;
-using AlveTix.QuataLor;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using TMOS_DAL.MODEL;
 using TsControlor.BLL;
 using TsControlor.Model;
-using TsControlor.Model.API;
-using TsControlor.Model.InstrumentAbstract;
-using TsControlor.Tools;
 using QuariLor;
-using QuariLor.ProjectManager;
 namespace TMOS_BLL.API
 {
     /// <summary>

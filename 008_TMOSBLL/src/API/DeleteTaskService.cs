@@ -1,10 +1,8 @@
 using System.Threading.Tasks;
 using AlveTix.GalrerenComunication;
-using AlveTix.QuataLor;
 using System;
 using QuariLor; 
 
-using QuariLor.ProjectManager;
 using TMOS_DAL.MODEL;
 namespace TMOS_BLL.API
 {

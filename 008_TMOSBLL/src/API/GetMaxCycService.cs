@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TMOS_DAL.MODEL;
 using AlveTix.GalrerenComunication;
-using TMOS_BLL.TaskBLL;
 using QuariLor;
 using Newtonsoft.Json;
 

@@ -1,8 +1,6 @@
 using System.Threading.Tasks;
 using AlveTix.GalrerenComunication;
-using AlveTix.QuataLor;
 using QuariLor;
-using QuariLor.ProjectManager;
 using TMOS_DAL.MODEL;
 namespace TMOS_BLL.API
 {

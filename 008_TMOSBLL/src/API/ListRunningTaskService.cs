@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using AlveTix.GalrerenComunication;
-using AlveTix.QuataLor;
 using QuariLor;
 using TMOS_BLL;
 using TMOS_DAL.MODEL;

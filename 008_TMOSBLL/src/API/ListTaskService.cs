@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using GPRIS_DAL.MODEL;
 using AlveTix.GalrerenComunication;
 using System.Linq;
 using System.Threading.Tasks;
-using AlveTix.QuataLor;
 using QuariLor;
-using QuariLor.ProjectManager;
 using TMOS_DAL.MODEL;
 namespace TMOS_BLL.API
 {

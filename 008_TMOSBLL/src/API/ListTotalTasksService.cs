@@ -1,5 +1,4 @@
 using AlveTix;
-using AlveTix.HardWare;
 using AlveTix.GalrerenComunication;
 using QuariLor;
 using System.Collections.Generic;

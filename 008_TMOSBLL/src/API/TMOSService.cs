@@ -4,9 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using AlveTix.GalrerenComunication;
 using QuariLor;
-using T_MOS.Public;
 using TMOS_BLL.OperationBLL;
-using TMOS_BLL.TaskBLL;
 
 namespace TMOS_BLL.API
 {

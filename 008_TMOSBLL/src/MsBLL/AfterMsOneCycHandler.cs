@@ -8,9 +8,7 @@ using System.Linq.Expressions;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using TMOS.AppBase;
 using VELVIVIK.Page;
-using TMOS_BLL.AMainFrameBLL;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.Model.MathMethod.Adjust;
@@ -19,7 +17,6 @@ using TMOS_BLL.OperationBLL.SaveAs;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.TMOSModel;
 
 namespace TMOS_BLL.MsBLL
 {

@@ -3,7 +3,6 @@ using QuariLor;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using TsControlor.BLL.DeformationMonitoring;
-using TsControlor.BLL.Controlors.Impls;
 
 namespace TMOS_BLL.MsBLL
 {

@@ -1,4 +1,3 @@
-using TMOS_BLL.Extend.Training.Const;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.MsBLL

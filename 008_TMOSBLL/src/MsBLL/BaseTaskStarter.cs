@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TMOS_BLL.OperationBLL;
-using TMOS_BLL.TaskTypeBLL;
 using TMOS_DAL.MODEL;
 using TsControlor;
 using TMOS_BLL;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using QuariLor;
 using TsControlor.BLL.DeformationMonitoring;
-using WuPiCommunication.TSCollectTask;
 
 namespace TMOS_BLL.MsBLL
 {

@@ -1,13 +1,10 @@
 using QuariLor;
-using AlveTix.DynamicRegist;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using TMOS_BLL.OperationBLL;
-using TMOS_DAL.DAL.Interface;
 using TMOS_DAL.MODEL;
 using QuataLor;
-using TMOS_TsControl.Device;
 using TsControlor;
 using TsControlor.CMD;
 

@@ -1,7 +1,6 @@
 using QuariLor;
 using System;
 using System.Collections.Generic;
-using TMOS_DAL.DAL.Interface;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.MsBLL

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using TMOS_TsControl.Device;
 using TsControlor.CMD;
 using TsControlor.Model;
 

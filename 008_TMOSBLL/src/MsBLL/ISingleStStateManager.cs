@@ -2,9 +2,7 @@ using TsControlor.CMD;
 using TMOS_BLL.Model;
 using TMOS_DAL.MODEL;
 using TsControlor;
-using TMOS_TsControl.UniteCalculatuon;
 using TsControlor.BLL.DeformationMonitoring;
-using TMOS_TsControl.Device;
 using QuariLor;
 using TMOS_TsControl.Manager;
 

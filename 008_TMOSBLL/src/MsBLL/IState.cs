@@ -1,7 +1,6 @@
 using AlveTix;
 using System.Threading.Tasks;
 using QuariLor;
-using TMOS_TsControl.UniteCalculatuon;
 using TsControlor.BLL.DeformationMonitoring;
 using TMOS_TsControl.Manager;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using QuariLor;
 using TMOS_BLL.MsBLL;
 using QuataLor.Async;
-using TMOS_TsControl.Device;
 using TsControlor;
 using TsControlor.CMD;
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using QuariLor;
 using TsControlor.BLL.DeformationMonitoring;
-using TsControlor.BLL.Controlors.Impls;
 
 namespace TMOS_BLL.MsBLL
 {

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using QuariLor;
 using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL.SaveAs;
-using TMOS_DAL.BLL;
 using TMOS_DAL.MODEL;
 using TsControlor.BLL;
 using TsControlor.Manager;

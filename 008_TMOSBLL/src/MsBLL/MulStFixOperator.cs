@@ -1,4 +1,3 @@
-using QuariLor.TsControlor;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System;
 using System.Threading.Tasks;
 using TMOS_BLL.MsBLL;
 using TMOS_BLL.OperationBLL;
-using TMOS_BLL.TaskTypeBLL;
 using TMOS_DAL.MODEL;
 using TsControlor;
 using TMOS_BLL;

@@ -1,7 +1,5 @@
-using GALRERENDotNetFwLib;
 using QuariLor;
 using AlveTix;
-using AlveTix.PrintMsgHelper;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -11,10 +9,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Web.Script.Serialization;
 using System.Windows.Input;
-using TMOS_BLL.Core;
-using TMOS_BLL.Core.MathUtilities.MsDataProceser;
-using TMOS_BLL.LowLever;
-using TMOS_BLL.LowLever.TMOS2DCPPInterOp;
 using TMOS_BLL.Model;
 using TMOS_BLL.Model.ViewModel;
 using TMOS_BLL.MsBLL.Running;

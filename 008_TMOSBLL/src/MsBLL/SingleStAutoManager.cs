@@ -1,4 +1,3 @@
-using AlveTix.BarControl;
 using AlveTix.OtherModel;
 using AlveTix.OtherModel.APPTool;
 using AlveTix.GalrerenComunication;
@@ -25,7 +24,6 @@ using TsControlor.CMD;
 using TsControlor.Manager;
 using TsControlor.Model;
 using TsControlor.Sensor;
-using static TMOS_BLL.MsBLL.SingleStManager;
 
 namespace TMOS_BLL.MsBLL
 {
@@ -33,13 +31,6 @@ namespace TMOS_BLL.MsBLL
     /// 一个测站上的自动测量逻辑实现类
     /// </summary>
     #region Auto测量的函数依赖项注入
-    /// <summary>
-    /// 任务完成后的操作 需要注入
-    /// </summary>
-    public interface IOneStFinishTimeTaskProcesser
-    {
-        void ProcessOneStFinishTimeTask(TMOSProject project, TMOS_DAL.MODEL.TMOSTask task, StudyPoint station, int cyc);
-    }
     public class SingleStAutoManager : BaseSingleStManager
     {
         private ISingleStStateManager singleStStateManager;

@@ -3,18 +3,10 @@ using System.Threading.Tasks;
 using TsControlor.Manager;
 using TMOS_DAL.MODEL;
 using TsControlor.CMD;
-using TMOS_BLL.StationBLL;
 using System.ComponentModel;
 using QuariLor;
-using TsControlor.Manager.TsDataProcessor;
-using TsControlor.Manager.TsExceptionHandler;
-using TsControlor.TsSetting;
-using QuataLor.Tool;
-using TsControlor.Tool;
 using TsControlor.BLL.DeformationMonitoring;
 using TsControlor.Model;
-using QuataLor.FormAuthority;
-using static TsControlor.BLL.DeformationMonitoring.StateDecription;
 using QuataLor.Async;
 
 namespace TMOS_BLL.MsBLL

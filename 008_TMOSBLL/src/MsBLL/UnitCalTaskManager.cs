@@ -9,7 +9,6 @@ using TMOS_BLL.Model;
 using TMOS_DAL.MODEL;
 using TsControlor.BLL.DeformationMonitoring;
 using QuariLor;
-using QuariLor.Sigular2D;
 
 namespace TMOS_BLL.MsBLL
 {

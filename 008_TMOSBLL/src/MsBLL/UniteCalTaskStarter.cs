@@ -2,7 +2,6 @@ using QuariLor;
 using System.Threading.Tasks;
 using TMOS_BLL.MsBLL;
 using TMOS_BLL.OperationBLL;
-using TMOS_BLL.TaskTypeBLL;
 using TMOS_DAL.MODEL;
 namespace TMOS_BLL.MsBLL
 {

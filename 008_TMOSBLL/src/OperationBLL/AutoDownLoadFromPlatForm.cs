@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using TMOS_BLL.OperationBLL.SaveAs;
 using TMOS_BLL.UpLoadToPlatFrom;
-using TMOS_DAL.BLL;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.OperationBLL

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.MODEL.Instruments;
 
 namespace TMOS_BLL.OperationBLL
 {

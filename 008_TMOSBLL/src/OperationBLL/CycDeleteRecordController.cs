@@ -3,7 +3,6 @@ using QuariLor;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using TMOS_BLL.Includes;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.OperationBLL

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using TMOS_BLL.CellInformation;
 using TMOS_BLL.OperationBLL.DataBrowse;
 using TMOS_DAL.MODEL;
 

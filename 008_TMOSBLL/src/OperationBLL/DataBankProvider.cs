@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TsControlor.BLL;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.BLL;
 using TsControlor.Manager;
 using TsControlor.Model;
 using System.ComponentModel;

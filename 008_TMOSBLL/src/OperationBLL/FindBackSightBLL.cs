@@ -1,5 +1,3 @@
-using StudyApply;
-using StudyApply.Methoder;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using FreeSql.Internal.Model;
 using AlveTix;
 using AlveTix.Image;
 using AlveTix.OtherModel;
@@ -10,7 +9,6 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using TMOS_BLL.StationBLL;
 using TMOS_DAL.MODEL;
 using XYZ = QuariLor.XYZ;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using TsControlor.BLL;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.BLL;
 using TsControlor.Manager;
 using QuataLor.Async;
 using QuariLor;

@@ -1,8 +1,6 @@
-using QuariLor.Algorithm;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
 using System.Collections.Generic;
-using TMOS_DAL.DbHelper;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.OperationBLL

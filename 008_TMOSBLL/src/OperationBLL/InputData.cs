@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.MODEL.Measure;
 using TsControlor.Model;
-using TMOS_DAL.MODEL.Instruments;
 using QuariLor;
 using QuariLor.TraverseNet;
 

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TMOS_BLL.Model;
 using TMOS_DAL.MODEL;
-using ObnerenConmuniation;
 
 namespace TMOS_BLL.OperationBLL
 {

@@ -1,8 +1,6 @@
 using AlveTix;
 using System.Collections.Generic;
-using TMOS_BLL.OperationBLL.CrossTable;
 using TMOS_BLL.OperationBLL.DataBrowse;
-using TMOS_BLL.OperationBLL.DBManager;
 
 namespace TMOS_BLL.OperationBLL
 {

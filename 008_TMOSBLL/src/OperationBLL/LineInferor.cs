@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using QuariLor.TraverseNet.Adjust;
-using GALRERENNet;
 using QuariLor;
-using QuariLor.Struct;
 
 namespace TMOS_BLL.OperationBLL
 {

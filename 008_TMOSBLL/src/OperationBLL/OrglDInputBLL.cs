@@ -1,16 +1,10 @@
 using AlveTix;
-using AlveTix.Resources;
 using AlveTix.OtherModel;
-using AlveTix.Safety;
-using AlveTix.SqlSugarEx;
 using QuariLor;
 using QuariLor.Geometry;
-using QuariLor.Geometry.CppInterOp.HandleCs;
-using QuariLor.Geometry.Expressions;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Model;
 using AlveTix;
-using AlveTix.WorkBucket;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -24,9 +18,7 @@ using TMOS_BLL;
 using TMOS_BLL.OperationBLL;
 using TMOS_BLL.OperationBLL.SaveAs;
 using TMOS_DAL;
-using TMOS_DAL.Data;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.QuickDb;
 using TsControlor.Model;
 
 namespace TMOS_BLL.OperationBLL

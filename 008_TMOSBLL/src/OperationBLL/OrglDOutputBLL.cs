@@ -1,7 +1,6 @@
 using QuariLor.TraverseNet.Model;
 using System.Collections.Generic;
 using TMOS_BLL.OperationBLL.SaveAs;
-using TMOS_DAL.QuickDb;
 
 namespace TMOS_BLL.OperationBLL
 {

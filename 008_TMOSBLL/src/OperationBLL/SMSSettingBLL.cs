@@ -1,4 +1,3 @@
-using RalsaVioManual;
 using AlveTix.OtherModel;
 using AlveTix.GalrerenComunication;
 using AlveTix.GalrerenSMS;

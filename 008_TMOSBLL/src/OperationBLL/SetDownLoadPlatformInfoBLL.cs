@@ -2,7 +2,6 @@ using QuariLor;
 using AlveTix;
 using AlveTix.OtherModel;
 using AlveTix.GalrerenComunication;
-using AlveTix.UpLoadProtocol;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Documents;

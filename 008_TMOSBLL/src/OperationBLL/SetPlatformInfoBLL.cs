@@ -11,7 +11,6 @@ using TMOS_BLL.UpLoadToPlatFrom;
 
 using AlveTix.OtherModel;
 using AlveTix;
-using AlveTix.CommonEnum;
 
 using QuariLor;
 

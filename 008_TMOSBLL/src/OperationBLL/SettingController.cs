@@ -2,7 +2,6 @@ using QuariLor;
 using System.Collections.Generic;
 using System.ComponentModel;
 using TMOS_DAL.MODEL;
-using TsControlor.Model.RelationParse;
 
 namespace TMOS_BLL.OperationBLL
 {

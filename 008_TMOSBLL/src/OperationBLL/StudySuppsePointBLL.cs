@@ -1,8 +1,6 @@
 using AlveTix.OtherModel;
 using AlveTix.GalrerenComunication.Tcp;
 using QuariLor;
-using QuariLor.Parament;
-using QuariLor.TraverseNet.Vertification;
 using System;
 using System.Collections.Generic;
 using System.Linq;

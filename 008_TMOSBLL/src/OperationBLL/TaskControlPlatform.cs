@@ -2,9 +2,7 @@ using System;
 using System.Threading.Tasks;
 using TMOS_BLL.OperationBLL.SaveAs;
 using TMOS_BLL.UpLoadToPlatFrom;
-using TMOS_DAL.BLL;
 using TMOS_DAL.MODEL;
-using TslibNet;
 
 namespace TMOS_BLL.OperationBLL
 {

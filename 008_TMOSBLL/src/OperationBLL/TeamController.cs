@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using TMOS_DAL.IDAL;
 using TMOS_DAL.MODEL;
 using AlveTix;
 using AlveTix.OtherModel;

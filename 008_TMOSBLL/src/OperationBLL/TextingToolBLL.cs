@@ -1,6 +1,5 @@
 using AlveTix.OtherModel;
 using QuariLor;
-using AlveTix.Model;
 using System;
 using System.ComponentModel;
 using System.Linq;

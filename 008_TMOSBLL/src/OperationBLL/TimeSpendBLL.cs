@@ -1,4 +1,3 @@
-using FreeSql.Internal.Model;
 using FreeSqlEx;
 using AlveTix;
 using AlveTix.OtherModel;
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.ModelEnum;
 
 namespace TMOS_BLL.OperationBLL
 {

@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using InTheHand.Net.Sockets;
 using TMOS_BLL.Model;
-using TMOS_DAL.BLL;
 using TMOS_DAL.MODEL;
 using TsControlor.Manager;
 using TsControlor.Model;
-using TsControlor.Model.RelationParse;
 
 namespace TMOS_BLL.OperationBLL
 {

@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
-using DynamicXaml;
 using AlveTix.OtherModel;
 using QuariLor;
 using QuariLor.TraverseNet;
 using System.ComponentModel;
 using System.Windows;
-using TMOS_BLL.Interface;
 using TMOS_DAL.MODEL;
 using TsControlor;
 using TsControlor.Manager;

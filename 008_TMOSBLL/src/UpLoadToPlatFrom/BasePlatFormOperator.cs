@@ -5,7 +5,6 @@ using TMOS_DAL.MODEL;
 using QuariLor;
 using System.ComponentModel;
 using TMOS_DAL;
-using TmosUpdate;
 using Newtonsoft.Json;
 
 namespace TMOS_BLL.UpLoadToPlatFrom

@@ -1,6 +1,5 @@
 using QuariLor;
 using AlveTix;
-using AlveTix.PylComunication;
 using System;
 using System.Collections.Generic;
 using System.IO;

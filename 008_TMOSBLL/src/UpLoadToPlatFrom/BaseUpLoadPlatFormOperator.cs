@@ -1,12 +1,8 @@
-using MyNet.Tools;
-using MyNet.TsControl;
 using QuariLor;
 using AlveTix;
-using AlveTix.PylComunication;
 using System.Collections.Generic;
 using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL;
-using TMOS_BLL.OperationBLL.HttpResultDDealer;
 
 namespace TMOS_BLL.UpLoadToPlatFrom
 {

@@ -1,7 +1,5 @@
-using MyNet.Tools;
 using QuariLor;
 using AlveTix;
-using AlveTix.PylComunication;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,7 +7,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using TMOS_BLL.Model;
-using TMOS_BLL.OperationBLL.HttpResultDDealer;
 namespace TMOS_BLL.UpLoadToPlatFrom
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using FreeSql;
 using AlveTix.GalrerenComunication.Tcp;
-using AlveTix.TCP;
 using QuariLor;
 using System.Collections.Generic;
 using TMOS_DAL.MODEL;

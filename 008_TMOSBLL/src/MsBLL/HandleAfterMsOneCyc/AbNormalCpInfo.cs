@@ -1,9 +1,7 @@
 using TMOS_BLL.OperationBLL;
-using QuariLor.Quality;
 using QuariLor;
 using TMOS_DAL;
 using QuariLor.TraverseNet.Adjust;
-using TMOS_BLL.A2Q;
 using System.Linq.Expressions;
 using TMOS_DAL.MODEL;
 

@@ -1,15 +1,12 @@
 using System;
 using TMOS_BLL.OperationBLL;
-using QuariLor.Quality;
 using QuariLor;
 using TMOS_DAL;
 using QuariLor.TraverseNet.Adjust;
-using TMOS_BLL.A2Q;
 using System.Linq.Expressions;
 using TMOS_DAL.MODEL;
 using AlveTix.OtherModel;
 using System.Threading.Tasks;
-using TMOS_BLL.RelyProvider;
 using TMOS_BLL.UpLoadToPlatFrom;
 
 namespace TMOS_BLL.MsBLL.HandleAfterMsOneCyc

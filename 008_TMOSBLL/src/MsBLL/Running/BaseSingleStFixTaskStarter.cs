@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TMOS_BLL.OperationBLL;
 using TMOS_DAL.MODEL;
-using static TMOS_BLL.Providers.FormatBLL;
 
 namespace TMOS_BLL.MsBLL.Running
 {

@@ -2,25 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using pylmapbll;
 using TMOS_DAL.MODEL;
 using QuariLor;
 using TMOS_BLL;
 using TMOS_DAL;
 using TMOS_BLL.Model;
-using TaskControlBLL;
 using TMOS_BLL.OperationBLL;
 
 namespace TMOS_BLL.MsBLL.Running
 {
-    /// <summary>
-    /// Supplies the station list for a multi-station fixed task when it is started by hand; an
-    /// unsuccessful result aborts the start.
-    /// </summary>
-    public interface IMulStFixTaskOwner
-    {
-        Task<CommonExecuteResult<List<TaskInstrument>>> SetMulStFixTaskInstru(TMOSProject TMOSProject, TMOSTask task);
-    }
     /// <summary>
     /// 多测站固定任务开始器
     /// </summary>

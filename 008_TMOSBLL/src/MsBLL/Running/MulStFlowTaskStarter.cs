@@ -8,13 +8,6 @@ using TMOS_DAL.MODEL;
 namespace TMOS_BLL.MsBLL.Running
 {
     /// <summary>
-    /// Prepares a changing-network task before it starts; an unsuccessful result cancels the start.
-    /// </summary>
-    public interface IMutStFlowTaskOwner
-    {
-        Task<QuariLor.CommonExecuteResult> SetMulStFlowTask(TMOSProject project, TMOSTask task);
-    }
-    /// <summary>
     /// 多测站变网形任务开始器
     /// </summary>
     public class MulStFlowTaskStarter : BaseTaskStarter

@@ -9,14 +9,6 @@ using TMOS_DAL.MODEL;
 namespace TMOS_BLL.MsBLL.Running
 {
     /// <summary>
-    /// Lets the user choose which existing cycle to re-measure; the returned int is that cycle
-    /// number.
-    /// </summary>
-    public interface ISigleStBcOwner
-    {
-        Task<CommonExecuteResult<int>> SelectBCCyc(TMOSProject TMOSProject, TMOSTask task, StudyPoint station);
-    }
-    /// <summary>
     /// 单测站补测任务开始器
     /// </summary>
     public class SingleStBcStarter : BaseTaskStarter

@@ -1,11 +1,9 @@
 using System.Threading.Tasks;
-using pylmapbll;
 using QuariLor;
 using TMOS_DAL.MODEL;
 using TMOS_BLL;
 using TMOS_DAL;
 using TMOS_BLL.Model;
-using TaskControlBLL;
 using TMOS_BLL.OperationBLL;
 
 namespace TMOS_BLL.MsBLL.Running

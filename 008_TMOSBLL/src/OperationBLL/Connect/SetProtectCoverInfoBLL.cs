@@ -4,7 +4,6 @@ using AlveTix.OtherModel;
 using System.Collections.Generic;
 using System.Linq;
 using TMOS_BLL.OperationBLL;
-using TMOS_BLL.OperationBLL.Connect.CommandProtocolBLL;
 using TMOS_DAL.MODEL;
 using TsControlor;
 

@@ -2,7 +2,6 @@ using AlveTix.OtherModel;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using TMOS_BLL.OperationBLL.Connect.CommandProtocolBLL;
 using TMOS_DAL.MODEL;
 using TMOS_TsControl.Manager.RainGauge;
 using TsControl;

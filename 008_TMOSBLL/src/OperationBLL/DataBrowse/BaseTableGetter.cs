@@ -6,7 +6,6 @@ using AlveTix.OtherModel;
 using TMOS_BLL.OperationBLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.Model.MathMethod;
-using TMOS_BLL.DataInitBLL;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_BLL.OperationBLL.DataBrowse

@@ -1,7 +1,4 @@
-using asdf;
 using QuariLor;
-using QuariLor.Math.Matrix;
-using QuariLor.Tool;
 using AlveTix;
 using System;
 using System.Collections.Generic;
@@ -10,10 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.Model;
-using TMOS_BLL.RealTimeCalculateBLL;
 using TMOS_DAL.MODEL;
-using TsControlor.TsAdjustHelper;
-using WupiDeviceMgmt;
 
 namespace TMOS_BLL.OperationBLL.DataBrowse
 {

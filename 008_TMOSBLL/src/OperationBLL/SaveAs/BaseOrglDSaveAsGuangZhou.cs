@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
 using TsControlor.Model;
-using static QuariLor.TraverseNet.TraverseNetHelper;
 
 namespace TMOS_BLL.OperationBLL.SaveAs
 {

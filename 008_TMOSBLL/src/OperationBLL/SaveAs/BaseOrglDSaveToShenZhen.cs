@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TMOS_BLL.DataBLL;
 using TMOS_DAL.MODEL;
 using TsControlor.BLL;
 using TsControlor.Model;

@@ -5,6 +5,13 @@ using TsControlor.Model;
 namespace TMOS_BLL.OperationBLL.SaveAs
 {
     /// <summary>
+    /// An export format for the original (raw) observations; found as a plug-in by OrglDOutputBLL.
+    /// </summary>
+    public interface IOrglDSaveAs : ISaveAs
+    {
+    }
+
+    /// <summary>
     /// Returns the resection records stored under one record id; an unknown id may give an empty
     /// sequence.
     /// </summary>

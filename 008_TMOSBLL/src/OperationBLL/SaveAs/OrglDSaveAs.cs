@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using TsControlor.Model;
 using TMOS_DAL.MODEL;
-using TMOS_BLL.Plugins;
 
 namespace TMOS_BLL.OperationBLL.SaveAs
 {

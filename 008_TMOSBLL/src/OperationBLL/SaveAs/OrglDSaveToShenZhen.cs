@@ -9,7 +9,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using TMOS_BLL.Model;
-using TMOS_BLL.PrismCheck;
 using TMOS_DAL.MODEL;
 using TsControlor.Model;
 using QuariLor;

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using QuariLor;
 using AlveTix;
-using GalrerenSaveAs;
-using GalrerenWindows;
 using System;
 using System.Collections.Generic;
 using System.IO;

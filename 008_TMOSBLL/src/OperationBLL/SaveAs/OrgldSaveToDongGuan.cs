@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TMOS_BLL.Model;
 using TMOS_DAL.MODEL;
-using TMOS_BLL.PrismCheck;
 using AlveTix.Excel;
 using QuariLor;
 

@@ -9,8 +9,6 @@ using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.TABEXTEND;
-using TMOS_FreeSql.BLL;
 
 namespace TMOS_BLL.OperationBLL.SaveAs
 {

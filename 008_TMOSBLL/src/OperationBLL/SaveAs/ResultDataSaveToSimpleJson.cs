@@ -11,7 +11,6 @@ using System.Web.Script.Serialization;
 using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TMOS_FreeSql.BLL;
 
 namespace TMOS_BLL.OperationBLL.SaveAs
 {

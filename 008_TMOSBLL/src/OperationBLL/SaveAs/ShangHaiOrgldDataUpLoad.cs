@@ -1,13 +1,8 @@
 using Newtonsoft.Json;
 using QuariLor;
 using AlveTix;
-using GalrerenSaveAs;
-using GalrerenWindows;
-using QuariLor.Coordinate;
-using QuariLor.Search;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Model;
-using QuariLor.Work;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,7 +15,6 @@ using System.Threading.Tasks;
 using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TsControler;
 
 namespace TMOS_BLL.OperationBLL.SaveAs
 {

@@ -1,6 +1,4 @@
 using QuariLor;
-using GalrerenSaveAs;
-using GalrerenWindows;
 using System;
 using System.Collections.Generic;
 using System.IO;
