@@ -19,7 +19,7 @@ namespace TMOS_BLL.MsBLL
         /// 测量开始之前,动态获取测量时间等相关信息
         /// </summary>
         /// <returns></returns>
-        Task<TSExecuteResult<(int cyc, string Msg)>> GetMeasureInfoAsync();
+        Task<TSExecuteResult<(int Ch, string errMsg)>> GetMeasureInfoAsync();
 
         /// <summary>
         /// 实际向中控平台上传的数据格式

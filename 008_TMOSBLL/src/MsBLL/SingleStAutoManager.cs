@@ -17,6 +17,7 @@ using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_DAL.MODEL;
 using QuataLor.Async;
+using Unit = QuataLor.Async.Unit;
 using TsControl.Manager.WindSpeedProvider;
 using TsControlor;
 using TsControlor.BLL.DeformationMonitoring;

@@ -8,6 +8,7 @@ using TMOS_DAL;
 using TMOS_DAL.MODEL;
 using TsControlor.BLL;
 using TsControlor.CMD;
+using DeformationMonitoring = TsControlor.BLL.DeformationMonitoring;
 
 namespace TMOS_BLL.MsBLL
 {

@@ -16,7 +16,6 @@ using TMOS_BLL.MsBLL;
 using TMOS_DAL.MODEL;
 using QuataLor.Async;
 using TMOS_TsControl.Manager.RainGauge;
-using TMOS_TsControl.Manager.WindSpeedProvider;
 using TsControl.Manager;
 using TsControl.Manager.RainGauge;
 using TsControl.Manager.WindSpeedProvider;

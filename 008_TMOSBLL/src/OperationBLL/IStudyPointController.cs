@@ -16,7 +16,7 @@ namespace TMOS_BLL.OperationBLL
         /// Inserts or updates a station by name; when no method is given, the station is set up
         /// freely.
         /// </summary>
-        CommonExecuteResult<StudyPoint> AddOrUpdateStation(string db, string stName, double stN, double stE, double stZ, double stH, string tsName, DirMethod dirMethod = DirMethod.自由设站);
+        CommonExecuteResult<StudyPoint> AddOrUpdateStation(string db, string stName, double stN, double stE, double stZ, double stH, string tsName, DirMethod dirMethod = DirMethod.Resection);
 
         /// <summary>
         /// Returns only the stations of the project.

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 
-using KEnums = AlveTix.Data4Corrleations.Enums;
 
 using TMOS_BLL.UpLoadToPlatFrom;
 

@@ -2338,13 +2338,13 @@ namespace TMOS_BLL.OperationBLL
 
             // Coordinate error is always worked out with the TM30 precision table, whatever
             // instrument is in use.
-            CalDxx(msStudyPoint, station, InstrumentType.TM30);
+            CalDxx(msStudyPoint, station, InstrumentType.LeicaTSTM30);
         }
 
         /// <summary>
         /// 根据仪器精度计算学习点的坐标中误差
         /// </summary>
-        public static void CalDxx(StudyPoint p, StudyPoint station, InstrumentType instrumentType = InstrumentType.TM30)
+        public static void CalDxx(StudyPoint p, StudyPoint station, InstrumentType instrumentType = InstrumentType.LeicaTSTM30)
         {
             // Precision is computed only when both an angle and a positive slope distance exist.
             // Points with coordinates only keep their existing dxyz.
@@ -2584,7 +2584,7 @@ namespace TMOS_BLL.OperationBLL
 
         #region 测站与学习点维护
 
-        public CommonExecuteResult<StudyPoint> AddOrUpdateStation(string db, string stName, double stN, double stE, double stZ, double stH, string tsName, DirMethod dirMethod = DirMethod.FreeStation)
+        public CommonExecuteResult<StudyPoint> AddOrUpdateStation(string db, string stName, double stN, double stE, double stZ, double stH, string tsName, DirMethod dirMethod = DirMethod.Resection)
         {
             StudyPoint st = null;
             // The cached list is searched first when it belongs to this database; the database is

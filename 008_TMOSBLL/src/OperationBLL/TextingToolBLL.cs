@@ -10,6 +10,7 @@ using TMOS_DAL.MODEL;
 using QuataLor.Async;
 using TsControlor;
 using TsControlor.CMD;
+using CMD = TsControlor.CMD;
 using TsControlor.Manager;
 using TsControlor.Model;
 using TsControl.Manager.WindSpeedProvider;
