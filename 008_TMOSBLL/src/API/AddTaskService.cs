@@ -230,11 +230,11 @@ namespace TMOS_BLL.API
                 // task instruments, not from StationId.
                 if (stResult.Content.Count > 1)
                 {
-                    dbTask.TaskType = TaskType.Group;
+                    dbTask.TaskType = TaskType.MultiStFxdMs;
                 }
                 else
                 {
-                    dbTask.TaskType = TaskType.Single;
+                    dbTask.TaskType = TaskType.SingleStFxdMs;
                 }
             }
 

@@ -79,7 +79,7 @@ namespace TMOS_BLL.API
             }
 
 
-            if (task.TaskType == TaskType.Single)
+            if (task.TaskType == TaskType.SingleStFxdMs)
             {
                 AddMeasureGroup(db, args, task.StationId, task.TeamId);
             }

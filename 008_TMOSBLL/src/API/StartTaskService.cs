@@ -88,7 +88,7 @@ namespace TMOS_BLL.API
                 item.TMOSProject = existProject;
             }
             // 关联的测站
-            if (task.TaskType == TaskType.观测)
+            if (task.TaskType == TaskType.SingleStFxdMs)
             {
                 long stid = task.StationId;
                 // A missing station or an instrument id not in this project yields no instrument,

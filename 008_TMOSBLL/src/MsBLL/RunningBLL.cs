@@ -239,7 +239,7 @@ namespace TMOS_BLL.MsBLL
             {
                 // Tasks are opened one after another and each is awaited. A parallel open would be
                 // refused by the one-at-a-time flag. 单点_方向 tasks are never auto-started here.
-                if (t.AutoRun && t.TaskType != TaskType.单点_方向)
+                if (t.AutoRun && t.TaskType != TaskType.MultiStFlowMs)
                 {
                     risDisProcess(autoTs.Count, index, FormatHelper.GetWord("StartingTaskFormat", t.TaskName));
                     index++;
@@ -271,7 +271,7 @@ namespace TMOS_BLL.MsBLL
             foreach (var t in autoTs)
             {
                 // Only these two types are opened, because they need no instrument connection.
-                if (t.AutoRun && (t.TaskType == TaskType.天文_物联网 || t.TaskType == TaskType.天文_计算))
+                if (t.AutoRun && (t.TaskType == TaskType.UniteSingleStDataReceiveTask || t.TaskType == TaskType.CalculationTask))
                 {
                     risDisProcess(autoTs.Count, index, FormatHelper.GetWord("StartingTaskFormat", t.TaskName));
                     index++;
@@ -489,7 +489,7 @@ namespace TMOS_BLL.MsBLL
 
             // The lists and events receive the result of an "as" cast. An operator of another
             // concrete type would arrive here as null.
-            if (op.Task.TaskType == TaskType.天文_单测站)
+            if (op.Task.TaskType == TaskType.UniteSingleStTask)
             {
                 //一体化任务
                 SingleStStateManager f = op as SingleStStateManager;
@@ -497,7 +497,7 @@ namespace TMOS_BLL.MsBLL
                 //通知一体化任务开启
                 OnUniteSingleStTaskStart?.Invoke(f);
             }
-            else if (op.Task.TaskType == TaskType.天文_物联网)
+            else if (op.Task.TaskType == TaskType.UniteSingleStDataReceiveTask)
             {
                 var f = op as UniteReceiveDataTaskManager;
                 UniteReceiceDataTaskManagers.Add(f);
@@ -524,7 +524,7 @@ namespace TMOS_BLL.MsBLL
                 return new CommonExecuteResult<TMOSTS>(new Exception(FormatHelper.GetWord("Instrument_corresponding_to_station_is_not_connected_format",Station.POINT_NAME,Station.Instrument_Name)));
             }
             //2.权限判断
-            if (TMOSTask.TaskType != TaskType.单点_全站仪事后 && AuthorityExtend.RestrictIntrumentTypeOrId(GetAuthorityBLL.Authority) && string.IsNullOrWhiteSpace(ts.InstrumentID))
+            if (TMOSTask.TaskType != TaskType.MultiStFxdMs && AuthorityExtend.RestrictIntrumentTypeOrId(GetAuthorityBLL.Authority) && string.IsNullOrWhiteSpace(ts.InstrumentID))
             {
                 return new CommonExecuteResult<TMOSTS>(new Exception(FormatHelper.GetWord("The_instrument_has_not_been_initialized_please_initialize_it_first_format")));
             }
@@ -586,25 +586,25 @@ namespace TMOS_BLL.MsBLL
         {
             switch (selectTask.TaskType)
             {
-                case TaskType.单点_定向:
+                case TaskType.SingleStFxdMs:
                     return new CommonExecuteResult<BaseTaskStarter>(new SingleStFixTaskStarter(TMOSProject, selectTask, this, Owner, this, TMOSSettingProvider));
-                case TaskType.单点_方向:
+                case TaskType.MultiStFlowMs:
                     return new CommonExecuteResult<BaseTaskStarter>(new MulStFlowTaskStarter(TMOSProject, selectTask, this, Owner, TMOSSettingProvider));
-                case TaskType.单点_全站仪事后:
+                case TaskType.MultiStFxdMs:
                     var mulStFixStarter = new MulStFixTaskStarter(TMOSProject, selectTask, this, Owner, this, TMOSSettingProvider);
                     // Questions from this starter are passed on to whoever subscribes to
                     // MsgAskEvent here, and their answer is returned.
                     mulStFixStarter.MsgAskEvent += msg => MsgAskEvent.Invoke(msg);
                     return new CommonExecuteResult<BaseTaskStarter>(mulStFixStarter);
-                case TaskType.单点_变形:
+                case TaskType.SingleStBc:
                     return new CommonExecuteResult<BaseTaskStarter>(new SingleStBcStarter(TMOSProject, selectTask, this, Owner, TMOSSettingProvider));
-                case TaskType.测回遍历器:
+                case TaskType.Traverse:
                     return new CommonExecuteResult<BaseTaskStarter>(new TraverseTaskStarter(TMOSProject, selectTask, this, TMOSSettingProvider));
-                case TaskType.天文_单测站:
+                case TaskType.UniteSingleStTask:
                     return new CommonExecuteResult<BaseTaskStarter>(new UniteSingleStTaskStarter(TMOSProject, selectTask, this, Owner, this, TMOSSettingProvider));
-                case TaskType.天文_计算:
+                case TaskType.CalculationTask:
                     return new CommonExecuteResult<BaseTaskStarter>(new UniteCalTaskStarter(TMOSProject, selectTask, this, this, TMOSSettingProvider));
-                case TaskType.天文_物联网:
+                case TaskType.UniteSingleStDataReceiveTask:
                     return new CommonExecuteResult<BaseTaskStarter>(new ReceiceDataTaskStarter(TMOSProject, selectTask, this, TMOSSettingProvider));
                 default:
                     return new CommonExecuteResult<BaseTaskStarter>(new Exception(FormatHelper.GetWord("TypeReSetTaskPlease")));
@@ -886,12 +886,12 @@ namespace TMOS_BLL.MsBLL
             {
                 operatorTempList.Remove(selectOperator);
             }
-            if (selectOperator.Task.TaskType == TaskType.天文_单测站)
+            if (selectOperator.Task.TaskType == TaskType.UniteSingleStTask)
             {
                 //移除一体化任务
                 UniteSingleStMsManagers.Remove(selectOperator as SingleStStateManager);
             }
-            else if (selectOperator.Task.TaskType == TaskType.天文_物联网)
+            else if (selectOperator.Task.TaskType == TaskType.UniteSingleStDataReceiveTask)
             {
                 UniteReceiceDataTaskManagers.Remove(selectOperator as UniteReceiveDataTaskManager);
             }
@@ -958,7 +958,7 @@ namespace TMOS_BLL.MsBLL
         {
             // Only 单点_全站仪事后 tasks go through the multi-station path. All other tasks end just this
             // state's operator.
-            if (singleStState.Operator.Task.TaskType != TaskType.单点_全站仪事后)
+            if (singleStState.Operator.Task.TaskType != TaskType.MultiStFxdMs)
             {
                 await EndATask(singleStState.Operator);
 
@@ -1047,7 +1047,7 @@ namespace TMOS_BLL.MsBLL
                     IMsOperator op = operatorTempList[i];
                     // Only these two types count as one. Other operators count only if they
                     // implement IMutiStMsOperator; anything else adds nothing to the used count.
-                    if (op.Task.TaskType == TaskType.单点_定向 || op.Task.TaskType == TaskType.天文_单测站)
+                    if (op.Task.TaskType == TaskType.SingleStFxdMs || op.Task.TaskType == TaskType.UniteSingleStTask)
                     {
                         usedCount += 1;
                     }

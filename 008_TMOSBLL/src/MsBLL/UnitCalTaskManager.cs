@@ -306,7 +306,7 @@ namespace TMOS_BLL.MsBLL
             // A single-station task is attached only if it collects data, uses the same project
             // database and is listed as a relay of this task; otherwise it is left alone and false
             // is returned.
-            if (singleStTask.Task.TaskType != TaskType.CollectData
+            if (singleStTask.Task.TaskType != TaskType.UniteSingleStTask
                     || CurrentProject.DBName != singleStTask.CurrentProject.DBName
                     || this.uniteCalTaskRelates.FirstOrDefault(t => t.RelayTaskId == singleStTask.Task.ID) == null)
             {
@@ -320,7 +320,7 @@ namespace TMOS_BLL.MsBLL
         public bool SetReceiveTaskCallBack(UniteReceiveDataTaskManager uniteReceiceDataTaskManager)
         {
             // Same rules as for single-station tasks, but the relay must be a data-receiving task.
-            if (uniteReceiceDataTaskManager.Task.TaskType != TaskType.DataCollactThatNew
+            if (uniteReceiceDataTaskManager.Task.TaskType != TaskType.UniteSingleStDataReceiveTask
                     || CurrentProject.DBName != uniteReceiceDataTaskManager.CurrentProject.DBName
                     || this.uniteCalTaskRelates.FirstOrDefault(t => t.RelayTaskId == uniteReceiceDataTaskManager.Task.ID) == null)
             {
@@ -340,7 +340,7 @@ namespace TMOS_BLL.MsBLL
 
             foreach (var singleStTask in this.CalTaskRelateProvider.ProvideUniteSingleStMsManagers())
             {
-                if (singleStTask.Task.TaskType != TaskType.CollectData
+                if (singleStTask.Task.TaskType != TaskType.UniteSingleStTask
                     || singleStTask.CurrentProject.DBName != this.CurrentProject.DBName
                     || this.uniteCalTaskRelates.FirstOrDefault(t => t.RelayTaskId == singleStTask.Task.ID) == null)
                 {
@@ -357,7 +357,7 @@ namespace TMOS_BLL.MsBLL
 
             foreach (var singleStTask in this.CalTaskRelateProvider.ProvideUniteReceiceDataTaskManagers())
             {
-                if (singleStTask.Task.TaskType != TaskType.DataCollactThatNew
+                if (singleStTask.Task.TaskType != TaskType.UniteSingleStDataReceiveTask
                     || singleStTask.CurrentProject.DBName != this.CurrentProject.DBName
                     || this.uniteCalTaskRelates.FirstOrDefault(t => t.RelayTaskId == singleStTask.Task.ID) == null)
                 {

@@ -991,7 +991,7 @@ namespace TMOS_BLL.OperationBLL
                 task.TeamId = team.ID;
                 task.ReportTeam = team.TEAM_NAME;
                 task.DefaultTeam = team.TEAM_NAME;
-                task.TaskType = TaskType.Approach;
+                task.TaskType = TaskType.SingleStFxdMs;
                 task.SettingName = SelectedProject.ProjectName;
                 task.DateTaskName = SelectedProject.ProjectName;
                 if (team.PointMembers.Count > 0)

@@ -1769,7 +1769,7 @@ namespace TMOS_BLL.OperationBLL
             if (!success) return;
             foreach (var task in tasks)
             {
-                if (task.TaskType!= TaskType.UNIONTASK)
+                if (task.TaskType!= TaskType.MultiStFxdMs)
                 {
                     continue;
                 }

@@ -478,7 +478,7 @@ namespace TMOS_BLL.OperationBLL
                         this.uniteCalTaskRelateBLL.Delete(realate);
                         continue;
                     } 
-                    if (task.TaskType != TaskType.TestCoordAdjust && task.TaskType != TaskType.TestDeviation)
+                    if (task.TaskType != TaskType.UniteSingleStTask && task.TaskType != TaskType.UniteSingleStDataReceiveTask)
                     {
                         this.uniteCalTaskRelateBLL.Delete(realate);
                     }
@@ -489,7 +489,7 @@ namespace TMOS_BLL.OperationBLL
                         this.UniteCalTaskRelates.Add(realate);
                     }
                 } 
-                using (var tasksEnumerator = tasks.Where(t=>t.TaskType==TaskType.TestCoordAdjust || t.TaskType== TaskType.TestDeviation).GetEnumerator())
+                using (var tasksEnumerator = tasks.Where(t=>t.TaskType==TaskType.UniteSingleStTask || t.TaskType== TaskType.UniteSingleStDataReceiveTask).GetEnumerator())
                 {
                     while (tasksEnumerator.MoveNext())
                     {

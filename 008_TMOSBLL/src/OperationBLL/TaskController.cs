@@ -48,7 +48,7 @@ namespace TMOS_BLL.OperationBLL
 
                 // Each project switch returns the editor to the default task type. This also
                 // updates the type description and the display name through the TaskType setter.
-                this.TaskType = TaskType.StationAdjustment;
+                this.TaskType = TaskType.SingleStFxdMs;
             }
         }
 
@@ -168,7 +168,7 @@ namespace TMOS_BLL.OperationBLL
 
         private DateTask selectDateTask = null;
         private int chCount = 2;
-        private TaskType taskType = TaskType.StationAdjustment;
+        private TaskType taskType = TaskType.SingleStFxdMs;
         private TsControlor.Model.MsMethod measureMethod = TsControlor.Model.MsMethod.Standard;
         private Team seletPointTeam = null;
         private PointMember baseDir = null;
@@ -188,7 +188,7 @@ namespace TMOS_BLL.OperationBLL
         public TaskController()
         {
             // The initial description matches the default value of taskType.
-            this.SelectedTaskTypeDescription = TaskTypeDescription[TaskType.StationAdjustment];
+            this.SelectedTaskTypeDescription = TaskTypeDescription[TaskType.SingleStFxdMs];
         }
 
         public static Dictionary<TaskType, TaskTypeDescriptionAttribute> TaskTypeDescription { get; } = new Dictionary<TaskType, TaskTypeDescriptionAttribute>();
@@ -851,7 +851,7 @@ namespace TMOS_BLL.OperationBLL
                 settingTask.DateTaskName = SelectDateTask.DateTimeName;
 
             setTaskValueProperties(settingTask);
-            if (settingTask.TaskType == TaskType.StationAdjustment)
+            if (settingTask.TaskType == TaskType.SingleStFxdMs)
             {
                 // Priority is saved only for station-adjustment tasks. Other types keep whatever
                 // priority they already had.

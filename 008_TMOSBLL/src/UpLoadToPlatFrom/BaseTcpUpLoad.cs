@@ -1,5 +1,6 @@
 using QuariLor;
 using AlveTix;
+using AlveTix.GalrerenComunication;
 using System;
 using System.Collections.Generic;
 using System.IO;

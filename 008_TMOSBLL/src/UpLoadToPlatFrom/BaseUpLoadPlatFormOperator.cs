@@ -2,6 +2,7 @@ using QuariLor;
 using AlveTix;
 using System.Collections.Generic;
 using TMOS_BLL.Model;
+using AlveTix.GalrerenComunication;
 using TMOS_BLL.OperationBLL;
 
 namespace TMOS_BLL.UpLoadToPlatFrom

@@ -1,6 +1,7 @@
 using QuariLor;
 using AlveTix;
 using System;
+using AlveTix.GalrerenComunication;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -57,8 +57,8 @@ namespace TMOS_BLL.UpLoadToPlatFrom
             {
                 // Above the limit, both cancel conditions stop the upload; any other condition
                 // still sends the data but drops the overflowing points.
-                if (dataCollection.Task.CancelUpdLoadCondition == CancelUpdLoadCondition.仅当有一个点超限时取消上传
-                    || dataCollection.Task.CancelUpdLoadCondition == CancelUpdLoadCondition.当所有点超限超过某个百分比时取消上传)
+                if (dataCollection.Task.CancelUpdLoadCondition == CancelUpdLoadCondition.SinglePointOverRate
+                    || dataCollection.Task.CancelUpdLoadCondition == CancelUpdLoadCondition.PercentOverRate)
                     isStillUpLoad = false;
                 else
                 {
@@ -71,7 +71,7 @@ namespace TMOS_BLL.UpLoadToPlatFrom
                 isStillUpLoad = true;
                 // Within the limit the upload always goes ahead. Only the "one point over"
                 // condition keeps the overflowing points in the data.
-                if (dataCollection.Task.CancelUpdLoadCondition == CancelUpdLoadCondition.仅当有一个点超限时取消上传)
+                if (dataCollection.Task.CancelUpdLoadCondition == CancelUpdLoadCondition.SinglePointOverRate)
                 {
                     IsEnableChoose = false;
                 }
@@ -141,10 +141,10 @@ namespace TMOS_BLL.UpLoadToPlatFrom
                 // Any level other than the first two uses the third alarm name.
                 switch (filtLevel)
                 {
-                    case AlarmLeval.一级预警:
+                    case AlarmLeval.First:
                         alarm = alarms.Find(s => s.ALarmValueName == pA.FirstAlarmName);
                         break;
-                    case AlarmLeval.二级预警:
+                    case AlarmLeval.Second:
                         alarm = alarms.Find(s => s.ALarmValueName == pA.SecondAlarmName);
                         break;
                     default:
@@ -224,10 +224,10 @@ namespace TMOS_BLL.UpLoadToPlatFrom
                     AlarmValue alarm = null;
                     switch (alarmLeval)
                     {
-                        case AlarmLeval.一级预警:
+                        case AlarmLeval.First:
                             alarm = alarms.Find(s => s.ALarmValueName == pA.FirstAlarmName);
                             break;
-                        case AlarmLeval.二级预警:
+                        case AlarmLeval.Second:
                             alarm = alarms.Find(s => s.ALarmValueName == pA.SecondAlarmName);
                             break;
                         default:
