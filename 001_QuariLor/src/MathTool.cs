@@ -172,7 +172,7 @@ namespace QuariLor
         /// <summary>
         /// 坐标转 [E,N,Z] 数组
         /// </summary>
-        public static double[] ToXYZArray(ICoordinate coordinate)
+        public static double[] ToXYZArray(this ICoordinate coordinate)
         {
             return new double[] { coordinate.E, coordinate.N, coordinate.Z };
         }
@@ -327,6 +327,14 @@ namespace QuariLor
             });
             return ret;
         }
+
+        /// <summary>
+        /// 两个序列的元素逐个相等（个数与顺序一致）
+        /// </summary>
+        public static bool IsElementsEqual<T>(IEnumerable<T> list1, IEnumerable<T> list2)
+        {
+            return list1.SequenceEqual(list2);
+        }
         #endregion
 
         #region 平面几何
@@ -351,7 +359,7 @@ namespace QuariLor
         /// <summary>
         /// 点集中两两之间的最小距离
         /// </summary>
-        public static double GetMinDistance(IEnumerable<IXYZ> points)
+        public static double GetMinDistance(this IEnumerable<IXYZ> points)
         {
             var ps = points.ToList();
             double min = double.MaxValue;

@@ -11,15 +11,11 @@ using TsControlor.BLL.Resection;
 using QuariLor;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
-using QuariLor.TraverseNet.AdjustDataReferDataSimulator;
 using AlveTix;
 using TsControlor.CMD;
 using TsControlor.Manager;
 using TsControlor.Model;
-using QuariLor.Coordinates;
 using AlveTix.OtherModel;
-using TMOS_DAL.MODEL.V4AndSamSung.STCOORD;
-using TsControlor.DAL;
 using TsControlor.BLL;
 using TMOS_TsControl.BLL.Resection;
 using QuariLor.TraverseNet.AdjustDataSimulator;
@@ -1773,7 +1769,7 @@ namespace TMOS_BLL.OperationBLL
             if (!success) return;
             foreach (var task in tasks)
             {
-                if (task.TaskType!= TaskType.UNIONTASK)
+                if (task.TaskType!= TaskType.MultiStFxdMs)
                 {
                     continue;
                 }

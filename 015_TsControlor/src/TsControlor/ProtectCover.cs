@@ -3,10 +3,9 @@ using System.ComponentModel;
 using System.Linq;
 using AlveTix.GalrerenComunication;
 using TsControlor.Manager;
-using TsControlor.PublicLib;
-using TsControlor.Util;
 using System.Threading.Tasks;
 using System.Timers;
+using TsControlor.Sensor;
 using QuariLor;
 
 namespace TsControlor
@@ -91,9 +90,7 @@ namespace TsControlor
                 if (value != protectCoverOpenState)
                 {
                     protectCoverOpenState = value;
-                    // nameof yields the field name "ProtectCoverOpenStateArgs", not the property
-                    // name the args object holds, so listeners see that string.
-                    risPropertyChanged(nameof(ProtectCoverOpenStateArgs));
+                    risPropertyChanged(ProtectCoverOpenStateArgs);
                 }
             }
         }
@@ -107,7 +104,7 @@ namespace TsControlor
                 if (value != healthState)
                 {
                     healthState = value;
-                    risPropertyChanged(nameof(HealthStateEventArgs));
+                    risPropertyChanged(HealthStateEventArgs);
                 }
             }
         }
@@ -126,7 +123,7 @@ namespace TsControlor
                 if (totalOpenTimes != value)
                 {
                     totalOpenTimes = value;
-                    risPropertyChanged(nameof(TotalOpenTimesArgs));
+                    risPropertyChanged(TotalOpenTimesArgs);
                 }
             }
         }
