@@ -82,6 +82,67 @@ namespace QuariLor
         }
 
         /// <summary>
+        /// 空间椭圆：点先转到最佳平面坐标系内拟合椭圆，再转回；needCalPlane 时同时给出点的拟合平面
+        /// </summary>
+        public static CommonExecuteResult<Ellipse3D> GetEllipse3D<T>(IEnumerable<T> coordinates, bool needSimulatePoint = false, bool needCalPlane = false) where T : ICoordinate
+        {
+            var coords = coordinates.Cast<ICoordinate>().ToList();
+            var res = EllipseTool2.GetEllipse(coords, new LQFitArgs { MaxIterationTimes = 0 }, new LQFitArgs { MaxIterationTimes = 0 });
+            if (!res.IsSuccess || !needCalPlane)
+            {
+                return res;
+            }
+            var plane = FlatSurfaceFitterLS.GetPlaneParmeties(coords);
+            if (!plane.IsSuccess)
+            {
+                return new CommonExecuteResult<Ellipse3D>(plane.InnerException);
+            }
+            res.Content.SurfaceParmeter = plane.Content;
+            return res;
+        }
+
+        /// <summary>
+        /// 平面椭圆（E 为 x，N 为 y）；needSimulatePoint 时在椭圆上每 10° 取一个模拟点
+        /// </summary>
+        public static CommonExecuteResult<Ellipse2D<T>> GetEllipse2D<T>(IEnumerable<T> points, bool needSimulatePoint = false) where T : TwoDimCoordinate
+        {
+            var ps = points.ToList();
+            var res = EllipseFitter.GetEllipseArgs(ps.Select(t => t.E).ToArray(), ps.Select(t => t.N).ToArray());
+            if (!res.IsSuccess)
+            {
+                return new CommonExecuteResult<Ellipse2D<T>>(res.InnerException);
+            }
+            var e = res.Content;
+            double ce = e.X + e.CenterX, cn = e.Y + e.CenterY;
+            double ang = MathTool.DegToRad(e.Angle);
+            double a = Math.Max(e.a, e.b), b = Math.Min(e.a, e.b);
+            TwoDimCoordinate At(double u, double v) => new TwoDimCoordinate
+            {
+                E = ce + u * Math.Cos(ang) - v * Math.Sin(ang),
+                N = cn + u * Math.Sin(ang) + v * Math.Cos(ang),
+            };
+            var result = new Ellipse2D<T>
+            {
+                Center = new TwoDimCoordinate { E = ce, N = cn },
+                LongAxisP1 = At(a, 0),
+                LongAxisP2 = At(-a, 0),
+                ShortAxisP1 = At(0, b),
+                ShortAxisP2 = At(0, -b),
+                ABCDEF = new double[] { 1, e.A, e.B, e.C, e.D, e.E },
+            };
+            result.UseToFitPoints.AddRange(ps);
+            if (needSimulatePoint)
+            {
+                for (int i = 0; i < 36; i++)
+                {
+                    double t = MathTool.DegToRad(i * 10.0);
+                    result.SimulatePoints.Add(At(a * Math.Cos(t), b * Math.Sin(t)));
+                }
+            }
+            return new CommonExecuteResult<Ellipse2D<T>>(result);
+        }
+
+        /// <summary>
         /// 平面椭圆：中心、长轴两端点(cornerPoints)、短轴两端点(ellipsePoints)、平均半径
         /// </summary>
         public static bool AdjustEllipse(XY[] xys, out XY center, out XY[] cornerPoints, out XY[] ellipsePoints, out double radius)

@@ -78,6 +78,10 @@ namespace QuariLor.Tests
             Assert.Equal(-1, e.Content.Y + e.Content.CenterY, 6);
             Assert.Equal(4, Math.Max(e.Content.a, e.Content.b), 6);
             Assert.Equal(2, Math.Min(e.Content.a, e.Content.b), 6);
+            var e2 = EllipseTool.GetEllipse2D(xs.Select((x, i) => new TwoDimCoordinate { E = x, N = ys[i] }), true);
+            Assert.Equal(8, e2.Content.LongAxisLenght, 6);
+            Assert.Equal(4, e2.Content.ShortAxisLenght, 6);
+            Assert.Equal(36, e2.Content.SimulatePoints.Count);
 
             // Tunnel: rings of radius 3 around the E axis (N = 0, Z = 0).
             var pts = new List<ICoordinate>();
