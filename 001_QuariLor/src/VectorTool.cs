@@ -415,6 +415,53 @@ namespace QuariLor
         }
         #endregion
 
+        /// <summary>
+        /// 两个平面的内夹角（度）：各自的法向取向对方点集的一侧，内夹角为 180° 减去两法向的夹角
+        /// </summary>
+        public static double GetInnerAngle(FlatSurfaceParmeties plane1, FlatSurfaceParmeties plane2, IEnumerable<ICoordinate> points1, IEnumerable<ICoordinate> points2)
+        {
+            Coordinate n1 = OrientNormal(plane1, points2);
+            Coordinate n2 = OrientNormal(plane2, points1);
+            return 180 - GetAngleBetweenTwoVector(n1, n2);
+        }
+
+        private static Coordinate OrientNormal(FlatSurfaceParmeties plane, IEnumerable<ICoordinate> otherPoints)
+        {
+            var n = plane.GetNormal();
+            var ps = otherPoints.ToList();
+            if (ps.Count == 0) return n;
+            var c = new Coordinate(ps.Average(p => p.N), ps.Average(p => p.E), ps.Average(p => p.Z));
+            double side = plane.A * c.E + plane.B * c.N + plane.C * c.Z + plane.D;
+            return side < 0 ? new Coordinate(-n.N, -n.E, -n.Z) : n;
+        }
+
+        /// <summary>
+        /// 按点的间距给出合适的点符号大小：各点到最近点距离的平均值的一半；给出 maxSize 时不超过它
+        /// </summary>
+        public static double GetFittestPointSize(this IEnumerable<IXY> points, double? maxSize = null)
+        {
+            var ps = points.ToList();
+            double size = 1;
+            if (ps.Count > 1)
+            {
+                double sum = 0;
+                for (int i = 0; i < ps.Count; i++)
+                {
+                    double min = double.MaxValue;
+                    for (int j = 0; j < ps.Count; j++)
+                    {
+                        if (i == j) continue;
+                        double d = GetDistance(ps[i].X, ps[i].Y, ps[j].X, ps[j].Y);
+                        if (d > 0 && d < min) min = d;
+                    }
+                    if (min != double.MaxValue) sum += min;
+                }
+                double avg = sum / ps.Count;
+                if (avg > 0) size = avg / 2;
+            }
+            return maxSize.HasValue ? Math.Min(size, maxSize.Value) : size;
+        }
+
         #region 局部坐标
         /// <summary>
         /// 世界坐标(x,y,z)在坐标系 coorsSys 中的局部坐标

@@ -155,6 +155,21 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void InnerAngleOfTwoPlanes()
+        {
+            // Floor z = 1 on the east side; a wall E = 0 rising from it gives 90 degrees, a wall
+            // E + Z = 1 leaning away over the west gives 135 degrees.
+            var floor = new FlatSurfaceParmeties { C = 1, D = -1 };
+            var floorPts = new List<ICoordinate> { new Coordinate(0, 1, 1), new Coordinate(5, 2, 1), new Coordinate(2, 4, 1) };
+            var wall = new FlatSurfaceParmeties { A = 1 };
+            var wallPts = new List<ICoordinate> { new Coordinate(0, 0, 2), new Coordinate(5, 0, 3), new Coordinate(2, 0, 4) };
+            Assert.Equal(90, VectorTool.GetInnerAngle(floor, wall, floorPts, wallPts), 9);
+            var leaning = new FlatSurfaceParmeties { A = 1, C = 1, D = -1 };
+            var leaningPts = new List<ICoordinate> { new Coordinate(0, -1, 2), new Coordinate(5, -2, 3), new Coordinate(2, -3, 4) };
+            Assert.Equal(135, VectorTool.GetInnerAngle(floor, leaning, floorPts, leaningPts), 9);
+        }
+
+        [Fact]
         public void StatisticalTestsAndLeastSquares()
         {
             // Chi-square: sample spread 0.1 against a known 0.1 is not different; against 1.0 it is.
