@@ -155,6 +155,17 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void ElevationAnomalyFit()
+        {
+            // Height anomaly 2 + 0.01·N + 0.02·E known at five points; the point (5, 5) gets 2.15.
+            var sources = new[] { new Coordinate(0, 0), new Coordinate(10, 0), new Coordinate(0, 10), new Coordinate(10, 10), new Coordinate(3, 8) }
+                .Select(c => new ElvaData(new Coordinate(c.N, c.E, 2 + 0.01 * c.N + 0.02 * c.E))).ToList();
+            var target = new ElvaData(new Coordinate(5, 5, 0));
+            new ElevationFittor().Calculate(sources, new List<ElvaData> { target });
+            Assert.Equal(2.15, target.CalHeightAnomaly, 6);
+        }
+
+        [Fact]
         public void InnerAngleOfTwoPlanes()
         {
             // Floor z = 1 on the east side; a wall E = 0 rising from it gives 90 degrees, a wall
