@@ -143,6 +143,34 @@ namespace QuariLor
         }
 
         /// <summary>
+        /// 过断面点的空间圆，并在圆上从 PointOnCircle 起每隔 stepAngle 度取一个点（Content2）
+        /// </summary>
+        public static CommonExecuteResult<Circle3D, List<Coordinate>> GetCircle3D<T>(T[] points, double stepAngle) where T : ICoordinate
+        {
+            if (stepAngle <= 0)
+            {
+                return new CommonExecuteResult<Circle3D, List<Coordinate>>() { InnerException = new Exception("角度间隔必须大于0") };
+            }
+            var res = GetCircle3D(points.Cast<ICoordinate>().ToList());
+            if (!res.IsSuccess)
+            {
+                return new CommonExecuteResult<Circle3D, List<Coordinate>>() { InnerException = res.InnerException };
+            }
+            var circle = res.Content;
+            var center = new XYZ(circle.Center);
+            var u = (new XYZ(circle.PointOnCircle) - center).GetUintVector();
+            var v = new XYZ(circle.NormalVector).CrossProduct(u).GetUintVector();
+            double r = circle.Radius;
+            var list = new List<Coordinate>();
+            for (double a = 0; a < 360; a += stepAngle)
+            {
+                double t = MathTool.DegToRad(a);
+                list.Add(new Coordinate(center + u * (r * Math.Cos(t)) + v * (r * Math.Sin(t))));
+            }
+            return new CommonExecuteResult<Circle3D, List<Coordinate>>(circle, list);
+        }
+
+        /// <summary>
         /// 平面椭圆：中心、长轴两端点(cornerPoints)、短轴两端点(ellipsePoints)、平均半径
         /// </summary>
         public static bool AdjustEllipse(XY[] xys, out XY center, out XY[] cornerPoints, out XY[] ellipsePoints, out double radius)

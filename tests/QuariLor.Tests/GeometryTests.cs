@@ -49,6 +49,10 @@ namespace QuariLor.Tests
             Assert.Equal(20, circle.Content.Center.E, 6);
             Assert.Equal(3, circle.Content.Center.Z, 6);
             Assert.Equal(5, circle.Content.Radius, 6);
+            // The same circle from three of its points, sampled every 90 degrees.
+            var ring = EllipseTool.GetCircle3D(Circle(10, 20, 3, 5, 12).Take(3).ToArray(), 90);
+            Assert.Equal(4, ring.Content2.Count);
+            Assert.All(ring.Content2, p => Assert.Equal(5, p.DistanceTo(circle.Content.Center), 6));
 
             // Sphere of radius 2 around (1,1,1): the six axis points plus two more.
             var c = new XYZ(1, 1, 1);
