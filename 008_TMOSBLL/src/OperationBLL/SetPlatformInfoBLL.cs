@@ -5,13 +5,11 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 
-using KEnums = AlveTix.Data4Corrleations.Enums;
 
 using TMOS_BLL.UpLoadToPlatFrom;
 
 using AlveTix.OtherModel;
 using AlveTix;
-using AlveTix.CommonEnum;
 
 using QuariLor;
 

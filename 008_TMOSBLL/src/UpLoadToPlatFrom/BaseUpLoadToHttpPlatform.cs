@@ -1,15 +1,13 @@
-using MyNet.Tools;
 using QuariLor;
 using AlveTix;
-using AlveTix.PylComunication;
 using System;
+using AlveTix.GalrerenComunication;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using TMOS_BLL.Model;
-using TMOS_BLL.OperationBLL.HttpResultDDealer;
 namespace TMOS_BLL.UpLoadToPlatFrom
 {
     /// <summary>
