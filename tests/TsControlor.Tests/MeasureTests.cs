@@ -69,5 +69,17 @@ namespace TsControlor.Tests
             Assert.Equal(2, Station.Received.Count(l => l.StartsWith("%R1Q,9028:")));
             Assert.True(Station.Received.Count(l => l.StartsWith("%R1Q,9037:")) >= 4);
         }
+
+        [Fact(Timeout = 30000)]
+        public async Task Zhongwei_NumbersEachRequest()
+        {
+            Ts.Instrument.InstrumentType = TsControl.Model.InstrumentType.ZhongWeiZoom95;
+            await ConnectAsync();
+            PointNearTarget(0);
+            var angle = await Ts.GetAngleAsync().Start();
+            Assert.True(angle.IsSuccess, angle.ErrorMessage);
+            Assert.Equal(TargetAzimuth, angle.Content.Har, 4);
+            Assert.Matches(@"^%R1Q,2003,\d+:1$", Station.Received.Last());
+        }
     }
 }
