@@ -47,6 +47,8 @@ namespace TsControl.Model
         LeicaTSTM50 = 4,
         [InstrumentTypeDescription("LeicaTSTM30", TsSystemType = TsSystemType.SokiaNET, IsEnableSetSDMode = true, CmdSenderType = typeof(LeicaTMCMDSender), Brand = "LEICA", ShowIndex = 12, InstruHarAcc = 1, InstruFixSdError = 1, InstruProSdError = 1)]
         LeicaTSTM30 = 5,
+        /// <summary>The name T-MOS.BLL uses for the TM30 (no description of its own).</summary>
+        TM30 = LeicaTSTM30,
         /// <summary>
         /// InstruHarAcc, InstruFixSdError and InstruProSdError are left unset here, so the
         /// attribute's own default values apply to them.
