@@ -47,8 +47,13 @@ namespace TsControl.Model
         LeicaTSTM50 = 4,
         [InstrumentTypeDescription("LeicaTSTM30", TsSystemType = TsSystemType.SokiaNET, IsEnableSetSDMode = true, CmdSenderType = typeof(LeicaTMCMDSender), Brand = "LEICA", ShowIndex = 12, InstruHarAcc = 1, InstruFixSdError = 1, InstruProSdError = 1)]
         LeicaTSTM30 = 5,
-        /// <summary>The name T-MOS.BLL uses for the TM30 (no description of its own).</summary>
+        // names T-MOS.BLL uses for the instruments above (no description of their own)
         TM30 = LeicaTSTM30,
+        TM50 = LeicaTSTM50,
+        LeicaTPS = Leica1200,
+        Viva = LeicaTS15,
+        InstrumentTcra1201plus = LeicaTCA1201P,
+        NTS3002LN = SouthNTS,
         /// <summary>
         /// InstruHarAcc, InstruFixSdError and InstruProSdError are left unset here, so the
         /// attribute's own default values apply to them.
@@ -154,7 +159,9 @@ namespace TsControl.Model
         /// attribute defaults.
         /// </summary>
         [InstrumentTypeDescription("Others",  TsSystemType = TsSystemType.Allavo, CmdSenderType = typeof(NS10CMDSender), Brand = "ZALTADEX")]
-        Others = 99
+        Others = 99,
+        Unknown = Others,
+        NoType = Others
         #endregion
     }
 }

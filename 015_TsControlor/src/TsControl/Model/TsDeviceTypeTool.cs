@@ -82,7 +82,7 @@ namespace TsControl.Model
             get
             {
                 if (instrumentPrecision != null) return instrumentPrecision;
-                instrumentPrecision = new InstrumentPrecision();
+                instrumentPrecision = new InstrumentPrecision { InstruHarAcc = InstruHarAcc, InstruVarAcc = InstruVarAcc, InstruFixSdError = InstruFixSdError, InstruProSdError = InstruProSdError };
                 return instrumentPrecision;
             }
         }

@@ -82,5 +82,7 @@ namespace TsControlor.CMD
         AutoStudy_Complete = 100010,
         BlackInfAheadTelescope = 100011,
         RETREAT = 100012,
+        /// <summary>Warning: in the normal observation mode a horizontal or vertical angle is over its limit.</summary>
+        角通常观测模式下的水平角或垂直角绝对值超限 = 100013,
     }
 }

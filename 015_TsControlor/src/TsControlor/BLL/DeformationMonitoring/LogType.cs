@@ -15,6 +15,7 @@ namespace TsControlor.BLL.DeformationMonitoring
         Info = 3,
         NORMAL = 4,
         WARNING = 5,
+        警告 = WARNING,
         Error = 6,
     }
 }

@@ -139,6 +139,8 @@ namespace TsControlor.BLL.DeformationMonitoring
         OperatorCMD_Goon,
         OperatorCMD_Pause,
         OperatorCMD_Stop,
+        Remote测量信息获取响应,
+        Remote测量信息获取响应异常,
         PowOffOnCycTiming,
         PowerOffOnAbandonCurrentCyc,
         PrepareCompleteForOneCyc,
