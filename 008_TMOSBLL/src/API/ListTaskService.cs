@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using GPRIS_DAL.MODEL;
 using AlveTix.GalrerenComunication;
 using System.Linq;
 using System.Threading.Tasks;
-using AlveTix.QuataLor;
 using QuariLor;
-using QuariLor.ProjectManager;
 using TMOS_DAL.MODEL;
 namespace TMOS_BLL.API
 {
@@ -82,7 +79,7 @@ namespace TMOS_BLL.API
             }
 
 
-            if (task.TaskType == TaskType.Single)
+            if (task.TaskType == TaskType.SingleStFxdMs)
             {
                 AddMeasureGroup(db, args, task.StationId, task.TeamId);
             }

@@ -1,6 +1,5 @@
 using AlveTix.OtherModel;
 using QuariLor;
-using AlveTix.Model;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -11,6 +10,7 @@ using TMOS_DAL.MODEL;
 using QuataLor.Async;
 using TsControlor;
 using TsControlor.CMD;
+using CMD = TsControlor.CMD;
 using TsControlor.Manager;
 using TsControlor.Model;
 using TsControl.Manager.WindSpeedProvider;
