@@ -31,5 +31,25 @@ namespace TsControlor.Tests
             Assert.Equal(20, second.LSDdata.SD, 4);
             Assert.Equal(180, second.LSDdata.Har, 4);
         }
+
+        [Fact(Timeout = 60000)]
+        public async Task PrismSearch_FindsOnePrismInEachSearchArea()
+        {
+            Station.Targets.Add(new StandInTarget(0, -20, 1.5));
+            await ConnectAsync();
+            var areas = new[]
+            {
+                new QuariLor.SearchAreaDefine { SearchStartAz = 30, SearchEndAz = 60, SearchMinVar = 80, SearchMaxVar = 100 },
+                new QuariLor.SearchAreaDefine { SearchStartAz = 170, SearchEndAz = 190, SearchMinVar = 80, SearchMaxVar = 100 },
+            };
+            var search = new TsControlor.PrismSearchManager(Ts, areas) { Reflector = ReflectorDefine.LEICA_360_PRISM, NeedPrismCount = 2 };
+            var done = new TaskCompletionSource<bool>();
+            search.OnFinishTotalSearch = s => done.TrySetResult(true);
+            await search.StartSearch();
+            Assert.True(await done.Task);
+            Assert.Equal(2, search.SdDatas.Count);
+            Assert.Equal(TargetSd, search.SdDatas[0].SD, 4);
+            Assert.Equal(20, search.SdDatas[1].SD, 4);
+        }
     }
 }
