@@ -1,8 +1,8 @@
 // Stand-in site sensors (not a vendor's firmware): the allavo sensor box, answering its ASCII
 // requests — temperature/pressure ("Request,PT"), rain ("Request,rainfall"), wind ("Request,WSD"),
 // the protective cover ("Request,coveron"/"coveroff") and the power relay ("Request,pon"/"poff") —
-// with the values it is set to. It sits on its own loopback TCP port (SensorStation) or on the
-// instrument's line (GeoComInstrument.Sensors), as the box does in the field.
+// with the values it is set to. It sits on the instrument's line (GeoComInstrument.Sensors), as the
+// box does in the field.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -49,17 +49,5 @@ namespace TotalStation
                     return new string[0];
             }
         }
-    }
-
-    /// <summary>The sensor box on a loopback TCP port of its own.</summary>
-    public class SensorStation : LineServer
-    {
-        public SensorStation(int port = 0) : base(port)
-        {
-        }
-
-        public SensorBox Box { get; } = new SensorBox();
-
-        protected override IEnumerable<string> Answer(string line) => Box.Answer(line);
     }
 }
