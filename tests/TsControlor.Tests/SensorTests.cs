@@ -71,5 +71,18 @@ namespace TsControlor.Tests
             Assert.True(decline.IsSuccess, decline.ErrorMessage);
             Assert.False(box.CoverOpen);
         }
+
+        [Fact(Timeout = 30000)]
+        public async Task PowerRelay_SwitchesOnAndOff()
+        {
+            await ConnectAsync();
+            var relay = new AllaVoPowerControl { CmdManager = new TSCommManager(Ts) };
+            var on = await relay.PowerOnAsync(5000).Start();
+            Assert.True(on.IsSuccess, on.ErrorMessage);
+            Assert.True(box.PowerOn);
+            var off = await relay.PowerOffAsync(5000).Start();
+            Assert.True(off.IsSuccess, off.ErrorMessage);
+            Assert.False(box.PowerOn);
+        }
     }
 }
