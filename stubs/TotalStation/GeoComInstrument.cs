@@ -63,6 +63,8 @@ namespace TotalStation
         public bool InclineSwitchOn { get; private set; }
         public string InstrumentId { get; set; } = "654321";
         public string InstrumentName { get; set; } = "TM50 0.5";
+        /// <summary>Remaining battery capacity (%).</summary>
+        public int BatteryPercent { get; set; } = 80;
 
         public double Lambda { get; set; } = 0.658;
         public double Pressure { get; set; } = 1013.25;
@@ -117,6 +119,7 @@ namespace TotalStation
                 case 112: PoweredOn = false; return "0";
                 case 5003: return "0," + InstrumentId;
                 case 5004: return "0,\"" + InstrumentName + "\"";
+                case 5039: return "0," + BatteryPercent + ",1,0";               // CSV_CheckPower: capacity, internal, no suggestion
                 case 9030: return "0,0";                                    // AUT_GetFineAdjustMode: normal mode
                 case 9031: return "0";
                 case 18005: AtrOn = arg(a, 0) == 1; return "0";            // AUT_SetUserAtrState

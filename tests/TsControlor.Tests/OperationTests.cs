@@ -88,7 +88,7 @@ namespace TsControlor.Tests
         }
 
         [Fact(Timeout = 30000)]
-        public async Task PowerOffAndOn_SwitchTheInstrument()
+        public async Task PowerOffOnAndBattery_OfTheInstrument()
         {
             await ConnectAsync();
             var off = await Ts.PowerOffAsync().Start();
@@ -97,6 +97,12 @@ namespace TsControlor.Tests
             var on = await Ts.PowerOnAsync().Start();
             Assert.True(on.IsSuccess, on.ErrorMessage);
             Assert.True(Station.PoweredOn);
+
+            Station.BatteryPercent = 64;
+            var battery = new TaskCompletionSource<double>();
+            Ts.DoAfterGetPowerPercentage = (t, p) => battery.TrySetResult(p);
+            Assert.True(Ts.GetBatteryInfo().IsSuccess);
+            Assert.Equal(64, await battery.Task);
         }
 
         [Fact(Timeout = 30000)]

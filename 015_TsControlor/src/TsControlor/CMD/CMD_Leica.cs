@@ -124,7 +124,7 @@ namespace TsControlor.CMD
             return string.Format(SetHeightFormat, Height.ToString("f3"));
         }
 
-        virtual protected string CMDCheckPower { get; } = "%R1Q,5039:";
+        public virtual string CMDCheckPower { get; } = "%R1Q,5039:";
         virtual protected string SetAtmPpmFormat { get; } = "%R1Q,2148:{0}";
         public string CMD_SetAtmPpm(double dPpmA)
         {

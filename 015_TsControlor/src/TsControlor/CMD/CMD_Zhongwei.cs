@@ -293,7 +293,7 @@ namespace TsControlor.CMD
 				return numProvider.ProvideSequenceNumber(ref sequenceNumber) ? base.SetHeightFormat.Replace(":", string.Format(",{0}:", sequenceNumber)) : string.Empty;
 			}
 		}
-		protected override string CMDCheckPower
+		public override string CMDCheckPower
 		{
 			get
 			{

@@ -1959,8 +1959,7 @@ namespace TsControlor.Manager
                 }
             };
             SetCmdStringReceiveCallBack(cmdReceiveCallBack);
-            // Sends the same command as GetTemperatureAndPressure.
-            var cmd = CmdProductor.CMDGetATRCorr;
+            var cmd = CmdProductor.CMDCheckPower;
             return WriteLine(cmd, true);
         }
         #endregion
