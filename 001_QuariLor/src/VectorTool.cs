@@ -462,16 +462,6 @@ namespace QuariLor
             return maxSize.HasValue ? Math.Min(size, maxSize.Value) : size;
         }
 
-        /// <summary>
-        /// 点到断面线（起点→终点）的平面垂距，点在线的右侧为正
-        /// </summary>
-        public static double CalDistanceToSection(ICoordinate p, VectorLine section)
-        {
-            double dn = section.EndN - section.BeginN, de = section.EndE - section.BeginE;
-            double wn = p.N - section.BeginN, we = p.E - section.BeginE;
-            return (dn * we - de * wn) / GetLenght(dn, de);
-        }
-
         #region 局部坐标
         /// <summary>
         /// 世界坐标(x,y,z)在坐标系 coorsSys 中的局部坐标

@@ -170,7 +170,7 @@ namespace QuariLor.Tests
         }
 
         [Fact]
-        public void InnerAngleOfPlanesAndOffsetFromSection()
+        public void InnerAngleOfTwoPlanes()
         {
             // Floor z = 1 on the east side; a wall E = 0 rising from it gives 90 degrees, a wall
             // E + Z = 1 leaning away over the west gives 135 degrees.
@@ -182,11 +182,6 @@ namespace QuariLor.Tests
             var leaning = new FlatSurfaceParmeties { A = 1, C = 1, D = -1 };
             var leaningPts = new List<ICoordinate> { new Coordinate(0, -1, 2), new Coordinate(5, -2, 3), new Coordinate(2, -3, 4) };
             Assert.Equal(135, VectorTool.GetInnerAngle(floor, leaning, floorPts, leaningPts), 9);
-
-            // A section running north: a point 3 m east is 3 m to its right, 2 m west is -2.
-            var section = new BaseSection { BeginN = 0, BeginE = 10, EndN = 50, EndE = 10 };
-            Assert.Equal(3, VectorTool.CalDistanceToSection(new Coordinate(20, 13), section), 9);
-            Assert.Equal(-2, VectorTool.CalDistanceToSection(new Coordinate(20, 8), section), 9);
         }
 
         [Fact]
