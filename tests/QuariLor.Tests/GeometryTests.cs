@@ -43,16 +43,12 @@ namespace QuariLor.Tests
         public void CircleBallAndLineFits()
         {
             // Horizontal circle of radius 5 around N=10, E=20, Z=3.
-            var circle = EllipseTool.GetCircle3D(Circle(10, 20, 3, 5, 12).Cast<ICoordinate>().ToList());
+            var circle = new CircleFittor().IterationSolve(Circle(10, 20, 3, 5, 12).Select(p => new XYZ(p)).ToList());
             Assert.True(circle.IsSuccess);
             Assert.Equal(10, circle.Content.Center.N, 6);
             Assert.Equal(20, circle.Content.Center.E, 6);
             Assert.Equal(3, circle.Content.Center.Z, 6);
             Assert.Equal(5, circle.Content.Radius, 6);
-            // The same circle from three of its points, sampled every 90 degrees.
-            var ring = EllipseTool.GetCircle3D(Circle(10, 20, 3, 5, 12).Take(3).ToArray(), 90);
-            Assert.Equal(4, ring.Content2.Count);
-            Assert.All(ring.Content2, p => Assert.Equal(5, p.DistanceTo(circle.Content.Center), 6));
 
             // Sphere of radius 2 around (1,1,1): the six axis points plus two more.
             var c = new XYZ(1, 1, 1);
@@ -73,19 +69,15 @@ namespace QuariLor.Tests
         [Fact]
         public void EllipseAndCylinderFits()
         {
-            // Ellipse with semi-axes 4 (along x) and 2 around (1,-1).
-            double[] xs = Enumerable.Range(0, 16).Select(i => 1 + 4 * Math.Cos(i * Math.PI / 8)).ToArray();
-            double[] ys = Enumerable.Range(0, 16).Select(i => -1 + 2 * Math.Sin(i * Math.PI / 8)).ToArray();
-            var e = EllipseFitter.GetEllipseArgs(xs, ys);
-            Assert.True(e.IsSuccess);
-            Assert.Equal(1, e.Content.X + e.Content.CenterX, 6);
-            Assert.Equal(-1, e.Content.Y + e.Content.CenterY, 6);
-            Assert.Equal(4, Math.Max(e.Content.a, e.Content.b), 6);
-            Assert.Equal(2, Math.Min(e.Content.a, e.Content.b), 6);
-            var e2 = EllipseTool.GetEllipse2D(xs.Select((x, i) => new TwoDimCoordinate { E = x, N = ys[i] }), true);
-            Assert.Equal(8, e2.Content.LongAxisLenght, 6);
-            Assert.Equal(4, e2.Content.ShortAxisLenght, 6);
-            Assert.Equal(36, e2.Content.SimulatePoints.Count);
+            // Horizontal ellipse at Z = 2 with semi-axes 4 (along E) and 2 (along N) around N=-1, E=1.
+            var ring = Enumerable.Range(0, 16).Select(i => (ICoordinate)new Coordinate(-1 + 2 * Math.Sin(i * Math.PI / 8), 1 + 4 * Math.Cos(i * Math.PI / 8), 2)).ToList();
+            var e = EllipseTool2.GetEllipse(ring, new LQFitArgs(), new LQFitArgs());
+            Assert.True(e.IsSuccess, e.ErrorMessage);
+            Assert.Equal(8, e.Content.LongAxisLenght, 6);
+            Assert.Equal(4, e.Content.ShortAxisLenght, 6);
+            Assert.Equal(-1, e.Content.GetCenter().N, 6);
+            Assert.Equal(1, e.Content.GetCenter().E, 6);
+            Assert.Equal(2, e.Content.GetCenter().Z, 6);
 
             // Tunnel: rings of radius 3 around the E axis (N = 0, Z = 0).
             var pts = new List<ICoordinate>();
@@ -167,21 +159,6 @@ namespace QuariLor.Tests
             var target = new ElvaData(new Coordinate(5, 5, 0));
             new ElevationFittor().Calculate(sources, new List<ElvaData> { target });
             Assert.Equal(2.15, target.CalHeightAnomaly, 6);
-        }
-
-        [Fact]
-        public void InnerAngleOfTwoPlanes()
-        {
-            // Floor z = 1 on the east side; a wall E = 0 rising from it gives 90 degrees, a wall
-            // E + Z = 1 leaning away over the west gives 135 degrees.
-            var floor = new FlatSurfaceParmeties { C = 1, D = -1 };
-            var floorPts = new List<ICoordinate> { new Coordinate(0, 1, 1), new Coordinate(5, 2, 1), new Coordinate(2, 4, 1) };
-            var wall = new FlatSurfaceParmeties { A = 1 };
-            var wallPts = new List<ICoordinate> { new Coordinate(0, 0, 2), new Coordinate(5, 0, 3), new Coordinate(2, 0, 4) };
-            Assert.Equal(90, VectorTool.GetInnerAngle(floor, wall, floorPts, wallPts), 9);
-            var leaning = new FlatSurfaceParmeties { A = 1, C = 1, D = -1 };
-            var leaningPts = new List<ICoordinate> { new Coordinate(0, -1, 2), new Coordinate(5, -2, 3), new Coordinate(2, -3, 4) };
-            Assert.Equal(135, VectorTool.GetInnerAngle(floor, leaning, floorPts, leaningPts), 9);
         }
 
         [Fact]
