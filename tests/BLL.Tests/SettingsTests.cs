@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using AlveTix;
+using AlveTix.OtherModel;
+using TMOS_BLL;
+using Xunit;
+
+namespace BLL.Tests
+{
+    /// <summary>
+    /// The settings the BLL reads at start and saves: Config (T-MOS.exe.Config beside the program) and DBSetting (Setting.dat).
+    /// </summary>
+    public class SettingsTests
+    {
+        [Fact]
+        public void Config_writes_a_changed_setting_to_its_file_and_fills_in_the_defaults()
+        {
+            var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, TMOSBLLCONSTR.ConfigFile);
+            bool before = Config.LogSql;
+            try
+            {
+                Config.LogSql = !before;
+
+                Assert.Equal((!before).ToString(), ConfigurationTool.GetAppSetting("LogSql", file));
+                // loading the file wrote every setting it did not hold yet, with its default
+                Assert.True(ConfigurationTool.IsAppSettingExist("MaxSearchCycCount", file));
+                Assert.Equal(Config.MaxSearchCycCount.ToString(), ConfigurationTool.GetAppSetting("MaxSearchCycCount", file));
+            }
+            finally
+            {
+                Config.LogSql = before;
+            }
+        }
+
+        [Fact]
+        public void DBSetting_saves_the_opened_database_to_Setting_dat()
+        {
+            var setting = DBSetting.GetSetting();
+            string before = setting.OpeningDB;
+            try
+            {
+                setting.OpeningDB = "blltest_opened";
+                setting.SaveSetting();
+
+                var read = DBSetting.ReadFromFile(DBSetting.DBSETTING_FILE);
+                Assert.Equal("blltest_opened", read.OpeningDB);
+                Assert.Equal(setting.Server, read.Server);
+                Assert.Equal(setting.Port, read.Port);
+                Assert.Equal(setting.DBType, read.DBType);
+            }
+            finally
+            {
+                setting.OpeningDB = before;
+                setting.SaveSetting();
+            }
+        }
+    }
+}
