@@ -48,7 +48,7 @@ namespace TMOS_BLL
                              N=studyPoint.N,
                              E=studyPoint.E,
                              Z=studyPoint.Z,
-                             InstrumentType=InstrumentType.Others,
+                             InstrumentType=InstrumentType.Unknown,
                              STATION_HIGHT=studyPoint.STATION_HIGHT,
                              PointId=Id,
                              TaskId=taskId
@@ -67,7 +67,7 @@ namespace TMOS_BLL
                             Z = 0,
                             TaskId = taskId,
 
-                            InstrumentType = InstrumentType.Others,
+                            InstrumentType = InstrumentType.Unknown,
                             STATION_HIGHT = 0,
                             PointId = Id
                         });

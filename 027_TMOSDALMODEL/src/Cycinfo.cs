@@ -75,7 +75,7 @@ namespace TMOS_DAL.MODEL
         /// 测站使用的仪器类型
         /// </summary>
         [Column(IsNullable = true)]
-        public InstrumentType InstrumentType { get; set; } = InstrumentType.LeicaTCA1201P;
+        public InstrumentType InstrumentType { get; set; } = InstrumentType.InstrumentTcra1201plus;
 
         /// <summary>
         /// 测站名
@@ -137,7 +137,7 @@ namespace TMOS_DAL.MODEL
         /// 方法定向测站使用的方法
         /// </summary>
         [Pro(DisplayName = "定向方法")]
-        public TsControlor.BLL.DirMethod DirMethod { get; set; } = TsControlor.BLL.DirMethod.KnownBs;
+        public TsControlor.BLL.DirMethod DirMethod { get; set; } = TsControlor.BLL.DirMethod.None;
 
         /// <summary>
         /// 不稳定则IsCpUnStable为true， 反之为false
