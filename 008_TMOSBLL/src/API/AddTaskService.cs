@@ -74,7 +74,7 @@ namespace TMOS_BLL.API
             {
                 foreach (var item in timeTasks)
                 {
-                    if (item.StartTimeType == TimeTaskStartTime.TimeStart)
+                    if (item.StartTimeType == TimeTaskStartTime.Timing)
                     {
                         Times.Add(new Time(item));
                     }
@@ -290,7 +290,7 @@ namespace TMOS_BLL.API
                     TimingHour = item.Hour,
                     TimingMinute = item.Minute,
                     DateTaskName = dateTask.DateTimeName,
-                    StartTimeType = TimeTaskStartTime.TimeStart,
+                    StartTimeType = TimeTaskStartTime.Timing,
                     Indx = indx++
                 });
             }
@@ -364,7 +364,7 @@ namespace TMOS_BLL.API
             foreach (var item in args.MeasureGroups)
             {
                 var arg = item.Station;
-                var result = StudyPointController.AddOrUpdateStation(db, arg.Name, arg.N, arg.E, arg.Z, arg.StationHeight, arg.TsName, DirMethod.Auto);
+                var result = StudyPointController.AddOrUpdateStation(db, arg.Name, arg.N, arg.E, arg.Z, arg.StationHeight, arg.TsName, DirMethod.Resection);
                 if (!result.IsSuccess)
                 {
                     return new CommonExecuteResult<List<StudyPoint>>(result.InnerException);

@@ -174,7 +174,7 @@ namespace TMOS_BLL.API
                     return item.Key;
                 }
             }
-            return InstrumentType.NoType;
+            return InstrumentType.Others;
         }
 
         /// <summary>
@@ -186,13 +186,13 @@ namespace TMOS_BLL.API
 
             switch (tsState)
             {
-                case TsState.Connected:
+                case TsState.CnnIsNormal:
                     return 1;
-                case TsState.Disconnected:
+                case TsState.CnnIsAbnormal:
                     return 2;
-                case TsState.Closed:
+                case TsState.PowerOff:
                     return 3;
-                case TsState.Connecting:
+                case TsState.WaitingForTsResponse:
                     return 4;
                 default:
                     return 3;

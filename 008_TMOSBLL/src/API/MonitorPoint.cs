@@ -87,10 +87,10 @@ namespace TMOS_BLL.API
                 Target = new QuariLor.TraverseNet.BaseCsPoint(this) { POINT_NAME = PointName },
                 POINT_NAME = PointName,
                 TargetHeight = this.PrismHeight,
-                AvgHar = QuariLor.FormatHelper.DegreeAngToStringAng(h, 1, QuariLor.AngleStrFormat.s8),
+                AvgHar = QuariLor.FormatHelper.DegreeAngToStringAng(h, 1, QuariLor.AngleStrFormat.NORMAL_ANGLE),
                 dAvgHar = h,
 
-                AvgVar = QuariLor.FormatHelper.DegreeAngToStringAng(v, 1, QuariLor.AngleStrFormat.s8),
+                AvgVar = QuariLor.FormatHelper.DegreeAngToStringAng(v, 1, QuariLor.AngleStrFormat.NORMAL_ANGLE),
                 dAvgVar = v,
 
                 dAvgSD = this.Sd,

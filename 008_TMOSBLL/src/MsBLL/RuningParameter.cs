@@ -99,7 +99,7 @@ namespace TMOS_BLL.MsBLL
             // Scheduled ten seconds ahead so the new task is already due when the scheduler next
             // checks; hour and minute are taken from that same moment.
             DateTime excuteTime = DateTime.Now.AddSeconds(10);
-            var newTimeTask = new TimeTask() { CH = chCount ,TargetExcuteTime=excuteTime,TimingHour=excuteTime.Hour,TimingMinute=excuteTime.Minute, StartTimeType= AlveTix.OtherModel.TimeTaskStartTime.BeginAtSpecifyTime };
+            var newTimeTask = new TimeTask() { CH = chCount ,TargetExcuteTime=excuteTime,TimingHour=excuteTime.Hour,TimingMinute=excuteTime.Minute, StartTimeType= AlveTix.OtherModel.TimeTaskStartTime.Timing };
             if (DateTask.TimeTasks.Count == 0 || MeasuringTimeTask == null)
             {
                 DateTask.TimeTasks.Add(newTimeTask);

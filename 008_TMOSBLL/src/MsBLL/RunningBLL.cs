@@ -833,7 +833,7 @@ namespace TMOS_BLL.MsBLL
                 {
                     minCycOP = 0;
                 }
-                log = t.MsLogger.GetBufferString(TsControlor.BLL.DeformationMonitoring.LogType.警告);
+                log = t.MsLogger.GetBufferString(TsControlor.BLL.DeformationMonitoring.LogType.WARNING);
                 return new Tuple<int, string>(minCycOP, log);
             }
             else if (FoundOpt is MulStFixOperator)
@@ -858,7 +858,7 @@ namespace TMOS_BLL.MsBLL
                 }
                 if (lessCycStOper != null)
                 {
-                    log = lessCycStOper.MsLogger.GetBufferString(TsControlor.BLL.DeformationMonitoring.LogType.警告);
+                    log = lessCycStOper.MsLogger.GetBufferString(TsControlor.BLL.DeformationMonitoring.LogType.WARNING);
                 }
                 return new Tuple<int, string>(minCycOP, log);
             }

@@ -413,7 +413,7 @@ namespace TMOS_BLL.MsBLL
             // The restart event is raised only when the wait ended through its own flag, which is
             // the timeout set in PoffWhileInstrumentNoRespone. An outer cancellation returns
             // without raising it.
-            if (token.CancelReson == CancelReson.FlagSet)
+            if (token.CancelReson == CancelReson.InnerTimeOut)
             {
                 await MonitorEventHandler.Handle(MonitorEvent.InstruOnNoResponeReStart);
             }
@@ -842,7 +842,7 @@ namespace TMOS_BLL.MsBLL
             }
             var currentT=this.RuningParameter.MeasuringTimeTask;
             //安排任务
-            if (currentT.StartTimeType == TimeTaskStartTime.Appoint)
+            if (currentT.StartTimeType == TimeTaskStartTime.Timing)
             {
                 // An appointed task that is more than one hour late is dropped as overdue instead
                 // of being started, for example after the PC has slept through it.
@@ -1337,7 +1337,7 @@ namespace TMOS_BLL.MsBLL
             // readings out of tolerance flow through to averaging.
             if (!isNotOverFlow && this.RuningParameter.TMOSSetting.IsGrossErrorCheck)
             {
-                bool isOneDirOverTime = await ProcessOneDirError(RuningParameter.SdOverFlowTimes, ErrorReason.SDOverFlow, sdData.ER).ConfigureAwait(false);
+                bool isOneDirOverTime = await ProcessOneDirError(RuningParameter.SdOverFlowTimes, ErrorReason.SdOverFlow, sdData.ER).ConfigureAwait(false);
                 if (isOneDirOverTime)
                 {
                     RuningParameter.SdOverFlowTimes = 0;
@@ -1390,7 +1390,7 @@ namespace TMOS_BLL.MsBLL
                 {
                     RuningParameter.ForceSetReflectorOneTime = true;
                 }
-                bool isOneDirOverTime = await ProcessOneDirError(this.runingParameter.LRdSdOverFlowTimes, ErrorReason.SDOverFlow, sdData.ER).ConfigureAwait(false);
+                bool isOneDirOverTime = await ProcessOneDirError(this.runingParameter.LRdSdOverFlowTimes, ErrorReason.SdOverFlow, sdData.ER).ConfigureAwait(false);
                 if (isOneDirOverTime)
                 {
                     this.runingParameter.LRdSdOverFlowTimes = 0;
@@ -1402,7 +1402,7 @@ namespace TMOS_BLL.MsBLL
             // The zero-closure check applies only in the half-set method. In every other method
             // the flag stays true, so the check passes.
             bool haveHalfZeroOverFlow = true;
-            if (msPointList.Method == MsMethod.HalfSetMethod)
+            if (msPointList.Method == MsMethod.FullCircle)
             {
                 haveHalfZeroOverFlow = IsHalfChNotOverFlow(this.RuningParameter.MeasuringPoint, this.msPointList);
                 if (!haveHalfZeroOverFlow)
@@ -1643,7 +1643,7 @@ namespace TMOS_BLL.MsBLL
             {
                 isImportantTarget = true;
             }
-            int maxTimes = reason == ErrorReason.TargetNoFound ? this.RuningParameter.TMOSSetting.ReSearchTime : this.RuningParameter.TMOSSetting.MaxGrossErrorOverFlowTimes;
+            int maxTimes = reason == ErrorReason.NotTargetFound ? this.RuningParameter.TMOSSetting.ReSearchTime : this.RuningParameter.TMOSSetting.MaxGrossErrorOverFlowTimes;
             int allowTimes = isImportantTarget ? maxTimes + this.RuningParameter.TMOSSetting.CpExtraReSearchTime : maxTimes;
             // With skip-at-first-error, a target that has not been skipped before may fail only
             // twice (once under a debugger) before it is moved to the end of the list.
@@ -1897,7 +1897,7 @@ namespace TMOS_BLL.MsBLL
             }
             else
             {
-                await handleNotIgnorableError(CSS, SDdata.ER, ErrorReason.TsWarning).ConfigureAwait(false);
+                await handleNotIgnorableError(CSS, SDdata.ER, ErrorReason.Warning).ConfigureAwait(false);
             }
         }
         #endregion
@@ -1909,7 +1909,7 @@ namespace TMOS_BLL.MsBLL
         /// <returns></returns>
         protected override async Task handleOnTargetNoFound(ITS ts, ExecuteResult ex)
         {
-            await handleNotIgnorableError(TMOSTs, ex, ErrorReason.TargetNoFound);
+            await handleNotIgnorableError(TMOSTs, ex, ErrorReason.NotTargetFound);
         }
         #region 预计下一测站可以开始测量时间
 
@@ -2231,7 +2231,7 @@ namespace TMOS_BLL.MsBLL
                 unAbleReson = FormatHelper.GetWord("RestrictCycleMeasurementTimeHasSet")+"，"+ FormatHelper.GetWord("MeasurementWillNotBeSuspendedWhenTheTargetIsBlockedOrOutOfLimit");
                 return false;
             }
-            if (this.RuningParameter.DateTask.TimeTasks.Exists(t => t.StartTimeType == TimeTaskStartTime.AppointStart || t.StartTimeType == TimeTaskStartTime.Appoint))
+            if (this.RuningParameter.DateTask.TimeTasks.Exists(t => t.StartTimeType == TimeTaskStartTime.Interval || t.StartTimeType == TimeTaskStartTime.Timing))
             {
                 unAbleReson = FormatHelper.GetWord("IntervalOrTimingMeasurementHasSet") + "，"+FormatHelper.GetWord("MeasurementWillNotBeSuspendedWhenTheTargetIsBlockedOrOutOfLimit");
                 return false;
@@ -2251,8 +2251,8 @@ namespace TMOS_BLL.MsBLL
                 unAbleReson = FormatHelper.GetWord("CheckTSPowerOnHasSet") + "，" + FormatHelper.GetWord("MeasurementWillNotBeSuspendedWhenTheTargetIsBlockedOrOutOfLimit");
                 return false;
             }
-            if (TMOSTs != null && (TMOSTs.Instrument.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.NetworkInvoke ||
-                TMOSTs.Instrument.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.LocalNetworkMode))
+            if (TMOSTs != null && (TMOSTs.Instrument.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.TcpServer ||
+                TMOSTs.Instrument.Connect_METHOD == AlveTix.GalrerenComunication.ConnectMethod.TcpClient))
             {
                 unAbleReson = FormatHelper.GetWord("UseNetworkCommunicationModeHasSet") + "，" + FormatHelper.GetWord("MeasurementWillNotBeSuspendedWhenTheTargetIsBlockedOrOutOfLimit");
                 return false;
@@ -2273,7 +2273,7 @@ namespace TMOS_BLL.MsBLL
         public void BeginRecordState<T>() where T : class, ITaskStateRecorder, new()
         {
             // Appointed tasks are not recorded, because their state is known from outside.
-            if (RuningParameter.DateTask.TimeTasks.Exists(s => s.StartTimeType == TimeTaskStartTime.Appoint))
+            if (RuningParameter.DateTask.TimeTasks.Exists(s => s.StartTimeType == TimeTaskStartTime.Timing))
             {
                 //安排监测不需要设置状态读取功能 因为外部能够直接确定记录状态
                 return;
@@ -2507,7 +2507,7 @@ namespace TMOS_BLL.MsBLL
             if (Task.IsMeasureOneCyc)
             {
                 runingParameter.DateTask = new DateTask();
-                runingParameter.DateTask.TimeTasks.Add(new TimeTask() { StartTimeType = TimeTaskStartTime.Immediately, CH = Task.ChCount });
+                runingParameter.DateTask.TimeTasks.Add(new TimeTask() { StartTimeType = TimeTaskStartTime.Immediate, CH = Task.ChCount });
                 return CommonExecuteResult.Success;
             }
             var cer = new CommonExecuteResult();

@@ -121,7 +121,7 @@ namespace TMOS_BLL.MsBLL
 
             ShowStationInfo();
             ShowMeasurePointInfo(targets);
-            msPointList.Method = MsMethod.T_MS;
+            msPointList.Method = MsMethod.CH;
             msPointList.Initial(RuningParameter.MeasurePoints);
             CPRes.IsSuccess = true;
             return CPRes;
@@ -147,7 +147,7 @@ namespace TMOS_BLL.MsBLL
                 return res;
             }
             runingParameter.DateTask = new DateTask();
-            runingParameter.DateTask.TimeTasks.Add(new TimeTask() { CH = ch + 1, StartTimeType = AlveTix.OtherModel.TimeTaskStartTime.InCookedTimeStartMs });
+            runingParameter.DateTask.TimeTasks.Add(new TimeTask() { CH = ch + 1, StartTimeType = AlveTix.OtherModel.TimeTaskStartTime.Immediate });
             res.IsSuccess = true;
             return res;
         }
@@ -164,7 +164,7 @@ namespace TMOS_BLL.MsBLL
             }
             // Elevation errors use ReSearchTime as the limit, other errors use
             // MaxGrossErrorOverFlowTimes.
-            var timeThreshold = reson == ErrorReason.ELError ? RuningParameter.TMOSSetting.ReSearchTime : RuningParameter.TMOSSetting.MaxGrossErrorOverFlowTimes;
+            var timeThreshold = reson == ErrorReason.NotTargetFound ? RuningParameter.TMOSSetting.ReSearchTime : RuningParameter.TMOSSetting.MaxGrossErrorOverFlowTimes;
             var target = msPointList.CurrentTarget.StudyPoint;
             // Control or important points get CpExtraReSearchTime added; with a threshold of 3 and
             // extra of 2 they may fail 4 times before being skipped.

@@ -32,7 +32,7 @@ namespace TMOS_BLL.MsBLL
             runingParameter.DateTask = new TMOS_DAL.MODEL.DateTask();
             // One time task with a current start time; FindStartTime reads index 0 and relies on
             // this.
-            runingParameter.DateTask.TimeTasks.Add(new TimeTask { CH = ChCount, StartTimeType = TimeTaskStartTime.Current });
+            runingParameter.DateTask.TimeTasks.Add(new TimeTask { CH = ChCount, StartTimeType = TimeTaskStartTime.Immediate });
             return new CommonExecuteResult { IsSuccess = true };
         }
 

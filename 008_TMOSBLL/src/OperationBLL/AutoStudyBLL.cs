@@ -242,7 +242,7 @@ namespace TMOS_BLL.OperationBLL
                 {
                     // Except for a motor stop, an error drops the point from the queue. After a
                     // motor stop the point stays queued and is measured again.
-                    if (er.ResultCode != SdErrorCode.MotorStop)
+                    if (er.ResultCode != SdErrorCode.UnHandleTurningError)
                     {
                         if (MeasuringPoint != null)
                         {

@@ -155,15 +155,15 @@ namespace TMOS_BLL.OperationBLL
                 // A TD serial port is accepted without checking the scanned port list. Plain
                 // serial ports must appear in ComList in upper or lower case, and TCP clients need
                 // their LocalIP in IpList.
-                if (instrument.Connect_METHOD == ConnectMethod.Serial_Port_TD)
+                if (instrument.Connect_METHOD == ConnectMethod.AllavoService)
                 {
                     return true;
                 }
-                else if (instrument.Connect_METHOD == ConnectMethod.TCPClient && IpList.Contains(instrument.LocalIP))
+                else if (instrument.Connect_METHOD == ConnectMethod.TcpClient && IpList.Contains(instrument.LocalIP))
                 {
                     return true;
                 }
-                else if (instrument.Connect_METHOD == ConnectMethod.Serial_Port && (
+                else if (instrument.Connect_METHOD == ConnectMethod.COM && (
                     ComList.Contains(instrument.COM.ToUpper()) || ComList.Contains(instrument.COM.ToLower())
                     ))
                 {
@@ -662,7 +662,7 @@ namespace TMOS_BLL.OperationBLL
             }
             else
             {
-                if (instrument.Connect_METHOD == ConnectMethod.BlueTooth)
+                if (instrument.Connect_METHOD == ConnectMethod.Bluetooth)
                 {
                     if (string.IsNullOrEmpty(instrument.BluetoothAddress))
                     {
@@ -921,7 +921,7 @@ namespace TMOS_BLL.OperationBLL
         {
             // Serial and Bluetooth links never get a communication module. An unknown module name
             // falls back to IControlCommunicationModule.
-            if (instru.ConnectMethod == ConnectMethod.Serial_Port || instru.ConnectMethod == ConnectMethod.BlueTooth)
+            if (instru.ConnectMethod == ConnectMethod.COM || instru.ConnectMethod == ConnectMethod.Bluetooth)
                 return;
             if (!instru.IsUseCmnModule)
             {
@@ -944,7 +944,7 @@ namespace TMOS_BLL.OperationBLL
                 TMOS_DAL.MODEL.Instrument Instru = (TMOS_DAL.MODEL.Instrument)Instr;
                 // Bluetooth instruments are never auto-connected, because they need a device to be
                 // chosen. Instruments are connected one after another.
-                if (CanAutoConnect(Instru) && Instru.Connect_METHOD != ConnectMethod.BlueTooth)
+                if (CanAutoConnect(Instru) && Instru.Connect_METHOD != ConnectMethod.Bluetooth)
                 {
                     CommonExecuteResult<TSComunicationManager> res = CreateTs(Instru, null);
                     if (res.IsSuccess)

@@ -163,7 +163,7 @@ namespace TMOS_BLL.OperationBLL
             // After the link is re-established, the search restarts from a fresh angle reading.
             // haveCheckTheOrglDir is already true by then, so that reading turns the instrument
             // back to CurrentHar.
-            if (happen == TMOS_TsControl.Manager.TsConnectEvent.OnConnectStableAndInited)
+            if (happen == TMOS_TsControl.Manager.TsConnectEvent.ReLink)
             {
                 CSS.GetAngle(true);
             }

@@ -199,8 +199,8 @@ namespace TMOS_BLL.OperationBLL
             EnableSokia = authority.AllowInstrumentTypes.Contains(AllowInstrumentType.索佳);
             EnableLeica = authority.AllowInstrumentTypes.Contains(AllowInstrumentType.徕卡);
             // TCP and UDP share one switch, so allowing either enables network connections.
-            EnableTcp = authority.AllowConnectMethods.Contains(ConnectMethod.TCP) || authority.AllowConnectMethods.Contains(ConnectMethod.UDP);
-            EnableCom = authority.AllowConnectMethods.Contains(ConnectMethod.Com);
+            EnableTcp = authority.AllowConnectMethods.Contains(ConnectMethod.TcpClient) || authority.AllowConnectMethods.Contains(ConnectMethod.TcpServer);
+            EnableCom = authority.AllowConnectMethods.Contains(ConnectMethod.COM);
             EnableBluetooth = authority.AllowConnectMethods.Contains(ConnectMethod.Bluetooth);
         }
     }

@@ -806,8 +806,8 @@ namespace TMOS_BLL.OperationBLL
                 // different id earlier.
                 sp.ReflectorName = sp.Reflector != null ? sp.Reflector.NAME : ReflectorDefine.L_MINI_PRISM.NAME;
                 sp.ReflectorId = TMOSReflectorDefineBLL.L_MINI_PRISM.ID;
-                sp.orglHar = QuariLor.FormatHelper.DegreeAngToStringAng(sp.InputHar, 1, QuariLor.AngleStrFormat.Standard3);
-                sp.orglVar = QuariLor.FormatHelper.DegreeAngToStringAng(sp.InputVar, 1, QuariLor.AngleStrFormat.Standard3);
+                sp.orglHar = QuariLor.FormatHelper.DegreeAngToStringAng(sp.InputHar, 1, QuariLor.AngleStrFormat.NORMAL_ANGLE);
+                sp.orglVar = QuariLor.FormatHelper.DegreeAngToStringAng(sp.InputVar, 1, QuariLor.AngleStrFormat.NORMAL_ANGLE);
                 // A point that is itself a station gets its own name as instrument name, linking
                 // it to the instrument created above.
                 if (stNames.Contains(sp.POINT_NAME))

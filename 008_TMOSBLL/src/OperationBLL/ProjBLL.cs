@@ -616,7 +616,7 @@ namespace TMOS_BLL.OperationBLL
 
                 new DateTaskBLL(project.DBName) { MsgBroadCast = risMsgBroadCast }.Add(new DateTask() { DateTimeName = task.TaskName });
 
-                new TimeTaskBLL(project.DBName) { MsgBroadCast = risMsgBroadCast }.Add(new TimeTask() { DateTaskName = task.TaskName, CH = 1, StartTimeType = TimeTaskStartTime.ATTIMING });
+                new TimeTaskBLL(project.DBName) { MsgBroadCast = risMsgBroadCast }.Add(new TimeTask() { DateTaskName = task.TaskName, CH = 1, StartTimeType = TimeTaskStartTime.Timing });
 
                 new TMOSSettingBLL(project.DBName) { MsgBroadCast = risMsgBroadCast }.Add(new TMOSSetting() { Name = task.TaskName });
 

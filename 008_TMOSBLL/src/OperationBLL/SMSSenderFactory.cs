@@ -15,11 +15,11 @@ namespace TMOS_BLL.OperationBLL
 
             switch(Param.SendSMSMethod)
             {
-                case SendSMSMethod.API:
+                case SendSMSMethod.ByAPI:
                     // Provider senders are looked up by the platform name stored in the
                     // parameters.
                     return SMSPlatformInfoAtrtibute.GetAPISMSSender(Param.Platform, Param);
-                case SendSMSMethod.ComunicationInsturment:
+                case SendSMSMethod.BySMSModule:
                      // Modem senders are looked up by the hardware type string and receive the
                      // same parameters for port settings.
                      return ComSmsHardwareTypeAtrribute.GetSender(Param.ComSmsHardwareType, Param);

@@ -145,7 +145,7 @@ namespace TMOS_BLL.OperationBLL
             }
         }
 
-        SendSMSMethod sendSMSMethod = SendSMSMethod.API;
+        SendSMSMethod sendSMSMethod = SendSMSMethod.ByAPI;
         public SendSMSMethod SendSMSMethod
         {
             get => sendSMSMethod;

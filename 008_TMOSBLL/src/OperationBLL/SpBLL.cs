@@ -71,7 +71,7 @@ namespace TMOS_BLL.OperationBLL
 
         private void ShowMeasureMsg(SdError sdError)
         {
-            if (sdError.ResultCode == SdErrorCode.ReadingDiffOverFlow)
+            if (sdError.ResultCode == SdErrorCode.ReadDiffOverFlow)
             {
                 risMsgBroadCast(FormatHelper.GetFormatString("ReadingDiffOverFlowFormat",
                     sdError.AvgSdData.MaxHarDiff.ToString("F1"),

@@ -208,7 +208,7 @@ namespace TMOS_BLL.OperationBLL
             // The azimuth runs from the resected position to the target in degrees, and
             // BACKSIGNT_ANGLE stores it as an angle string.
             var angle = AngCoordCaculater.GetAzimuth(ResultStation.N, ResultStation.E,
-                    FinalPoint.N, FinalPoint.E,OutPutFormat.F2);
+                    FinalPoint.N, FinalPoint.E,OutPutFormat.Degree);
 
             tempSt.BACKSIGNT_ANGLE = FormatHelper.DegreeAngToStringAng(angle);
 
@@ -248,7 +248,7 @@ namespace TMOS_BLL.OperationBLL
             tempNewSt.IsStation = true;
 
             resectionSetAzimuthSummy.ResectionStCoord = new Coordinate(tempNewSt.N, tempNewSt.E, tempNewSt.Z);
-            tempNewSt.DirMethod = DirMethod.RESECTION;
+            tempNewSt.DirMethod = DirMethod.Resection;
             tempNewSt.SetDxyz(resultStation.Dxyz);
 
             //将本次交会的时间换成为key
@@ -774,7 +774,7 @@ namespace TMOS_BLL.OperationBLL
                 if (SelectStation!=null && SelectStation.ID!=value.ID)
                 {
                 BsAngle = FormatHelper.DegreeAngToStringAng(
-                    AngCoordCaculater.GetAzimuth(stN, stE, bsN, bsE,OutPutFormat.F2));
+                    AngCoordCaculater.GetAzimuth(stN, stE, bsN, bsE,OutPutFormat.Degree));
                 }
                 }
                 else
@@ -1654,7 +1654,7 @@ namespace TMOS_BLL.OperationBLL
 
                 //计算后视参考角度
                 var angle = AngCoordCaculater.GetAzimuth(st.N, st.E,
-                     SelectBsPoint.N, SelectBsPoint.E,OutPutFormat.F2);
+                     SelectBsPoint.N, SelectBsPoint.E,OutPutFormat.Degree);
 
                 //以已有角度为定向角
                 if (StringHelper.IsAngleStringCorrect(BsAngle))
@@ -1665,17 +1665,17 @@ namespace TMOS_BLL.OperationBLL
                     //误差大于2″，就认为是号上设置的
                     if (angleDif>2)
                     {
-                        st.DirMethod = DirMethod.SB_SET;
+                        st.DirMethod = DirMethod.SetAzimuth;
                     }
                     else
                     {
-                        st.DirMethod = DirMethod.NUCLEAR_DIRECTION;
+                        st.DirMethod = DirMethod.KnownBs;
                     }           
                 }
                 else //以参考角度为定向角
                 {
                     st.BACKSIGNT_ANGLE = FormatHelper.DegreeAngToStringAng(angle);
-                    st.DirMethod = DirMethod.NUCLEAR_DIRECTION;
+                    st.DirMethod = DirMethod.KnownBs;
                 }
             }
             else //不以某后视点为定向点
@@ -1692,7 +1692,7 @@ namespace TMOS_BLL.OperationBLL
                 }
                 st.BACKSIGNT_NAME = string.Empty;
                 st.BackSightId = -1;
-                st.DirMethod = DirMethod.SB_SET;
+                st.DirMethod = DirMethod.SetAzimuth;
             }
         }
 

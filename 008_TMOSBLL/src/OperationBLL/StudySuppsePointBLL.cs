@@ -95,7 +95,7 @@ namespace TMOS_BLL.OperationBLL
               {
                   // A VarTooHard error keeps the point at the head, so the same point is tried
                   // again; every other unrecoverable error drops it.
-                  if (er.ResultCode != SdErrorCode.VarTooHard)
+                  if (er.ResultCode != SdErrorCode.UnHandleAngleError)
                   {
                       if (supposeStudyPoints.Count > 0)
                       {
@@ -205,7 +205,7 @@ namespace TMOS_BLL.OperationBLL
             // differences, and the vertical angle from the horizontal distance and the height
             // difference minus the station height.
             double angles = AngCoordCaculater.GetAzimuth(this.UsingStation.N, this.UsingStation.E,
-                    sp.N, sp.E, OutPutFormat.AngleStr);
+                    sp.N, sp.E, OutPutFormat.Degree);
             double distance = MathTool.GetDistanceBetweenTwoPoint(sp, this.UsingStation);
             // The height difference is measured from the instrument axis, that is the station Z
             // plus STATION_HIGHT. For example, a point at Z 105.0 and a station at Z 100.0 with a
@@ -283,7 +283,7 @@ namespace TMOS_BLL.OperationBLL
         public System.Threading.Tasks.Task OnConnectEvent(TsConnectEvent happen)
         {
             // Only a reconnect restarts measuring, and it resumes at the same head point.
-            if(happen== TsConnectEvent.OnConnected )
+            if(happen== TsConnectEvent.ReLink )
             {
                 this.helpStudyPoint(Ts);
             }
@@ -297,7 +297,7 @@ namespace TMOS_BLL.OperationBLL
         /// <returns></returns>
         public System.Threading.Tasks.Task OnConnectEvent(TsConnectEvent happen, DisConnectArgs args)
         {
-            if (happen == TsConnectEvent.OnConnected)
+            if (happen == TsConnectEvent.ReLink)
             {
                 this.helpStudyPoint(Ts);
             }

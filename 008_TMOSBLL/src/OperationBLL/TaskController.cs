@@ -169,7 +169,7 @@ namespace TMOS_BLL.OperationBLL
         private DateTask selectDateTask = null;
         private int chCount = 2;
         private TaskType taskType = TaskType.SingleStFxdMs;
-        private TsControlor.Model.MsMethod measureMethod = TsControlor.Model.MsMethod.Standard;
+        private TsControlor.Model.MsMethod measureMethod = TsControlor.Model.MsMethod.FullCircle;
         private Team seletPointTeam = null;
         private PointMember baseDir = null;
         private string remark = null;

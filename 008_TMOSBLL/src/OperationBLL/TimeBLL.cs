@@ -216,7 +216,7 @@ namespace TMOS_BLL.OperationBLL
                         {
                             dateTaskList.Add(newDt);
                         }
-                        newDt.TimeTasks.Add(new TimeTask { DateTaskName = newDt.DateTimeName, CH = 1, StartTimeType = TimeTaskStartTime.MoveOutTask });
+                        newDt.TimeTasks.Add(new TimeTask { DateTaskName = newDt.DateTimeName, CH = 1, StartTimeType = TimeTaskStartTime.Immediate });
                         dtBLL.UpdateDetail(newDt);
                     }
                 }
@@ -406,11 +406,11 @@ namespace TMOS_BLL.OperationBLL
             if (Hour >= 24) Hour = 0;
             if (Minute >= 60) Minute = 0;
             // A loop point may only be added to an empty plan, and no point may be added after it.
-            if (TimeType == TimeTaskStartTime.LoopPoint && TimeTasks.Count > 0)
+            if (TimeType == TimeTaskStartTime.LoopMeasure && TimeTasks.Count > 0)
                 return new CommonExecuteResult(new Exception(FormatHelper.GetWord(TMOSBLLCONSTR.LoopTimeTaskMustOnlySetOne)));
             add();
 
-            if (TimeType == TimeTaskStartTime.IntervalTiming)
+            if (TimeType == TimeTaskStartTime.Interval)
             {
                 // The loop starts at 1 because one point was already added above. A count of 0 or
                 // 1 therefore adds a single point. Every copy gets the same hour, minute and
@@ -477,7 +477,7 @@ namespace TMOS_BLL.OperationBLL
             var tt = SelectDT.TimeTasks;
             TimeTask t = new TimeTask() { DateTaskName = DtName, CH = CH, StartTimeType = TimeType, TimingHour = hour, TimingMinute = Minute };
             // Only interval points keep an interval; every other kind stores 0.
-            t.mInterval = TimeType == TimeTaskStartTime.IntervalTiming ? Interval : 0;
+            t.mInterval = TimeType == TimeTaskStartTime.Interval ? Interval : 0;
 
             // Indx is the count of displayed points before this one is added.
             t.Indx = TimeTasks.Count();
@@ -534,7 +534,7 @@ namespace TMOS_BLL.OperationBLL
                 return false;
             }
             // Quick fill is refused when the plan already has interval or input points.
-            if (selectDateTask.TimeTasks.Exists(t => t.StartTimeType == TimeTaskStartTime.IntervalTiming || t.StartTimeType == TimeTaskStartTime.InputTask))
+            if (selectDateTask.TimeTasks.Exists(t => t.StartTimeType == TimeTaskStartTime.Interval || t.StartTimeType == TimeTaskStartTime.Immediate))
             {
                 risMsgBroadCast(FormatHelper.GetWord("Quick_setting_of_time_points_must_start_at_a_scheduled_time"));
                 return true;

@@ -528,7 +528,7 @@ namespace TMOS_BLL.OperationBLL
                 }
                 else
                 {
-                    instrumentPrecision = InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.Viva);
+                    instrumentPrecision = InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.LeicaTS16);
                 }
 
                 BackSightHeight = value.TargetHeight;
@@ -973,7 +973,7 @@ namespace TMOS_BLL.OperationBLL
             else
             {
 
-                if (er.ResultCode== SdErrorCode.ChangeSdError)
+                if (er.ResultCode== SdErrorCode.ReadDiffOverFlow)
                 {
 
                     risMsgBroadCast(FormatHelper.GetWord("Overlapping_reading_difference_exceeds_the_limit_format", er.AvgSdData.MaxHarDiff, er.AvgSdData.MaxVarDiff, er.AvgSdData.MaxSdDiff));

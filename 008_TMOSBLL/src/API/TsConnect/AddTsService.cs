@@ -47,7 +47,7 @@ namespace TMOS_BLL.API.TsConnect
             ts.Name = tsName;
             // New instruments are always TCP with power control, time refresh and heartbeat
             // enabled.
-            ts.Connect_METHOD = AlveTix.GalrerenComunication.ConnectMethod.TCP;
+            ts.Connect_METHOD = AlveTix.GalrerenComunication.ConnectMethod.TcpClient;
             ts.PowerControl = true;
             ts.RemoteIP = resContent.ServerIp;
             ts.RemotePort = resContent.ServerPort;

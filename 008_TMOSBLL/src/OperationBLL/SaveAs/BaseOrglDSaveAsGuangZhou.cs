@@ -65,7 +65,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         /// <summary>
         /// 观测方法
         /// </summary>
-        protected MsMethod MsMethod { get; set; } = MsMethod.测回法;
+        protected MsMethod MsMethod { get; set; } = MsMethod.CH;
 
         /// <summary>
         /// 构造函数
@@ -145,7 +145,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
             }
             // The arrangement depends on the observation method that the subclass set in its
             // constructor.
-            var arrangedDatas = MsMethod == MsMethod.测回法 ? ArrangeByChMethod(oneCycDatas) : ArrangeByFullCircleMethod(oneCycDatas);
+            var arrangedDatas = MsMethod == MsMethod.CH ? ArrangeByChMethod(oneCycDatas) : ArrangeByFullCircleMethod(oneCycDatas);
             //头部
             sb.AppendLine(@"Start");
             if (!string.IsNullOrEmpty(UserData))
@@ -216,7 +216,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
             // With a fixed backsight, the first arranged record is written as the backsight
             // measurement. With resection, each known point's measurement follows the resection
             // lines.
-            if (st.DirMethod == TsControlor.BLL.DirMethod.固定后视)
+            if (st.DirMethod == TsControlor.BLL.DirMethod.KnownBs)
             {
                 var bsRes = AppendKnowBs(sb, st, datas[0]);
                 if (!bsRes.IsSuccess)

@@ -82,7 +82,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
             sb.AppendLine($"Station,{st.STATION_NAME},{st.E:F4},{st.N:F4},{st.Z:F4},{st.STATION_HIGHT:F4}");
 
             //统一将后视点作为第一个点（如果本身是在此测站上采集的不重采，否则重采计算）
-            if (st.DirMethod == DirMethod.Prism)
+            if (st.DirMethod == DirMethod.KnownBs)
             {
                 // Only a face-left shot (Var < 180) of the back-sight from this same station is
                 // reused. With none, the back-sight line is computed from the stored coordinates.
@@ -99,12 +99,12 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 //写一行后视信息
                 sb.AppendLine($"KnoBS,{backSightName},{st.BackSightE:F4},{st.BackSightN:F4},{st.BackSightZ:F4},{bakSightHar:F5},{bakSightVar:F5},{bakSightSd:F5},{st.BackSightTargetHeight:F5},1");
             }
-            else if (st.DirMethod == DirMethod.Coordinate)
+            else if (st.DirMethod == DirMethod.SetAzimuth)
             {
                 // The same stored angle is written in both angle fields.
                 sb.AppendLine($"SetAzi,{st.BACKSIGNT_NAME},{st.BACKSIGNT_ANGLE:F4},{st.BACKSIGNT_ANGLE:F4},1");
             }
-            else if (st.DirMethod == DirMethod.AutoCollimation)
+            else if (st.DirMethod == DirMethod.Resection)
             {
                 //后视定向量和反算信息
                 foreach (var item in records)

@@ -11,7 +11,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         public OrglDSaveToGuangZhouCh()
         {
             // Uses the round (测回法) arrangement, which is also the base default.
-            MsMethod = TsControlor.Model.MsMethod.测回法;
+            MsMethod = TsControlor.Model.MsMethod.CH;
             Name = "广州平台(测回法)";
             FileType = "txt";
         }

@@ -11,7 +11,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         public OrglDSaveToGuangZhouFillCircle()
         {
             // Selects the full-circle direction arrangement in SaveFile.
-            MsMethod = TsControlor.Model.MsMethod.方向观测法;
+            MsMethod = TsControlor.Model.MsMethod.FullCircle;
             Name = "广州平台(全圆观测法)";
             FileType = "txt";
         }

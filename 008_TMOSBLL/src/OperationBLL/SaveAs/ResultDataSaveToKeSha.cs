@@ -310,7 +310,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                     var currentStPName = onelineSp[0].Trim();
                     // The instrument type depends only on whether the horizontal accuracy is
                     // exactly 0.5.
-                    var st = new StInfo() { STATION_NAME = currentStPName, InstrumentType = instrprecision.InstruHarAcc == 0.5 ? TsControl.Model.InstrumentType.ElecDist : TsControl.Model.InstrumentType.DistMeter };
+                    var st = new StInfo() { STATION_NAME = currentStPName, InstrumentType = instrprecision.InstruHarAcc == 0.5 ? TsControl.Model.InstrumentType.SokiaNET : TsControl.Model.InstrumentType.SokiaDX };
                     var stobj = studyPoints.FirstOrDefault(t => t.POINT_NAME == st.STATION_NAME);
                     if (stobj != null)
                     {

@@ -86,7 +86,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 sb.AppendLine(string.Format("{0},{1},{2:F5}", Station, st.STATION_NAME, st.STATION_HIGHT));
                 foreach (var resultData in ResultDatas.Where(t => t.StationName == st.STATION_NAME))
                 {
-                    sb.AppendLine(string.Format("{0},{1:F5},{2},{3},{4:F5},{5}", Measure, resultData.POINT_NAME, FormatHelper.DegreeAngToStringAng(resultData.dAvgHar, 1, AngleStrFormat.StringByCurrent), FormatHelper.DegreeAngToStringAng(resultData.dAvgVar, 1, AngleStrFormat.StringByCurrent), resultData.dAvgSD, resultData.TargetHeight));
+                    sb.AppendLine(string.Format("{0},{1:F5},{2},{3},{4:F5},{5}", Measure, resultData.POINT_NAME, FormatHelper.DegreeAngToStringAng(resultData.dAvgHar, 1, AngleStrFormat.NORMAL_ANGLE), FormatHelper.DegreeAngToStringAng(resultData.dAvgVar, 1, AngleStrFormat.NORMAL_ANGLE), resultData.dAvgSD, resultData.TargetHeight));
                 }
             }
             CommonExecuteResult r = FileHelper.CreateFile(FileName, sb.ToString());
