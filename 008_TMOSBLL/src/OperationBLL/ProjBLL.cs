@@ -815,7 +815,7 @@ namespace TMOS_BLL.OperationBLL
                 DBSetting.GetSetting().OpeningDB = pj.DBName;
 
 
-                FinishCheckSelectedProjectEvent?.Invoke(CloneTool.Clone(pj));
+                FinishCheckSelectedProjectEvent?.Invoke(CloneTool.Clone<TMOSProject>(pj));
 
             }
             return CommonExecuteResult.Success;
