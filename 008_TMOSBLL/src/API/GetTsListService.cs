@@ -103,7 +103,7 @@ namespace TMOS_BLL.API
             {
                 // Instruments are processed one after another, so the total time adds up across
                 // instruments.
-                Tss.Add(await this.GetTs(inst, pj));
+                Tss.Add(await this.GetTs(inst, pj, false));
             }
             var res = new CommonHttpResponseData().SetContent(Tss);
             return res;
@@ -251,7 +251,7 @@ namespace TMOS_BLL.API
                 {
                     powerOnTool.CancelPowerOn();
                 });
-                await powerOnTool.PowerOn();
+                await powerOnTool.PowerOn(System.Threading.CancellationToken.None);
                 res.SetContent(string.Empty);
             }
             else
@@ -264,7 +264,7 @@ namespace TMOS_BLL.API
                 {
                     powerOffTool.CancelPoff();
                 });
-                await powerOffTool.PowerOff();
+                await powerOffTool.PowerOff(System.Threading.CancellationToken.None);
                 res.SetContent(string.Empty);
             }
             // Unlock runs after either branch has finished awaiting.

@@ -1,4 +1,5 @@
 using AlveTix;
+using AlveTix.HardWare;
 using AlveTix.GalrerenComunication;
 using QuariLor;
 using System.Collections.Generic;

@@ -57,9 +57,9 @@ namespace TMOS_BLL.API
             // the command is sent.
             DateTime timeOutTime = DateTime.Now.AddSeconds(40);
             // Horizontal angle from the station to the point, using plan coordinates only.
-            double har = AngCoordCaculater.CulTsHarPosition(args.Station.N,args.Station.E,args.Point.N,args.Point.E);
+            double har = AngCoordCaculater.CulTsHarPosition(args.Station.N,args.Station.E,args.Point.N,args.Point.E, 0);
             // The vertical angle uses the station height and both elevations.
-            double var = AngCoordCaculater.CulTsVarPosition(args.Station.N,args.Station.E,args.Station.Z,args.Station.StationHeight,args.Point.N,args.Point.E,args.Point.Z);
+            double var = AngCoordCaculater.CulTsVarPosition(args.Station.N,args.Station.E,args.Station.Z,args.Station.StationHeight,args.Point.N,args.Point.E,args.Point.Z, 0);
             CommonHttpResponseData res = new CommonHttpResponseData();
             // These handlers must be set before TurnPosition is called, or an early result would
             // be missed. Each one ends the wait and releases the lock.

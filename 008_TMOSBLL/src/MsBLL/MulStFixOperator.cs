@@ -1,3 +1,4 @@
+using QuariLor;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using TMOS_BLL.Model;
 using QuataLor.Async;
+using Unit = QuataLor.Async.Unit;
 
 namespace TMOS_BLL.MsBLL
 {

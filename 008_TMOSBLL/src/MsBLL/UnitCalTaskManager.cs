@@ -208,17 +208,17 @@ namespace TMOS_BLL.MsBLL
             // alongside the measurement log.
             AfterMsOneCycHandler.OnImportanceMsgBroadCast += (pj, ts, cyc, msg) =>
             {
-                MsLogger.WriteLogger(msg);
+                MsLogger.WriteLogger(msg, TsControlor.BLL.DeformationMonitoring.LogType.MeasureMsg);
             };
             AfterMsOneCycHandler.MsgBroadCastEvent += (msg, sender) =>
             {
-                MsLogger.WriteLogger(msg);
+                MsLogger.WriteLogger(msg, TsControlor.BLL.DeformationMonitoring.LogType.MeasureMsg);
             };
             this.orglDCollectionSaver = new DefaultOrglDCollectionSaver(CurrentProject, Task);
 
             this.orglDCollectionSaver.OnMsg = (msg) =>
             {
-                MsLogger.WriteLogger(msg);
+                MsLogger.WriteLogger(msg, TsControlor.BLL.DeformationMonitoring.LogType.MeasureMsg);
             };
         }
 

@@ -15,6 +15,7 @@ using TMOS_BLL.Model;
 using TMOS_BLL.MsBLL;
 using TMOS_DAL.MODEL;
 using QuataLor.Async;
+using Unit = QuataLor.Async.Unit;
 using TMOS_TsControl.Manager.RainGauge;
 using TsControl.Manager;
 using TsControl.Manager.RainGauge;

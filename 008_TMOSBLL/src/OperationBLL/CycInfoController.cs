@@ -115,7 +115,7 @@ namespace TMOS_BLL.OperationBLL
                     risMsgBroadCast(orbll.LastException.Message);
                     return new List<CycInfo>(0);
                 }
-                else if (!cycbll.List(t => t.TaskId == taskId && t.CYC == cyc, out List<CycInfo> cycInfos))
+                if (!cycbll.List(t => t.TaskId == taskId && t.CYC == cyc, out List<CycInfo> cycInfos))
                 {
                     risMsgBroadCast(cycbll.LastException.Message);
                     return new List<CycInfo>(0);

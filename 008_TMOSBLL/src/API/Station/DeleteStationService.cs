@@ -42,7 +42,7 @@ namespace TMOS_BLL.API.Station
 
         /// <summary>
         /// Parses the request body into Args, looks the project up by exact name, then deletes the
-        /// station from that project's database. Every outcome is returned through res.ToResult.
+        /// station from that project's database. Every outcome is returned through ToResult.
         /// </summary>
         public Task<CommonHttpResponseData> Action(string content)
         {
@@ -51,7 +51,7 @@ namespace TMOS_BLL.API.Station
             // is deleted.
             if (!res.IsSuccess)
             {
-                return res.ToResult<CommonHttpResponseData>(new CommonHttpResponseData().SetErrorMsg(res.ErrorMessage));
+                return new CommonHttpResponseData().SetErrorMsg(res.ErrorMessage).ToResult();
             }
             var projectName = res.Content.ProjectName;
 
@@ -61,7 +61,7 @@ namespace TMOS_BLL.API.Station
             var searchProject = allProjects.FirstOrDefault(t => t.ProjectName == projectName);
             if (searchProject == null)
             {
-                return res.ToResult<CommonHttpResponseData>(new CommonHttpResponseData().SetErrorMsg("NotExistsProjectFormat".GetWord()));
+                return new CommonHttpResponseData().SetErrorMsg("NotExistsProjectFormat".GetWord()).ToResult();
             }
 
             // The third argument is the negation of IsAsStudyPoint, so a request with
@@ -70,7 +70,7 @@ namespace TMOS_BLL.API.Station
 
             // On success the response content is an empty string. The return value of
             // DeleteStation is not checked here.
-            return res.ToResult<CommonHttpResponseData>(new CommonHttpResponseData().SetContent(string.Empty));
+            return new CommonHttpResponseData().SetContent(string.Empty).ToResult();
         }
 
         public string URL { get; } = "/Station/DeleteTemp";

@@ -81,7 +81,7 @@ namespace TMOS_BLL.API.TsConnect
                 return new CommonHttpResponseData().SetErrorMsg(res.ErrorMessage);
             }
 
-            return new CommonHttpResponseData().SetContent(this.GetTs(ts, existProject));
+            return new CommonHttpResponseData().SetContent(await this.GetTs(ts, existProject, false));
         }
 
         public static void Test()

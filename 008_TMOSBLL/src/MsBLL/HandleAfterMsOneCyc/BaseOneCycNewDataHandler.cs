@@ -56,11 +56,11 @@ namespace TMOS_BLL.MsBLL.HandleAfterMsOneCyc
             aRRBLL = new AutoReportRegistBLL(this.TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
             // The cycle data access is created with the task's adjustor name, so the task's
             // adjustment type must be fixed before this handler is built.
-            cycbll = new TMOS_BLL.OperationBLL.CycBLL(task.GetAdjustorName(), this.TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
-            chBLL = new TMOS_BLL.OperationBLL.ChBLL(this.TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
-            sendDataFailRecordBLL = new TMOS_BLL.OperationBLL.SendDataFailRecordBLL(TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
-            epbll = new TMOS_BLL.OperationBLL.ErrorPointBLL(TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
-            wpbll = new TMOS_BLL.OperationBLL.WarmDataBLL(TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
+            cycbll = new TMOS_BLL.CycBLL(task.GetAdjustorName(), this.TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
+            chBLL = new TMOS_BLL.ChBLL(this.TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
+            sendDataFailRecordBLL = new TMOS_BLL.SendDataFailRecordBLL(TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
+            epbll = new TMOS_BLL.ErrorPointBLL(TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
+            wpbll = new TMOS_BLL.WarmDataBLL(TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
             orglBLL = new OriginalDataBLL(this.TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
             cycDelRecordBLL = new CycDeleteRecordBLL(this.TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
             cycinfoBLL = new CYCInfoBLL(this.TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };

@@ -144,7 +144,7 @@ namespace TMOS_BLL.MsBLL.Running
                 {
                     // Each station works on its own clone of the task, so setting the team and
                     // base directory here does not change the shared task.
-                    TMOSTask task = CloneTool.Clone(Task);
+                    TMOSTask task = Task.Clone();
                     task.DefaultTeam = TI.TeamName;
                     task.BaseDir = TI.BaseDir;
                     task.TeamId = TI.TeamId;

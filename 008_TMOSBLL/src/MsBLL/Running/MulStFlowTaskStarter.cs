@@ -1,3 +1,4 @@
+using QuariLor;
 using System;
 using System.Threading.Tasks;
 using TMOS_BLL.MsBLL;
@@ -62,7 +63,7 @@ namespace TMOS_BLL.MsBLL.Running
             if (task.IsContinue)
             {
                 int cyc;
-                var orgldbll = new TMOS_BLL.OperationBLL.originalDataBLL(TMOSProject.DBName);
+                var orgldbll = new TMOS_BLL.OriginalDataBLL(TMOSProject.DBName);
                 if (orgldbll.Max(s => s.CYC, s => s.TaskId == task.ID, out cyc))
                 {
                     if (orgldbll.Exists(t => t.CYC == cyc && t.StationId == task.StationId && t.TaskId == task.ID, out bool isExist) & isExist)

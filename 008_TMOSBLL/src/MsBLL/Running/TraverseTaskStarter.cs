@@ -39,7 +39,7 @@ namespace TMOS_BLL.MsBLL.Running
                 res.InnerException = spBLL.LastException;
                 return res;
             }
-            var orgldbll = new TMOS_BLL.OperationBLL.originalDataBLL(TMOSProject.DBName);
+            var orgldbll = new TMOS_BLL.OriginalDataBLL(TMOSProject.DBName);
             // Any stored observation of this station in this task blocks the start, whatever its
             // cycle.
             if (orgldbll.Exists(t => t.StationId == stid && t.TaskId == taskId, out bool isExist) & isExist)
@@ -58,7 +58,7 @@ namespace TMOS_BLL.MsBLL.Running
             TraverseMsManager traverseMsManager = new TraverseMsManager(getTsRes.Content, Station, task, TMOSProject, GetTMOSSetting());
             SingleStStateManager Manager = new SingleStStateManager(traverseMsManager);
             res.Content = Manager;
-            var traverSettingbll = new TMOS_BLL.OperationBLL.TraverseSettingBLL(TMOSProject.DBName);
+            var traverSettingbll = new TMOS_BLL.TraverseSettingBLL(TMOSProject.DBName);
             // The set count is applied only when a traverse setting exists for the task; otherwise
             // the manager's default is kept. It must be set before ReadyAsync.
             if (traverSettingbll.GetModel(t => t.TaskId == taskId, out TraverseSetting traverseSetting))
