@@ -15,6 +15,11 @@ namespace TMOS_BLL
             // A later registration for the same service replaces the earlier one instead of
             // throwing.
             container.Options.AllowOverridingRegistrations = true;
+            // The licence check (GetAuthorityBLL): the two dongle readers, the Sentinel HASP one
+            // answering GetInstance, and this computer's hardware code.
+            container.Register<Model.IGetAuthority, Model.AuthorityTmos.GetAuthorityFromHasp>();
+            container.Collection.Register<Model.IGetAuthority>(typeof(Model.AuthorityTmos.GetAuthorityFromHasp), typeof(Model.GetAuthorityFromWupi));
+            container.Register<QuataLor.HardWare.IHardWareCodeProvider, QuataLor.HardWare.HardWareCodeProvider>();
         }
 
         /// <summary>

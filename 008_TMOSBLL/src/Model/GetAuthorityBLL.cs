@@ -27,23 +27,23 @@ namespace TMOS_BLL.Model
                 }
 
                 GetAuthorityBLL.authority = value;
-                if (!value.AllowTaskTypes.Contains(TaskType.Static))
+                if (!value.AllowTaskTypes.Contains(TaskType.Traverse))
                 {
-                    value.AllowTaskTypes.Add(TaskType.Static);
+                    value.AllowTaskTypes.Add(TaskType.Traverse);
                 }
-                if (value.AllowTaskTypes.Contains(TaskType.TwoTsAdjustmentFix))
+                if (value.AllowTaskTypes.Contains(TaskType.MultiStFxdMs))
                 {
-                    if (!value.AllowTaskTypes.Contains(TaskType.SecondPrecisionFix))
+                    if (!value.AllowTaskTypes.Contains(TaskType.CalculationTask))
                     {
-                        value.AllowTaskTypes.Add(TaskType.SecondPrecisionFix);
+                        value.AllowTaskTypes.Add(TaskType.CalculationTask);
                     }
-                    if (!value.AllowTaskTypes.Contains(TaskType.Test10A))
+                    if (!value.AllowTaskTypes.Contains(TaskType.UniteSingleStTask))
                     {
-                        value.AllowTaskTypes.Add(TaskType.Test10A);
+                        value.AllowTaskTypes.Add(TaskType.UniteSingleStTask);
                     }
-                    if (!value.AllowTaskTypes.Contains(TaskType.Test10B))
+                    if (!value.AllowTaskTypes.Contains(TaskType.UniteSingleStDataReceiveTask))
                     {
-                        value.AllowTaskTypes.Add(TaskType.Test10B);
+                        value.AllowTaskTypes.Add(TaskType.UniteSingleStDataReceiveTask);
                     }
                 }
             }
@@ -52,7 +52,7 @@ namespace TMOS_BLL.Model
         static Authority TwoTs = new Authority
         {
             Version = Version.DradanixNeiBu,
-            AllowTaskTypes = new List<TaskType> { TaskType.Ts1, TaskType.TwoTsAdjustmentFix },
+            AllowTaskTypes = new List<TaskType> { TaskType.SingleStFxdMs, TaskType.MultiStFxdMs },
             MaxTaskCount = 2,
             TimeOutTime = DateTime.MaxValue
         };
@@ -200,13 +200,13 @@ namespace TMOS_BLL.Model
             {
                 switch (item)
                 {
-                    case TaskType.Ts3:
+                    case TaskType.MultiStFlowMs:
                         aut.Add(FormatHelper.GetWord("MultiStationMonitorFlowTask"));
                         break;
-                    case TaskType.TwoTsAdjustmentFix:
+                    case TaskType.MultiStFxdMs:
                         aut.Add(FormatHelper.GetWord("MultiStationMonitorFixTask"));
                         break;
-                    case TaskType.Ts1:
+                    case TaskType.SingleStFxdMs:
                         aut.Add(FormatHelper.GetWord("SingleStationMonitorTask"));
                         break;
                     default:

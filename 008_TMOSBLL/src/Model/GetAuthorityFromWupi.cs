@@ -34,7 +34,7 @@ namespace TMOS_BLL.Model
             CmByDemoCode cm = new CmByDemoCode(HardProduct);
             if (cm.IsDogInsert())
             {
-                if (cm.ReadAuthority<Authority>(ref authority))
+                if (cm.ReadAuthority<Authority>(out authority))
                 {
                     return true;
                 }
@@ -43,7 +43,7 @@ namespace TMOS_BLL.Model
             cm = new CmByDemoCode(SolfProduct);
             if (cm.IsDogInsert())
             {
-                if (cm.ReadAuthority<Authority>(ref authority))
+                if (cm.ReadAuthority<Authority>(out authority))
                 {
                     return true;
                 }

@@ -164,18 +164,18 @@ namespace TMOS_BLL.OperationBLL
                 // in these updates is not seen by the caller.
                 Task.Run(() =>
                 {
-                    newInstru.PowerControlName = nameof(Model.AllavoCmnModule.AllaVoPowerControl);
+                    newInstru.PowerControlName = nameof(TsControlor.Manager.AllaVoPowerControl);
                     //外设
                     TMOSProtectCoverConnArgsBLL tmosProtectCoverBll = new TMOSProtectCoverConnArgsBLL(newInstru.TMOSProject.DBName);
                     // The ID is copied into a local so the update predicates compare against a
                     // plain value captured by the lambda.
                     long instrumentId = newInstru.ID;
-                    tmosProtectCoverBll.Update(t => t.ProtectCoverName, nameof(Model.AllavoCmnModule.AllaVoProtectCover), t => t.InstrumentId == instrumentId);
+                    tmosProtectCoverBll.Update(t => t.ProtectCoverName, nameof(TsControlor.Manager.AllaVoProtectCover), t => t.InstrumentId == instrumentId);
                     //传感器
                     RainFallProviderInfoBLL rainFallProviderInfoBLL = new RainFallProviderInfoBLL(newInstru.TMOSProject.DBName);
-                    rainFallProviderInfoBLL.Update(t => t.ProviderName, nameof(Model.AllavoCmnModule.AllaVoRainFallProvider), t => t.InstrumentId == instrumentId);
+                    rainFallProviderInfoBLL.Update(t => t.ProviderName, nameof(TsControlor.Manager.AllaVoRainFallProvider), t => t.InstrumentId == instrumentId);
                     TempPressureProviderInfoBLL tempPressureProviderInfoBLL = new TempPressureProviderInfoBLL(newInstru.TMOSProject.DBName);
-                    tempPressureProviderInfoBLL.Update(t => t.ProviderName, nameof(Model.AllavoCmnModule.AllaVoTempPresureProvider), t => t.InstrumentId == instrumentId);
+                    tempPressureProviderInfoBLL.Update(t => t.ProviderName, nameof(TsControlor.Manager.AllaVoTempPresureProvider), t => t.InstrumentId == instrumentId);
                 });
             }
             newInstru.SdMode = this.SdMode;
