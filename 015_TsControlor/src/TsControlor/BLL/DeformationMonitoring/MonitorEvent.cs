@@ -158,8 +158,5 @@ namespace TsControlor.BLL.DeformationMonitoring
         TsReLink,
         WhenCalledGoon,
         WhileCommunciationRecovery,
-        // The task-control platform's answer to a measure-info query (TaskRemoteController), and its failure.
-        Remote测量信息获取响应,
-        Remote测量信息获取响应异常,
     }
 }
