@@ -47,7 +47,7 @@ namespace TMOS_BLL.API.TsConnect
             ts.Name = tsName;
             // New instruments are always TCP with power control, time refresh and heartbeat
             // enabled.
-            ts.Connect_METHOD = AlveTix.GalrerenComunication.ConnectMethod.TCP;
+            ts.Connect_METHOD = AlveTix.GalrerenComunication.ConnectMethod.TcpClient;
             ts.PowerControl = true;
             ts.RemoteIP = resContent.ServerIp;
             ts.RemotePort = resContent.ServerPort;
@@ -81,7 +81,7 @@ namespace TMOS_BLL.API.TsConnect
                 return new CommonHttpResponseData().SetErrorMsg(res.ErrorMessage);
             }
 
-            return new CommonHttpResponseData().SetContent(this.GetTs(ts, existProject));
+            return new CommonHttpResponseData().SetContent(await this.GetTs(ts, existProject, false));
         }
 
         public static void Test()
