@@ -1,7 +1,5 @@
 using QuariLor;
 using AlveTix.OtherModel.APPTool;
-using AlveTix.SQLite;
-using AlveTix.Styles;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -13,21 +13,16 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using TMOS;
-using TMOS.MAPPER.MODEL;
 using TMOS_BLL;
-using TMOS_BLL.CheckCp;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.DataBrowseBLL.OutputExcel;
 using TMOS_BLL.ExcelReport;
 using TMOS_BLL.Model.MathMethod.Adjust;
-using TMOS_BLL.Model.Param;
-using TMOS_BLL.Model.Task;
 using TMOS_BLL.OperationBLL;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
 using TMOS_DATA.Frm;
 using TMOS_DATA.Frm.OutPutExcel;
-using WpfControlHelper;
 
 namespace TMOS_DATA
 {

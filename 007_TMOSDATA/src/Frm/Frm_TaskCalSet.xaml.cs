@@ -1,4 +1,3 @@
-using FreeSql.Internal.Model;
 using MyUiLibrary.CSS;
 using MyUiLibrary.WPF;
 using AlveTix.OtherModel;

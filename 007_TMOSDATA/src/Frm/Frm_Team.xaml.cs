@@ -4,7 +4,6 @@ using MyUiLibrary.WPF;
 using TMOS_BLL;
 
 using TMOS_BLL.OperationBLL;
-using TMOS_DAL.SqliteHelper;
 using TMOS_DAL.MODEL;
 namespace TMOS_DATA.Frm
 {

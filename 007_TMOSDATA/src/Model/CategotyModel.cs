@@ -1,5 +1,4 @@
 using AlveTix.WPFSource;
-using GALRERENZedModel.ZedChartSource;
 using System.Windows;
 using System.Windows.Controls;
 using TMOS_BLL.Model;

@@ -1,13 +1,10 @@
-using PyReadFileLib;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using TMOS_DAL.MODEL;
-using TMOSUIWpf.Model;
 using TMOS_BLL.DataBrowseBLL.CheckControlPoint;
 using System.Windows.Threading;
 using System.ComponentModel;
-using TMOSUIWpf.Frm.Menu;
 using MyUiLibrary.WPF;
 
 namespace TMOS_DATA.Frm.CheckCp

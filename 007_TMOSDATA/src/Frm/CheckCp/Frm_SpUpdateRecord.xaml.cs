@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using PyReadFileLib;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using TMOS_DAL.MODEL;
 using TMOS_BLL.DataBrowseBLL.CheckControlPoint;
 using System.Windows.Threading;
-using TMOSUIWpf.Frm.Menu;
 using MyUiLibrary.WPF;
 
 namespace TMOS_DATA.Frm.CheckCp

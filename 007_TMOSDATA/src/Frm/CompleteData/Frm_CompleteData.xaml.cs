@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using MyUiLibrary.WPF;
-using T_MOS_DATA.Common;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
 

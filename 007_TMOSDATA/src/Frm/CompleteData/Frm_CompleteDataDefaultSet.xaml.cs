@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using MyUiLibrary.WPF;
-using T_MOS_DATA.Common;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
 

@@ -1,5 +1,4 @@
 using System;
-using VELVIVIK.Page.Design;
 using VELVIVIK.Page.Map;
 
 namespace TMOS_DATA.Frm.ErrorEllipse

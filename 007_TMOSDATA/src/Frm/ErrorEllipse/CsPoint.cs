@@ -2,7 +2,6 @@ using QuariLor;
 using System;
 using TMOS_DAL.MODEL;
 using TraverseMxCadEditor;
-using TraverseMxCadEditor.Common;
 
 namespace TMOS_DATA.Frm.ErrorEllipse
 {

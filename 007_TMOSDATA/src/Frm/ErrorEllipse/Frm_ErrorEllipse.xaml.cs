@@ -1,4 +1,3 @@
-using MyUiLibrary.Controls.ColourfulBoxArea;
 using MyUiLibrary.WPF;
 using QuariLor;
 using QuariLor.TraverseNet.Adjust;

@@ -10,7 +10,6 @@ using QuariLor.Geometry;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
 using AlveTix.OtherModel;
-using T_MOS_DATA.Common;
 using VELVIVIK.Page.Map;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;

@@ -1,8 +1,6 @@
-using GalrerenControlLibrary.ControlModel.FormulaEditor.FmosControls;
 using QuariLor;
 using System.Windows;
 using System.Windows.Controls;
-using MyUiLibrary.WPFFormFrame;
 using TMOS_BLL;
 
 namespace TMOS_DATA.Frm.HypothesisTest

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using AlveTix.OtherModel;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.ExcelReport;
-using TMOS_BLL.MetaData.ChartChanges;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_DATA.Frm.OutPutExcel

@@ -17,7 +17,6 @@ using QuariLor.TraverseNet.Adjust;
 using VELVIVIK.Page;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.DataBrowseBLL.PlaneAnalysis;
-using TMOS_BLL.TMOSParameter;
 using TMOS_DAL.MODEL;
 using Point = System.Windows.Point;
 

@@ -1,10 +1,8 @@
 using FormatHelper = QuariLor.FormatHelper;
 using MyUiLibrary;
 using MyUiLibrary.WPF;
-using QuariLor.Datas;
 using System.Windows;
 using PPR = AlveTix.OtherModel;
-using TMOS_BLL.MetaData.ChartChanges;
 using TMOS_BLL.DataBrowseBLL.PlaneAnalysis;
 
 namespace TMOS_DATA.Frm.PlaneAnalysis

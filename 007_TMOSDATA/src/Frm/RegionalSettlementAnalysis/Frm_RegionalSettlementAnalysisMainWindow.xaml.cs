@@ -1,10 +1,8 @@
 using MathNet.Numerics.LinearAlgebra;
-using MyUiLibrary.ProgressDialog;
 using MyUiLibrary.WPF;
 using QuariLor;
 using QuariLor.Cluster;
 using QuariLor.Geometry;
-using QuariLor.Model;
 using QuariLor.SurfaceFitting;
 using QuariLor.TIN;
 using QuariLor.TraverseNet.Adjust;
@@ -21,7 +19,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using VELVIVIK.Page;
-using TMOS.Utils.小工具跳转表示;
 using TMOS_BLL;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.Model;

@@ -1,11 +1,9 @@
-using GalrerenControlLibrary.ControlModel.FormulaEditor.FmosControls;
 using QuariLor;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using TMOS_BLL.DataBrowseBLL.AccVarAppend;
 using System.Windows.Forms;
-using MyUiLibrary.WPFFormFrame;
 
 namespace TMOS_DATA.Frm.SetCycBase
 {

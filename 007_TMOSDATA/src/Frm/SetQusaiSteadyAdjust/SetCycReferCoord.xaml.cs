@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using TMOS_BLL.DataBrowseBLL;
-using TMOS_BLL.Repository;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
 using MyUiLibrary.WPF;

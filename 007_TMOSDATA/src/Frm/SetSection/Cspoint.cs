@@ -1,7 +1,6 @@
 using QuariLor;
 using System;
 using TraverseMxCadEditor;
-using TALLERIX.AdjustCoordinates;
 
 namespace TMOS_DATA.Frm.SetSection
 {

@@ -1,4 +1,3 @@
-using MyUiLibrary.Map;
 using QuariLor;
 using System;
 using System.Collections.Generic;

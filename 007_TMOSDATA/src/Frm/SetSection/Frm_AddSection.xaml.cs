@@ -2,7 +2,6 @@ using QuariLor;
 using System.Windows;
 using System.Windows.Controls;
 using VELVIVIK.Page.Map;
-using TMOS_BLL.AutoCadBLL;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
 

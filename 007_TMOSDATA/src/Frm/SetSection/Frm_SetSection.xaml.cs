@@ -1,4 +1,3 @@
-using AlveTix.DATAMODEL;
 using AlveTix.OtherModel;
 using System;
 using System.Collections.Generic;

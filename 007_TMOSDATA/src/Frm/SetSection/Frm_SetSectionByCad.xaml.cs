@@ -2,7 +2,6 @@ using JalvoNo;
 using HelixToolkit.Wpf;
 using MathNet.Numerics;
 using MyUiLibrary.WPF;
-using PointListClass;
 using QuariLor;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -11,11 +10,9 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Forms.Integration;
 using System.Windows.Media.Media3D;
-using TMOS.Model.StructDesigns;
 using VELVIVIK.Page;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
-using TMOSModel.SettingModels.CADSettingModel;
 using CAD = TMOS.Control.V2.View.CadMap.SetSection;
 
 namespace TMOS_DATA.Frm.SetSection

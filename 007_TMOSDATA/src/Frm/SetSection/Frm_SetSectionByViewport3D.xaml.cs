@@ -1,7 +1,6 @@
 using JalvoNo;
 using HelixToolkit.Wpf;
 using MyUiLibrary;
-using PointListClass;
 using QuariLor;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using QuariLor;
-using QuariLor.FMosCoordinate;
-using QuariLor.linearAlgebra;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media.Media3D;

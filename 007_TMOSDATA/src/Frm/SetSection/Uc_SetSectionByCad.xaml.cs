@@ -7,11 +7,7 @@ using System.Windows.Controls;
 using QuariLor;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using TMOS_BLL.Repository;
-using PYLCADSystem;
-using GALRERENUiLib;
 using System.Windows.Shapes;
-using GALRERENUiLib.Drw2d;
 using VELVIVIK.Page.Map;
 using ui = VELVIVIK.Page.Map;
 using TMOS_BLL.DataBrowseBLL;
@@ -41,7 +37,7 @@ namespace TMOS_DATA.Frm.SetSection
         {
             InitializeComponent();
             map.SelectionChanged += Map_SelectionChanged;
-            PlugIn plg = new PlugIn("/FMOS-DATA;component/Frm/SetSection/#iconfont", "\ue67b", () =>
+            PlugIn plg = new PlugIn("/T-MOS-DATA;component/Frm/SetSection/#iconfont", "\ue67b", () =>
               {
 
               }, "pack://application:,,,/");

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using TMOS_BLL;
-using MyUiLibrary.WPFFormFrame;
 
 namespace TMOS_DATA.Frm.TaskCalSet
 {

@@ -1,4 +1,3 @@
-using TMOS_BLL.DataSettingBLL;
 
 namespace TMOS_DATA.Frm.TaskCalSet
 {

@@ -1,4 +1,3 @@
-using GalrerenControlLibrary.ControlModel.FormulaEditor.FmosControls;
 using QuariLor;
 using System;
 using System.Text;
@@ -7,7 +6,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Web.Script.Serialization;
 using TMOS_BLL.Model.MathMethod.Adjust;
-using MyUiLibrary.WPFFormFrame;
 
 namespace TMOS_DATA.Frm.TaskCalSet
 {

@@ -8,7 +8,6 @@ using TMOS;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using TMOS_UILIB;
 
 namespace TMOS_DATA.Frm.ThreeDAnalysis
 {

@@ -1,7 +1,5 @@
-using FENDEZATool;
 using HelixToolkit.Wpf;
 
-using MyConst;
 using MyUiLibrary;
 using QuariLor;
 using QuariLor.Geometry;
@@ -9,7 +7,6 @@ using QuariLor.SurfaceFitting;
 
 using AlveTix.OtherModel;
 
-using AlveTix.ToolPublic;
 
 using System;
 using System.Collections.Generic;
@@ -23,17 +20,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using TMOS;
-using TMOS.ICODE;
 using TMOS_BLL;
-using TMOS_BLL.BaseDataBLL;
 using TMOS_BLL.DataBrowseBLL;
-using TMOS_BLL.DataSetDrawBLL;
-using TMOS_BLL.DataSetDrawBLL.DrawModel;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using TMOS_PRO.Frm.DataBrowse;
 using QuariLor.TIN;
-using QuariLor.PMath.F3DClass;
 using static TMOS.ICODE.ContourLine.ContourLineOperator;
 using Point3D = System.Windows.Media.Media3D.Point3D;
 namespace TMOS_DATA.Frm.ThreeDAnalysis

@@ -2,7 +2,6 @@ using JalvoNo;
 using HelixToolkit.Wpf;
 using MyUiLibrary;
 using QuariLor;
-using QuariLor.LeastSquaresFittings;
 using QuariLor.SurfaceFitting;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using VELVIVIK.Page.DataBrowse;
 using TMOS_BLL;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL;
@@ -16,7 +15,6 @@ using T_MOS_DATA.Page;
 using T_MOS_DATA;
 using TMOS_DATA.Ctrl;
 using TMOS_DATA.Frm;
-using AlveTix.Interface;
 
 namespace TMOS_DATA.Page.ChView
 {

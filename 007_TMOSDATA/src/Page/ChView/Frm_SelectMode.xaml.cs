@@ -1,6 +1,4 @@
-using MyUiLibrary.Windows;
 using MyUiLibrary.WPF;
-using QuariLor.ControlLib;
 using System;
 using System.Windows;
 

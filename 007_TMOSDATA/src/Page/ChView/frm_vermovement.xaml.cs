@@ -1,11 +1,9 @@
 using MyUiLibrary.WPF;
-using MyUiLibrary.WPF.ViewAbout;
 using AlveTix.Image;
 using AlveTix.OtherModel;
 using AlveTix.WPFSource;
 using QuariLor;
 using QuariLor.CoorConvert;
-using GALRERENZedModel.DateRecognized;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +13,6 @@ using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL;
 using static AlveTix.EnumModel.AlarmEnum;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.SqliteHelper;
 
 namespace TMOS_DATA.Page.ChView
 {

@@ -16,9 +16,10 @@ using TMOS_DAL;
 using TMOS_DATA.Ctrl;
 using TMOS_DATA.Frm.TaskCalSet;
 using TMOS_DATA.Page.CycView;
-using T_MOS_DATA.Page.CycVerView;
+using TMOS_DATA.Page.CycVerView;
 using MessageBox = System.Windows.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;
+using ClmString = TMOS_DAL.MODEL.Cyc;
 
 namespace TMOS_DATA.Page.CycVerView
 {
@@ -423,7 +424,7 @@ namespace TMOS_DATA.Page.CycVerView
 
         private void btn_SetAdjustorArgs_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            T_MOS_DATA.Page.CycView.Frm_SetCalculatorArgs.ShowDialog(CYCVBLL);
+            TMOS_DATA.Page.CycView.Frm_SetCalculatorArgs.ShowDialog(CYCVBLL);
         }
 
         #region 日志输出

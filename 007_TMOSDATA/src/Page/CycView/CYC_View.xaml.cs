@@ -1,4 +1,4 @@
-using FMOS_DATA.Page.CycView;
+using TMOS_DATA.Page.CycView;
 using MyUiLibrary;
 using AlveTix.OtherModel;
 using QuariLor;
@@ -13,8 +13,8 @@ using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using T_MOS_DATA.Frm;
-using T_MOS_DATA.Page.CycView;
+using TMOS_DATA.Frm;
+using TMOS_DATA.Page.CycView;
 using TMOS_BLL;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.Model.MathMethod.Adjust;

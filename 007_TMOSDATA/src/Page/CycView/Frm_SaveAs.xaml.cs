@@ -6,10 +6,7 @@ using System.Windows.Controls;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.OperationBLL;
 using TMOS_DAL.MODEL;
-using QuariLor.TraverseNet.Methods.Compensations.Buesss;
 using TMOS_BLL;
-using TMOS_BLL.RepositoryBLL;
-using FMOS_BLL;
 
 namespace TMOS_DATA.Page.CycView
 {

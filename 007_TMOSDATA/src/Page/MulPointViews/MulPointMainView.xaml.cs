@@ -9,15 +9,8 @@ using TMOS_DATA.Page.ReportView;
 using HelixToolkit.Wpf;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
-using TMOS.ModelTree;
-using TMOS.GraphicControl;
 using TMOS_BLL;
-using TMOS.Model;
-using TMOS_BLL.Stations.StationModel;
 using System.Windows.Threading;
-using transformation;
-using TMOS.Transformation;
-using TMOS.EventBus;
 using TsControlor;
 using System.Windows.Media.TextFormatting;
 

@@ -1,8 +1,6 @@
-using AlveTix.PointBLL;
 using System;
 using System.Windows.Forms.DataVisualization.Charting;
 using TMOS_BLL.DataBrowseBLL;
-using TMOS.ActCanvas;
 using TMOS_BLL;
 using System.Windows.Threading;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using MyUiLibrary;
 using QuariLor;
 using System.Data;
-using BLL;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;

@@ -4,10 +4,7 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms.DataVisualization.Charting;
-using TMOS.UILib.Dialog;
-using FMOSModel;
 using TMOS_BLL;
-using TMOS.UILIB;
 using MyUiLibrary;
 using QuariLor;
 

@@ -2,12 +2,8 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms.DataVisualization.Charting;
-using FMOSDBControl;
-using FMOSModel;
 using QuariLor;
-using TMOS.UILib.Dialog;
 using TMOS_BLL;
-using TMOS.UILIB;
 using System.Threading.Tasks;
 using MyUiLibrary;
 

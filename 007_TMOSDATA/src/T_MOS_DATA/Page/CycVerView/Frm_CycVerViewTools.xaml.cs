@@ -2,7 +2,6 @@ using MyUiLibrary.CSS;
 using MyUiLibrary.WPF;
 using QuariLor;
 using AlveTix;
-using AlveTix.Physical;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -15,7 +14,7 @@ using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.ExcelReport;
 using TMOS_DATA.Page.CycVerView;
 
-namespace T_MOS_DATA.Page.CycVerView
+namespace TMOS_DATA.Page.CycVerView
 {
     /// <summary>
     /// CycView的独立工具弹窗
