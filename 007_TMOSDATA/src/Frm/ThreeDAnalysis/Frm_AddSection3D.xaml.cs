@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using FMOS_DATA;
 using MyUiLibrary.WPF;
 using QuariLor;
 using TMOS;

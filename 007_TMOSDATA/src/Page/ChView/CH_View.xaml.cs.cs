@@ -11,8 +11,7 @@ using TMOS_BLL;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using T_MOS_DATA.Page;
-using T_MOS_DATA;
+using TMOS_DATA.Page;
 using TMOS_DATA.Ctrl;
 using TMOS_DATA.Frm;
 

@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using T_MOS_DATA;
 using AlveTix.OtherModel;
 using TMOS_BLL.OperationBLL;
 using QuariLor;

@@ -1,4 +1,3 @@
-using T_MOS_DATA;
 using System.Windows;
 using System.Windows.Controls;
 using MyUiLibrary.WPF;

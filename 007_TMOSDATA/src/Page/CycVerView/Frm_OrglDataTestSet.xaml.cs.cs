@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using T_MOS_DATA;
 using TMOS_BLL;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.OperationBLL;

@@ -1,0 +1,72 @@
+using QuariLor;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using TMOS_BLL.OperationBLL;
+
+namespace TMOS
+{
+    /// <summary>
+    /// 项目管理页（Frm_Prject 的内容）：the project list of ProjBLL with the selected project's
+    /// name and remark; add, save changes, delete, set as current project.
+    /// </summary>
+    public class Proj : UserControl
+    {
+        public ProjBLL BLL { get; }
+
+        public Proj(ProjBLL bll)
+        {
+            BLL = bll;
+            DataContext = bll;
+
+            var list = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, Margin = new Thickness(4) };
+            list.Columns.Add(new DataGridTextColumn { Header = FormatHelper.GetWord("ProjectName"), Binding = new Binding(nameof(TMOS_DAL.MODEL.TMOSProject.ProjectName)) });
+            list.Columns.Add(new DataGridTextColumn { Header = FormatHelper.GetWord("DataBase"), Binding = new Binding(nameof(TMOS_DAL.MODEL.TMOSProject.DBName)) });
+            list.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(ProjBLL.ProjectList)));
+            list.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, new Binding(nameof(ProjBLL.SelectProject)) { Mode = BindingMode.TwoWay });
+
+            var name = new TextBox { Margin = new Thickness(4) };
+            name.SetBinding(TextBox.TextProperty, new Binding(nameof(ProjBLL.ProjectName)) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            var remark = new TextBox { Margin = new Thickness(4) };
+            remark.SetBinding(TextBox.TextProperty, new Binding(nameof(ProjBLL.ProjectRemark)) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+
+            var add = new Button { Content = FormatHelper.GetWord("Add"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            add.Click += async (s, e) =>
+            {
+                var res = await BLL.AddProject(BLL.ProjectName);
+                if (!res.IsSuccess)
+                    MessageBox.Show(res.ErrorMessage);
+            };
+            var save = new Button { Content = FormatHelper.GetWord("Save"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            save.Click += (s, e) => BLL.UpdataProject();
+            var delete = new Button { Content = FormatHelper.GetWord("Delete"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            delete.Click += (s, e) =>
+            {
+                if (BLL.SelectProject != null && MessageBox.Show(FormatHelper.GetWord("ConfirmDelete"), FormatHelper.GetWord("Tips"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                    BLL.DeleteProject();
+            };
+            var setCurrent = new Button { Content = FormatHelper.GetWord("SetAsCurrentProject"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            setCurrent.Click += async (s, e) => await BLL.SetSelectedProjectAsCurrentProjectAsyn(true);
+
+            var form = new StackPanel { Margin = new Thickness(4) };
+            form.Children.Add(new TextBlock { Text = FormatHelper.GetWord("ProjectName"), Margin = new Thickness(4, 4, 4, 0) });
+            form.Children.Add(name);
+            form.Children.Add(new TextBlock { Text = FormatHelper.GetWord("Remark"), Margin = new Thickness(4, 4, 4, 0) });
+            form.Children.Add(remark);
+            var buttons = new WrapPanel();
+            buttons.Children.Add(add);
+            buttons.Children.Add(save);
+            buttons.Children.Add(delete);
+            buttons.Children.Add(setCurrent);
+            form.Children.Add(buttons);
+
+            var grid = new Grid();
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(300) });
+            grid.Children.Add(list);
+            Grid.SetColumn(form, 1);
+            grid.Children.Add(form);
+            Content = grid;
+        }
+    }
+}
