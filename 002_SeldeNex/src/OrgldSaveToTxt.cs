@@ -9,7 +9,6 @@ using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL;
 using TMOS_BLL.OperationBLL.SaveAs;
-using TMOS_BLL.QueryBLL;
 using TMOS_BLL.UpLoadToPlatFrom;
 
 namespace SeldeNex

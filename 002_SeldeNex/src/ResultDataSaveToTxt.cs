@@ -10,7 +10,6 @@ using QuariLor.TraverseNet.Adjust;
 using TMOS_BLL.OperationBLL;
 using TMOS_BLL.OperationBLL.SaveAs;
 using TMOS_BLL.UpLoadToPlatFrom;
-using TMOS_BLL.QueryBLL;
 using TMOS_BLL.Model;
 
 namespace SeldeNex

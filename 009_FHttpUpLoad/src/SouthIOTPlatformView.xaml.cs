@@ -1,6 +1,5 @@
 using QuariLor;
 using System.Windows.Controls;
-using TMOS_BLL.OperationBLL.PipeBLL;
 using TMOS_BLL.OperationBLL;
 using TMOS_BLL.UpLoadToPlatFrom;
 

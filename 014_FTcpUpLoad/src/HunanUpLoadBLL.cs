@@ -5,9 +5,7 @@ using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using QuariLor;
 using AlveTix;
-using AlveTix.PharseString;
 using TMOS_BLL.OperationBLL.SaveAs;
-using AlveTix.DateHelper;
 
 namespace FTcpUpLoad
 {

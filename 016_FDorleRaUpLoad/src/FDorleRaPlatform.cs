@@ -1,5 +1,5 @@
 using QuariLor;
-using AlveTix.PylComunication;
+using AlveTix.GalrerenComunication;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +9,6 @@ using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.SQLHelper;
 
 namespace FDorleRaUpLoad
 {

@@ -12,7 +12,6 @@ using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.SQLHelper;
 
 namespace FDorleRaUpLoad
 {

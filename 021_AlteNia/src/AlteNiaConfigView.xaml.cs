@@ -1,4 +1,3 @@
-using AlteNia.Service;
 using QuariLor;
 using System;
 using System.Linq;
@@ -9,9 +8,7 @@ using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL;
 using TMOS_DAL.MODEL;
 using MyUiLibrary.WPF;
-using Profile;
 using TMOS_BLL;
-using TMOS_WCF_API.ProductUnit;
 
 namespace AlteNia
 {

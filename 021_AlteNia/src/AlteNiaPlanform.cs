@@ -21,6 +21,12 @@ namespace AlteNia
 {
     public class AlteNiaPlanform : BaseUpLoadPlatFormOperator, IUpLoadToPlatform
     {
+        /// <summary>
+        /// Platform addresses (MQTT broker and HTTPS api root); settings so they can point elsewhere (tests: this machine).
+        /// </summary>
+        public static string MqttHost = "monitoring-platform.example";
+        public static int MqttPort = 8003;
+        public static string ApiRoot = "https://monitoring-platform.example/prod-api";
         private static string Token = string.Empty;
         private static DateTime LastGetTockenTime=DateTime.MinValue;
 
@@ -152,8 +158,8 @@ namespace AlteNia
             client.PassWord = "<mqtt-password>";
             client.IsUseMqtt = true;
             client.ClientID = "fmos";
-            client.Host = "monitoring-platform.example";
-            client.Port = 8003;
+            client.Host = MqttHost;
+            client.Port = MqttPort;
             client.MqttVersion = MqttVersion.MQTT5;
             // Replies from the platform arrive on the result topic for this project (UserData).
             // The same suffix is appended to the config, init and data topics, so requests and
@@ -384,7 +390,7 @@ namespace AlteNia
             }
 
 
-            var url = "https://monitoring-platform.example/prod-api/api/data/addAll";
+            var url = ApiRoot + "/api/data/addAll";
 
 
             string requestContent = string.Empty;
@@ -439,7 +445,7 @@ namespace AlteNia
                 var res = await GetTocken();
                 if (!res.IsSuccess) return new CommonExecuteResult<List<Pid>>(res.InnerException);
             }
-            var url = "https://monitoring-platform.example/prod-api/api/point/listAll"; 
+            var url = ApiRoot + "/api/point/listAll"; 
             string pidJson=string.Empty;
             List<Pid> pointIds;
             try
@@ -477,7 +483,7 @@ namespace AlteNia
 
         private async Task<CommonExecuteResult> GetTocken()
         {
-            var url = "https://monitoring-platform.example/prod-api/getToken";
+            var url = ApiRoot + "/getToken";
             var res = await FHttpUpLoad.HttpsUpLoad.HttpPost2(url, new List<KeyValuePair<string, string>>()
                 { new KeyValuePair<string, string>("username", UserName), new KeyValuePair<string, string>("password", PassWord) });
             if (!res.IsSuccess) return res;

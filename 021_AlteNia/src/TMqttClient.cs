@@ -1,7 +1,7 @@
 using MQTTnet;
 using System;
 using System.Text;
-using AlveTix.PylComunication;
+using AlveTix.GalrerenComunication;
 using MQTTnet.Client;
 
 namespace AlteNia

@@ -12,10 +12,8 @@ using System.Windows;
 using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL.SaveAs;
-using TMOS_BLL.SystemHelper;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.SQL;
 using TMOS_HELPER;
 
 namespace FShanghaiUpLoad

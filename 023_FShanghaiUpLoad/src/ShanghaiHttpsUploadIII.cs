@@ -1,5 +1,4 @@
 using QuariLor;
-using QuariLor.StringEx;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

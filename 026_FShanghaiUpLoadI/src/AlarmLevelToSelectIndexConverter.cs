@@ -14,9 +14,9 @@ namespace FShanghaiUpLoadI
             var level = (AlarmLeval)value;
             switch (level)
             {
-                case AlarmLeval.一级预警:
+                case AlarmLeval.First:
                     return 0;
-                case AlarmLeval.二级预警:
+                case AlarmLeval.Second:
                     return 1;
                 default:
                     return 2;
@@ -29,11 +29,11 @@ namespace FShanghaiUpLoadI
             switch (i)
             {
                 case 0:
-                    return AlarmLeval.一级预警;
+                    return AlarmLeval.First;
                 case 1:
-                    return AlarmLeval.二级预警;
+                    return AlarmLeval.Second;
                 default:
-                    return AlarmLeval.最低级预警;
+                    return AlarmLeval.Thrid;
             }
         }
     }

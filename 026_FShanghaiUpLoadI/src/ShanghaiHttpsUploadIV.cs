@@ -2,7 +2,6 @@ using FHttpUpLoad;
 using FShanghaiUpLoad;
 using QuariLor;
 using AlveTix.OtherModel;
-using PyLSqlManage.Model.Affiliated;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,8 +14,6 @@ using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TMOS_DAL.Model;
-using TMOS_DAL.ToolField;
 
 namespace FShanghaiUpLoadI
 {

@@ -10,8 +10,6 @@ using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TsControl.UI;
-using TsControlor.PlatFormSocket.Model;
 
 namespace FHttpUpLoad.AllaVoPlatform
 {

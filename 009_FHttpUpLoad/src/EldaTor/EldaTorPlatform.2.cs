@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using QuariLor.Extension;
-using QuariLor.GPSCompute;
 using System;
 using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
@@ -10,8 +8,6 @@ using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TMOS_UILib.Dialog;
-using T_SoftReg;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace FHttpUpLoad.EldaTor
@@ -19,7 +15,7 @@ namespace FHttpUpLoad.EldaTor
     /// <summary>
     /// 自动化监测平台
     /// </summary>
-    public class EldaTorPlatform : BaseUpLoadPlatFormOperator
+    public class EldaTorPushDataPlatform : BaseUpLoadPlatFormOperator
     {
         /// <summary>
         /// 设置获得值时的区分值
@@ -29,7 +25,7 @@ namespace FHttpUpLoad.EldaTor
         /// <summary>
         /// 构造函数
         /// </summary>
-        public EldaTorPlatform()
+        public EldaTorPushDataPlatform()
         {
             // Defaults for this platform. Both Url and CycDataUrl point to the same endpoint, and
             // UserData holds the device name sent to the server.

@@ -10,8 +10,6 @@ using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TsControl.UI;
-using TsControlor.PlatFormSocket.Model;
 
 namespace FHttpUpLoad.EldaTor
 {
@@ -35,7 +33,10 @@ namespace FHttpUpLoad.EldaTor
             public string Brand { get; set; } = "ZALTADEX";
         }
         public UpLoadArgs Args { get; set; } = new UpLoadArgs();
-        private const string URL = "http://203.0.113.10:18010/report-property";
+        /// <summary>
+        /// Platform address; a setting so it can point elsewhere (tests: this machine).
+        /// </summary>
+        public static string URL = "http://203.0.113.10:18010/report-property";
         public EldaTorPlatform()
         {
             PlatformName = "华力方元监测平台";

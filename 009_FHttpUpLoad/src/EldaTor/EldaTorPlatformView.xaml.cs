@@ -11,13 +11,13 @@ namespace FHttpUpLoad.EldaTor
     public partial class EldaTorPlatformView : UserControl, ISetArgsView
     {
         public SetPlatformInfoBLL Controller { get; set; }
-        public EldaTorPlatform BLL { get; set; }
+        public BaseUpLoadPlatFormOperator BLL { get; set; }
 
         /// <summary>
         /// The platform is stored before InitializeComponent, so it is already set when the markup
         /// loads.
         /// </summary>
-        public EldaTorPlatformView(EldaTorPlatform bLL)
+        public EldaTorPlatformView(BaseUpLoadPlatFormOperator bLL)
         {
             BLL = bLL;
             InitializeComponent();

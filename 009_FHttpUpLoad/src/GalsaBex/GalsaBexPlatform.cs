@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL;
 using TMOS_BLL.UpLoadToPlatFrom;
-using TMOS_DAL.Access;
 using TMOS_DAL.MODEL;
 
 namespace FHttpUpLoad.GalsaBex

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using QuariLor;
-using QuariLor.Extension;
 using QuariLor.TraverseNet.Adjust;
 using System;
 using System.Collections.Generic;
@@ -12,11 +11,8 @@ using System.Web.Script.Serialization;
 using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL;
-using TMOS_BLL.OperationBLL.OutSet;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
-using TMOS_UILib.Dialog;
-using T_SoftReg;
 
 namespace FHttpUpLoad.NewFolder1
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using TMOS_BLL.ClusterDeformation;
 using TMOS_BLL.OperationBLL;
 
 namespace FTcpUpLoad.Privonia

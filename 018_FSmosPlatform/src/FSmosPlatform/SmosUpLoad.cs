@@ -53,8 +53,9 @@ namespace FSmosPlatform
             });
         }
 
-        private const string tockenUrl = @"http://203.0.113.10:10000/api/v2/manage/user/auth";
-        private const string upLoadUrl = @"http://203.0.113.10:10000/api/v2/data/module/insert";
+        // Platform addresses; settings so they can point elsewhere (tests: this machine).
+        public static string tockenUrl = @"http://203.0.113.10:10000/api/v2/manage/user/auth";
+        public static string upLoadUrl = @"http://203.0.113.10:10000/api/v2/data/module/insert";
         /// <summary>
         /// Both endpoints are fixed here, which is why the constructor turns IsNeedUrl off and
         /// leaves Url empty.

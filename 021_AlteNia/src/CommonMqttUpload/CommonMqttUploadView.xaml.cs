@@ -1,5 +1,4 @@
 using MyUiLibrary.CSS;
-using AlveTix.ControlModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

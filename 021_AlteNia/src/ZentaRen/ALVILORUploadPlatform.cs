@@ -8,7 +8,7 @@ using System.Diagnostics;
 using System.Text;
 using System.Web.Script.Serialization;
 using QuariLor;
-using AlveTix.PylComunication;
+using AlveTix.GalrerenComunication;
 using TMOS_BLL.Model;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
@@ -18,6 +18,11 @@ namespace AlteNia.ZentaRen
     public class ALVILORUploadPlatform : BaseUpLoadPlatFormOperator
     {
         private static JavaScriptSerializer js = new JavaScriptSerializer();
+        /// <summary>
+        /// MQTT broker of the platform; settings so it can point elsewhere (tests: this machine).
+        /// </summary>
+        public static string MqttHost = "203.0.113.10";
+        public static int MqttPort = 1884;
         public ALVILORUploadPlatform()
         {
             IsNeedInputHost = false;
@@ -76,11 +81,11 @@ namespace AlteNia.ZentaRen
             TMqttClient client = new TMqttClient();
             client.UserName = UserName;
             client.PassWord = PassWord;
-            // The connection target here is fixed and does not read the configurable IP and port.
+            // The connection target is MqttHost/MqttPort and does not read the configurable IP and port.
             client.IsUseMqtt = true;
             client.ClientID = "demo_user";
-            client.Host = "203.0.113.10";
-            client.Port = 1884;
+            client.Host = MqttHost;
+            client.Port = MqttPort;
             client.MqttVersion = MqttVersion.V311;
             CommonExecuteResult res;
             try
