@@ -72,6 +72,23 @@ namespace AlveTix.OtherModel
         }
 
         /// <summary>
+        /// The types of a plug-in file. Where some types cannot be loaded (under Mono, types
+        /// deriving from WPF classes, whose assemblies Mono lacks), the types that did load are
+        /// kept, so the file is not skipped; where all load (Windows) this is GetTypes itself.
+        /// </summary>
+        private static Type[] LoadTypes(string file)
+        {
+            try
+            {
+                return Assembly.LoadFrom(file).GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.Where(t => t != null).ToArray();
+            }
+        }
+
+        /// <summary>
         /// Maps an interface type to the concrete types found implementing it. Every method here
         /// shares it and locks the dictionary itself around each access.
         /// </summary>
@@ -89,9 +106,9 @@ namespace AlveTix.OtherModel
             var tmpdis = new List<D>();
             try
             {
-                // Any load failure, such as a native DLL or a type that cannot be resolved, skips
-                // the whole file.
-                tys = System.Reflection.Assembly.LoadFrom(file).GetTypes();
+                // A file that cannot be loaded, such as a native DLL, is skipped; types that cannot
+                // be resolved are left out (LoadTypes).
+                tys = LoadTypes(file);
             }
             catch
             {
@@ -202,7 +219,7 @@ namespace AlveTix.OtherModel
                 Type[] tys = null;
                 try
                 {
-                    tys = Assembly.LoadFrom(file).GetTypes();
+                    tys = LoadTypes(file);
                 }
                 catch
                 {
@@ -236,7 +253,7 @@ namespace AlveTix.OtherModel
             var tmpdis = new List<I>();
             try
             {
-                tys = System.Reflection.Assembly.LoadFrom(file).GetTypes();
+                tys = LoadTypes(file);
             }
             catch
             {
@@ -288,7 +305,7 @@ namespace AlveTix.OtherModel
                 Type[] tys = null;
                 try
                 {
-                    tys = System.Reflection.Assembly.LoadFrom(f).GetTypes();
+                    tys = LoadTypes(f);
                 }
                 catch
                 {
