@@ -421,6 +421,14 @@ namespace QuariLor
         }
 
         /// <summary>
+        /// 点(x,y)到过(x1,y1)、(x2,y2)两点的直线的距离
+        /// </summary>
+        public static double GetPointToLineDis(double x, double y, double x1, double y1, double x2, double y2)
+        {
+            return VectorTool.GetPointToLineDistance(new[] { x, y }, new[] { x1, y1 }, new[] { x2, y2 });
+        }
+
+        /// <summary>
         /// 点到直线 y = k·x + b 的垂足（x 为 E，y 为 N）
         /// </summary>
         public static T GetFootOfPerpendicular<T>(double k, double b, ICoordinate p) where T : ICoordinate, new()

@@ -130,6 +130,14 @@ namespace QuariLor
         }
 
         /// <summary>
+        /// 平面点到断面线（起点到终点）的距离
+        /// </summary>
+        public static double CalDistanceToSection(ICoordinate p, VectorLine section)
+        {
+            return GetPointToLineDistance(new[] { p.E, p.N }, new[] { section.BeginE, section.BeginN }, new[] { section.EndE, section.EndN });
+        }
+
+        /// <summary>
         /// 空间点 p 到过 a、b 的直线的距离
         /// </summary>
         public static double GetDistancToVector(ICoordinate p, ICoordinate a, ICoordinate b)

@@ -19,5 +19,11 @@ namespace TMOS_DAL.MODEL
 
         [Description("ConsiderJustControlPoint")]
         JustControlPoint = 2,
+        [Description("AllUseSpecialPoints")]
+        AllUseSpecialPoints = 3,
+        [Description("AllSetControlPointThenOptimize")]
+        全设控制点优选 = 4,
+        [Description("ME2012")]
+        ME2012 = 5,
     }
 }

@@ -37,7 +37,7 @@ namespace TMOS_BLL.DataBrowseBLL
             CommonExecuteResult<TMOSTotalAdjResultPackage> inferRes = null;
             // Runs the adjustment off the calling thread. inferRes is assigned inside and only
             // read after the await has finished.
-            await Task.Run(() =>
+            await System.Threading.Tasks.Task.Run(() =>
               {
                   inferRes = autoSplitAdjustor.CalOneCycDatas(adjustInput);
 

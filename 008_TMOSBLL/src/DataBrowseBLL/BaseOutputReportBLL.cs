@@ -96,7 +96,7 @@ namespace TMOS_BLL.DataBrowseBLL
         /// <summary>
         /// 过滤级别
         /// </summary>
-        private AlarmLeval filterLevel = AlarmLeval.Error;
+        private AlarmLeval filterLevel = AlarmLeval.Thrid;
         /// <summary>
         /// Re-setting the same level still raises a notification, so a binding can restore its
         /// displayed value. AlarmName is only resynchronised when the level actually changes.

@@ -421,7 +421,7 @@ namespace TMOS_BLL.DataBrowseBLL
             {
                 task = value;
                 SetBLL(value);
-                var bll_cyc = new TMOS_BLL.DataBrowseBLL.CycInfoBLL(TMOSProject.DBName);
+                var bll_cyc = new TMOS_BLL.CycInfoBLL(TMOSProject.DBName);
                 long taskId = value.ID;
                 // When the task has no cycle rows, Max returns false and TheMaxCyc keeps its
                 // earlier value.

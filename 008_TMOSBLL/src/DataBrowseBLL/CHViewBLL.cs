@@ -1313,7 +1313,7 @@ namespace TMOS_BLL.DataBrowseBLL
             // An empty base list leaves the old rows deleted and returns without success.
             if (baseChStatic.Count == 0) return res;
             var culRes = await ChStatisticsBLL.CalDifferentCycPointsdOrgldsAsync(baseChStatic, thisChStatic,
-                TsControl.Model.InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.TotalStation),
+                TsControl.Model.InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.LeicaTSTM50),
             task.IsDVdToAvgdVdLimitUseFixValue ? task.DVdToAvgdVdLimit : (double?)null);
             // The control point flag is taken from the study points at calculation time, not from
             // cpIds.

@@ -47,7 +47,7 @@ namespace TMOS_BLL.DataBrowseBLL
 
         private DataTable overFlowPoints = null;
 
-        private AlarmLeval alarmLeval = AlarmLeval.AlarmWarning;
+        private AlarmLeval alarmLeval = AlarmLeval.Thrid;
         #region 属性
 
         public double a { get; set; } = 5;

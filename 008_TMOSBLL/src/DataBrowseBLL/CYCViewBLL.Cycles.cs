@@ -360,7 +360,7 @@ namespace TMOS_BLL.DataBrowseBLL
             {
                 // Waits up to Config.AjdustTimeOut. A timed-out task is not cancelled and keeps
                 // running.
-                if (!kv.Value.Wait(this.Config.AjdustTimeOut))//平差超时
+                if (!kv.Value.Wait(Config.AjdustTimeOut))//平差超时
                 {
                     OnProgressChanged?.Invoke(new ProgressDescription(3, 1, FormatHelper.GetFormatString("ThePeriodFormat", kv.Key)).SetProperties(true, FormatHelper.GetWord("CalculationTimeout")));
                     // If the adjustor needs the previous cycle's adjusted data, any failure stops

@@ -64,16 +64,16 @@ namespace TMOS_BLL.Model
         }
 
         [ProAttribute(DisplayName = "本期Har")]
-        public string ThisHarDMS => FormatHelper.DegreeAngToStringAng(base.ThisHar, 1, AngleStrFormat.StringAngFormatPT);
+        public string ThisHarDMS => FormatHelper.DegreeAngToStringAng(base.ThisHar, 1, AngleStrFormat.NORMAL_ANGLE);
 
         [ProAttribute(DisplayName = "本期基准方向Har")]
-        public string ThisCycBaseDirAngleDMS => FormatHelper.DegreeAngToStringAng(base.ThisCycBaseDirAngle, 1, AngleStrFormat.StringAngFormatPT);
+        public string ThisCycBaseDirAngleDMS => FormatHelper.DegreeAngToStringAng(base.ThisCycBaseDirAngle, 1, AngleStrFormat.NORMAL_ANGLE);
 
         [ProAttribute(DisplayName = "基准周期Har")]
-        public string BaseHarDMS => FormatHelper.DegreeAngToStringAng(base.BaseHar, 1, AngleStrFormat.StringAngFormatPT);
+        public string BaseHarDMS => FormatHelper.DegreeAngToStringAng(base.BaseHar, 1, AngleStrFormat.NORMAL_ANGLE);
 
         [ProAttribute(DisplayName = "基准周期基准方向Har")]
-        public string BaseCycBaseDirAngleDMS => FormatHelper.DegreeAngToStringAng(base.BaseCycBaseDirAngle, 1, AngleStrFormat.StringAngFormatPT);
+        public string BaseCycBaseDirAngleDMS => FormatHelper.DegreeAngToStringAng(base.BaseCycBaseDirAngle, 1, AngleStrFormat.NORMAL_ANGLE);
 
         public PointdOrgld Clone()
         {

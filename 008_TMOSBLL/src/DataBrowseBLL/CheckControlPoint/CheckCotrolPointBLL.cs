@@ -9,7 +9,6 @@ using System.Linq;
 using TMOS_BLL.DataBrowseBLL.HypothesisTest;
 using TMOS_BLL.Model.MathMethod;
 using TMOS_DAL.MODEL;
-using TsControl.Model;
 
 namespace TMOS_BLL.DataBrowseBLL.CheckControlPoint
 {
@@ -199,7 +198,7 @@ namespace TMOS_BLL.DataBrowseBLL.CheckControlPoint
             MoveRanks.Clear();
             var baseChs = GetChs(SelectBaseStartCyc, SelectBaseEndCyc);
             var calChs = GetChs(SelectCalCyc, SelectCalCyc);
-            var prec = InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.TotalStation);
+            var prec = new InstrumentPrecision();
             var analysor = new RelativeVarAnalysor_HypothesisTest();
             analysor.LogBroadCastEvent += Log;
             var sts = baseChs.GroupBy(c => c.StationId).ToList();
@@ -245,7 +244,7 @@ namespace TMOS_BLL.DataBrowseBLL.CheckControlPoint
         /// </summary>
         public void CalStability(int baseCyc, int calCyc)
         {
-            var prec = InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.TotalStation);
+            var prec = new InstrumentPrecision();
             var baseDatas = GetStAvgDatas(baseCyc);
             var calDatas = GetStAvgDatas(calCyc);
             var result = new List<OneStPointDvds>();

@@ -88,8 +88,8 @@ namespace TMOS_BLL.Model.MathMethod
             };
             CulAvg(cyc, pointsTeam);
             // These strings must be built after CulAvg, which fills dAvgHar and dAvgVar.
-            cyc.AvgHar = DegreeAngToStringAng(cyc.dAvgHar, 1);
-            cyc.AvgVar = DegreeAngToStringAng(cyc.dAvgVar, 1);
+            cyc.AvgHar = cyc.dAvgHar.DegreeAngToStringAng(1);
+            cyc.AvgVar = cyc.dAvgVar.DegreeAngToStringAng(1);
             if (allPoints != null)
             {
                 // Known points are matched by ID here. Without a match, the coordinates keep their

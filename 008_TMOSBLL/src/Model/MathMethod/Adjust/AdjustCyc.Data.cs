@@ -250,7 +250,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             var culStation = culChs.Select(c => c.StationId).Distinct();
 
             var stInfos = GetStInfo(culStation, Cyc, taskId, CurrentProject.DBName);
-            res = RecalCpCoordinate(culChs, studyPoints, pointDvds, stInfos);
+            res = RecalCpCoordinate(culChs, studyPoints, pointDvds, stInfos, false);
 
             if (!res.IsSuccess)
             {
@@ -310,7 +310,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
         {
             if (OneCycChs.Count() == 0)
             {
-                return new AdjustOneCycDataRes().SetInnerExecption(new Exception(FormatHelper.GetWord("NoRoundData")));
+                return (AdjustOneCycDataRes)new AdjustOneCycDataRes().SetInnerExecption(new Exception(FormatHelper.GetWord("NoRoundData")));
             }
             int currentCyc = OneCycChs.First().CYC;
             spupdateRecordBLL.ListALLSp(Task.ID, currentCyc, out var sps);
@@ -342,7 +342,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     // computation is reported as success whenever the save succeeds.
                     res.IsSuccess = cycbll.AddRange(res.Result);
                 }
-                AddAdjustedDatasToBuffer(res.Result.ToList());
+                AddAdjustedDatasToBuffer(res.Result.ToList<Cyc>());
                 return res;
             }
             if (Task.CoordinateSetSection)
@@ -365,7 +365,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             {
                 baseOrInheritCycs.Add(currentCyc);
             }
-            AddAdjustedDatasToBuffer(res.Result.ToList());
+            AddAdjustedDatasToBuffer(res.Result.ToList<Cyc>());
             return res;
         }
 

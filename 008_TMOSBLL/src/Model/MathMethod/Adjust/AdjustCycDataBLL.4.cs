@@ -69,7 +69,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 //计算
                 var chsBase = oneStCompareCyc;
                 var chs = oneStChs.ToList();
-                InstrumentPrecision instrumentPrecision = InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.LeicaTPS);
+                InstrumentPrecision instrumentPrecision = InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.Leica1200);
                 // A null limit is passed when the task does not use a fixed value, leaving the
                 // limit choice to CalDifferentCycPointsdVD.
                 var AdjustDvdToAvgDvLimit = Task.IsDVdToAvgdVdLimitUseFixValue ? (double?)Task.DVdToAvgdVdLimit : null;

@@ -216,7 +216,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     OnImportantMsgEvent?.Invoke(cyc, dvdBLL.LastException != null ? dvdBLL.LastException.Message : string.Empty);
                     return res;
                 }
-                var pdvds = await ChStatisticsBLL.CalDifferentCycPointsdOrgldsAsync(lastChs, OneCycChs, InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.TM50), Task.IsDVdToAvgdVdLimitUseFixValue ? new double?(Task.DVdToAvgdVdLimit) : null);
+                var pdvds = await ChStatisticsBLL.CalDifferentCycPointsdOrgldsAsync(lastChs, OneCycChs, InstrumentPrecisionTool.GetInstrumentPrecision(InstrumentType.LeicaTSTM50), Task.IsDVdToAvgdVdLimitUseFixValue ? new double?(Task.DVdToAvgdVdLimit) : null);
 
                 //每次重新计算都更新数据库
                 new PointDvdBLL(OpeningDB).AddRange(pdvds.Item1);

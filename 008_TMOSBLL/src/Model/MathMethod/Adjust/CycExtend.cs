@@ -62,7 +62,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 // covariance at this observation: horizontal uses the N and E variances, vertical
                 // the Z variance.
                 var cov = BaseAdjustor.GetDnez( 
-                  InstrumentPrecisionTool.GetInstrumentPrecision( InstrumentType.NTS3002LN ),
+                  InstrumentPrecisionTool.GetInstrumentPrecision( InstrumentType.SouthNTS ),
                   cyc.dAvgHar, cyc.dAvgVar, cyc.dAvgSD );
 
                 hThreshold = Math.Sqrt( cov[0, 0] + cov[1, 1] );
