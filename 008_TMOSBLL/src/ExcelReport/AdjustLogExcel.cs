@@ -110,7 +110,7 @@ namespace TMOS_BLL.ExcelReport
             excel.SetCellValue(rowIndex + 4, 1, CalParam.IsUseAppendConstrain ? QuariLor.FormatHelper.GetWord("Use") : QuariLor.FormatHelper.GetWord("DoNotUse"), sheetIndex);
             // Any weighting method other than covariance or equal weights is shown as independent
             // precision weighting.
-            excel.SetCellValue(rowIndex + 5, 1, CalParam.SetWeightMethod == SetWeightMethod.COV_WEIGHTED ? QuariLor.FormatHelper.GetWord("Covariance_weighting") : (CalParam.SetWeightMethod == SetWeightMethod.EQUAL_RIGHTS ? QuariLor.FormatHelper.GetWord("Equal_rights") : QuariLor.FormatHelper.GetWord("Independent_precision_weighting")), sheetIndex);
+            excel.SetCellValue(rowIndex + 5, 1, CalParam.SetWeightMethod == SetWeightMethod.Covariance ? QuariLor.FormatHelper.GetWord("Covariance_weighting") : (CalParam.SetWeightMethod == SetWeightMethod.EqualRights ? QuariLor.FormatHelper.GetWord("Equal_rights") : QuariLor.FormatHelper.GetWord("Independent_precision_weighting")), sheetIndex);
             excel.SetCellValue(rowIndex + 6, 1, CalParam.CalAdjustAcc ? QuariLor.FormatHelper.GetWord("Calculate") : QuariLor.FormatHelper.GetWord("NotCalculate"), sheetIndex);
             excel.SetCellValue(rowIndex + 7, 1, CalParam.IsUseCentralCorrection ? QuariLor.FormatHelper.GetWord("Use") : QuariLor.FormatHelper.GetWord("DoNotUse"), sheetIndex);
             // Seven setting rows plus the title row give the eight-row advance.
@@ -512,11 +512,11 @@ namespace TMOS_BLL.ExcelReport
                 {
                     excel.SetCellValue(rowIndex, 0, har.StationName, sheetIndex);
                     excel.SetCellValue(rowIndex, 1, har.TargetName, sheetIndex);
-                    excel.SetCellValue(rowIndex, 2, QuariLor.FormatHelper.DegreeAngToStringAng(har.dAvgHar,1, QuariLor.AngleStrFormat.PointNoSpace), sheetIndex);
-                    excel.SetCellValue(rowIndex, 3, QuariLor.FormatHelper.DegreeAngToStringAng(har.dAvgZeroAng,1, QuariLor.AngleStrFormat.PointNoSpace), sheetIndex);
-                    excel.SetCellValue(rowIndex, 4, QuariLor.FormatHelper.DegreeAngToStringAng(har.AdjustAngle,1, QuariLor.AngleStrFormat.PointNoSpace), sheetIndex);
-                    excel.SetCellValue(rowIndex, 5, QuariLor.FormatHelper.DegreeAngToStringAng(har.AzimuthApproximate,1, QuariLor.AngleStrFormat.PointNoSpace), sheetIndex);
-                    excel.SetCellValue(rowIndex, 6, QuariLor.FormatHelper.DegreeAngToStringAng(har.HarPar,1, QuariLor.AngleStrFormat.PointNoSpace), sheetIndex);
+                    excel.SetCellValue(rowIndex, 2, QuariLor.FormatHelper.DegreeAngToStringAng(har.dAvgHar,1, QuariLor.AngleStrFormat.NORMAL_ANGLE), sheetIndex);
+                    excel.SetCellValue(rowIndex, 3, QuariLor.FormatHelper.DegreeAngToStringAng(har.dAvgZeroAng,1, QuariLor.AngleStrFormat.NORMAL_ANGLE), sheetIndex);
+                    excel.SetCellValue(rowIndex, 4, QuariLor.FormatHelper.DegreeAngToStringAng(har.AdjustAngle,1, QuariLor.AngleStrFormat.NORMAL_ANGLE), sheetIndex);
+                    excel.SetCellValue(rowIndex, 5, QuariLor.FormatHelper.DegreeAngToStringAng(har.AzimuthApproximate,1, QuariLor.AngleStrFormat.NORMAL_ANGLE), sheetIndex);
+                    excel.SetCellValue(rowIndex, 6, QuariLor.FormatHelper.DegreeAngToStringAng(har.HarPar,1, QuariLor.AngleStrFormat.NORMAL_ANGLE), sheetIndex);
                     excel.SetCellValue(rowIndex, 7, har.FirstIterationResidual, sheetIndex, "0.0000");
                     excel.SetCellValue(rowIndex, 8, har.HarResidual, sheetIndex, "0.0000");
                     rowIndex++;
@@ -740,8 +740,8 @@ namespace TMOS_BLL.ExcelReport
                     continue;
                 staNames.Add(har.StationName);
                 excel.SetCellValue(rowIndex, 0, har.StationName, sheetIndex);
-                excel.SetCellValue(rowIndex, 1, QuariLor.FormatHelper.DegreeAngToStringAng(har.FristZeroDirAzimuth,1, QuariLor.AngleStrFormat.PointNoSpace), sheetIndex);
-                excel.SetCellValue(rowIndex, 2, QuariLor.FormatHelper.DegreeAngToStringAng(har.ZeroDirAzimuth,1, QuariLor.AngleStrFormat.PointNoSpace), sheetIndex);
+                excel.SetCellValue(rowIndex, 1, QuariLor.FormatHelper.DegreeAngToStringAng(har.FristZeroDirAzimuth,1, QuariLor.AngleStrFormat.NORMAL_ANGLE), sheetIndex);
+                excel.SetCellValue(rowIndex, 2, QuariLor.FormatHelper.DegreeAngToStringAng(har.ZeroDirAzimuth,1, QuariLor.AngleStrFormat.NORMAL_ANGLE), sheetIndex);
                 rowIndex++;
             }
             rowIndex++;
@@ -1013,7 +1013,7 @@ namespace TMOS_BLL.ExcelReport
             {
                 excel.SetCellValue(rowIndex, 0, sta.StationName, sheetIndex);
                 excel.SetCellValue(rowIndex, 1, sta.TargetName, sheetIndex);
-                excel.SetCellValue(rowIndex, 2, QuariLor.FormatHelper.DegreeAngToStringAng(sta.AdjustAngle,1, QuariLor.AngleStrFormat.PointNoSpace), sheetIndex);
+                excel.SetCellValue(rowIndex, 2, QuariLor.FormatHelper.DegreeAngToStringAng(sta.AdjustAngle,1, QuariLor.AngleStrFormat.NORMAL_ANGLE), sheetIndex);
                 excel.SetCellValue(rowIndex, 3, sta.Vhar, sheetIndex, "0.00");
                 rowIndex++;
             }

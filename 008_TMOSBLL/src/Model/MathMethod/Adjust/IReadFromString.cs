@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TMOS_DAL.MODEL;
 using QuariLor;
 using QuariLor.TraverseNet.Adjust;
 

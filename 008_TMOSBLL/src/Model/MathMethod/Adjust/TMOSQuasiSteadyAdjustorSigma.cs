@@ -10,6 +10,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
     using System.Linq;
     using System.Text;
     using TMOS_DAL.MODEL;
+    using static TMOS_BLL.Model.MathMethod.Adjust.AdjustCalHelper;
 
     public class TMOSQuasiSteadyAdjustorSigma : TMOSQuasiSteadyAdjustor
     {
