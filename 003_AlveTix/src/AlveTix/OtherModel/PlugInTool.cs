@@ -93,6 +93,12 @@ namespace AlveTix.OtherModel
                 // the whole file.
                 tys = System.Reflection.Assembly.LoadFrom(file).GetTypes();
             }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                // Types that cannot load (e.g. WPF converters where WPF is absent) are skipped;
+                // the rest of the file is still scanned.
+                tys = e.Types.Where(t => t != null).ToArray();
+            }
             catch
             {
                 return tmpdis;
@@ -237,6 +243,12 @@ namespace AlveTix.OtherModel
             try
             {
                 tys = System.Reflection.Assembly.LoadFrom(file).GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                // Types that cannot load (e.g. WPF converters where WPF is absent) are skipped;
+                // the rest of the file is still scanned.
+                tys = e.Types.Where(t => t != null).ToArray();
             }
             catch
             {
