@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using QuariLor;
+using TMOS_BLL;
+using TMOS_BLL.Model;
+using TMOS_BLL.Model.MathMethod.Adjust;
+using TMOS_DAL.MODEL;
+using Xunit;
+
+namespace BLL2.Tests
+{
+    /// <summary>
+    /// Recalculating a cycle through AdjustCycDataBLL: one station with three control points of
+    /// known coordinates and one new point; error-free readings made from the true coordinates.
+    /// </summary>
+    public class AdjustCycleTests
+    {
+        /// <summary>Station, control points and the new point (N, E, Z).</summary>
+        static readonly (string name, double n, double e, double z, bool cp)[] Points =
+        {
+            ("ST", 1000, 1000, 100, true),
+            ("A", 1100, 1000, 100.5, true),
+            ("B", 1000, 1120, 99.5, true),
+            ("C", 930, 950, 101, true),
+            ("P", 1050, 1060, 101.2, false),
+        };
+
+        /// <summary>The points as study points of the project.</summary>
+        static List<StudyPoint> AddPoints(Project p)
+        {
+            var spbll = new StudyPointBLL(p.Proj.DBName);
+            var sps = new List<StudyPoint>();
+            foreach (var t in Points)
+            {
+                var sp = new StudyPoint { POINT_NAME = t.name, N = t.n, E = t.e, Z = t.z, IsControlPoint = t.cp, IsStation = t.name == "ST" };
+                Assert.True(spbll.Add(sp));
+                sps.Add(sp);
+            }
+            return sps;
+        }
+
+        /// <summary>One round of readings from ST to each target in a cycle (P moved pShiftN metres north), saved with its station record.</summary>
+        static (List<Ch> chs, StInfo st) AddCycle(Project p, List<StudyPoint> sps, int cyc, double pShiftN = 0)
+        {
+            var st = sps[0];
+            var chs = new List<Ch>();
+            foreach (var sp in sps.Skip(1))
+            {
+                double dn = sp.N + (sp.POINT_NAME == "P" ? pShiftN : 0) - st.N, de = sp.E - st.E, dz = sp.Z - st.Z;
+                double hd = Math.Sqrt(dn * dn + de * de);
+                double az = Math.Atan2(de, dn) * 180 / Math.PI;
+                if (az < 0) az += 360;
+                chs.Add(new Ch
+                {
+                    TaskId = p.Task.ID, CYC = cyc, CH = 1, PointId = sp.ID, StationId = st.ID, POINT_NAME = sp.POINT_NAME, StationName = "ST",
+                    dAvgHar = az, Azimuth = az, dAvgVar = 90 - Math.Atan2(dz, hd) * 180 / Math.PI, dAvgSD = Math.Sqrt(hd * hd + dz * dz)
+                });
+            }
+            Assert.True(new ChBLL(p.Proj.DBName).AddRange(chs));
+            var info = new StInfo { TaskId = p.Task.ID, CYC = cyc, PointId = st.ID, STATION_NAME = "ST", N = st.N, E = st.E, Z = st.Z };
+            Assert.True(new CycInfoBLL(p.Proj.DBName).Add(info));
+            return (chs, info);
+        }
+
+        [Fact]
+        public void A_cycle_recalculates_to_the_coordinates_the_readings_were_made_from()
+        {
+            using (var p = new Project("bll2test_adjust"))
+            {
+                var data = AddCycle(p, AddPoints(p), 1);
+                var adjust = new AdjustCycDataBLL(p.Proj, p.Task);
+                Assert.True(adjust.Initial().IsSuccess);
+                adjust.InitialBeforeCalMulCycs();
+                var res = adjust.AdjustOneCycData(data.chs, new List<StInfo> { data.st }).Result;
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var pRes = res.Result.Single(t => t.POINT_NAME == "P");
+                Assert.Equal(1050, pRes.N, 3);
+                Assert.Equal(1060, pRes.E, 3);
+                Assert.Equal(101.2, pRes.Z, 3);
+            }
+        }
+
+        [Fact]
+        public void The_change_of_a_point_between_two_cycles_is_computed_and_browsed()
+        {
+            using (var p = new Project("bll2test_change"))
+            {
+                var sps = AddPoints(p);
+                var c1 = AddCycle(p, sps, 1);
+                var c2 = AddCycle(p, sps, 2, 0.005);
+                var adjust = new AdjustCycDataBLL(p.Proj, p.Task);
+                Assert.True(adjust.Initial().IsSuccess);
+                adjust.InitialBeforeCalMulCycs();
+                Assert.True(adjust.AdjustOneCycData(c1.chs, new List<StInfo> { c1.st }).Result.IsSuccess);
+                Assert.True(adjust.AdjustOneCycData(c2.chs, new List<StInfo> { c2.st }).Result.IsSuccess);
+
+                Assert.True(new CycBLL(p.Task.GetAdjustorName(), p.Proj.DBName).List(t => t.TaskId == p.Task.ID && t.CYC == 2, out var cyc2));
+                var pCyc = cyc2.Single(t => t.POINT_NAME == "P");
+                Assert.Equal(1050.005, pCyc.N, 3);
+                Assert.Equal(5, pCyc.This_dN, 0);
+                Assert.Equal(0, pCyc.This_dE, 0);
+            }
+        }
+    }
+}
