@@ -1,7 +1,6 @@
 using AlveTix;
 using AlveTix.Excel;
 using QuariLor;
-using QuariLor.Model.Traverse;
 using QuariLor.TraverseNet;
 using QuariLor.TraverseNet.Adjust;
 using System;

@@ -489,7 +489,7 @@ namespace TMOS_BLL.ExcelReport
             remarks.Add("5. PVV：观测值改正数加权平方和");
             // The last remark names the weighting method. Any value other than covariance
             // compensation or equal weights is reported as slant distance accuracy.
-            remarks.Add(FormatHelper.GetWord("SetWeightMethodTitle") + (adjustResults.BaseCalParam.SetWeightMethod == SetWeightMethod.CovarianceCompensate
+            remarks.Add(FormatHelper.GetWord("SetWeightMethodTitle") + (adjustResults.BaseCalParam.SetWeightMethod == SetWeightMethod.Covariance
                          ? FormatHelper.GetWord("Covariance")
                          : (adjustResults.BaseCalParam.SetWeightMethod == SetWeightMethod.EqualRights
                              ? FormatHelper.GetWord("Equal_rights")

@@ -13,12 +13,7 @@ using QuariLor.TraverseNet.Adjust;
 using System.ComponentModel.Design;
 using MathNet.Numerics.LinearAlgebra.Factorization;
 using MathNet.Numerics.Integration;
-using QuariLor.Math;
-using QuariLor.QuariLor;
 using QuariLor.TraverseNet;
-using TMOS_BLL.Model.Protocol;
-using static TMOS_BLL.Model.CalHis;
-using TMOS_DAL.MODEL.CaculateCenter;
 
 namespace TMOS_BLL.ExcelReport
 {

@@ -1,6 +1,5 @@
 using AlveTix;
 using QuariLor;
-using QuariLor.Matrix;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using TMOS_TsControl.Widgets;
 
 namespace TMOS_BLL.ExcelReport
 {

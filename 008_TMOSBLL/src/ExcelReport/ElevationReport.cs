@@ -92,7 +92,7 @@ namespace TMOS_BLL.ExcelReport
             //创建Title
             excel.SetCellValue("A1", FormatHelper.GetWord("Calculation_Table_for_Triangular_Elevation_of_Wires"));
             excel.MergedRegion(0, 0, 0, 11);
-            excel.SetRangeCellStyle(0, 0, 0, 11);
+            excel.SetRangeCellStyle(0, 0, 0, 11, 0);
             currentRowIndex = currentRowIndex + 1;
         }
 

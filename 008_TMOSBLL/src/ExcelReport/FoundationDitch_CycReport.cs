@@ -6,7 +6,6 @@ using QuariLor.TraverseNet.Adjust;
 using QuariLor;
 using TMOS_DAL.MODEL;
 using TMOS_BLL;
-using QuariLor.Extension;
 
 namespace TMOS_BLL.ExcelReport
 {

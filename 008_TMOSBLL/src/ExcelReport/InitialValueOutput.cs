@@ -153,7 +153,7 @@ namespace TMOS_BLL.ExcelReport
                     // Styling runs to rownum + 1 so that the description block is included.
                     // Auto-fit below stops at rownum - 1, the last data row.
                     excel.SetRangeCellStyle(1, rownum + 1, 0, 11, 0, 0);
-                    excel.AutoFitCellSize(1, rownum - 1, 0, 11);
+                    excel.AutoFitCellSize(1, rownum - 1, 0, 11, 0);
                     rownum += 2;
                     excel.SetPrinter(false, true);
                     var saveRes = excel.Save(fileName);

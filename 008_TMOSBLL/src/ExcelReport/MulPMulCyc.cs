@@ -1,5 +1,4 @@
 using QuariLor;
-using QuariLor.UpDateHelper;
 using AlveTix.Excel;
 using System;
 using System.Collections.Generic;
@@ -7,7 +6,7 @@ using System.Data;
 using System.IO;
 using System.Threading.Tasks;
 using TMOS_BLL.OperationBLL.SaveAs;
-using TMOS_Model;
+using TMOS_BLL.Model;
 
 namespace TMOS_BLL.ExcelReport
 {
@@ -44,9 +43,9 @@ namespace TMOS_BLL.ExcelReport
             string excelTabTitle = string.Format(
                 FormatHelper.GetWord("TaskVarFormat"),
                 SelectTask
-                , VarModel == VarModel.当期 ? FormatHelper.GetWord("Current3") : FormatHelper.GetWord("Accumulation"));
+                , VarModel == VarModel.This ? FormatHelper.GetWord("Current3") : FormatHelper.GetWord("Accumulation"));
             string fileName = string.Format(FileNameFormat, SelectTask, SelectStartCyc, SelectEndCyc);
-            fileName += VarModel == VarModel.当期 ? FormatHelper.GetWord("This_change_amount") : FormatHelper.GetWord("CumulativeVariation");
+            fileName += VarModel == VarModel.This ? FormatHelper.GetWord("This_change_amount") : FormatHelper.GetWord("CumulativeVariation");
             string filePath = GetFileFullName(FileDir, fileName);
             using (EPPlusHelper excel = new EPPlusHelper())
             {
@@ -161,11 +160,11 @@ namespace TMOS_BLL.ExcelReport
                 excel.SetCellValue(currentRow, 6, row["E"], sheetIndex, exlN);
                 excel.SetCellValue(currentRow, 7, row["Z"], sheetIndex, exlN);
                 //根据偏移量字段获取含义
-                excel.SetCellValue(currentRow, 8, row[this.VarModel == VarModel.当期 ? "This_dN" : "Ac_dN"], sheetIndex, exlVar);
+                excel.SetCellValue(currentRow, 8, row[this.VarModel == VarModel.This ? "This_dN" : "Ac_dN"], sheetIndex, exlVar);
                 // The same view setting picks the per-period or cumulative column for each of dN,
                 // dE and dZ, so the three always match the sheet title.
-                excel.SetCellValue(currentRow, 9, row[this.VarModel == VarModel.当期 ? "This_dE" : "Ac_dE"], sheetIndex, exlVar);
-                excel.SetCellValue(currentRow, 10, row[this.VarModel == VarModel.当期 ? "This_dZ" : "Ac_dZ"], sheetIndex, exlVar);
+                excel.SetCellValue(currentRow, 9, row[this.VarModel == VarModel.This ? "This_dE" : "Ac_dE"], sheetIndex, exlVar);
+                excel.SetCellValue(currentRow, 10, row[this.VarModel == VarModel.This ? "This_dZ" : "Ac_dZ"], sheetIndex, exlVar);
                 excel.SetCellValue(currentRow, 11, row["Time"], sheetIndex);
                 currentRow++;
             }

@@ -1,6 +1,5 @@
 using QuariLor;
 
-using GalrerenPublicModel.Excel;
 using AlveTix.Excel;
 
 using System;

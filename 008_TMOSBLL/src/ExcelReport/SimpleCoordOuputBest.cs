@@ -1,5 +1,4 @@
 using QuariLor;
-using GalrerenPublicModel.Excel;
 using AlveTix.Excel;
 using System;
 using System.Collections.Generic;

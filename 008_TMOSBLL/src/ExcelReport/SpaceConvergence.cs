@@ -1,5 +1,4 @@
 using AlveTix.Excel;
-using AlveTix.Struct;
 using QuariLor;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using QuariLor;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -350,7 +351,7 @@ namespace TMOS_BLL.ExcelReport
             // Clears the state left from an earlier export, because this object keeps its lists
             // and dates between runs.
             lastCycs.Clear();
-            ConvergenceMates.Clear();
+            this.ConvergenceMates.Clear();
             //实例化最早最晚观测日期
             firstDate = null;
             lastDate = null;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TMOS_BLL.Model.MathMethod.Adjust;
 using TMOS_BLL.Model.MathMethod;
-using TMOS_BLL.Service;
 using QuariLor.TraverseNet.Model;
 using TMOS_DAL.MODEL;
 

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using TMOS_BLL.Report;
 using TMOS_DAL.MODEL;
 using Xceed.Document.NET;
 using Xceed.Words.NET;

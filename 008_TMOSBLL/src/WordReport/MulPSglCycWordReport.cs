@@ -279,7 +279,7 @@ namespace TMOS_BLL.WordReport
                 // Cycle 1 has no previous cycle to compare with, so it is skipped.
                 if (SelectCyc == 1) continue;
                 DateTime? firstTime = null;
-                var firstdatas = cycBLL.GetBaseCycData(taskID, firstCyc: SelectCyc, pointNames: points);
+                var firstdatas = cycBLL.GetBaseCycData(taskID, currentCyc: SelectCyc, pids: points);
                 // The base time is the earliest observation among the base data.
                 if (firstdatas.Count > 0) firstTime = firstdatas.Min(t => t.Time); //首期的观测时间，是最小的
                 int preCyc = odbll.GetLastCyc(SelectCyc, taskID);

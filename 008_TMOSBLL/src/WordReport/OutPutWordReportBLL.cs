@@ -1,4 +1,3 @@
-using QuariLor.MsSql;
 using Xceed.Document.NET;
 using Xceed.Words.NET;
 using AlveTix;

@@ -3,7 +3,6 @@ using QuariLor.TraverseNet.Adjust;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMOS_Entity.CoordConnect;
 
 namespace TMOS_BLL.ExcelReport.Traverse
 {
