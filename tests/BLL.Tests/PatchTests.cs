@@ -28,7 +28,8 @@ namespace BLL.Tests
             try
             {
                 ProjectDb.Create("fmos", account);
-                Assert.True(TMOS_DAL.TMOSDbManager<TMOSProject>.Structure("fmos", account));
+                // (straight through FreeSql: SyncStructureTool syncs a table once per process, and another test may have made "fmos" before)
+                FreeSqlHelper.GetSpecificDbFreeSql("fmos", account).CodeFirst.SyncStructure(typeof(TMOSProject));
                 Assert.True(new TMOSProjectBLL().Add(new TMOSProject { ProjectName = "Old", DBName = old }));
                 Assert.True(new TMOSProjectBLL().Add(new TMOSProject { ProjectName = "Gone", DBName = "blltest_patch_gone" }));
                 // the older program's database: one table, without a column the model has now
