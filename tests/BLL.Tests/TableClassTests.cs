@@ -118,5 +118,35 @@ namespace BLL.Tests
                 ProjectDb.Drop(db, account);
             }
         }
+
+        [Fact]
+        public void CycBLL_keeps_each_adjustor_s_cycles_in_its_own_table()
+        {
+            var db = ProjectDb.CreateProject("blltest_cyc", account);
+            try
+            {
+                var quasi = new CycBLL("TMOSQuasiSteadyAdjustor", db, account);
+                Assert.True(quasi.AddRange(new[]
+                {
+                    new Cyc { POINT_NAME = "P1", PointId = 1, TaskId = 5, CYC = 2, N = 1.5 },
+                    new Cyc { POINT_NAME = "P1", PointId = 1, TaskId = 5, CYC = 1, N = 1.0 },
+                    new Cyc { POINT_NAME = "P1", PointId = 1, TaskId = 5, CYC = 3, N = 2.0 },
+                }));
+
+                Assert.True(quasi.ListRange(1, 2, 5, out var dt));
+                Assert.Equal(new[] { "1", "2" }, dt.Rows.Cast<System.Data.DataRow>().Select(r => r["CYC"].ToString()));
+                // the rows went to TMOS_cycquasisteady (Cyc1), not to another adjustor's table
+                Assert.True(new TMOS_DAL.TMOSDbManager<Cyc1>(db, account).Count(t => t.TaskId == 5, out long inQuasi));
+                Assert.Equal(3, inQuasi);
+                Assert.True(new CycBLL("AutoSplitStAdjustor", db, account).Count(t => t.TaskId == 5, out long inDirNet));
+                Assert.Equal(0, inDirNet);
+                // an unknown adjustor name falls back to the foundation-section table
+                Assert.Equal(CycBLL.tb6, quasi.GetTableName("NoSuchAdjustor"));
+            }
+            finally
+            {
+                ProjectDb.Drop(db, account);
+            }
+        }
     }
 }
