@@ -1,14 +1,12 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using FMOS_DATA;
 using MyUiLibrary.WPF;
 using QuariLor;
 using TMOS;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
-using TMOS_UILIB;
 
 namespace TMOS_DATA.Frm.ThreeDAnalysis
 {
