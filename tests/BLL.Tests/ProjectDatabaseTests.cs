@@ -43,6 +43,12 @@ namespace BLL.Tests
 
                 Assert.True(projects.List(t => t.ProjectName == "Tunnel A", out var found), projects.LastException?.ToString());
                 Assert.Equal(db, Assert.Single(found).DBName);
+
+                // deleting the project (ProjBLL.DeleteProject) removes its row and leaves its database
+                Assert.True(projects.Delete(found[0]));
+                Assert.True(projects.ListAll(out var left));
+                Assert.Empty(left);
+                Assert.Contains(db, FreeSqlHelper.GetExistedDbNames(account));
             }
             finally
             {
