@@ -4,6 +4,7 @@ using System.Linq;
 using QuariLor;
 using TMOS_BLL;
 using TMOS_BLL.Model;
+using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.Model.MathMethod.Adjust;
 using TMOS_DAL.MODEL;
 using Xunit;
@@ -100,6 +101,41 @@ namespace BLL2.Tests
                 Assert.Equal(1050.005, pCyc.N, 3);
                 Assert.Equal(5, pCyc.This_dN, 0);
                 Assert.Equal(0, pCyc.This_dE, 0);
+            }
+        }
+    
+        [Fact]
+        public void A_distance_correction_set_for_a_target_moves_it_in_the_next_calculation()
+        {
+            using (var p = new Project("bll2test_corr"))
+            {
+                var sps = AddPoints(p);
+                var c1 = AddCycle(p, sps, 1);
+                var pt = sps.Single(t => t.POINT_NAME == "P");
+                Assert.True(new OriginalDataBLL(p.Proj.DBName).Add(new OriginalData { TaskId = p.Task.ID, CYC = 1, StationId = sps[0].ID, PointId = pt.ID, POINT_NAME = "P", SD = 78 }));
+
+                // the setting window: station ST, target P, +10 mm horizontal distance from cycle 1 on
+                var set = new HdVdHarCorrectBLL(p.Proj, p.Task);
+                set.SelectedStation = Assert.Single(set.Stations);
+                set.SelectStudyPoint = set.StudyPoints.Single(t => t.POINT_NAME == "P");
+                set.HdAppend = 10;
+                set.Add();
+                Assert.Single(new HdVdHarCorrectBLL(p.Proj, p.Task).HdVdHarCorrections);
+                // the task's calculation setting that applies the corrections, saved and read back
+                p.Task.IsAdjObsdataAppCorrValue = true;
+                var taskBll = new TMOSTaskBLL(p.Proj.DBName);
+                Assert.True(taskBll.Update(p.Task));
+                Assert.True(taskBll.GetModel(t => t.ID == p.Task.ID, out var task));
+
+                var adjust = new AdjustCycDataBLL(p.Proj, task);
+                Assert.True(adjust.Initial().IsSuccess);
+                adjust.InitialBeforeCalMulCycs();
+                var res = adjust.AdjustOneCycData(c1.chs, new List<StInfo> { c1.st }).Result;
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var pRes = res.Result.Single(t => t.POINT_NAME == "P");
+                // 10 mm along ST->P (50 m north, 60 m east)
+                Assert.Equal(1050 + 0.010 * 50 / Math.Sqrt(50 * 50 + 60 * 60), pRes.N, 4);
+                Assert.Equal(1060 + 0.010 * 60 / Math.Sqrt(50 * 50 + 60 * 60), pRes.E, 4);
             }
         }
     }
