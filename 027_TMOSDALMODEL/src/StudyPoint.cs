@@ -12,7 +12,7 @@ namespace TMOS_DAL.MODEL
     /// 测量点
     /// </summary>
     [Table(Name = "fmos_studypoint")]
-    public class StudyPoint : BaseCsPoint, IDentity, ITMOSMeasurePoint, IMeasurePoint, ICoordinatePoint, System.ComponentModel.INotifyPropertyChanged 
+    public class StudyPoint : BaseCsPoint, IBaseStData, IDentity, ITMOSMeasurePoint, IMeasurePoint, ICoordinatePoint, System.ComponentModel.INotifyPropertyChanged 
     {
         /// <summary>
         /// 构造函数

@@ -393,7 +393,7 @@ namespace TMOS_BLL.OperationBLL
                 TaskName = newInstru.Name,
                 DefaultTeam = newInstru.Name,
                 StationId = newStRes.IsSuccess ? newStRes.Content : -1,
-                TaskType = TaskType.Angle,
+                TaskType = TaskType.SingleStFxdMs,
                 TeamId = teamRes.IsSuccess ? teamRes.Content.ID : -1,
                 SettingName = CurrentProject.DBName,
                 DateTaskName = CurrentProject.DBName,

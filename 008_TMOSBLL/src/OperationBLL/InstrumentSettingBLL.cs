@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using TMOS_BLL.Model;
 using TMOS_DAL.MODEL;
+using WupiConmuniation;
 
 namespace TMOS_BLL.OperationBLL
 {

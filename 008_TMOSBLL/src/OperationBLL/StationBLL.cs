@@ -797,7 +797,7 @@ namespace TMOS_BLL.OperationBLL
             set
             {
                 // Assigning an equal point, or null twice, does nothing.
-                if (selectStPoint.IsEqualOrNull(value))
+                if (IsEqualOrNull(selectStPoint, value))
                 {
                     return;
                 }
@@ -817,7 +817,7 @@ namespace TMOS_BLL.OperationBLL
             get { return currentProject; }
             set
             {
-             if (currentProject.IsEqualOrNull(value))
+             if (IsEqualOrNull(currentProject, value))
 	            {
                     return;
 	            }

@@ -778,7 +778,7 @@ namespace TMOS_BLL.OperationBLL
         {
             var Instruments = InstrumentProvider.ProvideInstruments(CurrentProject);
             List<long> Sts = new List<long>();
-            if (task.TaskType == TaskType.IndependentAdjustment)
+            if (task.TaskType == TaskType.MultiStFxdMs)
             {
                 TaskInstrumentBLL bll1 = new TaskInstrumentBLL(CurrentProject.DBName) { MsgBroadCast = this.risMsgBroadCast };
                 // If the station list cannot be read, no instrument is changed.

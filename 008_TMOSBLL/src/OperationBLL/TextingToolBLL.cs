@@ -46,7 +46,7 @@ namespace TMOS_BLL.OperationBLL
         public async Task GetSd()
         {
             if (CSS == null) return;
-            using (var opt = CSS.GetRichSdAsync())
+            using (var opt = CSS.GetRichSdAsync(true))
             {
                 // Registering the handle lets Stop and Dispose reach this measurement while it is
                 // awaited. It also disposes any operation that was still running from an earlier
@@ -532,7 +532,7 @@ namespace TMOS_BLL.OperationBLL
             if (CSS == null) return;
             // MaskSignal is called before the automatic setting starts.
             CSS.MaskSignal();
-            using (var opt = CSS.AutoSetTempAndPressAsync().Apply(it => CurrentOperating = it))
+            using (var opt = CSS.AutoSetTempAndPressAsync(true).Apply(it => CurrentOperating = it))
             {
                 var res = await opt.Start();
                 if (res.IsSuccess)

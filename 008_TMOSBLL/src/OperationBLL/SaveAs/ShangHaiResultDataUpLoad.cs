@@ -141,7 +141,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 // read.
                 string bannerMilltitle = "K0+00";
                 string mileage = null;
-                if (spbll.GetFrist(e => e.Mileage, e => e.ID == d.PointId, ref mileage))
+                if (spbll.GetFrist(e => e.Mileage, e => e.ID == d.PointId, out mileage))
                 {
                     bannerMilltitle = mileage;
                 }
