@@ -1612,7 +1612,7 @@ namespace TMOS_BLL.OperationBLL
 
             StudyPoint msp = sp;
 
-            AngCoordCaculater.SetPointsAngleSD(msp, st);
+            AngCoordCaculater.SetPointsAngleSD((IMeasurePoint)msp, st);
 
 
             TMOSTS CSS = tsRes.Content;
@@ -1700,7 +1700,7 @@ namespace TMOS_BLL.OperationBLL
                     continue;
                 }
 
-                AngCoordCaculater.SetPointsAngleSD(sp, station);
+                AngCoordCaculater.SetPointsAngleSD((IMeasurePoint)sp, station);
                 sp.orglHar = FormatHelper.DegreeAngToStringAng(sp.ExpectedLHar);
                 sp.orglVar = FormatHelper.DegreeAngToStringAng(sp.ExpectedLVar);
                 sp.orglSd = sp.ExpectedSd;
