@@ -1253,6 +1253,28 @@ namespace TMOS_BLL.OperationBLL
             return UpDataSp(CurrentProject, SelectSp, SelectStation, SelectedReflctor as TMOSReflectorDefine);
         }
 
+        /// <summary>
+        /// Checks the edited values, writes them into the point and saves it; a renamed point is
+        /// renamed where stations refer to it. A given station becomes the point's station.
+        /// </summary>
+        public async Task<CommonExecuteResult> UpDataSp(TMOSProject project, StudyPoint sp, StudyPoint station, TMOSReflectorDefine reflector)
+        {
+            var res = CheckUpdateSpProperties(project, sp, reflector);
+            if (!res.IsSuccess)
+            {
+                return res;
+            }
+            string usePointName = sp.POINT_NAME;
+            setUpdateSpProperites(reflector);
+            if (station != null)
+            {
+                sp.StationName = station.POINT_NAME;
+                sp.StationId = station.ID;
+            }
+            await updateSpWhilePointNameChange(project, sp, usePointName);
+            return CommonExecuteResult.Success;
+        }
+
         private void setUpdateSpProperites(TMOSReflectorDefine Reflector)
         {
             SelectSp.POINT_NAME = SpName;
@@ -1501,6 +1523,14 @@ namespace TMOS_BLL.OperationBLL
             return ReCal(CurrentProject, PointNames);
         }
 
+        /// <summary>
+        /// Coordinates computed again from each point's readings and its station, angles unturned.
+        /// </summary>
+        public Task ReCal(TMOSProject project, List<StudyPoint> PointNames)
+        {
+            return Task.Run(() => UpDataSPs(project, 0, true, PointNames));
+        }
+
         #endregion
 
         #region 删除测点
@@ -1525,6 +1555,20 @@ namespace TMOS_BLL.OperationBLL
         public Task DeleteAsync(List<StudyPoint> PointNames)
         {
             return DeleteAsync(CurrentProject, PointNames);
+        }
+
+        /// <summary>
+        /// Deletes each point with its raw data, rounds, team memberships and cycle rows.
+        /// </summary>
+        public async Task DeleteAsync(TMOSProject project, List<StudyPoint> PointNames)
+        {
+            int current = 1;
+            foreach (var sp in PointNames)
+            {
+                risDisProcess(PointNames.Count, current++, FormatHelper.GetWord("PerformingUpdateOperation"));
+                await DeleteStudyPointAsync(project, sp.POINT_NAME);
+                StudyPointDeletedEvent?.Invoke(project, sp.ID);
+            }
         }
 
         #endregion
@@ -2176,6 +2220,31 @@ namespace TMOS_BLL.OperationBLL
         public async Task<CommonExecuteResult<UpdateSpTargetHeightEventArgs>> MeasureStTargetHeight(TMOSReflectorDefine reflector)
         {
             return await MeasureStTargetHeight(SelectSp, reflector);
+        }
+
+        /// <summary>
+        /// Measures the point once with the selected instrument from the selected station; the
+        /// reading is what UpdatePointTargetHeight takes.
+        /// </summary>
+        public async Task<CommonExecuteResult<UpdateSpTargetHeightEventArgs>> MeasureStTargetHeight(StudyPoint sp, TMOSReflectorDefine reflector)
+        {
+            if (SelectCss == null)
+            {
+                return new CommonExecuteResult<UpdateSpTargetHeightEventArgs>(new Exception(FormatHelper.GetWord("NeedSelectConnectedTs")));
+            }
+            var sdRes = await MeasureAsync(reflector);
+            if (!sdRes.IsSuccess)
+            {
+                return new CommonExecuteResult<UpdateSpTargetHeightEventArgs>(sdRes.InnerException);
+            }
+            return new CommonExecuteResult<UpdateSpTargetHeightEventArgs>(new UpdateSpTargetHeightEventArgs
+            {
+                StudyPoint = sp,
+                TargetHeight = TargetHeight,
+                AvgSdData = sdRes.Content.AvgSdData,
+                Station = SelectStation,
+                ReflectorDefine = reflector,
+            });
         }
 
         public CommonExecuteResult UpdatePointTargetHeight(TMOSProject project, UpdateSpTargetHeightEventArgs e)
