@@ -7,7 +7,7 @@ using QuataLor.Async;
 using QuariLor;
 namespace TsControlor
 {
-    public abstract class BaseBinaryProtectCover : BaseProtectCover
+    public abstract class BaseBinaryProtectCover : BaseProtectCover, IProtocolProtectCover
     {
         public BaseBinaryProtectCover()
         {
