@@ -169,7 +169,7 @@ namespace TMOS_BLL.DataBrowseBLL
         {
             if (SelectProj == null)
             {
-                return Task.FromResult(false);
+                return System.Threading.Tasks.Task.FromResult(false);
             }
             //产生对应处理的工具类对象
             if (ReportHandlers.Count == 0)
@@ -189,10 +189,10 @@ namespace TMOS_BLL.DataBrowseBLL
             };
 
             //初始化点名记号号点列表列表
-            if (!nameIDBLL.ListAll(out List<TMOS_DAL.MODEL.PointNameID> pointNameIDs))
+            if (!nameIDBLL.ListAll(out List<PointNameID> pointNameIDs))
             {
                 risMsgBroadCast(nameIDBLL.LastException.Message);
-                return Task.FromResult(false);
+                return System.Threading.Tasks.Task.FromResult(false);
             }
             SelectPoints = pointNameIDs.ToArray();
 
@@ -208,7 +208,7 @@ namespace TMOS_BLL.DataBrowseBLL
             if (!task.ListAll(out List<TMOS_DAL.MODEL.TMOSTask> tmosTasks))
             {
                 // Unlike the other failures, no message is broadcast here.
-                return Task.FromResult(false);
+                return System.Threading.Tasks.Task.FromResult(false);
             }
 
             // Every task starts chosen and set to its highest cycle, so a default export covers
@@ -231,7 +231,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 if (!cycBLL.Max(p => p.CYC, p => p.TaskId == taskId, out max))
                 {
                     risMsgBroadCast(cycBLL.LastException.Message);
-                    return Task.FromResult(false);
+                    return System.Threading.Tasks.Task.FromResult(false);
                 }
                 excelSelection.MaxCyc = max;
                 excelSelection.OutPutCyc = max;
@@ -250,7 +250,7 @@ namespace TMOS_BLL.DataBrowseBLL
             }
 
 
-            return Task.FromResult(true);
+            return System.Threading.Tasks.Task.FromResult(true);
         }
 
 
