@@ -13,7 +13,6 @@ using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
 using TsControlor;
 using WPF.VTK;
-using static AlveTix.OtherModel.SoftSet.Theme;
 using Color = System.Drawing.Color;
 
 namespace TMOS_DATA

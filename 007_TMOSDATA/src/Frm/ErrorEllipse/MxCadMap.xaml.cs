@@ -105,16 +105,26 @@ namespace TMOS_DATA.Frm.ErrorEllipse
         {
         }
 
-        public void DeleteDesignStudyPoint(DesignStudyPoint p)
+        public void DeleteDesignStudyPoint(List<DesignStudyPoint> p)
         {
         }
 
-        public void DeleteDesignPath(DesignMeasurePath p)
+        public void DeleteDesignPath(List<DesignMeasurePath> p)
         {
         }
         #endregion
 
+        // No design points or paths can be set on the CAD map (AddDesignSp/AddDesignPath do nothing).
+        public List<DesignStudyPoint> GetDesignStudyPoints() => new List<DesignStudyPoint>();
+
+        public List<DesignMeasurePath> GetDesignMeasurePaths() => new List<DesignMeasurePath>();
+
         #region 显示误差椭圆
+        public void DrawEllipse(QuariLor.EllipseArgs args)
+        {
+            ellipseIds.Add(frm_TraverseEditor.DrawEllipse(new CsPoint { X = args.X + args.CenterX, Y = args.Y + args.CenterY }, args.a, args.b, args.Angle));
+        }
+
         public void DrawEllipse(double x, double y, double a, double b, double angle)
         {
         }

@@ -13,7 +13,7 @@ using System.Windows.Media.Media3D;
 using VELVIVIK.Page;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
-using CAD = TMOS.Control.V2.View.CadMap.SetSection;
+using Window = System.Windows.Window;
 
 namespace TMOS_DATA.Frm.SetSection
 {

@@ -14,7 +14,6 @@ using System.Windows.Shapes;
 using VELVIVIK.Page;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
-using AXIS3D = VELVIVIK.Page.AXIS3D;
 using ViewPort = JalvoNo.HelixViewport3DExt;
 
 namespace TMOS_DATA.Frm.SetSection

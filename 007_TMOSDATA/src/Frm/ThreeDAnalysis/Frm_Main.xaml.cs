@@ -25,7 +25,6 @@ using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
 using QuariLor.TIN;
-using static TMOS.ICODE.ContourLine.ContourLineOperator;
 using Point3D = System.Windows.Media.Media3D.Point3D;
 namespace TMOS_DATA.Frm.ThreeDAnalysis
 {

@@ -11,7 +11,6 @@ using System.Windows;
 using TMOS_BLL;
 using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL;
-using static AlveTix.EnumModel.AlarmEnum;
 using TMOS_DAL.MODEL;
 
 namespace TMOS_DATA.Page.ChView
