@@ -36,12 +36,12 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
 
     public void Start()
     {
-        // Begin and NotMeasuring start types have no fixed target time, so this uploader refuses
+        // Immediate and LoopMeasure start types have no fixed target time, so this uploader refuses
         // to run when any exists.
         if (
             RuningParameter.DateTask.TimeTasks.Exists(t =>
-                t.StartTimeType == AlveTix.OtherModel.TimeTaskStartTime.Begin ||
-                t.StartTimeType == AlveTix.OtherModel.TimeTaskStartTime.NotMeasuring
+                t.StartTimeType == AlveTix.OtherModel.TimeTaskStartTime.Immediate ||
+                t.StartTimeType == AlveTix.OtherModel.TimeTaskStartTime.LoopMeasure
             )
         )
         {

@@ -137,13 +137,10 @@ namespace Platforms
 
         private static string field(string head, string key)
         {
-            var marker = " " + key + "=\"";
-            var i = head.IndexOf(marker, StringComparison.Ordinal);
-            if (i < 0) { marker = ";" + key + "=\""; i = head.IndexOf(marker, StringComparison.Ordinal); }
-            if (i < 0) return null;
-            var start = i + marker.Length;
-            var end = head.IndexOf('"', start);
-            return head.Substring(start, end - start);
+            // key="value" or key=value (HttpClient writes both forms)
+            var m = System.Text.RegularExpressions.Regex.Match(head, @"[;\s]" + key + @"=(?:""([^""]*)""|([^;\r\n]*))");
+            if (!m.Success) return null;
+            return m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value.Trim();
         }
 
         public void Dispose()
