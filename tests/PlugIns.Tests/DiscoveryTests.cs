@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Text.RegularExpressions;
+using AlveTix.OtherModel;
+using TMOS_BLL;
+using Xunit;
+
+namespace PlugIns.Tests
+{
+    /// <summary>
+    /// The host finds plug-ins in Config.PlugInDllDir (the program's folder) by file name
+    /// (Config.CoreDllPatterns) and then by type.
+    /// </summary>
+    public class DiscoveryTests
+    {
+        [Theory]
+        [InlineData("FSeldeNex.dll")]
+        [InlineData("FHttpUpLoad.dll")]
+        [InlineData("FTcpUpLoad.dll")]
+        [InlineData("FTcpDorleRaUpLoad.dll")]
+        [InlineData("FSmosPlatform.dll")]
+        [InlineData("FAlteNia.dll")]
+        [InlineData("FShanghaiUpLoad.dll")]
+        [InlineData("FShanghaiUpLoadI.dll")]
+        [InlineData("FHttpDalvoFen.dll")]
+        public void EachPlugInBesideTheProgramIsNamedSoTheHostLooksInIt(string dll)
+        {
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Config.PlugInDllDir);
+            Assert.True(File.Exists(Path.Combine(dir, dll)), dll + " is not beside the program");
+            Assert.Contains(Config.CoreDllPatterns, p => Regex.IsMatch(dll, p));
+        }
+
+        [Fact]
+        public void APlugInHoldingWpfWindowsStillListsItsOtherTypes()
+        {
+            // FAlteNia.dll holds a WPF window (Frm_SelectOne) beside the SOAP message classes;
+            // under Mono the window's type cannot load.
+            var found = PlugInTool.ListClassiesWithAttribute<MessageContractAttribute>(Config.PlugInDllDir, null, "^FA");
+
+            Assert.Contains(found.Values, t => t.FullName == "AlteNia.ServiceReference.TransQtherQZYMonDataRequest");
+        }
+    }
+}
