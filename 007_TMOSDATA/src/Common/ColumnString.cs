@@ -24,7 +24,7 @@ namespace TMOS_DATA
         /// <summary>
         /// 计算方法 (the descriptions of the adjustors the tasks can use)
         /// </summary>
-        public static List<string> CalMethods => TaskExtend.GetCalDescripitons().Select(t => FormatHelper.GetWord(t.Description)).ToList();
+        public static List<string> CalMethods => TMOS_BLL.TaskExtend.GetCalDescripitons().Select(t => FormatHelper.GetWord(t.Description)).ToList();
 
         /// <summary>
         /// 定权方法, in the order of SetWeightMethod
