@@ -110,12 +110,6 @@ namespace AlveTix.OtherModel
                 // be resolved are left out (LoadTypes).
                 tys = LoadTypes(file);
             }
-            catch (System.Reflection.ReflectionTypeLoadException e)
-            {
-                // Types that cannot load (e.g. WPF converters where WPF is absent) are skipped;
-                // the rest of the file is still scanned.
-                tys = e.Types.Where(t => t != null).ToArray();
-            }
             catch
             {
                 return tmpdis;
@@ -260,12 +254,6 @@ namespace AlveTix.OtherModel
             try
             {
                 tys = LoadTypes(file);
-            }
-            catch (System.Reflection.ReflectionTypeLoadException e)
-            {
-                // Types that cannot load (e.g. WPF converters where WPF is absent) are skipped;
-                // the rest of the file is still scanned.
-                tys = e.Types.Where(t => t != null).ToArray();
             }
             catch
             {
