@@ -110,7 +110,7 @@ namespace TMOS_BLL.Model
 
         public async Task OnConnectEvent(TsConnectEvent happen, DisConnectArgs args)
         {
-            if (happen == TsConnectEvent.ConnectStateChange)
+            if (happen == TsConnectEvent.ReBuildConnection)
             {
                 await TestHeartBeat(args);
             }
@@ -282,13 +282,13 @@ namespace TMOS_BLL.Model
                         heartBeatReceive = Encoding.UTF8.GetString(heartBeatBuffer.ToArray());
                     }
                     DisMsg(FormatHelper.GetFormatString("CommunicationModuleReturnFormat", heartBeatReceive));
-                    this.Ts.SetState(FormatHelper.GetWord("SignalOnSite"), TsState.Normal);
+                    this.Ts.SetState(FormatHelper.GetWord("SignalOnSite"), TsState.CnnIsNormal);
                     goto END;
                 }
                 else
                 {
                     DisMsg(FormatHelper.GetFormatString("SendHeartBreakContentAbormalFormat", (WaitHeartBeatTimeOut / 1000).ToString("F1")));
-                    this.Ts.SetState(FormatHelper.GetWord("PoorSignalOnSite"), TsState.BadSignal);
+                    this.Ts.SetState(FormatHelper.GetWord("PoorSignalOnSite"), TsState.CnnIsAbnormal);
                     noResponeTime++;
                     // Every retry sends a new heartbeat; a failed write leaves the loop and skips
                     // the no-response callback.

@@ -27,6 +27,16 @@ namespace TsControlor.Manager
         /// </summary>
         bool IsLastCmdIsTsCmd { get; }
 
+        /// <summary>
+        /// When the instrument last sent a line.
+        /// </summary>
+        DateTime LastGetCmdlineTime { get; }
+
+        /// <summary>
+        /// Decides which received lines are instrument answers (a communication module sets it).
+        /// </summary>
+        ICmdFilter CmdFilter { get; set; }
+
         void Initial(AlveTix.GalrerenComunication.ICommunicator dataCommunitation, BaseInstrument setting);
 
         /// <summary>
