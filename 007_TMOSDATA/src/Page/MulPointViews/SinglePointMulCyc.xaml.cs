@@ -118,7 +118,7 @@ namespace TMOS_DATA.Page.MulPointViews
             dg_onePoint.ItemsSource = dt.AsDataView();
             // The cast assumes SelectPoint holds a PointId; anything else throws an
             // InvalidCastException.
-            QuariLor.FmosChartHelper.SetOnePointVerChart(this_Var_chartViewer, ac_Var_chartViewer, dt, ((PointId)BLL.SelectPoint).POINT_NAME);
+            FmosChartHelper.SetOnePointVerChart(this_Var_chartViewer, ac_Var_chartViewer, dt, ((PointId)BLL.SelectPoint).POINT_NAME);
             return Task.CompletedTask;
         }
     }

@@ -387,16 +387,16 @@ namespace TMOS_DATA.Ctrl
             }
         }
 
-        public void SetNumericalColumnFormat(string Column, int dic = 3)
+        public void SetNumericalColumnFormat(string clmname, int digitsNum = 3)
         {
             this.Invoke(
                 new EventHandler(
                     delegate (object e, EventArgs y)
                     {
-                        if (GridView.Columns[Column] != null)
+                        if (GridView.Columns[clmname] != null)
                         {
-                            GridView.Columns[Column].DisplayFormat.FormatType = FormatType.Custom;
-                            GridView.Columns[Column].DisplayFormat.Format = new NumFomat(dic);
+                            GridView.Columns[clmname].DisplayFormat.FormatType = FormatType.Custom;
+                            GridView.Columns[clmname].DisplayFormat.Format = new NumFomat(digitsNum);
                         }
                     }));
         }
