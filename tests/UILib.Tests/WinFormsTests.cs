@@ -1,3 +1,4 @@
+using TestSupport;
 using System.Linq;
 using System.Windows.Forms;
 using MyUiLibrary;

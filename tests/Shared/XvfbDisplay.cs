@@ -1,27 +1,29 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 
-namespace UILib.Tests
+namespace TestSupport
 {
     /// <summary>
-    /// Windows Forms under Mono needs an X display: when none is set, an Xvfb is started on a
-    /// free display for the test run and ended when the test process is gone.
+    /// Windows Forms under Mono needs an X display: when none is set and Xvfb is installed, one is started
+    /// on a free display for the test run and ended when the test process is gone. False when there is none.
     /// </summary>
-    static class XvfbDisplay
+    public static class XvfbDisplay
     {
         static readonly object gate = new object();
-        static Process xvfb;
+        static bool? available;
 
-        public static void Ensure()
+        public static bool Ensure()
         {
             lock (gate)
             {
+                if (available.HasValue) return available.Value;
                 if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
-                    return;
-                // With -displayfd Xvfb picks a free display itself and writes its number once
-                // it accepts connections; the shell around it ends it when this process is gone.
+                    return (available = true).Value;
+                if (!File.Exists("/usr/bin/Xvfb"))
+                    return (available = false).Value;
                 int pid = Process.GetCurrentProcess().Id;
-                xvfb = Process.Start(new ProcessStartInfo("sh",
+                var xvfb = Process.Start(new ProcessStartInfo("sh",
                     "-c \"Xvfb -displayfd 1 -screen 0 1280x1024x24 -nolisten tcp & x=$!; " +
                     $"while kill -0 {pid} 2>/dev/null; do sleep 1; done; kill $x\"")
                 {
@@ -29,7 +31,10 @@ namespace UILib.Tests
                     RedirectStandardOutput = true
                 });
                 string display = xvfb.StandardOutput.ReadLine();
+                if (string.IsNullOrWhiteSpace(display))
+                    return (available = false).Value;
                 Environment.SetEnvironmentVariable("DISPLAY", ":" + display.Trim());
+                return (available = true).Value;
             }
         }
     }
