@@ -138,5 +138,21 @@ namespace BLL2.Tests
                 Assert.Equal(1060 + 0.010 * 60 / Math.Sqrt(50 * 50 + 60 * 60), pRes.E, 4);
             }
         }
+    
+        [Fact]
+        public void The_chi_square_test_takes_the_cycles_adjustment_mean_error_and_redundancy()
+        {
+            using (var p = new Project("bll2test_chi"))
+            {
+                AddCycle(p, AddPoints(p), 1);
+                var chi = new TMOS_BLL.DataBrowseBLL.HypothesisTest.ChiSquareBLL(p.Proj, p.Task) { SelectedCyc = 1 };
+                chi.AdjustCycDataAndSetProperties();
+                // the redundancy of the adjustment of this cycle
+                Assert.Equal(5, chi.Freedom);
+                Assert.True(chi.MeanError < 1e-6);
+                // error-free readings lie far below the known mean error of 1
+                Assert.True(chi.IsDiffObv());
+            }
+        }
     }
 }
