@@ -92,7 +92,7 @@ namespace TcpSocket
         //释放本地连接端口
         private void disposeSever()
         {
-            foreach (var item in TcpClients)
+            foreach (var item in TcpClients.ToArray())
             {
                 item.Dispose();
             }
