@@ -46,7 +46,7 @@ namespace FHttpUpLoad
                 return re;
             }
             // SendFile is synchronous and deletes the temp file itself.
-            return SendFile(GetUrl(TMOSFileType.原始数据), re.Content);
+            return SendFile(GetUrl(TMOSFileType.OriginalData), re.Content);
         }
 
         protected override async Task<CommonExecuteResult<string>> SendResultD(DataCollection dataCollection)
@@ -56,7 +56,7 @@ namespace FHttpUpLoad
             {
                 return re;
             }
-            return SendFile(GetUrl(TMOSFileType.结果数据), re.Content);
+            return SendFile(GetUrl(TMOSFileType.CycData), re.Content);
         }
 
         /// <summary>
@@ -65,11 +65,11 @@ namespace FHttpUpLoad
         /// </summary>
         protected string GetUrl(TMOSFileType FileType)
         {
-            if(FileType == TMOSFileType.原始数据)
+            if(FileType == TMOSFileType.OriginalData)
             {
                 return this.Url;
             }
-            else if(FileType == TMOSFileType.结果数据)
+            else if(FileType == TMOSFileType.CycData)
             {
                 if (string.IsNullOrEmpty(this.CycDataUrl))
                 {

@@ -48,11 +48,11 @@ namespace FHttpUpLoad
         /// </summary>
         protected override string GetUrl(UrlParma SendFileParam)
         {
-            if (SendFileParam.FileType == TMOSFileType.原始数据)
+            if (SendFileParam.FileType == TMOSFileType.OriginalData)
             {
                 return this.Url;
             }
-            else if (SendFileParam.FileType == TMOSFileType.结果数据)
+            else if (SendFileParam.FileType == TMOSFileType.CycData)
             {
                 if (string.IsNullOrEmpty(this.CycDataUrl))
                 {

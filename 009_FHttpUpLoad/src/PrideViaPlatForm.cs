@@ -33,11 +33,11 @@ namespace FHttpUpLoad
         {
             // urlParameter is always empty, so the URL is exactly Url or CycDataUrl.
             var urlParameter = "";
-            if (SendFileParam.FileType == TMOSFileType.原始数据)
+            if (SendFileParam.FileType == TMOSFileType.OriginalData)
             {
                 return this.Url + urlParameter;
             }
-            else if (SendFileParam.FileType == TMOSFileType.结果数据)
+            else if (SendFileParam.FileType == TMOSFileType.CycData)
             {
                 if (string.IsNullOrEmpty(this.CycDataUrl))
                 {

@@ -87,8 +87,8 @@ namespace FHttpUpLoad.EldaTor
             // Instrument type and id come from the first cycle info, so an empty CycInfos list
             // throws here.
             var sig = TsControl.Model.InstrumentPrecisionTool.GetInstrumentPrecision(dataCollection.CycInfos[0].InstrumentType);
-            var pts = new TMOS_BLL.StudyPointBLL(dataCollection.TMOSProject.DBName).ListAll();
-            var reflectors = new TMOS_BLL.TMOSReflectorDefineBLL(dataCollection.TMOSProject.DBName).ListAll();
+            new TMOS_BLL.StudyPointBLL(dataCollection.TMOSProject.DBName).ListAll(out var pts);
+            new TMOS_BLL.TMOSReflectorDefineBLL(dataCollection.TMOSProject.DBName).ListAll(out var reflectors);
             reflectors.AddRange(TMOS_BLL.TMOSReflectorDefineBLL.DefaultReflectors);
             foreach (var cycPt in dataCollection.Cycs)
             {
