@@ -162,7 +162,7 @@ namespace FDorleRaUpLoad
                 };
                 // Reads from DBName, which is set only through SelectProject, and filters by the
                 // field targetCyc.
-                CycBLL cycbll = new CycBLL(TaskExtend.GetAdjustorName(task), DBName);
+                CycBLL cycbll = new CycBLL(TMOS_BLL.TaskExtend.GetAdjustorName(task), DBName);
                 if (cycbll.List(c => c.CYC == targetCyc && c.TaskId == task.ID, out List<Cyc> cycs))
                 {
                     if (cycs.Count > 0)

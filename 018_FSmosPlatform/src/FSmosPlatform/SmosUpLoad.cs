@@ -340,7 +340,7 @@ namespace FSmosPlatform
             // This loads one stored cycle by a fixed task and cycle and uploads it once.
             var adjBll = new CycBLL("AutoSplitStAdjustor", "f20211214162619f");
             List<Cyc> cycs = null;
-            adjBll.List(t => t.TaskId == 6 && t.CYC == 235, ref cycs);
+            adjBll.List(t => t.TaskId == 6 && t.CYC == 235, out cycs);
             var dataCollection = new DataCollection();
             dataCollection.Cycs.Add(cycs.First());
 
