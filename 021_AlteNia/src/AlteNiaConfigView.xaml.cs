@@ -56,7 +56,7 @@ namespace AlteNia
             long taskId = this.AlteNiaPlanfor.SelectTask.ID;
             int cyc = 0;
             // cyc stays 0 when Max writes nothing back, so the picker then offers no cycles.
-            cycInfoBLL.Max(t => t.CYC, t => t.TaskId == taskId, ref cyc);
+            cycInfoBLL.Max(t => t.CYC, t => t.TaskId == taskId, out cyc);
 
             // Cycles are numbered from 1, e.g. a task whose largest CYC is 3 offers 1, 2 and 3.
             var frmSelectOne = new Frm_SelectOne(Enumerable.Range(1, cyc));

@@ -113,15 +113,15 @@ namespace AlteNia
             tMOSDbManager.ListAll(out var pids);
             CycBindingBaseKeyBLL tableInfoBLL = new CycBindingBaseKeyBLL(SelectProject.DBName);
             List<CycBindingBaseKey> baseKeys = null;
-            tableInfoBLL.ListALL(cyc, taskId, pids, ref baseKeys);
+            tableInfoBLL.ListALL(cyc, taskId, pids, out baseKeys);
             
-            CycBLL cycBLL = new CycBLL(TaskExtend.GetAdjustorName(SelectTask), SelectProject.DBName);
+            CycBLL cycBLL = new CycBLL(TMOS_BLL.TaskExtend.GetAdjustorName(SelectTask), SelectProject.DBName);
 
             // Base-cycle rows are loaded in bulk for the single most likely base cycle. Keys whose
             // BaseCyc differs from it are not found in cycADs and are looked up one by one below.
             int usingBaseCyc = tableInfoBLL.GetMostLikelyBaseCyc(cyc, taskId);
             List<Cyc> cycADs = null;
-            cycBLL.List(p => p.TaskId == taskId && p.CYC == usingBaseCyc, ref cycADs);
+            cycBLL.List(p => p.TaskId == taskId && p.CYC == usingBaseCyc, out cycADs);
 
             foreach (var key in baseKeys)
             {
@@ -137,7 +137,7 @@ namespace AlteNia
                     // whichever row GetModel yields for that cycle. Keys with no matching row at
                     // all are skipped silently.
                     if (cycBLL.GetModel(p => p.TaskId == taskId
-                                             && p.CYC == baseCyc, ref model))
+                                             && p.CYC == baseCyc, out model))
                     {
                         dataCollection.Cycs.Add(model);
                     }

@@ -120,7 +120,7 @@ namespace AlteNia.CommonMqttUpload
             client.ClientID = userData.ClientId;
             client.Host = this.Server;
             client.Port = this.Port;
-            client.MqttVersion = AlveTix.PylComunication.MqttVersion.V3;
+            client.MqttVersion = AlveTix.GalrerenComunication.MqttVersion.V3;
             client.ResponseTopic = userData.ResponseTopic;
             string reponseContent = null;
             // Keeps only the latest message on the response topic; an earlier reply is
