@@ -206,7 +206,7 @@ namespace FShanghaiUpLoad
                 // left unfiltered.
                 var teamBLL = new TMOS_BLL.TeamBLL(DataCollection.TMOSProject.DBName);
                 Team teamModel = null;
-                if (teamBLL.GetModel(team, ref teamModel))
+                if (teamBLL.GetModel(team, out teamModel))
                 {
                     var cycs = new List<Cyc>(DataCollection.Cycs.Count);
                     foreach (var m in teamModel.PointMembers.OrderBy(t => t.Idex))

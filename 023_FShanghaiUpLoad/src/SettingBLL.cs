@@ -325,7 +325,7 @@ namespace FShanghaiUpLoad
             if (ld == null) return;
             var bll = new CycInfoBLL(SelectedProject.DBName); bll.MsgBroadCast = new Action<string, object>(risMsgBroadCast); long taskId = SelectTask.ID;
             var cyc = 0;
-            if (!bll.Max(t => t.CYC, t => t.TaskId == taskId, ref cyc)) return;
+            if (!bll.Max(t => t.CYC, t => t.TaskId == taskId, out cyc)) return;
             var bll2 = new SendDataFailRecordBLL(SelectedProject.DBName); bll2.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
             // Marks the latest cycle and the one before it for re-upload: with a maximum of 12, i
             // = 0 keeps 12 and i = 1 gives 11, since cyc is reduced in place rather than
@@ -361,7 +361,7 @@ namespace FShanghaiUpLoad
             if (ld == null) return;
             var bll = new CycInfoBLL(SelectedProject.DBName); bll.MsgBroadCast = new Action<string, object>(risMsgBroadCast); long taskId = SelectTask.ID;
             int cyc = 0;
-            if (!bll.Max(t => t.CYC, t => t.TaskId == taskId, ref cyc)) return;
+            if (!bll.Max(t => t.CYC, t => t.TaskId == taskId, out cyc)) return;
             var bll2 = new SendDataFailRecordBLL(SelectedProject.DBName); bll2.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
             for (int i = 0; i < 2; i++)
             {
