@@ -165,7 +165,7 @@ namespace FShanghaiUpLoadI
 
             CycBindingBaseKeyBLL cycBindingBaseKeyBLL = new CycBindingBaseKeyBLL(db);
 
-            CycBLL cycBLL = new CycBLL(TaskExtend.GetAdjustorName(task), db);
+            CycBLL cycBLL = new CycBLL(TMOS_BLL.TaskExtend.GetAdjustorName(task), db);
 
             StudyPointBLL studyPointBLL = new StudyPointBLL(db);
             studyPointBLL.ListAll(out var points);
