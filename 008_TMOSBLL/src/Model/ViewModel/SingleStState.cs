@@ -10,16 +10,12 @@ namespace TMOS_BLL.Model.ViewModel
     using System.ComponentModel;
     using System.Collections.Generic;
     using System.Linq;
-    using TMOS.BLL.Utility;
     using TMOS_BLL.MsBLL;
-    using TMOS.BLL.Global;
     using TMOS_DAL.MODEL;
     using TsControlor.BLL.DeformationMonitoring;
-    using TsControlor.DetialedSet;
     using QuariLor.TraverseNet;
     using System.Runtime.CompilerServices;
     using TsControlor.CMD;
-    using TMOS.BLL.Extension;
 
     public class SingleStState : INotifyPropertyChanged, IDisposable
     {

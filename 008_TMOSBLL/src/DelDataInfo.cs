@@ -1,0 +1,13 @@
+namespace QuataLor.Base.TableStructure
+{
+    /// <summary>
+    /// 要删除的一条观测: 周期, 测回, 测点与测站 (MsDataBLL.DeleteAsync)
+    /// </summary>
+    public class DelDataInfo
+    {
+        public int CYC { get; set; }
+        public int CH { get; set; }
+        public long PointId { get; set; }
+        public long StationId { get; set; }
+    }
+}
