@@ -13,35 +13,16 @@ namespace AlveTix.Tests
     /// Test stand-in for an FTP server on 127.0.0.1: one user, files kept in memory, passive mode,
     /// the commands FtpWebRequest sends for LIST, RETR and STOR.
     /// </summary>
-    internal sealed class LoopbackFtpServer : IDisposable
+    internal sealed class LoopbackFtpServer : LoopbackServer
     {
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        private readonly string user, password;
 
         public ConcurrentDictionary<string, byte[]> Files { get; } = new ConcurrentDictionary<string, byte[]>();
 
-        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
-
-        public LoopbackFtpServer(string user, string password)
+        public LoopbackFtpServer(string user, string password) : base(user, password)
         {
-            this.user = user;
-            this.password = password;
-            listener.Start();
-            Task.Run(AcceptLoop);
         }
 
-        private async Task AcceptLoop()
-        {
-            while (true)
-            {
-                TcpClient client;
-                try { client = await listener.AcceptTcpClientAsync(); }
-                catch { return; }
-                _ = Task.Run(() => Serve(client));
-            }
-        }
-
-        private async Task Serve(TcpClient client)
+        protected override async Task Serve(TcpClient client)
         {
             using (client)
             {
@@ -131,11 +112,6 @@ namespace AlveTix.Tests
                     data?.Stop();
                 }
             }
-        }
-
-        public void Dispose()
-        {
-            listener.Stop();
         }
     }
 }

@@ -14,15 +14,11 @@ namespace AlveTix.Tests
     /// Test stand-in for a mail server on 127.0.0.1: ESMTP with STARTTLS (self-signed certificate from
     /// Data/), AUTH LOGIN/PLAIN for one account; keeps each accepted message.
     /// </summary>
-    internal sealed class LoopbackSmtpServer : IDisposable
+    internal sealed class LoopbackSmtpServer : LoopbackServer
     {
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        private readonly string user, password;
 
         public X509Certificate2 Certificate { get; } =
             new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "smtp-loopback.pfx"), "loopback");
-
-        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
         public class Mail
         {
@@ -33,26 +29,11 @@ namespace AlveTix.Tests
 
         public TaskCompletionSource<Mail> Received { get; } = new TaskCompletionSource<Mail>();
 
-        public LoopbackSmtpServer(string user, string password)
+        public LoopbackSmtpServer(string user, string password) : base(user, password)
         {
-            this.user = user;
-            this.password = password;
-            listener.Start();
-            Task.Run(AcceptLoop);
         }
 
-        private async Task AcceptLoop()
-        {
-            while (true)
-            {
-                TcpClient client;
-                try { client = await listener.AcceptTcpClientAsync(); }
-                catch { return; }
-                _ = Task.Run(() => Serve(client));
-            }
-        }
-
-        private async Task Serve(TcpClient client)
+        protected override async Task Serve(TcpClient client)
         {
             using (client)
             {
@@ -148,11 +129,6 @@ namespace AlveTix.Tests
                 {
                 }
             }
-        }
-
-        public void Dispose()
-        {
-            listener.Stop();
         }
     }
 }
