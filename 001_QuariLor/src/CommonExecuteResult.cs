@@ -57,6 +57,11 @@ namespace QuariLor
         public Exception InnerException { get; set; }
 
         /// <summary>
+        /// What a failed run could still read (MsDataBLL: the task's cycles and point names).
+        /// </summary>
+        public object Data { get; set; }
+
+        /// <summary>
         /// Copies both the outcome and the exception from res, so this can turn into either a
         /// success or a failure.
         /// </summary>

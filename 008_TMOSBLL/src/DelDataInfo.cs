@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace QuataLor.Base.TableStructure
 {
     /// <summary>
@@ -9,5 +11,13 @@ namespace QuataLor.Base.TableStructure
         public int CH { get; set; }
         public long PointId { get; set; }
         public long StationId { get; set; }
+    }
+
+    /// <summary>
+    /// 删除的参数: 要删除的观测 (MsDataBLL.Delete)
+    /// </summary>
+    public class DeleteParam
+    {
+        public List<DelDataInfo> DelInfos { get; set; }
     }
 }

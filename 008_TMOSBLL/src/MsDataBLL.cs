@@ -12,6 +12,7 @@ using TMOS_BLL.OperationBLL.DataBrowse;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
 using QuataLor.Base.TableStructure;
+using BasicObservation = TMOS_DAL.MODEL.OriginalData;
 
 namespace TMOS_BLL
 {

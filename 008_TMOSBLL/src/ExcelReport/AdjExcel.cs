@@ -16,7 +16,7 @@ namespace TMOS_BLL.ExcelReport
     /// Traverse adjustment report that writes every table of the first adjustment result into one
     /// spreadsheet file.
     /// </summary>
-    public class AdjExcel : ExcelReportHandler, ITraverseReport, IExcelReportHandler
+    public class AdjExcel : ExcelReportHandler, ITraverseReport, IExcelReportHandler, OperationBLL.SaveAs.ISaveAs
     {
         public AdjExcel()
         {

@@ -6,7 +6,7 @@ namespace TMOS_BLL.ExcelReport
     /// <summary>
     /// 近似平差報表
     /// </summary>
-    public class ApproAdjExcel : ExcelReportHandler, ITraverseReport
+    public class ApproAdjExcel : ExcelReportHandler, ITraverseReport, OperationBLL.SaveAs.ISaveAs
     {
         #region Props
         /// <summary>

@@ -13,7 +13,7 @@ namespace TMOS_BLL.ExcelReport
     /// <summary>
     /// 导线观测手簿的报表
     /// </summary>
-    public class ChExcel : ExcelReportHandler, ITraverseReport
+    public class ChExcel : ExcelReportHandler, ITraverseReport, OperationBLL.SaveAs.ISaveAs
     {
         #region Props
 

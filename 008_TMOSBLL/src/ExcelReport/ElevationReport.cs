@@ -19,7 +19,7 @@ namespace TMOS_BLL.ExcelReport
     /// formula notes, written into one workbook. Only closed and attached traverses are handled, as
     /// the introduction text states.
     /// </summary>
-    public class ElevationReport : ExcelReportHandler, ITraverseReport
+    public class ElevationReport : ExcelReportHandler, ITraverseReport, OperationBLL.SaveAs.ISaveAs
     {
         public ElevationReport()
         {

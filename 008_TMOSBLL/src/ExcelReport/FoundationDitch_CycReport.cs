@@ -9,7 +9,7 @@ using TMOS_BLL;
 
 namespace TMOS_BLL.ExcelReport
 {
-    public class FoundationDitch_CycReport : ExcelReportHandler, IExcelReportHandler
+    public class FoundationDitch_CycReport : ExcelReportHandler, IExcelReportHandler, OperationBLL.SaveAs.ISaveAs
     {
         private string userDataFile;
         public FoundationDitch_CycReport()

@@ -11,7 +11,7 @@ namespace TMOS_BLL.ExcelReport
     /// <summary>
     /// 初始值报表输出
     /// </summary>
-    public class InitialValueOutput : ExcelReportHandler,IExcelReportHandler
+    public class InitialValueOutput : ExcelReportHandler,IExcelReportHandler, OperationBLL.SaveAs.ISaveAs
     {
         public InitialValueOutput()
         {

@@ -13,7 +13,7 @@ namespace TMOS_BLL.ExcelReport
     /// <summary>
     /// 多点单周期报表II
     /// </summary>
-    public class MulPSglCycII : ExcelReportHandler, IMultiTaskExcelReport
+    public class MulPSglCycII : ExcelReportHandler, IMultiTaskExcelReport, OperationBLL.SaveAs.ISaveAs
     {
         /// <summary>
         /// 构造函数，初始化一些参数

@@ -80,6 +80,25 @@ namespace TMOS_DAL
             }
         }
 
+        /// <summary>
+        /// Runs a query on the project database; with isFormat each {i} in sql stands for args[i], passed as a parameter.
+        /// On failure null is returned.
+        /// </summary>
+        public DataTable ExecuteDt(string sql, bool isFormat, params object[] args)
+        {
+            try
+            {
+                if (isFormat)
+                    sql = string.Format(sql, args.Select((a, i) => (object)("@p" + i)).ToArray());
+                return fsql.Ado.ExecuteDataTable(sql, isFormat ? args : null);
+            }
+            catch (Exception ex)
+            {
+                LastException = ex;
+                return null;
+            }
+        }
+
         public bool ExecuteDtAsc<TMember>(Expression<Func<T, bool>> where, Expression<Func<T, TMember>> orderColumn, out DataTable dt)
         {
             try

@@ -205,6 +205,9 @@ namespace FreeSql
 
         public DataTable ExecuteDataTable(string sql) => orm.ReadTable(sql);
 
+        /// <summary>sql with the values of @p0, @p1… in parms (an object[]).</summary>
+        public DataTable ExecuteDataTable(string sql, object parms) => orm.ReadTable(sql, parms as object[]);
+
         /// <summary>The first column of each row as T, or for a mapped class each row as a T.</summary>
         public List<T> Query<T>(string sql)
         {
