@@ -20,6 +20,8 @@ namespace TMOS_BLL
             container.Register<Model.IGetAuthority, Model.AuthorityTmos.GetAuthorityFromHasp>();
             container.Collection.Register<Model.IGetAuthority>(typeof(Model.AuthorityTmos.GetAuthorityFromHasp), typeof(Model.GetAuthorityFromWupi));
             container.Register<QuataLor.HardWare.IHardWareCodeProvider, QuataLor.HardWare.HardWareCodeProvider>();
+            // The ini files MainBLL reads at its start (服务信息.ini).
+            container.Register<AlveTix.IINIHelper, AlveTix.INIHelper>();
         }
 
         /// <summary>
