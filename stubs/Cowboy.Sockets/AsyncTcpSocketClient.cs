@@ -48,7 +48,7 @@ namespace Cowboy.Sockets
         public TcpSocketConnectionState State { get; private set; } = TcpSocketConnectionState.None;
 
         /// <summary>
-        /// Connects within ConnectTimeout and then reports OnServerConnected; a failed or timed-out
+        /// Connects within ConnectTimeout, starts receiving and reports OnServerConnected; a failed or timed-out
         /// attempt throws and leaves the client Closed, so Connect may be called again.
         /// </summary>
         public async Task Connect()
@@ -99,8 +99,10 @@ namespace Cowboy.Sockets
                 State = TcpSocketConnectionState.Connected;
             }
 
-            await _dispatcher.OnServerConnected(this).ConfigureAwait(false);
+            // Receiving starts before OnServerConnected is awaited: the callers' connected handlers
+            // talk to the peer (TsControlor initialises the instrument there) and wait for its answers.
             var _ = Task.Run(() => Receive(connection));
+            await _dispatcher.OnServerConnected(this).ConfigureAwait(false);
         }
 
         private async Task Receive(TcpConnection connection)

@@ -15,7 +15,7 @@ namespace Measuring.Tests
     /// MariaDB (localhost root/123456, system database "fmos"). Each test makes its own project through
     /// ProjBLL, whose database gets a new name, and drops it again.
     /// </summary>
-    public abstract class Site : IDisposable
+    public abstract partial class Site : IDisposable
     {
         static MainBLL main;
         static readonly object locker = new object();
@@ -28,13 +28,18 @@ namespace Measuring.Tests
                 {
                     if (main == null)
                     {
+                        System.Threading.ThreadPool.SetMinThreads(64, 64);
                         main = new MainBLL();
                         main.SimpleInitialization().Wait();
+                        main.ConnectionBLL.MsgBroadCastEvent += (m, o) => { lock (Messages) Messages.Add(DateTime.Now.ToString("HH:mm:ss.fff ") + m); };
+                        main.ConnectionBLL.OnTipNoticEvent += m => { lock (Messages) Messages.Add(m); };
                     }
                     return main;
                 }
             }
         }
+
+        protected static System.Collections.Generic.List<string> Messages { get; } = new System.Collections.Generic.List<string>();
 
         protected TMOSProject Project { get; private set; }
 
@@ -54,6 +59,9 @@ namespace Measuring.Tests
         {
             if (Project == null)
                 return;
+            foreach (var ts in Main.ConnectionBLL.ProviderTs(Project))
+                Main.ConnectionBLL.RemoveTs(ts).Wait();
+            station?.Dispose();
             if (Main.ProjBLL.ProjectList.Contains(Project))
             {
                 Main.ProjBLL.DeleteProject(Project);
