@@ -5,6 +5,7 @@ using TMOS_BLL.Model;
 using TsControlor.CMD;
 using TsControlor.Manager;
 using TsControlor.Model;
+using TsControlor;
 
 namespace TMOS_BLL
 {
