@@ -7,25 +7,25 @@ namespace AlveTix
     using System.Runtime.InteropServices;
     using System.Text;
 
-    public class INIHelper:IINIHelper
+    public partial class INIHelper:IINIHelper
     {
         /// <summary>
         /// ini路径
         /// </summary>
         string iniPath;
         [DllImport("kernel32", CharSet = CharSet.Ansi, EntryPoint = "WritePrivateProfileString", SetLastError = true)]
-        private static extern long WritePrivateProfileString(string Section, string Key, string Val, string FilePath);
+        private static extern long Win32WritePrivateProfileString(string Section, string Key, string Val, string FilePath);
 
         [DllImport("kernel32", CharSet = CharSet.Ansi, EntryPoint = "GetPrivateProfileString")]
-        private static extern int GetPrivateProfileString(string Section, string Key, string Def, StringBuilder RetVal, int Size, string FilePath);
+        private static extern int Win32GetPrivateProfileString(string Section, string Key, string Def, StringBuilder RetVal, int Size, string FilePath);
 
         [DllImport("kernel32", CharSet = CharSet.Ansi, EntryPoint = "WritePrivateProfileSection")]
-        private static extern void WriteSection(string Section, string Key, string FilePath);
+        private static extern void Win32WriteSection(string Section, string Key, string FilePath);
 
         [DllImport("Kernel32.dll", CharSet = CharSet.Ansi, EntryPoint = "GetPrivateProfileSectionNamesA")]
-        private static extern int GetPrivateProfileSectionNamesA([MarshalAs(UnmanagedType.LPArray)] byte[] buffer, int iLen, string fileName);
+        private static extern int Win32GetPrivateProfileSectionNamesA([MarshalAs(UnmanagedType.LPArray)] byte[] buffer, int iLen, string fileName);
         [DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileSection", CharSet = CharSet.Ansi)]
-        private static extern int GetPrivateProfileSection(
+        private static extern int Win32GetPrivateProfileSection(
 
 
 
