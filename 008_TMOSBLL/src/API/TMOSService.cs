@@ -223,7 +223,11 @@ namespace TMOS_BLL.API
             List<IService> res = new List<IService>(20);
             // Every type in this assembly that implements IService is instantiated by reflection,
             // so a new handler only needs to implement the interface.
-            var types = typeof(TMOSService).Assembly.GetTypes();
+            // Under Mono the assembly's WPF-derived types cannot load; the types that did load are
+            // kept (on Windows this is GetTypes itself).
+            Type[] types;
+            try { types = typeof(TMOSService).Assembly.GetTypes(); }
+            catch (System.Reflection.ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }
             foreach (var item in types)
             {
                 var infs = item.GetInterfaces().ToList();
