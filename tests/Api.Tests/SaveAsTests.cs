@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using TMOS_BLL;
+using TMOS_BLL.OperationBLL;
+using TMOS_BLL.OperationBLL.SaveAs;
+using TMOS_DAL.MODEL;
+using Xunit;
+
+namespace Api.Tests
+{
+    /// <summary>
+    /// Save-as of raw observations: OrglDOutputBLL finds the formats (IOrglDSaveAs) in the program's
+    /// folder, the chosen one writes the task's cycles of the project database to a file.
+    /// </summary>
+    [Collection("measuring")]
+    public class SaveAsTests
+    {
+        readonly Measuring m;
+        public SaveAsTests(Measuring m) { this.m = m; }
+
+        [Fact]
+        public async Task The_simple_format_writes_the_chosen_cycles_of_the_task()
+        {
+            var orgl = new OriginalDataBLL(Measuring.Db);
+            var rows = new[]
+            {
+                new OriginalData { TaskId = m.Task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.1234, POINT_HAR = "10.3000", POINT_VAR = "89.1500" },
+                new OriginalData { TaskId = m.Task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 3, POINT_NAME = "P2", Har = 200.75, Var = 91.5, SD = 80.5, POINT_HAR = "200.4500", POINT_VAR = "91.3000" },
+                new OriginalData { TaskId = m.Task.ID, CYC = 2, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.125 },
+            };
+            Assert.True(orgl.AddRange(rows));
+
+            var dir = Path.Combine(Path.GetTempPath(), "apitest_saveas");
+            Directory.CreateDirectory(dir);
+            var bll = new OrglDOutputBLL(m.Main.SpBLL) { CurrentProject = m.Proj, Task = m.Task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+            bll.SelectSaveAs = bll.AllSaveAs.Single(s => s is OrglDataSaveToSimpleFormatBLL);
+            var res = await bll.OutPutAsync();
+
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            var file = Assert.Single(res.Content);
+            Assert.Equal(Path.Combine(dir, "ApiTest_T1_1-1.txt"), file);
+            var lines = File.ReadAllLines(file);
+            Assert.Equal(2, lines.Length);
+            foreach (var (line, row) in lines.Zip(rows, (l, r) => (l, r)))
+            {
+                Assert.Equal("T1", line.Split(',')[12]);
+                var back = OrglDataSaveToSimpleFormat.GetFromSimpleFormat(line);
+                Assert.Equal(row.POINT_NAME, back.POINT_NAME);
+                Assert.Equal(row.POINT_HAR, back.POINT_HAR);
+                Assert.Equal(row.SD, back.SD, 6);
+                Assert.Equal(row.Har, back.Har, 5);
+                Assert.Equal(1, back.CYC);
+                Assert.Equal(m.Task.ID, back.TaskId);
+            }
+        }
+
+        [Fact]
+        public async Task A_folder_that_does_not_exist_fails_the_export()
+        {
+            var bll = new OrglDOutputBLL(m.Main.SpBLL) { CurrentProject = m.Proj, Task = m.Task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = Path.Combine(Path.GetTempPath(), "apitest_none", "no") };
+            bll.SelectSaveAs = bll.AllSaveAs.Single(s => s is OrglDataSaveToSimpleFormatBLL);
+            var res = await bll.OutPutAsync();
+            Assert.False(res.IsSuccess);
+            Assert.IsType<DirectoryNotFoundException>(res.InnerException);
+        }
+    }
+}
