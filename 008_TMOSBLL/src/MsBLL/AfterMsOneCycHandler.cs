@@ -37,6 +37,11 @@ namespace TMOS_BLL.MsBLL
             System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), TsControlor.TSCSTR.APPNAME);
 
         /// <summary>
+        /// The mail server the cycle mails go out through (AlveTix SmtpInfo's defaults unless set).
+        /// </summary>
+        public static SmtpInfo SmtpInfo { get; set; } = new SmtpInfo();
+
+        /// <summary>
         /// 最新周期数据上传失败后触发
         /// </summary>
         public Action<TMOSProject, TMOSTask, int, CommonExecuteResult> OnNewestCycSendFail { get; set; }
@@ -177,7 +182,7 @@ namespace TMOS_BLL.MsBLL
                 return;
             }
 
-            EmailHelper emailHelper = new EmailHelper(new SmtpInfo());
+            EmailHelper emailHelper = new EmailHelper(SmtpInfo);
 
             var stOverFlowsRes = UpLoadToPlatFrom.UpLoadDataFilter.GetStOverPoints(dataCollection, taskEmailSetting.CheckAlarmLeval);
             if (!stOverFlowsRes.IsSuccess)
