@@ -40,6 +40,22 @@ namespace Api.Tests
             ("P", 1050, 1060, 101.2, false),
         };
 
+        static List<StudyPoint> sps;
+
+        /// <summary>The points, added once to the test's project.</summary>
+        static List<StudyPoint> StudyPoints()
+        {
+            if (sps != null) return sps;
+            sps = new List<StudyPoint>();
+            foreach (var t in Points)
+            {
+                var sp = new StudyPoint { POINT_NAME = t.name, N = t.n, E = t.e, Z = t.z, IsControlPoint = t.cp, IsStation = t.name == "ST" };
+                Assert.True(new StudyPointBLL(Measuring.Db).Add(sp));
+                sps.Add(sp);
+            }
+            return sps;
+        }
+
         /// <summary>One cycle's raw readings from ST, face left and face right, and its station record.</summary>
         static void Measure(TMOSTask task, List<StudyPoint> sps, int cyc, double pShiftN)
         {
@@ -91,13 +107,7 @@ namespace Api.Tests
             var db = Measuring.Db;
             var task = new TMOSTask { TaskName = "Cycles", AdjustorName = "AutoSplitStAdjustor", IsAutoReport = true, ReportDir = reportDir, IsAutoSendExcelEmail = true };
             Assert.True(new TMOSTaskBLL(db).Add(task));
-            var sps = new List<StudyPoint>();
-            foreach (var t in Points)
-            {
-                var sp = new StudyPoint { POINT_NAME = t.name, N = t.n, E = t.e, Z = t.z, IsControlPoint = t.cp, IsStation = t.name == "ST" };
-                Assert.True(new StudyPointBLL(db).Add(sp));
-                sps.Add(sp);
-            }
+            var sps = StudyPoints();
             var p = sps.Single(t => t.POINT_NAME == "P");
             // the report, the mail and P's alarm value, as the task's setting windows store them
             Assert.True(new AutoReportRegistBLL(db).Add(new AutoReportRegist { TaskId = task.ID, ReportName = new MulPSglCyc().Name }));
@@ -153,6 +163,24 @@ namespace Api.Tests
                     AfterMsOneCycHandler.SmtpInfo = new SmtpInfo();
                 }
             }
+        }
+
+        [Fact]
+        public async Task A_cycle_with_too_few_control_points_is_deleted_and_recorded()
+        {
+            // A, B and C are the measured control points: a limit of 4 drops the cycle
+            var task = new TMOSTask { TaskName = "FewCp", AdjustorName = "AutoSplitStAdjustor", DelCpCountNoEnoughtCyc = true, CpCountLimit = 4 };
+            Assert.True(new TMOSTaskBLL(Measuring.Db).Add(task));
+            Measure(task, StudyPoints(), 1, 0);
+
+            var res = await new AfterMsOneCycHandler(task, m.Proj).HandleWholeNewCycDatasAsync(1, new TMOSSetting(), CancellationToken.None);
+
+            Assert.False(res.IsSuccess);
+            Assert.Equal(QuariLor.FormatHelper.GetWord("ControlPointCountNoEnought"), res.ErrorMessage);
+            Assert.True(new OriginalDataBLL(Measuring.Db).Exists(t => t.TaskId == task.ID, out bool any));
+            Assert.False(any);
+            Assert.True(new CycDeleteRecordBLL(Measuring.Db).List(t => t.TaskId == task.ID, out var records));
+            Assert.Equal(1, Assert.Single(records).CYC);
         }
     }
 }
