@@ -1,10 +1,10 @@
 using System;
+using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web.Script.Serialization;
@@ -20,20 +20,13 @@ namespace Api.Tests
     /// The remote API: TMOSService's services behind TMOSMqttClient, connected to a loopback broker
     /// (AlveTix BaseMqttSever over the MQTTnet stand-in); a remote client asks on request/&lt;ClientId&gt;
     /// and reads the answer on response/&lt;ClientId&gt;.
-    /// StartAsync itself first saves ServiceInfo.ini through AlveTix INIHelper (kernel32, absent under
-    /// Mono), so the test sets the [MqttService] values through TMOSService's properties and runs
-    /// StartAsync's other two steps: ReadAPIs and UseMqttClient.
+    /// The broker address is read from ServiceInfo.ini [MqttService] beside the program.
     /// </summary>
     [Collection("measuring")]
     public class MqttApiTests
     {
         readonly Measuring m;
         public MqttApiTests(Measuring m) { this.m = m; }
-
-        class Service : TMOSService
-        {
-            public static void Read() => ReadAPIs();
-        }
 
         class Remote : BaseMQTTClient
         {
@@ -58,12 +51,10 @@ namespace Api.Tests
             var broker = new BaseMqttSever { BoundIPAddress = IPAddress.Loopback, Port = port };
             broker.Initial();
 
-            TMOSService.ServiceIp = "127.0.0.1";
-            TMOSService.ServicePort = port;
-            TMOSService.ClientId = "apitest";
-            Service.Read();
-            var start = (Task<CommonExecuteResult>)typeof(TMOSService).GetMethod("UseMqttClient", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            var started = await start;
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceInfo.ini"),
+                $"[MqttService]\nServiceIp=127.0.0.1\nServicePort={port}\nClientId=apitest\nIsUseService=True\n");
+            TMOSService.ReadConfig();
+            var started = await TMOSService.StartAsync();
             Assert.True(started.IsSuccess, started.ErrorMessage);
 
             var answers = new Dictionary<string, TaskCompletionSource<Dictionary<string, object>>>();
