@@ -19,7 +19,19 @@ namespace AlveTix.OtherModel
         protected void AppDispatcher(Action action)
         {
             // Without a WPF application, for example in tests, the action is silently dropped and
-            // never runs.
+            // never runs. Where WPF is absent altogether (Mono) its assembly does not load either.
+            try
+            {
+                wpfDispatcher(action);
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void wpfDispatcher(Action action)
+        {
             if (Application.Current != null)
                 Application.Current.Dispatcher.Invoke(action);
         }
