@@ -29,6 +29,13 @@ namespace Measuring.Tests
                     if (main == null)
                     {
                         System.Threading.ThreadPool.SetMinThreads(64, 64);
+                        // what a licence grants once the check has passed (the check itself refuses on this machine)
+                        TMOS_BLL.Model.GetAuthorityBLL.Authority = new WupiConmuniation.Authority
+                        {
+                            MaxTaskCount = 2,
+                            TimeOutTime = DateTime.Now.AddDays(1),
+                            AllowTaskTypes = new System.Collections.Generic.List<TaskType> { TaskType.SingleStFxdMs },
+                        };
                         main = new MainBLL();
                         main.SimpleInitialization().Wait();
                         main.ConnectionBLL.MsgBroadCastEvent += (m, o) => { lock (Messages) Messages.Add(DateTime.Now.ToString("HH:mm:ss.fff ") + m); };
@@ -52,6 +59,8 @@ namespace Measuring.Tests
             Main.ProjBLL.Refresh();
             await Main.ProjBLL.SetProjectAsCurrentProject(Project, true);
             Assert.Same(Project, Main.ProjBLL.SelectProject);
+            // the lists of the opened project loaded, as MainBLL does once a project is selected
+            Main.PrepareDataInAdvance();
             return Project;
         }
 
