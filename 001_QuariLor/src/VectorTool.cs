@@ -10,7 +10,7 @@ namespace QuariLor
     /// 向量工具：点积、叉积、距离、旋转、投影、局部坐标。
     /// 坐标参与向量运算时按 E、N、Z 的顺序（即 X、Y、Z）。
     /// </summary>
-    public static class VectorTool
+    public static partial class VectorTool
     {
         #region 点积 叉积 长度
         public static double DotProduct(double x1, double y1, double z1, double x2, double y2, double z2)

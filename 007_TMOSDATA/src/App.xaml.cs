@@ -82,7 +82,7 @@ namespace TMOS_DATA
             {
 
                 // Point size is fitted to the XY spread of the displayed points.
-                vtkHelper.MapShapeWidth = BLL.SelectDisplayStudyPoints.Select(t => t.ToXY()).GetFittestPointSize();
+                vtkHelper.MapShapeWidth = BLL.SelectDisplayStudyPoints.Select(t => QuariLor.CoorConvert.FourParmeterTool.ConvertToPoint(t)).GetFittestPointSize();
                 foreach (var item in BLL.SelectDisplayStudyPoints)
                 {
                     vtkHelper.DrawPoint(item, Color.Blue.GetBytes());

@@ -289,10 +289,10 @@ namespace TMOS_DATA
                 double[] meanswy = new double[ptsName.Length];
                 for (int i = 0; i < ptsName.Length; i++)
                 {
-                    // GetMean writes all four means through ref, and only the vertical or
+                    // GetMean writes all four means through out, and only the vertical or
                     // horizontal pair is kept, depending on isVer.
                     QuariLor.TraverseNet.Adjust.RelativeVarAnalysor.GetMean(ptsName[i], clisted,
-                        ref h_mean, ref h_meanw, ref v_mean, ref v_meanw);
+                        out h_mean, out h_meanw, out v_mean, out v_meanw);
                     if (isVer)
                     {
                         meansy[i] = v_mean;

@@ -17,7 +17,7 @@ namespace TMOS_DATA.Frm
         /// <summary>
         /// Both lists start with every item, so the full set shows before any text is typed.
         /// </summary>
-        public Frm_SearchPoint(IEnumerable<object> selections, string displayMemberPath, int maxCyc)
+        public Frm_SearchPoint(IEnumerable<object> selections, string displayMemberPath, int maxCyc = 0)
         {
             TheMaxCyc = maxCyc;
             Selections.AddRange(selections);

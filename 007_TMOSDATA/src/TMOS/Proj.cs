@@ -12,11 +12,11 @@ namespace TMOS
     /// </summary>
     public class Proj : UserControl
     {
-        public ProjBLL BLL { get; }
+        public ProjBLL ProjBLL { get; }
 
         public Proj(ProjBLL bll)
         {
-            BLL = bll;
+            ProjBLL = bll;
             DataContext = bll;
 
             var list = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, Margin = new Thickness(4) };
@@ -33,20 +33,20 @@ namespace TMOS
             var add = new Button { Content = FormatHelper.GetWord("Add"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
             add.Click += async (s, e) =>
             {
-                var res = await BLL.AddProject(BLL.ProjectName);
+                var res = await ProjBLL.AddProject(ProjBLL.ProjectName);
                 if (!res.IsSuccess)
                     MessageBox.Show(res.ErrorMessage);
             };
             var save = new Button { Content = FormatHelper.GetWord("Save"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
-            save.Click += (s, e) => BLL.UpdataProject();
+            save.Click += (s, e) => ProjBLL.UpdataProject();
             var delete = new Button { Content = FormatHelper.GetWord("Delete"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
             delete.Click += (s, e) =>
             {
-                if (BLL.SelectProject != null && MessageBox.Show(FormatHelper.GetWord("ConfirmDelete"), FormatHelper.GetWord("Tips"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-                    BLL.DeleteProject();
+                if (ProjBLL.SelectProject != null && MessageBox.Show(FormatHelper.GetWord("ConfirmDelete"), FormatHelper.GetWord("Tips"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                    ProjBLL.DeleteProject();
             };
             var setCurrent = new Button { Content = FormatHelper.GetWord("SetAsCurrentProject"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
-            setCurrent.Click += async (s, e) => await BLL.SetSelectedProjectAsCurrentProjectAsyn(true);
+            setCurrent.Click += async (s, e) => await ProjBLL.SetSelectedProjectAsCurrentProjectAsyn(true);
 
             var form = new StackPanel { Margin = new Thickness(4) };
             form.Children.Add(new TextBlock { Text = FormatHelper.GetWord("ProjectName"), Margin = new Thickness(4, 4, 4, 0) });

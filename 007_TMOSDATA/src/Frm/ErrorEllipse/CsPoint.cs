@@ -32,6 +32,17 @@ namespace TMOS_DATA.Frm.ErrorEllipse
         {
         }
 
+        /// <summary>
+        /// A drawing copy of a study point: its ID and coordinates; the caller sets the rest.
+        /// </summary>
+        public CsPoint(StudyPoint studyPoint)
+        {
+            ID = studyPoint.ID;
+            E = studyPoint.E;
+            N = studyPoint.N;
+            Z = studyPoint.Z;
+        }
+
 
 
         #region 接口实现

@@ -25,6 +25,8 @@ using TMOS_BLL.Model;
 using TMOS_BLL.OperationBLL;
 using TMOS_DAL.MODEL;
 using TraverseMxCadEditor;
+using TMOS_DATA.Frm.ErrorEllipse;
+using CoorConvert = QuariLor.CoorConvert;
 
 namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
 {

@@ -159,7 +159,7 @@ namespace TMOS_DATA.Frm.RegressionAnalysis
                 for (int i = 300; i < 1500; i++)
                 {
                     double loss = 0;
-                    suc = BLL.NeuralNetwork(days, y, ref Ypredict, i, n, ref loss);
+                    suc = BLL.NeuralNetwork(days, y, ref Ypredict, i, n, out loss);
 
                     // Invoke is synchronous, so j has already been incremented when the check
                     // below reads it.

@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
+using Section = TMOS_DAL.MODEL.Section;
 
 namespace TMOS_DATA.Frm.SetSection
 {

@@ -103,7 +103,7 @@ namespace TMOS_DATA.Frm.SetSection
             {
                 // The cast is valid only because this handler is attached in the CadType 1 branch
                 // alone.
-                case nameof(((SetSectionByCad)SetSectionByCad).CadEditor.RulerLenght):
+                case nameof(TraverseMxCadEditor.Editor.RulerLenght):
                     if (((SetSectionByCad)SetSectionByCad).CadEditor.RulerLenght.HasValue)
                     {
                         // Shown with four decimals, e.g. 12.3 becomes "12.3000"; a cleared ruler

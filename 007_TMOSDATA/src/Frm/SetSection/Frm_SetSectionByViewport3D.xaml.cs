@@ -14,6 +14,7 @@ using System.Windows.Shapes;
 using VELVIVIK.Page;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
+using MyUiLibrary.WPF;
 using ViewPort = JalvoNo.HelixViewport3DExt;
 
 namespace TMOS_DATA.Frm.SetSection
@@ -424,8 +425,8 @@ namespace TMOS_DATA.Frm.SetSection
             /// </summary>
             private void Value_MouseDown(object sender, MouseButtonEventArgs e)
             {
-                ((XAxis.Model as GeometryModel3D).Material = Materials.Red);
-                ((YAxis.Model as GeometryModel3D).Material = Materials.Red);
+                (XAxis.Model as GeometryModel3D).Material = Materials.Red;
+                (YAxis.Model as GeometryModel3D).Material = Materials.Red;
 
                 //选中剖面
                 OnSelected?.Invoke(this);
@@ -438,8 +439,8 @@ namespace TMOS_DATA.Frm.SetSection
             /// </summary>
             public void Refresh()
             {
-                ((XAxis.Model as GeometryModel3D).Material = Materials.Gray);
-                ((YAxis.Model as GeometryModel3D).Material = Materials.Gray);
+                (XAxis.Model as GeometryModel3D).Material = Materials.Gray;
+                (YAxis.Model as GeometryModel3D).Material = Materials.Gray;
             }
         }
     }

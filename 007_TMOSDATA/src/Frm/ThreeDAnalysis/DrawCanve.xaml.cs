@@ -41,8 +41,8 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         public double ScreenShapeWidth { get; set; }
 
         /// <summary>
-        /// Setting the view angle relabels the axes. Top shows E across and N up. Elevation shows E
-        /// and Z. Rightvation shows N and Z. Any other value keeps the old labels.
+        /// Setting the view angle relabels the axes. NE shows E across and N up. ZE shows E
+        /// and Z. ZN shows N and Z. Any other value keeps the old labels.
         /// </summary>
         public VisualAngle VisualAngle 
         {
@@ -52,15 +52,15 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
                 visualAngle = value;
                 switch (VisualAngle)
                 {
-                    case VisualAngle.Top:
+                    case VisualAngle.NE:
                         YAxisText = "N";
                         XAxisText = "E";
                         break;
-                    case VisualAngle.Elevation:
+                    case VisualAngle.ZE:
                         YAxisText = "Z";
                         XAxisText = "E";
                         break;
-                    case VisualAngle.Rightvation:
+                    case VisualAngle.ZN:
                         YAxisText = "Z";
                         XAxisText = "N";
                         break;

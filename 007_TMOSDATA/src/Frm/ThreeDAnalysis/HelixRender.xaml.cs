@@ -459,7 +459,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         public void DrawSurface(IEnumerable<ICoordinate> coordinates, Func<double, double, double> getFitingZFunc, int row = 90, int column = 90)
         {
             var fa = renderView.DrawSurface(coordinates.Select(t=>t.GetPoint3D()), getFitingZFunc,
-                brush:BrushHelper.CreateGradientBrush(new Color[] { Colors.Red, Colors.White, Colors.Blue }), row:row, column:column);
+                getColorValues: null, brush:BrushHelper.CreateGradientBrush(new Color[] { Colors.Red, Colors.White, Colors.Blue }), rows:row, columns:column);
             SupportFaces.Add(new FmosActor<Visual3D, IEnumerable<ICoordinate>>(fa,coordinates));
         }
 

@@ -318,7 +318,7 @@ namespace TMOS_DATA.Page.ChView
 
             // One marker size is fitted to the spread of all study points and reused as the arrow
             // length unit.
-            double shapeSize = VectorTool.GetFittestPointSize(studyPoints.Select(t => t.ToXY()) as IEnumerable<IXY>);
+            double shapeSize = VectorTool.GetFittestPointSize(studyPoints.Select(t => QuariLor.CoorConvert.FourParmeterTool.ConvertToPoint(t)));
             map.MapShapeWidth = shapeSize;
             // Points and arrows are drawn only once the VTK view reports it has loaded.
             map.OnLoadDraw += (m) =>

@@ -8,7 +8,7 @@ namespace VELVIVIK.Page
     /// </summary>
     public static class ConvertTool
     {
-        public static Point3D GetPoint3D(ICoordinate coordinate)
+        public static Point3D GetPoint3D(this ICoordinate coordinate)
         {
             return new Point3D(coordinate.E, coordinate.N, coordinate.Z);
         }

@@ -266,6 +266,11 @@ namespace VELVIVIK.Page.Map
             return new[] { shaft, heads[0], heads[1] };
         }
 
+        public Line[] DrawArrow(double x1, double y1, double x2, double y2, Color color)
+        {
+            return DrawArrow(x1, y1, x2, y2, new SolidColorBrush(color));
+        }
+
         /// <summary>
         /// 椭圆：centre (x, y), semi-axes a (along the angle) and b in map units, angle in degrees
         /// from the E axis
