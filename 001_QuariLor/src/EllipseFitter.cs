@@ -75,7 +75,7 @@ namespace QuariLor
         /// <summary>
         /// 空间圆：先拟合平面，再在平面内拟合圆
         /// </summary>
-        public static CommonExecuteResult<Circle3D> GetCircle3D(List<ICoordinate> coordinates)
+        public static CommonExecuteResult<Circle3D> GetCircle3D(IEnumerable<ICoordinate> coordinates)
         {
             var fittor = new CircleFittor() { MaxIterationTimes = 0 };
             return fittor.IterationSolve(coordinates.Select(t => new XYZ(t)).ToList());

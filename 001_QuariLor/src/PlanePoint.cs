@@ -11,6 +11,11 @@ namespace QuariLor
         public ICoordinate PointData { get;set;}
 
         /// <summary>
+        /// 测量点的点名
+        /// </summary>
+        public string POINT_NAME => (PointData as QuariLor.TraverseNet.Adjust.ICoordinatePoint)?.POINT_NAME;
+
+        /// <summary>
         /// 点到平面距离
         /// </summary>
         public double Dis { get;set;}

@@ -62,7 +62,7 @@ namespace QuariLor
             return Math.Sqrt(dx * dx + dy * dy + dz * dz);
         }
 
-        public static double GetVectorLenght(ICoordinate v)
+        public static double GetVectorLenght(this ICoordinate v)
         {
             return GetLenght(v.E, v.N, v.Z);
         }
@@ -364,6 +364,42 @@ namespace QuariLor
             {
                 var world = new XYZ(xy.X, xy.Y, 0).ConvertBack<XYZ>(sys);
                 planeShape.Add(new Coordinate(world));
+            }
+            return new CommonExecuteResult() { IsSuccess = true };
+        }
+
+        /// <summary>
+        /// 点集先拟合平面并投影到平面上，投影点在平面的局部坐标系内的平面坐标（pointsOnPlane，Z 为 0）交给 fitFunc，
+        /// 其结果点换回空间坐标（planeShape）
+        /// </summary>
+        public static CommonExecuteResult GetFitPlaneShapePointIn3DSpace(List<ICoordinate> coordinates, Func<List<XYR>, CommonExecuteResult<XY[]>> fitFunc,
+            out FlatSurfaceParmeties plane, out List<Coordinate> pointsOnPlane, out List<Coordinate> planeShape)
+        {
+            pointsOnPlane = new List<Coordinate>();
+            planeShape = new List<Coordinate>();
+            var planeRes = new FlatSurfaceFitterLS() { RemoveNoise = false }.GetFlatSurfaceParmeter(coordinates);
+            plane = planeRes.Content;
+            if (!planeRes.IsSuccess)
+            {
+                return new CommonExecuteResult(planeRes.InnerException);
+            }
+            var projections = coordinates.Select(p => (ICoordinate)GetPointToPlaneProjection<Coordinate>(planeRes.Content, p)).ToList();
+            var sysRes = MathTool.GetBestCoorsSys(projections);
+            if (!sysRes.IsSuccess)
+            {
+                return new CommonExecuteResult(sysRes.InnerException);
+            }
+            var sys = sysRes.Content;
+            var xyrs = projections.Select(p => p.GetLocalCoord<XYZ>(sys)).Select(l => new XYR(l.X, l.Y)).ToList();
+            pointsOnPlane.AddRange(xyrs.Select(l => new Coordinate(l.Y, l.X, 0)));
+            var fitRes = fitFunc(xyrs);
+            if (!fitRes.IsSuccess)
+            {
+                return new CommonExecuteResult(fitRes.InnerException);
+            }
+            foreach (var xy in fitRes.Content)
+            {
+                planeShape.Add(new Coordinate(new XYZ(xy.X, xy.Y, 0).ConvertBack<XYZ>(sys)));
             }
             return new CommonExecuteResult() { IsSuccess = true };
         }

@@ -71,6 +71,10 @@ namespace QuariLor.SurfaceFitting
         /// </summary>
         [LQSFDescription("曲面方程：ax + by + cx² + dy² + exy + fx³ + gy³ + hx²y + iy²x + j = z", Name = "三次曲面")]
         Triple,
+        /// <summary>
+        /// 柱面（SurfaceFittingAdjustor）；未单列拟合器，按默认的平面拟合
+        /// </summary>
+        柱面,
     }
 
     /// <summary>

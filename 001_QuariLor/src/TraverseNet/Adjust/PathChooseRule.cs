@@ -7,6 +7,7 @@ namespace QuariLor.TraverseNet.Adjust
     {
         CloseFirst,
         LenghtFirst,
-        Auto
+        Auto,
+        IterationForLenth
     }
 }

@@ -22,6 +22,11 @@ namespace QuariLor.TraverseNet.Adjust
         /// SetWeightByEqualRights
         /// </summary>
         [Description("SetWeightByEqualRights")]
-        EqualRights
+        EqualRights,
+
+        /// <summary>
+        /// 沿用原有的权（TraverseAdjustor）
+        /// </summary>
+        ReadOldW
     }
 }

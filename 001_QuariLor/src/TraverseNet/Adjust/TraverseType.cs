@@ -38,6 +38,11 @@ namespace QuariLor.TraverseNet.Adjust
         CloseThree,
 
         /// <summary>
+        /// 单一导线（TraverseAdjustor：单一导线不再对未参与平差的点重新平差）
+        /// </summary>
+        SingleTraverse,
+
+        /// <summary>
         /// 未定义
         /// </summary>
         NotDefine = 99

@@ -23,7 +23,7 @@ namespace TMOS_BLL.Model.AllavoCmnModule
             return new CommonExecuteResult<TsControlor.ICommManager>(new TsControlor.TSCommManager(this.TS)).ToResult();
         }
 
-        private class AllavoTTempPresureProtocol : TsControlor.BaseSensorProtocol<RainFall>
+        private class AllavoTTempPresureProtocol : TsControlor.BaseSensorProtocol<RainFall>, TsControlor.ISensorProtocol<RainFall>
         {
 
 
