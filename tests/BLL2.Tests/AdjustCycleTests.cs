@@ -27,12 +27,12 @@ namespace BLL2.Tests
             ("P", 1050, 1060, 101.2, false),
         };
 
-        /// <summary>The points as study points of the project.</summary>
-        static List<StudyPoint> AddPoints(Project p)
+        /// <summary>The points (and any extra ones) as study points of the project.</summary>
+        internal static List<StudyPoint> AddPoints(Project p, params (string name, double n, double e, double z, bool cp)[] extra)
         {
             var spbll = new StudyPointBLL(p.Proj.DBName);
             var sps = new List<StudyPoint>();
-            foreach (var t in Points)
+            foreach (var t in Points.Concat(extra))
             {
                 var sp = new StudyPoint { POINT_NAME = t.name, N = t.n, E = t.e, Z = t.z, IsControlPoint = t.cp, IsStation = t.name == "ST" };
                 Assert.True(spbll.Add(sp));
@@ -41,21 +41,27 @@ namespace BLL2.Tests
             return sps;
         }
 
-        /// <summary>One round of readings from ST to each target in a cycle (P moved pShiftN metres north), saved with its station record.</summary>
-        static (List<Ch> chs, StInfo st) AddCycle(Project p, List<StudyPoint> sps, int cyc, double pShiftN = 0)
+        /// <summary>
+        /// One round of readings from ST to each target in a cycle (P moved pShiftN metres north, any target moved by move),
+        /// with reading errors (direction in seconds, distance in metres) per target in order, saved with its station record.
+        /// </summary>
+        internal static (List<Ch> chs, StInfo st) AddCycle(Project p, List<StudyPoint> sps, int cyc, double pShiftN = 0,
+            Func<StudyPoint, (double dn, double de)> move = null, (double har, double sd)[] errors = null)
         {
             var st = sps[0];
             var chs = new List<Ch>();
             foreach (var sp in sps.Skip(1))
             {
-                double dn = sp.N + (sp.POINT_NAME == "P" ? pShiftN : 0) - st.N, de = sp.E - st.E, dz = sp.Z - st.Z;
+                var m = move?.Invoke(sp) ?? (0, 0);
+                var err = errors?[chs.Count] ?? (0, 0);
+                double dn = sp.N + (sp.POINT_NAME == "P" ? pShiftN : 0) + m.dn - st.N, de = sp.E + m.de - st.E, dz = sp.Z - st.Z;
                 double hd = Math.Sqrt(dn * dn + de * de);
-                double az = Math.Atan2(de, dn) * 180 / Math.PI;
+                double az = Math.Atan2(de, dn) * 180 / Math.PI + err.har / 3600;
                 if (az < 0) az += 360;
                 chs.Add(new Ch
                 {
                     TaskId = p.Task.ID, CYC = cyc, CH = 1, PointId = sp.ID, StationId = st.ID, POINT_NAME = sp.POINT_NAME, StationName = "ST",
-                    dAvgHar = az, Azimuth = az, dAvgVar = 90 - Math.Atan2(dz, hd) * 180 / Math.PI, dAvgSD = Math.Sqrt(hd * hd + dz * dz)
+                    dAvgHar = az, Azimuth = az, dAvgVar = 90 - Math.Atan2(dz, hd) * 180 / Math.PI, dAvgSD = Math.Sqrt(hd * hd + dz * dz) + err.sd
                 });
             }
             Assert.True(new ChBLL(p.Proj.DBName).AddRange(chs));
