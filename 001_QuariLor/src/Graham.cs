@@ -423,7 +423,7 @@ namespace QuariLor
                 else
                 { 
                     Dictionary<double, T> dic;
-                    // After a step to strictly lower Y, only ff3 and ff4 are searched.
+                    // After a step to strictly lower Y (or west at the same Y), only ff3 and ff4 are searched.
                     if (ff3.Count > 0)
                     {
                         dic = ff3;
@@ -437,7 +437,10 @@ namespace QuariLor
                     result.Add(dic[maxKey]);
                 }
 
-                isInverse = result[result.Count - 1].Y < result[result.Count - 2].Y;
+                // A step west along a level top edge also turns the walk back: searching the first
+                // bucket again would step east to the point just left, and the walk would not end.
+                isInverse = result[result.Count - 1].Y < result[result.Count - 2].Y
+                    || (result[result.Count - 1].Y == result[result.Count - 2].Y && result[result.Count - 1].X < result[result.Count - 2].X);
 
                 // Stops only when the walk reaches the starting object again, which is then also
                 // the last element of the result.

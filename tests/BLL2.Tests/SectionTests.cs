@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using AlveTix.Image;
+using QuariLor;
+using TMOS_BLL;
+using TMOS_BLL.DataBrowseBLL;
+using TMOS_BLL.Model;
+using TMOS_BLL.OperationBLL;
+using TMOS_DAL.MODEL;
+using Xunit;
+
+namespace BLL2.Tests
+{
+    /// <summary>
+    /// Sections of a foundation pit (one per side of its outline) and the regional settlement heat map.
+    /// </summary>
+    public class SectionTests
+    {
+        /// <summary>A 30 m by 20 m pit: its four corners, and points 0.5 m inside each side.</summary>
+        static readonly (string name, double e, double n)[] Pit =
+        {
+            ("A1", 0, 0), ("A2", 30, 0), ("A3", 30, 20), ("A4", 0, 20),
+            ("S1", 10, 0.5), ("S2", 20, 0.5), ("R1", 29.5, 10), ("T1", 15, 19.5), ("L1", 0.5, 10),
+        };
+
+        [Fact]
+        public void A_rectangular_pit_gets_one_section_per_side()
+        {
+            using (var p = new Project("bll2test_pit"))
+            {
+                var spbll = new StudyPointBLL(p.Proj.DBName);
+                foreach (var t in Pit)
+                {
+                    Assert.True(spbll.Add(new StudyPoint { POINT_NAME = t.name, E = t.e, N = t.n }));
+                }
+
+                var bll = new SetSectionBLL(p.Proj, p.Task);
+                bll.AutoSetFoundationPitSection();
+
+                // the outline runs A1 A2 A3 A4; a corner goes to the first side it lies on
+                var sections = new SetSectionBLL(p.Proj, p.Task).SectionList
+                    .Select(s => string.Join(",", s.StudyPoints.Select(t => t.POINT_NAME).OrderBy(n => n)))
+                    .OrderBy(s => s).ToList();
+                Assert.Equal(new[] { "A1,A2,S1,S2", "A3,R1", "A4,T1", "L1" }, sections);
+            }
+        }
+
+        [Fact]
+        public void The_outline_of_points_with_a_level_top_edge_closes()
+        {
+            var pts = Pit.Select(t => (ICoordinate)new Coordinate(t.n, t.e)).ToList();
+            var outline = Graham.GetOutLine(pts);
+            Assert.Equal(new[] { (0.0, 0.0), (30, 0), (30, 20), (0, 20), (0, 0) }, outline.Select(t => (t.X, t.Y)).ToArray());
+        }
+
+        [Fact]
+        public void The_regional_settlement_heat_map_tells_settling_from_heaving_ground()
+        {
+            using (var p = new Project("bll2test_heat"))
+            {
+                // a 4 x 4 grid, 10 m apart, settling in the west and heaving in the east: Ac_dZ = 0.2 (E - 15) mm
+                var spbll = new StudyPointBLL(p.Proj.DBName);
+                var cycs = new List<Cyc>();
+                for (int i = 0; i < 4; i++)
+                {
+                    for (int j = 0; j < 4; j++)
+                    {
+                        var sp = new StudyPoint { POINT_NAME = $"G{i}{j}", E = 10 * i, N = 10 * j, Z = 5 };
+                        Assert.True(spbll.Add(sp));
+                        cycs.Add(new Cyc { TaskId = p.Task.ID, CYC = 1, PointId = sp.ID, POINT_NAME = sp.POINT_NAME, E = sp.E, N = sp.N, Z = sp.Z, dAvgSD = 50, Ac_dZ = 0.2 * (sp.E - 15) });
+                    }
+                }
+                Assert.True(new CycBLL(p.Task.GetAdjustorName(), p.Proj.DBName).AddRange(cycs));
+                Assert.True(new CycInfoBLL(p.Proj.DBName).Add(new StInfo { TaskId = p.Task.ID, CYC = 1, STATION_NAME = "ST" }));
+
+                var bll = new RegionalSettlementAnalysisBLL { SelectProj = p.Proj, Task = p.Task };
+                bll.RefreshAsync().Wait();
+                Assert.Equal(1, bll.TheMaxCYC);
+                Assert.NotNull(bll.SelectedCurveSurfaceFitter);
+                bll.EffectiveRadius = 50;
+                bll.NearSamplePointCount = 8;
+
+                // the window's "height difference" map: the cycle's rows measured at more than 1 m
+                Assert.True(new CycBLL(p.Task.GetAdjustorName(), p.Proj.DBName).List(t => t.TaskId == p.Task.ID && t.CYC == bll.TheMaxCYC, out var rows));
+                var points = HeatMapBLL.ConvertList(bll.StudyPoints, rows.Where(t => t.dAvgSD > 1), true);
+                Assert.Equal(16, points.Count);
+                var fit = bll.SetFittor(points);
+                Assert.True(fit.IsSuccess, fit.ErrorMessage);
+                Assert.Equal(-1.5, fit.Content.GetZValue(7.5, 15), 3);
+                Assert.Equal(2.0, fit.Content.GetZValue(25, 5), 3);
+
+                var helper = new HeatMapHelper { DrawPointName = false, IsIgnoreOutRange = true, IsSeparatePosNag = true, MaxPositiveValue = 5, MinPositiveValue = 1 };
+                using (var bitmap = helper.HeatMap(points, 300, 300, out var map))
+                {
+                    Color At(double e, double n)
+                    {
+                        var xy = map.GetScreenPoint(e, n);
+                        return bitmap.GetPixel((int)xy[0], (int)xy[1]);
+                    }
+                    Assert.NotEqual(At(3, 15), At(27, 15));
+                }
+            }
+        }
+    }
+}
