@@ -533,11 +533,11 @@ namespace FreeSqlEx
         {
             try
             {
-                // For a value-type TMember a found default value such as 0 is non-null, so the
-                // bool only reports a missing row for reference and nullable types.
-                model = fsql.Select<T>().AsTable((t, r) => AsTable(t, r))
-                    .Where(where).Limit(1).First(column);
-                return model != null;
+                // The bool reports whether a row was found, also for a value-type TMember.
+                var found = fsql.Select<T>().AsTable((t, r) => AsTable(t, r))
+                    .Where(where).Limit(1).ToList(column);
+                model = found.FirstOrDefault();
+                return found.Count > 0;
             }
             catch (Exception e)
             {
