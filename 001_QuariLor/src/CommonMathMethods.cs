@@ -57,7 +57,9 @@ namespace QuariLor
         /// </summary>
         SPA_ANGLE = 1,
         // formats TsControlor asks for; DegreeAngToStringAng writes them as SPA_ANGLE until it formats them
-        DMS, SEC, PointDel, NoSeperator, DegAndCM
+        DMS, SEC, PointDel, NoSeperator, DegAndCM,
+        // 度°分′秒″ as the point-orientation report asks for it (PointdOrgldReport); written as SPA_ANGLE
+        DDDxFF_SS
     }
 
     /// <summary>

@@ -99,7 +99,7 @@ namespace TMOS_BLL.ExcelReport
                 };
                 // StartTable writes the header, moving currentRow below it before any data is
                 // written.
-                me.StartTable(ref sheetIndex, ref currentRow);
+                me.StartTable(ref currentRow, ref sheetIndex);
 
                 // Rounds are written in ascending round key order.
                 var chGroup = stDatas.GroupBy(c => c.CH).OrderBy(c => c.Key);
@@ -108,10 +108,11 @@ namespace TMOS_BLL.ExcelReport
                 {
                     FillOneChData(excel, me, chData, chData.Key, ref sheetIndex, ref currentRow);
                 }
-                me.FinishTable(sheetIndex, currentRow);//只是设定一些边框和格式，不影响currentRow和sheetIndex的引用
+                me.FinishTable(currentRow, sheetIndex);//只是设定一些边框和格式，不影响currentRow和sheetIndex的引用
 
                 // Each station is moved onto a fresh sheet, so two stations never share a page.
                 ++sheetIndex;
+                currentRow = 0;
             }
 
             excel.SetPrinter(true, true);//设置打印属性

@@ -168,6 +168,7 @@ namespace TMOS_BLL.ExcelReport
             // A final call with zero values so the progress display is refreshed and cleared after
             // the last cycle.
             this.risProcessChange(0, 0, FormatHelper.GetWord("Empty"));//强制更新
+            if (!result.IsSuccess) result.InnerException = new Exception(emptyExceptionMsg);
             return result;
         }
         /// <summary>

@@ -1,0 +1,214 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using AlveTix;
+using AlveTix.OtherModel;
+using DocumentFormat.OpenXml.Packaging;
+using OfficeOpenXml;
+using QuariLor;
+using TMOS_BLL;
+using TMOS_BLL.DataBrowseBLL;
+using TMOS_BLL.DataBrowseBLL.OutputExcel;
+using TMOS_BLL.ExcelReport;
+using TMOS_BLL.WordReport;
+using TMOS_DAL.MODEL;
+using Xunit;
+using W = DocumentFormat.OpenXml.Wordprocessing;
+
+namespace BLL.Tests
+{
+    /// <summary>
+    /// The report jobs on one project database the tests fill: one point P1 (station ST1) measured in cycles 1 and 2
+    /// of task T1. Each Excel report family writes a workbook read back with EPPlus; the self-defined export, the
+    /// automatic report after a cycle (handlers found by PlugInTool in the exe's folder) and the daily Word report
+    /// from the shipped template; and the error paths (no cycle in the range, a missing template).
+    /// </summary>
+    public class ReportFamilyTests : IDisposable
+    {
+        readonly DBSetting account = ProjectDb.Account(DBSetting.DBTYPE_MYSQL);
+        readonly string db;
+        readonly string dir = Path.Combine(Path.GetTempPath(), "blltest_reports");
+        readonly TMOSProject project;
+        readonly TMOSTask task = new TMOSTask { ID = 1, TaskName = "T1" };
+
+        // SyncStructureTool syncs a db's table once per process, so every test gets a database of its own name
+        static int count;
+
+        public ReportFamilyTests()
+        {
+            // the texts the program registers at its start (T-MOS-DATA's App touches TSCSTR.Initial): report names, sheet names
+            var texts = TsControlor.TSCSTR.Initial + TMOSBLLCONSTR.Initial;
+            db = ProjectDb.CreateProject("blltest_reports" + ++count, account);
+            project = new TMOSProject { DBName = db, ProjectName = "PRJ" };
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            Directory.CreateDirectory(dir);
+            var cycs = new CycBLL(task.GetAdjustorName(), db, account);
+            Assert.True(cycs.AddRange(new[]
+            {
+                new Cyc { TaskId = 1, CYC = 1, PointId = 7, POINT_NAME = "P1", StationName = "ST1", N = 100, E = 200, Z = 10, dAvgSD = 100, Time = new DateTime(2024, 1, 1, 8, 0, 0) },
+                new Cyc { TaskId = 1, CYC = 2, PointId = 7, POINT_NAME = "P1", StationName = "ST1", N = 100.0015, E = 200, Z = 10, dAvgSD = 100,
+                          This_dN = 1.5, Ac_dN = 3.25, This_dZ = -0.5, Time = new DateTime(2024, 1, 2, 8, 0, 0) },
+            }), cycs.LastException?.ToString());
+            Assert.True(new StudyPointBLL(db, account).Add(new StudyPoint { POINT_NAME = "P1", Mileage = "K1+200" }));
+            Assert.True(new ChBLL(db, account).Add(new Ch { TaskId = 1, CYC = 2, StationName = "ST1", CH = 0, POINT_NAME = "P1",
+                L_Har = "10.00000", R_Har = "190.00000", L_Var = "90.00000", R_Var = "270.00000", L_SD = 100, R_SD = 100,
+                dAvgSD = 100, dAvgVar = 90, Time = new DateTime(2024, 1, 2, 8, 0, 0) }));
+            Assert.True(new CycInfoBLL(db, account).Add(new CycInfo { TaskId = 1, CYC = 2, STATION_NAME = "ST1", STATION_HIGHT = 1.5 }));
+        }
+
+        public void Dispose()
+        {
+            ProjectDb.Drop(db, account);
+            Directory.Delete(dir, true);
+        }
+
+        T Handler<T>(T h, int start, int end) where T : BaseReportHandler
+        {
+            h.SelectProject = project;
+            h.SelectTask = task;
+            h.SelectStartCyc = start;
+            h.SelectEndCyc = end;
+            h.FileDir = dir;
+            h.UserData = "";
+            return h;
+        }
+
+        [Fact]
+        public async Task Observation_book_lists_the_station_round_on_its_own_sheet()
+        {
+            var res = await Handler(new ChReport(), 2, 2).OutPut();
+            Assert.True(res.IsSuccess, res.InnerException?.ToString());
+            using (var pkg = new ExcelPackage(new FileInfo(res.Content.Single())))
+            {
+                var sheet = pkg.Workbook.Worksheets[1];
+                Assert.Equal("ST1", sheet.Name);
+                // rows 1-5 are the header; the round's face-left row, then its face-right row
+                Assert.Equal("1", sheet.Cells[6, 1].Text);
+                Assert.Equal("P1", sheet.Cells[6, 2].Text);
+                Assert.Equal("10.00000", sheet.Cells[6, 4].Text);
+                Assert.Equal("190.00000", sheet.Cells[7, 4].Text);
+                Assert.Equal(100.0, Convert.ToDouble(sheet.Cells[6, 12].Value), 6);
+            }
+        }
+
+        [Fact]
+        public async Task Daily_report_writes_the_cycles_changes_and_fails_for_a_range_without_cycles()
+        {
+            var res = await Handler(new DayReport { SelectPointTeam = 0 }, 1, 2).OutPut();
+            Assert.True(res.IsSuccess, res.InnerException?.ToString());
+            // cycle 1 has no previous cycle, so only cycle 2 gives a workbook
+            using (var pkg = new ExcelPackage(new FileInfo(res.Content.Single())))
+            {
+                var sheet = pkg.Workbook.Worksheets[1];
+                Assert.Equal(FormatHelper.GetFormatString("ThePeroidOfTask", "T1", 2), sheet.Cells[1, 1].Text);
+                Assert.Equal("P1", sheet.Cells[5, 1].Text);
+                Assert.Equal("K1+200", sheet.Cells[5, 2].Text);
+                Assert.Equal(1.5, Convert.ToDouble(sheet.Cells[5, 3].Value));
+                Assert.Equal(3.25, Convert.ToDouble(sheet.Cells[5, 6].Value));
+            }
+
+            var none = await Handler(new DayReport { SelectPointTeam = 0 }, 5, 6).OutPut();
+            Assert.False(none.IsSuccess);
+            Assert.Empty(none.Content);
+            // each cycle without data is named in the message
+            Assert.Equal(FormatHelper.GetFormatString("NoAdjustDataAtThePeroidFormat", 5) + FormatHelper.GetFormatString("NoAdjustDataAtThePeroidFormat", 6), none.InnerException.Message);
+            var noTeam = await Handler(new DayReport(), 2, 2).OutPut();
+            Assert.False(noTeam.IsSuccess);
+        }
+
+        [Fact]
+        public async Task Multi_point_report_writes_a_sheet_per_cycle_with_the_chosen_change()
+        {
+            var h = Handler(new MulPMulCyc { SelectPointTeam = 0 }, 1, 2);
+            h.VarModel = TMOS_BLL.Model.VarModel.Ac;
+            var res = await h.OutPut();
+            Assert.True(res.IsSuccess, res.InnerException?.ToString());
+            using (var pkg = new ExcelPackage(new FileInfo(res.Content.Single())))
+            {
+                Assert.Equal(new[] { 1, 2 }.Select(c => FormatHelper.GetFormatString("ThePeriodFormat", c.ToString())), pkg.Workbook.Worksheets.Select(s => s.Name));
+                var sheet = pkg.Workbook.Worksheets[2];
+                Assert.Equal("2", sheet.Cells[3, 1].Text);
+                Assert.Equal("P1", sheet.Cells[3, 2].Text);
+                Assert.Equal(100.0015, Convert.ToDouble(sheet.Cells[3, 6].Value), 6);
+                // the cumulative model writes Ac_dN, not This_dN
+                Assert.Equal(3.25, Convert.ToDouble(sheet.Cells[3, 9].Value));
+            }
+        }
+
+        [Fact]
+        public void Self_defined_export_writes_the_chosen_columns_only()
+        {
+            var bll = new OutPutSelfDefaultExcelBLL<Ch>(new ChBLL(db, account), project, task);
+            Assert.True(bll.Refresh());
+            bll.OutputSettingBLL.Reset();
+            bll.OutputSettingBLL.AddProp("POINT_NAME");
+            bll.OutputSettingBLL.AddProp("L_Har");
+            bll.SelectMinCyc = 1;
+            bll.SelectMaxCyc = 2;
+            bll.FileFullName = Path.Combine(dir, "self.xlsx");
+            bll.Output();
+            using (var pkg = new ExcelPackage(new FileInfo(bll.FileFullName)))
+            {
+                var sheet = pkg.Workbook.Worksheets[1];
+                Assert.Equal(new[] { FormatHelper.GetWord("PointName"), FormatHelper.GetWord("L_Har"), "" }, new[] { sheet.Cells[2, 1].Text, sheet.Cells[2, 2].Text, sheet.Cells[2, 3].Text });
+                Assert.Equal("P1", sheet.Cells[3, 1].Text);
+                Assert.Equal("10.00000", sheet.Cells[3, 2].Text);
+            }
+        }
+
+        [Fact]
+        public async Task Automatic_report_after_a_cycle_finds_its_handler_in_the_exe_folder_and_writes_into_the_task_folder()
+        {
+            // the exe's folder: the one output folder bin/ at the root of the tree
+            var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "TMOS.sln"))) root = root.Parent;
+            Config.PlugInDllDir = Path.Combine(root.FullName, "bin");
+            var names = PlugInTool.GetInstances<IExcelReportHandler>(Config.PlugInDllDir, Config.CoreDllPatterns).Select(h => h.GetType()).ToList();
+            Assert.Contains(typeof(DayReport), names);
+            Assert.Contains(typeof(MulPSglCyc), names);
+            Assert.Contains(typeof(ChReport), names);
+
+            task.ReportDir = Path.Combine(dir, "auto");
+            Directory.CreateDirectory(task.ReportDir);
+            var reg = new AutoReportRegist { TaskId = 1, ReportName = new MulPSglCyc().Name, CycRange = 1, UserData = "" };
+            var res = await OutPutReportBLL.OutputReport(reg, project, task, 2);
+            Assert.True(res.IsSuccess, res.InnerException?.ToString());
+            var file = res.Content.Single();
+            Assert.Equal(task.ReportDir, Path.GetDirectoryName(file));
+            using (var pkg = new ExcelPackage(new FileInfo(file)))
+            {
+                var sheet = pkg.Workbook.Worksheets[1];
+                Assert.Equal(FormatHelper.GetWord("Periodic_Report"), sheet.Name);
+                Assert.Equal("P1", sheet.Cells[5, 1].Text);
+                Assert.Equal(1.5, Convert.ToDouble(sheet.Cells[5, 11].Value));
+            }
+
+            var unknown = await OutPutReportBLL.OutputReport(new AutoReportRegist { ReportName = "no such report" }, project, task, 2);
+            Assert.False(unknown.IsSuccess);
+        }
+
+        [Fact]
+        public void Daily_word_report_fills_the_shipped_template_and_fails_without_one()
+        {
+            var template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template", "WordReport.docx");
+            var h = Handler(new DayWordReport { SelectPointTeam = 0, TemplateFile = template }, 2, 2);
+            var res = h.InsertToWord(Path.Combine(dir, "day.docx"));
+            Assert.True(res.IsSuccess, res.InnerException?.ToString());
+            using (var doc = WordprocessingDocument.Open(res.Content, false))
+            {
+                var body = doc.MainDocumentPart.Document.Body;
+                // the template's markers are the handlers' names: the daily one is used, the multi-point one left
+                Assert.DoesNotContain("<#" + h.Name + "#>", body.InnerText);
+                Assert.Contains("<#" + new MulPSglCycWordReport().Name + "#>", body.InnerText);
+                var row = body.Elements<W.Table>().Single().Elements<W.TableRow>().Last().Elements<W.TableCell>().Select(c => c.InnerText).ToList();
+                Assert.Equal(new[] { "P1", "K1+200", "1.50", "0.00", "-0.50", "3.25" }, row.Take(6));
+            }
+
+            h.TemplateFile = Path.Combine(dir, "missing.docx");
+            var missing = h.InsertToWord(Path.Combine(dir, "day2.docx"));
+            Assert.False(missing.IsSuccess);
+            Assert.Equal(FormatHelper.GetWord("Template_file_does_not_exist"), missing.InnerException.Message);
+        }
+    }
+}
