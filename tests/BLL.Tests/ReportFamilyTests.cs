@@ -39,6 +39,10 @@ namespace BLL.Tests
         {
             // the texts the program registers at its start (T-MOS-DATA's App touches TSCSTR.Initial): report names, sheet names
             var texts = TsControlor.TSCSTR.Initial + TMOSBLLCONSTR.Initial;
+            // report handlers are found in the exe's folder: the one output folder bin/ at the root of the tree
+            var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "TMOS.sln"))) root = root.Parent;
+            Config.PlugInDllDir = Path.Combine(root.FullName, "bin");
             db = ProjectDb.CreateProject("blltest_reports" + ++count, account);
             project = new TMOSProject { DBName = db, ProjectName = "PRJ" };
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
@@ -93,11 +97,20 @@ namespace BLL.Tests
         }
 
         [Fact]
-        public async Task Daily_report_writes_the_cycles_changes_and_fails_for_a_range_without_cycles()
+        public async Task Daily_report_from_the_export_window_writes_the_cycles_changes_and_fails_for_a_range_without_cycles()
         {
-            var res = await Handler(new DayReport { SelectPointTeam = 0 }, 1, 2).OutPut();
+            // the window's job: the task's default report group chosen, the last cycle selected, the daily report picked
+            var team = new Team { TEAM_NAME = "G1" };
+            Assert.True(new TeamBLL(db, account).Add(team));
+            Assert.True(new PointMemberBLL(db, account).Add(new PointMember { TeamId = team.ID, TEAM_NAME = "G1", PointId = 7, POINT_NAME = "P1" }));
+            task.ReportTeam = "G1";
+            var window = new OutPutReportBLL { SelectProj = project, Task = task };
+            Assert.True(await window.Refresh());
+            Assert.Equal(team.ID, window.SelectedTeam.ID);
+            Assert.Equal(2, window.SelectMinCyc);
+            window.SelectReportHandler = window.ReportHandlers.Single(h => h is DayReport);
+            var res = (CommonExecuteResult<System.Collections.Generic.List<string>>)await window.OutPutReport(dir);
             Assert.True(res.IsSuccess, res.InnerException?.ToString());
-            // cycle 1 has no previous cycle, so only cycle 2 gives a workbook
             using (var pkg = new ExcelPackage(new FileInfo(res.Content.Single())))
             {
                 var sheet = pkg.Workbook.Worksheets[1];
@@ -108,13 +121,15 @@ namespace BLL.Tests
                 Assert.Equal(3.25, Convert.ToDouble(sheet.Cells[5, 6].Value));
             }
 
-            var none = await Handler(new DayReport { SelectPointTeam = 0 }, 5, 6).OutPut();
+            window.SelectMinCyc = 5;
+            window.SelectMaxCyc = 6;
+            var none = (CommonExecuteResult<System.Collections.Generic.List<string>>)await window.OutPutReport(dir);
             Assert.False(none.IsSuccess);
             Assert.Empty(none.Content);
             // each cycle without data is named in the message
             Assert.Equal(FormatHelper.GetFormatString("NoAdjustDataAtThePeroidFormat", 5) + FormatHelper.GetFormatString("NoAdjustDataAtThePeroidFormat", 6), none.InnerException.Message);
-            var noTeam = await Handler(new DayReport(), 2, 2).OutPut();
-            Assert.False(noTeam.IsSuccess);
+            // without a point group the daily report stops before any cycle
+            Assert.False((await Handler(new DayReport(), 2, 2).OutPut()).IsSuccess);
         }
 
         [Fact]
@@ -160,10 +175,6 @@ namespace BLL.Tests
         [Fact]
         public async Task Automatic_report_after_a_cycle_finds_its_handler_in_the_exe_folder_and_writes_into_the_task_folder()
         {
-            // the exe's folder: the one output folder bin/ at the root of the tree
-            var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(root.FullName, "TMOS.sln"))) root = root.Parent;
-            Config.PlugInDllDir = Path.Combine(root.FullName, "bin");
             var names = PlugInTool.GetInstances<IExcelReportHandler>(Config.PlugInDllDir, Config.CoreDllPatterns).Select(h => h.GetType()).ToList();
             Assert.Contains(typeof(DayReport), names);
             Assert.Contains(typeof(MulPSglCyc), names);
