@@ -222,4 +222,73 @@ namespace BLL.Tests
             Assert.Equal(FormatHelper.GetWord("Template_file_does_not_exist"), missing.InnerException.Message);
         }
     }
+
+    /// <summary>
+    /// The adjustment report: recalculating a cycle in the cycle view with the log on writes the adjustment log workbook
+    /// (AdjustLogExcel) into ExcelLogPath. One station ST with three control points and a new point P, readings made from
+    /// the true coordinates, so the log lists P at the coordinates they were made from.
+    /// </summary>
+    public class AdjustmentReportTests
+    {
+        [Fact]
+        public async Task Recalculating_a_cycle_with_the_log_on_writes_the_adjusted_coordinates_into_a_workbook()
+        {
+            var account = ProjectDb.Account(DBSetting.DBTYPE_MYSQL);
+            var db = ProjectDb.CreateProject("blltest_adjlog", account);
+            var dir = Path.Combine(Path.GetTempPath(), "blltest_adjlog");
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var texts = TsControlor.TSCSTR.Initial + TMOSBLLCONSTR.Initial;
+                var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!File.Exists(Path.Combine(root.FullName, "TMOS.sln"))) root = root.Parent;
+                Config.PlugInDllDir = Path.Combine(root.FullName, "bin");
+                var project = new TMOSProject { DBName = db, ProjectName = "PRJ" };
+                var task = new TMOSTask { TaskName = "T1", AdjustorName = "AutoSplitStAdjustor" };
+                Assert.True(new TMOSTaskBLL(db, account).Add(task));
+                var spbll = new StudyPointBLL(db, account);
+                var sps = new[] { ("ST", 1000.0, 1000.0, 100.0), ("A", 1100, 1000, 100.5), ("B", 1000, 1120, 99.5), ("C", 930, 950, 101), ("P", 1050, 1060, 101.2) }
+                    .Select(t => new StudyPoint { POINT_NAME = t.Item1, N = t.Item2, E = t.Item3, Z = t.Item4, IsControlPoint = t.Item1 != "P", IsStation = t.Item1 == "ST" }).ToList();
+                sps.ForEach(sp => Assert.True(spbll.Add(sp)));
+                var st = sps[0];
+                var chs = sps.Skip(1).Select(sp =>
+                {
+                    double dn = sp.N - st.N, de = sp.E - st.E, dz = sp.Z - st.Z, hd = Math.Sqrt(dn * dn + de * de);
+                    double az = Math.Atan2(de, dn) * 180 / Math.PI;
+                    if (az < 0) az += 360;
+                    return new Ch { TaskId = task.ID, CYC = 1, CH = 1, PointId = sp.ID, StationId = st.ID, POINT_NAME = sp.POINT_NAME, StationName = "ST",
+                        dAvgHar = az, Azimuth = az, dAvgVar = 90 - Math.Atan2(dz, hd) * 180 / Math.PI, dAvgSD = Math.Sqrt(hd * hd + dz * dz) };
+                }).ToList();
+                Assert.True(new ChBLL(db, account).AddRange(chs));
+                Assert.True(new CycInfoBLL(db, account).Add(new TMOS_BLL.Model.StInfo { TaskId = task.ID, CYC = 1, PointId = st.ID, STATION_NAME = "ST", N = st.N, E = st.E, Z = st.Z }));
+
+                var view = new CYCViewBLL();
+                await view.SetSelectProj(project);
+                await view.SetTask(task);
+                view.IsOutputLog = true;
+                CYCViewBLL.ExcelLogPath = dir;
+                string log = null;
+                view.OnLogSave = path => log = path;
+                var res = view.ReCalTheCYC(new System.Collections.Generic.List<int> { 1 });
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                using (var pkg = new ExcelPackage(new FileInfo(log)))
+                {
+                    var sheet = pkg.Workbook.Worksheets[1];
+                    Assert.Equal(FormatHelper.GetFormatString("ThePeriodFormat", 1), sheet.Name);
+                    // the last table: adjusted coordinates, a title row and a header row above the points
+                    var title = Enumerable.Range(1, sheet.Dimension.End.Row)
+                        .Last(r => sheet.Cells[r, 1].Text == FormatHelper.GetWord("Adjustment_coordinates_and_their_posterior_accuracy"));
+                    var row = Enumerable.Range(title + 2, 5).Single(r => sheet.Cells[r, 1].Text == "P");
+                    Assert.Equal(1050, Convert.ToDouble(sheet.Cells[row, 2].Value), 3);
+                    Assert.Equal(1060, Convert.ToDouble(sheet.Cells[row, 3].Value), 3);
+                    Assert.Equal(101.2, Convert.ToDouble(sheet.Cells[row, 4].Value), 3);
+                }
+            }
+            finally
+            {
+                ProjectDb.Drop(db, account);
+                Directory.Delete(dir, true);
+            }
+        }
+    }
 }
