@@ -200,27 +200,40 @@ namespace BLL.Tests
         }
 
         [Fact]
-        public void Daily_word_report_fills_the_shipped_template_and_fails_without_one()
+        public async Task Word_report_fills_the_shipped_template_keeps_its_path_and_fails_without_one()
         {
-            var template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template", "WordReport.docx");
-            var h = Handler(new DayWordReport { SelectPointTeam = 0, TemplateFile = template }, 2, 2);
-            var res = h.InsertToWord(Path.Combine(dir, "day.docx"));
-            Assert.True(res.IsSuccess, res.InnerException?.ToString());
-            using (var doc = WordprocessingDocument.Open(res.Content, false))
-            {
-                var body = doc.MainDocumentPart.Document.Body;
-                // the template's markers are the handlers' names: the daily one is used, the multi-point one left
-                Assert.DoesNotContain("<#" + h.Name + "#>", body.InnerText);
-                Assert.Contains("<#" + new MulPSglCycWordReport().Name + "#>", body.InnerText);
-                var row = body.Elements<W.Table>().Single().Elements<W.TableRow>().Last().Elements<W.TableCell>().Select(c => c.InnerText).ToList();
-                Assert.Equal(new[] { "P1", "K1+200", "1.50", "0.00", "-0.50", "3.25" }, row.Take(6));
-            }
-
-            h.TemplateFile = Path.Combine(dir, "missing.docx");
-            var missing = h.InsertToWord(Path.Combine(dir, "day2.docx"));
+            // the Word export window's logic: ServiceInfo.ini beside the program (here the test's folder)
+            OutPutWordReportBLL.RootPath = dir;
+            task.TeamId = 0;
+            var window = new OutPutWordReportBLL { SelectProj = project, Task = task };
+            Assert.True(await window.Refresh());
+            window.TemplateFile = Path.Combine(dir, "missing.docx");
+            var missing = window.OutPutReport(Path.Combine(dir, "missing_out.docx"));
             Assert.False(missing.IsSuccess);
             Assert.Equal(FormatHelper.GetWord("Template_file_does_not_exist"), missing.InnerException.Message);
+
+            var template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template", "WordReport.docx");
+            window.TemplateFile = template;
+            var output = Path.Combine(dir, "report.docx");
+            Assert.True(window.OutPutReport(output).IsSuccess);
+            // each handler fills the copy at its marker <#Name#>: the daily table (14 columns), then the multi-point one (16);
+            // the daily one holds P1's changes of cycle 2
+            using (var doc = WordprocessingDocument.Open(output, false))
+            {
+                var body = doc.MainDocumentPart.Document.Body;
+                Assert.DoesNotContain("<#" + new DayWordReport().Name + "#>", body.InnerText);
+                Assert.DoesNotContain("<#" + new MulPSglCycWordReport().Name + "#>", body.InnerText);
+                var tables = body.Elements<W.Table>().ToList();
+                Assert.Equal(new[] { 14, 16 }, tables.Select(t => t.Elements<W.TableRow>().Last().Elements<W.TableCell>().Count()));
+                var day = tables[0];
+                var row = day.Elements<W.TableRow>().Last().Elements<W.TableCell>().Select(c => c.InnerText).ToList();
+                Assert.Equal(14, row.Count);
+                Assert.Equal(new[] { "P1", "K1+200", "1.50", "0.00", "-0.50", "3.25" }, row.Take(6));
+            }
+            // the template chosen is kept in ServiceInfo.ini and offered again next time
+            Assert.Equal(template, new OutPutWordReportBLL().TemplateFile);
         }
+
     }
 
     /// <summary>
