@@ -15,7 +15,7 @@ namespace FHttpUpLoad.EldaTor
     /// <summary>
     /// 自动化监测平台
     /// </summary>
-    public class EldaTorPushDataPlatform : BaseUpLoadPlatFormOperator
+    public class EldaTorPushDataPlatform : HttpJsonUpLoad
     {
         /// <summary>
         /// 设置获得值时的区分值
