@@ -1,0 +1,50 @@
+using System;
+using System.Threading.Tasks;
+using QuariLor;
+using TMOS_BLL.Model;
+using TMOS_BLL.MsBLL;
+using TMOS_BLL.UpLoadToPlatFrom;
+using TMOS_DAL.MODEL;
+using Xunit;
+
+namespace PlugIns.Tests
+{
+    /// <summary>
+    /// A measured cycle made by the test, handed to a platform the way the measuring side hands it on
+    /// after each cycle: AfterMsOneCycHandler.UpLoadOneCycData picks the plug-in (found by PlugInTool
+    /// beside the program) whose PlatformName matches PlatformInfo.
+    /// </summary>
+    static class Cycle
+    {
+        static Cycle()
+        {
+            // PlugInTool fills its cache on the first call per interface and hands a second thread
+            // asking meanwhile the part found so far: fill it once before the families run side by side.
+            AfterMsOneCycHandler.GetPlatForms();
+            TMOS_BLL.TaskExtend.GetCalDescription(Make().Task);
+        }
+
+        public static readonly DateTime Time = new DateTime(2026, 5, 1, 13, 7, 0);
+
+        public static DataCollection Make()
+        {
+            var dc = new DataCollection
+            {
+                TMOSProject = new TMOSProject { ProjectName = "基坑A", DBName = "plugins_tests" },
+                Task = new TMOSTask { ID = 3, TaskName = "T1", AdjustorName = "AutoSplitStAdjustor" },
+                DataCyc = 7,
+            };
+            dc.CycInfos.Add(new CycInfo { InstrumentId = "TS60-001", PointId = 1 });
+            dc.Cycs.Add(new Cyc { ID = 11, PointId = 11, StationId = 1, TaskId = 3, CYC = 7, POINT_NAME = "P1", N = 1000.1234, E = 2000.5678, Z = 10.25, This_dN = 0.5, This_dE = -0.25, This_dZ = 1.5, Ac_dN = 2.5, Ac_dE = -1.25, Ac_dZ = 3.5, dAvgHar = 45.5, dAvgVar = 90.25, dAvgSD = 120.125, Time = Time });
+            dc.Cycs.Add(new Cyc { ID = 12, PointId = 12, StationId = 1, TaskId = 3, CYC = 7, POINT_NAME = "P2", N = 1010.5, E = 2010.75, Z = 11.5, This_dN = -0.5, This_dE = 0.75, This_dZ = -1, Ac_dN = -2, Ac_dE = 1.5, Ac_dZ = -3, dAvgHar = 60.5, dAvgVar = 89.75, dAvgSD = 130.5, Time = Time });
+            return dc;
+        }
+
+        public static async Task<CommonExecuteResult> Send(PlatformInfo info, DataCollection dc = null)
+        {
+            var res = await AfterMsOneCycHandler.UpLoadOneCycData(info, dc ?? Make(), null, false);
+            Assert.True(res.Content != null, "no plug-in found for " + info.PlatformName + ": " + res.ErrorMessage);
+            return res;
+        }
+    }
+}

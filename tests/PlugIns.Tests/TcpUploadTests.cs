@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Web.Script.Serialization;
+using Platforms;
+using TMOS_DAL.MODEL;
+using Xunit;
+
+namespace PlugIns.Tests
+{
+    /// <summary>
+    /// 002 SeldeNex: the cycle's result text (UTF-16, ending ThisIsFileEnd) over TCP; the reply must hold "suc".
+    /// The TCP sender waits 20 s for the reply whatever comes, so each family is its own class (run side by side).
+    /// </summary>
+    public class SeldeNexUploadTests
+    {
+        [Fact]
+        public async Task ACycleArrivesAsUtf16ResultText()
+        {
+            using (var platform = new TextTcpPlatform { Encoding = Encoding.Unicode, EndMark = "ThisIsFileEnd" })
+            {
+                var res = await Cycle.Send(new PlatformInfo { PlatformName = "示例甲方", Ip = "127.0.0.1", Port = platform.Port, IsUpLoadOriginalData = false });
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var lines = platform.LastText.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal("工程名:T1", lines[0]);
+                Assert.Equal("文件说明:基坑AT1第7周期数据", lines[2]);
+                Assert.Equal("数据类型:结果数据", lines[3]);
+                Assert.StartsWith("P1,7,1000.1234,2000.5678,10.25,0.5,-0.25,1.5,2.5,-1.25,3.5,T1,", lines[4]);
+                Assert.StartsWith("P2,7,1010.5,2010.75,11.5,-0.5,0.75,-1,-2,1.5,-3,T1,", lines[5]);
+                Assert.Equal("ThisIsFileEnd", lines.Last());
+            }
+        }
+    }
+
+    /// <summary>
+    /// 014 FTcpUpLoad (DongGuang): qzyAuto:{json}:end to the address in the user data, answered {"returnCode":0}.
+    /// </summary>
+    public class FTcpUpLoadTests
+    {
+        [Fact]
+        public async Task ACycleArrivesAsQzyAutoJson()
+        {
+            using (var platform = new DongGuangPlatform())
+            {
+                var args = "{\"Ip\":\"127.0.0.1\",\"Port\":" + platform.Port + ",\"Metadata\":{\"monitorName\":\"水平位移监测\",\"projectName\":\"X\"}}";
+                var res = await Cycle.Send(new PlatformInfo { PlatformName = "东莞轨道监测平台", UserData = Convert.ToBase64String(Encoding.UTF8.GetBytes(args)) });
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                dynamic json = new JavaScriptSerializer().DeserializeObject(platform.LastJson);
+                Assert.Equal("T1", json["metadata"]["projectName"]);
+                Assert.Equal("水平位移监测", json["metadata"]["monitorName"]);
+                var p1 = json["current"][0];
+                Assert.Equal("P1", p1["pointCode"]);
+                Assert.Equal(2000.5678m, p1["eastCoord"]);
+                Assert.Equal(1000.1234m, p1["northCoord"]);
+                Assert.Equal(120.125m, p1["slantDistance"]);
+                Assert.Equal(2, json["current"].Length);
+            }
+        }
+
+        [Fact]
+        public async Task NothingListeningFailsTheUpload()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            var res = await Cycle.Send(new PlatformInfo { PlatformName = "Tcp上传", Ip = "127.0.0.1", Port = port, IsUpLoadOriginalData = false, ResultDFormat = TMOS_BLL.OperationBLL.SaveAs.ResultDataSaveToJson.NAME });
+
+            Assert.False(res.IsSuccess);
+        }
+    }
+
+    /// <summary>
+    /// 016 FDorleRaUpLoad: 442-byte RSM frames with the serial number (user data), cycle and points; "RSMsok" back.
+    /// </summary>
+    public class FDorleRaUploadTests
+    {
+        [Fact]
+        public async Task ACycleArrivesAsRsmFrame()
+        {
+            using (var platform = new RsmPlatform())
+            {
+                var res = await Cycle.Send(new PlatformInfo { PlatformName = "telnovo", Ip = "127.0.0.1", Port = platform.Port, UserData = "LSH0001" });
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var frame = platform.Received.Single();
+                Assert.Equal(442, frame.Length);
+                Assert.Equal("RSM", Encoding.ASCII.GetString(frame, 0, 3));
+                Assert.Equal(442, BitConverter.ToInt32(frame, 3));
+                Assert.Equal("LSH0001", Encoding.ASCII.GetString(frame, 11, 7));
+                Assert.Equal(7, BitConverter.ToInt32(frame, 36));
+                Assert.Equal("P1", Encoding.ASCII.GetString(frame, 40, 2));
+                Assert.Equal("P2", Encoding.ASCII.GetString(frame, 64, 2));
+            }
+        }
+    }
+}
