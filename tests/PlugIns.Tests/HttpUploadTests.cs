@@ -1,0 +1,137 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Web.Script.Serialization;
+using FHttpUpLoad;
+using Platforms;
+using TMOS_BLL.OperationBLL.SaveAs;
+using TMOS_BLL.UpLoadToPlatFrom;
+using TMOS_DAL.MODEL;
+using Xunit;
+
+namespace PlugIns.Tests
+{
+    /// <summary>
+    /// 009 FHttpUpLoad: the cycle's result file (one Cyc as JSON a line) posted as multipart to the result URL; the
+    /// platform answers a code, 0 = stored, -5 = busy. The manual send (PlugIn, Frm_UpLoad) posts a chosen file the
+    /// same way through HttpUpLoadBLL.SendFile.
+    /// </summary>
+    public class FHttpUpLoadTests
+    {
+        [Fact]
+        public async Task ACycleArrivesAsResultFile()
+        {
+            using (var platform = new FileUploadPlatform())
+            {
+                var info = new PlatformInfo { PlatformName = "HTTP上传", Url = platform.Root + "/orgl", CycDataUrl = platform.Root + "/cyc", IsUpLoadOriginalData = false, ResultDFormat = ResultDataSaveToJson.NAME };
+
+                var res = await Cycle.Send(info);
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var req = platform.Requests.Single();
+                Assert.Equal("/cyc", req.Path);
+                var lines = Encoding.UTF8.GetString(req.Files.Single().Content).Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+                var cycs = lines.Select(l => new JavaScriptSerializer().Deserialize<Cyc>(l)).ToList();
+                Assert.Equal(new[] { "P1", "P2" }, cycs.Select(c => c.POINT_NAME));
+                Assert.Equal(2000.5678, cycs[0].E);
+                Assert.Equal(-3, cycs[1].Ac_dZ);
+
+                platform.Refuse = true;
+                res = await Cycle.Send(info);
+
+                Assert.False(res.IsSuccess);
+                Assert.Contains("服务器繁忙", res.ErrorMessage);
+            }
+        }
+
+        [Fact]
+        public async Task TheManualSendPostsTheChosenFile()
+        {
+            using (var platform = new FileUploadPlatform())
+            {
+                var file = Path.GetTempFileName();
+                File.WriteAllText(file, "P1,1000.1,2000.2,10.3");
+                var plugIn = AlveTix.OtherModel.PlugInTool.GetInstances<IPlugIn>(TMOS_BLL.Config.PlugInDllDir, TMOS_BLL.Config.CoreDllPatterns).OfType<PlugIn>().Single();
+                plugIn.Url = platform.Root + "/manual";
+
+                // PlugIn.Upload stores Url through INIHelper (kernel32, Windows only), then sends as here.
+                var res = await new HttpUpLoadBLL { Url = plugIn.Url }.SendFile(new UrlParma { TempFile = file });
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                Assert.Equal("/manual", platform.Requests.Single().Path);
+                Assert.Equal("P1,1000.1,2000.2,10.3", Encoding.UTF8.GetString(platform.Requests.Single().Files.Single().Content));
+                File.Delete(file);
+            }
+        }
+    }
+
+    /// <summary>
+    /// 018 FSmosPlatform: a token from auth (HMAC password), then two module/insert posts: this cycle's
+    /// changes (statisticsType 5), then the accumulated ones (0).
+    /// </summary>
+    public class SmosUploadTests
+    {
+        [Fact]
+        public async Task ACycleArrivesAsTwoInserts()
+        {
+            using (var platform = new SmosPlatform { Account = "smos", PassWord = "pw1" })
+            {
+                FSmosPlatform.SmosUpLoad.tockenUrl = platform.AuthUrl;
+                FSmosPlatform.SmosUpLoad.upLoadUrl = platform.InsertUrl;
+
+                var res = await Cycle.Send(new PlatformInfo { PlatformName = FSmosPlatform.SmosUpLoad.PlatFormName, UserName = "smos", PassWord = "pw1", UserData = "PF9,30" });
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var inserts = platform.Requests.Where(r => r.Path.EndsWith("/insert")).ToList();
+                Assert.Equal(2, inserts.Count);
+                Assert.All(inserts, r => Assert.Equal("PF9", r.Form["platformId"]));
+                Assert.All(inserts, r => Assert.Equal("30", r.Form["moduleId"]));
+                dynamic now = new JavaScriptSerializer().DeserializeObject(inserts[0].Form["data"]);
+                dynamic ac = new JavaScriptSerializer().DeserializeObject(inserts[1].Form["data"]);
+                Assert.Equal("P1", now[0]["deviceName"]);
+                Assert.Equal("5", now[0]["statisticsType"]);
+                Assert.Equal(0.5m, now[0]["dx"]);
+                Assert.Equal("0", ac[0]["statisticsType"]);
+                Assert.Equal(2.5m, ac[0]["dx"]);
+                Assert.Equal("2026-05-01 13:07:00", ac[1]["time"]);
+
+                platform.Refuse = true;
+                res = await Cycle.Send(new PlatformInfo { PlatformName = FSmosPlatform.SmosUpLoad.PlatFormName, UserName = "smos", PassWord = "pw1", UserData = "PF9,30" });
+
+                Assert.False(res.IsSuccess);
+                Assert.Contains("account or password wrong", res.ErrorMessage);
+            }
+        }
+    }
+
+    /// <summary>
+    /// 028 DalvoFen (SendBLL's manual send): login, projects, monitoring items, then each file uploaded and
+    /// imported into the chosen project and item, through the HttpHelper SendBLL drives.
+    /// </summary>
+    public class DalvoFenUploadTests
+    {
+        [Fact]
+        public void AFileIsUploadedAndImported()
+        {
+            using (var platform = new DalvoFenPlatform { UserName = "fs", PassWord = "pw2" })
+            {
+                platform.Projects.Add(("PJ1", "地铁A"));
+                platform.Items["PJ1"] = new System.Collections.Generic.List<(string, string)> { ("SB1", "水平位移") };
+                var file = Path.GetTempFileName();
+                File.WriteAllText(file, "point,dx\nP1,0.5");
+                var http = new FMOS_COM_INTERFACE.HttpHelper("127.0.0.1", platform.Port, "fs", "pw2", "tk");
+
+                Assert.Contains("true", http.SendMessageToWeb());
+                Assert.Contains("地铁A", http.GetPList());
+                Assert.Contains("水平位移", http.GetJcxmList("PJ1"));
+                var stored = http.FileUpload(file).Trim('"');
+                Assert.Contains("true", http.DataImport(stored, "SB1", "PJ1"));
+
+                Assert.Equal(("PJ1", "SB1", stored), platform.Imported.Single());
+                Assert.Equal("point,dx\nP1,0.5", Encoding.UTF8.GetString(platform.Stored[stored]));
+                File.Delete(file);
+            }
+        }
+    }
+}
