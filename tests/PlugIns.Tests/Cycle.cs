@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using QuariLor;
 using TMOS_BLL.Model;
@@ -21,6 +22,7 @@ namespace PlugIns.Tests
             // PlugInTool fills its cache on the first call per interface and hands a second thread
             // asking meanwhile the part found so far: fill it once before the families run side by side.
             AfterMsOneCycHandler.GetPlatForms();
+            AlveTix.OtherModel.PlugInTool.GetInstances<IPlugIn>(TMOS_BLL.Config.PlugInDllDir, TMOS_BLL.Config.CoreDllPatterns);
             TMOS_BLL.TaskExtend.GetCalDescription(Make().Task);
         }
 
@@ -38,6 +40,14 @@ namespace PlugIns.Tests
             dc.Cycs.Add(new Cyc { ID = 11, PointId = 11, StationId = 1, TaskId = 3, CYC = 7, POINT_NAME = "P1", N = 1000.1234, E = 2000.5678, Z = 10.25, This_dN = 0.5, This_dE = -0.25, This_dZ = 1.5, Ac_dN = 2.5, Ac_dE = -1.25, Ac_dZ = 3.5, dAvgHar = 45.5, dAvgVar = 90.25, dAvgSD = 120.125, Time = Time });
             dc.Cycs.Add(new Cyc { ID = 12, PointId = 12, StationId = 1, TaskId = 3, CYC = 7, POINT_NAME = "P2", N = 1010.5, E = 2010.75, Z = 11.5, This_dN = -0.5, This_dE = 0.75, This_dZ = -1, Ac_dN = -2, Ac_dE = 1.5, Ac_dZ = -3, dAvgHar = 60.5, dAvgVar = 89.75, dAvgSD = 130.5, Time = Time });
             return dc;
+        }
+
+        /// <summary>
+        /// The manual-send plug-in of type T, as the data program lists its IPlugIns.
+        /// </summary>
+        public static T PlugIn<T>() where T : IPlugIn
+        {
+            return AlveTix.OtherModel.PlugInTool.GetInstances<IPlugIn>(TMOS_BLL.Config.PlugInDllDir, TMOS_BLL.Config.CoreDllPatterns).OfType<T>().First(p => p.GetType() == typeof(T));
         }
 
         public static async Task<CommonExecuteResult> Send(PlatformInfo info, DataCollection dc = null)

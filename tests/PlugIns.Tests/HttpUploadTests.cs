@@ -52,7 +52,7 @@ namespace PlugIns.Tests
             {
                 var file = Path.GetTempFileName();
                 File.WriteAllText(file, "P1,1000.1,2000.2,10.3");
-                var plugIn = AlveTix.OtherModel.PlugInTool.GetInstances<IPlugIn>(TMOS_BLL.Config.PlugInDllDir, TMOS_BLL.Config.CoreDllPatterns).OfType<PlugIn>().Single();
+                var plugIn = Cycle.PlugIn<PlugIn>();
                 plugIn.Url = platform.Root + "/manual";
 
                 // PlugIn.Upload stores Url through INIHelper (kernel32, Windows only), then sends as here.
@@ -131,6 +131,36 @@ namespace PlugIns.Tests
                 Assert.Equal(("PJ1", "SB1", stored), platform.Imported.Single());
                 Assert.Equal("point,dx\nP1,0.5", Encoding.UTF8.GetString(platform.Stored[stored]));
                 File.Delete(file);
+            }
+        }
+    }
+
+    /// <summary>
+    /// 021 AlteNia, the monitoring cloud (result data): a token for the account, the project's point ids
+    /// (name_X/_Y/_Z), then each point's accumulated change posted to data/addAll.
+    /// </summary>
+    public class AlteNiaUploadTests
+    {
+        [Fact]
+        public async Task AccumulatedChangesArriveUnderThePlatformsPointIds()
+        {
+            using (var platform = new AlteNiaApiPlatform { UserName = "an", PassWord = "pw3" })
+            {
+                platform.Points["42"] = new System.Collections.Generic.List<(string, string)> { ("101", "P1_X"), ("102", "P1_Y"), ("103", "P2_Z") };
+                AlteNia.AlteNiaPlanform.ApiRoot = platform.ApiRoot;
+
+                var res = await Cycle.Send(new PlatformInfo { PlatformName = "监测云平台", UserName = "an", PassWord = "pw3", UserData = "42", IsUpLoadOriginalData = false });
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                dynamic vals = new JavaScriptSerializer().DeserializeObject(platform.Requests.Single(r => r.Path.EndsWith("/addAll")).BodyText);
+                Assert.Equal(3, vals.Length);
+                Assert.Equal(101, vals[0]["pointId"]);
+                Assert.Equal(-1.25m, vals[0]["instantValue"]);
+                Assert.Equal(2.5m, vals[1]["instantValue"]);
+                Assert.Equal(103, vals[2]["pointId"]);
+                Assert.Equal(-3, vals[2]["instantValue"]);
+                Assert.Equal(42, vals[2]["projectId"]);
+                Assert.Equal("2026-05-01 13:07:00", vals[2]["monitoringTime"]);
             }
         }
     }

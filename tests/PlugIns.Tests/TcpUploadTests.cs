@@ -100,4 +100,31 @@ namespace PlugIns.Tests
             }
         }
     }
+
+    /// <summary>
+    /// 002 SeldeNex, the manual send (UpLoadToHuananPlatformBLL, Frm_Send): the chosen file's bytes to the server
+    /// and port set in the dialog. Send first stores them through INIHelper (kernel32, Windows only); what it
+    /// then runs is the platform's WriteData, called here.
+    /// </summary>
+    public class SeldeNexManualSendTests
+    {
+        [Fact]
+        public async Task TheChosenFileArrives()
+        {
+            using (var platform = new TextTcpPlatform { Encoding = Encoding.Unicode, EndMark = "ThisIsFileEnd" })
+            {
+                var file = System.IO.Path.GetTempFileName();
+                System.IO.File.WriteAllText(file, "工程名:T1\r\nP1,7,1.0\r\nThisIsFileEnd", Encoding.Unicode);
+                var plugIn = Cycle.PlugIn<SeldeNex.UpLoadToHuananPlatformBLL>();
+                var platformOfPlugIn = new SeldeNex.UpLoadToHuananPlatform { Server = "127.0.0.1", Port = platform.Port };
+                Assert.Equal("示例甲方", ((TMOS_BLL.UpLoadToPlatFrom.IPlugIn)plugIn).Name);
+
+                var res = await platformOfPlugIn.WriteData(System.IO.File.ReadAllBytes(file));
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                Assert.Equal("\uFEFF工程名:T1\r\nP1,7,1.0\r\nThisIsFileEnd", platform.LastText);
+                System.IO.File.Delete(file);
+            }
+        }
+    }
 }
