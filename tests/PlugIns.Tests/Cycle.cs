@@ -8,6 +8,10 @@ using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
 using Xunit;
 
+// Mono 6.8 here crashed (native, in type loading) when families loaded plug-in types on several threads at once;
+// PlugInTool also hands a second thread the part of its cache the first is still filling.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace PlugIns.Tests
 {
     /// <summary>
@@ -17,15 +21,6 @@ namespace PlugIns.Tests
     /// </summary>
     static class Cycle
     {
-        static Cycle()
-        {
-            // PlugInTool fills its cache on the first call per interface and hands a second thread
-            // asking meanwhile the part found so far: fill it once before the families run side by side.
-            AfterMsOneCycHandler.GetPlatForms();
-            AlveTix.OtherModel.PlugInTool.GetInstances<IPlugIn>(TMOS_BLL.Config.PlugInDllDir, TMOS_BLL.Config.CoreDllPatterns);
-            TMOS_BLL.TaskExtend.GetCalDescription(Make().Task);
-        }
-
         public static readonly DateTime Time = new DateTime(2026, 5, 1, 13, 7, 0);
 
         public static DataCollection Make()
@@ -43,11 +38,19 @@ namespace PlugIns.Tests
         }
 
         /// <summary>
+        /// What the host finds for interface I beside the program (as AfterMsOneCycHandler.GetPlatForms does).
+        /// </summary>
+        public static System.Collections.Generic.List<I> Found<I>()
+        {
+            return AlveTix.OtherModel.PlugInTool.GetInstances<I>(TMOS_BLL.Config.PlugInDllDir, TMOS_BLL.Config.CoreDllPatterns);
+        }
+
+        /// <summary>
         /// The manual-send plug-in of type T, as the data program lists its IPlugIns.
         /// </summary>
         public static T PlugIn<T>() where T : IPlugIn
         {
-            return AlveTix.OtherModel.PlugInTool.GetInstances<IPlugIn>(TMOS_BLL.Config.PlugInDllDir, TMOS_BLL.Config.CoreDllPatterns).OfType<T>().First(p => p.GetType() == typeof(T));
+            return Found<IPlugIn>().OfType<T>().First(p => p.GetType() == typeof(T));
         }
 
         public static async Task<CommonExecuteResult> Send(PlatformInfo info, DataCollection dc = null)

@@ -5,6 +5,7 @@ using System.ServiceModel;
 using System.Text.RegularExpressions;
 using AlveTix.OtherModel;
 using TMOS_BLL;
+using TMOS_BLL.UpLoadToPlatFrom;
 using Xunit;
 
 namespace PlugIns.Tests
@@ -30,6 +31,17 @@ namespace PlugIns.Tests
             string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Config.PlugInDllDir);
             Assert.True(File.Exists(Path.Combine(dir, dll)), dll + " is not beside the program");
             Assert.Contains(Config.CoreDllPatterns, p => Regex.IsMatch(dll, p));
+        }
+
+        [Fact]
+        public void UploadPlatformsAndManualSendsAreFoundInEveryPlugIn()
+        {
+            // Each of these dlls also holds WPF settings views or windows, whose types cannot load under Mono.
+            var platforms = Cycle.Found<IUpLoadToPlatform>().Select(p => Path.GetFileName(p.GetType().Assembly.Location)).Distinct().OrderBy(t => t);
+            var plugIns = Cycle.Found<IPlugIn>().Select(p => Path.GetFileName(p.GetType().Assembly.Location)).Distinct().OrderBy(t => t);
+
+            Assert.Equal(new[] { "FAlteNia.dll", "FHttpUpLoad.dll", "FSeldeNex.dll", "FShanghaiUpLoad.dll", "FShanghaiUpLoadI.dll", "FSmosPlatform.dll", "FTcpDorleRaUpLoad.dll", "FTcpUpLoad.dll", "T-MOS.BLL.dll" }, platforms);
+            Assert.Equal(new[] { "FHttpDalvoFen.dll", "FHttpUpLoad.dll", "FSeldeNex.dll", "FShanghaiUpLoad.dll", "FTcpDorleRaUpLoad.dll" }, plugIns);
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace PlugIns.Tests
 {
     /// <summary>
     /// 002 SeldeNex: the cycle's result text (UTF-16, ending ThisIsFileEnd) over TCP; the reply must hold "suc".
-    /// The TCP sender waits 20 s for the reply whatever comes, so each family is its own class (run side by side).
+    /// The TCP sender waits 20 s for the reply whatever comes.
     /// </summary>
     public class SeldeNexUploadTests
     {
