@@ -73,6 +73,7 @@ namespace PlugIns.Tests
             var res = await Cycle.Send(new PlatformInfo { PlatformName = "Tcp上传", Ip = "127.0.0.1", Port = port, IsUpLoadOriginalData = false, ResultDFormat = TMOS_BLL.OperationBLL.SaveAs.ResultDataSaveToJson.NAME });
 
             Assert.False(res.IsSuccess);
+            Assert.Contains("refused", res.ErrorMessage);
         }
     }
 
