@@ -7,7 +7,7 @@ namespace QuariLor
     /// <summary>
     /// 二维坐标
     /// </summary>
-    public class TwoDimCoordinate
+    public class TwoDimCoordinate : INE
     {
         /// <summary>
         /// 北分量N

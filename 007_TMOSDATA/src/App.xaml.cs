@@ -131,7 +131,7 @@ namespace TMOS_DATA
                         {
                             verlenght = ArrowHeadMinVal;
                         }
-                        Coordinate ver = item.ProjectVector.GetCoordinateAlongVector(item.CycCoordinate(), verlenght);
+                        Coordinate ver = VectorTool.GetCoordinateAlongVector(item.ProjectVector, item.CycCoordinate(), verlenght);
 
                         var arrow = vtkHelper.DrawArrow(item.StudyPoint, ver
                                , item.Color == 0 ? Color.Red.GetBytes() : Color.Blue.GetBytes());

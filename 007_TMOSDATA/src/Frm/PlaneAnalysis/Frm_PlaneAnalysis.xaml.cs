@@ -231,7 +231,7 @@ namespace TMOS_DATA.Frm.PlaneAnalysis
             var fittingDis = getFittingDis(coordinateCenter);
             // The grid is three times the largest point-to-centre distance on each side, so all
             // points and the ground lines fall inside it.
-            var shape = renderView.DrawGrid(coordinateCenter, fittingDis * 3, fittingDis * 3, 1);
+            renderView.DrawGrid(coordinateCenter, fittingDis * 3, fittingDis * 3, 1);
         }
 
         /// <summary>

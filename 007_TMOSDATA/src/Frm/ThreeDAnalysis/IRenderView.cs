@@ -14,7 +14,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
     /// 三维渲染视图：what the 3D analysis window (Frm_Main) draws and asks of its renderer
     /// (HelixRender).
     /// </summary>
-    public interface IRenderView
+    public interface IRenderView : IRender
     {
         event Action<IRenderView, double[]> GetPointEvent;
         double matchRange { get; set; }

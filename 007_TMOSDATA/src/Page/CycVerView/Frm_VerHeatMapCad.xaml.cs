@@ -78,7 +78,7 @@ namespace TMOS_DATA.Page.CycVerView
 
 
             pictureWidth = ww;
-            var mapData = TMOS_BLL.OperationBLL.HeatMapBLL.ConvertCycList(Dt);
+            var mapData = TMOS_BLL.OperationBLL.HeatMapBLL.ConvertCycList(Dt, true);
             HeatMapHelper heat = new HeatMapHelper();
             heat.DrawPointName = true;
             heat.DrawPointPosition = true;
