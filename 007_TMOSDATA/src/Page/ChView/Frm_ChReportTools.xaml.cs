@@ -54,6 +54,25 @@ namespace TMOS_DATA.Page.ChView
         }
 
         /// <summary>
+        /// 参考期与测量期的角度矢量之差（疑似移动点）
+        /// </summary>
+        private async void btn_dVD_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+            if (!SelectTwoCyc(out int baseCyc, out int thisCyc))
+            {
+                return;
+            }
+            var res = await CHViewBLL.GetSuspectMovePointAsync(baseCyc, thisCyc);
+            if (!res.IsSuccess)
+            {
+                MessageBox.Show(res.ErrorMessage);
+                return;
+            }
+            new Frm_dVDChart(res.Content.Item1, baseCyc, thisCyc, CHViewBLL.Task).Show();
+        }
+
+        /// <summary>
         /// 选择参考期和测量期
         /// </summary>
         private bool SelectTwoCyc(out int baseCyc, out int thisCyc)
