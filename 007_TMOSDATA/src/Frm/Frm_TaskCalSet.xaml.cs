@@ -17,6 +17,7 @@ using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
+using TMOS_BLL.Model;
 
 namespace TMOS_DATA.Frm
 {

@@ -10,6 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Forms.DataVisualization.Charting;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL;
+using TMOS_BLL.Model;
 
 namespace TMOS_DATA.Page
 {

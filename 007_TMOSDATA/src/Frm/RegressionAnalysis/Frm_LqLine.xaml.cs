@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
+using TMOS_BLL.Model;
 
 namespace TMOS_DATA.Frm.RegressionAnalysis
 {

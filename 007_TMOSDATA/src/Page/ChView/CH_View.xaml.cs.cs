@@ -14,6 +14,7 @@ using TMOS_DAL.MODEL;
 using TMOS_DATA.Page;
 using TMOS_DATA.Ctrl;
 using TMOS_DATA.Frm;
+using TMOS_BLL.Model;
 
 namespace TMOS_DATA.Page.ChView
 {

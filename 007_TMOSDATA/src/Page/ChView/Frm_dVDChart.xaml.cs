@@ -21,7 +21,6 @@ namespace TMOS_DATA.Page.ChView
     using TMOS_DAL;
     using TMOS_DAL.MODEL;
     using TMOS_DATA.Ctrl;
-    using ColumnString = TMOS_DATA.ColumnString;
     using System.Diagnostics;
     using System.Windows.Forms;
 

@@ -20,6 +20,7 @@ using TMOS_DATA.Page.CycVerView;
 using MessageBox = System.Windows.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;
 using ClmString = TMOS_DAL.MODEL.Cyc;
+using TMOS_BLL.Model;
 
 namespace TMOS_DATA.Page.CycVerView
 {

@@ -25,6 +25,7 @@ using TMOS_DATA.Ctrl;
 using TMOS_DATA.Frm;
 using TMOS_DATA.Frm.CheckCp;
 using TMOS_DATA.Frm.TaskCalSet;
+using TMOS_BLL.Model;
 
 namespace TMOS_DATA.Page.CycView
 {
