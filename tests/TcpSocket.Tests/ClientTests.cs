@@ -75,6 +75,8 @@ namespace TcpSocket.Tests
 
                 server.Stop();
                 await broken.Within("connection break noticed");
+                // the break is announced before the state is set
+                for (int i = 0; i < 50 && client.StateCode != ReceiverState.DisConnectedServer; i++) await Task.Delay(20);
                 Assert.Equal(ReceiverState.DisConnectedServer, client.StateCode);
 
                 var atServer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
