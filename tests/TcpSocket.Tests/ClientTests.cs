@@ -75,7 +75,7 @@ namespace TcpSocket.Tests
 
                 server.Stop();
                 await broken.Within("connection break noticed");
-                // the break is announced before the state is set
+                // the client may retry against the closing server before it settles as disconnected
                 for (int i = 0; i < 50 && client.StateCode != ReceiverState.DisConnectedServer; i++) await Task.Delay(20);
                 Assert.Equal(ReceiverState.DisConnectedServer, client.StateCode);
 
