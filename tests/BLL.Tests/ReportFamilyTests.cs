@@ -97,6 +97,29 @@ namespace BLL.Tests
         }
 
         [Fact]
+        public async Task Observation_book_saved_as_from_the_round_view_gives_each_station_its_own_sheet()
+        {
+            Assert.True(new ChBLL(db, account).Add(new Ch { TaskId = 1, CYC = 2, StationName = "ST2", CH = 0, POINT_NAME = "P2",
+                L_Har = "20.00000", R_Har = "200.00000", L_Var = "90.00000", R_Var = "270.00000", L_SD = 50, R_SD = 50, Time = new DateTime(2024, 1, 2, 9, 0, 0) }));
+            var saveAs = new TMOS_BLL.OperationBLL.ChSaveAsBLL(null) { CurrentProject = project, Task = task, SelectMinCyc = 2, SelectMaxCyc = 2, DirPath = dir };
+            saveAs.SelectSaveAs = saveAs.AllSaveAs.OfType<ChExcel>().Single();
+            var res = await saveAs.OutPutAsync("book");
+            Assert.True(res.IsSuccess, res.InnerException?.ToString());
+            using (var pkg = new ExcelPackage(new FileInfo(res.Content.Single())))
+            {
+                // each station's table starts on a sheet of its own at the top: title, then the round's rows below the header
+                Assert.Equal(2, pkg.Workbook.Worksheets.Count);
+                foreach (var (sheet, st, p, har) in new[] { (1, "ST1", "P1", "10.00000"), (2, "ST2", "P2", "20.00000") })
+                {
+                    var ws = pkg.Workbook.Worksheets[sheet];
+                    Assert.Equal(FormatHelper.GetWord("TheStationOutDoorObsReport", st), ws.Cells[1, 1].Text);
+                    Assert.Equal(p, ws.Cells[6, 2].Text);
+                    Assert.Equal(har, ws.Cells[6, 4].Text);
+                }
+            }
+        }
+
+        [Fact]
         public async Task Daily_report_from_the_export_window_writes_the_cycles_changes_and_fails_for_a_range_without_cycles()
         {
             // the window's job: the task's default report group chosen, the last cycle selected, the daily report picked

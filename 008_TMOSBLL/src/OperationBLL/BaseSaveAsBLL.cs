@@ -109,6 +109,11 @@ namespace TMOS_BLL.OperationBLL
             SelectSaveAs.FileDir = DirPath;
             SelectSaveAs.FileName = Path.Combine(DirPath, FileName + "." + SelectSaveAs.FileType);
             SelectSaveAs.ProcessChangeEvent = risDisProcess;
+            // the traverse reports read the project's traverse data through a provider for this project and task
+            if (SelectSaveAs is ExcelReport.ITraverseReport traverseReport)
+            {
+                traverseReport.DataProvider = new ExcelReport.TraverseDataProvider { SelectProject = CurrentProject, SelectTask = Task };
+            }
             var res = await SelectSaveAs.OutPut();
             if (!res.IsSuccess)
             {
