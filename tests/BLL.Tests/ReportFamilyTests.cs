@@ -260,14 +260,15 @@ namespace BLL.Tests
     }
 
     /// <summary>
-    /// The adjustment report: recalculating a cycle in the cycle view with the log on writes the adjustment log workbook
-    /// (AdjustLogExcel) into ExcelLogPath. One station ST with three control points and a new point P, readings made from
-    /// the true coordinates, so the log lists P at the coordinates they were made from.
+    /// The adjustment reports: recalculating a cycle in the cycle view with the log on writes the adjustment log workbook
+    /// (AdjustLogExcel) into ExcelLogPath, and the classic adjustment report (AdjExcel) is saved as from the cycle formats.
+    /// A free station ST sighting three control points and a new point P, readings made from the true coordinates, so both
+    /// list the points at the coordinates they were made from.
     /// </summary>
     public class AdjustmentReportTests
     {
         [Fact]
-        public async Task Recalculating_a_cycle_with_the_log_on_writes_the_adjusted_coordinates_into_a_workbook()
+        public async Task An_adjusted_cycle_gives_its_log_workbook_and_the_classic_adjustment_report()
         {
             var account = ProjectDb.Account(DBSetting.DBTYPE_MYSQL);
             var db = ProjectDb.CreateProject("blltest_adjlog", account);
@@ -284,7 +285,7 @@ namespace BLL.Tests
                 Assert.True(new TMOSTaskBLL(db, account).Add(task));
                 var spbll = new StudyPointBLL(db, account);
                 var sps = new[] { ("ST", 1000.0, 1000.0, 100.0), ("A", 1100, 1000, 100.5), ("B", 1000, 1120, 99.5), ("C", 930, 950, 101), ("P", 1050, 1060, 101.2) }
-                    .Select(t => new StudyPoint { POINT_NAME = t.Item1, N = t.Item2, E = t.Item3, Z = t.Item4, IsControlPoint = t.Item1 != "P", IsStation = t.Item1 == "ST" }).ToList();
+                    .Select(t => new StudyPoint { POINT_NAME = t.Item1, N = t.Item2, E = t.Item3, Z = t.Item4, IsControlPoint = t.Item1 != "P" && t.Item1 != "ST", IsStation = t.Item1 == "ST" }).ToList();
                 sps.ForEach(sp => Assert.True(spbll.Add(sp)));
                 var st = sps[0];
                 var chs = sps.Skip(1).Select(sp =>
@@ -318,6 +319,21 @@ namespace BLL.Tests
                     Assert.Equal(1050, Convert.ToDouble(sheet.Cells[row, 2].Value), 3);
                     Assert.Equal(1060, Convert.ToDouble(sheet.Cells[row, 3].Value), 3);
                     Assert.Equal(101.2, Convert.ToDouble(sheet.Cells[row, 4].Value), 3);
+                }
+
+                // the classic adjustment report saved as from the cycle formats: the free station and P where they were measured from
+                var saveAs = new TMOS_BLL.OperationBLL.CycSaveAsBLL(null) { CurrentProject = project, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+                saveAs.SelectSaveAs = saveAs.AllSaveAs.OfType<AdjExcel>().Single();
+                var adj = await saveAs.OutPutAsync("adj");
+                Assert.True(adj.IsSuccess, adj.ErrorMessage);
+                using (var pkg = new ExcelPackage(new FileInfo(adj.Content.Single())))
+                {
+                    bool near(ExcelRangeBase c, double v) => c.Value is double d && Math.Abs(d - v) < 1e-3;
+                    bool listed(string name, double n, double e) => pkg.Workbook.Worksheets.Where(ws => ws.Dimension != null).Any(ws =>
+                        Enumerable.Range(1, ws.Dimension.End.Row).Select(r => Enumerable.Range(1, ws.Dimension.End.Column).Select(c => ws.Cells[r, c]).ToList())
+                            .Any(cells => cells.Any(c => c.Text == name) && cells.Any(c => near(c, n)) && cells.Any(c => near(c, e))));
+                    Assert.True(listed("P", 1050, 1060));
+                    Assert.True(listed("ST", 1000, 1000));
                 }
             }
             finally
