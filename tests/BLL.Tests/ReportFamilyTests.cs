@@ -35,14 +35,20 @@ namespace BLL.Tests
         // SyncStructureTool syncs a db's table once per process, so every test gets a database of its own name
         static int count;
 
-        public ReportFamilyTests()
+        /// <summary>What the program's start gives the reports.</summary>
+        internal static void ProgramStart()
         {
             // the texts the program registers at its start (T-MOS-DATA's App touches TSCSTR.Initial): report names, sheet names
             var texts = TsControlor.TSCSTR.Initial + TMOSBLLCONSTR.Initial;
-            // report handlers are found in the exe's folder: the one output folder bin/ at the root of the tree
+            // report handlers (and adjustors) are found in the exe's folder: the one output folder bin/ at the root of the tree
             var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(root.FullName, "TMOS.sln"))) root = root.Parent;
             Config.PlugInDllDir = Path.Combine(root.FullName, "bin");
+        }
+
+        public ReportFamilyTests()
+        {
+            ProgramStart();
             db = ProjectDb.CreateProject("blltest_reports" + ++count, account);
             project = new TMOSProject { DBName = db, ProjectName = "PRJ" };
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
@@ -276,10 +282,7 @@ namespace BLL.Tests
             Directory.CreateDirectory(dir);
             try
             {
-                var texts = TsControlor.TSCSTR.Initial + TMOSBLLCONSTR.Initial;
-                var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!File.Exists(Path.Combine(root.FullName, "TMOS.sln"))) root = root.Parent;
-                Config.PlugInDllDir = Path.Combine(root.FullName, "bin");
+                ReportFamilyTests.ProgramStart();
                 var project = new TMOSProject { DBName = db, ProjectName = "PRJ" };
                 var task = new TMOSTask { TaskName = "T1", AdjustorName = "AutoSplitStAdjustor" };
                 Assert.True(new TMOSTaskBLL(db, account).Add(task));
