@@ -53,14 +53,18 @@ namespace PlugIns.Tests
                 var file = Path.GetTempFileName();
                 File.WriteAllText(file, "P1,1000.1,2000.2,10.3");
                 var plugIn = Cycle.PlugIn<PlugIn>();
+                plugIn.Initial();
                 plugIn.Url = platform.Root + "/manual";
 
-                // PlugIn.Upload stores Url through INIHelper (kernel32, Windows only), then sends as here.
-                var res = await new HttpUpLoadBLL { Url = plugIn.Url }.SendFile(new UrlParma { TempFile = file });
+                var res = await plugIn.Upload(file);
 
                 Assert.True(res.IsSuccess, res.ErrorMessage);
                 Assert.Equal("/manual", platform.Requests.Single().Path);
                 Assert.Equal("P1,1000.1,2000.2,10.3", Encoding.UTF8.GetString(platform.Requests.Single().Files.Single().Content));
+                // The address is kept in 服务信息.ini beside the program for the next start.
+                var next = Cycle.PlugIn<PlugIn>();
+                next.Initial();
+                Assert.Equal(platform.Root + "/manual", next.Url);
                 File.Delete(file);
             }
         }
@@ -107,7 +111,8 @@ namespace PlugIns.Tests
 
     /// <summary>
     /// 028 DalvoFen (SendBLL's manual send): login, projects, monitoring items, then each file uploaded and
-    /// imported into the chosen project and item, through the HttpHelper SendBLL drives.
+    /// imported into the chosen project and item, through the HttpHelper SendBLL drives (SendBLL itself keeps its
+    /// settings in 服务信息.ini at Application.StartupPath, under the test host the SDK's folder).
     /// </summary>
     public class DalvoFenUploadTests
     {

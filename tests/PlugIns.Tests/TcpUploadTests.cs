@@ -104,8 +104,8 @@ namespace PlugIns.Tests
 
     /// <summary>
     /// 002 SeldeNex, the manual send (UpLoadToHuananPlatformBLL, Frm_Send): the chosen file's bytes to the server
-    /// and port set in the dialog. Send first stores them through INIHelper (kernel32, Windows only); what it
-    /// then runs is the platform's WriteData, called here.
+    /// and port set in the dialog. Initial/Send keep them in 服务信息.ini at Application.StartupPath, which under
+    /// the test host is the SDK's folder, so the test calls what Send then runs: the platform's WriteData.
     /// </summary>
     public class SeldeNexManualSendTests
     {
