@@ -35,14 +35,20 @@ namespace BLL.Tests
         // SyncStructureTool syncs a db's table once per process, so every test gets a database of its own name
         static int count;
 
-        public ReportFamilyTests()
+        /// <summary>What the program's start gives the reports.</summary>
+        internal static void ProgramStart()
         {
             // the texts the program registers at its start (T-MOS-DATA's App touches TSCSTR.Initial): report names, sheet names
             var texts = TsControlor.TSCSTR.Initial + TMOSBLLCONSTR.Initial;
-            // report handlers are found in the exe's folder: the one output folder bin/ at the root of the tree
+            // report handlers (and adjustors) are found in the exe's folder: the one output folder bin/ at the root of the tree
             var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(root.FullName, "TMOS.sln"))) root = root.Parent;
             Config.PlugInDllDir = Path.Combine(root.FullName, "bin");
+        }
+
+        public ReportFamilyTests()
+        {
+            ProgramStart();
             db = ProjectDb.CreateProject("blltest_reports" + ++count, account);
             project = new TMOSProject { DBName = db, ProjectName = "PRJ" };
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
@@ -93,6 +99,29 @@ namespace BLL.Tests
                 Assert.Equal("10.00000", sheet.Cells[6, 4].Text);
                 Assert.Equal("190.00000", sheet.Cells[7, 4].Text);
                 Assert.Equal(100.0, Convert.ToDouble(sheet.Cells[6, 12].Value), 6);
+            }
+        }
+
+        [Fact]
+        public async Task Observation_book_saved_as_from_the_round_view_gives_each_station_its_own_sheet()
+        {
+            Assert.True(new ChBLL(db, account).Add(new Ch { TaskId = 1, CYC = 2, StationName = "ST2", CH = 0, POINT_NAME = "P2",
+                L_Har = "20.00000", R_Har = "200.00000", L_Var = "90.00000", R_Var = "270.00000", L_SD = 50, R_SD = 50, Time = new DateTime(2024, 1, 2, 9, 0, 0) }));
+            var saveAs = new TMOS_BLL.OperationBLL.ChSaveAsBLL(null) { CurrentProject = project, Task = task, SelectMinCyc = 2, SelectMaxCyc = 2, DirPath = dir };
+            saveAs.SelectSaveAs = saveAs.AllSaveAs.OfType<ChExcel>().Single();
+            var res = await saveAs.OutPutAsync("book");
+            Assert.True(res.IsSuccess, res.InnerException?.ToString());
+            using (var pkg = new ExcelPackage(new FileInfo(res.Content.Single())))
+            {
+                // each station's table starts on a sheet of its own at the top: title, then the round's rows below the header
+                Assert.Equal(2, pkg.Workbook.Worksheets.Count);
+                foreach (var (sheet, st, p, har) in new[] { (1, "ST1", "P1", "10.00000"), (2, "ST2", "P2", "20.00000") })
+                {
+                    var ws = pkg.Workbook.Worksheets[sheet];
+                    Assert.Equal(FormatHelper.GetWord("TheStationOutDoorObsReport", st), ws.Cells[1, 1].Text);
+                    Assert.Equal(p, ws.Cells[6, 2].Text);
+                    Assert.Equal(har, ws.Cells[6, 4].Text);
+                }
             }
         }
 
@@ -237,14 +266,15 @@ namespace BLL.Tests
     }
 
     /// <summary>
-    /// The adjustment report: recalculating a cycle in the cycle view with the log on writes the adjustment log workbook
-    /// (AdjustLogExcel) into ExcelLogPath. One station ST with three control points and a new point P, readings made from
-    /// the true coordinates, so the log lists P at the coordinates they were made from.
+    /// The adjustment reports: recalculating a cycle in the cycle view with the log on writes the adjustment log workbook
+    /// (AdjustLogExcel) into ExcelLogPath, and the classic adjustment report (AdjExcel) is saved as from the cycle formats.
+    /// A free station ST sighting three control points and a new point P, readings made from the true coordinates, so both
+    /// list the points at the coordinates they were made from.
     /// </summary>
     public class AdjustmentReportTests
     {
         [Fact]
-        public async Task Recalculating_a_cycle_with_the_log_on_writes_the_adjusted_coordinates_into_a_workbook()
+        public async Task An_adjusted_cycle_gives_its_log_workbook_and_the_classic_adjustment_report()
         {
             var account = ProjectDb.Account(DBSetting.DBTYPE_MYSQL);
             var db = ProjectDb.CreateProject("blltest_adjlog", account);
@@ -252,16 +282,13 @@ namespace BLL.Tests
             Directory.CreateDirectory(dir);
             try
             {
-                var texts = TsControlor.TSCSTR.Initial + TMOSBLLCONSTR.Initial;
-                var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!File.Exists(Path.Combine(root.FullName, "TMOS.sln"))) root = root.Parent;
-                Config.PlugInDllDir = Path.Combine(root.FullName, "bin");
+                ReportFamilyTests.ProgramStart();
                 var project = new TMOSProject { DBName = db, ProjectName = "PRJ" };
                 var task = new TMOSTask { TaskName = "T1", AdjustorName = "AutoSplitStAdjustor" };
                 Assert.True(new TMOSTaskBLL(db, account).Add(task));
                 var spbll = new StudyPointBLL(db, account);
                 var sps = new[] { ("ST", 1000.0, 1000.0, 100.0), ("A", 1100, 1000, 100.5), ("B", 1000, 1120, 99.5), ("C", 930, 950, 101), ("P", 1050, 1060, 101.2) }
-                    .Select(t => new StudyPoint { POINT_NAME = t.Item1, N = t.Item2, E = t.Item3, Z = t.Item4, IsControlPoint = t.Item1 != "P", IsStation = t.Item1 == "ST" }).ToList();
+                    .Select(t => new StudyPoint { POINT_NAME = t.Item1, N = t.Item2, E = t.Item3, Z = t.Item4, IsControlPoint = t.Item1 != "P" && t.Item1 != "ST", IsStation = t.Item1 == "ST" }).ToList();
                 sps.ForEach(sp => Assert.True(spbll.Add(sp)));
                 var st = sps[0];
                 var chs = sps.Skip(1).Select(sp =>
@@ -295,6 +322,21 @@ namespace BLL.Tests
                     Assert.Equal(1050, Convert.ToDouble(sheet.Cells[row, 2].Value), 3);
                     Assert.Equal(1060, Convert.ToDouble(sheet.Cells[row, 3].Value), 3);
                     Assert.Equal(101.2, Convert.ToDouble(sheet.Cells[row, 4].Value), 3);
+                }
+
+                // the classic adjustment report saved as from the cycle formats: the free station and P where they were measured from
+                var saveAs = new TMOS_BLL.OperationBLL.CycSaveAsBLL(null) { CurrentProject = project, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+                saveAs.SelectSaveAs = saveAs.AllSaveAs.OfType<AdjExcel>().Single();
+                var adj = await saveAs.OutPutAsync("adj");
+                Assert.True(adj.IsSuccess, adj.ErrorMessage);
+                using (var pkg = new ExcelPackage(new FileInfo(adj.Content.Single())))
+                {
+                    bool near(ExcelRangeBase c, double v) => c.Value is double d && Math.Abs(d - v) < 1e-3;
+                    bool listed(string name, double n, double e) => pkg.Workbook.Worksheets.Where(ws => ws.Dimension != null).Any(ws =>
+                        Enumerable.Range(1, ws.Dimension.End.Row).Select(r => Enumerable.Range(1, ws.Dimension.End.Column).Select(c => ws.Cells[r, c]).ToList())
+                            .Any(cells => cells.Any(c => c.Text == name) && cells.Any(c => near(c, n)) && cells.Any(c => near(c, e))));
+                    Assert.True(listed("P", 1050, 1060));
+                    Assert.True(listed("ST", 1000, 1000));
                 }
             }
             finally
