@@ -266,41 +266,97 @@ namespace BLL.Tests
     }
 
     /// <summary>
-    /// The adjustment reports: recalculating a cycle in the cycle view with the log on writes the adjustment log workbook
-    /// (AdjustLogExcel) into ExcelLogPath, and the classic adjustment report (AdjExcel) is saved as from the cycle formats.
-    /// A free station ST sighting three control points and a new point P, readings made from the true coordinates, so both
-    /// list the points at the coordinates they were made from.
+    /// The adjustment reports, on readings made from the points' true coordinates, so each lists the points there: the
+    /// adjustment log workbook (AdjustLogExcel) of a cycle recalculated in the cycle view, and the traverse reports saved as
+    /// from the cycle formats (AdjExcel, ApproAdjExcel, ElevationReport, their data through TraverseDataProvider).
     /// </summary>
     public class AdjustmentReportTests
     {
+        readonly DBSetting account = ProjectDb.Account(DBSetting.DBTYPE_MYSQL);
+
+        /// <summary>Whether a row of the workbook names the point and holds each of the values (to the millimetre).</summary>
+        static bool Listed(string file, string name, params double[] values)
+        {
+            using (var pkg = new ExcelPackage(new FileInfo(file)))
+                return pkg.Workbook.Worksheets.Where(ws => ws.Dimension != null).Any(ws => Enumerable.Range(1, ws.Dimension.End.Row)
+                    .Select(r => Enumerable.Range(1, ws.Dimension.End.Column).Select(c => ws.Cells[r, c]).ToList())
+                    .Any(cells => cells.Any(c => c.Text == name) && values.All(v => cells.Any(c => c.Value is double d && Math.Abs(d - v) < 1e-3))));
+        }
+
+        /// <summary>The points as study points, and one round from each station to its targets made from the true coordinates.</summary>
+        static (TMOSProject, TMOSTask) Measure(string db, DBSetting account, string adjustor, (string name, double n, double e, double z, bool cp)[] points,
+            params (string station, string[] targets)[] rounds)
+        {
+            var task = new TMOSTask { TaskName = "T1", AdjustorName = adjustor };
+            Assert.True(new TMOSTaskBLL(db, account).Add(task));
+            var spbll = new StudyPointBLL(db, account);
+            var sps = points.Select(t => new StudyPoint { POINT_NAME = t.name, N = t.n, E = t.e, Z = t.z, IsControlPoint = t.cp,
+                IsStation = rounds.Any(r => r.station == t.name) }).ToList();
+            sps.ForEach(sp => Assert.True(spbll.Add(sp)));
+            foreach (var round in rounds)
+            {
+                var st = sps.Single(p => p.POINT_NAME == round.station);
+                var chs = round.targets.Select(t => sps.Single(p => p.POINT_NAME == t)).Select(sp =>
+                {
+                    double dn = sp.N - st.N, de = sp.E - st.E, dz = sp.Z - st.Z, hd = Math.Sqrt(dn * dn + de * de);
+                    double az = Math.Atan2(de, dn) * 180 / Math.PI;
+                    if (az < 0) az += 360;
+                    return new Ch { TaskId = task.ID, CYC = 1, CH = 1, PointId = sp.ID, StationId = st.ID, POINT_NAME = sp.POINT_NAME, StationName = st.POINT_NAME,
+                        dAvgHar = az, Azimuth = az, dAvgVar = 90 - Math.Atan2(dz, hd) * 180 / Math.PI, dAvgSD = Math.Sqrt(hd * hd + dz * dz) };
+                }).ToList();
+                Assert.True(new ChBLL(db, account).AddRange(chs));
+                Assert.True(new CycInfoBLL(db, account).Add(new TMOS_BLL.Model.StInfo { TaskId = task.ID, CYC = 1, PointId = st.ID, STATION_NAME = st.POINT_NAME, N = st.N, E = st.E, Z = st.Z }));
+            }
+            return (new TMOSProject { DBName = db, ProjectName = "PRJ" }, task);
+        }
+
+        static Task<CommonExecuteResult<System.Collections.Generic.List<string>>> SaveAs<T>(TMOSProject project, TMOSTask task, string dir)
+        {
+            var saveAs = new TMOS_BLL.OperationBLL.CycSaveAsBLL(null) { CurrentProject = project, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+            saveAs.SelectSaveAs = saveAs.AllSaveAs.OfType<T>().Cast<TMOS_BLL.OperationBLL.SaveAs.ISaveAs>().Single();
+            return saveAs.OutPutAsync(typeof(T).Name);
+        }
+
+        [Fact]
+        public async Task An_attached_traverse_gives_its_approximate_adjustment_and_elevation_reports()
+        {
+            var db = ProjectDb.CreateProject("blltest_traverse", account);
+            var dir = Path.Combine(Path.GetTempPath(), "blltest_traverse");
+            Directory.CreateDirectory(dir);
+            try
+            {
+                ReportFamilyTests.ProgramStart();
+                // from the known station A (backsight B) through ST1 to the known station C (foresight D)
+                var (project, task) = Measure(db, account, "TraverseAdjustor",
+                    new[] { ("B", 900.0, 900.0, 99.5, true), ("A", 1000.0, 1000.0, 100.0, true), ("ST1", 1030.0, 1100.0, 100.3, false), ("C", 1000.0, 1200.0, 101.0, true), ("D", 900.0, 1300.0, 100.2, true) },
+                    ("A", new[] { "B", "ST1" }), ("ST1", new[] { "A", "C" }), ("C", new[] { "ST1", "D" }));
+                var appro = await SaveAs<ApproAdjExcel>(project, task, dir);
+                Assert.True(appro.IsSuccess, appro.ErrorMessage);
+                Assert.True(Listed(appro.Content.Single(), "ST1", 1030, 1100));
+                var elevation = await SaveAs<ElevationReport>(project, task, dir);
+                Assert.True(elevation.IsSuccess, elevation.ErrorMessage);
+                Assert.True(Listed(elevation.Content.Single(), "ST1", 100.3));
+            }
+            finally
+            {
+                ProjectDb.Drop(db, account);
+                Directory.Delete(dir, true);
+            }
+        }
+
         [Fact]
         public async Task An_adjusted_cycle_gives_its_log_workbook_and_the_classic_adjustment_report()
         {
-            var account = ProjectDb.Account(DBSetting.DBTYPE_MYSQL);
             var db = ProjectDb.CreateProject("blltest_adjlog", account);
             var dir = Path.Combine(Path.GetTempPath(), "blltest_adjlog");
             Directory.CreateDirectory(dir);
             try
             {
                 ReportFamilyTests.ProgramStart();
-                var project = new TMOSProject { DBName = db, ProjectName = "PRJ" };
-                var task = new TMOSTask { TaskName = "T1", AdjustorName = "AutoSplitStAdjustor" };
-                Assert.True(new TMOSTaskBLL(db, account).Add(task));
-                var spbll = new StudyPointBLL(db, account);
-                var sps = new[] { ("ST", 1000.0, 1000.0, 100.0), ("A", 1100, 1000, 100.5), ("B", 1000, 1120, 99.5), ("C", 930, 950, 101), ("P", 1050, 1060, 101.2) }
-                    .Select(t => new StudyPoint { POINT_NAME = t.Item1, N = t.Item2, E = t.Item3, Z = t.Item4, IsControlPoint = t.Item1 != "P" && t.Item1 != "ST", IsStation = t.Item1 == "ST" }).ToList();
-                sps.ForEach(sp => Assert.True(spbll.Add(sp)));
-                var st = sps[0];
-                var chs = sps.Skip(1).Select(sp =>
-                {
-                    double dn = sp.N - st.N, de = sp.E - st.E, dz = sp.Z - st.Z, hd = Math.Sqrt(dn * dn + de * de);
-                    double az = Math.Atan2(de, dn) * 180 / Math.PI;
-                    if (az < 0) az += 360;
-                    return new Ch { TaskId = task.ID, CYC = 1, CH = 1, PointId = sp.ID, StationId = st.ID, POINT_NAME = sp.POINT_NAME, StationName = "ST",
-                        dAvgHar = az, Azimuth = az, dAvgVar = 90 - Math.Atan2(dz, hd) * 180 / Math.PI, dAvgSD = Math.Sqrt(hd * hd + dz * dz) };
-                }).ToList();
-                Assert.True(new ChBLL(db, account).AddRange(chs));
-                Assert.True(new CycInfoBLL(db, account).Add(new TMOS_BLL.Model.StInfo { TaskId = task.ID, CYC = 1, PointId = st.ID, STATION_NAME = "ST", N = st.N, E = st.E, Z = st.Z }));
+                // a free station ST sighting the control points A, B, C and the new point P
+                var (project, task) = Measure(db, account, "AutoSplitStAdjustor",
+                    new[] { ("ST", 1000.0, 1000.0, 100.0, false), ("A", 1100.0, 1000.0, 100.5, true), ("B", 1000.0, 1120.0, 99.5, true), ("C", 930.0, 950.0, 101.0, true), ("P", 1050.0, 1060.0, 101.2, false) },
+                    ("ST", new[] { "A", "B", "C", "P" }));
 
                 var view = new CYCViewBLL();
                 await view.SetSelectProj(project);
@@ -325,19 +381,10 @@ namespace BLL.Tests
                 }
 
                 // the classic adjustment report saved as from the cycle formats: the free station and P where they were measured from
-                var saveAs = new TMOS_BLL.OperationBLL.CycSaveAsBLL(null) { CurrentProject = project, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
-                saveAs.SelectSaveAs = saveAs.AllSaveAs.OfType<AdjExcel>().Single();
-                var adj = await saveAs.OutPutAsync("adj");
+                var adj = await SaveAs<AdjExcel>(project, task, dir);
                 Assert.True(adj.IsSuccess, adj.ErrorMessage);
-                using (var pkg = new ExcelPackage(new FileInfo(adj.Content.Single())))
-                {
-                    bool near(ExcelRangeBase c, double v) => c.Value is double d && Math.Abs(d - v) < 1e-3;
-                    bool listed(string name, double n, double e) => pkg.Workbook.Worksheets.Where(ws => ws.Dimension != null).Any(ws =>
-                        Enumerable.Range(1, ws.Dimension.End.Row).Select(r => Enumerable.Range(1, ws.Dimension.End.Column).Select(c => ws.Cells[r, c]).ToList())
-                            .Any(cells => cells.Any(c => c.Text == name) && cells.Any(c => near(c, n)) && cells.Any(c => near(c, e))));
-                    Assert.True(listed("P", 1050, 1060));
-                    Assert.True(listed("ST", 1000, 1000));
-                }
+                Assert.True(Listed(adj.Content.Single(), "P", 1050, 1060));
+                Assert.True(Listed(adj.Content.Single(), "ST", 1000, 1000));
             }
             finally
             {
