@@ -26,7 +26,7 @@ namespace Api.Tests
     /// past its 10 mm alarm value.
     /// </summary>
     [Collection("measuring")]
-    public class AfterCycleTests
+    public partial class AfterCycleTests
     {
         readonly Measuring m;
         public AfterCycleTests(Measuring m) { this.m = m; }
