@@ -149,8 +149,8 @@ namespace TMOS_BLL.DataBrowseBLL
         /// </summary>
         private void OutPutAjdustExcel(EPPlusHelper excel, QuariLor.CommonExecuteResult<List<TMOS_BLL.Model.MathMethod.Adjust.AdjustOneCycDataRes>> res)
         {
-            // Sheet index follows result order, which is ascending cycle order. row adds up the
-            // number of rows each package wrote so packages stack down the sheet.
+            // Sheet index follows result order, which is ascending cycle order. Output returns the
+            // next free row, so packages stack down the sheet.
             for (int sheet = 0; sheet < res.Content.Count; sheet++)
             {
                 int row = 0;
@@ -161,7 +161,7 @@ namespace TMOS_BLL.DataBrowseBLL
                     {
                         continue;
                     }
-                    row += TMOS_BLL.ExcelReport.AdjustLogExcel.Output(excel, sheet, package, row);
+                    row = TMOS_BLL.ExcelReport.AdjustLogExcel.Output(excel, sheet, package, row);
                 }
                 excel.SetSheetAlias(FormatHelper.GetFormatString("ThePeriodFormat", res.Content[sheet].Cyc), sheet);
                 base.risDisProcess(res.Content.Count, sheet + 1, FormatHelper.GetWord("ExecutingOutputExcel"));
