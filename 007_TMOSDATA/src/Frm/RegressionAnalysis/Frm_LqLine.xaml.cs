@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using TMOS_DAL;
 using TMOS_DAL.MODEL;
+using TMOS_BLL.Model;
 
 namespace TMOS_DATA.Frm.RegressionAnalysis
 {
@@ -159,7 +160,7 @@ namespace TMOS_DATA.Frm.RegressionAnalysis
                 for (int i = 300; i < 1500; i++)
                 {
                     double loss = 0;
-                    suc = BLL.NeuralNetwork(days, y, ref Ypredict, i, n, ref loss);
+                    suc = BLL.NeuralNetwork(days, y, ref Ypredict, i, n, out loss);
 
                     // Invoke is synchronous, so j has already been incremented when the check
                     // below reads it.

@@ -1,21 +1,25 @@
-using QuariLor;
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Data;
-using System.Linq;
-using System.Reflection;
-using TMOS_BLL;
-
-namespace TMOS_DATA
+namespace TMOS_BLL.Model
 {
+    using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Data;
+    using System.Linq;
+    using System.Reflection;
+    using AlveTix.OtherModel.APPTool;
+    using QuariLor;
+    using TMOS_DAL.MODEL;
+
     /// <summary>
-    /// 列名：the captions the views show for the columns of the BLL's tables and lists. A column's
-    /// caption is the word of its property's [Pro] DisplayName; columns of no registered model keep
-    /// their name.
+    /// 列名：the words the BLL's converters show (TaskTypeToStringConverter): each TaskType with the
+    /// word of its TaskTypeDescription; and the captions the views of T-MOS-DATA show for the columns of
+    /// the BLL's tables and lists. A column's caption is the word of its property's [Pro] DisplayName;
+    /// columns of no registered model keep their name.
     /// </summary>
     public static class ColumnString
     {
+        public static Dictionary<TaskType, string> TaskTypeDescriptions { get; } = new Dictionary<TaskType, string>();
+
         /// <summary>
         /// column name → caption
         /// </summary>
@@ -24,7 +28,7 @@ namespace TMOS_DATA
         /// <summary>
         /// 计算方法 (the descriptions of the adjustors the tasks can use)
         /// </summary>
-        public static List<string> CalMethods => TMOS_BLL.TaskExtend.GetCalDescripitons().Select(t => FormatHelper.GetWord(t.Description)).ToList();
+        public static List<string> CalMethods => TaskExtend.GetCalDescripitons().Select(t => FormatHelper.GetWord(t.Description)).ToList();
 
         /// <summary>
         /// 定权方法, in the order of SetWeightMethod
@@ -34,6 +38,7 @@ namespace TMOS_DATA
 
         static ColumnString()
         {
+            DescriptionHelper.GetDescription<TaskType, TaskTypeDescriptionAttribute>(TaskTypeDescriptions, new List<string>());
             RegistColumns<TMOS_DAL.MODEL.Cyc>();
         }
 
