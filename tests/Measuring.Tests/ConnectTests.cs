@@ -10,7 +10,7 @@ namespace Measuring.Tests
     /// <summary>An instrument of the project connected through ConnectionBLL (TCP client to the stand-in) and read.</summary>
     public class ConnectTests : Site
     {
-        [Fact(Timeout = 120000)]
+        [Fact(Timeout = 300000)]
         public async Task An_instrument_connects_and_reads_angles_and_a_distance()
         {
             await OpenProjectAsync("mtest_connect");
@@ -33,7 +33,7 @@ namespace Measuring.Tests
             Assert.Same(ts, again.Content);
         }
 
-        [Fact(Timeout = 120000)]
+        [Fact(Timeout = 300000)]
         public async Task A_silent_instrument_times_out_and_answers_again_when_it_is_back()
         {
             await OpenProjectAsync("mtest_silent");

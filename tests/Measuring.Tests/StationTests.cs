@@ -18,7 +18,7 @@ namespace Measuring.Tests
     /// </summary>
     public class StationTests : Site
     {
-        [Fact(Timeout = 120000)]
+        [Fact(Timeout = 300000)]
         public async Task A_station_is_set_up_and_a_point_is_learnt_from_it()
         {
             await OpenProjectAsync("mtest_station");

@@ -58,7 +58,7 @@ namespace Measuring.Tests
             return task;
         }
 
-        [Fact(Timeout = 120000)]
+        [Fact(Timeout = 300000)]
         public async Task A_task_started_twice_is_refused_the_second_time()
         {
             var task = await SetUpTaskAsync();

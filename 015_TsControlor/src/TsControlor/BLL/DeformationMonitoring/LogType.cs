@@ -11,11 +11,13 @@ namespace TsControlor.BLL.DeformationMonitoring
         roadLog = MeasureMsg,
         CommunicateMsg = 1,
         CommunicateLog = CommunicateMsg,
-        RealTime = 2,
-        Info = 3,
-        NORMAL = 4,
-        WARNING = 5,
+        // the task's own lines (state changes, warnings, errors, real-time data) go to the measuring buffer,
+        // which the task views and RunningBLL.GetTaskState read
+        RealTime = MeasureMsg,
+        Info = MeasureMsg,
+        NORMAL = MeasureMsg,
+        WARNING = MeasureMsg,
         警告 = WARNING,
-        Error = 6,
+        Error = MeasureMsg,
     }
 }
