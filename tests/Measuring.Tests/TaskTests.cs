@@ -16,7 +16,8 @@ namespace Measuring.Tests
 {
     /// <summary>
     /// A single-station task (SingleStFxdMs) opened by RunningBLL through its starter (SingleStFixTaskStarter →
-    /// SingleStStateManager), as the mobile side opens a one-cycle task.
+    /// SingleStStateManager), as the mobile side opens a one-cycle task: its cycle runs through the state machine
+    /// on the stand-in and is stored; a second start is refused.
     /// </summary>
     public class TaskTests : Site
     {
@@ -82,6 +83,53 @@ namespace Measuring.Tests
                 await Main.RunningBLL.EndATask(first.Content);
             }
             Assert.False(Main.RunningBLL.IsTaskRunning(Project.DBName, "T1"));
+        }
+
+        [Fact(Timeout = 300000)]
+        public async Task One_cycle_of_a_single_station_task_is_measured_and_stored()
+        {
+            var task = await SetUpTaskAsync();
+
+            var open = await Main.RunningBLL.MoblieOpenOneTaskAsync(Project, task);
+            Assert.True(open.IsSuccess, open.ErrorMessage);
+            List<OriginalData> orgl = null;
+            try
+            {
+                for (int i = 0; i < 240; i++)
+                {
+                    await Task.Delay(500);
+                    Assert.True(new OriginalDataBLL(Project.DBName).List(t => t.TaskId == task.ID, out orgl));
+                    if (orgl.Count > 0)
+                        break;
+                }
+                Assert.NotEmpty(orgl);
+            }
+            finally
+            {
+                await Main.RunningBLL.EndATask(open.Content);
+            }
+            var first = orgl[0];
+            Assert.Equal(1, first.CYC);
+            Assert.Equal("p1", first.POINT_NAME);
+            Assert.Equal(TargetSd, first.SD, 3);
+            // readings in both faces
+            Assert.Contains(orgl, o => o.CYC == 1 && o.Var < 180);
+            Assert.Contains(orgl, o => o.CYC == 1 && o.Var > 180);
+            // the cycle's results: the point's round and its height record, written by the after-cycle handler
+            List<Ch> rounds = null;
+            List<PointDvd> results = null;
+            for (int i = 0; i < 60; i++)
+            {
+                Assert.True(new ChBLL(Project.DBName).List(t => t.TaskId == task.ID && t.CYC == 1, out rounds));
+                Assert.True(new PointDvdBLL(Project.DBName).List(t => t.TaskId == task.ID && t.CYC == 1, out results));
+                if (rounds.Count > 0 && results.Count > 0)
+                    break;
+                await Task.Delay(500);
+            }
+            Assert.Contains(rounds, r => r.PointId == first.PointId);
+            var result = Assert.Single(results, r => r.PointId == first.PointId);
+            // this cycle's height of the prism above the telescope
+            Assert.Equal(2, result.ThisVd, 3);
         }
     }
 }

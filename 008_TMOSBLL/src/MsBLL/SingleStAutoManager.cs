@@ -177,7 +177,7 @@ namespace TMOS_BLL.MsBLL
             else
             {
                 Log(FormatHelper.GetWord("NoSettingCheckPowerAndConsiderHasPoweredOn"));
-                await MonitorEventHandler.Handle(MonitorEvent.BeforeCycStartTsPowerOn);
+                await MonitorEventHandler.Handle(MonitorEvent.ReplyComandForSearch);
             }
         }
         /// <summary>
@@ -238,7 +238,7 @@ namespace TMOS_BLL.MsBLL
                 return;
             }
             Log(FormatHelper.GetWord("TheTSMayPowerOnAndStartMeasure"));
-            await MonitorEventHandler.Handle(MonitorEvent.BeforeCycStartTsPowerOn);
+            await MonitorEventHandler.Handle(MonitorEvent.ReplyComandForSearch);
         }
         private void createPowerOnTool()
         {
@@ -628,7 +628,7 @@ namespace TMOS_BLL.MsBLL
             {
                 Log(res.ErrorMessage);
             }
-            await MonitorEventHandler.Handle(MonitorEvent.CollectionInclineInfoSuccess).ConfigureAwait(false);
+            await MonitorEventHandler.Handle(MonitorEvent.OnCollectionInclineFinished).ConfigureAwait(false);
 
         }
 
@@ -786,7 +786,7 @@ namespace TMOS_BLL.MsBLL
                 OneStFinishTimeTaskProcesser.ProcessOneStFinishTimeTask(CurrentProject, Task, Station, this.RuningParameter.MeasuringCYC);
                 await MonitorEventHandler.Handle(MonitorEvent.AfterOneChFinishSave).ConfigureAwait(false);
             }
-            await MonitorEventHandler.Handle(MonitorEvent.OneCycFinish).ConfigureAwait(false);
+            await MonitorEventHandler.Handle(MonitorEvent.OnStMsSuccess).ConfigureAwait(false);
         }
         private async Task FinishMeasure()
         {
@@ -862,7 +862,7 @@ namespace TMOS_BLL.MsBLL
             startCycRestrictTimer();
             startDataTimer();
             this.RuningParameter.CurrentCycStartMeasureTime = DateTime.Now;
-            await MonitorEventHandler.Handle(MonitorEvent.OneCycStart);
+            await MonitorEventHandler.Handle(MonitorEvent.EVENT_ENABLE_POON);
         }
         #region 监测周期时间定时器
         public event Action<SingleStAutoManager, double> OnSecondsToStartMsChanged;
@@ -1072,7 +1072,7 @@ namespace TMOS_BLL.MsBLL
                     if (seconds > autoPauseSec)
                     {
                         isPrepareStartMeasureTiming = false;
-                        MonitorEventHandler.Handle(MonitorEvent.PrepareCompleteForOneCyc).Wait();
+                        MonitorEventHandler.Handle(MonitorEvent.EVENT_PERMISSION_INTIAL_TS).Wait();
                         return;
                     }
                 }
@@ -1759,7 +1759,7 @@ namespace TMOS_BLL.MsBLL
                 {
                     Log(FormatHelper.GetWord("CycMeasureFailBecasuseAllControlPointMeasureFail"));
                     risMeasureMessageChangeEvent(UIMeasureMessage.OneCycFail, FormatHelper.GetWord("CycMeasureFailBecasuseAllControlPointMeasureFail"));
-                    await MonitorEventHandler.Handle(MonitorEvent.OneCycFail, FormatHelper.GetWord("CycMeasureFailBecasuseAllControlPointMeasureFail"));
+                    await MonitorEventHandler.Handle(MonitorEvent.OnStMsFail, FormatHelper.GetWord("CycMeasureFailBecasuseAllControlPointMeasureFail"));
                 }
                 else
                 {
@@ -1773,7 +1773,7 @@ namespace TMOS_BLL.MsBLL
                 risMeasureMessageChangeEvent(UIMeasureMessage.BaseDirOverFlowToMuchTimes);
                 Log(WarningMsg = FormatHelper.GetFormatString("DataVoidingFormat", this.RuningParameter.MeasuringCYC, this.RuningParameter.MeasuringCH));
                 risMeasureMessageChangeEvent(UIMeasureMessage.OneCycFail);
-                await MonitorEventHandler.Handle(MonitorEvent.OneCycFail);
+                await MonitorEventHandler.Handle(MonitorEvent.OnStMsFail);
             }
         }
         protected async Task risOnOneDirMeasureError()
@@ -1845,7 +1845,7 @@ namespace TMOS_BLL.MsBLL
                 this.RuningParameter.ReMsHalfChTimes = 0;
                 Log(WarningMsg = FormatHelper.GetFormatString("DataVoidingFormat", this.RuningParameter.MeasuringCYC, this.RuningParameter.MeasuringCH));
                 risMeasureMessageChangeEvent(UIMeasureMessage.OneCycFail);
-                await MonitorEventHandler.Handle(MonitorEvent.OneCycFail);
+                await MonitorEventHandler.Handle(MonitorEvent.OnStMsFail);
             }
         }
         protected override async Task handleNotIgnorableError(TSComunicationManager ts, ExecuteResult er, ErrorReason ee)
@@ -2689,7 +2689,7 @@ namespace TMOS_BLL.MsBLL
         public async Task Test()
         {
             stopCycTimer();
-            await MonitorEventHandler.Handle(MonitorEvent.BeforeCycStartTsPowerOn);
+            await MonitorEventHandler.Handle(MonitorEvent.ReplyComandForSearch);
             await Measure();
             Log(FormatHelper.GetWord("Simulated_measurement_completed_in_3_seconds"));
             try { await System.Threading.Tasks.Task.Delay(3000, delayTokenSource.Token).ConfigureAwait(false); } catch { return; }

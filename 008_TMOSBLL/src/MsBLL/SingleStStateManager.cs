@@ -535,7 +535,7 @@ namespace TMOS_BLL.MsBLL
         /// <returns></returns>
         public async Task StartMeasure()
         {
-            await Handle(DeformationMonitoring.MonitorEvent.OnMainProcessStart);
+            await Handle(DeformationMonitoring.MonitorEvent.EVENT_START);
         }
 
         /// <summary>

@@ -127,7 +127,7 @@ namespace TMOS_BLL.MsBLL
             {
                 return;
             }
-            await manager.Handle(MonitorEvent.Monitor_TsInitialFinish).ConfigureAwait(false);
+            await manager.Handle(MonitorEvent.OnStartCollectionInclineInfo).ConfigureAwait(false);
         }
 
         /// <summary>
