@@ -18,15 +18,32 @@ namespace Measuring.Tests
         protected static double TargetZenith => 90 - Math.Atan2(2, Math.Sqrt(1800)) / Rad;
         protected static double TargetSd => Math.Sqrt(1800 + 4);
 
-        GeoComInstrument station;
+        /// <summary>The stand-in, which can fall silent at a given request (as if it had switched itself off).</summary>
+        protected class StandIn : GeoComInstrument
+        {
+            /// <summary>The first request starting with this gets no answer, nor does any after it while PoweredOn is false.</summary>
+            public string FallSilentAt { get; set; }
 
-        protected GeoComInstrument Station
+            protected override System.Collections.Generic.IEnumerable<string> Answer(string line)
+            {
+                if (FallSilentAt != null && line.StartsWith(FallSilentAt))
+                {
+                    FallSilentAt = null;
+                    PoweredOn = false;
+                }
+                return base.Answer(line);
+            }
+        }
+
+        StandIn station;
+
+        protected StandIn Station
         {
             get
             {
                 if (station == null)
                 {
-                    station = new GeoComInstrument { StationHeight = 1.5 };
+                    station = new StandIn { StationHeight = 1.5 };
                     station.Targets.Add(new StandInTarget(30, 30, 3.5));
                 }
                 return station;

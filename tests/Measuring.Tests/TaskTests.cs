@@ -131,5 +131,48 @@ namespace Measuring.Tests
             // this cycle's height of the prism above the telescope
             Assert.Equal(2, result.ThisVd, 3);
         }
+
+        [Fact(Timeout = 300000)]
+        public async Task An_instrument_silent_during_the_cycle_pauses_it_and_the_cycle_ends_when_it_answers_again()
+        {
+            var task = await SetUpTaskAsync();
+            int sent;
+            lock (Station.Received) sent = Station.Received.Count;
+            int distances() { lock (Station.Received) return Station.Received.Skip(sent).Count(l => l.StartsWith("%R1Q,2167:")); }
+
+            // the instrument falls silent when the cycle asks it for the point's distance
+            Station.FallSilentAt = "%R1Q,2167:";
+
+            var open = await Main.RunningBLL.MoblieOpenOneTaskAsync(Project, task);
+            Assert.True(open.IsSuccess, open.ErrorMessage);
+            List<OriginalData> orgl = null;
+            try
+            {
+                for (int i = 0; i < 600 && distances() == 0; i++)
+                    await Task.Delay(100);
+                Assert.Equal(1, distances());
+                // no reading while it is silent
+                await Task.Delay(8000);
+                Assert.True(new OriginalDataBLL(Project.DBName).List(t => t.TaskId == task.ID, out orgl));
+                Assert.Empty(orgl);
+
+                Station.PoweredOn = true;
+                for (int i = 0; i < 120; i++)
+                {
+                    await Task.Delay(500);
+                    Assert.True(new OriginalDataBLL(Project.DBName).List(t => t.TaskId == task.ID, out orgl));
+                    if (orgl.Count > 0)
+                        break;
+                }
+                // the task paused (one direction failed) and, after the pause, asked again and measured the point
+                Assert.True(distances() >= 2);
+                Assert.NotEmpty(orgl);
+                Assert.All(orgl, o => Assert.Equal(1, o.CYC));
+            }
+            finally
+            {
+                await Main.RunningBLL.EndATask(open.Content);
+            }
+        }
     }
 }

@@ -104,12 +104,12 @@ namespace TMOS_BLL.MsBLL
             if (overTime)
             {
                 Log(FormatHelper.GetWord("TsNoResponeToManyTimes"));
-                await MonitorEventHandler.Handle(MonitorEvent.TsNoResponeOverMaxTime);
+                await MonitorEventHandler.Handle(MonitorEvent.OnTsNoResponesForALongTimeAndPauseForPowerOffAndOn);
                 RuningParameter.InstrumentNoResponseTimes = 0;
             }
             else
             {
-                await MonitorEventHandler.Handle(MonitorEvent.TsNoResponeBelowMaxTime);
+                await MonitorEventHandler.Handle(MonitorEvent.OnTsNoResponesForALongTimeAndPauseForSeconds);
             }
         }
 
@@ -1713,7 +1713,7 @@ namespace TMOS_BLL.MsBLL
             else
             {
                 createPoint((StudyPoint)msPointList.CurrentTarget.StudyPoint);
-                await MonitorEventHandler.Handle(MonitorEvent.OneDirMeasureErrorOverTime, true).ConfigureAwait(false);
+                await MonitorEventHandler.Handle(MonitorEvent.OnTsSingleDirectionOverRunOverTimesAndPause, true).ConfigureAwait(false);
             }
         }
         protected async Task risOnOneDirMeasureErrorOverTime()
@@ -1737,7 +1737,7 @@ namespace TMOS_BLL.MsBLL
                 }
             }
             createPoint((StudyPoint)msPointList.CurrentTarget.StudyPoint);
-            await MonitorEventHandler.Handle(MonitorEvent.OneDirMeasureErrorOverTime, true).ConfigureAwait(false);
+            await MonitorEventHandler.Handle(MonitorEvent.OnTsSingleDirectionOverRunOverTimesAndPause, true).ConfigureAwait(false);
         }
         private async Task processBaseDirErrorTooManyTime(ErrorReason reson)
         {
@@ -1764,7 +1764,7 @@ namespace TMOS_BLL.MsBLL
                 else
                 {
                     createPoint((StudyPoint)msPointList.CurrentTarget.StudyPoint);
-                    await MonitorEventHandler.Handle(MonitorEvent.OneDirMeasureErrorOverTime, true).ConfigureAwait(false);
+                    await MonitorEventHandler.Handle(MonitorEvent.OnTsSingleDirectionOverRunOverTimesAndPause, true).ConfigureAwait(false);
                 }
             }
             else
@@ -1782,7 +1782,7 @@ namespace TMOS_BLL.MsBLL
             {
                 return;
             }
-            await MonitorEventHandler.Handle(MonitorEvent.OneDirMeasureError);
+            await MonitorEventHandler.Handle(MonitorEvent.OnTsSingleDirectionOverRunAndPause);
         }
         /// <summary>
         /// 半测回归零差超限处理

@@ -1041,7 +1041,7 @@ namespace TsControlor.BLL.DeformationMonitoring
                         this.isReMeasureTiming = false;
                         // Wait blocks this pool thread until the handler finishes, so the timer's
                         // task ends only after the next measurement step has been dispatched.
-                        this.MonitorEventHandler.Handle(MonitorEvent.OnWaitForAWhileFinish).Wait();
+                        this.MonitorEventHandler.Handle(MonitorEvent.Monitor_TimingToGo).Wait();
                         return;
                     }
                 }
