@@ -50,7 +50,7 @@ namespace TMOS_BLL.MsBLL
             return true;
         }
 
-        public void SetCycIndexBeforeCycStart(RuningParameter runingParameter)
+        public virtual void SetCycIndexBeforeCycStart(RuningParameter runingParameter)
         {
             // A traverse is always measured as the first cycle.
             runingParameter.MeasuringCYC = 1;
