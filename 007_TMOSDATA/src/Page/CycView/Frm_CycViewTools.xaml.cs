@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.OperationBLL;
@@ -35,20 +38,7 @@ namespace TMOS_DATA.Page.CycView
         private void btn_Search_Click(object sender, RoutedEventArgs e)
         {
             Close();
-            var frm = CreateSearchPoint();
-            if (frm == null)
-            {
-                return;
-            }
-            frm.OnConfirmSelection = async (selections) =>
-            {
-                if (selections.Count == 0)
-                {
-                    return;
-                }
-                await CYCViewBLL.SearchAsync(selections[0] as SelectedPoint, frm.SelectMinCyc, frm.SelectMaxCyc);
-            };
-            frm.ShowDialog();
+            ShowSearchPoint((frm, selections) => CYCViewBLL.SearchAsync(selections[0] as SelectedPoint, frm.SelectMinCyc, frm.SelectMaxCyc));
         }
 
         /// <summary>
@@ -57,27 +47,17 @@ namespace TMOS_DATA.Page.CycView
         private void btn_Filt_Click(object sender, RoutedEventArgs e)
         {
             Close();
-            var frm = CreateSearchPoint();
-            if (frm == null)
-            {
-                return;
-            }
-            frm.OnConfirmSelection = async (selections) =>
-            {
-                if (selections.Count == 0)
-                {
-                    return;
-                }
-                await CYCViewBLL.FiltAsync(selections.OfType<SelectedPoint>(), frm.SelectMinCyc, frm.SelectMaxCyc);
-            };
-            frm.ShowDialog();
+            ShowSearchPoint((frm, selections) => CYCViewBLL.FiltAsync(selections.OfType<SelectedPoint>(), frm.SelectMinCyc, frm.SelectMaxCyc));
         }
 
-        private Frm_SearchPoint CreateSearchPoint()
+        /// <summary>
+        /// 选点窗：确认了至少一个点时，以所选的点和周期范围运行<paramref name="onConfirm"/>
+        /// </summary>
+        private void ShowSearchPoint(Func<Frm_SearchPoint, List<object>, Task> onConfirm)
         {
             if (CYCViewBLL.SelectProj == null || CYCViewBLL.Task == null)
             {
-                return null;
+                return;
             }
             var frm = new Frm_SearchPoint(CYCViewBLL.SelectPoints, "POINT_NAME", CYCViewBLL.TheMaxCYC)
             {
@@ -90,7 +70,15 @@ namespace TMOS_DATA.Page.CycView
                 SelectedPoint SelectedPoint = obj as SelectedPoint;
                 return SelectedPoint.POINT_NAME.Contains(str);
             };
-            return frm;
+            frm.OnConfirmSelection = async (selections) =>
+            {
+                if (selections.Count == 0)
+                {
+                    return;
+                }
+                await onConfirm(frm, selections);
+            };
+            frm.ShowDialog();
         }
         #endregion
 
