@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DAL.MODEL;
+using static TMOS_DATA.Page.PageControls;
 
 namespace TMOS
 {
@@ -42,8 +43,8 @@ namespace TMOS
                 box.SetBinding(TextBox.TextProperty, new Binding(name) { Mode = BindingMode.TwoWay });
                 edit.Children.Add(box);
             }
-            edit.Children.Add(button("Add", () => BLL.Add()));
-            edit.Children.Add(button("Delete", () => BLL.Delete()));
+            edit.Children.Add(WordButton("Add", () => BLL.Add()));
+            edit.Children.Add(WordButton("Delete", () => BLL.Delete()));
 
             var points = new DataGrid { AutoGenerateColumns = false, Margin = new Thickness(4), CanUserAddRows = false };
             points.Columns.Add(new DataGridCheckBoxColumn { Header = "", Binding = new Binding(nameof(PointAlarmValue.IsChoosed)) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged } });
@@ -63,9 +64,9 @@ namespace TMOS
             var all = new CheckBox { Content = FormatHelper.GetWord("SelectAll"), Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center };
             all.Click += (s, e) => BLL.SelectAll(all.IsChecked == true);
             bind.Children.Add(all);
-            bind.Children.Add(button("Binding", () => BLL.Binding()));
-            bind.Children.Add(button("BindAsThrid", () => BLL.BindAsThrid()));
-            bind.Children.Add(button("CancelBinding", () => BLL.CancelBinding()));
+            bind.Children.Add(WordButton("Binding", () => BLL.Binding()));
+            bind.Children.Add(WordButton("BindAsThrid", () => BLL.BindAsThrid()));
+            bind.Children.Add(WordButton("CancelBinding", () => BLL.CancelBinding()));
 
             var left = new DockPanel();
             DockPanel.SetDock(edit, Dock.Bottom);
@@ -87,13 +88,6 @@ namespace TMOS
         private static DataGridTextColumn column(string name, bool readOnly = false)
         {
             return new DataGridTextColumn { Header = FormatHelper.GetWord(name), Binding = new Binding(name), IsReadOnly = readOnly };
-        }
-
-        private static Button button(string word, System.Action click)
-        {
-            var b = new Button { Content = FormatHelper.GetWord(word), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
-            b.Click += (s, e) => click();
-            return b;
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using TMOS_BLL.OperationBLL;
+using static TMOS_DATA.Page.PageControls;
 
 namespace TMOS
 {
@@ -30,22 +31,22 @@ namespace TMOS
             var remark = new TextBox { Margin = new Thickness(4) };
             remark.SetBinding(TextBox.TextProperty, new Binding(nameof(ProjBLL.ProjectRemark)) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
 
-            var add = new Button { Content = FormatHelper.GetWord("Add"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            var add = WordButton("Add");
             add.Click += async (s, e) =>
             {
                 var res = await ProjBLL.AddProject(ProjBLL.ProjectName);
                 if (!res.IsSuccess)
                     MessageBox.Show(res.ErrorMessage);
             };
-            var save = new Button { Content = FormatHelper.GetWord("Save"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            var save = WordButton("Save");
             save.Click += (s, e) => ProjBLL.UpdataProject();
-            var delete = new Button { Content = FormatHelper.GetWord("Delete"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            var delete = WordButton("Delete");
             delete.Click += (s, e) =>
             {
                 if (ProjBLL.SelectProject != null && MessageBox.Show(FormatHelper.GetWord("ConfirmDelete"), FormatHelper.GetWord("Tips"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     ProjBLL.DeleteProject();
             };
-            var setCurrent = new Button { Content = FormatHelper.GetWord("SetAsCurrentProject"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            var setCurrent = WordButton("SetAsCurrentProject");
             setCurrent.Click += async (s, e) => await ProjBLL.SetSelectedProjectAsCurrentProjectAsyn(true);
 
             var form = new StackPanel { Margin = new Thickness(4) };

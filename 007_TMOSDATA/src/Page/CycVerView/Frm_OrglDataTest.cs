@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using TMOS_BLL.DataBrowseBLL;
+using static TMOS_DATA.Page.PageControls;
 
 namespace TMOS_DATA.Page.CycVerView
 {
@@ -32,7 +33,7 @@ namespace TMOS_DATA.Page.CycVerView
                 box.SetBinding(TextBox.TextProperty, new Binding(name) { Mode = BindingMode.TwoWay });
                 args.Children.Add(box);
             }
-            var test = new Button { Content = FormatHelper.GetWord("Test"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            var test = WordButton("Test");
             test.Click += (s, e) => BLL.StudentU();
             args.Children.Add(test);
 

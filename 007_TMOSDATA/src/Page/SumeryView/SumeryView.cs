@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Forms.Integration;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_DATA.Ctrl;
+using static TMOS_DATA.Page.PageControls;
 
 namespace TMOS_DATA.Page.SumeryView
 {
@@ -27,11 +28,11 @@ namespace TMOS_DATA.Page.SumeryView
             BLL.PropertyChanged += BLL_PropertyChanged;
 
             var tools = new WrapPanel { Margin = new Thickness(2) };
-            var refresh = button("ReSummy");
+            var refresh = WordButton("ReSummy");
             refresh.Click += (s, e) => BLL.ReSummy();
             var deleteCp = new CheckBox { Content = FormatHelper.GetWord("DeleteCycWhileCpCountNotEnought"), Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center };
             deleteCp.Click += (s, e) => BLL.DeleteCycWhileCpCountNotEnought = deleteCp.IsChecked == true;
-            var delete = button("DeleteCyc");
+            var delete = WordButton("DeleteCyc");
             delete.Click += async (s, e) =>
             {
                 var cycs = selectedCycs();
@@ -44,14 +45,14 @@ namespace TMOS_DATA.Page.SumeryView
                 BLL.DeleteSpecificCyc = cycs.Length > 0;
                 await BLL.DeleteCyc();
             };
-            var combine = button("CombineCyc");
+            var combine = WordButton("CombineCyc");
             combine.Click += async (s, e) =>
             {
                 var cycs = selectedCycs();
                 if (cycs.Length > 1)
                     await BLL.CombineCycData(cycs.ToList());
             };
-            var arrange = button("ArrangementCycIndex");
+            var arrange = WordButton("ArrangementCycIndex");
             arrange.Click += async (s, e) =>
             {
                 var cycs = selectedCycs();
@@ -84,11 +85,6 @@ namespace TMOS_DATA.Page.SumeryView
         private int[] selectedCycs()
         {
             return gridView.GetSelectedDataRows().Select(r => System.Convert.ToInt32(r["CYC"])).Distinct().OrderBy(c => c).ToArray();
-        }
-
-        private static Button button(string word)
-        {
-            return new Button { Content = FormatHelper.GetWord(word), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using TMOS_BLL.DataBrowseBLL.OutputExcel;
 using TMOS_DAL.MODEL;
+using static TMOS_DATA.Page.PageControls;
 
 namespace VELVIVIK.Page
 {
@@ -43,9 +44,9 @@ namespace VELVIVIK.Page
             var target = new TextBox { Width = 100, Margin = new Thickness(4) };
             target.SetBinding(TextBox.TextProperty, new Binding(nameof(SetReportPointNameReplaceBLL.TargetPointName)) { Mode = BindingMode.TwoWay });
             edit.Children.Add(target);
-            var add = new Button { Content = FormatHelper.GetWord("Add"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            var add = WordButton("Add");
             add.Click += (s, e) => BLL.Add();
-            var delete = new Button { Content = FormatHelper.GetWord("Delete"), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
+            var delete = WordButton("Delete");
             delete.Click += (s, e) => BLL.Delete();
             edit.Children.Add(add);
             edit.Children.Add(delete);

@@ -6,6 +6,7 @@ using System.Windows.Data;
 using TMOS_BLL;
 using TMOS_BLL.OperationBLL;
 using TMOS_DAL.MODEL;
+using static TMOS_DATA.Page.PageControls;
 
 namespace VELVIVIK.Page
 {
@@ -53,27 +54,27 @@ namespace VELVIVIK.Page
             reflector.SetBinding(Selector.SelectedItemProperty, new Binding(nameof(ReflectorBLL.SelectRefl)) { Mode = BindingMode.TwoWay });
             edit.Children.Add(reflector);
 
-            var add = button("Add");
+            var add = WordButton("Add");
             add.Click += (s, e) =>
             {
                 var res = SpBLL.AddSp(SpBLL.CurrentProject, ReflectorBLL.SelectRefl);
                 if (!res.IsSuccess)
                     MessageBox.Show(res.ErrorMessage);
             };
-            var save = button("Save");
+            var save = WordButton("Save");
             save.Click += async (s, e) =>
             {
                 var res = await SpBLL.UpDataSp();
                 if (!res.IsSuccess)
                     MessageBox.Show(res.ErrorMessage);
             };
-            var delete = button("Delete");
+            var delete = WordButton("Delete");
             delete.Click += (s, e) =>
             {
                 if (SpBLL.SelectSp != null && MessageBox.Show(FormatHelper.GetWord("ConfirmDelete"), FormatHelper.GetWord("Tips"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     SpBLL.DeleteSelectedSp();
             };
-            var refresh = button("Refresh");
+            var refresh = WordButton("Refresh");
             refresh.Click += (s, e) => SpBLL.Refresh(true);
             edit.Children.Add(add);
             edit.Children.Add(save);
@@ -85,11 +86,6 @@ namespace VELVIVIK.Page
             panel.Children.Add(edit);
             panel.Children.Add(points);
             Content = panel;
-        }
-
-        private static Button button(string word)
-        {
-            return new Button { Content = FormatHelper.GetWord(word), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using TMOS_BLL.OperationBLL;
 using TMOS_DAL.MODEL;
+using static TMOS_DATA.Page.PageControls;
 
 namespace VELVIVIK.Page
 {
@@ -47,15 +48,15 @@ namespace VELVIVIK.Page
             station.SetBinding(Selector.SelectedItemProperty, new Binding(nameof(TeamController.SelectStation)) { Mode = BindingMode.TwoWay });
             edit.Children.Add(station);
 
-            var add = button("Add");
+            var add = WordButton("Add");
             add.Click += (s, e) => BLL.AddTeam();
-            var delete = button("Delete");
+            var delete = WordButton("Delete");
             delete.Click += (s, e) =>
             {
                 if (BLL.SelectTeam != null && MessageBox.Show(FormatHelper.GetWord("ConfirmDelete"), FormatHelper.GetWord("Tips"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     BLL.DeleteTeam();
             };
-            var save = button("Save");
+            var save = WordButton("Save");
             save.Click += async (s, e) =>
             {
                 var res = await BLL.UpdateTeam();
@@ -77,11 +78,6 @@ namespace VELVIVIK.Page
             Grid.SetColumn(right, 1);
             grid.Children.Add(right);
             Content = grid;
-        }
-
-        private static Button button(string word)
-        {
-            return new Button { Content = FormatHelper.GetWord(word), Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
         }
     }
 }
