@@ -35,12 +35,10 @@ namespace AlveTix.WPFSource
     }
 
     /// <summary>
-    /// 校验位名称与Parity互转
+    /// 枚举名称与枚举值互转
     /// </summary>
-    public class BaseStringToParityConverter
+    public class BaseStringToEnumConverter<T> where T : struct
     {
-        public static List<string> Parities { get; } = Enum.GetNames(typeof(Parity)).ToList();
-
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return value?.ToString();
@@ -48,33 +46,27 @@ namespace AlveTix.WPFSource
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is string s && Enum.TryParse(s, out Parity parity))
+            if (value is string s && Enum.TryParse(s, out T result))
             {
-                return parity;
+                return result;
             }
             return null;
         }
     }
 
     /// <summary>
+    /// 校验位名称与Parity互转
+    /// </summary>
+    public class BaseStringToParityConverter : BaseStringToEnumConverter<Parity>
+    {
+        public static List<string> Parities { get; } = Enum.GetNames(typeof(Parity)).ToList();
+    }
+
+    /// <summary>
     /// 停止位名称与StopBits互转
     /// </summary>
-    public class BaseStringToStopBitsConverter
+    public class BaseStringToStopBitsConverter : BaseStringToEnumConverter<StopBits>
     {
         public static List<string> StopBitses { get; } = Enum.GetNames(typeof(StopBits)).ToList();
-
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return value?.ToString();
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            if (value is string s && Enum.TryParse(s, out StopBits stopBits))
-            {
-                return stopBits;
-            }
-            return null;
-        }
     }
 }
