@@ -10,14 +10,6 @@ namespace TsControlor.Tests
 {
     public class MeasureTests : StandInTest
     {
-        const double Rad = Math.PI / 180;
-
-        void PointNearTarget(double offDeg)
-        {
-            Station.Azimuth = (TargetAzimuth + offDeg) * Rad;
-            Station.Zenith = (TargetZenith - offDeg) * Rad;
-        }
-
         [Fact(Timeout = 30000)]
         public async Task AnglesBubbleAndSlopeDistance_ComeFromWhereTheTelescopePoints()
         {

@@ -10,8 +10,6 @@ namespace TsControlor.Tests
 {
     public class OperationTests : StandInTest
     {
-        const double Rad = Math.PI / 180;
-
         [Fact(Timeout = 30000)]
         public async Task FineAdjust_FindsThePrismInTheSearchWindowOnly()
         {
@@ -109,8 +107,7 @@ namespace TsControlor.Tests
         public async Task InstrumentErrorCode_ReachesTheCallerAsExecuteResult()
         {
             await ConnectAsync();
-            Station.Azimuth = TargetAzimuth * Rad;
-            Station.Zenith = TargetZenith * Rad;
+            PointNearTarget(0);
             Station.ForcedReturnCodes[2167] = 1284;   // GRC_TMC_ACCURACY_GUARANTEE
             var sd = await Ts.GetRichSdAsync(true).Start();
             Assert.True(sd.IsSuccess, sd.ErrorMessage);

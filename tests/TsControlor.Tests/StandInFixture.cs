@@ -47,6 +47,15 @@ namespace TsControlor.Tests
             Assert.True(Ts.IsConnected);
         }
 
+        internal const double Rad = Math.PI / 180;
+
+        /// <summary>Turns the telescope offDeg degrees right of and above the prism.</summary>
+        internal void PointNearTarget(double offDeg)
+        {
+            Station.Azimuth = (TargetAzimuth + offDeg) * Rad;
+            Station.Zenith = (TargetZenith - offDeg) * Rad;
+        }
+
         /// <summary>Direction and distance from the telescope to the prism, for the assertions.</summary>
         internal static double TargetAzimuth => 45;
         internal static double TargetZenith => 90 - Math.Atan2(2, Math.Sqrt(1800)) * 180 / Math.PI;
