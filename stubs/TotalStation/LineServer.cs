@@ -30,6 +30,19 @@ namespace TotalStation
         /// <summary>Every line received, in order, for a test to check what was sent.</summary>
         public List<string> Received { get; } = new List<string>();
 
+        /// <summary>
+        /// Connects out to a program listening on 127.0.0.1:port (a serial-to-TCP box set up as a
+        /// client) and serves that line like an accepted one; returns this end's address.
+        /// </summary>
+        public IPEndPoint ConnectTo(int port)
+        {
+            var client = new TcpClient();
+            client.Connect(IPAddress.Loopback, port);
+            lock (clients) clients.Add(client);
+            var _ = Task.Run(() => serve(client));
+            return (IPEndPoint)client.Client.LocalEndPoint;
+        }
+
         /// <summary>The answer lines for one request line; none when the device stays silent.</summary>
         protected abstract IEnumerable<string> Answer(string line);
 

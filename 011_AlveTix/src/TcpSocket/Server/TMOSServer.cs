@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
@@ -15,7 +16,7 @@ using QuariLor;
 
 namespace TcpSocket.Server
 {
-    public class VELVIVIKServer : ISendReceiveController
+    public class VELVIVIKServer : ISendReceiveController, INotConntectedServerClient
     {
         #region <当前类中可用于应用程序交互的通信成员>
         /// <summary>
@@ -31,6 +32,9 @@ namespace TcpSocket.Server
         public Func<ISendReceiveController, DisConnectArgs, Task> OnSeverReStartListen { get; set; }
 
         internal MyAsyncTcpSocketServer Server { get; private set; }
+
+        /// <summary>The end point of the client that connected last.</summary>
+        public IPEndPoint RemoteEP { get; private set; }
 
         internal DateTime lastFinishExecuteRefreshTime { get; private set; } = DateTime.Now;
         private volatile bool isExecutingRefreshProcess = false;
@@ -152,6 +156,7 @@ namespace TcpSocket.Server
                 severClients.Add(client);
                 severClients.RemoveAll(it => it.HaveDisposed);
             }
+            RemoteEP = client.EndPoint;
 
             client.UnBufferedReceiveDataEvent = async (buffer, count, sender) =>
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Threading.Tasks;
 using QuariLor;
 
@@ -40,11 +39,5 @@ namespace TsControlor.Manager
     public interface ICanReConnectTp
     {
         void StartConnect(bool isWaitConnected);
-    }
-
-    /// <summary>The client end a TCP server link talks to, before it counts as connected.</summary>
-    public interface INotConntectedServerClient
-    {
-        IPEndPoint RemoteEP { get; }
     }
 }

@@ -39,9 +39,7 @@ namespace TsControlor.Manager {
 			TaskCompletionSource<TSExecuteResult<QuataLor.Async.Unit>> tcs = null;
 			Completation compie = null;
 			using(token.RegistComplete(out tcs, out compie)) {
-				// The handler runs when the link is ready. It only completes the task on failure.
-				// On success, tcs is left for other code to complete through the same token
-				// registration.
+				// The handler runs when the link is ready and completes the task with the outcome.
 				this.ReadyForConnetInstrEvent = async t => {
 					bool isOK = true;
 					if(!await t.OpenAsync()) {
@@ -76,6 +74,9 @@ namespace TsControlor.Manager {
 						|| (TempPresureProvider != null && !(await TempPresureProvider.Start()).IsSuccess)
 						) {
 						CancelableOperationExtend.CommonSafeComplete(tcs, new TSExecuteResult<QuataLor.Async.Unit>(new Exception(FormatHelper.GetWord("ConnectFailed"))), compie);
+					}
+					else {
+						CancelableOperationExtend.CommonSafeComplete(tcs, new TSExecuteResult<QuataLor.Async.Unit>(QuariLor.CommonExecuteResult.Success), compie);
 					}
 				};
 				var startRes = Start();
