@@ -224,6 +224,18 @@ namespace BLL.Tests
                 Assert.Equal(1.5, Convert.ToDouble(sheet.Cells[5, 11].Value));
             }
 
+            // a report over chosen points gets the points the task has raw data of
+            var p2 = new StudyPoint { POINT_NAME = "P2" };
+            Assert.True(new StudyPointBLL(db, account).Add(p2));
+            Assert.True(new OriginalDataBLL(db, account).Add(new OriginalData { TaskId = 1, CYC = 2, PointId = p2.ID, POINT_NAME = "P2" }));
+            Assert.True(new CycBLL(task.GetAdjustorName(), db, account).AddRange(new[] { new Cyc { TaskId = 1, CYC = 2, PointId = p2.ID, POINT_NAME = "P2", N = 50, Time = new DateTime(2024, 1, 2, 8, 0, 0) } }));
+            var one = await OutPutReportBLL.OutputReport(new AutoReportRegist { TaskId = 1, ReportName = new SglPMulCycTest().Name, CycRange = 2, UserData = "" }, project, task, 2);
+            Assert.True(one.IsSuccess);
+            // the change of each cycle and the accumulated change, a workbook each, a sheet for P2
+            Assert.Equal(2, one.Content.Count);
+            using (var pkg = new ExcelPackage(new FileInfo(one.Content[0])))
+                Assert.Equal("P2", pkg.Workbook.Worksheets.Single().Name);
+
             var unknown = await OutPutReportBLL.OutputReport(new AutoReportRegist { ReportName = "no such report" }, project, task, 2);
             Assert.False(unknown.IsSuccess);
         }

@@ -230,7 +230,7 @@ if (!mbll.SelectDistinct(P => P.PointId, P => P.TaskId == taskId, out pids))
 
                 res.Content.AddRange(ores.Content);
                 res.Content.AddRange(ores2.Content);
-
+                res.IsSuccess = true;
                 return res;
             }
 
@@ -259,7 +259,14 @@ if (!mbll.SelectDistinct(P => P.PointId, P => P.TaskId == taskId, out pids))
                     continue;
                 }
 
-                List<long> pids = new List<long>();
+                OriginalDataBLL mbll = new OriginalDataBLL(TMOSProject.DBName);
+                long taskId = task.ID;
+                // Point ids are read from the task's original data, as the manual export does.
+                if (!mbll.SelectDistinct(P => P.PointId, P => P.TaskId == taskId, out List<long> pids))
+                {
+                    res.InnerException = mbll.LastException;
+                    return res;
+                }
 
     PointNameIDBLL spbll = new PointNameIDBLL(TMOSProject.DBName);
 
@@ -269,7 +276,7 @@ if (!mbll.SelectDistinct(P => P.PointId, P => P.TaskId == taskId, out pids))
                     res.InnerException = spbll.LastException;
                     return res;
                 }
-                // pids is still empty here, so this removes every point name.
+                // Drops every point name whose id has no data in this task.
                 pns.RemoveAll(p => !pids.Contains(p.ID));
 
                 excelHandler.IsUseCoordinateBase = task.IsUseCoordinateBase;
@@ -323,7 +330,7 @@ if (!mbll.SelectDistinct(P => P.PointId, P => P.TaskId == taskId, out pids))
                 }
                 res.Content.AddRange(ores.Content);
                 res.Content.AddRange(ores2.Content);
-
+                res.IsSuccess = true;
                 return res;
             }
 
