@@ -93,21 +93,26 @@ namespace Measuring.Tests
             var open = await Main.RunningBLL.MoblieOpenOneTaskAsync(Project, task);
             Assert.True(open.IsSuccess, open.ErrorMessage);
             List<OriginalData> orgl = null;
+            List<Ch> rounds = null;
+            List<PointDvd> results = null;
             try
             {
-                for (int i = 0; i < 240; i++)
+                // the cycle's results: the point's round and its height record, written by the after-cycle handler
+                for (int i = 0; i < 360; i++)
                 {
                     await Task.Delay(500);
-                    Assert.True(new OriginalDataBLL(Project.DBName).List(t => t.TaskId == task.ID, out orgl));
-                    if (orgl.Count > 0)
+                    Assert.True(new ChBLL(Project.DBName).List(t => t.TaskId == task.ID && t.CYC == 1, out rounds));
+                    Assert.True(new PointDvdBLL(Project.DBName).List(t => t.TaskId == task.ID && t.CYC == 1, out results));
+                    if (rounds.Count > 0 && results.Count > 0)
                         break;
                 }
-                Assert.NotEmpty(orgl);
             }
             finally
             {
                 await Main.RunningBLL.EndATask(open.Content);
             }
+            Assert.True(new OriginalDataBLL(Project.DBName).List(t => t.TaskId == task.ID, out orgl));
+            Assert.NotEmpty(orgl);
             var first = orgl[0];
             Assert.Equal(1, first.CYC);
             Assert.Equal("p1", first.POINT_NAME);
@@ -115,17 +120,6 @@ namespace Measuring.Tests
             // readings in both faces
             Assert.Contains(orgl, o => o.CYC == 1 && o.Var < 180);
             Assert.Contains(orgl, o => o.CYC == 1 && o.Var > 180);
-            // the cycle's results: the point's round and its height record, written by the after-cycle handler
-            List<Ch> rounds = null;
-            List<PointDvd> results = null;
-            for (int i = 0; i < 60; i++)
-            {
-                Assert.True(new ChBLL(Project.DBName).List(t => t.TaskId == task.ID && t.CYC == 1, out rounds));
-                Assert.True(new PointDvdBLL(Project.DBName).List(t => t.TaskId == task.ID && t.CYC == 1, out results));
-                if (rounds.Count > 0 && results.Count > 0)
-                    break;
-                await Task.Delay(500);
-            }
             Assert.Contains(rounds, r => r.PointId == first.PointId);
             var result = Assert.Single(results, r => r.PointId == first.PointId);
             // this cycle's height of the prism above the telescope
