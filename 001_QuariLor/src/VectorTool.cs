@@ -375,7 +375,8 @@ namespace QuariLor
         public static CommonExecuteResult GetFitPlaneShapePointIn3DSpace(List<ICoordinate> coordinates, Func<List<XYR>, CommonExecuteResult<XY[]>> fitFunc,
             out FlatSurfaceParmeties plane, out List<Coordinate> pointsOnPlane, out List<Coordinate> planeShape)
         {
-            pointsOnPlane = new List<Coordinate>();
+            var onPlane = new List<Coordinate>();
+            pointsOnPlane = onPlane;
             planeShape = new List<Coordinate>();
             var planeRes = new FlatSurfaceFitterLS() { RemoveNoise = false }.GetFlatSurfaceParmeter(coordinates);
             plane = planeRes.Content;
@@ -383,25 +384,13 @@ namespace QuariLor
             {
                 return new CommonExecuteResult(planeRes.InnerException);
             }
-            var projections = coordinates.Select(p => (ICoordinate)GetPointToPlaneProjection<Coordinate>(planeRes.Content, p)).ToList();
-            var sysRes = MathTool.GetBestCoorsSys(projections);
-            if (!sysRes.IsSuccess)
+            var projections = coordinates.Select(p => GetPointToPlaneProjection<Coordinate>(planeRes.Content, p)).ToList();
+            // the plane coordinates the 4-argument form hands its fitFunc are the projections' pointsOnPlane
+            return GetFitPlaneShapePointIn3DSpace(projections, plane, xys =>
             {
-                return new CommonExecuteResult(sysRes.InnerException);
-            }
-            var sys = sysRes.Content;
-            var xyrs = projections.Select(p => p.GetLocalCoord<XYZ>(sys)).Select(l => new XYR(l.X, l.Y)).ToList();
-            pointsOnPlane.AddRange(xyrs.Select(l => new Coordinate(l.Y, l.X, 0)));
-            var fitRes = fitFunc(xyrs);
-            if (!fitRes.IsSuccess)
-            {
-                return new CommonExecuteResult(fitRes.InnerException);
-            }
-            foreach (var xy in fitRes.Content)
-            {
-                planeShape.Add(new Coordinate(new XYZ(xy.X, xy.Y, 0).ConvertBack<XYZ>(sys)));
-            }
-            return new CommonExecuteResult() { IsSuccess = true };
+                onPlane.AddRange(xys.Select(l => new Coordinate(l.Y, l.X, 0)));
+                return fitFunc(xys.Select(l => new XYR(l.X, l.Y)).ToList());
+            }, out planeShape);
         }
 
         /// <summary>
