@@ -186,7 +186,7 @@ namespace Platforms
     }
 
     /// <summary>
-    /// DalvoFen platform (SendBLL/HttpHelper): Login checks user and password; GetList and
+    /// DalvoFen platform (SendBLL/HttpHelper): Login checks user and password ({success, error}); GetList and
     /// ProjectSubject/List list projects and monitoring items (aaData); UploadFile stores the
     /// posted file and answers its stored name; AddTemp imports a stored file.
     /// </summary>
@@ -213,7 +213,10 @@ namespace Platforms
             switch (r.Path)
             {
                 case "/Machine/Account/Login":
-                    return (200, Json.Serialize(new { success = !Refuse && r.Query["UserName"] == UserName && r.Query["Password"] == PassWord }));
+                    // A failed login says why in its error text (SendBLL shows it).
+                    if (Refuse) return (200, Json.Serialize(new { success = false, error = "平台暂停登录" }));
+                    if (r.Query["UserName"] != UserName || r.Query["Password"] != PassWord) return (200, Json.Serialize(new { success = false, error = "用户名或密码错误" }));
+                    return (200, Json.Serialize(new { success = true }));
                 case "/Machine/Project/GetList":
                     return (200, Json.Serialize(new { aaData = Projects.Select(p => new { p.PKID, p.GongChengMC }) }));
                 case "/Machine/ProjectSubject/List":
