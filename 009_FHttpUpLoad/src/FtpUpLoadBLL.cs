@@ -19,7 +19,7 @@ namespace FHttpUpLoad
     /// <summary>
     /// FTP上传业务逻辑
     /// </summary>
-    public class FtpUpLoadBLL:BaseUpLoadPlatFormOperator
+    public class FtpUpLoadBLL:BaseUpLoadPlatFormOperator,IUpLoadToPlatform
     {
         public FtpUpLoadBLL():base()
         {

@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web.Script.Serialization;
+using AlteNia.ZentaRen;
+using Platforms;
+using TMOS_BLL.MsBLL;
+using TMOS_BLL.OperationBLL.SaveAs;
+using TMOS_DAL.MODEL;
+using Xunit;
+
+namespace PlugIns.Tests
+{
+    /// <summary>
+    /// Platforms the host finds once they declare IUpLoadToPlatform: 009's FtpUpLoadBLL (the result file to an FTP
+    /// folder), EvnoLinPlatform (one JSON post per point, by the point's REMARK), GalsaBexPlatform (one JSON post per
+    /// point with the API token), 021's ALVILORUploadPlatform (one MQTT message per point on calc-data).
+    /// </summary>
+    public class NowFoundPlatformTests
+    {
+        static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
+
+        [Fact]
+        public async Task FtpUploadStoresTheResultFileAndAWrongPasswordFails()
+        {
+            using (var server = new AlveTix.Tests.LoopbackFtpServer("ftp24", "pw24"))
+            {
+                var info = new PlatformInfo { PlatformName = "Ftp上传", Url = $"ftp://127.0.0.1:{server.Port}/eph/", UserName = "ftp24", PassWord = "pw24", IsUpLoadOriginalData = false, ResultDFormat = ResultDataSaveToJson.NAME };
+
+                var res = await Cycle.Send(info);
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                for (int i = 0; i < 50 && server.Files.IsEmpty; i++) Thread.Sleep(100);
+                var file = Assert.Single(server.Files);
+                Assert.EndsWith("result.json", file.Key);
+                var cycs = Encoding.UTF8.GetString(file.Value).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).Select(l => Json.Deserialize<Cyc>(l)).ToList();
+                Assert.Equal(new[] { "P1", "P2" }, cycs.Select(c => c.POINT_NAME));
+                Assert.Equal(-3, cycs[1].Ac_dZ);
+
+                info.PassWord = "wrong";
+                res = await Cycle.Send(info);
+
+                Assert.False(res.IsSuccess);
+                Assert.Contains("530", res.ErrorMessage);
+            }
+        }
+    }
+}
