@@ -47,5 +47,33 @@ namespace PlugIns.Tests
                 Assert.Contains("530", res.ErrorMessage);
             }
         }
+
+        [Fact]
+        public async Task EvnoLinGetsEachPointUnderItsRemarkAndTellsAnUnknownDevice()
+        {
+            using (var platform = new EvnoLinDataPlatform { Imei = "IMEI-24" })
+            {
+                platform.PointIds.AddRange(new[] { "EV-1", "EV-2" });
+                var dc = Cycle.Make();
+                dc.AjdIniCsPoints.Add(new Csp { ID = 11, REMARK = "EV-1" });
+                dc.AjdIniCsPoints.Add(new Csp { ID = 12, REMARK = "EV-2" });
+                var info = new PlatformInfo { PlatformName = "示例测绘单位自动化监测平台", CycDataUrl = platform.Root + "/api", UserData = "IMEI-24" };
+
+                // the platform's answers are told in the upload's log lines
+                var res = await AfterMsOneCycHandler.UpLoadOneCycData(info, dc, null, false);
+
+                Assert.True(res.IsSuccess, res.Content.Item1);
+                Assert.Equal(new[] { "EV-1", "EV-2" }, platform.Stored.Select(p => p["pointid"]));
+                Assert.Equal("2026-05-01 13:07:00", platform.Stored[0]["MeasureTime"]);
+                Assert.Equal(new[] { "2000.5678", "1000.1234", "10.25" }, new[] { platform.Stored[0]["x"], platform.Stored[0]["y"], platform.Stored[0]["z"] });
+                Assert.Equal("2010.75", platform.Stored[1]["x"]);
+
+                info.UserData = "IMEI-00";
+                res = await AfterMsOneCycHandler.UpLoadOneCycData(info, dc, null, false);
+
+                Assert.False(res.IsSuccess);
+                Assert.Contains("设备imei错误", res.Content.Item1);
+            }
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace FHttpUpLoad.NewFolder1
 	/// <summary>
 	/// 自动化监测平台
 	/// </summary>
-	public class EvnoLinPlatform : BaseUpLoadPlatFormOperator
+	public class EvnoLinPlatform : BaseUpLoadPlatFormOperator, IUpLoadToPlatform
 	{
 		public EvnoLinPlatform()
 		{
