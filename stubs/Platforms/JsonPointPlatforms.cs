@@ -41,4 +41,24 @@ namespace Platforms
             return (200, Json.Serialize(new[] { new { method, imei, data } }));
         }
     }
+
+    /// <summary>
+    /// Irrigation-area IoT platform (GalsaBexPlatform): /sync/deviceData/upload takes one JSON
+    /// point (mpid, times, coordinates, changes) with the API token in a "token" header; a wrong
+    /// token is answered 401, a post without mpid 400, else 200 {code:200,msg:"success"}.
+    /// </summary>
+    public class GalsaBexIotPlatform : HttpPlatform
+    {
+        public string Token { get; set; }
+        public string UploadUrl => Root + "/sync/deviceData/upload";
+
+        protected override (int, string) Answer(HttpRequestRecord r)
+        {
+            if (r.Path != "/sync/deviceData/upload") return (404, Json.Serialize(new { code = 404, msg = "no such api" }));
+            if (r.Headers["token"] != Token) return (401, Json.Serialize(new { code = 401, msg = "token invalid" }));
+            var point = Json.Deserialize<Dictionary<string, object>>(r.BodyText);
+            if (!point.TryGetValue("mpid", out var mpid) || string.IsNullOrEmpty(mpid as string)) return (400, Json.Serialize(new { code = 400, msg = "mpid missing" }));
+            return (200, Json.Serialize(new { code = 200, msg = "success" }));
+        }
+    }
 }

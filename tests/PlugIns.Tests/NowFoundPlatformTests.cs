@@ -75,5 +75,30 @@ namespace PlugIns.Tests
                 Assert.Contains("设备imei错误", res.Content.Item1);
             }
         }
+
+        [Fact]
+        public async Task GalsaBexGetsEachPointWithTheTokenAndAWrongTokenFails()
+        {
+            using (var platform = new GalsaBexIotPlatform { Token = "tk24" })
+            {
+                var info = new PlatformInfo { PlatformName = "GalsaBexPlatform", Url = platform.UploadUrl, UserData = "tk24" };
+
+                var res = await Cycle.Send(info);
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var posts = platform.Requests.Select(r => Json.Deserialize<Dictionary<string, object>>(r.BodyText)).ToList();
+                Assert.Equal(new[] { "P1", "P2" }, posts.Select(p => p["mpid"]));
+                Assert.Equal(1000.1234m, posts[0]["x_coord"]);
+                Assert.Equal(-0.25m, posts[0]["zone_y"]);
+                Assert.Equal(-3, posts[1]["cumu_z"]);
+                Assert.Equal("2026-05-01 13:07:00", posts[1]["szp"]);
+
+                info.UserData = "expired";
+                res = await Cycle.Send(info);
+
+                Assert.False(res.IsSuccess);
+                Assert.Contains("token invalid", res.ErrorMessage);
+            }
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace FHttpUpLoad.GalsaBex
 	/// <summary>
 	/// 灌区平台
 	/// </summary>
-	public class GalsaBexPlatform : BaseUpLoadPlatFormOperator
+	public class GalsaBexPlatform : BaseUpLoadPlatFormOperator, IUpLoadToPlatform
 	{
 		public GalsaBexPlatform()
 		{
