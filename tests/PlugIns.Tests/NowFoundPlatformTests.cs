@@ -100,5 +100,32 @@ namespace PlugIns.Tests
                 Assert.Contains("token invalid", res.ErrorMessage);
             }
         }
+
+        [Fact]
+        public async Task AlvilorPublishesEachPointAndFailsWithoutItsBroker()
+        {
+            var info = new PlatformInfo { PlatformName = "示例水库平台", UserName = "res24", PassWord = "pw24" };
+            using (var platform = new CommonMqttPlatform { UploadTopic = "calc-data" })
+            {
+                ALVILORUploadPlatform.MqttHost = "127.0.0.1";
+                ALVILORUploadPlatform.MqttPort = platform.Port;
+
+                var res = await Cycle.Send(info);
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                for (int i = 0; i < 50 && platform.Messages.Count(m => m.Topic == "calc-data") < 2; i++) Thread.Sleep(100);
+                var points = platform.Messages.Where(m => m.Topic == "calc-data").Select(m => Json.Deserialize<Dictionary<string, object>>(m.Payload)).ToList();
+                Assert.Equal(new[] { "P1", "P2" }, points.Select(p => p["deviceId"]));
+                Assert.Equal(new DateTimeOffset(Cycle.Time).ToUnixTimeMilliseconds(), Convert.ToInt64(points[0]["calctime"]));
+                Assert.Equal(2.5m, points[0]["dn"]);
+                Assert.Equal(3.5m, points[0]["du"]);
+                Assert.Equal(1.5m, points[1]["de"]);
+                Assert.Equal(11.5m, points[1]["alt"]);
+            }
+
+            var down = await Cycle.Send(info);
+
+            Assert.False(down.IsSuccess);
+        }
     }
 }

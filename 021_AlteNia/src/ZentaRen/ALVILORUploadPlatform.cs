@@ -15,7 +15,7 @@ using TMOS_DAL.MODEL;
 
 namespace AlteNia.ZentaRen
 {
-    public class ALVILORUploadPlatform : BaseUpLoadPlatFormOperator
+    public class ALVILORUploadPlatform : BaseUpLoadPlatFormOperator, IUpLoadToPlatform
     {
         private static JavaScriptSerializer js = new JavaScriptSerializer();
         /// <summary>
