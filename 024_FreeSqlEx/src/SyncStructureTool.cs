@@ -18,8 +18,8 @@ namespace FreeSqlEx
         /// </summary>
         public static Dictionary<Type, string> Tables { get; } = new Dictionary<Type, string>();
         /// <summary>
-        /// Remembers the keys type.db.table already checked for the life of the process, so each
-        /// table is synced at most once; this list is not locked.
+        /// Remembers the keys type.db.table already checked for the life of the process, so SyncStructure
+        /// syncs each table at most once (CheckTable, the repair, always checks); this list is not locked.
         /// </summary>
         private static readonly List<string> haveCheckDbs = new List<string>(200);
 
@@ -98,11 +98,11 @@ namespace FreeSqlEx
             var tableName = GetTableName(typeof(T));
             var fsql = FreeSqlHelper.GetSpecificDbFreeSql(Db,dBAccount);
             string dbTableName = dBAccount.DBType.ToString() + "." + Db + "." + tableName;
-            if (haveCheckDbs.Contains(dbTableName))
+            // a repair checks the table again even when it was synced before in this process
+            if (!haveCheckDbs.Contains(dbTableName))
             {
-                return true;
+                haveCheckDbs.Add(dbTableName);
             }
-            haveCheckDbs.Add(dbTableName);
             var sqlHelper = SqlHelperFactory.GetSqlHelper(dBAccount);
             EventHandler<CommandBeforeEventArgs> handler= (s,e) =>
             {

@@ -9,7 +9,8 @@ namespace TMOS
 {
     /// <summary>
     /// 项目管理页（Frm_Prject 的内容）：the project list of ProjBLL with the selected project's
-    /// name and remark; add, save changes, delete, set as current project.
+    /// name and remark; add, save changes, delete, set as current project, repair, back up to and
+    /// restore from a CSV file.
     /// </summary>
     public class Proj : UserControl
     {
@@ -48,6 +49,32 @@ namespace TMOS
             };
             var setCurrent = WordButton("SetAsCurrentProject");
             setCurrent.Click += async (s, e) => await ProjBLL.SetSelectedProjectAsCurrentProjectAsyn(true);
+            var repair = WordButton("Repair");
+            repair.Click += async (s, e) =>
+            {
+                if (ProjBLL.SelectProject != null)
+                    await ProjBLL.RepairSelectedProjects(new System.Collections.Generic.List<TMOS_DAL.MODEL.TMOSProject> { ProjBLL.SelectProject });
+            };
+            var backUp = WordButton("BackUp");
+            backUp.Click += async (s, e) =>
+            {
+                var dlg = new System.Windows.Forms.SaveFileDialog { Filter = "CSV|*.csv" };
+                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
+                var res = await ProjBLL.BackUpSelectProjectToCsvAsync(ProjBLL.SelectProject, dlg.FileName);
+                if (!res.IsSuccess)
+                    MessageBox.Show(res.ErrorMessage);
+            };
+            var restore = WordButton("Restore");
+            restore.Click += async (s, e) =>
+            {
+                var dlg = new System.Windows.Forms.OpenFileDialog { Filter = "CSV|*.csv" };
+                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
+                var res = await ProjBLL.ReductSelectProjectFromCsvAsync(ProjBLL.SelectProject, dlg.FileName);
+                if (!res.IsSuccess)
+                    MessageBox.Show(res.ErrorMessage);
+            };
 
             var form = new StackPanel { Margin = new Thickness(4) };
             form.Children.Add(new TextBlock { Text = FormatHelper.GetWord("ProjectName"), Margin = new Thickness(4, 4, 4, 0) });
@@ -59,6 +86,9 @@ namespace TMOS
             buttons.Children.Add(save);
             buttons.Children.Add(delete);
             buttons.Children.Add(setCurrent);
+            buttons.Children.Add(repair);
+            buttons.Children.Add(backUp);
+            buttons.Children.Add(restore);
             form.Children.Add(buttons);
 
             var grid = new Grid();
