@@ -296,7 +296,7 @@ namespace BLL.Tests
         }
 
         /// <summary>The points as study points, and one round from each station to its targets made from the true coordinates.</summary>
-        static (TMOSProject, TMOSTask) Measure(string db, DBSetting account, string adjustor, (string name, double n, double e, double z, bool cp)[] points,
+        internal static (TMOSProject, TMOSTask) Measure(string db, DBSetting account, string adjustor, (string name, double n, double e, double z, bool cp)[] points,
             params (string station, string[] targets)[] rounds)
         {
             var task = new TMOSTask { TaskName = "T1", AdjustorName = adjustor };

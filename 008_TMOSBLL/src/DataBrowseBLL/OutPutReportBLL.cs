@@ -352,8 +352,8 @@ if (!mbll.SelectDistinct(P => P.PointId, P => P.TaskId == taskId, out pids))
 
 
         /// <summary>
-        /// The base values are set first, then this adds the folder, the empty-row option and, if
-        /// one is selected, the team.
+        /// The base values are set first, then this adds the folder, the empty-row option, if
+        /// one is selected, the team, and a traverse report's data provider and file.
         /// </summary>
         protected override void SetPropertiesValue(IBaseReportHandler baseReportHandler, string outputDir)
         {
@@ -364,6 +364,16 @@ if (!mbll.SelectDistinct(P => P.PointId, P => P.TaskId == taskId, out pids))
             if (this.SelectedTeam != null)
             {
                 baseReportHandler.SelectPointTeam = this.SelectedTeam.ID;
+            }
+            // the traverse reports read the project's traverse data through a provider for this project and task
+            if (baseReportHandler is ExcelReport.ITraverseReport traverseReport)
+            {
+                traverseReport.DataProvider = new ExcelReport.TraverseDataProvider { SelectProject = SelectProj, SelectTask = Task };
+                // and write to the file named as the save-as window names it by default, in the chosen folder
+                if (traverseReport is OperationBLL.SaveAs.ISaveAs saveAs)
+                {
+                    saveAs.FileName = Path.Combine(outputDir, $"{saveAs.Name}_{SelectProj.ProjectName}_{Task.TaskName}_{SelectMinCyc}-{SelectMaxCyc}.{saveAs.FileType}");
+                }
             }
         }
     }
