@@ -15,10 +15,11 @@ namespace TMOS_DATA.Frm
             InitializeComponent();
             MyUiLibrary.WPF.WPFWindowExtend.SetRenderMode(this);
             // The BLL gets its project and is refreshed before the page receives it.
-            TMOS_BLL.OperationBLL.SpBLL bll = new TMOS_BLL.OperationBLL.SpBLL();
+            var reflectorBLL = new TMOS_BLL.ReflectorBLL() { CurrentProject = fmosProject };
+            TMOS_BLL.OperationBLL.SpBLL bll = new TMOS_BLL.OperationBLL.SpBLL() { ReflectorProvider = reflectorBLL };
             bll.CurrentProject = fmosProject;
             bll.Refresh(true);
-            StudyPointPage = new VELVIVIK.Page.StudyPointPage(bll, new TMOS_BLL.ReflectorBLL() { CurrentProject = fmosProject });
+            StudyPointPage = new VELVIVIK.Page.StudyPointPage(bll, reflectorBLL);
             // The XAML window has no content, so the page becomes its single child.
             this.AddChild(StudyPointPage);
         }
