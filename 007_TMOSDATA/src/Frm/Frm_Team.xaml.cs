@@ -21,7 +21,7 @@ namespace TMOS_DATA.Frm
             this.SetRenderMode();
             // The point provider and the controller share the same project, which the page relies
             // on.
-            SpBLL spBLL = new SpBLL() { CurrentProject = fmosProject };
+            SpBLL spBLL = new SpBLL() { CurrentProject = fmosProject, ReflectorProvider = new ReflectorBLL() { CurrentProject = fmosProject } };
             this.Loaded += Frm_Team_Loaded;
             spbll = new TeamController() { StudyPointProvider = spBLL };
             spbll.CurrentProject = fmosProject;
@@ -30,11 +30,13 @@ namespace TMOS_DATA.Frm
         }
 
         /// <summary>
-        /// Runs on every Loaded event, so each showing refreshes the team data.
+        /// Runs on every Loaded event, so each showing refreshes the team data and the page's list
+        /// of the project's points.
         /// </summary>
         private async void Frm_Team_Loaded(object sender, RoutedEventArgs e)
         {
             await spbll.Refresh();
+            spbll.NotFilt();
         }
 
         public Frm_Team()

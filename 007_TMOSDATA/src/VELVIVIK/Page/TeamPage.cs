@@ -1,4 +1,5 @@
 using QuariLor;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -12,7 +13,7 @@ namespace VELVIVIK.Page
     /// <summary>
     /// 测量组页（Frm_Team 的内容）：the teams of TeamController's project; the selected team's
     /// name, remark, station and ticked point members are edited on the right; add, delete,
-    /// save.
+    /// save; the project's points chosen in the list add members, ticked members are removed.
     /// </summary>
     public class TeamPage : UserControl
     {
@@ -67,6 +68,11 @@ namespace VELVIVIK.Page
             edit.Children.Add(delete);
             edit.Children.Add(save);
 
+            var points = new ListBox { Margin = new Thickness(4), SelectionMode = SelectionMode.Extended, DisplayMemberPath = nameof(PointTeam.POINT_NAME) };
+            points.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(TeamController.FiltResult)));
+            edit.Children.Add(WordButton("AddPoint", () => BLL.AddPoint(points.SelectedItems.Cast<PointTeam>().ToList())));
+            edit.Children.Add(WordButton("RemovePoint", BLL.RemoveChoosedPoint));
+
             var right = new DockPanel();
             DockPanel.SetDock(edit, Dock.Top);
             right.Children.Add(edit);
@@ -74,9 +80,12 @@ namespace VELVIVIK.Page
             var grid = new Grid();
             grid.ColumnDefinitions.Add(new ColumnDefinition());
             grid.ColumnDefinitions.Add(new ColumnDefinition());
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(150) });
             grid.Children.Add(teams);
             Grid.SetColumn(right, 1);
             grid.Children.Add(right);
+            Grid.SetColumn(points, 2);
+            grid.Children.Add(points);
             Content = grid;
         }
     }
