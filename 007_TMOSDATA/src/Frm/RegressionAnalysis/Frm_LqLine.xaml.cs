@@ -45,6 +45,8 @@ namespace TMOS_DATA.Frm.RegressionAnalysis
             chartViewer.TopLevel = false;
             ChartView.Child = chartViewer;
             BLL.PropertyChanged += BLL_PropertyChanged;
+            // the point chosen in the list (BLL.Points) becomes BLL.SelectPoint, which loads its data
+            DataContext = BLL;
         }
 
 
