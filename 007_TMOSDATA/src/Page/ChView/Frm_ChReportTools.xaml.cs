@@ -73,6 +73,80 @@ namespace TMOS_DATA.Page.ChView
         }
 
         /// <summary>
+        /// 参考期与测量期的移动排名与距离差图
+        /// </summary>
+        private async void btn_dSd_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+            if (!SelectTwoCyc(out int baseCyc, out int thisCyc))
+            {
+                return;
+            }
+            var res = await CHViewBLL.GetSuspectMovePointAsync(baseCyc, thisCyc);
+            if (!res.IsSuccess)
+            {
+                MessageBox.Show(res.ErrorMessage);
+                return;
+            }
+            new Frm_dSdChart(CHViewBLL.GetMoveRanks(baseCyc, thisCyc), CHViewBLL.GetStuyPoints(), res.Content.Item1).Show();
+        }
+
+        /// <summary>
+        /// 参考期与测量期的平面热力图
+        /// </summary>
+        private async void btn_HorHeatMap_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+            if (!SelectTwoCyc(out int baseCyc, out int thisCyc))
+            {
+                return;
+            }
+            var res = await CHViewBLL.GetSuspectMovePointAsync(baseCyc, thisCyc);
+            if (!res.IsSuccess)
+            {
+                MessageBox.Show(res.ErrorMessage);
+                return;
+            }
+            new Frm_HorHeatMap(CHViewBLL.GetStuyPoints(), res.Content.Item1).Show();
+        }
+
+        /// <summary>
+        /// 参考期与测量期的竖向热力图
+        /// </summary>
+        private async void btn_VerHeatMap_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+            if (!SelectTwoCyc(out int baseCyc, out int thisCyc))
+            {
+                return;
+            }
+            var res = await CHViewBLL.GetSuspectMovePointAsync(baseCyc, thisCyc);
+            if (!res.IsSuccess)
+            {
+                MessageBox.Show(res.ErrorMessage);
+                return;
+            }
+            new Frm_VerHeatMap(CHViewBLL.GetStuyPoints(), res.Content.Item1).Show();
+        }
+
+        /// <summary>
+        /// 按查询条件（周期范围、点、测站）检索测回表
+        /// </summary>
+        private void btn_Search_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+            if (CHViewBLL.SelectProj == null || CHViewBLL.Task == null)
+            {
+                return;
+            }
+            var frm = new Frm_SetSearchCondition(CHViewBLL.SelectProj, CHViewBLL.Task);
+            if (frm.ShowDialog().GetValueOrDefault())
+            {
+                CHViewBLL.Search(frm.BLL.SearchCondition);
+            }
+        }
+
+        /// <summary>
         /// 选择参考期和测量期
         /// </summary>
         private bool SelectTwoCyc(out int baseCyc, out int thisCyc)
