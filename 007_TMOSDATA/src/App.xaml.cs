@@ -40,10 +40,10 @@ namespace TMOS_DATA
             string s = TSCSTR.Initial;
             string p = QUARILORCONSTSTRING.Initial;
             // Languages load before StartupUri is set, so the main window is built with the
-            // configured language.
+            // configured language; the open-mode window (compatible or complete) opens it.
             LanguageTool.LoadLanguages();
             LanguageTool.LoadLanguage(Config.Language);
-            this.StartupUri = new Uri("MainWindow.xaml", UriKind.RelativeOrAbsolute);
+            this.StartupUri = new Uri("Frm/Frm_SelectFmosDataOpenMode.xaml", UriKind.RelativeOrAbsolute);
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
         }
 
