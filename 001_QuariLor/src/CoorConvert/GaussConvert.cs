@@ -55,9 +55,7 @@ namespace QuariLor.CoorConvert
             var radianLongitude = North * degToRad;
 
             var eccentricity2 = 2 * f - f * f;
-            // This is e²(1 - e²), not the second eccentricity e²/(1 - e²) that GaussProjInvCal
-            // uses.
-            var eccentricityNextSquare = eccentricity2 * (1 - eccentricity2);
+            var eccentricityNextSquare = eccentricity2 / (1 - eccentricity2);
             var radiusOfCurvature = a / Math.Sqrt(1 - eccentricity2 * Math.Sin(radianLatitude) * Math.Sin(radianLatitude));
 
             var tSquare = Math.Tan(radianLatitude) * Math.Tan(radianLatitude);
