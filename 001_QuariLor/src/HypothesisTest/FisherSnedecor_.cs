@@ -36,7 +36,7 @@ namespace QuariLor.HypothesisTest
             //统计量检验值
             double checkValue = (bigMeanError * bigMeanError) / (smallMeanError * smallMeanError);
             //拒绝域的值
-            double rightValue = GetFisherValue(smallMeanErrorFreedom, bigMeanErrorFreedom, a);
+            double rightValue = GetFisherValue(bigMeanErrorFreedom, smallMeanErrorFreedom, a);
             if (checkValue < rightValue)
             {
                 return false;
@@ -78,7 +78,7 @@ namespace QuariLor.HypothesisTest
             //统计量检验值
             double checkValue = (bigDD) / (smallDD );
             //拒绝域的值
-            double rightValue = GetFisherValue(smallDDfreedom, bigDDfreedom, a);
+            double rightValue = GetFisherValue(bigDDfreedom, smallDDfreedom, a);
             if (checkValue < rightValue)
             {
                 return false;
