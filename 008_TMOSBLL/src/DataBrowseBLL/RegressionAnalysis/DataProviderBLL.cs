@@ -170,13 +170,12 @@ namespace TMOS_BLL.DataBrowseBLL.RegressionAnalysis
             var res = res2.Solve(res1);//快 B.Solve(res)
 
             //数据拟合预测
+            Array.Clear(valuePredict, 0, valuePredict.Length);
             for (int i = 0; i < Xs.Length; i++)
             {
                 var x0 = Xs[i];
                 for (int k = 0; k <= N; k++)
                 {
-                    // Adds onto whatever valuePredict already holds, so the caller must pass a
-                    // zeroed array or the results are offset.
                     valuePredict[i] += res[k, 0] * Math.Pow(x0, k);
                 }
             }
@@ -189,8 +188,6 @@ namespace TMOS_BLL.DataBrowseBLL.RegressionAnalysis
                 var x0 = Xlast + (i + 1) * avgInterval;
                 for (int k = 0; k <= N; k++)
                 {
-                    // Same accumulation as above for the extended cycles, so these slots must also
-                    // start at zero.
                     valuePredict[i + Xs.Length] += res[k, 0] * Math.Pow(x0, k);
                 }
             }
