@@ -66,7 +66,7 @@ namespace TMOS_BLL.DataBrowseBLL
 
             foreach (var c in Convergences)
             {
-                 ConvergenceProject(c);
+                 ConvergenceProject(c, isAcVer);
             }
 
             risVectorsUpdated(Convergences);
@@ -155,14 +155,14 @@ namespace TMOS_BLL.DataBrowseBLL
         /// </summary>
         /// <param name="cv"></param>
         /// <returns></returns>
-        private CoordinateVector[] ConvergenceProject(ConvergenceMate cv)
+        private CoordinateVector[] ConvergenceProject(ConvergenceMate cv, bool isAcVer)
         {
             // Snapshot of the vector list so the lookups below are not affected if the collection
             // changes while the pair is being processed.
             var v = HaveMeasureSpCoordinateVectors.ToList();
             // ListCulCycs fills CulCycs for the selected cycle as a side effect, so it has to run
             // before CulCycs is read on the next line.
-            var cyc1 = ListCulCycs();
+            var cyc1 = ListCulCycs(isAcVer);
             if (cyc1.Count == 0)
             {
                 return null;
@@ -309,11 +309,10 @@ namespace TMOS_BLL.DataBrowseBLL
 
         /// <summary>
         /// Lazily fills CulCycs with the selected cycle and LastCulCycs with the cycle before it;
-        /// the lists are cleared when SelectCyc changes. It returns LastCulCycs only on the call
-        /// that loads it, and MostLikelyBaseCulCycs on later calls. The comparison base therefore
-        /// depends on how many calls have been made since the cycle changed.
+        /// the lists are cleared when SelectCyc changes. It returns MostLikelyBaseCulCycs for the
+        /// accumulated convergence and LastCulCycs otherwise.
         /// </summary>
-        private List<CulCyc> ListCulCycs()
+        private List<CulCyc> ListCulCycs(bool isAcVer)
         {
             if (CulCycs.Count == 0)
             {
@@ -330,17 +329,10 @@ namespace TMOS_BLL.DataBrowseBLL
                 if (chbll.List(c => c.TaskId == Task.ID && c.CYC == SelectCyc - 1, out var chs))
                 {
                     LastCulCycs.AddRange(CycStatistics.GetAvgCYCbyStGroup(chs));
-                    return LastCulCycs;
-                }
-                else
-                {
-                    return new List<CulCyc>();
                 }
             }
-            else
-            {
-                return MostLikelyBaseCulCycs;
-            }
+
+            return isAcVer ? MostLikelyBaseCulCycs : LastCulCycs;
         }
         #endregion
 
