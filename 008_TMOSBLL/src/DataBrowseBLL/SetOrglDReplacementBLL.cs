@@ -196,14 +196,14 @@ namespace TMOS_BLL.DataBrowseBLL
                     replacements.Add(item);
                     continue;
                 }
-                // Stations and control points that appear as measured points in this cycle are
+                // Stations and control points that are also set up as stations in this cycle are
                 // also flagged.
-                if (sp != null && sp.IsStation && orldIds.FirstOrDefault(t => t.PointId == sp.ID) != null)
+                if (sp != null && sp.IsStation && orldIds.FirstOrDefault(t => t.StationId == sp.ID) != null)
                 {//该点是测站且作为输镜点加入了测站作为输镜点
                     replacements.Add(item);
                     continue;
                 }
-                if (sp != null && sp.IsControlPoint && orldIds.FirstOrDefault(t => t.PointId == sp.ID) != null)
+                if (sp != null && sp.IsControlPoint && orldIds.FirstOrDefault(t => t.StationId == sp.ID) != null)
                 {//该点是已知点且作为输镜点加入了测站作为输镜点
                     replacements.Add(item);
                     continue;
