@@ -562,10 +562,9 @@ namespace TMOS_BLL.DataBrowseBLL
 
             //其他
             var teamBLL = new TeamBLL(SelectProj.DBName);
-            // Teams is appended to, not cleared, so each Refresh adds the teams again.
             if (teamBLL.ListAllNoFillMember(out List<Team> teams))
             {
-                Teams.AddRange(teams);
+                Teams.ReplaceRange(teams);
             }
 
             //将任务的点组设置为选择点组

@@ -85,13 +85,10 @@ namespace TMOS_BLL.DataBrowseBLL
             this.EnableRemoveNullRow = handler.EnableRemoveNullRow;
         }
 
-        /// <summary>
-        /// Adds handlers to AutoOutExcels without clearing it first, so each refresh appends the
-        /// same handlers again.
-        /// </summary>
         public override async Task<bool> Refresh()
         {
             var res=await base.Refresh();
+            this.AutoOutExcels.Clear();
 
             foreach( IBaseReportHandler rh in ReportHandlers)
             {

@@ -184,15 +184,13 @@ namespace TMOS_BLL.DataBrowseBLL.CenterCorrection
             };
             if (studyPointBLL.ListAll(out var points))
             {
-                // The collections are appended to, not cleared, so calling Refresh twice
-                // duplicates every entry.
-                StudyPoints.AddRange(points);
-                Stations.AddRange(points.Where(t => t.IsStation));
+                StudyPoints.ReplaceRange(points);
+                Stations.ReplaceRange(points.Where(t => t.IsStation));
             }
 
             if (tmosCenteringCorrBLL.List(t => t.TaskId == TaskId, out var lst))
             {
-                CenteringCorrections.AddRange(lst);
+                CenteringCorrections.ReplaceRange(lst);
             }
         }
 
