@@ -259,7 +259,18 @@ namespace TMOS_BLL
         /// <summary>
         /// 校正切换的超时时间
         /// </summary>
-        public static int AjdustTimeOut { get => ajdustTimeOut; set => ajdustTimeOut = value; }
+        public static int AjdustTimeOut
+        {
+            get => ajdustTimeOut;
+            set
+            {
+                if (ajdustTimeOut != value)
+                {
+                    ajdustTimeOut = value;
+                    ConfigurationTool.SetConfigValue("AjdustTimeOut", value.ToString(), configFile);
+                }
+            }
+        }
 
         /// <summary>
         /// Tcp客户端是否使用IO线程
