@@ -75,7 +75,7 @@ namespace TMOS_BLL.ExcelReport
                     excel.SetSheetAlias(FormatHelper.GetFormatString("ThePeriodFormat", cycIndex.ToString()), currentSheetIndex);
                     // SetHeader moves currentRow past the title and heading rows, so FillTable
                     // starts writing just below them.
-                    SetHeader(excel, currentSheetIndex, SelectTask.TaskName + FormatHelper.GetWord("ThePeroidOfTaskFormat") + cycIndex.ToString() + FormatHelper.GetWord("Peroid"), ref currentRow);
+                    SetHeader(excel, currentSheetIndex, FormatHelper.GetWord("ThePeroidOfTaskFormat", SelectTask.TaskName, cycIndex), ref currentRow);
                     FillTable(excel, currentSheetIndex, cycData, ref currentRow);
 
                     // The index only advances after a sheet is written, keeping sheet indexes

@@ -88,9 +88,7 @@ namespace TMOS_BLL.WordReport
             table.Rows[2].Cells[12].Paragraphs[0].Append("Z");
 
             table.Rows[0].MergeCells(5, 7);
-            // The cumulative-change group reuses the "This_change_amount" caption, so both change
-            // groups print the same title.
-            table.Rows[0].Cells[5].Paragraphs[0].Append(FormatHelper.GetWord("This_change_amount"));
+            table.Rows[0].Cells[5].Paragraphs[0].Append(FormatHelper.GetWord("CumulativeVariation"));
 
             table.Rows[1].MergeCells(5, 7);
             table.Rows[1].Cells[5].Paragraphs[0].Append("mm");
