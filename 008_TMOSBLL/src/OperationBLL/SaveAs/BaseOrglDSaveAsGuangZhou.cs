@@ -105,13 +105,14 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 string filePath = FileHelper.SetFileNameNoRepeat(System.IO.Path.Combine(path, $"{SelectProject.ProjectName}{SelectTask.TaskName}第{cyc}周期.txt"));
                 var saveRes = SaveFile(filePath, oris);
                 // Only a single-cycle export reports a failure. In a range, failed cycles add
-                // nothing to Content and the overall result is left as initialised.
+                // nothing to Content.
                 if (!saveRes.IsSuccess && SelectStartCyc == SelectEndCyc)
                 {
                     return saveRes;
                 }
                 res.Content.AddRange(saveRes.Content);
             }
+            res.IsSuccess = true;
             return res;
         }
 
