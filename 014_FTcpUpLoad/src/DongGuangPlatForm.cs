@@ -92,9 +92,9 @@ namespace FTcpUpLoad
 
             qzyAuto model = new qzyAuto { current = datas };
 
-            // The task name overrides the default projectName; monitorName always stays at its
-            // default here, not the value set in TcpArgs.
+            // The task name overrides the default projectName; monitorName is the one set in TcpArgs.
             model.metadata.projectName = DataCollection.Task.TaskName;
+            model.metadata.monitorName = TcpArgs.Metadata.monitorName;
             // Minute precision in local time, for example "2024-05-01 13:07".
             model.upTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
 
