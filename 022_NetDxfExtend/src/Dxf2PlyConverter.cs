@@ -363,7 +363,7 @@ namespace NetDxfExtend
        
 
         /// <summary>
-        /// A fourth vertex lying on the first is read as a triangle given as a four-vertex face.
+        /// A fourth vertex lying on the third is read as a triangle given as a four-vertex face.
         /// </summary>
         public Polyline GetPolyline(Face3D face3D, string blockName)
         {
@@ -371,7 +371,7 @@ namespace NetDxfExtend
             polyline.Points.Add(face3D.FirstVertex);
             polyline.Points.Add(face3D.SecondVertex);
             polyline.Points.Add(face3D.ThirdVertex);
-            var lineLength = VectorTool.GetLenght(face3D.FourthVertex.X - face3D.FirstVertex.X, face3D.FourthVertex.Y - face3D.FirstVertex.Y, face3D.FourthVertex.Z - face3D.FirstVertex.Z);
+            var lineLength = VectorTool.GetLenght(face3D.FourthVertex.X - face3D.ThirdVertex.X, face3D.FourthVertex.Y - face3D.ThirdVertex.Y, face3D.FourthVertex.Z - face3D.ThirdVertex.Z);
             if (lineLength > 1e-5)
             {
                 polyline.Points.Add(face3D.FourthVertex);

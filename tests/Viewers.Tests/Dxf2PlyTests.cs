@@ -92,7 +92,7 @@ namespace Viewers.Tests
                 var q = pentagon[(i + 1) % 5];
                 entities.Add(Line(p[0], p[1], 0, q[0], q[1], 0));
             }
-            entities.Add(Face(new[] { 0.0, 0, 7 }, new[] { 1.0, 0, 7 }, new[] { 0.0, 1, 7 }, new[] { 0.0, 0, 7 }));
+            entities.Add(Face(new[] { 0.0, 0, 7 }, new[] { 1.0, 0, 7 }, new[] { 0.0, 1, 7 }, new[] { 0.0, 1, 7 }));
             var doc = DxfDocument.Load(new MemoryStream(Encoding.ASCII.GetBytes(Dxf(entities.ToArray()))));
 
             var faces = new Dxf2PlyConverter { IsSuppleFace = false }.GetPolylines(doc);
