@@ -65,11 +65,11 @@ namespace TMOS_DATA.Page.MulPointViews
                         continue;
                     }
                     string stName = onePointsOneSt.Key.ToString();
-                    foreach (var p in BLL.CycData.AsEnumerable())
+                    foreach (var p in BLL.SelectPoints)
                     {
-                        if (p["PointId"].ToString() == stName)
+                        if (p.ID.ToString() == stName)
                         {
-                            stName = p["POINT_NAME"].ToString();
+                            stName = p.POINT_NAME;
                             break;
                         }
                     }
