@@ -48,6 +48,8 @@ namespace TMOS_DATA.Frm.SetCycBase
         private void Frm_AccVarAppend_Loaded(object sender, RoutedEventArgs e)
         {
             this.BLL.Refresh();
+            // PointNameIds is a plain list filled by Refresh, so the bound box re-reads it.
+            cmb_Target.Items.Refresh();
         }
         #endregion
 
