@@ -9,7 +9,7 @@ namespace TMOS_DATA.Model
     /// <summary>
     /// bll里面在判断这个点是否报警的时候使用到了
     /// </summary>
-    public class AlarmLevalToSelectIndexConverter : SelectedIndexToEnumConverter<TMOS_DAL.MODEL.AlarmLeval> { }
+    public class AlarmLevalToSelectIndexConverter : SelectedIndexToEnumConverter<TMOS_DAL.MODEL.AlarmLeval>, System.Windows.Data.IValueConverter { }
     /// <summary>
     /// Maps a selection index to a VarModel value and back.
     /// </summary>
