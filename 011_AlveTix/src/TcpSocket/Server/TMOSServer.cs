@@ -285,7 +285,7 @@ namespace TcpSocket.Server
 
             lock (severClients)
             {
-                foreach (var client in severClients)
+                foreach (var client in severClients.ToArray())
                 {
                     var res = client.WriteBytes(Content, count);
                     if (!Res.IsSuccess)
