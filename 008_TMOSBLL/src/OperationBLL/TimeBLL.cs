@@ -447,8 +447,6 @@ namespace TMOS_BLL.OperationBLL
                     // returned as passed in.
                     if (!dtBLL.Add(dateTask))
                         return new CommonExecuteResult<DateTask>(dtBLL.LastException);
-                    if (!ttBLL.AddRange(dateTask.TimeTasks))
-                        return new CommonExecuteResult<DateTask>(ttBLL.LastException);
                     if (CurrentProject != null && CurrentProject.DBName == db)
                     {
                         lock (dateTaskListLocker)
