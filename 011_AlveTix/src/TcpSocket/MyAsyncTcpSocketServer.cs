@@ -132,7 +132,9 @@ namespace TcpSocket
             // A client dropped by the server (idle, or over the count limit) closes its session.
             client.ClientInvalidEvent += c => CloseClient(c.SessionKey);
 
-            await AddNewTcpClient(client);
+            // Not awaited: the session's receive loop starts only when this returns, and the accept
+            // handlers (the instrument's initialisation) wait for answers read by that loop.
+            _ = AddNewTcpClient(client);
         }
         
 

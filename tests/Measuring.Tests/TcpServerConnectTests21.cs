@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using AlveTix.GalrerenComunication;
+using TMOS_DAL.MODEL;
+using TsControl.Model;
+using Xunit;
+
+namespace Measuring.Tests
+{
+    /// <summary>An instrument linked in TCP-server mode: the program listens, the stand-in connects to it (as a DTU set up as a client does).</summary>
+    public class TcpServerConnectTests21 : Site
+    {
+        [Fact(Timeout = 120000)]
+        public async Task A_tcp_server_instrument_is_initialised_without_a_timeout()
+        {
+            await OpenProjectAsync("mtest_tcpserver21");
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            var instrument = new Instrument
+            {
+                Name = "TS1",
+                InstrumentType = InstrumentType.LeicaTSTM50,
+                Connect_METHOD = ConnectMethod.TcpServer,
+                LocalIP = "127.0.0.1",
+                Localport = port,
+                ReceiveTimeOut = 5,
+                IsUseCmnModule = false,
+            };
+            Assert.True(Main.ConnectionBLL.AddInstrument(instrument));
+            var getTs = Main.ConnectionBLL.GetTs(Project, "TS1");
+            for (int i = 0; i < 100; i++)
+            {
+                try { Station.ConnectTo(port); break; }
+                catch (SocketException) { await Task.Delay(100); }
+            }
+            var start = DateTime.Now;
+            // the connect-time initialisation ends with the EDM mode; each of its commands is answered at once
+            for (int i = 0; i < 300 && !Received("%R1Q,2020:"); i++)
+                await Task.Delay(50);
+            Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(5), "initialisation took " + (DateTime.Now - start));
+            var res = await getTs;
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            Assert.True(res.Content.IsConnected);
+        }
+    }
+}
