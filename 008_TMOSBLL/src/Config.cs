@@ -12,7 +12,7 @@ namespace TMOS_BLL
         /// Each entry is a regular expression anchored with ^, so it matches names that start with
         /// the given text, not names that merely contain it. The setter swaps the whole array.
         /// </summary>
-        public static string[] CoreDllPatterns { get; set; } = new[] { "^T-MOS", "^FH", "^FS", "^FT", "^FG", "^Fu", "^FA" };
+        public static string[] CoreDllPatterns { get; set; } = new[] { "^T-MOS", "^TsControlor", "^FH", "^FS", "^FT", "^FG", "^Fu", "^FA" };
 
         public const string POST_PROCESS_APP_NAME = "TMOS_PostProcess";
 

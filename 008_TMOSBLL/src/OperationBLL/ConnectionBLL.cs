@@ -908,7 +908,7 @@ namespace TMOS_BLL.OperationBLL
             var tempPressureProvider = all.FirstOrDefault(t => t.Name == providerName);
             if (tempPressureProvider == null)
             {
-                risMsgBroadCast(FormatHelper.GetFormatString("TheInstrumentNotAllowConnectFormat",instru.Name));
+                risMsgBroadCast(FormatHelper.GetFormatString("TheInstrumentNotSetTempPressSensorTips",instru.Name));
                 return;
             }
             var setRes = ts.SetTempPresureProvider(tempPressureProvider, tempPressure, tempPressure.UserData);
