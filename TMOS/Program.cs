@@ -18,6 +18,8 @@ namespace TMOS
 
         static async Task<int> RunAsync()
         {
+            // Touches TSCSTR so its static initialisation registers the program's texts, as T-MOS-DATA's App does.
+            string s = TsControlor.TSCSTR.Initial;
             MainBLL mainBLL = new MainBLL();
             mainBLL.MsgBroadCastEvent += (msg, sender) => Console.WriteLine(msg);
             Console.WriteLine(QuariLor.FormatHelper.GetWord("Initializing"));

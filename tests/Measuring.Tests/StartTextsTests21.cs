@@ -1,0 +1,38 @@
+using System;
+using TMOS_BLL.API;
+using Xunit;
+
+namespace Measuring.Tests
+{
+    /// <summary>
+    /// The texts the measuring side's start (T-MOS.exe) registers: the start is run in an application domain of
+    /// its own (it stops at the licence check), then the API answers an unknown project there.
+    /// </summary>
+    public class StartTextsTests21
+    {
+        static void AskForAnUnknownProject()
+        {
+            var res = BaseService.GetModel<ProjectInfoArgs>("{\"ProjectName\":\"none21\"}", out _);
+            AppDomain.CurrentDomain.SetData("answer", res.ErrorMessage);
+        }
+
+        [Fact]
+        public void After_the_start_an_API_error_answer_is_a_text_not_a_key()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            var domain = AppDomain.CreateDomain("start21", null, new AppDomainSetup { ApplicationBase = dir });
+            try
+            {
+                Assert.Equal(1, domain.ExecuteAssembly(System.IO.Path.Combine(dir, "T-MOS.exe")));
+                domain.DoCallBack(AskForAnUnknownProject);
+                var answer = (string)domain.GetData("answer");
+                Assert.NotEqual("NotExistsProjectFormat", answer);
+                Assert.Contains("不存在", answer);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+    }
+}
