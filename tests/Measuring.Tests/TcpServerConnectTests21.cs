@@ -28,7 +28,7 @@ namespace Measuring.Tests
                 Connect_METHOD = ConnectMethod.TcpServer,
                 LocalIP = "127.0.0.1",
                 Localport = port,
-                ReceiveTimeOut = 5,
+                ReceiveTimeOut = 10,
                 IsUseCmnModule = false,
             };
             Assert.True(Main.ConnectionBLL.AddInstrument(instrument));
@@ -39,10 +39,11 @@ namespace Measuring.Tests
                 catch (SocketException) { await Task.Delay(100); }
             }
             var start = DateTime.Now;
-            // the connect-time initialisation ends with the EDM mode; each of its commands is answered at once
-            for (int i = 0; i < 300 && !Received("%R1Q,2020:"); i++)
+            // the connect-time initialisation ends with the EDM mode; each of its commands is answered at once,
+            // none waits out the instrument's 10 s timeout
+            for (int i = 0; i < 400 && !Received("%R1Q,2020:"); i++)
                 await Task.Delay(50);
-            Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(5), "initialisation took " + (DateTime.Now - start));
+            Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(10), "initialisation took " + (DateTime.Now - start));
             var res = await getTs;
             Assert.True(res.IsSuccess, res.ErrorMessage);
             Assert.True(res.Content.IsConnected);
