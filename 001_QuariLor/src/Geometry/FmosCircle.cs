@@ -45,10 +45,8 @@ namespace QuariLor.Geometry
 
             result.Origin = (GeoPoint)this.Origin.Rotate(basePoint, vector);
 
-            // The return values are dropped here, so point1 and point2 only change if Rotate
-            // alters the point in place.
-            point1.Rotate(basePoint, vector);
-            point2.Rotate(basePoint, vector);
+            point1 = point1.Rotate(basePoint, vector);
+            point2 = point2.Rotate(basePoint, vector);
 
             result.Normal = point2 - point1;
 
