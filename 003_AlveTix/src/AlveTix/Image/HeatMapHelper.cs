@@ -353,9 +353,8 @@ namespace AlveTix.Image
 
             Color startlv;
             Color endlv;
-            // Index 0 or below means the lowest band, so both ends are the base colour and the
-            // blend has no effect.
-            if (index <= 0)
+            // Below the first step both ends are the base colour and the blend has no effect.
+            if (index < 0)
             {
                 endlv = positiveColors[0];
                 startlv = positiveColors[0];
