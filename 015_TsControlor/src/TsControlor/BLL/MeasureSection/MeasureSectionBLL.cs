@@ -496,8 +496,7 @@ namespace TsControlor.BLL.MeasureSection
                 position.ActualE = p.E;
                 position.ActualZ = p.Z;
                 OnGetSdData?.Invoke(position);
-                // Progress is reported as total count against total minus the point index.
-                risDisProcess(manager.TargetPositions.Count, manager.TargetPositions.Count - position.Index, "正在测量断面...");
+                risDisProcess(manager.TargetPositions.Count, position.Index + 1, "正在测量断面...");
             };
             return manager.Start();
         }
