@@ -187,6 +187,7 @@ namespace TMOS_BLL.API
             switch (tsState)
             {
                 case TsState.CnnIsNormal:
+                case TsState.TsHasResponsed:
                     return 1;
                 case TsState.CnnIsAbnormal:
                     return 2;

@@ -341,10 +341,10 @@ namespace TMOS_BLL.Model
             lock (heartBeatBuffer)
             {
                 // Whole chunks that would fill the 1024-byte capacity are dropped, so the buffer
-                // never grows past it. The check uses count, but AddRange adds the whole array.
+                // never grows past it.
                 if (count + heartBeatBuffer.Count < heartBeatBuffer.Capacity)
                 {
-                    heartBeatBuffer.AddRange(bytes);
+                    heartBeatBuffer.AddRange(bytes.Take(count));
                 }
             }
         }
