@@ -2003,7 +2003,7 @@ namespace TMOS_BLL
             FormatHelper.AddFormat(RMeasuringFormat, $"{{0}}点-{{1}}周期-{{2}}测回-盘右 正在测量...");
             FormatHelper.AddFormat(LoopStatisticsFailFormat, $"测回统计失败，原因：{{0}}");
             FormatHelper.AddFormat(OutputExcelSuccessFormat, $"导出{{0}}报表成功，文件：{{1}}");
-            FormatHelper.AddFormat(OutputExcelFailFormat, $"导出{{0}}报表失败，原因：{{0}}");
+            FormatHelper.AddFormat(OutputExcelFailFormat, $"导出{{0}}报表失败，原因：{{1}}");
             FormatHelper.AddFormat(Leave1, $"一级");
             FormatHelper.AddFormat(Leave2, $"二级");
             FormatHelper.AddFormat(Leave3, $"三级");

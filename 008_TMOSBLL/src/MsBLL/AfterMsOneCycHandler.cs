@@ -617,7 +617,7 @@ namespace TMOS_BLL.MsBLL
                 {
                     // A failed export adds no files; the error is broadcast and the remaining
                     // reports still run.
-                    risMsgBroadCast(FormatHelper.GetFormatString("OutputExcelSuccessFormat", rep.ReportName, ores.ErrorMessage));
+                    risMsgBroadCast(FormatHelper.GetFormatString("OutputExcelFailFormat", rep.ReportName, ores.ErrorMessage));
                 }
             }
 
