@@ -142,8 +142,10 @@ namespace TMOS_BLL.MsBLL
             orglDCollectionSaver.SaveData(dataCollection);
             this.LastDownLoadDate = DateTime.Now;
             OnReceiveData?.Invoke(this.GetMaxCyc());
-            // With no handlers the caller's callback fires right after saving.
-            if (DataCollectionHandlers.Count == 0)
+            // Closed handlers never call back, so only the open ones are dispatched and counted.
+            var handlers = DataCollectionHandlers.Where(t => !t.IsClosed).ToList();
+            // With no open handlers the caller's callback fires right after saving.
+            if (handlers.Count == 0)
             {
                 processContent.ProcessCallBack?.Invoke(dataCollection.Guid);
             }
@@ -153,18 +155,12 @@ namespace TMOS_BLL.MsBLL
                 // raise it to 4, which equals 1 + 3, and only then does the caller's callback
                 // fire.
                 ProcessDataCollection processDataCollection = new ProcessDataCollection() { DataCollection = dataCollection, HandleTimes = 1 };//这里默认 第一次就处理了、后面只是处理n-1次
-                foreach (var handler in DataCollectionHandlers)
+                foreach (var handler in handlers)
                 {
-                    // A closed handler never calls back, so the total never reaches 1 + Count and
-                    // the caller's callback does not fire. The same happens if the list grows
-                    // during processing.
-                    if (handler.IsClosed) { continue; }
                     handler.AddCollectionToProcessQueue(dataCollection, (string guid) =>
                     {
                         processDataCollection.HandleTimes++;
-                        // The threshold reads Count when each callback runs, not when dispatch
-                        // started.
-                        if (processDataCollection.HandleTimes >= 1 + DataCollectionHandlers.Count)
+                        if (processDataCollection.HandleTimes >= 1 + handlers.Count)
                         {
                             processContent.ProcessCallBack?.Invoke(dataCollection.Guid);
                         }

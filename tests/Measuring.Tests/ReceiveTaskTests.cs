@@ -1,0 +1,71 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using TMOS_BLL;
+using TMOS_BLL.OperationBLL;
+using TMOS_BLL.OperationBLL.SaveAs;
+using TMOS_DAL.MODEL;
+using Xunit;
+
+namespace Measuring.Tests
+{
+    /// <summary>A data-receive task (TCP server) with a calculation task attached, both opened through RunningBLL.</summary>
+    public class ReceiveTaskTests : Site
+    {
+        /// <summary>One batch written as a sending station does; what the receiver writes back within 15 s.</summary>
+        static async Task<string> SendBatch(int port)
+        {
+            using (var client = new TcpClient())
+            {
+                await client.ConnectAsync(IPAddress.Loopback, port);
+                var stream = client.GetStream();
+                var batch = Encoding.UTF8.GetBytes("Station,ST,1000.0000,1000.0000,100.0000,1.5000\r\n"
+                    + "Measure,P,1060.0000,1050.0000,100.0000,50.19443,90.00000,78.1025,0.0000,0," + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\r\n");
+                await stream.WriteAsync(batch, 0, batch.Length);
+                var buffer = new byte[64];
+                var read = stream.ReadAsync(buffer, 0, buffer.Length);
+                return await Task.WhenAny(read, Task.Delay(15000)) == read ? Encoding.UTF8.GetString(buffer, 0, read.Result) : "";
+            }
+        }
+
+        [Fact(Timeout = 300000)]
+        public async Task A_receive_task_acknowledges_batches_after_its_calculation_task_is_stopped()
+        {
+            await OpenProjectAsync("i25_receive");
+            var db = Project.DBName;
+            Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "ST", N = 1000, E = 1000, Z = 100, IsStation = true }));
+            Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "P", N = 1050, E = 1060, Z = 100 }));
+            var receive = new TMOSTask { TaskName = "Receive", TaskType = TaskType.UniteSingleStDataReceiveTask };
+            var cal = new TMOSTask { TaskName = "Cal", TaskType = TaskType.CalculationTask, AdjustorName = "AutoSplitStAdjustor" };
+            Assert.True(new TMOSTaskBLL(db).Add(receive));
+            Assert.True(new TMOSTaskBLL(db).Add(cal));
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            // the receive task's network setting and the calculation task's relation, as their setting windows store them
+            Assert.True(new DownLoadPlatformInfoBLL(db).Add(new DownLoadPlatformInfo { TaskId = receive.ID, PlatformName = TMOSTcpServerDownLoader.NAME, OrglDFormat = OrglDSaveToShenZhen.NAME, LocalIp = "127.0.0.1", LocalPort = port }));
+            Assert.True(new UniteCalTaskRelateBLL(db).Add(new UniteCalTaskRelate { TaskId = cal.ID, RelayTaskId = receive.ID }));
+
+            var running = Main.RunningBLL;
+            var opened = await running.OpenOneTaskAsync(Project, receive.ID);
+            Assert.True(opened.IsSuccess, opened.ErrorMessage);
+            try
+            {
+                opened = await running.OpenOneTaskAsync(Project, cal.ID);
+                Assert.True(opened.IsSuccess, opened.ErrorMessage);
+                // the calculation task, selected once opened, is stopped; the receive task runs on
+                Assert.Same(opened.Content, running.SelectOperator);
+                await running.EndSelectedTask();
+
+                Assert.Equal("success", await SendBatch(port));
+            }
+            finally
+            {
+                await running.EndATask(db, receive.ID);
+            }
+        }
+    }
+}
