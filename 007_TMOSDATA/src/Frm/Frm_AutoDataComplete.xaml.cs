@@ -70,7 +70,7 @@ namespace TMOS_DATA.Frm
                 // Order matters: cycles are deleted and reindexed first, and only then are the
                 // gaps filled.
                 DataCompleteBLL.DeleteCycAndSetCycIndex(BLL.SelectProj.DBName, BLL.Task, tra);
-                DataCompleteBLL.SimpleComplete(BLL.SelectProj.DBName, BLL.Task.ID);
+                DataCompleteBLL.SimpleComplete(BLL.SelectProj.DBName, BLL.Task.ID, startDate: selectTime);
             });
             MessageBox.Show(FormatHelper.GetWord("ExecuteFinish"));
         }

@@ -475,12 +475,13 @@ namespace TMOS_BLL.DataBrowseBLL
             ArrangementCycIndex(maxCyc, taskId, db);
         }
 
-        public static void SimpleComplete(string db, long taskId, int? maxSetCyc = null)
+        public static void SimpleComplete(string db, long taskId, int? maxSetCyc = null, DateTime? startDate = null)
         {
             StudyPointBLL StudyPointBLL = new StudyPointBLL(db);
             CycInfoBLL CycInfoBLL = new CycInfoBLL(db);
             OriginalDataBLL oDATAbll = new OriginalDataBLL(db);
             oDATAbll.Min(t => t.SEARCH_TIME, t => t.TaskId == taskId, out DateTime startTime);
+            startTime = startDate ?? startTime;
 
             // Truncated to midnight so that whole days are compared.
             startTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, 0, 0, 0);
