@@ -357,13 +357,11 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
         public int GetControlPointCount()
         {
             int count = 0;
-            // Ids are made distinct within each source only. A station that is also an observed
-            // point is counted twice when it is a control point.
             List<long> pointsId = new List<long>(UnAdjustCycData.Count + StInfos.Count);
             pointsId.AddRange(UnAdjustCycData.Select(p => p.PointId).Distinct());
             pointsId.AddRange(StInfos.Select(p => p.PointId).Distinct());
 
-            foreach (long p in pointsId)
+            foreach (long p in pointsId.Distinct())
             {
                 // Ids with no entry in Csps are not counted.
                 bool containCp = Csps.Exists(c => c.ID == p && c.IsControlPoint);
