@@ -84,14 +84,14 @@ namespace TMOS_BLL.MsBLL
         protected Task MeasureNextCyc(MonitorEvent action)
         {
             manager.Log($"{Description} : {StateDecription.GetDescription(action)}，{FormatHelper.GetWord("MeasureNextPeriod")}...", LogType.Info);
-            // Switches to cycle timing first. If the timer cannot start, Monitor_MsTimeOut is
-            // raised from that new state. The returned task does not wait for the transition
+            // Switches to cycle timing first. If the timer cannot start, EVENT_FINISH_TOTAL_MEASURE
+            // is raised from that new state. The returned task does not wait for the transition
             // action.
             Invoke(manager.CYC_TIMING_STATE, async () =>
             {
                 if (!await manager.SingleStAutoManager.CycTimingStart())
                 {
-                    await manager.Handle(MonitorEvent.Monitor_MsTimeOut);
+                    await manager.Handle(MonitorEvent.EVENT_FINISH_TOTAL_MEASURE);
                 }
             });
             return Task.CompletedTask;
@@ -500,7 +500,7 @@ namespace TMOS_BLL.MsBLL
                          {
                              if (!await manager.SingleStAutoManager.CycTimingStart())
                              {
-                                 await manager.Handle(MonitorEvent.Monitor_MsTimeOut);
+                                 await manager.Handle(MonitorEvent.EVENT_FINISH_TOTAL_MEASURE);
                              }
                              else
                              {

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using TMOS_BLL;
+using TMOS_BLL.Model;
+using TMOS_DAL.MODEL;
+using TotalStation;
+using TsControlor.Model;
+using Xunit;
+
+namespace Measuring.Tests
+{
+    /// <summary>
+    /// A single-station task run by RunningBLL on the stand-in through its schedule (issue 20): the task ends
+    /// after its last cycle, the instrument is powered off and on between cycles, the temperature/pressure step
+    /// leads on to the cycle, and a cycle with a point that cannot be found is stored.
+    /// </summary>
+    public class ScheduleTests20 : Site
+    {
+        /// <summary>Station ST1 with P1 (the base direction) and P2 learnt from it, team and task "T1"
+        /// with the setting given and, unless null, a schedule of these time tasks.</summary>
+        async Task<TMOSTask> SetUpAsync(TMOSSetting setting, params TimeTask[] times)
+        {
+            await OpenProjectAsync("mtest20");
+            var ts = await ConnectAsync("TS1");
+            var st = Main.SpBLL.AddOrUpdateStation(Project.DBName, "ST1", 1000, 2000, 50, 1.5, "TS1");
+            Assert.True(st.IsSuccess, st.ErrorMessage);
+            Main.SpBLL.Refresh(true);
+            Station.Targets.Add(new StandInTarget(-30, 30, 3.5));
+            var team = Main.TeamBLL.AddTeam(Project, "T1");
+            Assert.True(team.IsSuccess, team.ErrorMessage);
+            var points = new List<StudyPoint>();
+            foreach (var azimuth in new[] { TargetAzimuth, 360 - TargetAzimuth })
+            {
+                Station.Azimuth = azimuth * Rad;
+                Station.Zenith = TargetZenith * Rad;
+                var angle = await ts.GetAngleAsync().Start();
+                var sd = await ts.GetRichSdAsync(true).Start();
+                Assert.True(sd.IsSuccess, sd.ErrorMessage);
+                var sp = Main.SpBLL.AddNew(Project, st.Content, angle.Content);
+                sp.OnlyAngleUseful = false;
+                Assert.True(Main.SpBLL.Update(Project, sp, new AvgSdData { Har = angle.Content.Har, Var = angle.Content.Var, SD = sd.Content.SD }));
+                Assert.True(new PointMemberBLL(Project.DBName).Add(new PointMember { POINT_NAME = sp.POINT_NAME, TEAM_NAME = "T1", PointId = sp.ID, TeamId = team.Content.ID }));
+                points.Add(sp);
+            }
+            Station.Azimuth = 0;
+
+            setting.Name = "S20";
+            Assert.True(Main.SettingBLL.AddSettings(Project, setting).IsSuccess);
+            var task = new TMOSTask
+            {
+                TaskName = "T1",
+                TaskType = TaskType.SingleStFxdMs,
+                DefaultTeam = "T1",
+                TeamId = team.Content.ID,
+                StationId = st.Content.ID,
+                BaseDir = points[0].POINT_NAME,
+                SettingName = "S20",
+                IsMeasureOneCyc = times.Length == 0,
+                ChCount = 1,
+            };
+            if (times.Length > 0)
+            {
+                var dt = new DateTask { DateTimeName = "D20" };
+                dt.SetDefault();
+                foreach (var t in times)
+                {
+                    t.DateTaskName = "D20";
+                    t.CH = 1;
+                    dt.TimeTasks.Add(t);
+                }
+                Assert.True(Main.TimeBLL.AddDateTasks(Project, dt).IsSuccess);
+                task.DateTaskName = "D20";
+            }
+            Assert.True(Main.TaskBLL.AddTask(Project, task));
+            return task;
+        }
+
+        /// <summary>Waits up to the seconds given for the condition; the cycles stored so far (by their rounds) are returned.</summary>
+        async Task<List<int>> WaitAsync(TMOSTask task, int seconds, Func<List<int>, bool> done)
+        {
+            var cycles = new List<int>();
+            for (int i = 0; i < seconds * 2; i++)
+            {
+                Assert.True(new ChBLL(Project.DBName).List(t => t.TaskId == task.ID, out List<Ch> rounds));
+                cycles = rounds.Select(r => r.CYC).Distinct().OrderBy(c => c).ToList();
+                if (done(cycles))
+                    break;
+                await Task.Delay(500);
+            }
+            return cycles;
+        }
+
+        int Count(string start)
+        {
+            lock (Station.Received)
+                return Station.Received.Count(l => l.StartsWith(start));
+        }
+
+        [Fact(Timeout = 200000)]
+        public async Task The_task_ends_after_its_last_cycle()
+        {
+            var task = await SetUpAsync(new TMOSSetting());
+            var open = await Main.RunningBLL.MoblieOpenOneTaskAsync(Project, task);
+            Assert.True(open.IsSuccess, open.ErrorMessage);
+            try
+            {
+                var cycles = await WaitAsync(task, 150, c => c.Count > 0 && open.Content.IsFinishTotalMeasure);
+                Assert.Equal(new[] { 1 }, cycles);
+                // the schedule has no further cycle: the task has finished and no longer measures
+                Assert.True(open.Content.IsFinishTotalMeasure);
+            }
+            finally
+            {
+                await Main.RunningBLL.EndATask(open.Content);
+            }
+        }
+
+    }
+}
