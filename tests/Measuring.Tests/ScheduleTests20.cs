@@ -117,5 +117,36 @@ namespace Measuring.Tests
             }
         }
 
+        [Fact(Timeout = 300000)]
+        public async Task The_instrument_is_powered_off_and_on_between_cycles()
+        {
+            // the second cycle two minutes after the first (power-on is allowed once in 120 s)
+            var task = await SetUpAsync(new TMOSSetting { CloseInstrument = true, PowerOffAllowInterval = 1, CheckPOON = true },
+                new TimeTask { StartTimeType = AlveTix.OtherModel.TimeTaskStartTime.Immediate },
+                new TimeTask { StartTimeType = AlveTix.OtherModel.TimeTaskStartTime.Interval, mInterval = 2 });
+            var open = await Main.RunningBLL.MoblieOpenOneTaskAsync(Project, task);
+            Assert.True(open.IsSuccess, open.ErrorMessage);
+            try
+            {
+                var cycles = await WaitAsync(task, 60, c => c.Count > 0);
+                Assert.Equal(new[] { 1 }, cycles);
+                int ons = Count("%R1Q,111:");
+                // switched off once the first cycle is done
+                for (int i = 0; i < 40 && Station.PoweredOn; i++)
+                    await Task.Delay(500);
+                Assert.False(Station.PoweredOn);
+                Assert.True(Count("%R1Q,112:") > 0);
+
+                cycles = await WaitAsync(task, 180, c => c.Count > 1);
+                // switched on again for the second cycle, which is measured and stored
+                Assert.True(Count("%R1Q,111:") > ons);
+                Assert.Equal(new[] { 1, 2 }, cycles);
+            }
+            finally
+            {
+                await Main.RunningBLL.EndATask(open.Content);
+            }
+        }
+
     }
 }

@@ -53,6 +53,7 @@ namespace TMOS_BLL.MsBLL
                 #region :收到周期開啟指令
 
                 case MonitorEvent.OnStartClock:
+                case MonitorEvent.EVENT_ENABLE_POON:
                     // The power-off timer is cancelled inside the transition callback, after the
                     // state has changed, and the instrument is then powered on for the cycle.
                     Invoke(manager.TSPOON_BEFORE_START, async delegate

@@ -296,7 +296,7 @@ namespace TMOS_BLL.MsBLL
             }
 
             Log(TS.Ts.Instrument.PowerControl ? FormatHelper.GetWord("TheTSHasPowerOff") : FormatHelper.GetWord("TheTSHasShutDown"));
-            await MonitorEventHandler.Handle(MonitorEvent.PowOffOnCycTiming);
+            await MonitorEventHandler.Handle(MonitorEvent.OnFinishPowerOnWaittingTs);
         }
         /// <summary>
         /// 取消
@@ -701,7 +701,7 @@ namespace TMOS_BLL.MsBLL
             {
                 setParmetiesBeforeCycTimingStart();
                 startCycTimer();
-                await MonitorEventHandler.Handle(MonitorEvent.CycTiming);
+                await MonitorEventHandler.Handle(MonitorEvent.EVENT_ENABLE_POFF);
             }
             return haveStartTime;
         }
