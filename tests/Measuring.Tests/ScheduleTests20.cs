@@ -148,5 +148,30 @@ namespace Measuring.Tests
             }
         }
 
+        [Fact(Timeout = 200000)]
+        public async Task The_cycle_starts_after_the_temperature_and_pressure_are_set()
+        {
+            var task = await SetUpAsync(new TMOSSetting { IsAutoSetTempAndPress = true });
+            Station.Sensors = new SensorBox { Temperature = 12.5, Pressure = 1008.4 };
+            var ts = (await Main.ConnectionBLL.GetTs(Project, "TS1")).Content;
+            var provider = new TsControlor.Manager.AllaVoTempPresureProvider();
+            Assert.True(ts.SetTempPresureProvider(provider, new TsControlor.BaseTempPressureProviderInfo { MinReadTime = 2, MaxReadTime = 4, ReadInterval = 0 }, string.Empty).IsSuccess);
+            Assert.True((await provider.Start()).IsSuccess);
+
+            var open = await Main.RunningBLL.MoblieOpenOneTaskAsync(Project, task);
+            Assert.True(open.IsSuccess, open.ErrorMessage);
+            try
+            {
+                var cycles = await WaitAsync(task, 150, c => c.Count > 0);
+                Assert.Contains("Request,PT", Station.Received);
+                Assert.Equal(12.5, Station.DryTemperature, 3);
+                Assert.Equal(new[] { 1 }, cycles);
+            }
+            finally
+            {
+                await Main.RunningBLL.EndATask(open.Content);
+            }
+        }
+
     }
 }

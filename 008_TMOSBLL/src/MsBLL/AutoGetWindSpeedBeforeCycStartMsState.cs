@@ -82,6 +82,7 @@ namespace TMOS_BLL.MsBLL
                 // Wind over the limit, background timeout and repeated faults still go on to
                 // measuring, so a wind reading never blocks the cycle.
                 case MonitorEvent.OnStarttMeasureAuto:
+                case MonitorEvent.GetWindSpeedSuccess:
                 case MonitorEvent.OnWindOverStart:
                 case MonitorEvent.OnBackgourndMonitorTimeOut:
                 case MonitorEvent.OnContinueTsAbnormal:

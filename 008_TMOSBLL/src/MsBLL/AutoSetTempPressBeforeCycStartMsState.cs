@@ -77,6 +77,7 @@ namespace TMOS_BLL.MsBLL
                 // Unlike the wind state, a manual start is also accepted here. Every start path
                 // cancels the pending set first.
                 case MonitorEvent.OnStarttMeasureAuto:
+                case MonitorEvent.SetTempAndPressSuccess:
                 case MonitorEvent.OnStartMeasureByHand:
                 case MonitorEvent.OnBackgourndMonitorTimeOut:
                 case MonitorEvent.OnContinueTsAbnormal:
