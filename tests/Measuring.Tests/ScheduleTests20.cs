@@ -173,5 +173,26 @@ namespace Measuring.Tests
             }
         }
 
+        [Fact(Timeout = 200000)]
+        public async Task A_cycle_with_a_point_that_cannot_be_found_is_stored()
+        {
+            var task = await SetUpAsync(new TMOSSetting { ReSearchInterval = 5, ReSearchTime = 1 });
+            // P2 is gone from the field
+            Station.Targets.RemoveAt(1);
+            var open = await Main.RunningBLL.MoblieOpenOneTaskAsync(Project, task);
+            Assert.True(open.IsSuccess, open.ErrorMessage);
+            try
+            {
+                var cycles = await WaitAsync(task, 150, c => c.Count > 0);
+                Assert.Equal(new[] { 1 }, cycles);
+                Assert.True(new ChBLL(Project.DBName).List(t => t.TaskId == task.ID, out List<Ch> rounds));
+                Assert.Contains(rounds, r => r.POINT_NAME == "p1");
+                Assert.DoesNotContain(rounds, r => r.POINT_NAME == "p2");
+            }
+            finally
+            {
+                await Main.RunningBLL.EndATask(open.Content);
+            }
+        }
     }
 }

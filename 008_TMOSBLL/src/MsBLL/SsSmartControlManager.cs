@@ -300,12 +300,10 @@ namespace TMOS_BLL.MsBLL
     [Description("正在处于暂停")]
     public class PauseSecondsOnMeasureState : BaseState, IState
     {
-        DateTime startPauseTime;
         public PauseSecondsOnMeasureState(SingleStStateManager manager) : base(manager)
         {
             IsTsWorkingState = true;
             Description = FormatHelper.GetWord("PauseSecondsWhileMeasureState");
-            startPauseTime = DateTime.Now;
         }
 
         public override async Task<CommonExecuteResult> Handle(MonitorEvent action, object args)
@@ -313,18 +311,14 @@ namespace TMOS_BLL.MsBLL
             switch (action)
             {
                 case MonitorEvent.Monitor_TimingToGo:
-                    // Monitor_TimingToGo arrives repeatedly. Measuring resumes only after
-                    // ReSearchInterval seconds since the pause began, and earlier ticks are
-                    // ignored.
-                    if ((DateTime.Now - startPauseTime).TotalSeconds > manager.SingleStAutoManager.GetTMOSSetting().ReSearchInterval)
+                    // Monitor_TimingToGo arrives once, when the wait started with the pause has
+                    // passed (ReSearchInterval seconds, or the shorter wait after a skipped point).
+                    manager.SingleStAutoManager.StopWaitForAWhile();
+                    Invoke(manager.MEASURE_STATE,async () =>
                     {
-                        manager.SingleStAutoManager.StopWaitForAWhile();
-                        Invoke(manager.MEASURE_STATE,async () =>
-                        {
-                            manager.Log($"{Description} : {FormatHelper.GetWord("LongTimeNoDataReceive")},{FormatHelper.GetWord("EndPauseAndContinueMeasure")}...", LogType.Info);
-                            await manager.SingleStAutoManager.Goon(true);
-                        });
-                    }
+                        manager.Log($"{Description} : {FormatHelper.GetWord("LongTimeNoDataReceive")},{FormatHelper.GetWord("EndPauseAndContinueMeasure")}...", LogType.Info);
+                        await manager.SingleStAutoManager.Goon(true);
+                    });
                     return CommonExecuteResult.Success;
                 case MonitorEvent.Monitor_HangUpTimeOut:
                     Invoke(manager.MEASURE_STATE, async () =>
