@@ -209,7 +209,7 @@ namespace TMOS_BLL.MsBLL
                 return;
             }
             Log(FormatHelper.GetWord("TheTSMayPowerOnAndContinueToMeasure"));
-            await MonitorEventHandler.Handle(MonitorEvent.OnePauseFinish);
+            await MonitorEventHandler.Handle(MonitorEvent.EVENT_PERMISSION_CONTINUE);
         }
         public void CancelPoonWhileInstrumentNoResponse()
         {
@@ -331,7 +331,7 @@ namespace TMOS_BLL.MsBLL
                 return;
             }
             Log(TS.Ts.Instrument.PowerControl ? FormatHelper.GetWord("TheTSHasPowerOff") : FormatHelper.GetWord("TheTSHasShutDown"));
-            await MonitorEventHandler.Handle(MonitorEvent.PowerOffOnAbandonCurrentCyc).ConfigureAwait(false);
+            await MonitorEventHandler.Handle(MonitorEvent.OnContinueWork).ConfigureAwait(false);
         }
         internal async Task SetTelescopeDown()
         {
@@ -415,7 +415,7 @@ namespace TMOS_BLL.MsBLL
             // without raising it.
             if (token.CancelReson == CancelReson.InnerTimeOut)
             {
-                await MonitorEventHandler.Handle(MonitorEvent.InstruOnNoResponeReStart);
+                await MonitorEventHandler.Handle(MonitorEvent.Monitor_stop_tsTiming);
             }
             return Unit.Value;
         }
@@ -849,7 +849,7 @@ namespace TMOS_BLL.MsBLL
                 if (timeSpan.TotalHours > 1)
                 {
                     risMeasureMessageChangeEvent(UIMeasureMessage.PcSleepOver);
-                    await MonitorEventHandler.Handle(MonitorEvent.AppointMeasureOver);
+                    await MonitorEventHandler.Handle(MonitorEvent.EVENT_MEASURE_FAIL);
                     return (false, isContinueTiming, timeSpan);
                 }
             }
@@ -907,7 +907,7 @@ namespace TMOS_BLL.MsBLL
                     }
                     catch { break; }
                     var lastDt = RuningParameter.LastGetDataTime;
-                    // After 120 s without a reading, DataNoReceiveTimeOut is raised on every 1 s
+                    // After 120 s without a reading, EVENT_CYC_TIMING is raised on every 1 s
                     // tick until new data updates LastGetDataTime. The handler runs on a separate
                     // task, so the watchdog loop is never blocked by it.
                     if ((DateTime.Now - lastDt).TotalMilliseconds >= 120 * 1000)
@@ -915,7 +915,7 @@ namespace TMOS_BLL.MsBLL
                         Log(string.Format("{0} [{1:yyyy/MM/dd HH:mm:ss}]", FormatHelper.GetWord("LongTimeNoDataReceive"), DateTime.Now), LogType.Error);
                         System.Threading.Tasks.Task.Run(async () =>
                         {
-                            await MonitorEventHandler.Handle(MonitorEvent.DataNoReceiveTimeOut);
+                            await MonitorEventHandler.Handle(MonitorEvent.EVENT_CYC_TIMING);
                         });
                     }
                 }
@@ -998,7 +998,7 @@ namespace TMOS_BLL.MsBLL
                             risMeasureMessageChangeEvent(UIMeasureMessage.CycMeasureOverTime);
                             // The handler is waited on synchronously, so the timer task ends only
                             // after the state machine has handled the timeout.
-                            MonitorEventHandler.Handle(MonitorEvent.CycMsTimeOutOfLimit).Wait();
+                            MonitorEventHandler.Handle(MonitorEvent.EVENT_START_MS).Wait();
                         }
                         return;
                     }
@@ -1151,7 +1151,7 @@ namespace TMOS_BLL.MsBLL
                     if (seconds > inv)
                     {
                         isPrepareGoonTiming = false;
-                        MonitorEventHandler.Handle(MonitorEvent.OnePauseFinish).Wait();
+                        MonitorEventHandler.Handle(MonitorEvent.EVENT_PERMISSION_CONTINUE).Wait();
                         return;
                     }
                 }
@@ -1454,7 +1454,7 @@ namespace TMOS_BLL.MsBLL
                     return;
                 }
                 Log(FormatHelper.GetWord("The_target_is_a_reflective_sheet_or_no_prism_automatically_paused"));
-                await MonitorEventHandler.Handle(MonitorEvent.AutoPauseWhileTargetIsTapeOrReflectless);
+                await MonitorEventHandler.Handle(MonitorEvent.OnStMsImpossible);
                 Pause();
                 risMeasureMessageChangeEvent(UIMeasureMessage.AutoPauseWhileTargetIsTapeOrReflectless);
             }
@@ -1595,7 +1595,7 @@ namespace TMOS_BLL.MsBLL
                 return;
             }
             risMeasureMessageChangeEvent(UIMeasureMessage.AutoPauseOneDirAbornomal);
-            await MonitorEventHandler.Handle(MonitorEvent.OneDirOverFlowAutoPause);
+            await MonitorEventHandler.Handle(MonitorEvent.OnPauseByTargetBlocked);
         }
         private async Task<bool> defaultProcessOneDirError(int haveErrorHappenTimes, ErrorReason reason, ExecuteResult executeResult)
         {

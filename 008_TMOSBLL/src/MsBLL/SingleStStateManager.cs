@@ -90,11 +90,12 @@ namespace TMOS_BLL.MsBLL
                         manager.SingleStAutoManager.TsStopActionStartWaitForAWhile(3);
                     });
                     break;
-                // Fail, success and wrong results all advance to the next cycle in the same way.
-                // The outcome is handed through as the action.
+                // Fail, success and wrong results, and a cycle over its time limit, all advance to
+                // the next cycle in the same way. The outcome is handed through as the action.
                 case DeformationMonitoring.MonitorEvent.OnStMsFail:
                 case DeformationMonitoring.MonitorEvent.OnStMsSuccess:
                 case DeformationMonitoring.MonitorEvent.OnStMsWrong:
+                case DeformationMonitoring.MonitorEvent.EVENT_START_MS:
                     await MeasureNextCyc(action);
                     break;
                 // args is read as a string. A non-string argument arrives as null.
@@ -995,7 +996,7 @@ namespace TMOS_BLL.MsBLL
         {
             if (Slave != null)
             {
-                await Slave.Handle(DeformationMonitoring.MonitorEvent.OnMasterGoon);
+                await Slave.Handle(DeformationMonitoring.MonitorEvent.MonitorResult_MasterTaskStateEnd);
             }
         }
 

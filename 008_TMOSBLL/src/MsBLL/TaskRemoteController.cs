@@ -151,13 +151,13 @@ namespace TMOS_BLL.MsBLL
             }
             else if (ch > 0)
             {
-              await  SingleStStateManager.Handle(TsControlor.BLL.DeformationMonitoring.MonitorEvent.Remote测量信息获取响应, ch);
+              await  SingleStStateManager.Handle(TsControlor.BLL.DeformationMonitoring.MonitorEvent.EVENT_INSERT_TIME_TASK, ch);
                 return res;
             }
             else if (ch < 0)
             {
                 OnMsgBroadCast?.Invoke(FormatHelper.GetWord("MeasureStop"));
-                await SingleStStateManager.Handle(TsControlor.BLL.DeformationMonitoring.MonitorEvent.Remote测量信息获取响应异常, msg);
+                await SingleStStateManager.Handle(TsControlor.BLL.DeformationMonitoring.MonitorEvent.EVENT_TASK_COMPLETE, msg);
                 return res;
             }
             return res;

@@ -81,7 +81,7 @@ namespace TsControlor.BLL.DeformationMonitoring
         {
             if (HaveDisposed) return;
             Log(FormatHelper.GetFormatString("ANonNegligibleErrorHasOccurredFormat", CMD.ExecuteResultToString.ToFullExplainString(SR), FormatHelper.GetWord("CheckTSWhenContinuous")));
-            await MonitorEventHandler.Handle(MonitorEvent.HardWareNotIgnorableUnProcessableError);
+            await MonitorEventHandler.Handle(MonitorEvent.OnTsHardWareNotIgnorableUnProcessableError);
         }
         /// <summary>
         /// 当棱镜值设置完成之后应该开始倒镜观测
@@ -684,7 +684,7 @@ namespace TsControlor.BLL.DeformationMonitoring
             // Reconnecting stays allowed by default; the event handler may still set
             // CancelReConnect.
             e.CancelReConnect = false;
-            await MonitorEventHandler.Handle(MonitorEvent.TsReBuildingConnection, e);
+            await MonitorEventHandler.Handle(MonitorEvent.EVENT_INSTRUMENT_NO_RESPONSE, e);
         }
         protected void risPropertyChanged(string Prop)
         {
