@@ -84,14 +84,14 @@ namespace TMOS_BLL.MsBLL
         protected Task MeasureNextCyc(MonitorEvent action)
         {
             manager.Log($"{Description} : {StateDecription.GetDescription(action)}，{FormatHelper.GetWord("MeasureNextPeriod")}...", LogType.Info);
-            // Switches to cycle timing first. If the timer cannot start, Monitor_MsTimeOut is
-            // raised from that new state. The returned task does not wait for the transition
+            // Switches to cycle timing first. If the timer cannot start, EVENT_FINISH_TOTAL_MEASURE
+            // is raised from that new state. The returned task does not wait for the transition
             // action.
             Invoke(manager.CYC_TIMING_STATE, async () =>
             {
                 if (!await manager.SingleStAutoManager.CycTimingStart())
                 {
-                    await manager.Handle(MonitorEvent.Monitor_MsTimeOut);
+                    await manager.Handle(MonitorEvent.EVENT_FINISH_TOTAL_MEASURE);
                 }
             });
             return Task.CompletedTask;
@@ -300,12 +300,10 @@ namespace TMOS_BLL.MsBLL
     [Description("正在处于暂停")]
     public class PauseSecondsOnMeasureState : BaseState, IState
     {
-        DateTime startPauseTime;
         public PauseSecondsOnMeasureState(SingleStStateManager manager) : base(manager)
         {
             IsTsWorkingState = true;
             Description = FormatHelper.GetWord("PauseSecondsWhileMeasureState");
-            startPauseTime = DateTime.Now;
         }
 
         public override async Task<CommonExecuteResult> Handle(MonitorEvent action, object args)
@@ -313,18 +311,14 @@ namespace TMOS_BLL.MsBLL
             switch (action)
             {
                 case MonitorEvent.Monitor_TimingToGo:
-                    // Monitor_TimingToGo arrives repeatedly. Measuring resumes only after
-                    // ReSearchInterval seconds since the pause began, and earlier ticks are
-                    // ignored.
-                    if ((DateTime.Now - startPauseTime).TotalSeconds > manager.SingleStAutoManager.GetTMOSSetting().ReSearchInterval)
+                    // Monitor_TimingToGo arrives once, when the wait started with the pause has
+                    // passed (ReSearchInterval seconds, or the shorter wait after a skipped point).
+                    manager.SingleStAutoManager.StopWaitForAWhile();
+                    Invoke(manager.MEASURE_STATE,async () =>
                     {
-                        manager.SingleStAutoManager.StopWaitForAWhile();
-                        Invoke(manager.MEASURE_STATE,async () =>
-                        {
-                            manager.Log($"{Description} : {FormatHelper.GetWord("LongTimeNoDataReceive")},{FormatHelper.GetWord("EndPauseAndContinueMeasure")}...", LogType.Info);
-                            await manager.SingleStAutoManager.Goon(true);
-                        });
-                    }
+                        manager.Log($"{Description} : {FormatHelper.GetWord("LongTimeNoDataReceive")},{FormatHelper.GetWord("EndPauseAndContinueMeasure")}...", LogType.Info);
+                        await manager.SingleStAutoManager.Goon(true);
+                    });
                     return CommonExecuteResult.Success;
                 case MonitorEvent.Monitor_HangUpTimeOut:
                     Invoke(manager.MEASURE_STATE, async () =>
@@ -500,7 +494,7 @@ namespace TMOS_BLL.MsBLL
                          {
                              if (!await manager.SingleStAutoManager.CycTimingStart())
                              {
-                                 await manager.Handle(MonitorEvent.Monitor_MsTimeOut);
+                                 await manager.Handle(MonitorEvent.EVENT_FINISH_TOTAL_MEASURE);
                              }
                              else
                              {
