@@ -16,6 +16,7 @@ namespace Measuring.Tests
         public void The_start_stops_at_the_licence_check_with_NotUsePermission()
         {
             var dir = System.AppDomain.CurrentDomain.BaseDirectory;
+            File.Delete(Path.Combine(dir, "ServiceInfo.ini")); // left by the API tests that read the service's settings
             var psi = new ProcessStartInfo("mono", "T-MOS.exe")
             {
                 WorkingDirectory = dir,
