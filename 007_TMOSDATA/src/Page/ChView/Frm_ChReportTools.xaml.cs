@@ -56,64 +56,39 @@ namespace TMOS_DATA.Page.ChView
         /// <summary>
         /// 参考期与测量期的角度矢量之差（疑似移动点）
         /// </summary>
-        private async void btn_dVD_Click(object sender, RoutedEventArgs e)
+        private void btn_dVD_Click(object sender, RoutedEventArgs e)
         {
-            Close();
-            if (!SelectTwoCyc(out int baseCyc, out int thisCyc))
-            {
-                return;
-            }
-            var res = await CHViewBLL.GetSuspectMovePointAsync(baseCyc, thisCyc);
-            if (!res.IsSuccess)
-            {
-                MessageBox.Show(res.ErrorMessage);
-                return;
-            }
-            new Frm_dVDChart(res.Content.Item1, baseCyc, thisCyc, CHViewBLL.Task).Show();
+            ShowWithSuspectMovePoints((baseCyc, thisCyc, dvds) => new Frm_dVDChart(dvds, baseCyc, thisCyc, CHViewBLL.Task));
         }
 
         /// <summary>
         /// 参考期与测量期的移动排名与距离差图
         /// </summary>
-        private async void btn_dSd_Click(object sender, RoutedEventArgs e)
+        private void btn_dSd_Click(object sender, RoutedEventArgs e)
         {
-            Close();
-            if (!SelectTwoCyc(out int baseCyc, out int thisCyc))
-            {
-                return;
-            }
-            var res = await CHViewBLL.GetSuspectMovePointAsync(baseCyc, thisCyc);
-            if (!res.IsSuccess)
-            {
-                MessageBox.Show(res.ErrorMessage);
-                return;
-            }
-            new Frm_dSdChart(CHViewBLL.GetMoveRanks(baseCyc, thisCyc), CHViewBLL.GetStuyPoints(), res.Content.Item1).Show();
+            ShowWithSuspectMovePoints((baseCyc, thisCyc, dvds) => new Frm_dSdChart(CHViewBLL.GetMoveRanks(baseCyc, thisCyc), CHViewBLL.GetStuyPoints(), dvds));
         }
 
         /// <summary>
         /// 参考期与测量期的平面热力图
         /// </summary>
-        private async void btn_HorHeatMap_Click(object sender, RoutedEventArgs e)
+        private void btn_HorHeatMap_Click(object sender, RoutedEventArgs e)
         {
-            Close();
-            if (!SelectTwoCyc(out int baseCyc, out int thisCyc))
-            {
-                return;
-            }
-            var res = await CHViewBLL.GetSuspectMovePointAsync(baseCyc, thisCyc);
-            if (!res.IsSuccess)
-            {
-                MessageBox.Show(res.ErrorMessage);
-                return;
-            }
-            new Frm_HorHeatMap(CHViewBLL.GetStuyPoints(), res.Content.Item1).Show();
+            ShowWithSuspectMovePoints((baseCyc, thisCyc, dvds) => new Frm_HorHeatMap(CHViewBLL.GetStuyPoints(), dvds));
         }
 
         /// <summary>
         /// 参考期与测量期的竖向热力图
         /// </summary>
-        private async void btn_VerHeatMap_Click(object sender, RoutedEventArgs e)
+        private void btn_VerHeatMap_Click(object sender, RoutedEventArgs e)
+        {
+            ShowWithSuspectMovePoints((baseCyc, thisCyc, dvds) => new Frm_VerHeatMap(CHViewBLL.GetStuyPoints(), dvds));
+        }
+
+        /// <summary>
+        /// 选择参考期和测量期，检索疑似移动点，再打开 create 给出的窗口
+        /// </summary>
+        private async void ShowWithSuspectMovePoints(System.Func<int, int, System.Collections.Generic.List<TMOS_BLL.Model.PointdOrgld>, Window> create)
         {
             Close();
             if (!SelectTwoCyc(out int baseCyc, out int thisCyc))
@@ -126,7 +101,7 @@ namespace TMOS_DATA.Page.ChView
                 MessageBox.Show(res.ErrorMessage);
                 return;
             }
-            new Frm_VerHeatMap(CHViewBLL.GetStuyPoints(), res.Content.Item1).Show();
+            create(baseCyc, thisCyc, res.Content.Item1).Show();
         }
 
         /// <summary>
