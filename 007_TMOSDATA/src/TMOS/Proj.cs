@@ -56,25 +56,9 @@ namespace TMOS
                     await ProjBLL.RepairSelectedProjects(new System.Collections.Generic.List<TMOS_DAL.MODEL.TMOSProject> { ProjBLL.SelectProject });
             };
             var backUp = WordButton("BackUp");
-            backUp.Click += async (s, e) =>
-            {
-                var dlg = new System.Windows.Forms.SaveFileDialog { Filter = "CSV|*.csv" };
-                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
-                    return;
-                var res = await ProjBLL.BackUpSelectProjectToCsvAsync(ProjBLL.SelectProject, dlg.FileName);
-                if (!res.IsSuccess)
-                    MessageBox.Show(res.ErrorMessage);
-            };
+            backUp.Click += async (s, e) => await RunOnCsvFile(new System.Windows.Forms.SaveFileDialog(), f => ProjBLL.BackUpSelectProjectToCsvAsync(ProjBLL.SelectProject, f));
             var restore = WordButton("Restore");
-            restore.Click += async (s, e) =>
-            {
-                var dlg = new System.Windows.Forms.OpenFileDialog { Filter = "CSV|*.csv" };
-                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
-                    return;
-                var res = await ProjBLL.ReductSelectProjectFromCsvAsync(ProjBLL.SelectProject, dlg.FileName);
-                if (!res.IsSuccess)
-                    MessageBox.Show(res.ErrorMessage);
-            };
+            restore.Click += async (s, e) => await RunOnCsvFile(new System.Windows.Forms.OpenFileDialog(), f => ProjBLL.ReductSelectProjectFromCsvAsync(ProjBLL.SelectProject, f));
 
             var form = new StackPanel { Margin = new Thickness(4) };
             form.Children.Add(new TextBlock { Text = FormatHelper.GetWord("ProjectName"), Margin = new Thickness(4, 4, 4, 0) });
@@ -98,6 +82,19 @@ namespace TMOS
             Grid.SetColumn(form, 1);
             grid.Children.Add(form);
             Content = grid;
+        }
+
+        /// <summary>
+        /// Asks for a CSV file with dlg and runs job on it; a failure is shown.
+        /// </summary>
+        static async System.Threading.Tasks.Task RunOnCsvFile(System.Windows.Forms.FileDialog dlg, System.Func<string, System.Threading.Tasks.Task<CommonExecuteResult>> job)
+        {
+            dlg.Filter = "CSV|*.csv";
+            if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                return;
+            var res = await job(dlg.FileName);
+            if (!res.IsSuccess)
+                MessageBox.Show(res.ErrorMessage);
         }
     }
 }

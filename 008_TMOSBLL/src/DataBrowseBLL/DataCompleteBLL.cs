@@ -480,8 +480,10 @@ namespace TMOS_BLL.DataBrowseBLL
             StudyPointBLL StudyPointBLL = new StudyPointBLL(db);
             CycInfoBLL CycInfoBLL = new CycInfoBLL(db);
             OriginalDataBLL oDATAbll = new OriginalDataBLL(db);
-            oDATAbll.Min(t => t.SEARCH_TIME, t => t.TaskId == taskId, out DateTime startTime);
-            startTime = startDate ?? startTime;
+            // the chosen start date, else the task's earliest reading
+            DateTime startTime = startDate ?? default;
+            if (startDate == null)
+                oDATAbll.Min(t => t.SEARCH_TIME, t => t.TaskId == taskId, out startTime);
 
             // Truncated to midnight so that whole days are compared.
             startTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, 0, 0, 0);
