@@ -99,8 +99,11 @@ namespace FHttpUpLoad.NewFolder1
 
 				}
 			});
+			// A request that throws (e.g. the platform is down) fails the batch with its exception.
+			if (result.InnerException != null)
+				return result;
 
-			// The returned message is every Logs entry joined with commas. IsSuccess reflects only
+			// The returned message is every Logs entry joined with commas. IsSuccess reflects
 			// the "错误" checks.
 			var ret = new CommonExecuteResult<string>(string.Join(",", Logs));
 			ret.IsSuccess = isSuccess;
