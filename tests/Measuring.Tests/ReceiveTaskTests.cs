@@ -15,14 +15,13 @@ namespace Measuring.Tests
     public class ReceiveTaskTests : Site
     {
         /// <summary>One batch written as a sending station does; what the receiver writes back within 15 s.</summary>
-        static async Task<string> SendBatch(int port)
+        internal static async Task<string> SendBatch(int port, string text)
         {
             using (var client = new TcpClient())
             {
                 await client.ConnectAsync(IPAddress.Loopback, port);
                 var stream = client.GetStream();
-                var batch = Encoding.UTF8.GetBytes("Station,ST,1000.0000,1000.0000,100.0000,1.5000\r\n"
-                    + "Measure,P,1060.0000,1050.0000,100.0000,50.19443,90.00000,78.1025,0.0000,0," + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\r\n");
+                var batch = Encoding.UTF8.GetBytes(text);
                 await stream.WriteAsync(batch, 0, batch.Length);
                 var buffer = new byte[64];
                 var read = stream.ReadAsync(buffer, 0, buffer.Length);
@@ -30,13 +29,9 @@ namespace Measuring.Tests
             }
         }
 
-        [Fact(Timeout = 300000)]
-        public async Task A_receive_task_acknowledges_batches_after_its_calculation_task_is_stopped()
+        /// <summary>A receive task (TCP server on a free local port, Shenzhen format) and a calculation task related to it.</summary>
+        internal static (TMOSTask receive, TMOSTask cal, int port) AddReceiveTask(string db)
         {
-            await OpenProjectAsync("i25_receive");
-            var db = Project.DBName;
-            Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "ST", N = 1000, E = 1000, Z = 100, IsStation = true }));
-            Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "P", N = 1050, E = 1060, Z = 100 }));
             var receive = new TMOSTask { TaskName = "Receive", TaskType = TaskType.UniteSingleStDataReceiveTask };
             var cal = new TMOSTask { TaskName = "Cal", TaskType = TaskType.CalculationTask, AdjustorName = "AutoSplitStAdjustor" };
             Assert.True(new TMOSTaskBLL(db).Add(receive));
@@ -48,6 +43,17 @@ namespace Measuring.Tests
             // the receive task's network setting and the calculation task's relation, as their setting windows store them
             Assert.True(new DownLoadPlatformInfoBLL(db).Add(new DownLoadPlatformInfo { TaskId = receive.ID, PlatformName = TMOSTcpServerDownLoader.NAME, OrglDFormat = OrglDSaveToShenZhen.NAME, LocalIp = "127.0.0.1", LocalPort = port }));
             Assert.True(new UniteCalTaskRelateBLL(db).Add(new UniteCalTaskRelate { TaskId = cal.ID, RelayTaskId = receive.ID }));
+            return (receive, cal, port);
+        }
+
+        [Fact(Timeout = 300000)]
+        public async Task A_receive_task_acknowledges_batches_after_its_calculation_task_is_stopped()
+        {
+            await OpenProjectAsync("i25_receive");
+            var db = Project.DBName;
+            Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "ST", N = 1000, E = 1000, Z = 100, IsStation = true }));
+            Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "P", N = 1050, E = 1060, Z = 100 }));
+            var (receive, cal, port) = AddReceiveTask(db);
 
             var running = Main.RunningBLL;
             var opened = await running.OpenOneTaskAsync(Project, receive.ID);
@@ -60,7 +66,8 @@ namespace Measuring.Tests
                 Assert.Same(opened.Content, running.SelectOperator);
                 await running.EndSelectedTask();
 
-                Assert.Equal("success", await SendBatch(port));
+                Assert.Equal("success", await SendBatch(port, "Station,ST,1000.0000,1000.0000,100.0000,1.5000\r\n"
+                    + "Measure,P,1060.0000,1050.0000,100.0000,50.19443,90.00000,78.1025,0.0000,0," + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\r\n"));
             }
             finally
             {

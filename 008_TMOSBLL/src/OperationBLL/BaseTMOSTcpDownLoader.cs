@@ -82,9 +82,7 @@ namespace TMOS_BLL.OperationBLL
                 // Each new chunk restarts the 3 s quiet timer, so parsing waits until the stream
                 // goes idle.
                 this.calTimmer.Stop();
-                // The whole array is added, not just count bytes, so this relies on the caller
-                // passing an array of exactly the received length.
-                this.buffers.AddRange(buff);
+                this.buffers.AddRange(new ArraySegment<byte>(buff, 0, count));
                 this.OnMsgBroadCast?.Invoke(this as IAutoDownLoadFromPlatForm, $"接收到{count}个字节，缓存{this.buffers.Count}个字节 [{DateTime.Now}]");
                 this.calTimmer.Start();
             }
