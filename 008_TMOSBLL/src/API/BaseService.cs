@@ -59,7 +59,7 @@ namespace TMOS_BLL.API
             TMOSProject = projects.FirstOrDefault(t => t.ProjectName == ProjectName);
             if (TMOSProject == null)
             {
-                return new CommonExecuteResult<T>().SetInnerExecption(FormatHelper.GetWord("NotExistsProjectFormat"));
+                return new CommonExecuteResult<T>().SetInnerExecption(FormatHelper.GetWord("NotExistsProjectFormat", ProjectName));
             }
             return res;
         }

@@ -1020,7 +1020,8 @@ namespace TMOS_BLL.OperationBLL
         }
 
         /// <summary>
-        /// The cache is used only for the current project and only when it holds tasks. Otherwise
+        /// The cache is used only for the current project, only when it holds tasks and only when a
+        /// project switch has not left it stale (it still holds the previous project's). Otherwise
         /// the project's database is queried directly, which also serves projects other than the
         /// current one.
         /// </summary>
@@ -1028,7 +1029,7 @@ namespace TMOS_BLL.OperationBLL
         {
             if (this.CurrentProject != null
                 && this.CurrentProject.DBName == TMOSProject.DBName
-                && tempList.Count > 0)
+                && !needRefreshTaskList && tempList.Count > 0)
             {
                 lock (taskListLocker)
                 {
@@ -1049,7 +1050,7 @@ namespace TMOS_BLL.OperationBLL
             // list does not change the cache.
             if (this.CurrentProject != null
                 && this.CurrentProject.DBName == TMOSProject.DBName
-                && tempList.Count > 0)
+                && !needRefreshTaskList && tempList.Count > 0)
             {
                 lock (taskListLocker)
                 {

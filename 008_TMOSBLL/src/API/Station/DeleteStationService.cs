@@ -61,7 +61,7 @@ namespace TMOS_BLL.API.Station
             var searchProject = allProjects.FirstOrDefault(t => t.ProjectName == projectName);
             if (searchProject == null)
             {
-                return new CommonHttpResponseData().SetErrorMsg("NotExistsProjectFormat".GetWord()).ToResult();
+                return new CommonHttpResponseData().SetErrorMsg("NotExistsProjectFormat".GetWord(projectName)).ToResult();
             }
 
             // The third argument is the negation of IsAsStudyPoint, so a request with
