@@ -1004,6 +1004,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 return res;
             var baseStatic = CycStatistics.GetAvgCYCbyStGroup(new ChStatisticsBLL().CulMulStChs(baseorgls));
             var thisStatic = CycStatistics.GetAvgCYCbyStGroup(new ChStatisticsBLL().CulMulStChs(thisorgls));
+            foreach (var c in baseStatic.Concat(thisStatic)) c.AdjustAngle = c.dAvgHar;
             return RawDataAnalysis.GetMoveRanks(baseStatic.ToList(), thisStatic.ToList());
         }
 

@@ -78,6 +78,7 @@ namespace TMOS_BLL.ExcelReport
                     List<CulCyc> culLastCycs = CycStatistics.GetAvgCYCbyStGroup(new ChStatisticsBLL().CulMulStChs(datas[1]));
                     risProcessChange(5, 2, FormatHelper.GetWord("Counting_in_progress"));
                     List<CulCyc> culCurCycs = CycStatistics.GetAvgCYCbyStGroup(new ChStatisticsBLL().CulMulStChs(datas[0]));
+                    foreach (var c in culBaseCycs.Concat(culLastCycs).Concat(culCurCycs)) c.AdjustAngle = c.dAvgHar;
                     risProcessChange(5, 3, FormatHelper.GetWord("Counting_in_progress"));
 
                     // Naming is crossed: this list compares the base cycle to the current cycle,

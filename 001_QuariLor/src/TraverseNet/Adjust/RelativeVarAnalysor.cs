@@ -828,8 +828,8 @@ namespace QuariLor.TraverseNet.Adjust
 
         /// <summary>
         /// Uses each name from the base cycle once (its first record) and skips names missing from
-        /// the this cycle. StationName and AvgSd are taken from the first element of each cycle, so
-        /// every entry shares them.
+        /// the this cycle. StationName is taken from the first element of the base cycle, so every
+        /// entry shares it; AvgSd is the point's own distance in the this cycle.
         /// </summary>
         private static List<T> InitialPoint<T>(IEnumerable<IAdjData> baseCycPoints, IEnumerable<IAdjData> thisCycPoints, InstrumentPrecision precision) where T : MoveRank, new()
         {
@@ -852,7 +852,7 @@ namespace QuariLor.TraverseNet.Adjust
                     StationName = baseCycPoints.First().StationName,
                     BaseCycCpAdj = bp,
                     ThisCycCpAdj = tp,
-                    AvgSd = thisCycPoints.First().dAvgSD,
+                    AvgSd = tp.dAvgSD,
                     HorPositionDiffAcc = GetHorPositionDiffMeanError(precision, tp),
                 };
                 AngCoordCaculater.CulCoordinate(d.BaseCycPoint, bp.TargetHeight, bp.dAvgSD, bp.AdjustAngle, bp.dAvgVar);
