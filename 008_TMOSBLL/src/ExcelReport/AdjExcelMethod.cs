@@ -329,12 +329,15 @@ namespace TMOS_BLL.ExcelReport
                 double s121 = AngCoordCaculater.GetHD(p0.N, p0.E, p1.N, p1.E);
 
                 excel.SetCellValue(currentRowIndex, 5, s121, sheetIndex,"0.00000");
+                // A side between two known points (an attached traverse's backsight or foresight)
+                // has no distance observation, the adjustment drops it: its MS and S/MS stay empty.
+                if (hd != null)
                 excel.SetCellValue(currentRowIndex, 6, hd.Acc, sheetIndex,"0.0");
                 // The relative accuracy S/MS turns metres into millimetres before dividing by the
                 // millimetre error. For example 500 m with an MS of 2.5 mm gives 500 * 1000 / 2.5
                 // = 200000. When MS is zero the cell stays empty instead of holding an infinite
                 // value.
-                if(hd.Acc!=0)
+                if(hd != null && hd.Acc!=0)
                 excel.SetCellValue(currentRowIndex, 7, s121 * 1000 / hd.Acc , sheetIndex,"0.0");
 
                 //相对点位误差
