@@ -273,7 +273,7 @@ namespace QuariLor
         /// <summary>
         /// 平面(N,E)内点 p 到直线 a-b 的垂足
         /// </summary>
-        public static Coordinate GetCoordPerpendToVector(ICoordinate a, ICoordinate b, ICoordinate p)
+        public static Coordinate GetCoordPerpendToVector(ICoordinate p, ICoordinate a, ICoordinate b)
         {
             double vn = b.N - a.N, ve = b.E - a.E;
             double len2 = vn * vn + ve * ve;

@@ -136,9 +136,9 @@ namespace TsControlor.BLL.DeformationMonitoring
                 }
 
 
-                // The turn is not awaited; MaskSignal follows at once with a 10000 ms timeout on
-                // the turn.
-                Ts.TurnPositionAsync(0, 180, 10000);
+                // The turn is started but not awaited; MaskSignal follows at once with a 10000 ms
+                // timeout on the turn.
+                Ts.TurnPositionAsync(0, 180, 10000).Start();
                 Ts.MaskSignal();
             }
 
