@@ -277,7 +277,7 @@ namespace QuariLor
         {
             double vn = b.N - a.N, ve = b.E - a.E;
             double len2 = vn * vn + ve * ve;
-            double t = len2 == 0 ? 0 : ((p.N - a.N) * vn + (p.E - a.E) * ve) / len2;
+            double t = ((p.N - a.N) * vn + (p.E - a.E) * ve) / len2; // NaN when a and b coincide in plan
             return new Coordinate(a.N + t * vn, a.E + t * ve, p.Z);
         }
         #endregion

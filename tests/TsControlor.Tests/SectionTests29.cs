@@ -35,5 +35,12 @@ namespace TsControlor.Tests
             Assert.True(await done.Task);
             Assert.Equal(Enumerable.Range(1, 8).Select(i => i + "/8"), progress);
         }
+
+        [Fact]
+        public void WallPointsAtOneSpotAskForThemAgain()
+        {
+            var bll = new Section { TS = Ts, StZ = 1.5, SectionPointVardAngle = 45, LeftPoint = new Coordinate(12, 3, 1.5), RightPoint = new Coordinate(12, 3, 2.5) };
+            Assert.Equal("请重新测量左右点", bll.GetCirclePointsByTwoPoint().ErrorMessage);
+        }
     }
 }
