@@ -172,6 +172,7 @@ namespace BLL.Tests
             {
                 Assert.Equal(new[] { 1, 2 }.Select(c => FormatHelper.GetFormatString("ThePeriodFormat", c.ToString())), pkg.Workbook.Worksheets.Select(s => s.Name));
                 var sheet = pkg.Workbook.Worksheets[2];
+                Assert.Equal(FormatHelper.GetWord("ThePeroidOfTaskFormat", "T1", 2), sheet.Cells[1, 1].Text);
                 Assert.Equal("2", sheet.Cells[3, 1].Text);
                 Assert.Equal("P1", sheet.Cells[3, 2].Text);
                 Assert.Equal(100.0015, Convert.ToDouble(sheet.Cells[3, 6].Value), 6);
@@ -270,6 +271,9 @@ namespace BLL.Tests
                 var row = day.Elements<W.TableRow>().Last().Elements<W.TableCell>().Select(c => c.InnerText).ToList();
                 Assert.Equal(14, row.Count);
                 Assert.Equal(new[] { "P1", "K1+200", "1.50", "0.00", "-0.50", "3.25" }, row.Take(6));
+                // the multi-point table's change groups: this change, then the cumulative one
+                var groups = tables[1].Elements<W.TableRow>().First().Elements<W.TableCell>().Select(c => c.InnerText).ToList();
+                Assert.Equal(new[] { FormatHelper.GetWord("This_change_amount"), FormatHelper.GetWord("CumulativeVariation") }, groups.Skip(4).Take(2));
             }
             // the template chosen is kept in ServiceInfo.ini and offered again next time
             Assert.Equal(template, new OutPutWordReportBLL().TemplateFile);

@@ -37,7 +37,7 @@ namespace PlugIns.Tests
     }
 
     /// <summary>
-    /// 014 FTcpUpLoad (DongGuang): qzyAuto:{json}:end to the address in the user data, answered {"returnCode":0}.
+    /// 014 FTcpUpLoad (DongGuang): qzyAuto:{json}:end to the address in the user data, with the monitor name set there, answered {"returnCode":0}.
     /// </summary>
     public class FTcpUpLoadTests
     {
@@ -46,13 +46,13 @@ namespace PlugIns.Tests
         {
             using (var platform = new DongGuangPlatform())
             {
-                var args = "{\"Ip\":\"127.0.0.1\",\"Port\":" + platform.Port + ",\"Metadata\":{\"monitorName\":\"水平位移监测\",\"projectName\":\"X\"}}";
+                var args = "{\"Ip\":\"127.0.0.1\",\"Port\":" + platform.Port + ",\"Metadata\":{\"monitorName\":\"拱顶沉降\",\"projectName\":\"X\"}}";
                 var res = await Cycle.Send(new PlatformInfo { PlatformName = "东莞轨道监测平台", UserData = Convert.ToBase64String(Encoding.UTF8.GetBytes(args)) });
 
                 Assert.True(res.IsSuccess, res.ErrorMessage);
                 dynamic json = new JavaScriptSerializer().DeserializeObject(platform.LastJson);
                 Assert.Equal("T1", json["metadata"]["projectName"]);
-                Assert.Equal("水平位移监测", json["metadata"]["monitorName"]);
+                Assert.Equal("拱顶沉降", json["metadata"]["monitorName"]);
                 var p1 = json["current"][0];
                 Assert.Equal("P1", p1["pointCode"]);
                 Assert.Equal(2000.5678m, p1["eastCoord"]);
