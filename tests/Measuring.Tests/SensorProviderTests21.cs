@@ -34,6 +34,8 @@ namespace Measuring.Tests
             var res = await Main.ConnectionBLL.GetTs(Project, "TS1");
             Assert.True(res.IsSuccess, res.ErrorMessage);
             var ts = (TMOS_BLL.Model.TMOSTS)res.Content;
+            // the sensor shares the instrument's line: it is read once the connection's initialisation is done
+            await InitialisedAsync();
 
             var tp = await ts.AutoSetTempAndPressAsync(true, 5000).Start();
             Assert.True(tp.IsSuccess, tp.ErrorMessage);

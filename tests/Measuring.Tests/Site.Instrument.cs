@@ -78,11 +78,16 @@ namespace Measuring.Tests
             for (int i = 0; i < 100 && !ts.IsConnected; i++)
                 await Task.Delay(50);
             Assert.True(ts.IsConnected);
-            // ConnectionBLL initialises the instrument on connecting; its last setting is the EDM mode
+            await InitialisedAsync();
+            return ts;
+        }
+
+        /// <summary>ConnectionBLL initialises the instrument on connecting; its last setting is the EDM mode.</summary>
+        protected async Task InitialisedAsync()
+        {
             for (int i = 0; i < 200 && !Received("%R1Q,2020:"); i++)
                 await Task.Delay(50);
             await Task.Delay(600);
-            return ts;
         }
     }
 }

@@ -36,6 +36,8 @@ namespace Measuring.Tests
                             TimeOutTime = DateTime.Now.AddDays(1),
                             AllowTaskTypes = new System.Collections.Generic.List<TaskType> { TaskType.SingleStFxdMs },
                         };
+                        // the system database, as a server the program was installed on holds it
+                        FreeSqlHelper.CreateDbWhileDbNoExisted("fmos", DBSetting.GetSetting());
                         main = new MainBLL();
                         main.SimpleInitialization().Wait();
                         main.ConnectionBLL.MsgBroadCastEvent += (m, o) => { lock (Messages) Messages.Add(DateTime.Now.ToString("HH:mm:ss.fff ") + m); };
