@@ -17,20 +17,17 @@ namespace Measuring.Tests
         public async Task The_instrument_is_turned_away_when_its_task_ends()
         {
             await OpenProjectAsync("i29a_turn");
-            var ts = await ConnectAsync("TS1");
+            await ConnectAsync("TS1");
             var st = Main.SpBLL.AddOrUpdateStation(Project.DBName, "ST1", 1000, 2000, 50, 1.5, "TS1");
             Assert.True(st.IsSuccess, st.ErrorMessage);
             Main.SpBLL.Refresh(true);
             var team = Main.TeamBLL.AddTeam(Project, "T1");
             Assert.True(team.IsSuccess, team.ErrorMessage);
-            // the stand-in's prism learnt as the team's one point
-            Station.Azimuth = TargetAzimuth * Rad;
-            Station.Zenith = TargetZenith * Rad;
-            var angle = await ts.GetAngleAsync().Start();
-            var sd = await ts.GetRichSdAsync(true).Start();
-            var sp = Main.SpBLL.AddNew(Project, st.Content, angle.Content);
+            // the stand-in's prism as the team's one point, with the direction and distance the stand-in answers
+            var angle = new TsControlor.AngleData(TsControlor.CMD.ExecuteResult.OK, TargetAzimuth, TargetZenith, 0, 0);
+            var sp = Main.SpBLL.AddNew(Project, st.Content, angle);
             sp.OnlyAngleUseful = false;
-            Assert.True(Main.SpBLL.Update(Project, sp, new AvgSdData { Har = angle.Content.Har, Var = angle.Content.Var, SD = sd.Content.SD }));
+            Assert.True(Main.SpBLL.Update(Project, sp, new AvgSdData { Har = angle.Har, Var = angle.Var, SD = TargetSd }));
             Assert.True(new PointMemberBLL(Project.DBName).Add(new PointMember { POINT_NAME = sp.POINT_NAME, TEAM_NAME = "T1", PointId = sp.ID, TeamId = team.Content.ID }));
             var task = new TMOSTask { TaskName = "T1", TaskType = TaskType.SingleStFxdMs, DefaultTeam = "T1", TeamId = team.Content.ID, StationId = st.Content.ID, BaseDir = sp.POINT_NAME, SettingName = Project.DBName, IsMeasureOneCyc = true, ChCount = 1 };
             Assert.True(Main.TaskBLL.AddTask(Project, task));
