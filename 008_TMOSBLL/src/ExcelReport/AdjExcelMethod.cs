@@ -323,7 +323,9 @@ namespace TMOS_BLL.ExcelReport
                 excel.SetCellValue(currentRowIndex, 4, c.Acc, sheetIndex,"0.0");
 
                 // 边长 和边长中误差
-                var hd = adjustResults.HdDatas.Find(p => p.TargetName == c.TargetName);
+                // The side is found by both ends, or read the other way when only its reverse is kept.
+                var hd = adjustResults.HdDatas.Find(p => p.TargetName == c.TargetName && p.StationName == c.StationName)
+                    ?? adjustResults.HdDatas.Find(p => p.TargetName == c.StationName && p.StationName == c.TargetName);
                 // The side length is recomputed from the adjusted coordinates of the two endpoints
                 // and shown with five decimals, unlike the four used in the distance table.
                 double s121 = AngCoordCaculater.GetHD(p0.N, p0.E, p1.N, p1.E);
