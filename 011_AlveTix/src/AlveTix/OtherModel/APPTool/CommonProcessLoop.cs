@@ -64,7 +64,7 @@ namespace AlveTix.OtherModel.APPTool
             while (!IsClosed)
             {
                 // Blocks until an item is added. The event is reset only after the queue is found
-                // empty.
+                // empty, and set again when an item came in between the two.
                 manual.WaitOne();
                 if (IsClosed) return;
                 T s;
@@ -75,6 +75,7 @@ namespace AlveTix.OtherModel.APPTool
                 else
                 {
                     manual.Reset();
+                    if (!baseDataCollections.IsEmpty) manual.Set();
                 }
             }
         }
