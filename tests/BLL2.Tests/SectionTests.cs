@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using AlveTix.Image;
 using QuariLor;
+using QuariLor.SurfaceFitting;
 using TMOS_BLL;
 using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.Model;
@@ -58,49 +59,75 @@ namespace BLL2.Tests
         [Fact]
         public void The_regional_settlement_heat_map_tells_settling_from_heaving_ground()
         {
-            using (var p = new Project("bll2test_heat"))
+            // cycle 1 of the points settling by dZ(E, N) mm, fitted with the method as the regional settlement window does it
+            (List<XYPoint> points, ICurveSurfaceFitter fit) Site(string db, LQSurfaceFitMethod method, IEnumerable<(double e, double n)> site, Func<double, double, double> dZ)
             {
-                // a 4 x 4 grid, 10 m apart, settling in the west and heaving in the east: Ac_dZ = 0.2 (E - 15) mm
-                var spbll = new StudyPointBLL(p.Proj.DBName);
-                var cycs = new List<Cyc>();
-                for (int i = 0; i < 4; i++)
+                using (var p = new Project(db))
                 {
-                    for (int j = 0; j < 4; j++)
+                    var spbll = new StudyPointBLL(p.Proj.DBName);
+                    var cycs = new List<Cyc>();
+                    foreach (var (e, n) in site)
                     {
-                        var sp = new StudyPoint { POINT_NAME = $"G{i}{j}", E = 10 * i, N = 10 * j, Z = 5 };
+                        var sp = new StudyPoint { POINT_NAME = $"G{cycs.Count}", E = e, N = n, Z = 5 };
                         Assert.True(spbll.Add(sp));
-                        cycs.Add(new Cyc { TaskId = p.Task.ID, CYC = 1, PointId = sp.ID, POINT_NAME = sp.POINT_NAME, E = sp.E, N = sp.N, Z = sp.Z, dAvgSD = 50, Ac_dZ = 0.2 * (sp.E - 15) });
+                        cycs.Add(new Cyc { TaskId = p.Task.ID, CYC = 1, PointId = sp.ID, POINT_NAME = sp.POINT_NAME, E = sp.E, N = sp.N, Z = sp.Z, dAvgSD = 50, Ac_dZ = dZ(sp.E, sp.N) });
                     }
+                    Assert.True(new CycBLL(p.Task.GetAdjustorName(), p.Proj.DBName).AddRange(cycs));
+                    Assert.True(new CycInfoBLL(p.Proj.DBName).Add(new StInfo { TaskId = p.Task.ID, CYC = 1, STATION_NAME = "ST" }));
+
+                    var bll = new RegionalSettlementAnalysisBLL { SelectProj = p.Proj, Task = p.Task };
+                    bll.RefreshAsync().Wait();
+                    Assert.Equal(1, bll.TheMaxCYC);
+                    Assert.NotNull(bll.SelectedCurveSurfaceFitter);
+                    bll.EffectiveRadius = 50;
+                    bll.NearSamplePointCount = 8;
+                    bll.LQSurfaceFitMethod = method;
+
+                    // the window's "height difference" map: the cycle's rows measured at more than 1 m
+                    Assert.True(new CycBLL(p.Task.GetAdjustorName(), p.Proj.DBName).List(t => t.TaskId == p.Task.ID && t.CYC == bll.TheMaxCYC, out var rows));
+                    var points = HeatMapBLL.ConvertList(bll.StudyPoints, rows.Where(t => t.dAvgSD > 1), true);
+                    Assert.Equal(cycs.Count, points.Count);
+                    var fit = bll.SetFittor(points);
+                    Assert.True(fit.IsSuccess, fit.ErrorMessage);
+                    return (points, fit.Content);
                 }
-                Assert.True(new CycBLL(p.Task.GetAdjustorName(), p.Proj.DBName).AddRange(cycs));
-                Assert.True(new CycInfoBLL(p.Proj.DBName).Add(new StInfo { TaskId = p.Task.ID, CYC = 1, STATION_NAME = "ST" }));
+            }
+            IEnumerable<(double e, double n)> Grid(double e0, double n0, double step) =>
+                from i in Enumerable.Range(0, 4) from j in Enumerable.Range(0, 4) select (e0 + step * i, n0 + step * j);
 
-                var bll = new RegionalSettlementAnalysisBLL { SelectProj = p.Proj, Task = p.Task };
-                bll.RefreshAsync().Wait();
-                Assert.Equal(1, bll.TheMaxCYC);
-                Assert.NotNull(bll.SelectedCurveSurfaceFitter);
-                bll.EffectiveRadius = 50;
-                bll.NearSamplePointCount = 8;
+            // the plane option on a 4 x 4 grid 20 m apart, on the plane Ac_dZ = -1 - 0.05 (E - 500) + 0.02 (N - 300) mm
+            Func<double, double, double> tilted = (e, n) => -1 - 0.05 * (e - 500) + 0.02 * (n - 300);
+            var plane = Site("bll2test_heat_plane", LQSurfaceFitMethod.OnePower, Grid(500, 300, 20), tilted).fit;
+            Assert.Equal(-1.0, plane.GetZValue(500, 300), 3);
+            Assert.Equal(-1.3, plane.GetZValue(510, 310), 3);
+            Assert.Equal(-2.3, plane.GetZValue(530, 310), 3);
+            Assert.Equal(-1.9, plane.GetZValue(530, 330), 3);
+            // and with settlements of both signs, 0.05 (E - 530) - 0.02 (N - 330) mm: all 16 points lie within 50 m of
+            // N 331 E 532, and their settlements average 0 there
+            plane = Site("bll2test_heat_signs", LQSurfaceFitMethod.OnePower, Grid(500, 300, 20), (e, n) => 0.05 * (e - 530) - 0.02 * (n - 330)).fit;
+            Assert.Equal(-0.9, plane.GetZValue(500, 300), 3);
+            Assert.Equal(0.08, plane.GetZValue(532, 331), 3);
+            // AUTO on a site of 5 points, too few for the square model, takes the plane
+            plane = Site("bll2test_heat_five", LQSurfaceFitMethod.AUTO, new[] { (520.0, 320.0), (500, 320), (540, 320), (520, 300), (520, 340) }, tilted).fit;
+            Assert.Equal(-1.0, plane.GetZValue(500, 300), 3);
+            Assert.Equal(-1.3, plane.GetZValue(510, 310), 3);
+            Assert.Equal(-2.3, plane.GetZValue(530, 310), 3);
+            Assert.Equal(-1.9, plane.GetZValue(530, 330), 3);
 
-                // the window's "height difference" map: the cycle's rows measured at more than 1 m
-                Assert.True(new CycBLL(p.Task.GetAdjustorName(), p.Proj.DBName).List(t => t.TaskId == p.Task.ID && t.CYC == bll.TheMaxCYC, out var rows));
-                var points = HeatMapBLL.ConvertList(bll.StudyPoints, rows.Where(t => t.dAvgSD > 1), true);
-                Assert.Equal(16, points.Count);
-                var fit = bll.SetFittor(points);
-                Assert.True(fit.IsSuccess, fit.ErrorMessage);
-                Assert.Equal(-1.5, fit.Content.GetZValue(7.5, 15), 3);
-                Assert.Equal(2.0, fit.Content.GetZValue(25, 5), 3);
+            // a 4 x 4 grid, 10 m apart, settling in the west and heaving in the east: Ac_dZ = 0.2 (E - 15) mm
+            var (points, fit) = Site("bll2test_heat", LQSurfaceFitMethod.AUTO, Grid(0, 0, 10), (e, n) => 0.2 * (e - 15));
+            Assert.Equal(-1.5, fit.GetZValue(7.5, 15), 3);
+            Assert.Equal(2.0, fit.GetZValue(25, 5), 3);
 
-                var helper = new HeatMapHelper { DrawPointName = false, IsIgnoreOutRange = true, IsSeparatePosNag = true, MaxPositiveValue = 5, MinPositiveValue = 1 };
-                using (var bitmap = helper.HeatMap(points, 300, 300, out var map))
+            var helper = new HeatMapHelper { DrawPointName = false, IsIgnoreOutRange = true, IsSeparatePosNag = true, MaxPositiveValue = 5, MinPositiveValue = 1 };
+            using (var bitmap = helper.HeatMap(points, 300, 300, out var map))
+            {
+                Color At(double e, double n)
                 {
-                    Color At(double e, double n)
-                    {
-                        var xy = map.GetScreenPoint(e, n);
-                        return bitmap.GetPixel((int)xy[0], (int)xy[1]);
-                    }
-                    Assert.NotEqual(At(3, 15), At(27, 15));
+                    var xy = map.GetScreenPoint(e, n);
+                    return bitmap.GetPixel((int)xy[0], (int)xy[1]);
                 }
+                Assert.NotEqual(At(3, 15), At(27, 15));
             }
         }
     }

@@ -29,6 +29,16 @@ namespace QuariLor.SurfaceFitting
         /// </summary>
         public CommonExecuteResult<ISurfaceParmeter> GetParmeter<T>(IEnumerable<T> samplePoints) where T : ICoordinate
         {
+            // The plane model of the local surface fits: more than three points are fitted by least
+            // squares as z = aE + bN + d (C = -1), a form with a constant term. The local fits
+            // (EffectRadiusLQCurveSurfaceFitter, SurfaceFittingAdjustor) move their samples to
+            // their centroid, and a plane through the origin is one ax+by+cz+1=0 cannot hold.
+            if (samplePoints.Count() > 3)
+            {
+                var v = Matrix<double>.Build.DenseOfRowArrays(samplePoints.Select(t => new[] { t.E, t.N, 1.0 }))
+                    .QR().Solve(Vector<double>.Build.DenseOfEnumerable(samplePoints.Select(t => t.Z)));
+                return new CommonExecuteResult<ISurfaceParmeter>(new FlatSurfaceParmeties { A = v[0], B = v[1], C = -1, D = v[2] });
+            }
             var res = GetPlaneParmeties(samplePoints);
 
             return new CommonExecuteResult<ISurfaceParmeter>()
