@@ -90,7 +90,8 @@ namespace AlveTix.Tests
         {
             var op = new CancelableOperation<int>(async token =>
             {
-                await Task.Delay(300);
+                // waits long past the 50 ms timeout, or until it cancels, and returns a plain value either way
+                await Task.WhenAny(Task.Delay(10000, token.Token));
                 return 1;
             }, 50);
             await Assert.ThrowsAsync<OperationCanceledException>(() => op.Start());
