@@ -4,6 +4,9 @@ using System.Threading.Tasks;
 using QuataLor.Async;
 using Xunit;
 
+// The test classes run one after another: the host crashed now and then when they ran side by side (as in Viewers.Tests).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AlveTix.Tests
 {
     /// <summary>The cancelable operations the total-station commands run on.</summary>
