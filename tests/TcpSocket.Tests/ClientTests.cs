@@ -60,7 +60,8 @@ namespace TcpSocket.Tests
         public async Task VELVIVIKTcpClient_reconnects_after_the_server_restarts()
         {
             int port = Loopback.FreePort();
-            var server = StartServer(port, new TaskCompletionSource<ISeverClient>(TaskCreationOptions.RunContinuationsAsynchronously), new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously));
+            var accepted = new TaskCompletionSource<ISeverClient>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var server = StartServer(port, accepted, new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously));
             var client = new VELVIVIKTcpClient(Loopback.Ip, port, false);
             var ready = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             var broken = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -72,11 +73,11 @@ namespace TcpSocket.Tests
             {
                 Assert.True(client.Start().IsSuccess);
                 await ready.Within("connected");
+                // the server stops once it has taken the connection: stopped before, it can leave it open and no break comes
+                await accepted.Within("accepted");
 
                 server.Stop();
                 await broken.Within("connection break noticed");
-                // the client may retry against the closing server before it settles as disconnected
-                for (int i = 0; i < 50 && client.StateCode != ReceiverState.DisConnectedServer; i++) await Task.Delay(20);
                 Assert.Equal(ReceiverState.DisConnectedServer, client.StateCode);
 
                 var atServer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);

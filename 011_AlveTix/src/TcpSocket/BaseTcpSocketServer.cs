@@ -92,11 +92,12 @@ namespace TcpSocket
         //释放本地连接端口
         private void disposeSever()
         {
+            // The listener goes first: a client that dials again as its session closes is refused.
+            DisposeSever();
             foreach (var item in TcpClients.ToArray())
             {
                 item.Dispose();
             }
-            DisposeSever();
         }
         //释放本地监听端口
         protected abstract void DisposeSever();
