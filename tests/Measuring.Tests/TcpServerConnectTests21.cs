@@ -32,20 +32,17 @@ namespace Measuring.Tests
                 IsUseCmnModule = false,
             };
             Assert.True(Main.ConnectionBLL.AddInstrument(instrument));
-            var getTs = Main.ConnectionBLL.GetTs(Project, "TS1");
-            for (int i = 0; i < 100; i++)
-            {
-                try { Station.ConnectTo(port); break; }
-                catch (SocketException) { await Task.Delay(100); }
-            }
+            // GetTs returns once the program listens, after it has stopped the instrument's measuring and motors
+            // (ProviderTs); a stop sent while the connect-time initialisation runs takes over its first answer
+            var res = await Main.ConnectionBLL.GetTs(Project, "TS1");
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            Station.ConnectTo(port);
             var start = DateTime.Now;
             // the connect-time initialisation ends with the EDM mode; each of its commands is answered at once,
             // none waits out the instrument's 10 s timeout
             for (int i = 0; i < 400 && !Received("%R1Q,2020:"); i++)
                 await Task.Delay(50);
             Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(10), "initialisation took " + (DateTime.Now - start));
-            var res = await getTs;
-            Assert.True(res.IsSuccess, res.ErrorMessage);
             Assert.True(res.Content.IsConnected);
         }
     }
