@@ -655,6 +655,8 @@ namespace TcpSocket.Client
                         // Pauses the loop while the connection is healthy; OnServerDisconnected
                         // and ReStartConnect wake it.
                         connectServerManual.Reset();
+                        // A disconnect since the check above had its wake-up undone by the reset.
+                        if (this.client.State != TcpSocketConnectionState.Connected) connectServerManual.Set();
                     }
                 }
                 catch 
