@@ -9,7 +9,7 @@ namespace TcpSocket.Tests
     public class ClientTests
     {
         /// <summary>A TcpSocket server standing for the instrument or platform the client dials.</summary>
-        private static MyAsyncTcpSocketServer StartServer(int port, TaskCompletionSource<ISeverClient> accepted, TaskCompletionSource<string> received)
+        internal static MyAsyncTcpSocketServer StartServer(int port, TaskCompletionSource<ISeverClient> accepted, TaskCompletionSource<string> received)
         {
             var server = new MyAsyncTcpSocketServer(Loopback.Ip, port, false);
             server.AcceptNewClientEvent = (s, c) =>

@@ -10,12 +10,10 @@ namespace TcpSocket.Tests
         public async Task Server_stop_refuses_a_client_that_dials_again_as_its_session_closes()
         {
             int port = Loopback.FreePort();
-            var server = new MyAsyncTcpSocketServer(Loopback.Ip, port, false);
             var accepted = new TaskCompletionSource<ISeverClient>(TaskCreationOptions.RunContinuationsAsynchronously);
-            server.AcceptNewClientEvent = (s, c) => { accepted.TrySetResult(c); return Task.CompletedTask; };
+            var server = ClientTests.StartServer(port, accepted, new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously));
             try
             {
-                Assert.True(server.Start().IsSuccess);
                 using (var peer = Loopback.Connect(port))
                 {
                     var client = (BaseServerClient)await accepted.Within("client accepted");
