@@ -81,9 +81,9 @@ namespace QuariLor
         {
             double cotZ = 1 / Math.Tan(z.DegToRad());
             // Height difference from the distance and zenith angle, plus instrument height, minus
-            // target height, minus the combined curvature and refraction term (1-k)hd^2/2R; r is
+            // target height, plus the combined curvature and refraction term (1-k)hd^2/2R; r is
             // in km.
-            hd =hd* cotZ + stH - targetH - (1 - k) / (2 * r * 1000) * hd * hd;
+            hd =hd* cotZ + stH - targetH + (1 - k) / (2 * r * 1000) * hd * hd;
             return hd;
         }
 
@@ -1128,7 +1128,7 @@ namespace QuariLor
         /// <returns></returns>
         public static double RollToRVar(this double rollDeg)
         {
-            return 90+ rollDeg;
+            return 270+ rollDeg;
         }
 
         /// <summary>
