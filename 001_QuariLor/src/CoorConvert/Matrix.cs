@@ -77,6 +77,7 @@ namespace QuariLor.CoorConvert
         /// </summary>
         void InitialSwitchMatrix(IEnumerable<XYZ> mapPoints,double screenWidth,double screenHeight)
         {
+            SwitchMatrix = Matrix<double>.Build.SparseIdentity(3, 3);
             var screenPoints = new List<XYZ>();
             foreach (var pt in mapPoints)
             {
