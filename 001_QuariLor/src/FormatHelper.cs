@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 
 namespace QuariLor
@@ -42,6 +43,16 @@ namespace QuariLor
             // Rounding always keeps one decimal whatever secdigits is, so 57.24 s becomes 57.2 s;
             // with secdigits 0 the tenths are only dropped, not rounded into the whole seconds.
             s = Math.Round(s * 3600, 1);//转为1位小数的秒
+            if (s >= 60)
+            {
+                s -= 60;
+                m++;
+                if (m >= 60)
+                {
+                    m -= 60;
+                    d++;
+                }
+            }
             var ms = Math.Truncate(s);
             // The tenth digit is rounded again before truncating because s - ms can come out just
             // under the true tenth in binary, e.g. 0.19999 instead of 0.2.
@@ -150,7 +161,7 @@ namespace QuariLor
         {
             // Input is read as a D.MMSS number, so "359.0959" means 359 degrees, 09 minutes, 59
             // seconds, and any digits after the fourth decimal become fractions of a second.
-            if (!double.TryParse(har, out double dVal0))
+            if (!double.TryParse(har, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double dVal0))
             {
                 dHar = 0;
                 return false;
@@ -162,7 +173,7 @@ namespace QuariLor
             // subtracted along with the degrees; -359.0909 gives -359.1525.
             var v1 = dVal0 - v0;
             v1 *= 100;
-            var v1_i = Math.Truncate(v1);
+            var v1_i = Math.Truncate(Math.Round(v1, 9));
             // Two decimal digits at a time are taken as minutes and then seconds; values of 60 or
             // more are not rejected and simply add on.
             dVal += v1_i * minPerDegree;

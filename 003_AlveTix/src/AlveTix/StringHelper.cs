@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -98,7 +99,7 @@ namespace AlveTix
         /// </summary>
         public static bool IsAngleStringCorrect(string angle)
         {
-            if (string.IsNullOrWhiteSpace(angle) || !double.TryParse(angle, out double val))
+            if (string.IsNullOrWhiteSpace(angle) || !double.TryParse(angle, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double val))
             {
                 return false;
             }
