@@ -201,11 +201,14 @@ namespace QuariLor.Geometry
                     var i41 = MathTool.GetZInterPoint(p4, p1, threshold);
 
                     // Consecutive edge crossings are joined, so a cell can produce more than one
-                    // segment.
-                    if (i12 != null && i23 != null) lines.Add(new Tuple<XYZ, XYZ>(i12, i23));
-                    if (i23 != null && i34 != null) lines.Add(new Tuple<XYZ, XYZ>(i23, i34));
-                    if (i34 != null && i41 != null) lines.Add(new Tuple<XYZ, XYZ>(i34, i41));
-                    if (i41 != null && i12 != null) lines.Add(new Tuple<XYZ, XYZ>(i41, i12));
+                    // segment. When all four edges are crossed, the cell centre value picks which
+                    // two pairs are joined.
+                    bool saddle = i12 != null && i23 != null && i34 != null && i41 != null;
+                    bool joinP1P3 = ((p1.Z + p2.Z + p3.Z + p4.Z) / 4 >= threshold) == (p1.Z >= threshold);
+                    if (i12 != null && i23 != null && (!saddle || joinP1P3)) lines.Add(new Tuple<XYZ, XYZ>(i12, i23));
+                    if (i23 != null && i34 != null && (!saddle || !joinP1P3)) lines.Add(new Tuple<XYZ, XYZ>(i23, i34));
+                    if (i34 != null && i41 != null && (!saddle || joinP1P3)) lines.Add(new Tuple<XYZ, XYZ>(i34, i41));
+                    if (i41 != null && i12 != null && (!saddle || !joinP1P3)) lines.Add(new Tuple<XYZ, XYZ>(i41, i12));
 
                     // Opposite edges are joined only when the edge between them has no crossing.
                     if (i12 != null && i34 != null && i23 == null)
