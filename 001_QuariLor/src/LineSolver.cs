@@ -55,11 +55,11 @@ namespace QuariLor
             var svd=dense.Svd();
 
             //求 U矩阵
-            var u= svd.U.SubMatrix(0, datas.Count,0,3);
+            var u= svd.U.SubMatrix(0, datas.Count,0,Math.Min(3, svd.U.ColumnCount));
 
 
             //求解 长度为3的 Q矩阵
-            var q= new MathNet.Numerics.LinearAlgebra.Double.DiagonalMatrix(3,3, svd.S.ToArray());
+            var q= new MathNet.Numerics.LinearAlgebra.Double.DiagonalMatrix(svd.S.Count,svd.S.Count, svd.S.ToArray());
 
             //求解 VT矩阵
             var transposeVt = svd.VT.Transpose();
