@@ -145,6 +145,10 @@ namespace QuariLor.RoadDesign
                 }
 
                 //更新距离，主要为下面排序做准备
+                if (linesRst.Count < 2)
+                {
+                    continue;
+                }
                 for (int k = 0; k < linesRst.Count; k++)
                 {
                     // This overwrites the third slot of the shared midpoint arrays for the current
@@ -462,13 +466,17 @@ namespace QuariLor.RoadDesign
         /// <summary>
         /// This chains segments into one polyline by growing in both directions from the first
         /// segment. It also stores the result and the main direction for later use by
-        /// SplitLeftRight. An empty segment list throws at unHandles[0]. Branches that are not
+        /// SplitLeftRight. An empty segment list gives an empty result. Branches that are not
         /// reached from the first segment are dropped.
         /// </summary>
         private List<double[]> SortLine(List<int[]> lines, List<double[]> points)
         {
             var result = new List<double[]>(points.Count);
             var unHandles = new List<int[]>(lines);
+            if (unHandles.Count == 0)
+            {
+                return result;
+            }
 
             var currentLine = unHandles[0];
             unHandles.RemoveAt(0);
