@@ -812,9 +812,9 @@ namespace QuariLor.RoadDesign
             int pkcount = Design_Vertical_Element_table.Count;
             int brokenlinkcount = Broken_links_table.Count;
 
-            // Preallocates 100 rows that are indexed by num; more than 100 elements would overrun
-            // the list. Unused rows are trimmed by GetRange at the end.
-            for (int i = 0; i < 100; i++)
+            // Preallocates enough rows for every grade, curve and broken-chain split, indexed by
+            // num. Unused rows are trimmed by GetRange at the end.
+            for (int i = 0; i < Math.Max(100, 3 * pkcount + brokenlinkcount + 2); i++)
             {
                 Vertical_Element_table.Add(new VerDesignElement());
             }
@@ -847,6 +847,9 @@ namespace QuariLor.RoadDesign
 
                         double mileageIntermittent = Broken_links_table[i][0];//断链里程
                         double lengthIntermittent = Broken_links_table[i][1];//断链长度
+                        x1_0 -= lengthIntermittent - mileageIntermittent;
+                        slope0_1 = y1_0 / x1_0;
+                        Vertical_Element_table[num - 1][5] = slope0_1;
                         Vertical_Element_table[num - 1][2] = mileageIntermittent;
                         double x1_disconnect = mileageIntermittent - Vertical_Element_table[num - 1][1];
                         double disconnect_x_y = Vertical_Element_table[num - 1][3] + x1_disconnect * slope0_1;
@@ -1226,13 +1229,34 @@ namespace QuariLor.RoadDesign
 
 
                         double xi1, yi2;
+                        double ai1 = ai_A;
 
-                        // The second half's start point comes from stepping along a straight line
-                        // from element i. It stays exact only when the split element is a
-                        // straight; its azimuth is kept from the copy.
-                        straight_line_xy(xi_X, yi_Y, ai_A, length_i_HY_Y, out xi1, out yi2);
+                        // The second half's start point and azimuth come from evaluating element i
+                        // at the break; a split transition also takes the radius reached there as
+                        // its first radius.
+                        switch ((int)Element_table[i][0])
+                        {
+                            case 1:
+                                round_curve(xi_X, yi_Y, ai_A, (int)Element_table[i][7], Element_table[i][4], length_i_HY_Y, out xi1, out yi2, out ai1);
+                                break;
+                            case 2:
+                                {
+                                    double A_s = Element_table[i][6];
+                                    double R1_s = Element_table[i][4];
+                                    double R2_s = Element_table[i][5];
+                                    Ease_curve(xi_X, yi_Y, ai_A, (int)Element_table[i][7], A_s, length_i_HY_Y, R1_s, R2_s, length_i_HY_Y, out xi1, out yi2, out ai1);
+                                    double Ls_s = R1_s == 0 ? 0 : A_s * A_s / R1_s;
+                                    double Ls_split = (R1_s == 0 || (R2_s != 0 && R1_s > R2_s)) ? Ls_s + length_i_HY_Y : Ls_s - length_i_HY_Y;
+                                    Element_table[i + 1][4] = A_s * A_s / Ls_split;
+                                    break;
+                                }
+                            default:
+                                straight_line_xy(xi_X, yi_Y, ai_A, length_i_HY_Y, out xi1, out yi2);
+                                break;
+                        }
                         Element_table[i + 1][1] = xi1;
                         Element_table[i + 1][2] = yi2;
+                        Element_table[i + 1][3] = ai1;
 
                         break;
                     }
@@ -1626,8 +1650,8 @@ namespace QuariLor.RoadDesign
                     double m2 = Ls2 / 2 - Math.Pow(Ls2, 3) / (240 * R * R);
                     double p2 = Math.Pow(Ls2, 2) / (24 * R) - Math.Pow(Ls2, 4) / (2688 * R * R * R);
                     //前后切线长
-                    double T1 = m1 + (R + p1) * Math.Abs(Math.Tan(turn_angle / 2 * Math.PI / 180)) - (p1 - p2) / Math.Sin(turn_angle * Math.PI / 180);
-                    double T2 = m2 + (R + p2) * Math.Abs(Math.Tan(turn_angle / 2 * Math.PI / 180)) + (p1 - p2) / Math.Sin(turn_angle * Math.PI / 180);
+                    double T1 = m1 + (R + p1) * Math.Abs(Math.Tan(turn_angle / 2 * Math.PI / 180)) - (p1 - p2) / Math.Abs(Math.Sin(turn_angle * Math.PI / 180));
+                    double T2 = m2 + (R + p2) * Math.Abs(Math.Tan(turn_angle / 2 * Math.PI / 180)) + (p1 - p2) / Math.Abs(Math.Sin(turn_angle * Math.PI / 180));
                     // last_T2 is the previous curve's exit tangent, which uses up part of the
                     // current leg.
                     double straight_length = length1 - T1 - last_T2;
@@ -1638,7 +1662,7 @@ namespace QuariLor.RoadDesign
                     double A1 = Math.Sqrt(Ls1 * R);
                     double A2 = Math.Sqrt(Ls2 * R);
                     //直线段长度不足时，修正起点坐标
-                    if (straight_length < 0)
+                    if (straight_length < 0 && i == 0)
                     {
                         double x_start = x1 - T1 * Math.Cos(azimuth1 * Math.PI / 180);
                         double y_start = y1 - T1 * Math.Sin(azimuth1 * Math.PI / 180);
@@ -3720,8 +3744,8 @@ namespace QuariLor.RoadDesign
                 double h_start = h_s + ellipse_curve_R * Math.Cos(current_ToNorth_1);
                 double y_stop = y_s + axis_E;
                 double h_stop = h_s + axis_N;
-                double start_slope = -Math.Tan(current_ToNorth_1);
-                double stop_slope = -Math.Tan(current_ToNorth_0);
+                double start_slope = 1 / Math.Tan(current_ToNorth_1);
+                double stop_slope = 1 / Math.Tan(current_ToNorth_0);
                 ellipse_curve[0] = 1;
                 ellipse_curve[1] = y_start;
                 ellipse_curve[2] = h_start;
