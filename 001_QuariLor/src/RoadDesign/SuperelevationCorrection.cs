@@ -121,13 +121,13 @@ namespace QuariLor.RoadDesign
 
             standardHeight = t_SE[0];
 
-            // Inside the front transition the slope is scaled by frontMileage divided by slot 3,
-            // the start mileage, not by the transition length in slot 1.
+            // Inside the front transition the slope is scaled by frontMileage divided by the
+            // transition length in slot 1.
             if (frontMileage < t_SE[1])
             {
                 range = t_SE[5];
                 frontValue = t_SE[6];
-                standardHeight = t_SE[0] * frontMileage / t_SE[3];
+                standardHeight = t_SE[0] * frontMileage / t_SE[1];
             }
 
             // Checked after the front test, so when both transitions overlap the rear result wins.
@@ -135,7 +135,7 @@ namespace QuariLor.RoadDesign
             {
                 range = t_SE[5];
                 frontValue = t_SE[6];
-                standardHeight = t_SE[0] * afterMileage / t_SE[3];
+                standardHeight = t_SE[0] * afterMileage / t_SE[2];
             }
 
             // Outside both transitions range and frontValue stay 1, so the correction is
