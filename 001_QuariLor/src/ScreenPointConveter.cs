@@ -48,16 +48,18 @@ namespace QuariLor
             // cW is the N span and cH is the E span. N is mapped to screen Y and E to screen X.
             double cW = maxN - minN;
             double cH = maxE - minE;
-            // The larger span sets the scale K, in coordinate units per pixel. If all points
-            // coincide, K is 0 and the later divisions give infinity or NaN.
+            // The span needing more coordinate units per pixel sets the scale K. If all points
+            // coincide, K falls back to 1 so that they sit at the border margin.
             if (cH < cW)//确定采用高度还是宽度设置
             {
-                K = cW / sH;
+                K = Math.Max(cW / sH, cH / sW);
             }
             else
             {
-                K = cH / sW;
+                K = Math.Max(cH / sW, cW / sH);
             }
+            if (K == 0)
+                K = 1;
             // Offsets that place the minimum E and N at the border margin.
             dx = IntervalFromBorder - minE / K;
             dy = IntervalFromBorder - minN / K;
