@@ -126,7 +126,7 @@ namespace QuariLor.SurfaceFitting
             // The two largest spread axes keep the measured values of those farthest points, and
             // the third coordinate is solved from the first plane. Example: with a = b = 0 and c =
             // −1, z = 1 for every point.
-            if (dx > dy && dx > dz)
+            if (dx >= dy && dx >= dz)
             {
                 result.X1 = P1X;
                 result.X2 = P2X;
@@ -145,7 +145,7 @@ namespace QuariLor.SurfaceFitting
                     result.Y2 = (a * P2X + c * P2Z + 1) / (-1 * b);
                 }
             }
-            if (dz > dx && dz > dy)
+            if (dz > dx && dz >= dy)
             {
                 result.Z1 = P1Z;
                 result.Z2 = P2Z;
