@@ -47,7 +47,7 @@ namespace QuariLor.SurfaceFitting
                 var effectiveRadius = pe.Item2;
                 // A sample only counts within its own radius, so a sample with Z = 0 has a radius
                 // of 0 and contributes nothing.
-                if (distance > effectiveRadius)
+                if (distance >= effectiveRadius)
                 {
                     continue;
                 }
