@@ -45,6 +45,7 @@ namespace QuariLor.SurfaceFitting
                 this.FitGroups = new List<List<ICoordinate>>();
                 this.FitGroups.Add(SamplePoints);
             }
+            rangeParmeter.Clear();
             foreach (var item in this.FitGroups)
             {
                 var res = GetSurfaceParmeter(item, out var noise);
