@@ -79,11 +79,11 @@ namespace QuariLor.SurfaceFitting
                 return isSucces;
             }
             // Keys are the distances from corner 1 to the other three corners, so two equal
-            // distances (a square) make Add throw on the duplicate key.
+            // distances (a square) share one entry.
             Dictionary<double, KeyValuePair<Coordinate,Coordinate>> dic = new Dictionary<double, KeyValuePair<Coordinate, Coordinate>>();
-            dic.Add((CornerPoint1 - CornerPoint2).GetLenght(), new KeyValuePair<Coordinate, Coordinate>(CornerPoint1, CornerPoint2));
-            dic.Add((CornerPoint1 - CornerPoint3).GetLenght(), new KeyValuePair<Coordinate, Coordinate>(CornerPoint1, CornerPoint3));
-            dic.Add((CornerPoint1 - CornerPoint4).GetLenght(), new KeyValuePair<Coordinate, Coordinate>(CornerPoint1, CornerPoint4));
+            dic[(CornerPoint1 - CornerPoint2).GetLenght()] = new KeyValuePair<Coordinate, Coordinate>(CornerPoint1, CornerPoint2);
+            dic[(CornerPoint1 - CornerPoint3).GetLenght()] = new KeyValuePair<Coordinate, Coordinate>(CornerPoint1, CornerPoint3);
+            dic[(CornerPoint1 - CornerPoint4).GetLenght()] = new KeyValuePair<Coordinate, Coordinate>(CornerPoint1, CornerPoint4);
             // Sorted longest first: the longest distance from one rectangle corner is the diagonal
             // and the second longest is the long edge, e.g. a 3 by 4 rectangle gives 5, 4 and 3.
             var SortResult = dic.OrderByDescending(s => s.Key);
