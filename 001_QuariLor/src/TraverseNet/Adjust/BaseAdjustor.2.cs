@@ -219,6 +219,7 @@ namespace QuariLor.TraverseNet.Adjust
                 return new SimpleResectionResult()
                 {
                     St = new BaseAdjResult() { N = sstIAD.N, E = sstIAD.E, Z = sstIAD.Z, POINT_NAME = sstIAD.POINT_NAME, IsStation = true },
+                    HarPar = avgZo,
                     IsSuccess = true
                 };
             }
@@ -531,8 +532,10 @@ namespace QuariLor.TraverseNet.Adjust
                 if (hdn >= 0)
                 {
                     powerMatrix[hdn, hdn] = hdD.P[0, 0];
-
-                    double v = powerMatrix[han, hdn] = powerMatrix[hdn, han] = hdD.P[0, 2];
+                    if (han >= 0)
+                    {
+                        double v = powerMatrix[han, hdn] = powerMatrix[hdn, han] = hdD.P[0, 2];
+                    }
                 }
 
                 var vdD = vdDatas.FirstOrDefault(t => t.TargetName == item.TargetName && t.StationName == item.StationName);
@@ -554,6 +557,17 @@ namespace QuariLor.TraverseNet.Adjust
 
                     }
                 }
+            }
+
+            foreach (var hd in hdDatas)
+            {
+                if (hd.Index >= 0)
+                    powerMatrix[hd.Index, hd.Index] = hd.P[0, 0];
+            }
+            foreach (var vd in vdDatas)
+            {
+                if (vd.Index >= 0)
+                    powerMatrix[vd.Index, vd.Index] = vd.P[1, 1];
             }
 
             // Constraint weights are set after all observation weights, so that GetMaxPower can
