@@ -82,6 +82,10 @@ namespace QuariLor.TraverseNet.Adjust
             if (backSight != null)
             {
                 var btCorrd = approximateValues.FirstOrDefault(p => p.POINT_NAME == backSight.PtObjName);
+                if (btCorrd == null)
+                {
+                    return null;
+                }
                 double harAppend = 0.0;
                 var correction = corrections.FirstOrDefault(t => t.BaseCPName == btCorrd.POINT_NAME);
                 if (correction != null)
