@@ -103,6 +103,10 @@ namespace QuariLor.TraverseNet.Adjust
             // (25+16-9)/40 = 0.8, which is about 36.87°. If the distances cannot close a triangle,
             // the argument leaves [-1,1] and Acos returns NaN.
             var cosFang = Math.Acos((cl * cl + Sl * Sl - Sr * Sr) / (2 * cl * Sl));
+            if (double.IsNaN(cosFang))
+            {
+                return new CommonExecuteResult<Coordinate[]> { InnerException = new Exception(FormatHelper.GetWord("Distance_intersection_calculation_error")) };
+            }
 
             cosFang = MathTool.RadToDeg(cosFang);
 
