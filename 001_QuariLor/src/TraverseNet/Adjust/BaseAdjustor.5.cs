@@ -89,10 +89,10 @@ namespace QuariLor.TraverseNet.Adjust
             // Standard deviation of the derived angle, treating the errors of b and a as
             // independent.
             double k = Math.Sqrt(i * i * bAcc * bAcc + j * j * aAcc * aAcc);
-            // Covariance of (b, angle). The off-diagonal −bAcc² couples the angle to b, because b
+            // Covariance of (b, angle). The off-diagonal i·bAcc² couples the angle to b, because b
             // enters the angle through g.
-            Matrix<double> l = Matrix<double>.Build.SparseOfRowArrays(MathTool.ToMulArray(new double[,] { { bAcc * bAcc, -1 * bAcc * bAcc },
-                                                                                                            {-1 * bAcc * bAcc,  k * k } }));
+            Matrix<double> l = Matrix<double>.Build.SparseOfRowArrays(MathTool.ToMulArray(new double[,] { { bAcc * bAcc, i * bAcc * bAcc },
+                                                                                                            {i * bAcc * bAcc,  k * k } }));
             // Jacobian of N = b·cos r with respect to (b, angle). Dividing by UnitParam brings the
             // angle term to the same unit as the b term.
             Matrix<double> m = Matrix<double>.Build.SparseOfRowArrays(MathTool.ToMulArray(new double[,] { { Math.Cos(r), -1 * Math.Sin(r) * b / UnitParam } }));
@@ -319,7 +319,6 @@ namespace QuariLor.TraverseNet.Adjust
             {
                 for (int j = 0; j < dnez2.ColumnCount; j++)
                 {
-                    if (i == j) { continue; }
                     res1[3 + i, 3 + j] = dnez2[i, j];
                 }
             }
