@@ -231,7 +231,7 @@ namespace QuariLor.TraverseNet.Adjust
                     }
 
                     //第一个点，最后一个点，测其他导线点
-                    if ((i == 0 || i == finalPath.OrderStations.Count - 1) && cpNames.Contains(data.POINT_NAME))
+                    else if ((i == 0 || i == finalPath.OrderStations.Count - 1) && cpNames.Contains(data.POINT_NAME))
                     {
                         stDatas.Datas.Add(data);
                     }
