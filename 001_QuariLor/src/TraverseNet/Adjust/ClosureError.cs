@@ -176,7 +176,7 @@ namespace QuariLor.TraverseNet.Adjust
 
                 // A leg between two control points is fixed, so its length comes from the known
                 // coordinates and its correction is shown as zero.
-                if (curSt.FrontAppro != null && curSt.StAppro.IsControlPoint && curSt.FrontAppro.IsControlPoint)
+                else if (curSt.FrontAppro != null && curSt.StAppro.IsControlPoint && curSt.FrontAppro.IsControlPoint)
                 {
                     double hd = VectorTool.GetHD(curSt.StAppro.N, curSt.StAppro.E, curSt.FrontAppro.N, curSt.FrontAppro.E);
                     cells[index++] = hd.ToString("F4");
