@@ -46,7 +46,7 @@ namespace QuariLor.TraverseNet.Adjust
         public T Clone<T>() where T : NEAdjResultPackage, new()
         {
             var t = new T();
-            this.SetProperites(t);
+            t.SetProperites(this);
             return t;
         }
 
