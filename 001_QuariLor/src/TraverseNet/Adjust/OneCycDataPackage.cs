@@ -53,8 +53,9 @@ namespace QuariLor.TraverseNet.Adjust
         [Description("深度拷贝")]
         public OneCycDataPackage DeepClone()
         {
-            // UnstablePoints is not copied, so the clone starts with that list empty.
+            // UnstablePoints is copied as well, so the clone keeps the same presumed unstable points.
             var extruct = new OneCycDataPackage();
+            extruct.UnstablePoints.AddRange(this.UnstablePoints);
 
             //一，先拷贝基础数据
             //1，复制基础数据
@@ -125,9 +126,9 @@ namespace QuariLor.TraverseNet.Adjust
             foreach (var item in CycDatas)
             {
                 // FirstOrDefault gives null when no approximate value has the observation's point
-                // name, and the next line reads it without a check.
+                // name, and such an observation is skipped.
                 var approVal = CycApproValues.FirstOrDefault(t => t.POINT_NAME == item.POINT_NAME);
-                if (approVal.IsControlPoint || approVal.IsStation)
+                if (approVal != null && (approVal.IsControlPoint || approVal.IsStation))
                 {
                     exportData.Add(item);
                 }
