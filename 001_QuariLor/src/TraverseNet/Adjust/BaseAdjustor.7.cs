@@ -59,6 +59,8 @@ namespace QuariLor.TraverseNet.Adjust
             NEAdjResultPackage adjustResult = this.RankDeficit(HDDatas, HarDatas, VDDatas, approValues, distanceConstraints);
             TotalAdjResultPackage result = new TotalAdjResultPackage();
             result.SetProperites(adjustResult);
+            result.IsSuccess = adjustResult.IsSuccess;
+            result.InnerException = adjustResult.InnerException;
             result.Traverse = tra;
             result.ApproximateValues.AddRange(approValues);
             result.AppendConstrains.AddRange(distanceConstraints);
@@ -112,7 +114,8 @@ namespace QuariLor.TraverseNet.Adjust
 
             NEAdjResultPackage tem = new NEAdjResultPackage()
             {
-                WokingMatrixs = wm
+                WokingMatrixs = wm,
+                IsSuccess = true
             };
             // A station contributes one zero-direction azimuth; only the first observation seen
             // for each station name is kept, and later ones are skipped.

@@ -197,10 +197,12 @@ namespace QuariLor.TraverseNet.Adjust
                     continue;
 
                 StationInferDiffs stationInfer = stationInfers.FirstOrDefault(t => t.StationName == line1St.Key);
+                bool isNewStation = false;
                 if (stationInfer == null)
                 {
                     stationInfer = new StationInferDiffs { StationName = line1St.Key };
                     stationInfers.Add(stationInfer);
+                    isNewStation = true;
                 }
 
                 foreach (var line1P in line1St)
@@ -209,7 +211,8 @@ namespace QuariLor.TraverseNet.Adjust
                     // difference carries nothing.
                     if (line1P.IsControlPoint)
                     {
-                        stationInfer.CpCount++;
+                        if (isNewStation)
+                            stationInfer.CpCount++;
                         continue;
                     }
 
@@ -832,7 +835,7 @@ namespace QuariLor.TraverseNet.Adjust
 
             var sorter = new CTraverseSorter();
             var baseTra = sorter.GetTraverseDatas(baseCycPackage.CycDatas.OrderBy(t => t.POINT_NAME), freePoints, baseCycPackage.StPrecisions, baseCycPackage.AppendConstrains.Where(t => t is twoDCoordDiffConstrain).Select(t => t as twoDCoordDiffConstrain), baseCycPackage.CenteringCorrections);
-            var thisTra = sorter.GetTraverseDatas(thisCycPackage.CycDatas.OrderBy(t => t.POINT_NAME), freePoints, thisCycPackage.StPrecisions, thisCycPackage.AppendConstrains.Where(t => t is twoDCoordDiffConstrain).Select(t => t as twoDCoordDiffConstrain), baseCycPackage.CenteringCorrections);
+            var thisTra = sorter.GetTraverseDatas(thisCycPackage.CycDatas.OrderBy(t => t.POINT_NAME), freePoints, thisCycPackage.StPrecisions, thisCycPackage.AppendConstrains.Where(t => t is twoDCoordDiffConstrain).Select(t => t as twoDCoordDiffConstrain), thisCycPackage.CenteringCorrections);
 
             // With no control points, both adjustments are free (rank deficient). The datum comes
             // from the adjustment itself.
@@ -841,13 +844,17 @@ namespace QuariLor.TraverseNet.Adjust
 
             BaseAdjustor baseAdjustor = new BaseAdjustor(CalParam);
             var baseRsult = baseAdjustor.RankDeficitNEZIndirectAdjuste(baseCycPackage, baseTra);
+            if (!baseRsult.IsSuccess)
+                return new QuasiSteadyResult() { IsAvaliable = false, InnerException = baseRsult.InnerException };
             var thisRsult = baseAdjustor.RankDeficitNEZIndirectAdjuste(thisCycPackage, thisTra);
+            if (!thisRsult.IsSuccess)
+                return new QuasiSteadyResult() { IsAvaliable = false, InnerException = thisRsult.InnerException };
             // Runs the group test on the free results. The returned names are only logged and are
             // not put in the result.
             var unStablePoints = IsEntiretyStable(baseRsult.ApproximateValues, thisRsult.ApproximateValues, baseRsult.WokingMatrixs, thisRsult.WokingMatrixs);
             this.AdjustLogMsgEvent?.Invoke("不稳定定点：" + string.Join(",", unStablePoints), this);
 
-            QuasiSteadyResult qsResult = new QuasiSteadyResult();
+            QuasiSteadyResult qsResult = new QuasiSteadyResult() { IsAvaliable = true };
             qsResult.BaseCycResult = baseRsult;
             qsResult.ThisCycResult = thisRsult;
 
