@@ -882,12 +882,12 @@ namespace QuariLor.TraverseNet.Adjust
             }
             dHdPMean = 0;
             ddZPMean = 0;
-            var dVariableSum = ddzVariable.Sum();
-            var dHdVarSum = HdVariable.Sum();
+            var dVariableSum = ddzVariable.Sum(v => 1 / (v * v));
+            var dHdVarSum = HdVariable.Sum(v => 1 / (v * v));
             for (int i = 0; i < ddzVariable.Count(); i++)
             {
-                ddZPMean += (ddzVariable[i] / dVariableSum) * ddzdifAbs[i];
-                dHdPMean += (HdVariable[i] / dHdVarSum) * HdDifAbs[i];
+                ddZPMean += (1 / (ddzVariable[i] * ddzVariable[i]) / dVariableSum) * ddzdifAbs[i];
+                dHdPMean += (1 / (HdVariable[i] * HdVariable[i]) / dHdVarSum) * HdDifAbs[i];
             }
             if (oneGroup.Count() < 2)
             {
