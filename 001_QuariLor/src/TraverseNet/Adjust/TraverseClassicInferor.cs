@@ -224,9 +224,11 @@ namespace QuariLor.TraverseNet.Adjust
             var eFrontPoint = closureError[closureError.StationCount - 1].FrontAppro;
             double endBC = AngCoordCaculater.GetAzimuth(eStPoint.N, eStPoint.E, eFrontPoint.N, eFrontPoint.E, OutPutFormat.Degree);   //末站到前视点的方位
 
-            // The difference is not reduced, so a result near ±360 stands for a small real
+            // The difference is reduced into -180–180, so a wrap across 0/360 gives the small real
             // misclosure.
             double dAngleClosureError = endAC - endBC;
+            while (dAngleClosureError > 180) { dAngleClosureError -= 360; }
+            while (dAngleClosureError < -180) { dAngleClosureError += 360; }
             return dAngleClosureError;
         }
         #endregion 计算dn de dz dazimuth
