@@ -37,9 +37,9 @@ namespace QuariLor.TsScan
             //扣掉避让区域
             foreach (var noScanArea in NoScanAreas)
             {
-                // An exclusion zone is skipped if any of its points lies more than 1 unit in
-                // height from either the scan area's lowest or highest border point.
-                if (noScanArea.BorderPoints.Exists(p => Math.Abs(p.Z - minZ) > 1 || Math.Abs(p.Z - maxZ) > 1)) continue;
+                // An exclusion zone is skipped if any of its points lies more than 1 unit below the
+                // scan area's lowest or more than 1 unit above its highest border point.
+                if (noScanArea.BorderPoints.Exists(p => p.Z < minZ - 1 || p.Z > maxZ + 1)) continue;
                 noScanArea.BorderPoints.OrderByCenterAzimuthAsc();
                 var noScanPoints = MathTool.GetPointInBorders(scanPoints, noScanArea.BorderPoints.Select(t => t as ICoordinate).ToList());
                 for (int i = 0; i < noScanPoints.Length; i++)
