@@ -102,8 +102,8 @@ namespace QuariLor.TsScan
 
         protected override void dAngleSet()
         {
-            // These counts are compared with == on double indices in GetNext. They only match if
-            // the range divides evenly by the interval, for example 360/6 = 60 or 90/1.5 = 60.
+            // These counts can be fractional when the range does not divide evenly by the interval,
+            // so GetNext compares the indices with >= and a last partial interval is still taken.
             harPositionCount = (MaxHar - MinHar) / harInterVal;
             varPositionCount = (MaxVar - MinVar) / varInterVal;
             // The expected total is the product of the two axis counts at the resolution. For
@@ -121,7 +121,7 @@ namespace QuariLor.TsScan
                 currentHarStartPosition = 0;
                 currentHarPositionIndex = 0;
                 currentVarPositionIndex++;
-                if (currentVarPositionIndex == varPositionCount)
+                if (currentVarPositionIndex >= varPositionCount)
                 {
                     currentVarPositionIndex = 0;
                     currentVarStartPosition += dAngleDegree;
@@ -140,7 +140,7 @@ namespace QuariLor.TsScan
 
             //递进规则
             currentHarPositionIndex++;
-            if (currentHarPositionIndex == harPositionCount)
+            if (currentHarPositionIndex >= harPositionCount)
             {
                 currentHarPositionIndex = 0;
                 //横向起点偏移
