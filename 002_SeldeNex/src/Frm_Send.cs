@@ -46,6 +46,11 @@ namespace SeldeNex
             BLL = bLL;
             InitializeComponent();
             BLL.MsgBroadCastEvent += SendBLL_MsgBroadCastEvent;
+            Closed += (s, args) =>
+            {
+                isClose = true;
+                bLL.MsgBroadCastEvent -= SendBLL_MsgBroadCastEvent;
+            };
         }
 
         /// <summary>
