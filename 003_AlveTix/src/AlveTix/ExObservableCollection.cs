@@ -16,14 +16,12 @@ public static class ExObservableCollection
         this ObservableCollection<T> list,
         Predicate<T> match)
     {
-        // Uses null as "not found", so for value types it never stops when default(T) matches, and
-        // a matching null reference item is never removed. Each pass copies the list, so n
-        // removals cost about n squared steps.
-        var remove = list.Find(match);
-        while (remove != null)
+        // Walks the collection from the end, so removing an item does not shift the items
+        // still to be checked.
+        for (int i = list.Count - 1; i >= 0; i--)
         {
-            list.Remove(remove);
-            remove = list.Find(match);
+            if (match(list[i]))
+                list.RemoveAt(i);
         }
     }
     public static T Find<T>(this ObservableCollection<T> list, Predicate<T> match)

@@ -93,14 +93,12 @@ namespace AlveTix
         /// <returns></returns>
         public static void RemoveAll<T>(this ObservableCollection<T> list, Predicate<T> match)
         {
-            // Each pass copies and scans the whole list again, so removing k matches from n items
-            // costs about k·n steps. Stops at the first Find that returns default(T), so for value
-            // types a match equal to default is never removed.
-            T item = Find<T>(list, match);
-            while (item != null)
+            // Walks the collection from the end, so removing an item does not shift the items
+            // still to be checked.
+            for (int i = list.Count - 1; i >= 0; i--)
             {
-                list.Remove(item);
-                item = Find<T>(list, match);
+                if (match(list[i]))
+                    list.RemoveAt(i);
             }
         }
         /// <summary>
