@@ -245,9 +245,10 @@ namespace AlveTix.Excel
                     currentRowIndex = 1;
                     sheetIndex += 1;
 
-                    // Removing the written lines shortens the list while the loop still counts up
-                    // by i, so later break points refer to the shortened list.
+                    // Removing the written lines shortens the list and the index is moved back with
+                    // it, so later break points refer to the shortened list.
                     lines.RemoveRange(0, i);
+                    i = 0;
                 }
                 else
                 {
