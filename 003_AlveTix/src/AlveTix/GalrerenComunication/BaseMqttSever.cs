@@ -41,7 +41,14 @@ namespace AlveTix.GalrerenComunication
             mqttServer.InterceptingSubscriptionAsync += MqttServer_InterceptingSubscriptionAsync;
 
 
-            await mqttServer.StartAsync();
+            try
+            {
+                await mqttServer.StartAsync();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("MQTT服务启动失败：" + ex.Message);
+            }
         }
 
         private Task MqttServer_InterceptingSubscriptionAsync(InterceptingSubscriptionEventArgs arg)
