@@ -110,7 +110,12 @@ namespace AlveTix.GalrerenComunication
                 readSuccess = false;
                 //线程退出循环
             }
-            // A zero-byte read with no exception still re-arms the loop.
+            // A zero-byte read with no exception means the remote side closed the link.
+            if (readSuccess && bytesRead == 0)
+            {
+                LinkBreakEvent?.Invoke(this as IBluetoothManager);
+                readSuccess = false;
+            }
             if (bytesRead > 0)
             {
                 await risNewBytesReceive(state.buffer, bytesRead);
@@ -412,8 +417,9 @@ namespace AlveTix.GalrerenComunication
                 res.IsSuccess = true;
                 return res;
             }
-            haveStarted = true;
-            return ConnectBlueToothDriveAndStartReceive().Result;
+            var startRes = ConnectBlueToothDriveAndStartReceive().Result;
+            haveStarted = startRes.IsSuccess;
+            return startRes;
         }
 
         /// <summary>

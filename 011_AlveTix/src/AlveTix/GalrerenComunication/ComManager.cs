@@ -178,7 +178,6 @@ namespace AlveTix.GalrerenComunication
                 res.IsSuccess = true;
                 return res;
             }
-            haveStarted = true;
             if (!IsComExist)
             {
                 res.InnerException = new Exception("串口不存在");
@@ -206,6 +205,7 @@ namespace AlveTix.GalrerenComunication
                 catch { }
                 return res;
             }
+            haveStarted = true;
           
             
 
