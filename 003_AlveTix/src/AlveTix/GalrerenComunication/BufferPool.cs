@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Threading;
 
 
 namespace AlveTix.GalrerenComunication
@@ -20,7 +21,7 @@ namespace AlveTix.GalrerenComunication
         {
             if (bufferPool.TryDequeue(out result))
             {
-                BorrowedCount++;
+                Interlocked.Increment(ref BorrowedCount);
                 if (needSize > result.Length)
                 {
                     result = new byte[needSize];
@@ -29,22 +30,22 @@ namespace AlveTix.GalrerenComunication
             }
             else
             {
-                if (BorrowedCount + 1 > MaxSize)
+                if (Interlocked.Increment(ref BorrowedCount) > MaxSize)
                 {
+                    Interlocked.Decrement(ref BorrowedCount);
                     result = null;
                     return false;
                 }
                 else
                 {
                     result = new byte[Math.Max(BufferSize, needSize)];
-                    BorrowedCount++;
                     return true;
                 }
             }
         }
         public static void Restore(byte[] bytes)
         {
-            BorrowedCount--;
+            Interlocked.Decrement(ref BorrowedCount);
             if (bufferPool.Count + 1 < MaxSize)
             {
                 bufferPool.Enqueue(bytes);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 
 namespace AlveTix.GalrerenComunication
 {
@@ -23,7 +24,7 @@ namespace AlveTix.GalrerenComunication
         {
             if (bufferPool.TryDequeue(out result))
             {
-                BorrowedCount += 1;
+                Interlocked.Increment(ref BorrowedCount);
                 if (needSize > result.Length)
                 {
                     result = new byte[needSize];
@@ -32,14 +33,14 @@ namespace AlveTix.GalrerenComunication
             }
             else
             {
-                if ((BorrowedCount + 1) <= MaxSize)
+                if (Interlocked.Increment(ref BorrowedCount) <= MaxSize)
                 {
                     result = new byte[Math.Max(BufferSize, needSize)];
-                    BorrowedCount += 1;
                     return true;
                 }
                 else
                 {
+                    Interlocked.Decrement(ref BorrowedCount);
                     result = null;
                     return false;
                 }
@@ -48,7 +49,7 @@ namespace AlveTix.GalrerenComunication
         }
         public static void Restore(byte[] bytes)
         {
-            BorrowedCount -= 1;
+            Interlocked.Decrement(ref BorrowedCount);
             // The pool holds fewer than MaxSize idle buffers, and extras are left to the garbage
             // collector.
             if ((bufferPool.Count + 1) < MaxSize)
