@@ -53,6 +53,7 @@ namespace AlveTix.GalrerenComunication
 
         public CommonExecuteResult Start()
         {
+            stoped = false;
             if (CANCommunicator != null)
             {
                 CANCommunicator.Regist(this);
@@ -144,8 +145,15 @@ namespace AlveTix.GalrerenComunication
                 if (BufferPool.TryGet(out bytes, count))
                 {
                     Array.Copy(buffer, bytes, count);
-                    NewBytesReceive?.Invoke(this, bytes, count);
-                    BufferPool.Restore(bytes);
+                    var task = NewBytesReceive?.Invoke(this, bytes, count);
+                    if (task != null)
+                    {
+                        task.ContinueWith(_ => BufferPool.Restore(bytes));
+                    }
+                    else
+                    {
+                        BufferPool.Restore(bytes);
+                    }
                 }
             }
 

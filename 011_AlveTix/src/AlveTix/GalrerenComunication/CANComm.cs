@@ -97,6 +97,7 @@ namespace AlveTix.GalrerenComunication
         public uint SendCANId { get; set; }
         public QuariLor.CommonExecuteResult Start()
         {
+            stoped = false;
             if (CANCommunicator != null)
             {
                 CANCommunicator.Regist(this);
@@ -112,8 +113,7 @@ namespace AlveTix.GalrerenComunication
 
         public void Stop()
         {
-            // Stop only takes effect once; nothing clears stoped, so this instance cannot be
-            // restarted.
+            // A second Stop does nothing until Start runs again.
             if (stoped)
             { return; }
             stoped = true;
@@ -182,11 +182,18 @@ namespace AlveTix.GalrerenComunication
             if (NewBytesReceive != null)
                 if (BufferPool.TryGet(out resBuf, count))
                 {
-                    // Copied into a pooled buffer that is restored right after the handler
-                    // returns; handlers must not keep the array.
+                    // Copied into a pooled buffer that is restored once the handler's task
+                    // finishes; handlers must not keep the array.
                     Array.Copy(buffer, resBuf, count);
-                    NewBytesReceive?.Invoke(this, resBuf, count);
-                    BufferPool.Restore(resBuf);
+                    var task = NewBytesReceive?.Invoke(this, resBuf, count);
+                    if (task != null)
+                    {
+                        task.ContinueWith(_ => BufferPool.Restore(resBuf));
+                    }
+                    else
+                    {
+                        BufferPool.Restore(resBuf);
+                    }
                 }
         }
 

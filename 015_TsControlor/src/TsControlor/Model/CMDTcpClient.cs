@@ -138,10 +138,16 @@ namespace TsControlor.Model
                 if (NewBytesReceive != null && BufferPool.TryGet(out bytes, length))
                 {
                     Array.Copy(buff, bytes, length);
-                    NewBytesReceive?.Invoke(this, bytes, length);
-                    // The pooled buffer is returned as soon as the handler's Task is created, so
-                    // handlers must copy the bytes before their first await.
-                    BufferPool.Restore(bytes);
+                    var task = NewBytesReceive?.Invoke(this, bytes, length);
+                    // The pooled buffer is returned once the handler's Task has finished.
+                    if (task != null)
+                    {
+                        task.ContinueWith(_ => BufferPool.Restore(bytes));
+                    }
+                    else
+                    {
+                        BufferPool.Restore(bytes);
+                    }
                 }
             }
             if (success && (!haveDisposed))
