@@ -106,10 +106,11 @@ namespace AlveTix.GalrerenComunication
             var sta = text[text.Length - 5];
             // A non-numeric size field leaves size at 0, and the entry is still kept.
             long.TryParse(sta, out long size);
-            // The year is always the current year. For a line ending "1024 Mar 14 10:30 data.txt",
+            // The year is the current year unless the line shows a year in place of the time. For a line ending "1024 Mar 14 10:30 data.txt",
             // size is 1024, the name is data.txt, and the parsed text is the current year followed
             // by "Mar 14 10:30". Lines whose text does not parse are dropped.
-            if (!DateTime.TryParse($"{DateTime.Now.Year} {month} {min} {day}", out DateTime time))
+            var yearPrefix = day.Contains(":") ? $"{DateTime.Now.Year} " : "";
+            if (!DateTime.TryParse($"{yearPrefix}{month} {min} {day}", out DateTime time))
             {
                 return null;
             }
