@@ -172,7 +172,10 @@ namespace AlveTix.GalrerenComunication
             {
                 lock (TcpListenerKey)
                 {
-                    tcpclient = Tcplistener.EndAcceptTcpClient(iar);
+                    TcpListener listener = iar.AsyncState as TcpListener;
+                    if (listener != Tcplistener)
+                        return;
+                    tcpclient = listener.EndAcceptTcpClient(iar);
                 }
             }
             catch (Exception ex)
@@ -184,7 +187,14 @@ namespace AlveTix.GalrerenComunication
                 }
                 return;
             }
-            AddNewTcpClient(tcpclient);
+            try
+            {
+                AddNewTcpClient(tcpclient);
+            }
+            catch (Exception ex)
+            {
+                MsgBroadCast?.Invoke(ex.Message, true);
+            }
             if (haveDisposed == true)
                 return;
             if (Tcplistener != null)
@@ -462,8 +472,6 @@ namespace AlveTix.GalrerenComunication
                 result.IsSuccess = true;
                 return result;
             }
-            haveStarted = true;
-
             if (!IsPortCanUse(LocalPort))
             {
                 MsgBroadCast?.Invoke("端口被占用", false);
@@ -491,6 +499,7 @@ namespace AlveTix.GalrerenComunication
 
             if (res.IsSuccess)
             { //启动定时监控组件断开超时连接
+                haveStarted = true;
                 if (TimedRefresh == true)
                     StartCheckClientsCountThread();
                 result.IsSuccess = true;

@@ -215,14 +215,12 @@ namespace AlveTix.GalrerenComunication
         {
             CommonExecuteResult res = new CommonExecuteResult();
             #region 检查端口有效性
-            // A second call reports success without doing anything, even if the first call failed,
-            // because haveStarted is set before the checks below.
+            // A second call reports success without doing anything once a call has succeeded.
             if (haveStarted)
             {
                 res.IsSuccess = true;
                 return res;
             }
-            haveStarted = true;
             // This only looks for any active TCP listener on the port on any local address, so a
             // port taken on another interface also counts as occupied.
             if (!IsPortCanUse(LocalPort))
@@ -254,6 +252,7 @@ namespace AlveTix.GalrerenComunication
             CommonExecuteResult reslt = tcpListenterLoopListen();
             if (reslt.IsSuccess)
             {
+                haveStarted = true;
                 if (TimedRefresh)
                 {
                     // The watchdog thread is started only after the first accept has been posted,
@@ -361,7 +360,10 @@ namespace AlveTix.GalrerenComunication
                 {
                     // The lock keeps EndAcceptTcpClient from running while disposeTcpListener
                     // tears the listener down.
-                    tcpClient = Tcplistener.EndAcceptTcpClient(iar);
+                    TcpListener listener = iar.AsyncState as TcpListener;
+                    if (listener != Tcplistener)
+                        return;
+                    tcpClient = listener.EndAcceptTcpClient(iar);
                 }
             }
             catch (Exception ex)
@@ -376,7 +378,14 @@ namespace AlveTix.GalrerenComunication
                 return;
             }
             //添加客户端
-            AddNewTcpClient(tcpClient);
+            try
+            {
+                AddNewTcpClient(tcpClient);
+            }
+            catch (Exception ex)
+            {
+                MsgBroadCast?.Invoke(ex.Message, true);
+            }
 
             //如果接口仍可用则继续监听
             if (!haveDisposed && Tcplistener != null)
