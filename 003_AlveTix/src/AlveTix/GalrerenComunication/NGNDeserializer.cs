@@ -90,6 +90,7 @@ namespace AlveTix.GalrerenComunication
                                     ExplainIndex = i + 3;//移除解析成功的
                                     BeginIndex = -1;
                                 }
+                                BeginIndex = -1;
                             }
                             i += 3;
                         }
