@@ -66,8 +66,14 @@ namespace AlveTix.GalrerenSMS
                     return false;
 
                 default:
-                    ExcuteResult = "发送成功";
-                    return true;
+                    int sentCount;
+                    if (int.TryParse(ExcuteCode.Trim(), out sentCount) && sentCount > 0)
+                    {
+                        ExcuteResult = "发送成功";
+                        return true;
+                    }
+                    ExcuteResult = "发送失败：" + ExcuteCode;
+                    return false;
             }
         }
 
