@@ -196,8 +196,11 @@ namespace AlveTix
             }
             else
             {
-                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
-                System.IO.File.Create(path).Dispose();
+                string dir = System.IO.Path.GetDirectoryName(path);
+                if (!string.IsNullOrEmpty(dir))
+                    Directory.CreateDirectory(dir);
+                if (!System.IO.File.Exists(path))
+                    System.IO.File.Create(path).Dispose();
             }
         }
     }
