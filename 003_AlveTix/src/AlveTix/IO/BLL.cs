@@ -214,6 +214,7 @@ namespace AlveTix.IO
             UnChoseProp.Clear();
             UnChoseProp.AddRange(AllProAttributes);
             HaveChooseProp.Clear();
+            Dis();
         }
 
 
@@ -454,6 +455,11 @@ namespace AlveTix.IO
                     {
                         o = iv;
                     }
+                    else
+                    {
+                        try { o = Enum.Parse(property.PropertyType, Value); }
+                        catch { }
+                    }
                 }
             }
             else if (property.PropertyType == typeof(DateTime))
@@ -500,7 +506,7 @@ namespace AlveTix.IO
             {
                 sb.AppendLine(ModelToStr(model, Interval, End));
             }
-            return FileHelper.AppendString(FileFullName, sb.ToString(), System.Text.Encoding.Default, true);
+            return FileHelper.AppendString(FileFullName, sb.ToString(), this.Encoding, true);
         }
         public CommonExecuteResult Invoke(DataTable dt)
         {
@@ -522,7 +528,7 @@ namespace AlveTix.IO
             {
                 sb.AppendLine(ModelToString(dt.Rows[i], Interval, End));
             }
-            return FileHelper.AppendString(FileFullName, sb.ToString(), System.Text.Encoding.Default, true);
+            return FileHelper.AppendString(FileFullName, sb.ToString(), this.Encoding, true);
         }
         private string ModelToStr<T>(T model, string PropertyInterval, string Endstr)
         {
