@@ -421,7 +421,7 @@ namespace AlveTix.Image
         private void normalize(int width, int height, double[,] alphas)
         {
             // Positive and negative values keep separate minimum and maximum, so each side is
-            // stretched to [0, 1] on its own.
+            // stretched on its own, the positive to [0, 1] and the negative to [-1, 0].
             double maxPos = double.MinValue;
             double minPos = double.MaxValue;
             double maxNag = double.MinValue;
@@ -516,9 +516,9 @@ namespace AlveTix.Image
                     }
                     else
                     {
-                        // Negative values are shifted by the negative minimum, so they end up in
-                        // [0, 1] as well and are not sign-flipped.
-                        alpha = (alpha - minNag) / oriMaxNag;
+                        // Negative values are shifted by the negative maximum, so they end up in
+                        // [-1, 0] and keep their sign.
+                        alpha = (alpha - maxNag) / oriMaxNag;
                     }
 
                     alphas[x, y] = alpha;
