@@ -98,6 +98,7 @@ namespace AlveTix
                     var pt = GetData(line);
                     if (pt == null)
                     {
+                        result.Item1 = new CommonExecuteResult(new FormatException("Invalid vertex data: " + line));
                         return result;
                     }
                     tmpAllPts.Add(pt);
@@ -116,17 +117,19 @@ namespace AlveTix
                     }
                 }
                 //面片索引
-                var tmpFaceIndices = new List<GeoPoint[]>(faceCount);
+                var tmpFaceIndices = new List<GeoPoint[]>(faceCount > 0 ? faceCount : 0);
                 char[] spliter = new char[] { ' ' };
                 while (!string.IsNullOrEmpty(line = sr.ReadLine()))
                 {
                     string[] datas = line.Split(spliter);
                     if (datas.Length < 4)
                     {
+                        result.Item1 = new CommonExecuteResult(new FormatException("Invalid face data: " + line));
                         return result;
                     }
                     if (!int.TryParse(datas[0], out int index))
                     {
+                        result.Item1 = new CommonExecuteResult(new FormatException("Invalid face data: " + line));
                         return result;
                     }
                     GeoPoint[] pts = new GeoPoint[index];
@@ -134,6 +137,7 @@ namespace AlveTix
                     {
                         if (!int.TryParse(datas[i + 1], out int ptIndex))
                         {
+                            result.Item1 = new CommonExecuteResult(new FormatException("Invalid face data: " + line));
                             return result;
                         }
                         pts[i] = tmpAllPts[ptIndex];

@@ -107,8 +107,7 @@ namespace AlveTix
                     GeoPoint gp = GetData(line);
                     if (gp == null)
                     {
-                        // A bad vertex line returns the empty result with status Success, so
-                        // callers cannot tell it from an empty file.
+                        r.Item1 = new CommonExecuteResult(new FormatException("Invalid vertex data: " + line));
                         return r;
                     }
                     pts.Add(gp);
@@ -141,10 +140,12 @@ namespace AlveTix
                     // three vertices end parsing.
                     if (strs.Length < 4)
                     {
+                        r.Item1 = new CommonExecuteResult(new FormatException("Invalid face data: " + line));
                         return r;
                     }
                     if (!int.TryParse(strs[0], out int fc))
                     {
+                        r.Item1 = new CommonExecuteResult(new FormatException("Invalid face data: " + line));
                         return r;
                     }
                     GeoPoint[] f = new GeoPoint[fc];
@@ -152,6 +153,7 @@ namespace AlveTix
                     {
                         if (!int.TryParse(strs[i + 1], out int ip))
                         {
+                            r.Item1 = new CommonExecuteResult(new FormatException("Invalid face data: " + line));
                             return r;
                         }
                         // Face indices are not range-checked against the vertices read; an index
