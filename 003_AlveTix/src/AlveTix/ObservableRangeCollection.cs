@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System;
 
 namespace AlveTix;
@@ -32,6 +33,8 @@ public class ObservableRangeCollection<T> : ObservableCollection<T>
         }
         if (needChange)
         {
+            OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+            OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
     }
@@ -45,6 +48,8 @@ public class ObservableRangeCollection<T> : ObservableCollection<T>
             // was removed.
             Items.Remove(item);
         }
+        OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+        OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
         OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
     }
     /// <summary>
@@ -66,6 +71,8 @@ public class ObservableRangeCollection<T> : ObservableCollection<T>
         // once per item.
         this.Items.Clear();
         foreach (var item in collection) this.Items.Add(item);
+        OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+        OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
         OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
     }
 }
