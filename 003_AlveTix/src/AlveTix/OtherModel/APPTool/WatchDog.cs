@@ -260,25 +260,34 @@ namespace AlveTix.OtherModel.APPTool
 
         private void dogDoor_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // The own activity file is refreshed first on every tick, before any start or kill.
-            WriteActiveFile();
-            System.Diagnostics.Process[] pro = System.Diagnostics.Process.GetProcessesByName(TargetProgram);
-            if (pro.Length == 0)
+            try
             {
-                StartProgram();
-            }
-            else
-            {
-                if (IsProgramNoActivityForWhile())
+                // The own activity file is refreshed first on every tick, before any start or kill.
+                WriteActiveFile();
+                System.Diagnostics.Process[] pro = System.Diagnostics.Process.GetProcessesByName(TargetProgram);
+                if (pro.Length == 0)
                 {
-                    AppTool.killApp(TargetProgram);
+                    StartProgram();
                 }
+                else
+                {
+                    if (IsProgramNoActivityForWhile())
+                    {
+                        AppTool.killApp(TargetProgram);
+                    }
 
-                // Runs on every tick where the target exists, whether or not it was just killed.
-                AppTool.killApp("WerFault");
+                    // Runs on every tick where the target exists, whether or not it was just killed.
+                    AppTool.killApp("WerFault");
+                }
             }
-
-            dogDoor.Start();
+            catch (Exception ex)
+            {
+                risMsgBroadCastEvent(string.Format("看门狗检查时发生：{0}", ex.Message));
+            }
+            finally
+            {
+                dogDoor.Start();
+            }
         }
 
         public void HideWindow()

@@ -304,25 +304,35 @@ namespace AlveTix.OtherModel.APPTool
 
         private void dogDoor_Elapsed(object sender, ElapsedEventArgs e)
         {
-            WriteActiveFile();
-            Process[] pro = AppTool.GetProcessesByName(TargetProgram);
-            if (pro.Length == 0)
+            try
             {
-                StartProgram();
-            }
-            else
-            {
-                // A hung or stale target is killed here and started again by the following tick,
-                // about 10 seconds later.
-                if (IsProgramNoActivityForWhile())
+                WriteActiveFile();
+                Process[] pro = AppTool.GetProcessesByName(TargetProgram);
+                if (pro.Length == 0)
                 {
-                    AppTool.killApp(TargetProgram);
+                    StartProgram();
                 }
-                // Ends every WerFault (Windows Error Reporting) process on each tick while the
-                // target runs, whether or not it belongs to the target.
-                AppTool.killApp("WerFault");
+                else
+                {
+                    // A hung or stale target is killed here and started again by the following tick,
+                    // about 10 seconds later.
+                    if (IsProgramNoActivityForWhile())
+                    {
+                        AppTool.killApp(TargetProgram);
+                    }
+                    // Ends every WerFault (Windows Error Reporting) process on each tick while the
+                    // target runs, whether or not it belongs to the target.
+                    AppTool.killApp("WerFault");
+                }
             }
-            dogDoor.Start();
+            catch (Exception ex)
+            {
+                risMsgBroadCastEvent($"看门狗检查时发生：{ex.Message}");
+            }
+            finally
+            {
+                dogDoor.Start();
+            }
         }
 
 
