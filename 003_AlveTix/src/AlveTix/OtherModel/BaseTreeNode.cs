@@ -134,6 +134,8 @@ namespace AlveTix.OtherModel
             List<T> lst = new List<T>();
             foreach (var chile in Nodes)
             {
+                if (chile.IsChoosed)
+                    lst.Add(chile.Model);
                 lst.AddRange(getChileChoosedNodes(chile));
             }
             return lst;
