@@ -145,6 +145,7 @@ namespace AlveTix.OtherModel
             // ScreenPoints are not cleared here; they are replaced on the next AddPoints.
             PointSource.Clear();
             IntervalFromBorder = 5;
+            CoordToScreenPointConveter.IntervalFromBorder = IntervalFromBorder;
             ThisBitmap = new Bitmap(Width, Height);
         }
         public void AddPoints(List<ICoordinate> pointSource)
