@@ -43,6 +43,7 @@ namespace AlveTix.OtherModel
 
                 //启动
                 myProcess.Start();
+                myProcess.BeginErrorReadLine();
 
                 // The command is followed by exit. Without exit, cmd keeps waiting for input and
                 // ReadToEnd below never returns. Setting AutoFlush to true also flushes the line
