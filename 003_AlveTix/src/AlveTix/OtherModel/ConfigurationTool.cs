@@ -53,9 +53,8 @@ namespace AlveTix.OtherModel
                     }
                     else
                     {
-                        // A property whose default is null throws here, because ToString is called
-                        // on null.
-                        tool.SetConfigValue(prop.Name, defaultVal.ToString(), configFile);
+                        // A property whose default is null is passed on as a null value.
+                        tool.SetConfigValue(prop.Name, defaultVal?.ToString(), configFile);
                     }
                 }
             }
