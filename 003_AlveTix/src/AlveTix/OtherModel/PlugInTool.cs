@@ -26,19 +26,17 @@ namespace AlveTix.OtherModel
             lock (InterfaceClasses)
             {
                 // Types may have been cached by any scanning method here. A type cached by
-                // LoadInterfaceImpl may lack D, and its entry in this list is then null.
+                // LoadInterfaceImpl may lack D, and it is then left out of this list.
                 if (InterfaceClasses.ContainsKey(typeof(I)))
-                    return InterfaceClasses[typeof(I)].Select(t => t.GetDescription<D>()).ToList();
+                    return InterfaceClasses[typeof(I)].Select(t => t.GetDescription<D>()).Where(d => d != null).ToList();
 
+                descriptions = new List<D>();
+                // A missing plug-in directory throws DirectoryNotFoundException here. The extension
+                // test is case-sensitive, so ".DLL" or ".EXE" files are skipped.
+                var files = Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plugInDllDir), "*.*")
+                    .Where(t => t.EndsWith(".dll") || t.EndsWith(".exe"));
                 if (!InterfaceClasses.ContainsKey(typeof(I)))
                     InterfaceClasses.Add(typeof(I), new List<Type>(10));
-            }
-
-            descriptions = new List<D>();
-            // A missing plug-in directory throws DirectoryNotFoundException here. The extension
-            // test is case-sensitive, so ".DLL" or ".EXE" files are skipped.
-            var files = Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plugInDllDir), "*.*")
-                .Where(t => t.EndsWith(".dll") || t.EndsWith(".exe"));
             foreach (var file in files)
             {
                 string filename = Path.GetFileName(file);
@@ -58,6 +56,7 @@ namespace AlveTix.OtherModel
                 descriptions.AddRange(GetDescriptions<I, D>(file));
             }
             return descriptions;
+            }
         }
 
         /// <summary>
@@ -156,15 +155,13 @@ namespace AlveTix.OtherModel
             lock (InterfaceClasses)
             {
                 if (InterfaceClasses.ContainsKey(typeof(I)))
-                    return InterfaceClasses[typeof(I)].Select(c => (I)Activator.CreateInstance(c)).ToList();
+                    return InterfaceClasses[typeof(I)].Where(c => c.GetConstructor(Type.EmptyTypes) != null).Select(c => (I)Activator.CreateInstance(c)).ToList();
 
+                ls = new List<I>();
+                var files = Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plugInDllDir), "*.*")
+                    .Where(t => t.EndsWith(".dll") || t.EndsWith(".exe"));
                 if (!InterfaceClasses.ContainsKey(typeof(I)))
                     InterfaceClasses.Add(typeof(I), new List<Type>(10));
-            }
-
-            ls = new List<I>();
-            var files = Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plugInDllDir), "*.*")
-                .Where(t => t.EndsWith(".dll") || t.EndsWith(".exe"));
             foreach (var file in files)
             {
                 string filename = Path.GetFileName(file);
@@ -183,6 +180,7 @@ namespace AlveTix.OtherModel
             }
 
             return ls;
+            }
         }
 
         public static void LoadInterfaceImpl<I>(string plugInDllDir, params string[] nameParrents)
@@ -201,7 +199,6 @@ namespace AlveTix.OtherModel
 
                 if (!InterfaceClasses.ContainsKey(typeof(I)))
                     InterfaceClasses.Add(typeof(I), new List<Type>(10));
-            }
             foreach (var file in files)
             {
                 string filename = Path.GetFileName(file);
@@ -238,6 +235,7 @@ namespace AlveTix.OtherModel
                             InterfaceClasses[typeof(I)].Add(ty);
                     }
                 }
+            }
             }
         }
 
