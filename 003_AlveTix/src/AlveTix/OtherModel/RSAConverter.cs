@@ -20,9 +20,8 @@ namespace AlveTix.OtherModel
             {
                 RSA.FromXmlString(xmlPublicKey);
                 // A single Encrypt call with no chunking, so content longer than the key allows
-                // throws CryptographicException. Text is encoded with the machine's default code
-                // page.
-                byte[] resultBytes = RSA.Encrypt(Encoding.Default.GetBytes(content), false);
+                // throws CryptographicException. Text is encoded as gb2312, matching RSADecrypt.
+                byte[] resultBytes = RSA.Encrypt(Encoding.GetEncoding("gb2312").GetBytes(content), false);
                 CipherText = Convert.ToBase64String(resultBytes);
             }
 
