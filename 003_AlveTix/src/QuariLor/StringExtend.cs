@@ -33,7 +33,7 @@ namespace QuariLor
                 values[j++] = xyz[i].Y;
                 values[j++] = xyz[i].Z;
             }
-            return "new Float32Array([" + String.Join(",", values) + "]) ";
+            return "new Float32Array([" + String.Join(",", values.Select(v => v.ToString(System.Globalization.CultureInfo.InvariantCulture))) + "]) ";
         }
         public static string ToTransponse(this Matrix<double> T)
         {
@@ -49,7 +49,7 @@ namespace QuariLor
                 }
             }
             // 将所有数字元素连接成一个字符串供 Matrix4 使用
-            return "[" + String.Join(",", targetMat) + "]";
+            return "[" + String.Join(",", targetMat.Select(v => v.ToString(System.Globalization.CultureInfo.InvariantCulture))) + "]";
         }
         public static string ToUnit8Array(this byte[] bytes)
         {
@@ -58,7 +58,7 @@ namespace QuariLor
             // byte array gives an empty buffer.
             return "new Uint8Array([" + hexString + "]).buffer";
         }
-        public static string ToJsArray(this XYZ pt) => "[" + string.Join(",", pt.X, pt.Y, pt.Z) + "]";
+        public static string ToJsArray(this XYZ pt) => FormattableString.Invariant($"[{pt.X},{pt.Y},{pt.Z}]");
         public static string ToVector3(this XYZ pt) => ToVector3(pt.X, pt.Y, pt.Z);
         public static string ToJsArray(this GeoPoint[] pts)
         {
@@ -68,7 +68,7 @@ namespace QuariLor
             {
                 var pt = pts[i];
                 // Four entries per point with the name first, so two points give eight entries.
-                arrayScript.Append($"'{pt.Name}',{pt.X},{pt.Y},{pt.Z}");
+                arrayScript.Append(FormattableString.Invariant($"'{pt.Name}',{pt.X},{pt.Y},{pt.Z}"));
 
                 // Comma only between points, so there is no trailing comma.
                 if (i < pts.Length - 1)
@@ -93,7 +93,7 @@ namespace QuariLor
         /// </summary>
         public static string ToJsString(this double str)=> $"\"{str}\"";
         public static string ToVector3(double ptX, double ptY, double ptZ) =>
-               string.Format("new THREE.Vector3({0},{1},{2})", ptX, ptY, ptZ);
+               string.Format(System.Globalization.CultureInfo.InvariantCulture, "new THREE.Vector3({0},{1},{2})", ptX, ptY, ptZ);
 
         public static string ToCssString(this bool value)
         {
