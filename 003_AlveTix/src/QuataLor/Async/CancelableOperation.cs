@@ -286,7 +286,7 @@ namespace QuataLor.Async
             }, TimeSpan.FromMilliseconds(400));
             try
             {
-                await option.Task;
+                await option.Start();
                 Console.WriteLine("over");
             }
             catch (Exception ex)
@@ -364,7 +364,7 @@ namespace QuataLor.Async
             });
             try
             {
-                Console.WriteLine($"result : {await option.Task}");
+                Console.WriteLine($"result : {await option.Start()}");
             }
             catch (Exception ex)
             {
@@ -455,7 +455,7 @@ namespace QuataLor.Async
             });
             try
             {
-                Console.WriteLine("final result : " + await option.Task);
+                Console.WriteLine("final result : " + await option.Start());
             }
             catch (Exception ex)
             {

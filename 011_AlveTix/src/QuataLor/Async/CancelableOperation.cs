@@ -321,7 +321,7 @@ namespace QuataLor.Async
             // 等待结果
             try
             {
-                await opt.Task;
+                await opt.Start();
                 Console.WriteLine("over");
             }
             catch (Exception ex)
@@ -400,7 +400,7 @@ namespace QuataLor.Async
 
             try
             {
-                Console.WriteLine($"result : {await opt.Task}");
+                Console.WriteLine($"result : {await opt.Start()}");
             }
             catch (Exception ex)
             {
@@ -502,7 +502,7 @@ namespace QuataLor.Async
 
             try
             {
-                Console.WriteLine($"final result : " + await opt.Task);
+                Console.WriteLine($"final result : " + await opt.Start());
             }
             catch (Exception ex)
             {
