@@ -62,6 +62,7 @@ namespace WPF.VTK
         {
             clickPos1 = VTKHost.RenderWindow.GetInteractor().GetEventPosition();
             clickWordPos1 = VTKHost.GetWordPosition(clickPos1[0], clickPos1[1]);
+            clickWordPos2 = null;
         }
 
         public void HandleLeftButtonUp(vtkObject sender, vtkObjectEventArgs e)
