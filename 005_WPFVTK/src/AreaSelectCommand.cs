@@ -72,6 +72,7 @@ namespace WPF.VTK
                 OnRangeSelected?.Invoke(clickWordPos1, clickWordPos2);
                 //重置
                 clickWordPos1 = null;
+                clickWordPos2 = null;
             }
         }
 
