@@ -827,7 +827,7 @@ namespace WPF.VTK
             Camera.SetFocalPoint(position[0], position[1], position[2]);
 
             var currScale = this.Camera.GetParallelScale();
-            var addScale = (scale * zoomAutoScale) / currScale;//这里必须重新记载，因为会被修改
+            var addScale = (scale * currScale) / zoomAutoScale;//这里必须重新记载，因为会被修改
             this.Camera.Zoom(addScale);
         }
 
