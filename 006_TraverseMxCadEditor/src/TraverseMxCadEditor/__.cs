@@ -34,10 +34,10 @@ namespace TraverseMxCadEditor
 
             int length = pointsCount / 2;
 
-            // For example, a=10 and pointsCount=8 give length 4 and a step of 5, so X is -10, -5,
-            // 0, 5. An odd pointsCount drops one point. Below 2, the loop never runs and the list
+            // For example, a=10 and pointsCount=8 give length 4 and a step of 20/3, so X runs from
+            // -10 to 10. An odd pointsCount drops one point. Below 2, the loop never runs and the list
             // stays empty.
-            double split_length = (2 * a) / length;
+            double split_length = (2 * a) / Math.Max(length - 1, 1);
 
             //以a为方向，生成上下弧
             for (int i = 0; i < length; i++)
@@ -45,7 +45,7 @@ namespace TraverseMxCadEditor
                 double curX = minA + (i * split_length);
 
                 // At X=-a the first pair both have Y=0, so they coincide.
-                double curY = Math.Sqrt(b * b * (1 - (curX * curX / (a * a))));
+                double curY = Math.Sqrt(b * b * Math.Max(0, 1 - (curX * curX / (a * a))));
 
                 EllipsePoints.Add(new EllipsePoint() { X = curX, Y = curY });
                 EllipsePoints.Add(new EllipsePoint() { X = curX, Y = -1 * curY });
