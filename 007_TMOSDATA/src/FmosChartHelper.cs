@@ -259,12 +259,15 @@ namespace TMOS_DATA
                         yi[j] = ac;
                     }else
                     {
-                        // When a partner is missing from this point's list, yi[j] keeps the value
-                        // left by the previous series, because the array is reused across points
-                        // and never reset.
+                        // When a partner is missing from this point's list, yi[j] is set to NaN,
+                        // because the array is reused across points and would otherwise keep the
+                        // value left by the previous series.
                         var dffd = rank.PointDisDiffs.Find(t => t.POINT_NAME == pn);
                         if (dffd == null)
+                        {
+                            yi[j] = double.NaN;
                             continue;
+                        }
                         if (isVer)
                         {
                             yi[j] = dffd.DdzDiffAbs;
