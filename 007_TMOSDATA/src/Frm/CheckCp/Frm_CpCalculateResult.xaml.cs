@@ -86,6 +86,10 @@ namespace TMOS_DATA.Frm.CheckCp
         /// </summary>
         private void btn_AddNewCp_Click(object sender, RoutedEventArgs e)
         {
+            if (!(BLL.SelectResult is BaseAdjData))
+            {
+                return;
+            }
 
             Frm_InputString f = new Frm_InputString()
             {
