@@ -72,9 +72,13 @@ namespace TMOS_DATA.Frm.ErrorEllipse
               {
                   // A failed or thrown calculation leaves Result null or IsSuccess false; either
                   // way the old ellipses and table remain.
+                  if (ee.Error != null)
+                  {
+                      return;
+                  }
                   var v = ee.Result as TotalAdjResultPackage;
 
-                  if (!v.IsSuccess)
+                  if (v == null || !v.IsSuccess)
                   {
                       return;
                   }
@@ -123,6 +127,7 @@ namespace TMOS_DATA.Frm.ErrorEllipse
         {
             //需要删除的设计点
             List<DesignStudyPoint> designStudyPoints = this.cadMap.GetDesignStudyPoints();
+            List<DesignStudyPoint> deletedStudyPoints = new List<DesignStudyPoint>();
 
             foreach (DesignStudyPoint sp in designStudyPoints)
             {
@@ -132,12 +137,13 @@ namespace TMOS_DATA.Frm.ErrorEllipse
                 // point keeps its paths.
                 if (BLL.DeleteDesignStudyPoint(sp))
                 {
+                    deletedStudyPoints.Add(sp);
                     designMeasurePaths.ForEach(s => BLL.DeleteDesignPath(s));
                     this.cadMap.DeleteDesignPath(designMeasurePaths);
                 }
             }
 
-            this.cadMap.DeleteDesignStudyPoint(designStudyPoints);
+            this.cadMap.DeleteDesignStudyPoint(deletedStudyPoints);
 
             //暂不放在一起
             var designMeasurePaths1 = this.cadMap.GetDesignMeasurePaths();
