@@ -126,6 +126,10 @@ namespace TMOS_DATA.Frm.ErrorEllipse
                 }
                 #endregion
                 this.haveInitial = this.map.Initial(pts);
+                if (!this.haveInitial)
+                {
+                    return;
+                }
 
                 foreach (var sp in BLL.StudyPoints)
                 {
