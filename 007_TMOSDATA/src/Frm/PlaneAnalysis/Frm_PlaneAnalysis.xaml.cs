@@ -337,7 +337,7 @@ namespace TMOS_DATA.Frm.PlaneAnalysis
 
                 //绘制透明面板
                 var rectangle = renderView.DrawRectangle(plane.NormalVector.GetPoint3D(), plane.RectangleCenter.GetPoint3D(), (plane.LongEdgePoint1 - plane.LongEdgePoint2).GetPoint3D(), (plane.DiagonalPoint1 - plane.DiagonalPoint2).GetLenght(), new SolidColorBrush(Color.FromRgb(144, 238, 144)) {
-                    Opacity = 80});
+                    Opacity = 0.8});
                 rectangles.Add(rectangle);
             }
         }

@@ -216,7 +216,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             var modelUIElement3D = renderView.DrawRectangle(plane.NormalVector.GetPoint3D(),
                 plane.RectangleCenter.GetPoint3D(),
                 (plane.LongEdgePoint1 - plane.LongEdgePoint2).GetPoint3D(),
-                (plane.DiagonalPoint1 - plane.CornerPoint2).GetLenght(), (new SolidColorBrush(Color.FromRgb(144, 238, 144)) { Opacity = 80 }));
+                (plane.DiagonalPoint1 - plane.CornerPoint2).GetLenght(), (new SolidColorBrush(Color.FromRgb(144, 238, 144)) { Opacity = 0.8 }));
             SupportFaces.Add(new FmosActor<Visual3D, Plane>(modelUIElement3D, plane));
             RenderTool.DrawNormalVector(this, plane.NormalVector, plane.RectangleCenter, (plane.LongEdgePoint1 - plane.LongEdgePoint2).GetLenght() / 10);
 
