@@ -36,7 +36,7 @@ namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
 
         private void btn_Cancel_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = true;
+            DialogResult = false;
         }
 
         private void btn_Ok_Click(object sender, RoutedEventArgs e)
