@@ -27,7 +27,7 @@ namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
 
         private void btn_Cancel_Click(object sender, RoutedEventArgs e)
         {
-            this.DialogResult = true;
+            this.DialogResult = false;
         }
 
         private void btn_Ok_Click(object sender, RoutedEventArgs e)
