@@ -296,6 +296,8 @@ namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
                 return;
             }
             await DrawHeatMap(pdvdd);
+            render.Clear(lineIds.ToArray());
+            lineIds.Clear();
             //绘制等值线
             if (IsUseTriangle)
             {
