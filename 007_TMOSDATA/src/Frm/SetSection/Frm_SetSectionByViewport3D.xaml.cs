@@ -99,8 +99,8 @@ namespace TMOS_DATA.Frm.SetSection
 
         private void StudyPoints_CollectionChanged(object? sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            // Only Remove actions are handled here, and they read NewItems.
-            if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove)
+            // Only Add actions are handled here, and they read NewItems.
+            if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add)
             {
                 DrawStudyPoint(e.NewItems[0] as StudyPoint);
             }
