@@ -254,7 +254,7 @@ namespace TMOS_DATA.Frm.SpaceConvergence
 
         /// <summary>
         /// Restores the previously highlighted line and endpoints, then makes the given pair blink
-        /// red; throws if conv has no drawn line.
+        /// red; if conv has no drawn line, only the restore is done.
         /// </summary>
         void HightLight(ConvergenceMate conv)
         {
@@ -276,6 +276,10 @@ namespace TMOS_DATA.Frm.SpaceConvergence
                 Points[p2].BeginAnimation(UIElement.OpacityProperty, normalAnimation);
             }
 
+            if (!ConvergenceMates.ContainsKey(conv))
+            {
+                return;
+            }
                 // The blinking animation goes on before the stroke turns red; both change the same
                 // line.
                 ConvergenceMates[conv].BeginAnimation(UIElement.OpacityProperty, hightLightAnimation);
