@@ -163,10 +163,9 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
                 // Looks up the canvas by section name, as created in UseCycDataDisplay.
                 DrawCanve canve = frm_MulCanve.GetCanve(ellipses.Key);
                 List<Brush> brushes = new List<Brush>();
-                // Brushes are built for all ordered ellipses, including any that are later
-                // filtered out, so the brush index can drift from the ellipse index when counts
-                // differ.
-                foreach (var item in orderEllipses)
+                // Brushes are built only for the ordered ellipses that are drawn, so the brush
+                // index matches the ellipse index.
+                foreach (var item in orderEllipses.Where(s => s.UseToFitPoints.Count == sectionPointCount))
                 {
                     brushes.Add((item.UseToFitPoints[0] as Cyc).CYC == optimumCyc ? Brushes.Red : new SolidColorBrush(colorModes[(item.UseToFitPoints[0] as Cyc).CYC]));
                 }
