@@ -41,17 +41,17 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
 
 
         /// <summary>
-        /// Keeps only support lines that are FmosActor&lt;F, T&gt; and removes the visuals of all
+        /// Keeps only support lines that are FmosActor&lt;F, G&gt; and removes the visuals of all
         /// others before dropping them from the list.
         /// </summary>
         public void RmoveSupportLinesWhereIsNot<G>()
         {
-            var removeList = SupportLines.Where(s => !(s is FmosActor<F, T>));
+            var removeList = SupportLines.Where(s => !(s is FmosActor<F, G>));
             foreach (var item in removeList)
             {
                 Remove(item.ActorVisual);
             }
-            SupportLines.RemoveAll(s => !(s is FmosActor<F, T>));
+            SupportLines.RemoveAll(s => !(s is FmosActor<F, G>));
         }
 
         protected Color projectionLineColor { get;  } = Colors.Blue;
