@@ -88,9 +88,10 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
                 }
                 else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove)
                 {
-                    // A removed group is passed to AddSetionMenuItem, which appends a menu entry;
-                    // no entry is taken out of mi_zoomToSection here.
-                    AddSetionMenuItem(e.OldItems[0] as ThreeDPointGroup);
+                    // The menu entry whose Tag is the removed group is taken out of mi_zoomToSection.
+                    var oldMi = mi_zoomToSection.Items.OfType<MenuItem>().FirstOrDefault(m => m.Tag == e.OldItems[0]);
+                    if (oldMi != null)
+                        mi_zoomToSection.Items.Remove(oldMi);
                 }
 
             };
@@ -137,7 +138,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         private void AddSetionMenuItem(ThreeDPointGroup s)
         {
             string spRemark = s.PointMembers.Count <= 5 ? string.Join(",", s.PointMembers.Select(sp => sp.POINT_NAME)) : string.Join(",", s.PointMembers.ToList().GetRange(0, 5).Select(sp => sp.POINT_NAME)) + " ...";
-            MenuItem mi = new MenuItem { Header = s.Name + "  " + spRemark };
+            MenuItem mi = new MenuItem { Header = s.Name + "  " + spRemark, Tag = s };
             mi.Click += (ss, ee) =>
             {
                 renderView.Zoom(s);
@@ -271,13 +272,11 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         }
 
         /// <summary>
-        /// SetTask is async void and is not awaited, so Ver and SetPointsDisplay run before
-        /// BLL.SetTask has necessarily completed; they see whatever state the BLL has at that
-        /// moment.
+        /// BLL.SetTask is awaited, so Ver and SetPointsDisplay run after the task data is loaded.
         /// </summary>
-        private void TS_Loaded(object sender, RoutedEventArgs e)
+        private async void TS_Loaded(object sender, RoutedEventArgs e)
         {
-            SetTask();
+            await BLL.SetTask(Task);
             this.BLL.Ver(false);
             renderView.SetPointsDisplay(this.BLL.SelectDisplayStudyPoints);
         }
@@ -839,13 +838,15 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         }
 
         /// <summary>
-        /// Fits a surface to the displayed non-control points. Max and Min throw on an empty list,
-        /// so at least one non-control point must be displayed. Grid cells are sampled 50 by 50
+        /// Fits a surface to the displayed non-control points. Nothing is done when no
+        /// non-control point is displayed. Grid cells are sampled 50 by 50
         /// over the points.
         /// </summary>
         private void mi_surfaceFitting_Click(object sender, RoutedEventArgs e)
         {
             List<StudyPoint> studyPoints = this.BLL.SelectDisplayStudyPoints.Where(t => t.IsControlPoint == false).ToList();
+            if (studyPoints.Count == 0)
+                return;
 
             double maxZ = studyPoints.Max(t => t.Z);
             double minZ = studyPoints.Min(t => t.Z);
