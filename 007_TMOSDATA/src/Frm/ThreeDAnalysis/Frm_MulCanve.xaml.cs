@@ -64,6 +64,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             if (!canvesText[canveName].Contains(text))
             {
                 GetCanve(canveName).DrawText(x, y, text, new SolidColorBrush(color));
+                canvesText[canveName].Add(text);
              
             }
 
