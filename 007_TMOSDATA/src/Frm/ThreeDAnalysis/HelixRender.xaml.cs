@@ -85,7 +85,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             var lenght = sectionThreeD.GetLenght();
             // The zoom box is a cube with the section length as its edge, so the whole section
             // fits in view.
-            renderView.ZoomExtents(new Rect3D() { Location = sectionThreeD.GetCenter().GetPoint3D(), SizeX = lenght, SizeY = lenght, SizeZ = lenght });
+            renderView.ZoomExtents(new Rect3D() { Location = sectionThreeD.GetCenter().GetPoint3D() - new Vector3D(lenght / 2, lenght / 2, lenght / 2), SizeX = lenght, SizeY = lenght, SizeZ = lenght });
         }
 
         public void HighLineConvergenceLine(ConvergenceMate convergence)
@@ -97,10 +97,10 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             if (convergence.Point1 == null || convergence.Point2 == null) { return; }
             HighLightLine(res.ActorVisual);
             var lenght = (convergence.Point1.GetCoordinate() - convergence.Point2.GetCoordinate()).GetLenght();
-            // The midpoint of the two points is used as the Location of a cube with the line
-            // length as its edge.
+            // A cube with the line length as its edge is centred on the midpoint of the two
+            // points.
             var center = 0.5 * (convergence.Point1.GetCoordinate() + convergence.Point2.GetCoordinate());
-            renderView.ZoomExtents(new Rect3D() { Location=center.GetPoint3D(),SizeX=lenght,SizeY=lenght,SizeZ=lenght });
+            renderView.ZoomExtents(new Rect3D() { Location=center.GetPoint3D() - new Vector3D(lenght / 2, lenght / 2, lenght / 2),SizeX=lenght,SizeY=lenght,SizeZ=lenght });
         }
 
         void HighLightLine(Visual3D line)
@@ -182,7 +182,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             // A null geometry is ignored. Only entries stored with that exact actor type and
             // geometry type are matched.
             if (geo==null) { return; }
-            var line=SupportLines.Find(s=>s is FmosActor<LightVisual3D,T>&&(s as FmosActor<LightVisual3D, T>).Geometry.Equals(geo));
+            var line=SupportLines.Find(s=>s is FmosActor<Visual3D,T>&&(s as FmosActor<Visual3D, T>).Geometry.Equals(geo));
             if (line!=null)
             {
                 renderView.Remove(new Visual3D[] { line.ActorVisual });
@@ -229,7 +229,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         public void Zoom(ThreeDPointGroup s)
         {
             var lenght = s.GetLenght();
-            renderView.ZoomExtents(new Rect3D() { Location = s.GetCenter().GetPoint3D(), SizeX = lenght, SizeY = lenght, SizeZ = lenght });
+            renderView.ZoomExtents(new Rect3D() { Location = s.GetCenter().GetPoint3D() - new Vector3D(lenght / 2, lenght / 2, lenght / 2), SizeX = lenght, SizeY = lenght, SizeZ = lenght });
         }
 
         public void SetCursor(Cursor cursor)
@@ -486,7 +486,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             }
 
             // Every line drawn here gets the shared lineThickness.
-            var ld = renderView.DrawLines(p3s, projectionLineColor);
+            var ld = renderView.DrawLines(p3s, color);
             ld.Thickness = lineThickness;
             return ld;
         }
