@@ -480,7 +480,11 @@ namespace TMOS_DATA
         //自定义原始数据EXCEL输出
         private void Mi_OrglDSelfDefExcel_Click(object sender, RoutedEventArgs e)
         {
-            // These exports dereference SelectProj, and Task for coordinates, with no null guard.
+            if (BLL.SelectProj == null)
+            {
+                return;
+            }
+            // These exports dereference SelectProj, and Task for coordinates, so each returns when they are not selected.
             // They need a project, and for Cyc a task, to be selected.
             var bll = new OutPutSelfDefaultExcelBLL<OriginalData>(new OriginalDataBLL(BLL.SelectProj.DBName),BLL.SelectProj,BLL.Task);
             var frm=new Frm_OutputSelfDefExcel(bll);
@@ -489,6 +493,10 @@ namespace TMOS_DATA
 
         private void Mi_ChDSelfDefExcel_Click(object sender, RoutedEventArgs e)
         {
+            if (BLL.SelectProj == null)
+            {
+                return;
+            }
             var bll = new OutPutSelfDefaultExcelBLL<TMOS_DAL.MODEL.Ch>(new ChBLL(BLL.SelectProj.DBName), BLL.SelectProj, BLL.Task);
             var frm = new Frm_OutputSelfDefExcel(bll); 
             frm.ShowDialog();
@@ -496,6 +504,10 @@ namespace TMOS_DATA
 
         private void Mi_CycDSelfDefExcel_Click(object sender, RoutedEventArgs e)
         {
+            if (BLL.Task == null || BLL.SelectProj == null)
+            {
+                return;
+            }
             // The coordinate BLL is keyed by the task's adjustor name as well as the project
             // database.
             var bll = new OutPutSelfDefaultExcelBLL<TMOS_DAL.MODEL.Cyc>(new CycBLL(BLL.Task.GetAdjustorName(), BLL.SelectProj.DBName), BLL.SelectProj, BLL.Task);
@@ -638,6 +650,10 @@ namespace TMOS_DATA
 
         private void Mi_orglDReplacement_Click(object sender, RoutedEventArgs e)
         {
+            if (BLL.Task == null || BLL.SelectProj == null)
+            {
+                return;
+            }
             // Uses Task.ID and SelectProj.DBName directly, so both must be selected.
             new Frm_SetOrgldReplacement(BLL.Task.ID, BLL.SelectProj.DBName).ShowDialog();
         }
