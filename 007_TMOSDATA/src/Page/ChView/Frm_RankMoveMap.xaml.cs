@@ -224,7 +224,7 @@ namespace TMOS_DATA.Page.ChView
                         var rankRelative = oneStPoints.FirstOrDefault(p => p.POINT_NAME == item.POINT_NAME);
                         if (rankRelative is null)
                             continue;
-                        double factor = Math.Abs(item.HdDiffAbs - minHdDiff) / dHdDelta;
+                        double factor = dHdDelta > 0 ? Math.Abs(item.HdDiffAbs - minHdDiff) / dHdDelta : 1;
                         double drawLineDistance = maxDrawLineDistance * factor;
                         Coordinate direction;
                         // A positive difference points the arrow from the neighbour toward this
