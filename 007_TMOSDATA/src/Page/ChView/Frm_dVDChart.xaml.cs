@@ -347,6 +347,10 @@ namespace TMOS_DATA.Page.ChView
                     }
                     catch { }
                 }
+                else
+                {
+                    System.Windows.MessageBox.Show(res.ErrorMessage);
+                }
             }
         }
     }
