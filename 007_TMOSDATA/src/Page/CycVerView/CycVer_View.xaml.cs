@@ -129,8 +129,11 @@ namespace TMOS_DATA.Page.CycVerView
                 case nameof(CYCVBLL.OverFlowPoints):
                     // Setting ItemsSource to null first forces the grid to rebind even when the
                     // same table instance is raised again.
-                    dg_alarmValue.ItemsSource = null;
-                    dg_alarmValue.ItemsSource = CYCVBLL.OverFlowPoints.AsDataView();
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        dg_alarmValue.ItemsSource = null;
+                        dg_alarmValue.ItemsSource = CYCVBLL.OverFlowPoints?.AsDataView();
+                    });
                     break;
                 case nameof(CYCVBLL.SelectedCalMethod):
                     // Plug-ins are scanned once; an empty scan result means the scan is repeated
@@ -309,7 +312,7 @@ namespace TMOS_DATA.Page.CycVerView
             string appendNotic = string.Empty;
             // Adds a note to the confirmation when the method depends on the previous cycle's
             // adjusted data.
-            if (CYCVBLL.SelectedCalMethod.IsNeedLastCycAjustedData)
+            if (CYCVBLL.SelectedCalMethod?.IsNeedLastCycAjustedData == true)
             {
                 appendNotic = "\r\n" + FormatHelper.GetWord("BtnCalPeroidsTips") + " ";
             }
@@ -360,10 +363,12 @@ namespace TMOS_DATA.Page.CycVerView
         }
 
         /// <summary>
-        /// Uses cycGridView, so in compatibility mode, where it is null, this throws.
+        /// Uses cycGridView, so in compatibility mode, where it is null, this does nothing.
         /// </summary>
         private void btn_SetAsControlPoint_Click(object sender, RoutedEventArgs e)
         {
+            if (Config.OpenTMOSDataByCompatMode)
+                return;
             if (CYCVBLL.SelectProj == null || CYCVBLL.Task == null)
                 return;
             var selectedRows = cycGridView.GetSelectedDataRows();
@@ -390,6 +395,8 @@ namespace TMOS_DATA.Page.CycVerView
 
         private void btn_SetAsStudyPoint_Click(object sender, RoutedEventArgs e)
         {
+            if (Config.OpenTMOSDataByCompatMode)
+                return;
             if (CYCVBLL.SelectProj == null || CYCVBLL.Task == null)
                 return;
             var selectedRows = cycGridView.GetSelectedDataRows();
@@ -418,8 +425,8 @@ namespace TMOS_DATA.Page.CycVerView
             new Frm_CycVerViewTools(CYCVBLL)
             {
                 // Handlers give the tools dialog access to the grid's selection and grouping.
-                GetSelectedRowsHandler = () => cycGridView.GetSelectedDataRows(),
-                DataViewGroupByColumnHandler = (clm) => cycGridView.GroupByColumn(clm),
+                GetSelectedRowsHandler = () => cycGridView?.GetSelectedDataRows() ?? new List<DataRow>(),
+                DataViewGroupByColumnHandler = (clm) => cycGridView?.GroupByColumn(clm),
             }.ShowDialog();
         }
 
