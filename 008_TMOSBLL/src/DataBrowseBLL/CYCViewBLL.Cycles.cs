@@ -81,6 +81,10 @@ namespace TMOS_BLL.DataBrowseBLL
             {
                 return new CommonExecuteResult<List<TMOS_BLL.Model.MathMethod.Adjust.AdjustOneCycDataRes>>(new Exception(FormatHelper.GetWord("PeriodMustBeSelected")));
             }
+            if (this.SelectedCalMethod == null)
+            {
+                return new CommonExecuteResult<List<TMOS_BLL.Model.MathMethod.Adjust.AdjustOneCycDataRes>>(new Exception(FormatHelper.GetWord("An_algorithm_must_be_selected")));
+            }
             // The task is cloned so that setting AdjustorName does not change the selected Task
             // object.
             TMOS_DAL.MODEL.TMOSTask task = this.Task.Clone();

@@ -235,7 +235,7 @@ namespace TMOS_DATA.Page.CycView
                 var appendNotic = string.Empty;
                 // Methods that depend on the previous period's adjusted data add an extra warning
                 // line to the confirmation text.
-                if (CYCViewBLL.SelectedCalMethod.IsNeedLastCycAjustedData)
+                if (CYCViewBLL.SelectedCalMethod?.IsNeedLastCycAjustedData == true)
                 {
                     appendNotic = "\r\n" + FormatHelper.GetWord("BtnCalPeroidsTips");
                 }
