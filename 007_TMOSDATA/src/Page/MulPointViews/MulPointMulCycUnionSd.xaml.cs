@@ -159,7 +159,7 @@ namespace TMOS_DATA.Page.MulPointViews
             }
 
             //平均-周期
-            var groupByCyc = dt.AsEnumerable().GroupBy(t => t.Field<object>("CYC")).Select(M => M).ToList();
+            var groupByCyc = dt.AsEnumerable().GroupBy(t => t.Field<object>("CYC")).Select(M => M).OrderBy(g => Convert.ToInt32(g.Key)).ToList();
             foreach (var oneCyc in groupByCyc)
             {
                 // x is the cycle number, the same x value the per-point series use, so the average
@@ -173,8 +173,8 @@ namespace TMOS_DATA.Page.MulPointViews
                 var Ac_dAvgSd = oneCyc.Average(m => Convert.ToDouble(m.Field<object>("Ac_dAvgSd")));
 
                 // Each cycle adds one point to a single "Average" series per chart. That series
-                // gets its points in the group order of groupByCyc, which is first appearance in
-                // the table and not sorted by cycle.
+                // gets its points in the group order of groupByCyc, which is sorted numerically
+                // by cycle.
                 this_dN_chartViewer.AddPoint(x, This_dAvgSd, FormatHelper.GetWord("Average"), FormatHelper.GetWord("DNAndSdToLastPeriod"));
                 // Bold is called again on every pass. It runs after AddPoint so that the "Average"
                 // series is already there on the first cycle.
