@@ -364,11 +364,20 @@ namespace TMOS_BLL.API
                         {
                             continue;
                         }
+                        byte[] payload;
+                        try
+                        {
+                            payload = File.ReadAllBytes(CallServiceFile);
+                        }
+                        catch (IOException)
+                        {
+                            continue;
+                        }
                         lastVersion = currentVersion;
                         // The returned result is discarded, so replies from memory-mapped calls
-                        // are never sent anywhere. An exception from ReadAllBytes ends the loop
-                        // and the task with it, because nothing catches it.
-                        await RunCmd(File.ReadAllBytes(CallServiceFile));
+                        // are never sent anywhere. If the request file cannot be read, the counter
+                        // is left unrecorded and the read is tried again on the next poll.
+                        await RunCmd(payload);
                     }
 
                 }
@@ -521,11 +530,11 @@ namespace TMOS_BLL.API
             {
                 Logger?.Invoke($"No data interaction within {HeartBreakInv} seconds, sending heartbeat packets");
             }
-            // If the send fails, the timer is not restarted. Heartbeats stop until the next
-            // successful connect, when OnConnectSeverSuccess starts the timer again.
-            if (!await SendHeartBeatTopic()) return;
-            LastReceiveMsg = DateTime.Now;
-            timmer.Start();
+            // If the send fails, the timer is still re-armed, so the heartbeat is tried again a
+            // second later.
+            if (await SendHeartBeatTopic()) LastReceiveMsg = DateTime.Now;
+            if (isClose) return;
+            timmer?.Start();
         }
 
         public override void Close()
