@@ -53,7 +53,7 @@ namespace TMOS_BLL.API
         public MonitorPointDetail(StudyPoint sp) : base(sp)
         {
             // A point stored without a reflector leaves Reflector null, and GetResectionTarget
-            // then fails when it reads the reflector definition.
+            // then uses default reflector arguments.
             if (sp.Reflector != null)
             {
                 this.Reflector = new ReflectorArgs() { Name = sp.Reflector.NAME, PrismConst = sp.Reflector.Prism_Constant, ReflectorType = (int)sp.Reflector.RefressType };
@@ -82,7 +82,7 @@ namespace TMOS_BLL.API
             }
             // The same h and v feed the text angles, the numeric averages, AdjustAngle and the
             // horizontal and vertical distances, so all stay consistent.
-            return new ResectionTarget(this, this.Reflector.GetReflectorDefine())
+            return new ResectionTarget(this, (this.Reflector ?? new ReflectorArgs()).GetReflectorDefine())
             {
                 Target = new QuariLor.TraverseNet.BaseCsPoint(this) { POINT_NAME = PointName },
                 POINT_NAME = PointName,
