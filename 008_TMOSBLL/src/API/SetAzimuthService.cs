@@ -81,6 +81,8 @@ namespace TMOS_BLL.API
             var setRes = ts.SetAngle(parm);
             if (!setRes.IsSuccess)
             {
+                ts.MaskSignal();
+                TsConnController.UnLockTs(ts);
                 return Task.FromResult(res.SetErrorMsg(setRes.ErrorMessage));
             }
 
