@@ -275,7 +275,7 @@ namespace TMOS_BLL
         /// <param name="projectCode"></param>
         public static void OpenConfigViewOnWebBrowser(string userName, string passWord, string projectCode)
         {
-            var str = "http://" + AppConfig.AllavoPlatFormHost + "/config_editor/deeplink?username=" + userName + "&password=" + passWord + "&projectCode=" + projectCode + "&type=0";
+            var str = "http://" + AppConfig.AllavoPlatFormHost + "/config_editor/deeplink?username=" + Uri.EscapeDataString(userName ?? "") + "&password=" + Uri.EscapeDataString(passWord ?? "") + "&projectCode=" + Uri.EscapeDataString(projectCode ?? "") + "&type=0";
             System.Diagnostics.Process.Start(str);
         }
     }
