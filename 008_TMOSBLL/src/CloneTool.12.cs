@@ -731,6 +731,15 @@ namespace TMOS_BLL
                         item.GroupId = data;
                     }
                 }
+                // StudyPoint is read first, because N, E and Z are stored on it.
+                if (row.Table.Columns.Contains("StudyPoint"))
+                {
+                    var cell = row["StudyPoint"];
+                    if (cell != null)
+                    {
+                        item.StudyPoint = cell as StudyPoint ?? item.StudyPoint;
+                    }
+                }
                 if (row.Table.Columns.Contains("N"))
                 {
                     var cell = row["N"];
