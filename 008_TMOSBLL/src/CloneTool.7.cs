@@ -278,11 +278,19 @@ namespace TMOS_BLL
                 if (row.Table.Columns.Contains("TimeSpent"))
                 {
                     object value = row["TimeSpent"];
-                    // The column Temperature is never read here, so it keeps its default even when
-                    // the table has it, although both Clone methods copy it.
+                    // The column Temperature is read in its own block below, as both Clone
+                    // methods copy it.
                     if (value != null && double.TryParse(value.ToString(), out var TimeSpent))
                     {
                         model.TimeSpent = TimeSpent;
+                    }
+                }
+                if (row.Table.Columns.Contains("Temperature"))
+                {
+                    object value = row["Temperature"];
+                    if (value != null && float.TryParse(value.ToString(), out var Temperature))
+                    {
+                        model.Temperature = Temperature;
                     }
                 }
                 if (row.Table.Columns.Contains("StationName"))

@@ -218,6 +218,13 @@ namespace TMOS_BLL
                         model.TimeSpent = id;
                 }
 
+                if (row.Table.Columns.Contains("Temperature"))
+                {
+                    var idObj = row["Temperature"];
+                    if (idObj != null && float.TryParse(idObj.ToString(), out float id))
+                        model.Temperature = id;
+                }
+
 
                 if (row.Table.Columns.Contains("StationName"))
                 {
