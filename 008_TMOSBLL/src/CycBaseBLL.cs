@@ -185,8 +185,10 @@ namespace TMOS_BLL
                 // point name for display.
                 cBBKbll.ListALL(maxCyc, Task.ID, pointIds, out basekeys);
             });
+            DefaultBaseKeys.Clear();
             DefaultBaseKeys.AddRange(
                basekeys.OrderBy(c => c.POINT_NAME));
+            InheritPoints.Clear();
             InheritPoints.AddRange(spids);
             // ID -1 is the "None" choice. InheritAc and SetValues both treat -1 as "no inherit
             // point", so this entry must stay at index 0 with that ID.
@@ -380,9 +382,9 @@ namespace TMOS_BLL
             await System.Threading.Tasks.Task.Run(() =>
             {
                 var taskId = Task.ID;
-                // The template is always the binding of SelectMaxCyc, whatever startCyc is. For
-                // the single-cycle call it is SelectMaxCyc that gets copied onto SelectCyc.
-                if (!cBBKbll.ListALL(SelectMaxCyc, taskId, pointIds, out baseCycKeys))
+                // The template is always the binding of the newest cycle, whatever startCyc is. For
+                // the single-cycle call it is the newest cycle that gets copied onto SelectCyc.
+                if (!cBBKbll.ListALL(TheMaxCYC, taskId, pointIds, out baseCycKeys))
                 {
                     return;
                 }
