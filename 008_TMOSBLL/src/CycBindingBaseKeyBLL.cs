@@ -138,13 +138,13 @@ namespace TMOS_BLL
         {
             if (!GetClosestCyc(cyc, taskId, out int closelyCyc))
                 return 1;
-            // SelectDistinct returns distinct keys, so each key is counted once and ties go to the
-            // first key returned.
-            if (!SelectDistinct(t => t.BaseKey, t => t.CYC == closelyCyc && t.TaskId == taskId, out List<string> baseKeys)
-                || baseKeys.Count == 0)
+            // Every binding at the closest cycle is loaded so each key is counted by its
+            // occurrences; ties go to the first key returned.
+            if (!List(t => t.CYC == closelyCyc && t.TaskId == taskId, out List<CycBindingBaseKey> bindings)
+                || bindings.Count == 0)
                 return 1;
 
-            string baseKey = baseKeys.GroupBy(t => t).OrderByDescending(t => t.Count()).ElementAt(0).Key;
+            string baseKey = bindings.GroupBy(t => t.BaseKey).OrderByDescending(t => t.Count()).ElementAt(0).Key;
             int result = 1;
             if (int.TryParse(baseKey, out result))
                 return result;
