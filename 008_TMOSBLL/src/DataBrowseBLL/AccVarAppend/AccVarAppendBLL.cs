@@ -93,8 +93,9 @@ namespace TMOS_BLL.DataBrowseBLL.AccVarAppend
             var tmosPointNameIDBLL =
                 new TMOSDbManager<PointNameID>(TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
             tmosPointNameIDBLL.ListAll(out var points);
-            // Lists are appended to without clearing, so a second Refresh duplicates points and
-            // constants.
+            // Lists are cleared before they are filled again, so a second Refresh replaces points
+            // and constants.
+            PointNameIds.Clear();
             PointNameIds.AddRange(points);
             var tmosCycInfoBLL = new CycInfoBLL(TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
             if (tmosCycInfoBLL.Max(t => t.CYC, t => t.TaskId == taskId, out int max))
@@ -116,6 +117,7 @@ namespace TMOS_BLL.DataBrowseBLL.AccVarAppend
                         item.POINT_NAME = pn.POINT_NAME;
                     }
                 }
+                AccVarAppendConsts.Clear();
                 AccVarAppendConsts.AddRange(x);
             }
         }
