@@ -4,6 +4,7 @@ using AlveTix;
 using AlveTix.OtherModel;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using TMOS_DAL;
@@ -256,13 +257,19 @@ namespace TMOS_BLL.DataBrowseBLL
                 {
                     continue;
                 }
+                if (!double.TryParse(dats[3], NumberStyles.Float, CultureInfo.InvariantCulture, out double hd)
+                    || !double.TryParse(dats[4], NumberStyles.Float, CultureInfo.InvariantCulture, out double vd)
+                    || !double.TryParse(dats[5], NumberStyles.Float, CultureInfo.InvariantCulture, out double har))
+                {
+                    continue;
+                }
                 HdVdHarCorrection newone = new HdVdHarCorrection()
                 {
                     StationName = dats[0],
                     POINT_NAME = dats[2],
-                    HdAppend = Convert.ToDouble(dats[3]),
-                    VDAppend = Convert.ToDouble(dats[4]),
-                    HarAppend = Convert.ToDouble(dats[5]),
+                    HdAppend = hd,
+                    VDAppend = vd,
+                    HarAppend = har,
                     TaskId = Task.ID,
                 };
 
