@@ -122,8 +122,9 @@ namespace TMOS_BLL.DataBrowseBLL
             selPs.RemoveAll(p => !pids.Contains(p.ID));
             selPs.ForEach(t => t.IsChoosed = true);
             SelectPoints.AddRange(selPs);
-            // Changing the cycle rebuilds Ches. When the value equals the current cycle, the
-            // setter returns early and Ches is not rebuilt.
+            // Changing the cycle rebuilds Ches. The stored cycle is reset first so Ches is also
+            // rebuilt when the value equals the current cycle.
+            selectBrowseCyc = -1;
             SelectBrowseCyc = TheMaxCYC;
         }
 
@@ -284,9 +285,9 @@ namespace TMOS_BLL.DataBrowseBLL
             var rows = new List<DataRow>();
             for (int i = 0; i < ChTable.Rows.Count; i++)
             {
-                // Throws when Choose is null, which happens on rows outside the cycle range
-                // handled in the ChTable setter.
-                if ((bool)ChTable.Rows[i]["Choose"])
+                // Rows with a null Choose, which happens outside the cycle range handled in the
+                // ChTable setter, count as not chosen.
+                if (true.Equals(ChTable.Rows[i]["Choose"]))
                     rows.Add(ChTable.Rows[i]);
             }
             DeleteSelectData(rows);
@@ -413,7 +414,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 var rows = new List<DataRow>();
                 for (int i = 0; i < ChTable.Rows.Count; i++)
                 {
-                    if ((bool)ChTable.Rows[i]["Choose"])
+                    if (true.Equals(ChTable.Rows[i]["Choose"]))
                         rows.Add(ChTable.Rows[i]);
                 }
                 System.Threading.Tasks.Task.Run(() =>
@@ -460,7 +461,7 @@ namespace TMOS_BLL.DataBrowseBLL
         {
             var sps = GetStuyPoints();
             for (int i = 0; i < ChTable.Rows.Count; i++)
-                if ((bool)ChTable.Rows[i]["Choose"])
+                if (true.Equals(ChTable.Rows[i]["Choose"]))
                 {
                     // Points are matched by name, so study points that share a name cannot be told
                     // apart. Both the control point flag and the vertical control point flag are
