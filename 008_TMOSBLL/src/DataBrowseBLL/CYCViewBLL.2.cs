@@ -101,7 +101,7 @@ namespace TMOS_BLL.DataBrowseBLL
         /// <returns></returns>
         public List<PointNameID> GetStations()
         {
-            if (this.SelectProj == null)
+            if (this.SelectProj == null || this.Task == null)
             {
                 return new List<PointNameID>();
             }
