@@ -216,6 +216,10 @@ namespace TMOS_BLL.DataBrowseBLL
                                     }
                                     // Enumerable.Average throws InvalidOperationException when no
                                     // base records were returned for this point and station.
+                                    if (num == 0)
+                                    {
+                                        continue;
+                                    }
                                     op.BaseCycsAvgSd = sds.Average();
                                     op.BaseCycsAvgVar = vars.Average();
                                     op.BaseCycsAvgHar = AngCoordCaculater.AvgHar(hars);
