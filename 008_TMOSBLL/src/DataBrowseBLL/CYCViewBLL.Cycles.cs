@@ -91,6 +91,8 @@ namespace TMOS_BLL.DataBrowseBLL
             task.AdjustorName = this.SelectedCalMethod.AdjustorClassName;
             TMOS_DAL.MODEL.TMOSProject project = this.SelectProj;
             isCalculating = true;
+            try
+            {
             // Existing results are deleted before recalculation. If the run stops early, the
             // deleted cycles stay empty.
             this.DeleteCycBeforeRecal(CYCs, isJustCalSpecificStations, specificStations);
@@ -100,6 +102,11 @@ namespace TMOS_BLL.DataBrowseBLL
             base.risDisProcess(1, 1, FormatHelper.GetWord("FinishCulculate"));
             isCalculating = false;
             return result;
+            }
+            finally
+            {
+                isCalculating = false;
+            }
         }
         /// <summary>
         /// 重算前删除对应周期的结果
@@ -273,10 +280,6 @@ namespace TMOS_BLL.DataBrowseBLL
             }
             // Drains the last partial batch. Its continue flag is not used here.
             var returns = this.handleTasks(taskDic, adjustCycDataBLL, out bool iscon);
-            if (isOverFlowPrecentOverFlow(returns))
-            {
-                return returnResult;
-            }
             //判断是否全部失败
             if (returns.FirstOrDefault(t => t.IsSuccess) != null)
             {
@@ -285,6 +288,10 @@ namespace TMOS_BLL.DataBrowseBLL
             if (isNeedReturnAdjRes)
             {
                 returnCulCycs.AddRange(returns);
+            }
+            if (isOverFlowPrecentOverFlow(returns))
+            {
+                return returnResult;
             }
             risDisProcess(1, 1);
             return returnResult;
