@@ -324,8 +324,19 @@ namespace TMOS_BLL.DataBrowseBLL
             get { return cycData; }
             set
             {
-                // A null or column-less table is ignored and the current table is kept.
-                if (value == null || value.Columns.Count == 0)
+                // A null table empties the current one, keeping its columns for the views. A
+                // column-less table is ignored and the current table is kept.
+                if (value == null)
+                {
+                    if (cycData == null)
+                    {
+                        return;
+                    }
+                    cycData = cycData.Clone();
+                    risPropertyChanged("CycData");
+                    return;
+                }
+                if (value.Columns.Count == 0)
                 {
                     return;
                 }
