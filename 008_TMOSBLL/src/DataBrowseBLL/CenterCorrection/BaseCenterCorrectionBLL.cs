@@ -318,9 +318,18 @@ namespace TMOS_BLL.DataBrowseBLL.CenterCorrection
             var fromHD = AngCoordCaculater.GetHD(Station, FromPoint);
             var fromZ = FromPoint.Z - Station.Z;
 
-            // The azimuth difference is not wrapped, so targets on either side of north give a
-            // value near ±1296000 seconds rather than a small angle.
-            HarAppend = (toAzi - fromAzi) * 3600;
+            // The azimuth difference is wrapped into ±180°, so targets on either side of north
+            // give a small angle.
+            var dAzi = toAzi - fromAzi;
+            if (dAzi > 180)
+            {
+                dAzi -= 360;
+            }
+            else if (dAzi < -180)
+            {
+                dAzi += 360;
+            }
+            HarAppend = dAzi * 3600;
             HdAppend = (toHD - fromHD) * 1000;
             VDAppend = (toZ - fromZ) * 1000;
         }

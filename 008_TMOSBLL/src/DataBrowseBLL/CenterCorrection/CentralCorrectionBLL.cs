@@ -123,9 +123,18 @@ namespace TMOS_BLL.DataBrowseBLL.CenterCorrection
             var fromHd = AngCoordCaculater.GetHD(baseFromPoint.orglSd, fromAngle);
             var fromVd = AngCoordCaculater.GetVD(baseFromPoint.orglSd, fromAngle);
 
-            // Horizontal directions are subtracted as given without wrapping; degrees become arc
-            // seconds and metres become millimetres, as in the base class.
-            HarAppend = (toAzi - fromAzi) * 3600;
+            // The direction difference is wrapped into ±180°, as in the base class; degrees become
+            // arc seconds and metres become millimetres.
+            var dAzi = toAzi - fromAzi;
+            if (dAzi > 180)
+            {
+                dAzi -= 360;
+            }
+            else if (dAzi < -180)
+            {
+                dAzi += 360;
+            }
+            HarAppend = dAzi * 3600;
 
             HdAppend = (toHd - fromHd) * 1000;
             VDAppend = (toVd - fromVd) * 1000;
