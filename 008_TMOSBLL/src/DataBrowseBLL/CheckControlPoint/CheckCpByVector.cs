@@ -107,9 +107,10 @@ namespace TMOS_BLL.DataBrowseBLL.CheckControlPoint
         }
         private static void SetAng(string BaseDir,IEnumerable<BaseAdjData> datas)
         {
-            // The mean is taken before any value is changed, so every direction is reduced by the
-            // same reference.
-            var ave_ang = datas.Average(p => p.dAvgHar);
+            // The reference direction is taken before any value is changed, so every direction is
+            // reduced by the same reference.
+            var basePt = datas.FirstOrDefault(p => p.POINT_NAME == BaseDir);
+            var ave_ang = basePt != null ? basePt.dAvgHar : datas.Average(p => p.dAvgHar);
             foreach(var d in datas)
             {
                 d.dAvgHar = AngCoordCaculater.GetdAzimuth(d.dAvgHar, ave_ang);
