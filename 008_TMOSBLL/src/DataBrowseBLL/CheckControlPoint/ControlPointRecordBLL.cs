@@ -132,8 +132,9 @@ namespace TMOS_BLL.DataBrowseBLL.CheckControlPoint
                 // If the list call fails the collection stays unchanged.
                 if (!spRecordBLL.List(id, out List<StudyPointUpDateRecord> list)) return;
                 SetRemark(list, studyPoints);
-                // The collection is only appended to, never cleared, so calling this again adds
-                // the same records a second time.
+                // The collection is cleared before the records are added, so calling this again
+                // replaces the previous contents.
+                StudyPointUpDateRecords.Clear();
                 StudyPointUpDateRecords.AddRange(list.OrderBy(t => t.UpdateAtCyc));
             }
         }
