@@ -227,6 +227,8 @@ namespace TMOS_BLL.DataBrowseBLL.CheckControlPoint
                 // they were.
                 if (orglBLL.Max(c => c.CYC, c => c.TaskId == value.ID, out tm))
                 {
+                    // Makes the stored cycle differ from tm so the lists are always built for the task.
+                    selectedCyc = tm - 1;
                     TheMaxCYC = tm;
                     SelectedCyc = tm;
                 }
