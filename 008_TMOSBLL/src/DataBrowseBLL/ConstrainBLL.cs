@@ -44,8 +44,8 @@ namespace TMOS_BLL.DataBrowseBLL
             }
         }
         /// <summary>
-        /// Constraints are loaded through ListAll with no task filter here, so the list holds
-        /// whatever ListAll returns.
+        /// Constraints are loaded through ListAll and then filtered here, so the list holds only
+        /// this task's constraints.
         /// </summary>
         public ConstrainBLL(TMOSProject TMOSProject , TMOSTask task)
         {
@@ -55,7 +55,7 @@ namespace TMOS_BLL.DataBrowseBLL
             TMOSAppendConstrainBLL = new TMOSAppendConstrainBLL(TMOSProject.DBName) { MsgBroadCast = risMsgBroadCast };
             if (TMOSAppendConstrainBLL.ListAll(out var appendConstrains))
             {
-                AppendConstrains.AddRange(appendConstrains);
+                AppendConstrains.AddRange(appendConstrains.Where(s => s.TaskId == taskId));
             }
             if (new StudyPointBLL(TMOSProject.DBName).ListAll(out var cspoints))
             {
