@@ -327,6 +327,10 @@ namespace TMOS_BLL.DataBrowseBLL
         {
             OriginalDataBLL odBll = new OriginalDataBLL(projectDB);
             var missPoints = GetInFactMissingPoint(projectDB, taskId, cycSuppleSearchRange, compareCycs);
+            if (!compareCycs.Any())
+            {
+                return missPoints;
+            }
             // compareCycs must not be empty, because ElementAt(0) throws on an empty sequence.
             int cyc = compareCycs.ElementAt(0).CYC;
             foreach (var e in missPoints)
@@ -565,9 +569,9 @@ namespace TMOS_BLL.DataBrowseBLL
 
                     // If the first direction finds nothing, the scan restarts from the original
                     // source cycle in the opposite direction.
-                    srcCyc = day.SrcCyc;
                     if (!isGetted)
                     {
+                        srcCyc = day.SrcCyc;
                         for (; srcCyc >= 1 && srcCyc <= maxCyc;)
                         {
                             if (oDATAbll.List(s => s.CYC == srcCyc && s.TaskId == taskId, out haveDataDays) && haveDataDays.Count > 0)
