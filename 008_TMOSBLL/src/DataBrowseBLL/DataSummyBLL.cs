@@ -131,6 +131,8 @@ namespace TMOS_BLL.DataBrowseBLL
             if (Task is null) return;
             if (searching) return;
             searching = true;
+            try
+            {
             // Only control point IDs are passed to the summary check.
             if (!sbll.SelectDistinct(c => c.ID, c => c.IsControlPoint == true, out var pointIDs)) return;//获取测站点ID
             int ch = 1;
@@ -160,7 +162,8 @@ namespace TMOS_BLL.DataBrowseBLL
             var TaskId = Task.ID;
             if (summyBLL.ExecuteDtAsc(d => d.CYC >= SelectMinCyc && d.CYC <= SelectMaxCyc && d.TaskId == TaskId, t => t.CYC, out var dt))
                 SummyList = dt;
-            searching = false;
+            }
+            finally { searching = false; }
         }
         public async void ReSummy()
         {
@@ -270,6 +273,8 @@ namespace TMOS_BLL.DataBrowseBLL
                     // it.
                     arrangementCycIndex(MinCyc);
                 }
+                var taskId = Task.ID;
+                summyBLL.Delete(t => t.CYC >= SelectMinCyc && t.CYC <= SelectMaxCyc && t.TaskId == taskId);
             }
             else if (DeleteSpecificCyc)
             {
@@ -514,7 +519,7 @@ namespace TMOS_BLL.DataBrowseBLL
                     {
                         cycinfo = item.CycInfos.FirstOrDefault(t => t.PointId == oneStOrgld.Key);
                     }
-                    if (cycinfo != null)
+                    if (cycinfo != null && !combineToCycDatas.CycInfos.Contains(cycinfo))
                     {
                         cycInfos.Add(cycinfo);
                     }
@@ -525,6 +530,7 @@ namespace TMOS_BLL.DataBrowseBLL
             // rows land in the target cycle with distinct rounds per station.
             originalDatas.ForEach(t => t.CYC = combineToCycDatas.Cyc);
             cycInfos.ForEach(t => t.CYC = combineToCycDatas.Cyc);
+            foreach (var item in datas.Where(d => d != combineToCycDatas)) mbll.Delete(t => t.CYC == item.Cyc && t.TaskId == taskId);
             mbll.AddRange(originalDatas);
             CycInfobll.AddRange(cycInfos);
         }
