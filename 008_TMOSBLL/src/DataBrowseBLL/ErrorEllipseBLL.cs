@@ -80,7 +80,7 @@ namespace TMOS_BLL.DataBrowseBLL {
                             // the adjustment.
                             if (StudyPoints.Exists(s=>s.POINT_NAME==dd.POINT_NAME))
                             {
-                                dd.POINT_NAME = SetSpNameIncreaseAndNotRepeat(dd.POINT_NAME);
+                                dd.POINT_NAME = StringHelper.SetNameIncreaseAndNotRepeat(dd.POINT_NAME, StudyPoints.Select(s => s.POINT_NAME).Concat(desd.Select(s => s.POINT_NAME)).ToList());
                                 dspbll.Update(dd);
                             }
                         }
