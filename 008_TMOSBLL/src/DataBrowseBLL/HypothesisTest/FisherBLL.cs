@@ -142,9 +142,10 @@ namespace TMOS_BLL.DataBrowseBLL.HypothesisTest
                 return;
             }
             var stInfos2 = AdjustCycDataBLL.GetStInfo(_ch2.Select(c => c.StationId).Distinct().ToList(), SelectedCyc2, Task.ID, SelectProj.DBName);
-            // This second input is built without ExtralArgs, unlike the first, so the two cycles
-            // may be adjusted with different arguments.
-            adjIn = new AdjustInput(Task);
+            // This second input is built with ExtralArgs, like the first, so the two cycles
+            // are adjusted with the same arguments.
+            adjIn = new AdjustInput(Task)
+            { ExtralArgs = Task.GetAdjustorArgs(SelectProj.DBName) };
             adjIn.StInfos.AddRange(stInfos2);
             adjIn.Csps.AddRange(Csps);
             adjIn.UnAdjustCycData.AddRange(CycStatistics.GetAvgCYCbyStGroup(_ch2, Csps));
