@@ -226,7 +226,7 @@ namespace TMOS_BLL.DataBrowseBLL.HypothesisTest
             // Replaces the sample error with the instrument error: fixed part plus a
             // parts-per-million part of the mean distance, converted from mm to m, e.g. 1 mm + 1
             // ppm at 500 m gives 0.0015 m.
-            MeanError = (InstruFixSdError + InstruProSdError * AvgValue / 1000000) / 1000;
+            MeanError = (InstruFixSdError + InstruProSdError * AvgValue / 1000) / 1000;
         }
     }
 }
