@@ -214,6 +214,7 @@ namespace TMOS_BLL.DataBrowseBLL
             // Every task starts chosen and set to its highest cycle, so a default export covers
             // all tasks at their latest cycle. For example, a task whose largest CYC is 12 gets
             // MaxCyc 12 and OutPutCyc 12.
+            TaskSelections.Clear();
             foreach (var item in tmosTasks)
             {
                 TaskExcelSelection excelSelection = new TaskExcelSelection
@@ -246,7 +247,7 @@ namespace TMOS_BLL.DataBrowseBLL
             // with no teams added.
             if (team.ListAllNoFillMember(out List<TMOS_DAL.MODEL.Team> teams))
             {
-                Teams.AddRange(teams);
+                Teams.ReplaceRange(teams);
             }
 
 

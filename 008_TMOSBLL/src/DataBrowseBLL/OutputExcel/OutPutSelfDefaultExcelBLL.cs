@@ -193,8 +193,8 @@ namespace TMOS_BLL.DataBrowseBLL.OutputExcel
             List<string> teams;
             if (teamBLL.Select(t => t.TEAM_NAME, out teams))
             {
-                // Teams is only appended to, so calling Refresh again adds duplicate names.
-                Teams.AddRange(teams.Distinct());
+                // Teams is replaced, so calling Refresh again adds no duplicate names.
+                Teams.ReplaceRange(teams.Distinct());
             }
             SelectedTeam = Task.DefaultReportTeam;
             //初始化OriginalDataBLL并查询最大的序数
