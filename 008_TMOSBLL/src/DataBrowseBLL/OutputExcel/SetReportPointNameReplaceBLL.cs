@@ -87,7 +87,7 @@ namespace TMOS_BLL.DataBrowseBLL.OutputExcel
             {
                 return;
             }
-            if (string.IsNullOrEmpty(TargetPointName))
+            if (string.IsNullOrEmpty(TargetPointName) || Task == null)
             {
                 return;
             }
