@@ -28,9 +28,13 @@ namespace TMOS_BLL.DataBrowseBLL.PlaneAnalysis
             }
             set
             {
-                // New collections are appended to with AddRange and never cleared here. Setting
-                // the project again adds the lists a second time.
+                // The collections are cleared and then refilled with AddRange for the new project.
                 this.selectProj = value;
+                this.PlaneAlarmLevels.Clear();
+                this.stationInfos.Clear();
+                this.MainDirs.Clear();
+                this.spList.Clear();
+                this.Sections.Clear();
                 this.spBLL = new StudyPointBLL(this.SelectProj.DBName);
                 this.planeAlarmbll = new PlaneAlarmLevelBLL(this.SelectProj.DBName);
                 List<PlaneAlarmLevel> alarms;
@@ -153,8 +157,8 @@ namespace TMOS_BLL.DataBrowseBLL.PlaneAnalysis
                     this.TheMaxCYC = cyc;
                 }
                 List<PointSection> pSections;
-              // Point-section links are appended and never cleared, so each task change adds to
-              // the list.
+              // Point-section links are cleared and reloaded on each task change.
+              this.point_Sections.Clear();
               if(this.point_SectionBLL.List(t=>t.TaskId==value.ID,out pSections))
                 {
                     this.point_Sections.AddRange(pSections);
@@ -380,9 +384,9 @@ namespace TMOS_BLL.DataBrowseBLL.PlaneAnalysis
                 avgCoordZeroAzimMath = first.dAvgHar - first.dAvgZeroAng;
                 foreach (var cycData in oneStCycs)
                 {
-                    // Coordinates are looked up by the row's ID, but the backsight search above
-                    // matches PointId against spList, which is a separate lookup.
-                    var sp = sps.Find(t => t.ID == cycData.ID);
+                    // Coordinates are looked up by the row's PointId, as the backsight search above
+                    // matches PointId against spList.
+                    var sp = sps.Find(t => t.ID == cycData.PointId);
                     if (sp != null)
                     {
                         cycData.N = sp.N;
