@@ -740,7 +740,7 @@ namespace TMOS_BLL.DataBrowseBLL
                     FirstColumn = OutputProperties.Count + 1,
                     LastColumn = OutputProperties.Count + 10,
                     FirstRow = begin,
-                    LastRow = rowIndex - begin > 20 ? 20 : rowIndex - begin
+                    LastRow = begin + (rowIndex - begin > 20 ? 20 : rowIndex - begin)
                 }, new ExcelRange
                 {
                     FirstColumn = 0,
