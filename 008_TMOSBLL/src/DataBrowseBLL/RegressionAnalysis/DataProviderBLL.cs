@@ -251,11 +251,11 @@ namespace TMOS_BLL.DataBrowseBLL.RegressionAnalysis
                 var NmB1 = diagw2 * dB1 * Loss / trainTimes;
                 var AdN = MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.Diagonal(Xs);
                 var QtW1 = diagw2 * dB1 * AdN * Loss / trainTimes;
-                // Weights move by +0.1×gradient with Loss = prediction − observation.
-                B22 += Loss1sum * 0.1;
-                w2 += dW2 * 0.1;//0.1为学习率
-                W1 += QtW1 * 0.1;
-                B11 += NmB1 * 0.1;//nb1
+                // Weights move by −0.1×gradient with Loss = prediction − observation.
+                B22 -= Loss1sum * 0.1;
+                w2 -= dW2 * 0.1;//0.1为学习率
+                W1 -= QtW1 * 0.1;
+                B11 -= NmB1 * 0.1;//nb1
                 trainCount++;
                 // Reaching maxInter counts as failure to converge and makes the method return
                 // false.
