@@ -340,7 +340,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 // this cycle until the next full refresh.
                 CycVBLL.SelectMaxCyc = CycVBLL.SelectMinCyc = SelectCYC;
                 await CycVBLL.Refresh();
-                result = CycData.Copy();
+                result = CycData?.Copy();
                 needRefresh = true;
             }
             if (result == null)
