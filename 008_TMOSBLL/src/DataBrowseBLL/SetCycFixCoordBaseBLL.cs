@@ -76,6 +76,8 @@ namespace TMOS_BLL.DataBrowseBLL
                 {
                     return;
                 }
+                this.pns.Clear();
+                CycFixCoordBases.Clear();
                 //加载所有测站点
                 var tk1 = System.Threading.Tasks.Task.Run(() =>
                 {
@@ -141,7 +143,7 @@ namespace TMOS_BLL.DataBrowseBLL
                             coordBase.CycFixCoordinateBases.Add(cd);
                         }
                     }
-                });
+                }).Wait();
             }
         }
 
@@ -413,6 +415,7 @@ namespace TMOS_BLL.DataBrowseBLL
                                     };
                                     if (cycFixCoordinateBaseBLL.Add(cd))
                                     {
+                                        list.Add(cd);
                                         coordFBase.CycFixCoordinateBases.Add(cd);
                                     }
                                 }
