@@ -147,7 +147,8 @@ namespace TMOS_BLL.DataBrowseBLL
             MaxCyc = max;
 
             OriglDataReplaceBLL.List(t => t.TaskId == TaskId, out var replacements);
-            // Refresh appends without clearing, so calling it twice shows each replacement twice.
+            // Refresh clears the list first, so calling it twice shows each replacement once.
+            OriglDataReplaces.Clear();
             OriglDataReplaces.AddRange(replacements.OrderBy(t => t.StartUseFromCyc));
         }
 
