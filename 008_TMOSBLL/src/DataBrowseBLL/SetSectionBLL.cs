@@ -548,8 +548,8 @@ namespace TMOS_BLL.DataBrowseBLL
                 else
                 {
                     BaseE = (BaseN - eb) / ea;
-                    StartE= (startE - eb) / ea;
-                    EndE = (EndE - eb) / ea;
+                    StartE= (startN - eb) / ea;
+                    EndE = (EndN - eb) / ea;
                 }
             }
             // With PickXAxis, the entered direction is treated as the X axis, and the saved end
@@ -1016,11 +1016,12 @@ namespace TMOS_BLL.DataBrowseBLL
             {
                 return;
             }
+            long taskId = this.Task.ID;
             foreach (var sp in sps)
             {
                 if (this.P_sec_List.FirstOrDefault(p => p.PointId == sp.ID) == null)
                 {
-                    if (this.psbll.GetModel(a => a.PointId == sp.ID, out var ps))
+                    if (this.psbll.GetModel(a => a.PointId == sp.ID && a.TaskId == taskId, out var ps))
                     {
                         this.P_sec_List.Add(ps);
                     }
