@@ -304,7 +304,7 @@ namespace TMOS_BLL.DataBrowseBLL
             {
                 return;
             }
-            if (SelectProj == null)
+            if (SelectProj == null || cycInfoBll == null)
             {
                 return;
             }
