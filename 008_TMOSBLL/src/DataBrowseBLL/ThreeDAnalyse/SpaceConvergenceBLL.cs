@@ -103,9 +103,9 @@ namespace TMOS_BLL.DataBrowseBLL.ThreeDAnalyse
                     StudyPoint p2 = StudyPoints.Find(s => s.ID == ch.Point2Id);
                     if (p2 != null) { ch.Point2Name = p2.POINT_NAME; }
 
-                    // A missing name is filled as "P1 P2" and saved back; both points must then
+                    // A missing name is filled as "P1 P2" and saved back when both points
                     // exist in StudyPoints.
-                    if (string.IsNullOrEmpty(ch.Name))
+                    if (string.IsNullOrEmpty(ch.Name) && p1 != null && p2 != null)
                     {
                         ch.Name = p1.POINT_NAME + " " + p2.POINT_NAME;
                         ConvergenceMateBLL.Update(ch);
