@@ -140,7 +140,7 @@ namespace TMOS_BLL.DataBrowseBLL.TunnelAnalysis
             //求扫描正视面投影与北方向夹角
             var ang0 = AngCoordCaculater.GetAzimuth(0, 0, tunnelAxisVector.N, tunnelAxisVector.E);
             //隧道轴的水平夹角
-            var tempVector = tunnelAxisVector.N;
+            var tempVector = Math.Sqrt(tunnelAxisVector.E * tunnelAxisVector.E + tunnelAxisVector.N * tunnelAxisVector.N);
             // This is the axis tilt from the horizontal. The 90 is subtracted so a level axis
             // gives 0.
             var hVctAngle = AngCoordCaculater.GetAzimuth(0, 0, tunnelAxisVector.Z, tempVector) - 90;
