@@ -220,6 +220,8 @@ namespace TMOS_BLL.ExcelReport
             foreach (ResectionResult resectionResult in resections)
             {
                 BaseApproximateValue station = resectionResult.Station;
+                if (station == null)
+                    continue;
                 excel.SetCellValue(rowIndex, 0, station.POINT_NAME, sheetIndex);
                 // Coordinates are in metres and the shift is shown in millimetres. For example, N
                 // 100.0123 against an original N of 100.0100 gives 2.30.
