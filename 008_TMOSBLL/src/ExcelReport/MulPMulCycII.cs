@@ -144,7 +144,7 @@ namespace TMOS_BLL.ExcelReport
                 if (IsOutPutChart)
                 {
 
-                    var seris = new int[cycGroups.Count()];
+                    var seris = new int[dpn - 1];
                     for (int i = 0; i < seris.Length; i++)
                         seris[i] = i + 1;
 
@@ -163,7 +163,7 @@ namespace TMOS_BLL.ExcelReport
                                 FirstRow = startCol,
                                 LastRow = startCol + SelectEndCyc - SelectStartCyc + 1,
                                 FirstColumn = 0,
-                                LastColumn = cycGroups.Count()
+                                LastColumn = dpn - 1
                             },
                             seris,
                             sheetAlias[i],
