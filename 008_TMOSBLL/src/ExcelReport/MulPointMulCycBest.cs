@@ -44,7 +44,11 @@ namespace TMOS_BLL.ExcelReport
             long taskID = SelectTask.ID;
             //数据较大，直接读数据库，表格输出
             DataTable recordDt, filterDt, cycDt;
-            GetMultCycSelectedDataTable(reportPointNameReplaces, pointAlarmValues, out recordDt, out filterDt, out cycDt);
+            var selectRes = GetMultCycSelectedDataTable(reportPointNameReplaces, pointAlarmValues, out recordDt, out filterDt, out cycDt);
+            if (!selectRes.IsSuccess)
+            {
+                return new CommonExecuteResult<List<string>>(selectRes.InnerException);
+            }
             OriginalDataBLL origBLL = new OriginalDataBLL(SelectProject.DBName);
             // The previous cycle is taken relative to SelectStartCyc. Its latest Time feeds the
             // header, and it stays null if the query fails.

@@ -26,11 +26,15 @@ namespace TMOS_BLL.ExcelReport
         {
             CommonExecuteResult<List<string>> result = new CommonExecuteResult<List<string>>();
             result.Content = new List<string>();
-            GetMultCycSelectedDataTable(reportPointNameReplaces,
+            var selectRes = GetMultCycSelectedDataTable(reportPointNameReplaces,
                  pointAlarmValues,
             out DataTable filterDt,
             out DataTable recentFilterDt,
             out DataTable recentCycDt);
+            if (!selectRes.IsSuccess)
+            {
+                return new CommonExecuteResult<List<string>>(selectRes.InnerException);
+            }
             string fileFullName = GetFileFullName(FileDir, FormatHelper.GetWord("Multi_point_single_cycle_filtering_format", this.SelectTask.TaskName, this.SelectStartCyc, this.SelectEndCyc));
 
             // The base coordinates come from the start cycle and are used to rebuild N/E/Z from
