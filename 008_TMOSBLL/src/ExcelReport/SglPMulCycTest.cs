@@ -48,8 +48,8 @@ namespace TMOS_BLL.ExcelReport
             // column choice in FillData.
             fileName += (int)VarModel == 0 ? FormatHelper.GetWord("This_change_amount") : FormatHelper.GetWord("CumulativeVariation");
             string filepath = GetFileFullName(FileDir, fileName);
-            // Indexed by sheet, not by point. Points that are skipped leave trailing zero entries,
-            // which SetChart still visits.
+            // Indexed by point, not by sheet. Points that are skipped keep a zero entry, which
+            // SetChart passes over.
             int[] PointsRowCount = new int[SelectPoints.Length];
             using (EPPlusHelper npoiExcel = new EPPlusHelper())
             {
@@ -60,8 +60,10 @@ namespace TMOS_BLL.ExcelReport
                     return ceResult;
                 }
                 int sheetIndex = 0;
+                int pointIndex = -1;
                 foreach (PointNameID OnePoint in SelectPoints)
                 {
+                    pointIndex++;
                     //单个点数据获取
                     DataTable dt;
                     bool queryIsSuccess = cycBLL.ExecuteDt(d => d.CYC >= SelectStartCyc && d.CYC <= SelectEndCyc && d.TaskId == SelectTask.ID && d.PointId == OnePoint.ID, out dt);
@@ -71,9 +73,9 @@ namespace TMOS_BLL.ExcelReport
                         continue;
                     if (dt.Rows.Count < 1)
                         continue;
-                    // The row count is stored per sheet so SetChart can place each chart directly
-                    // below that sheet's data.
-                    PointsRowCount[sheetIndex] = dt.Rows.Count;
+                    // The row count is stored per point so SetChart can place each chart directly
+                    // below that point's data.
+                    PointsRowCount[pointIndex] = dt.Rows.Count;
                     FillData(npoiExcel, dt, VarModel, SelectProject.NCoordinatePre, SelectProject.NVariationPre, sheetIndex);
                     sheetIndex++;
                     risProcessChange(SelectPoints.Length, sheetIndex, FormatHelper.GetWord("OutputDataIng"));
@@ -97,17 +99,19 @@ namespace TMOS_BLL.ExcelReport
         }
         private void SetChart(EPPlusHelper excel, int[] pointsRowCount)
         {
-            // Iterates over every entry of pointsRowCount, including entries left at zero for
-            // skipped points. The title uses SelectPoints[i], which matches the sheet only when no
-            // earlier point was skipped.
+            // Iterates over every point, passing over entries left at zero for skipped points,
+            // which have no sheet. The title uses SelectPoints[i], the point of that sheet.
+            int sheet = 0;
             for (int i = 0; i < pointsRowCount.Length; i++)
             {
+                if (pointsRowCount[i] < 1)
+                    continue;
                 risProcessChange(SelectPoints.Length, i, FormatHelper.GetWord("OutputChartIng"));
                 // The chart is anchored two rows below the last data row and spans about 25 rows.
                 // Data rows begin at row 2, so with 10 rows the last data row is 11 and the chart
                 // starts at row 13. The source range covers the header row and the data, and plots
                 // columns 8 to 10 (dN, dE, dZ).
-                excel.CreateXYScatterSmoothChartByMultiColumn(i, new ExcelRange() { FirstRow = pointsRowCount[i] + 3, LastRow = pointsRowCount[i] + 3 + 25, FirstColumn = 0, LastColumn = 11 },
+                excel.CreateXYScatterSmoothChartByMultiColumn(sheet++, new ExcelRange() { FirstRow = pointsRowCount[i] + 3, LastRow = pointsRowCount[i] + 3 + 25, FirstColumn = 0, LastColumn = 11 },
                     new ExcelRange() { FirstRow = 1, LastRow = 1 + pointsRowCount[i], FirstColumn = 0, LastColumn = 11 },
                     new int[] { 8, 9, 10 }, this.SelectPoints[i].POINT_NAME + FormatHelper.GetWord("Variation"), FormatHelper.GetWord("Peroid"), "mm");
             }
