@@ -267,11 +267,11 @@ namespace TMOS_BLL.ExcelReport
                 return ceResult;
             }
             // The cycle is bound to a base cycle through a BaseKey, and the key is taken from the
-            // binding group with the fewest entries. First throws when no bindings are returned
-            // for the cycle.
+            // binding group with the fewest entries. When no bindings are returned for the cycle
+            // the key is null and the base cycle defaults to 1.
             string secondBaseKey
                 = cycBindingBaseKeys
-                .GroupBy(s => s).OrderBy(s => s.Count()).First().Key.BaseKey;
+                .GroupBy(s => s).OrderBy(s => s.Count()).FirstOrDefault()?.Key.BaseKey;
             baseCyc = 1;
             //如果BaseKey为空，则认为是第一次测量
             if (!int.TryParse(secondBaseKey, out baseCyc))
