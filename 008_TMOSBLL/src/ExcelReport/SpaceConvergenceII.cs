@@ -48,9 +48,15 @@ namespace TMOS_BLL.ExcelReport
             {
                 return new QuariLor.CommonExecuteResult<string>(new Exception("No_task_selected_for_export".GetWord()));
             }
+            var init = initial();
+            if (!init.IsSuccess)
+            {
+                return new QuariLor.CommonExecuteResult<string>(init.InnerException);
+            }
             // The database access object is built from the first selection only, so all tasks are
             // read through that first task's adjustor.
             cycBLL = new CycBLL(selections[0].Task.GetAdjustorName(), SelectProject.DBName);
+            this.CycBLL = cycBLL;
             List<Convergence> cnns = new List<Convergence>();
             foreach (var item in selections)
             {
@@ -443,14 +449,14 @@ namespace TMOS_BLL.ExcelReport
                 // Point 1 takes its first observation from its own base key. When that key is
                 // missing or is not an integer, it takes point 2's key. With no key for either
                 // point, it stays at 1.
-                if ((p1Base != null && !int.TryParse(p1Base.BaseKey, out p1FirstCyc)) || (p1Base == null && p2Base != null))
+                if (((p1Base != null && !int.TryParse(p1Base.BaseKey, out p1FirstCyc)) || p1Base == null) && p2Base != null)
                 {
                     int.TryParse(p2Base.BaseKey, out p1FirstCyc);
                 }
                 int p2FirstCyc = 1;
                 // Same rule as above, the other way round, so both points of a pair share a base
                 // whenever only one of them has a key.
-                if ((p2Base != null && !int.TryParse(p2Base.BaseKey, out p2FirstCyc)) || (p2Base == null && p1Base != null))
+                if (((p2Base != null && !int.TryParse(p2Base.BaseKey, out p2FirstCyc)) || p2Base == null) && p1Base != null)
                 {
                     int.TryParse(p1Base.BaseKey, out p2FirstCyc);
                 }
