@@ -157,7 +157,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
 
                         AdjustLogMsgEvent?.Invoke(cyc, $"以{msg}为控制点计算{cpCul.POINT_NAME}，对比初值平面位置差：{cpCul.dNEToSp:F2}mm  高程差：{cpCul.SpdZ:F2}mm\r\n");
                         //如果精度够
-                        if (cpCul.dNEToSp < h && cpCul.SpdZ < v)
+                        if (cpCul.dNEToSp < h && Math.Abs(cpCul.SpdZ) < v)
                         {
                             AdjustLogMsgEvent?.Invoke(cyc, $"精度足够，停止继续计算\r\n");
                             break;
@@ -338,9 +338,9 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     var calVerRes = CalVariation(res.Result, calControlPoint);
                     res.IsSuccess = calVerRes.IsSuccess;
                     res.InnerException = calVerRes.InnerException;
-                    // This overwrites the success flag from CalVariation, so a failed variation
-                    // computation is reported as success whenever the save succeeds.
-                    res.IsSuccess = cycbll.AddRange(res.Result);
+                    // The save result is combined with the success flag from CalVariation, so a
+                    // failed variation computation is still reported as a failure.
+                    res.IsSuccess = cycbll.AddRange(res.Result) && res.IsSuccess;
                 }
                 AddAdjustedDatasToBuffer(res.Result.ToList<Cyc>());
                 return res;
