@@ -289,9 +289,14 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             }
             else
             {
-                // Max throws if no cached key is at or below currentCyc, or if the fixed
-                // coordinate buffer is empty.
-                var key = totalCycFixCoordinateBases.Where(t => t.Key <= currentCyc).Max(t => t.Key);
+                // With no cached key at or below currentCyc, or an empty fixed coordinate buffer,
+                // no fixed coordinates are returned.
+                var fixRes = totalCycFixCoordinateBases.Where(t => t.Key <= currentCyc);
+                if (fixRes.Count() == 0)
+                {
+                    return new List<CycFixCoordinateBase> { };
+                }
+                var key = fixRes.Max(t => t.Key);
                 return totalCycFixCoordinateBases.FirstOrDefault(t => t.Key == key).Value;
             }
         }
