@@ -294,7 +294,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
         {
             QuasiSteadyAdjustorBase resullt = null;
             long taskId;
-            // With the cache filled, the scan starts from the first entry in CYC order. It then
+            // With the cache filled, the scan starts from the first entry in CYC order whose CYC is
+            // no greater than the requested cycle. It then
             // moves to later entries whose CYC is still no greater than the requested cycle. For
             // example, with bases at cycles 1, 4 and 9 and a request for 6, it returns the base of
             // cycle 4.
@@ -304,7 +305,10 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 {
                     if (resullt == null)
                     {
-                        resullt = quasiSteadyAdjustorBases[i];
+                        if (quasiSteadyAdjustorBases[i].CYC <= CYC)
+                        {
+                            resullt = quasiSteadyAdjustorBases[i];
+                        }
                         continue;
                     }
                     if (quasiSteadyAdjustorBases[i].CYC > resullt.CYC && quasiSteadyAdjustorBases[i].CYC <= CYC)
