@@ -75,7 +75,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             lastStableCycInfo = null;
             // Bindings from the base cycle onward are removed before the base keys are reloaded
             // and re-added under the base cycle, so no rows for those cycles are duplicated.
-            cycBindingbll.Delete(t => t.CYC >= baseCyc);
+            cycBindingbll.Delete(t => t.TaskId == taskId && t.CYC >= baseCyc);
             if (!cycBindingbll.ListALL(baseCyc, taskId, pointIds, out var cycBindingBaseKeys))
             {
                 return new CommonExecuteResult { InnerException = cycBindingbll.LastException };
@@ -90,11 +90,12 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             {
                 return new CommonExecuteResult { InnerException = cycBindingbll.LastException };
             }
-            // Finds the latest stable cycle before the base cycle. If none is found, only a
-            // message is raised and lastStableCycInfo is dereferenced next.
-            if (!cycinfobll.GetFristDesc(t => t.CYC, t => t.TaskId == taskId && t.CYC < baseCyc && t.IsCpUnStable == false, out lastStableCycInfo))
+            // Finds the latest stable cycle before the base cycle. If none is found, a
+            // message is raised and the base cycle stays set without inherited values.
+            if (!cycinfobll.GetFristDesc(t => t.CYC, t => t.TaskId == taskId && t.CYC < baseCyc && t.IsCpUnStable == false, out lastStableCycInfo) || lastStableCycInfo == null)
             {
-                OnImportantMsgEvent?.Invoke(baseCyc, $"{baseCyc}自动设置基准周期失败：{cycinfobll.LastException.Message}");
+                OnImportantMsgEvent?.Invoke(baseCyc, $"{baseCyc}自动设置基准周期失败：{cycinfobll.LastException?.Message}");
+                return new CommonExecuteResult { IsSuccess = true };
             }
             var lastStableCyc = lastStableCycInfo.CYC;
             // Every binding from the base cycle onward inherits its accumulated values from the
