@@ -55,7 +55,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 input.LastCycData = getlastres.Content;
                 // Direction differences are not needed when the cycle is its own base or all
                 // special points are used.
-                if (culDecription.IsNeedDvd && input.Cyc != baseCyc && Task.SelectQsPointMode != SelectQsPointMode.AllUseSpecialPoints)
+                if (input.LastCycData != null && culDecription.IsNeedDvd && input.Cyc != baseCyc && Task.SelectQsPointMode != SelectQsPointMode.AllUseSpecialPoints)
                 {
                     input.DvdToLast = GetPointDvds(input.UnAdjustCycData, input.LastCycData.UnAdjustCycData);
                 }
@@ -281,7 +281,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
 
 
 
-            var usedPoints = input.UnAdjustCycData.Select(t => t.POINT_NAME).Distinct();
+            var usedPoints = input.UnAdjustCycData.Select(t => t.POINT_NAME).Distinct().ToList();
             bool isFoundAll = false;
             foreach (var item in usedPoints)
             {
