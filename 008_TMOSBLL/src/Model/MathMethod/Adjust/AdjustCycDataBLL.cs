@@ -46,14 +46,14 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             if (thisCycDatas.Count == 0) return new CommonExecuteResult<TsInferInput>();
 
             // A failed lookup of the previous cycle does not abort; it becomes an empty input
-            // whose Cyc is lastCyc - 1. With lastCyc = 8 the search for replacement data then
-            // starts at cycle 6.
+            // whose Cyc is lastCyc. With lastCyc = 8 the search for replacement data then
+            // starts at cycle 7.
             var getlastRes = await GetTsInferInput(lastCyc, false, userHistory, base64ExtralArgs);
             if (!getlastRes.IsSuccess)
             {
                 getlastRes.IsSuccess = true;
                 getlastRes.Content = new TsInferInput();
-                getlastRes.Content.Cyc = lastCyc - 1;
+                getlastRes.Content.Cyc = lastCyc;
             }
             TsInferInput lstCycDatas = getlastRes.Content;
             int lstCyc = getlastRes.Content.Cyc;
@@ -277,9 +277,9 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 {
                     TsInferInputBuffers.RemoveAt(0); //始终保持5个缓存
                 }
-                // The stored object is the same instance returned to this caller, so changes made
-                // by this caller also reach later buffer hits.
-                TsInferInputBuffers.Add(res.Content);
+                // The stored object is a clone of the instance returned to this caller, so changes
+                // made by this caller do not reach later buffer hits.
+                TsInferInputBuffers.Add(res.Content.Clone());
             }
             return res;
         }
@@ -359,15 +359,21 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
         }
         private List<AccVarAppendConst> GetAccVarAppendConsts(int currentCyc)
         {
-            // Only the first call reads the database. Once any entry is cached, later calls answer
-            // from the cache alone, including cycles whose constraints were added afterwards.
-            if (totalAccVarAppendConsts.Count == 0)
+            // Every call reads the latest FromCyc at or before currentCyc from the database. The
+            // rows are loaded only when that FromCyc is not cached yet.
+            long taskId = Task.ID;
+            bool hasMax = accVarAppendConstBLL.Max(t => t.FromCyc, t => t.FromCyc <= currentCyc && t.TaskId == taskId, out int maxCyc);
+            bool isCached;
+            lock (totalAccVarAppendConstsLocker)
             {
-                long taskId = Task.ID;
+                isCached = totalAccVarAppendConsts.ContainsKey(maxCyc);
+            }
+            if (!hasMax || maxCyc == 0 || !isCached)
+            {
                 // When no row exists, or the query fails, an empty list is cached under the key
-                // returned by the failed query. This marks the cache as filled so the database is
-                // not asked again.
-                if (!accVarAppendConstBLL.Max(t => t.FromCyc, t => t.FromCyc <= currentCyc && t.TaskId == taskId, out int maxCyc) || maxCyc == 0)
+                // returned by the failed query. This entry does not stop later calls from reading
+                // the database.
+                if (!hasMax || maxCyc == 0)
                 {
                     lock (totalAccVarAppendConstsLocker)
                     {
