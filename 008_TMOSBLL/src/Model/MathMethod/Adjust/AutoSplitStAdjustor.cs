@@ -118,10 +118,10 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 });
 
             }
-            // Every group has run by this point. A group that was skipped or failed only leaves
-            // its records out of Results and does not change the outcome.
+            // Every group has run by this point. A group that was skipped or failed leaves its
+            // records out of Results; the outcome is a success only if some group was adjusted.
             Task.WaitAll(threads);
-            res.IsSuccess = true;
+            res.IsSuccess = resultPackage.TotalAdjResultPackages.Any();
 
             return res;
         }
