@@ -206,6 +206,11 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     // lastSp is looked up by name in the last-cycle samples and may be absent if
                     // the two nearest-sample lists differ.
                     var lastSp = lastActual2DSamples.FirstOrDefault(t => t.PointName == culSp.PointName);
+                    if (lastSp == null)
+                    {
+                        actual2DSamples.Remove(culSp);
+                        continue;
+                    }
                     // Comparing values within this cycle to the last cycle in millimetres; a
                     // neighbour whose own height jumped more than DZGrossErrorThreshold is dropped
                     // from both sample sets together, so the two fits always use the same
@@ -270,7 +275,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 currentCyc.This_dZ = initThis_dZ;
                 // Z is rebuilt from the last adjusted Z plus the chosen change, not taken from the
                 // raw observation.
-                currentCyc.Z = lastCyc.Z + currentCyc.This_dZ;
+                currentCyc.Z = lastCyc.Z + currentCyc.This_dZ / 1000;
                 currentCyc.Ac_dZ = currentCyc.This_dZ + lastCyc.Ac_dZ;
 
                 var days = (currentCyc.Time - lastCyc.Time).TotalDays;
@@ -452,13 +457,13 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
 
             //拟合高程
             var surfaceResult = lqFittor.GetSurfaceParmeter(numericalCoordSamples, out noise, targetSample);
-            // On a failed fit the target sample's own height is returned, still relative to the
-            // mean, and the residual is zero; targetSample is null if csp is not among the
+            // On a failed fit the target sample's own absolute height is returned, and the
+            // residual is zero; targetSample is null if csp is not among the
             // samples.
             if (!surfaceResult.IsSuccess)
             {
                 residualZ = 0;
-                return (targetSample.Z, surfaceResult.Content);
+                return (targetSample.Z + Z, surfaceResult.Content);
             }
             var surfacePargent = surfaceResult.Content;
 
