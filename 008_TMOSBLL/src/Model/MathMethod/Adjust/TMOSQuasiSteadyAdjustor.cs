@@ -55,6 +55,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 autoSplitAdjustorNeedCal.Add(oneInput);
             }
             Task[] tasks = new Task[autoSplitAdjustorNeedCal.Count];
+            Exception groupError = null;
             foreach (var oneInput in autoSplitAdjustorNeedCal)
             {
                 // Each group gets its own log buffer so the parallel tasks never share a
@@ -105,6 +106,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     else
                     {
                         logger.Append(curCycRes.ErrorMessage);
+                        lock (res) groupError = curCycRes.InnerException ?? new Exception(curCycRes.ErrorMessage);
                     }
                     OnProgressChanged?.Invoke(new ProgressDescription(2, 2, stStr).SetProperties(false, res.ErrorMessage));
                     AdjustLogMsgEvent?.Invoke(logger.ToString(), this);
@@ -143,7 +145,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     res.Content.Results.Add(notCulCyc);
                 }
             }
-            res.IsSuccess = true;
+            if (!res.IsSuccess && groupError != null) res.SetInnerExecption(groupError);
+            else res.IsSuccess = true;
             return res;
         }
 
@@ -391,7 +394,6 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             #endregion
 
             #region 设置变化量
-            package.Results.AddRange(input.UnAdjustCycData);
             var baseVersOfAllPoints = package.BasePointVar;
             var curVersOfAllPoints = package.GetThisVer();
 
@@ -422,6 +424,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 culCyc.CYC = input.UnAdjustCycData[0].CYC;
                 culCyc.TaskId = input.UnAdjustCycData[0].TaskId;
                 SetCoordAndVer(input, culCyc, basePointVer, thisPointVer);
+                package.Results.Add(culCyc);
             }
             #endregion
         }
