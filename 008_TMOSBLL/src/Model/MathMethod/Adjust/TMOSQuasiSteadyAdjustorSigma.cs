@@ -38,16 +38,15 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 foreach (List<CulCyc> group in groups)
                 {
                     var stationIds = group.Select(t => t.StationId).Distinct();
-                    joinedStations.AddRange(stationIds);
                     AdjustInput splitInput = AdjustInput.SplitAjustInput(stationIds, thisCycConnInput);
                     // 检测上周期原始数据是否缺失起算数据
                     CheckLstCycOrgldMssingPoint(splitInput, logger);
-                    // A group whose calculation fails is left out of the results without an error.
-                    // Its stations still count as joined, so the fallback loop below does not pick
-                    // them up.
+                    // A group whose calculation fails does not count as joined, so the fallback
+                    // loop below picks up its stations.
                     CommonExecuteResult<TMOSQuasiSteadyPackage> result = CalCoordAndSetVer(splitInput, logger);
                     if (result.IsSuccess)
                     {
+                        joinedStations.AddRange(stationIds);
                         package.Results.AddRange(result.Content.Results);
                         package.TotalAdjResultPackages.AddRange(result.Content.TotalAdjResultPackages);
                     }
@@ -174,8 +173,12 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
 
                 List<CulCyc> goodInJoinCycs = new List<CulCyc>(missingCulCycs.Count);
 
-                // Average throws on an empty list, so every station that reaches here needs at
-                // least one point that was also in last cycle's raw data.
+                // Average throws on an empty list, so a station with no point that was also in
+                // last cycle's raw data is skipped.
+                if (dHars.Count == 0)
+                {
+                    continue;
+                }
                 var dHarAverage = dHars.Average();
                 var avgdVd = dVds.Average();
                 // 求第一次方差
