@@ -179,6 +179,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     item.Z = app.Z;
                 }
             }
+            var startApps = newOneCycDataPackage.CycApproValues.Select(t => t.Clone()).ToList();
 
             var tmpTraverseCalArgs = TraverseCalArgs.Clone();
             var nezAdjustor = new BaseAdjustor(tmpTraverseCalArgs);
@@ -201,7 +202,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             // count starts at 1 because it is the sample count passed to GetAvg for the first
             // point.
             int count = 1;
-            foreach (var orglApps in oneCycDataPackage.CycApproValues)
+            foreach (var orglApps in startApps)
             {
                 var adj = adjsResult.AdjResults.FirstOrDefault(t => t.POINT_NAME == orglApps.POINT_NAME);
                 if(adj is null || adj.IsControlPoint)
