@@ -252,11 +252,11 @@ namespace TMOS_BLL.Model
 
         public CulCyc(BaseApproximateValue p)
         {
-            this.AccX = p.EPrioriAccuracy;
+            this.AccX = p.NPrioriAccuracy;
             // The xy term is the product of the two priori accuracies, e.g. 0.002 * 0.003 =
             // 0.000006.
             this.AccXy = p.EPrioriAccuracy * p.NPrioriAccuracy;
-            this.AccY = p.NPrioriAccuracy;
+            this.AccY = p.EPrioriAccuracy;
             this.AccZ = p.ZPrioriAccuracy;
             this.E = p.E;
             this.IsControlPoint = p.IsControlPoint;

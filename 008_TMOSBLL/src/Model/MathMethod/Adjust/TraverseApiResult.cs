@@ -58,8 +58,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 {
                     N = item.N,
                     E = item.E,
-                    NAcc = item.AccY,
-                    EAcc = item.AccX,
+                    NAcc = item.AccX,
+                    EAcc = item.AccY,
                     PointName = item.POINT_NAME,
                 });
             }

@@ -91,8 +91,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 baseCycData.N = and.N;
                 baseCycData.E = and.E;
                 baseCycData.Z = and.Z;
-                // The N accuracy goes to AccX and the E accuracy to AccY; SetValue swaps them back
-                // when it outputs.
+                // The N accuracy goes to AccX and the E accuracy to AccY; SetValue reads them back
+                // in that order when it outputs.
                 baseCycData.AccX = and.NPrioriAccuracy;
                 baseCycData.AccY = and.EPrioriAccuracy;
                 baseCycData.AccZ = and.ZPrioriAccuracy;
@@ -229,8 +229,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     N = item.N,
                     E = item.E,
                     Z = item.Z,
-                    NAcc = item.AccY,
-                    EAcc = item.AccX,
+                    NAcc = item.AccX,
+                    EAcc = item.AccY,
                     ZAcc = item.AccZ,
                     PointName = item.POINT_NAME
                 });
