@@ -114,10 +114,11 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
         /// </summary>
         public virtual TsInferInput Clone()
         {
-            // Copies only what cloneTo copies; Chs, UnStablePoints and ExtralArgs are not carried
+            // Copies what cloneTo copies plus UnStablePoints; Chs and ExtralArgs are not carried
             // over to the copy.
             var sic = new TsInferInput();
             cloneTo(sic);
+            sic.UnStablePoints.AddRange(UnStablePoints);
             return sic;
         }
         /// <summary>
@@ -324,7 +325,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     continue;
                 var csp = csps.FirstOrDefault(p => p.ID == s.PointId || p.POINT_NAME == s.STATION_NAME);
                 if (csp == null)
-                    csp = new Csp() { N = s.N, E = s.E, Z = s.Z, POINT_NAME = s.STATION_NAME,IsControlPoint = false,  IsStation = true };
+                    csp = new Csp() { ID = s.PointId, N = s.N, E = s.E, Z = s.Z, POINT_NAME = s.STATION_NAME,IsControlPoint = false,  IsStation = true };
                 var name = s.STATION_NAME;
                 // When the control point was matched by ID under a different name, the
                 // observations are renamed so station names match the approximate value's name.
@@ -375,7 +376,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             foreach (var c in dcs)
             {
                 // Endpoints are looked up by the ID of the source control point; a station built
-                // from StInfo alone has a Csp without an ID set, so it matches only on that value.
+                // from StInfo alone has a Csp carrying the station's point ID.
                 var p1 = apps.FirstOrDefault(s => s.Source.ID == c.P1Id);
                 var p2 = apps.FirstOrDefault(s => s.Source.ID == c.P2Id);
                 if (p1 == null || p2 == null)
