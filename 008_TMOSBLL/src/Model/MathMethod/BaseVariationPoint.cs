@@ -276,7 +276,7 @@ namespace TMOS_BLL.Model.MathMethod
                 icyc = icyc ?? verBaseDatas.MostLikelyBaseCycs.FirstOrDefault(t => t.CYC == inheritCyc && t.PointId == v.InheritPointId);
                 if (icyc == null)
                 {
-                    if (NoExistedAdjustedDatas.FirstOrDefault(t => t.PointId == v.PointId && t.Cyc == inheritCyc) != null)
+                    if (NoExistedAdjustedDatas.FirstOrDefault(t => t.PointId == v.InheritPointId && t.Cyc == inheritCyc) != null)
                     {
                         risMsgBroadCast(FormatHelper.GetWord("PointNoPeroidDataAtThePeroidAndSetAcVarZero", v.POINT_NAME, v.BaseKey));
                         return temp;
@@ -371,6 +371,11 @@ namespace TMOS_BLL.Model.MathMethod
                         if (calCalControlPoint || !tThis.IsVerControlPoint)
                             tThis.This_dZ = tThis.Z_NoProjection * 1000 - tBase.Z_NoProjection * 1000;
                     }
+                    // The whole-day gap is truncated and the largest one seen is kept. Example:
+                    // 1.9 days counts as 1.
+                    var tDay = (int)(tThis.Time - tBase.Time).TotalDays;
+                    if (tDay > tThis.DaysToLastCyc)
+                        tThis.DaysToLastCyc = tDay;
                     if(tThis.StationId == tBase.StationId)
                     {
                         tThis.This_dAvgHar = AngCoordCaculater.GetdAzimuth(tThis.dAvgHar, tBase.dAvgHar) * 3600;
@@ -380,11 +385,6 @@ namespace TMOS_BLL.Model.MathMethod
                         // entries for this point are not looked at.
                         break;
                     }
-                    // The whole-day gap is truncated and the largest one seen is kept. Example:
-                    // 1.9 days counts as 1.
-                    var tDay = (int)(tThis.Time - tBase.Time).TotalDays;
-                    if (tDay > tThis.DaysToLastCyc)
-                        tThis.DaysToLastCyc = tDay;
                 }
             }
         }
