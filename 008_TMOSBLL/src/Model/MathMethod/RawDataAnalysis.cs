@@ -145,6 +145,7 @@ namespace TMOS_BLL.Model.MathMethod
         [Description("对每个移动组，求某一点的移动值 = 某组对此点的均值 * 权")]
         static void getHorMovementOfP(IEnumerable<MoveRankEx> oneSt, XY oneStMajorVector, Dictionary<int, double> powersOfRankGroup, bool useHorGroup, string pointName, out double dN, out double dE)
         {
+            powersOfRankGroup = new Dictionary<int, double>(powersOfRankGroup);
             Dictionary<int, double> grouppers = new Dictionary<int, double>(powersOfRankGroup.Count);
             Dictionary<int, XY> major = new Dictionary<int, XY>(powersOfRankGroup.Count);
             var thisRank = oneSt.FirstOrDefault(d => d.POINT_NAME == pointName);
@@ -229,6 +230,7 @@ namespace TMOS_BLL.Model.MathMethod
         [Description("调整权")]
         static void adjustGroupPower(IEnumerable<MoveRank> oneSt, XY oneStMajorVector, Dictionary<int, double> powersOfRankGroup, Dictionary<int, double> valueOfRankGroup, Dictionary<int, XY> majorVectorOfRankGroup, MoveRank culPointRank)
         {
+            if (powersOfRankGroup.Count == 0) return;
             double maxPower = double.MinValue;
             int maxGroup = 0;
             foreach (var item in powersOfRankGroup)
@@ -263,7 +265,7 @@ namespace TMOS_BLL.Model.MathMethod
                     // rescaled so that all weights still sum to the original total;
                     // powersOfRankGroup is changed in place and the caller sees the new weights.
                     powersOfRankGroup[item.Key] = maxPower;
-                    double alfaPower = sumOfPoewrs - powersOfRankGroup[item.Key] - maxPower;
+                    double alfaPower = sumOfPoewrs - powersOfRankGroup[item.Key] - (item.Key == maxGroup ? 0 : maxPower);
                     double benderPower = powersOfRankGroup.Where(t => t.Key != item.Key && t.Key != maxGroup).Sum(t => t.Value);
                     foreach (var group in valueOfRankGroup)
                     {
