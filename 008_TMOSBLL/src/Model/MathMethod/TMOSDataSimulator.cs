@@ -76,7 +76,7 @@ namespace TMOS_BLL.Model.MathMethod
 
             // This conversion needs the IDs of both the station and the target among UsefulCsps,
             // so UsefulCsps must be filled first.
-            result.ApproximateDatas.AddRange(ConvertList(SimuDatas, result.UsefulCsps, HasStationPoints.Select(s => s.StationName).ToList()));
+            result.ApproximateDatas.AddRange(ConvertList(SimuDatas, result.UsefulCsps, HasStationPoints.Select(s => s.POINT_NAME).ToList()));
 
             result.StInfos.AddRange(StInfos.Select(p => new StInfo(p)));//测站信息
 
