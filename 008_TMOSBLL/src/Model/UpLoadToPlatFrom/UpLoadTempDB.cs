@@ -249,8 +249,18 @@ namespace TMOS_BLL.Model.UpLoadToPlatFrom
         /// </summary>
         protected override async Task<CommonExecuteResult<string>> SendResultD(DataCollection DataCollection)
         {
-            // Unlike SendOrglD, this method does not create the database. It relies on the
-            // database already existing when results are sent.
+            // As in SendOrglD, the database is created on first use, so results can be sent
+            // before any raw data has been.
+            List<string> dbList = FreeSqlHelper.GetExistedDbNames(DBSetting.GetSetting());
+            if (!dbList.Contains(dbName))
+            {
+                var res = FreeSqlHelper.CreateDbWhileDbNoExisted(dbName, DBSetting.GetSetting());
+                if (!res.IsSuccess)
+                {
+                    return new CommonExecuteResult<string>(res);
+                }
+            }
+
             return await Task.Run(() =>
             {
 
