@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using TsControlor.BLL.DeformationMonitoring;
 
@@ -73,8 +74,11 @@ namespace TMOS_BLL.Model.ViewModel
             }
         }
 
+        private int buildVersion;
+
         private void addSelectedCycs()
         {
+            int version = Interlocked.Increment(ref buildVersion);
             // An inverted range yields no list; listeners keep the cleared state from the null
             // sent just before.
             if (SelectMaxCyc < SelectMinCyc)
@@ -82,7 +86,7 @@ namespace TMOS_BLL.Model.ViewModel
                 return;
             }
             //在最小和最大循环之间
-            SelectableCycs = new List<SelectedCyc>(SelectMaxCyc - SelectMinCyc + 1);
+            List<SelectedCyc> list = new List<SelectedCyc>(SelectMaxCyc - SelectMinCyc + 1);
             // Cycs is walked from the end, so items appear from newest to oldest, assuming the
             // array is sorted ascending.
             for (int i = Cycs.Length - 1; i >= 0; i--)
@@ -90,14 +94,20 @@ namespace TMOS_BLL.Model.ViewModel
                 int cyc = Cycs[i];
                 if (cyc >= SelectMinCyc && (cyc <= SelectMaxCyc))
                 {
-                    SelectableCycs.Add(new SelectedCyc()
+                    list.Add(new SelectedCyc()
                     {
                         CYC = cyc
                     });
                 }
             }
+            // A newer rebuild has started; its result is the one to publish.
+            if (version != Volatile.Read(ref buildVersion))
+            {
+                return;
+            }
+            SelectableCycs = list;
             //发给外界
-            OnItemsChanged?.Invoke(SelectableCycs);
+            OnItemsChanged?.Invoke(list);
         }
 
         public Action<List<SelectedCyc>> OnItemsChanged { get; set; }
@@ -168,7 +178,7 @@ namespace TMOS_BLL.Model.ViewModel
         public void SelectAll()
         {
             IsSelectedAll = !IsSelectedAll;
-            foreach (SelectedCyc cyc in SelectableCycs)
+            foreach (SelectedCyc cyc in SelectableCycs ?? new List<SelectedCyc>())
             {
                 cyc.IsChoosed = (IsSelectedAll);
             }
