@@ -50,9 +50,8 @@ namespace TMOS_BLL.Model.ViewModel
                         if(OriginalData!= null)
                         {
                             Dt.Add(OriginalData);
-                            // The observation is sent with the selected station, not necessarily
-                            // the station that measured it.
-                            AddOriginalData?.Invoke(this, SelectCss, OriginalData);
+                            // The observation is sent with the station that measured it.
+                            AddOriginalData?.Invoke(this, state, OriginalData);
 
                         }
                         return;
