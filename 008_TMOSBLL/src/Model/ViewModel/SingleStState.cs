@@ -26,7 +26,7 @@ namespace TMOS_BLL.Model.ViewModel
             this.Operator = opera;
             // The handlers are attached before the initial snapshot is taken, so a message raised
             // during construction may arrive while the lists are still empty. Dispose detaches all
-            // four handlers again.
+            // five handlers again.
             this.Operator.SingleStAutoManager.OnMeasureMessageChangeEvent += this.Manager_MeasureMessageChangeEvent;
             this.Operator.MsLogger.LogAppendEvent += this.MsLogger_LogAppendEvent;
             this.Operator.SingleStAutoManager.OnClosing += this.Operator_OnClosing;
@@ -59,10 +59,11 @@ namespace TMOS_BLL.Model.ViewModel
 
         private void OneStState_OnDateTaskReset(SingleStAutoManager arg1, DateTask arg2)
         {
-            // The task list is rebuilt from the new date task. The current task is not looked up
-            // again here, so CurrentState can still point to a task state that is no longer in the
-            // list.
+            // The task list is rebuilt from the new date task, and the current task is looked up
+            // again in the new list.
             this.SetTimeTaskStates(arg2);
+            this.CurrentState = null;
+            this.SetCurrentState();
             this.OnTimeTaskStatesChanged?.Invoke(this, this.TimeTaskStates);
         }
 
@@ -515,6 +516,7 @@ namespace TMOS_BLL.Model.ViewModel
             this.Operator.MsLogger.LogAppendEvent -= this.MsLogger_LogAppendEvent;
             this.Operator.SingleStAutoManager.OnClosing -= this.Operator_OnClosing;
             Operator.SingleStAutoManager.OnSecondsToStartMsChanged -= SingleStAutoManager_OnSecondsToStartMsChanged;
+            this.Operator.SingleStAutoManager.OnDateTaskReset -= this.OneStState_OnDateTaskReset;
         }
         #endregion
     }
