@@ -79,9 +79,10 @@ namespace TMOS_BLL.MsBLL
                         manager.SingleStAutoManager.PrepareGoon();
                     });
                     return CommonExecuteResult.Success;
-                // Unlike the other exits, the pending restart is not cancelled on this path before
+                // As on the other exits, the pending restart is cancelled on this path before
                 // the state moves to the finished state.
                 case MonitorEvent.EVENT_TASK_COMPLETE:
+                    manager.SingleStAutoManager.CancelPoonWhileInstrumentNoResponse();
                     Invoke(manager.FINISH_MS_STATE, async () =>
                     {
                         manager.Log(Description + " : " + FormatHelper.GetWord("FinishTotalMeasure"));
