@@ -939,6 +939,7 @@ namespace TMOS_BLL.MsBLL
             {
                 return new CommonExecuteResult() { InnerException = pbll.LastException };
             }
+            var result = new CommonExecuteResult() { IsSuccess = true };
             foreach (var platformInfo in platformInfos)
             {
                 IUpLoadToPlatform platform = null;
@@ -947,6 +948,8 @@ namespace TMOS_BLL.MsBLL
                 var res = await UpLoadOneCycData(platformInfo, dataCollection, platform, true);
                 if (!res.IsSuccess)
                 {
+                    result.InnerException = res.InnerException;
+                    result.IsSuccess = false;
                     msgBroadCast?.Invoke(res.ErrorMessage);
                 }
                 // Content is null only when no plugin matches the platform name. A failed upload
@@ -963,9 +966,9 @@ namespace TMOS_BLL.MsBLL
                 }
             }
             msgBroadCast?.Invoke(FormatHelper.GetWord("UpLoadDataFinished"));
-            // Success is returned once the platform list is read, whatever each upload's outcome;
-            // individual failures are only broadcast.
-            return new CommonExecuteResult() { IsSuccess = true };
+            // Failure is returned when the current cycle's upload to any platform fails; retry
+            // failures of earlier cycles are only broadcast.
+            return result;
         }
 
         [Description("上传一个周期的数据")]
