@@ -66,6 +66,7 @@ namespace TMOS_BLL.MsBLL
 
             bool needCal = false;
             int calCyc = 0;
+            bool isSuccess = false;
 
             // Choosing the period and writing the rows happen under one lock. Otherwise two
             // batches arriving together could each see no matching period and each create one.
@@ -75,7 +76,7 @@ namespace TMOS_BLL.MsBLL
                 // first, or a task that already has stored periods would start again at period 1.
                 if (!isCurrentTaskHaveData())
                 {
-                    AddData(1, singleStTaskData);
+                    isSuccess = AddData(1, singleStTaskData);
                     calCyc = 1;
                 }
                 else
@@ -86,7 +87,7 @@ namespace TMOS_BLL.MsBLL
                         // The batch is older than every known period. All periods from 1 upward
                         // are shifted by one first, so that period 1 is free for this batch.
                         SetCycIncrease(1);
-                        AddData(1, singleStTaskData);
+                        isSuccess = AddData(1, singleStTaskData);
                         calCyc = 1;
                     }
                     else
@@ -103,6 +104,7 @@ namespace TMOS_BLL.MsBLL
                             //只要maxBeforePeroid确定，那么有较早的周期
                             OnMsg?.Invoke(FormatHelper.GetWord("FindNearestPeriodFormat", maxBeforePeroid.CYC, maxBeforePeroid.EndTime, dis.TotalMinutes, TMOSTask.UniteCalTaskOneCycInterval));
                             var addToEarlierCycInvokeResult = AddToEarlierCyc(maxBeforePeroid.CYC, singleStTaskData);
+                            isSuccess = addToEarlierCycInvokeResult.IsSuccess;
                             if (addToEarlierCycInvokeResult.IsSuccess)
                             {
                                 // AddToEarlierCyc returns the period that actually received the
@@ -121,13 +123,14 @@ namespace TMOS_BLL.MsBLL
                             // number.
                             var addToLaterCycInvokeResult = AddToLaterCyc(maxBeforePeroid.CYC + 1, singleStTaskData);
                             needCal = addToLaterCycInvokeResult.IsSuccess;
+                            isSuccess = addToLaterCycInvokeResult.IsSuccess;
                             calCyc = maxBeforePeroid.CYC;
                         }
                     }
                 }
             }
 
-            re.IsSuccess = true;
+            re.IsSuccess = isSuccess;
             re.IsNeedCal = needCal;
             re.CalCyc = calCyc;
             return re;
@@ -151,8 +154,7 @@ namespace TMOS_BLL.MsBLL
             if (!stids.Contains(stationid))
             {
                 OnMsg?.Invoke(FormatHelper.GetWord("Station_data_is_not_available_for_the_cycle_please_add_it_to_the_earlier_cycle_format", earlierCyc, stationName, earlierCyc));
-                AddData(earlierCyc, singleStTaskData);
-                return new CommonExecuteResult<int>(earlierCyc);
+                return AddData(earlierCyc, singleStTaskData) ? new CommonExecuteResult<int>(earlierCyc) : new CommonExecuteResult<int>();
             }
 
             //否则继续判断： 时间是否重叠，如果重叠，那就返回异常，如果没有重叠，那就插入到下一期
@@ -186,8 +188,7 @@ namespace TMOS_BLL.MsBLL
             if (!minTimeInvokeResult.IsSuccess)//如果较晚的周期都没有数据，那就直接把这次数据当做较晚的周期
             {
                 OnMsg?.Invoke(FormatHelper.GetWord("There_is_no_data_for_the_th_cycle_and_this_data_is_stored_as_the_th_cycle_format", laterCyc, laterCyc));
-                AddData(laterCyc, singleStTaskData);
-                return new CommonExecuteResult<int>(laterCyc);
+                return AddData(laterCyc, singleStTaskData) ? new CommonExecuteResult<int>(laterCyc) : new CommonExecuteResult<int>();
             }
 
             DateTime maxTime = singleStTaskData.OriginalDatas.Max(t => t.SEARCH_TIME);
@@ -218,8 +219,7 @@ namespace TMOS_BLL.MsBLL
                 else
                 {
                     OnMsg?.Invoke(FormatHelper.GetWord("ThePeriodNoExistStationDataFormat", laterCyc, stationName, laterCyc));
-                    AddData(laterCyc, singleStTaskData);
-                    return new CommonExecuteResult<int>(laterCyc);
+                    return AddData(laterCyc, singleStTaskData) ? new CommonExecuteResult<int>(laterCyc) : new CommonExecuteResult<int>();
                 }
             }
             else
@@ -251,8 +251,7 @@ namespace TMOS_BLL.MsBLL
                     OnMsg?.Invoke(FormatHelper.GetWord("SaveDataToThePeroidFormat", laterCyc));
                 }
 
-                AddData(laterCyc, singleStTaskData);
-                return new CommonExecuteResult<int>(laterCyc);
+                return AddData(laterCyc, singleStTaskData) ? new CommonExecuteResult<int>(laterCyc) : new CommonExecuteResult<int>();
             }
         }
 
@@ -289,21 +288,24 @@ namespace TMOS_BLL.MsBLL
             singleStTaskData.CycInfos.ForEach((t) => t.TaskId = this.taskId);
             singleStTaskData.CycInfos.ForEach((t) => t.CYC = targetCyc);
 
-            lock (bufferLocker)
-            {
-                buffers.AddRange(singleStTaskData.CycInfos);
-                //超过BufferSize时移除最早周期的缓存
-                if (buffers.Count > bufferSize)
-                {
-                    int minCyc = buffers.Min(t => t.CYC);
-                    buffers.RemoveAll(t => t.CYC == minCyc);
-                }
-            }
-
             // Raw data are written first. The cycle info rows are written only if that write
             // succeeds.
             var re = orgldBLL.AddRange(singleStTaskData.OriginalDatas)
                 && cycInfoBLL.AddRange(singleStTaskData.CycInfos);
+
+            if (re)
+            {
+                lock (bufferLocker)
+                {
+                    buffers.AddRange(singleStTaskData.CycInfos);
+                    //超过BufferSize时移除最早周期的缓存
+                    if (buffers.Count > bufferSize)
+                    {
+                        int minCyc = buffers.Min(t => t.CYC);
+                        buffers.RemoveAll(t => t.CYC == minCyc);
+                    }
+                }
+            }
             return re;
         }
 
@@ -346,15 +348,24 @@ namespace TMOS_BLL.MsBLL
             //如果没有找到，那么查数据库
             cycInfoBLL.GetFristDesc(t => t.EndTime, t => t.TaskId == taskId && t.EndTime <= time, out var cycfordb);
             font = cycfordb;
+            List<CycInfo> periodRows = null;
+            if (cycfordb == null || !cycInfoBLL.List(t => t.TaskId == taskId && t.CYC == cycfordb.CYC, out periodRows))
+            {
+                periodRows = null;
+            }
             //更新缓存
             lock (bufferLocker)
             {
                 if (font != null)
                 {
                     OnMsg?.Invoke(FormatHelper.GetWord("LastDataOfPeroidAtDataBaseFormat", font.CYC, font.StartTime, font.EndTime));
-                    // The row found in the database is added to the cache, so the next lookup can
-                    // be answered from memory.
-                    buffers.Add(cycfordb);
+                    // All rows of the period found in the database are added to the cache, so the
+                    // next lookup can be answered from memory.
+                    if (periodRows != null)
+                    {
+                        buffers.RemoveAll(t => t.CYC == cycfordb.CYC);
+                        buffers.AddRange(periodRows);
+                    }
                 }
             }
             return font != null;
@@ -522,14 +533,15 @@ namespace TMOS_BLL.MsBLL
                     return;
                 }
 
-                if (!taskCycInfoBLL.GetModel(t => t.ID == id, out CycInfo cycInfo))
+                taskCycInfoBLL.GetFristDesc(t => t.EndTime, t => t.TaskId == taskId, out CycInfo cycInfo);
+                if (cycInfo == null)
                 {
                     return;
                 }
 
                 int maxCyc = cycInfo.CYC;
                 // The cache is preloaded with up to 50 periods ending at the period of the newest
-                // CycInfo row (the largest ID). Example: newest period 120 loads periods 71 to
+                // CycInfo row (the latest end time). Example: newest period 120 loads periods 71 to
                 // 120.
                 int minCyc = cycInfo.CYC - 50;
 
