@@ -49,8 +49,8 @@ namespace TMOS_BLL.MsBLL.Running
         }
 
         /// <summary>
-        /// Runs the base checks first, then the date-time check; the first failure is returned
-        /// unchanged.
+        /// Runs the base checks first, then the date-time check (not for a one-cycle task); the
+        /// first failure is returned unchanged.
         /// </summary>
         protected override CommonExecuteResult CheckTask()
         {
@@ -59,7 +59,9 @@ namespace TMOS_BLL.MsBLL.Running
             {
                 return checkresule;
             }
-            checkresule = CheckDateTimeTask();
+            // As for single-station tasks, a one-cycle task needs no date/time schedule.
+            if (!Task.IsMeasureOneCyc)
+                checkresule = CheckDateTimeTask();
             if (!checkresule.IsSuccess)
             {
                 return checkresule;
@@ -68,11 +70,17 @@ namespace TMOS_BLL.MsBLL.Running
         }
         /// <summary>
         /// Builds one single-station manager per task instrument and wraps them in one
-        /// multi-station operator. Unlike the other starters, CheckTask is not called here.
+        /// multi-station operator. CheckTask is called first; a failed check aborts the start.
         /// </summary>
         public override async Task<CommonExecuteResult<IMsOperator>> InitialMsOperatorAsync()
         {
             var res = new CommonExecuteResult<IMsOperator>();
+            var checkRes = CheckTask();
+            if (!checkRes.IsSuccess)
+            {
+                res.InnerException = checkRes.InnerException;
+                return res;
+            }
 
 
             List<TaskInstrument> TaskInstruments;//仪器
