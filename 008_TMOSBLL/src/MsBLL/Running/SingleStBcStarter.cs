@@ -51,7 +51,7 @@ namespace TMOS_BLL.MsBLL.Running
             var bcRes = await Owner.SelectBCCyc(TMOSProject, Task, Station);
             if (!bcRes.IsSuccess)
             {
-                res.InnerException = checkRes.InnerException;
+                res.InnerException = bcRes.InnerException;
                 return res;
             }
             // A failed lookup and a null or busy instrument give different errors; only the second
