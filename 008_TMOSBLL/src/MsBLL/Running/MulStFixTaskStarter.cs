@@ -145,7 +145,7 @@ namespace TMOS_BLL.MsBLL.Running
                 if (!getTsRes.IsSuccess || TsProvieder.IsTsUsing(getTsRes.Content))//如果该仪器不是在线状态或有其他任务使用此仪器
                 {
                     FailStations.Add(TI.StationName);
-                    FailStationRes.Add(getTsRes.InnerException);
+                    FailStationRes.Add(getTsRes.IsSuccess ? new Exception(FormatHelper.GetWord("The_instrument_is_not_connected_or_is_currently_occupied_format", ST.Instrument_Name)) : getTsRes.InnerException);
                     continue;
                 }
                 else

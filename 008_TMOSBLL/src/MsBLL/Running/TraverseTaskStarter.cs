@@ -50,7 +50,7 @@ namespace TMOS_BLL.MsBLL.Running
             var getTsRes = await TsProvieder.GetTs(Station, TMOSProject, Task);
             if (!getTsRes.IsSuccess || TsProvieder.IsTsUsing(getTsRes.Content))//如果该仪器不是在线状态或有其他任务使用此仪器
             {
-                res.InnerException = getTsRes.InnerException;
+                res.InnerException = getTsRes.IsSuccess ? new Exception(FormatHelper.GetWord("The_instrument_is_not_connected_or_is_currently_occupied_format", Station.Instrument_Name)) : getTsRes.InnerException;
                 return res;
             }
 
