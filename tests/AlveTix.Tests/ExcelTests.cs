@@ -55,6 +55,31 @@ namespace AlveTix.Tests
         }
 
         [Fact]
+        public void LongRemarkIsSplitAtEachSheetsRowLimit()
+        {
+            var excel = new EPPlusHelper();
+            excel.Initial();
+            var lines = new System.Collections.Generic.List<string>();
+            for (int i = 1; i <= 12; i++)
+                lines.Add("L" + i);
+            int currentRow = 0, sheetIndex = 0;
+            ExcelTableSplitter.FillRemark(excel, ref currentRow, ref sheetIndex, lines, true, 8, 3);
+            string file = Path.Combine(Path.GetTempPath(), "alvetix-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            Assert.True(excel.Save(file).IsSuccess);
+
+            // five lines fit on the first sheet, six on each later one
+            using (var package = new ExcelPackage(new FileInfo(file)))
+            {
+                string Text(int sheet, int row) => ((string)package.Workbook.Worksheets[sheet].Cells[row, 2].Value).Replace("\r", "");
+                Assert.Equal(3, package.Workbook.Worksheets.Count);
+                Assert.Equal("L1\nL2\nL3\nL4\nL5", Text(1, 2));
+                Assert.Equal("L6\nL7\nL8\nL9\nL10\nL11", Text(2, 1));
+                Assert.Equal("L12", Text(3, 1));
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
         public void RowsWithAnEmptyCellAreRemoved()
         {
             var dt = new DataTable();

@@ -87,6 +87,17 @@ namespace AlveTix.Tests
         }
 
         [Fact]
+        public async Task WangJianPlatformPageWithoutACountIsNoSuccess()
+        {
+            var (prefix, query, listener) = Platform("<html>Service Unavailable</html>");
+            WangJianAPISMSSender.URL = prefix + "?Uid={0}&key={1}&smsMob={2}&smsText={3}";
+            var sender = SMSPlatformInfoAtrtibute.GetAPISMSSender("网建", new Param { Uid = "u", PassWord = "k" });
+            Assert.False(sender.SendSMS(new SMS { TargetTel = "13800000000", Msg = "m" }));
+            await query;
+            listener.Stop();
+        }
+
+        [Fact]
         public void PlatformsAreListedAndUnknownOneGivesNull()
         {
             var platforms = SMSPlatformInfoAtrtibute.ListAllSMSAPIPlatforms();

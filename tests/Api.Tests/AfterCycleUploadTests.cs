@@ -103,5 +103,25 @@ namespace Api.Tests
             Assert.Equal(info.ID, record.PlatFormInfoId);
             Assert.Equal(1, record.ReTryTime);
         }
+
+        [Fact]
+        public async Task A_refused_upload_of_the_newest_cycle_is_notified()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var (task, info) = UploadingTask("UploadNotified", port);
+            Measure(task, StudyPoints(), 1, 0);
+            var handler = new AfterMsOneCycHandler(task, m.Proj);
+            QuariLor.CommonExecuteResult notified = null;
+            handler.OnNewestCycSendFail = (pj, t, cyc, r) => notified = r;
+
+            var res = await handler.HandleWholeNewCycDatasAsync(1, new TMOSSetting { IsNotifyNewestCycSendFail = true }, CancellationToken.None);
+
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            Assert.NotNull(notified);
+            Assert.False(notified.IsSuccess);
+        }
     }
 }

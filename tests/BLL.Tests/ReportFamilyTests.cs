@@ -361,6 +361,19 @@ namespace BLL.Tests
         }
 
         [Fact]
+        public void A_recalculation_with_no_calculation_method_selected_is_refused()
+        {
+            ReportFamilyTests.ProgramStart();
+            var view = new CYCViewBLL { SelectProj = new TMOSProject { DBName = "blltest_nomethod", ProjectName = "PRJ" }, Task = new TMOSTask { ID = 1, TaskName = "T1" } };
+            view.SelectedCalMethod = null;
+
+            var res = view.ReCalTheCYC(new System.Collections.Generic.List<int> { 1 });
+
+            Assert.False(res.IsSuccess);
+            Assert.Equal(FormatHelper.GetWord("An_algorithm_must_be_selected"), res.ErrorMessage);
+        }
+
+        [Fact]
         public async Task An_adjusted_cycle_gives_its_log_workbook_and_the_classic_adjustment_report()
         {
             var db = ProjectDb.CreateProject("blltest_adjlog", account);

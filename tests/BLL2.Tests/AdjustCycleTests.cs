@@ -111,6 +111,27 @@ namespace BLL2.Tests
         }
     
         [Fact]
+        public void The_change_speed_is_per_day_between_cycles_read_from_the_same_station()
+        {
+            using (var p = new Project("bll2test_speed"))
+            {
+                var sps = AddPoints(p);
+                var c1 = AddCycle(p, sps, 1);
+                var c2 = AddCycle(p, sps, 2, 0.008);
+                c1.chs.ForEach(t => t.Time = new DateTime(2024, 1, 1, 8, 0, 0));
+                c2.chs.ForEach(t => t.Time = new DateTime(2024, 1, 5, 8, 0, 0));
+                var adjust = new AdjustCycDataBLL(p.Proj, p.Task);
+                Assert.True(adjust.Initial().IsSuccess);
+                adjust.InitialBeforeCalMulCycs();
+                Assert.True(adjust.AdjustOneCycData(c1.chs, new List<StInfo> { c1.st }).Result.IsSuccess);
+                var pRes = adjust.AdjustOneCycData(c2.chs, new List<StInfo> { c2.st }).Result.Result.Single(t => t.POINT_NAME == "P");
+                // 8 mm north in 4 days
+                Assert.Equal(8, pRes.This_dN, 1);
+                Assert.Equal(2, pRes.This_dNspd, 1);
+            }
+        }
+
+        [Fact]
         public void A_distance_correction_set_for_a_target_moves_it_in_the_next_calculation()
         {
             using (var p = new Project("bll2test_corr"))
@@ -145,6 +166,47 @@ namespace BLL2.Tests
             }
         }
     
+        [Fact]
+        public void Surface_fitting_keeps_a_raised_point_at_its_height_in_metres()
+        {
+            using (var p = new Project("bll2test_surface", "SurfaceFittingAdjustor"))
+            {
+                var sps = AddPoints(p);
+                var c1 = AddCycle(p, sps, 1);
+                // P is read 3 mm higher in cycle 2
+                var pt = sps.Single(t => t.POINT_NAME == "P");
+                Assert.True(new OriginalDataBLL(p.Proj.DBName).Add(new OriginalData { TaskId = p.Task.ID, CYC = 1, StationId = sps[0].ID, PointId = pt.ID, POINT_NAME = "P", SD = 78 }));
+                pt.Z += 0.003;
+                var c2 = AddCycle(p, sps, 2);
+                var adjust = new AdjustCycDataBLL(p.Proj, p.Task);
+                Assert.True(adjust.Initial().IsSuccess);
+                adjust.InitialBeforeCalMulCycs();
+                var res1 = adjust.AdjustOneCycData(c1.chs, new List<StInfo> { c1.st }).Result;
+                Assert.True(res1.IsSuccess, res1.ErrorMessage);
+                var res = adjust.AdjustOneCycData(c2.chs, new List<StInfo> { c2.st }).Result;
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var pRes = res.Result.Single(t => t.POINT_NAME == "P");
+                // the fitted change in mm, no larger than the 3 mm read, moves the height in metres
+                Assert.InRange(pRes.This_dZ, 0.1, 3.001);
+                Assert.Equal(res1.Result.Single(t => t.POINT_NAME == "P").Z + pRes.This_dZ / 1000, pRes.Z, 4);
+            }
+        }
+
+        [Fact]
+        public void The_chi_square_test_leaves_out_a_target_that_is_no_study_point()
+        {
+            using (var p = new Project("bll2test_chiq"))
+            {
+                var sps = AddPoints(p);
+                // a reading of Q, a target that is no study point, stored before the others
+                Assert.True(new ChBLL(p.Proj.DBName).Add(new Ch { TaskId = p.Task.ID, CYC = 1, CH = 1, PointId = 9999, StationId = sps[0].ID, POINT_NAME = "Q", StationName = "ST", dAvgHar = 10, Azimuth = 10, dAvgVar = 90, dAvgSD = 60 }));
+                AddCycle(p, sps, 1);
+                var chi = new TMOS_BLL.DataBrowseBLL.HypothesisTest.ChiSquareBLL(p.Proj, p.Task) { SelectedCyc = 1 };
+                chi.AdjustCycDataAndSetProperties();
+                Assert.Equal(5, chi.Freedom);
+            }
+        }
+
         [Fact]
         public void The_chi_square_test_takes_the_cycles_adjustment_mean_error_and_redundancy()
         {

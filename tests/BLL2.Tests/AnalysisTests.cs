@@ -67,6 +67,19 @@ namespace BLL2.Tests
         }
 
         [Fact]
+        public void The_neural_network_learns_a_points_settlement_instead_of_diverging()
+        {
+            using (var p = new Project("bll2test_bp"))
+            {
+                var predict = new double[4];
+                var bll = new DataProviderBLL(p.Proj, p.Task);
+                Assert.True(bll.NeuralNetwork(new double[] { 1, 2, 3, 4 }, new double[] { 3, 3, 3, 3 }, ref predict, 1000, 3, out double loss));
+                Assert.InRange(loss, 0, 1);
+                Assert.InRange(predict[3], 1.6, 4.4);
+            }
+        }
+
+        [Fact]
         public void Point_to_plane_distances_of_a_section_by_mileage()
         {
             using (var p = new Project("bll2test_plane"))

@@ -48,5 +48,23 @@ namespace BLL2.Tests
                 Assert.Equal(0, st.This_dEspd, 2);
             }
         }
+
+        [Fact]
+        public void A_task_with_only_its_first_cycle_offers_its_points_for_grouping()
+        {
+            using (var p = new Project("bll2test_cpcheck1"))
+            {
+                var sps = AdjustCycleTests.AddPoints(p);
+                var orgl = new OriginalDataBLL(p.Proj.DBName);
+                foreach (var sp in sps.Skip(1))
+                {
+                    Assert.True(orgl.Add(new OriginalData { TaskId = p.Task.ID, CYC = 1, StationId = sps[0].ID, PointId = sp.ID, POINT_NAME = sp.POINT_NAME, SD = 100 }));
+                }
+
+                var bll = new ReCalCpBLL(p.Proj, p.Task);
+                Assert.Equal(new[] { "ST" }, bll.AsSpPoints.Select(t => t.POINT_NAME));
+                Assert.Equal(sps.Skip(1).Select(t => t.POINT_NAME).OrderBy(n => n), bll.SelectablePoints.Select(t => t.POINT_NAME).OrderBy(n => n));
+            }
+        }
     }
 }

@@ -61,6 +61,9 @@ namespace BLL2.Tests
                 Assert.All(supplied, t => Assert.Equal(80.002, t.SD, 6));
                 bll.SelectedCyc = 2;
                 Assert.Equal(1, Assert.Single(bll.ErrorPoints).SourceCyc);
+                // a cycle with no readings yet has nothing to compare, so nothing is missing
+                bll.SelectedCyc = 3;
+                Assert.Empty(bll.ErrorPoints);
             }
         }
 

@@ -1,3 +1,4 @@
+using System;
 using TMOS_BLL;
 using TMOS_BLL.DataBrowseBLL.HypothesisTest;
 using TMOS_DAL.MODEL;
@@ -12,7 +13,7 @@ namespace BLL2.Tests
     {
         static readonly double[] BaseSds = { 100.000, 100.002, 99.998, 100.001, 99.999 };
 
-        static StudentTBLL Measure(Project p, double checkSd)
+        static StudentTBLL Measure(Project p, double checkSd, Func<TMOSProject, TMOSTask, StudentTBLL> make = null)
         {
             var sp = new StudyPoint { POINT_NAME = "P" };
             Assert.True(new StudyPointBLL(p.Proj.DBName).Add(sp));
@@ -23,7 +24,8 @@ namespace BLL2.Tests
             }
             Assert.True(orgl.Add(new OriginalData { TaskId = p.Task.ID, CYC = 6, PointId = sp.ID, POINT_NAME = "P", SD = checkSd }));
 
-            var t = new StudentTBLL(p.Proj, p.Task) { a = 5 };
+            var t = make?.Invoke(p.Proj, p.Task) ?? new StudentTBLL(p.Proj, p.Task);
+            t.a = 5;
             Assert.Equal(6, t.SelectedCyc);
             Assert.Equal(1, t.SelectedMinCyc);
             Assert.Equal(5, t.SelectedMaxCyc);
@@ -52,6 +54,16 @@ namespace BLL2.Tests
             using (var p = new Project("bll2test_tsame"))
             {
                 Assert.False(Measure(p, 100.001).IsDiffObv());
+            }
+        }
+
+        [Fact]
+        public void The_u_test_takes_the_instruments_1_mm_plus_1_ppm_of_the_mean_distance_as_its_error()
+        {
+            using (var p = new Project("bll2test_usame"))
+            {
+                // 1 mm + 1 ppm of 100 m = 1.1 mm
+                Assert.Equal(0.0011, Measure(p, 100.001, (pr, tk) => new StudentUBLL(pr, tk)).MeanError, 9);
             }
         }
     }

@@ -49,6 +49,26 @@ namespace BLL2.Tests
         }
 
         [Fact]
+        public void A_north_south_section_fitted_to_its_points_lies_on_their_line()
+        {
+            using (var p = new Project("bll2test_nsfit"))
+            {
+                var spbll = new StudyPointBLL(p.Proj.DBName);
+                // three points on the line N = 2 E
+                for (int e = 1; e <= 3; e++)
+                {
+                    Assert.True(spbll.Add(new StudyPoint { POINT_NAME = "P" + e, E = e, N = 2 * e }));
+                }
+
+                var bll = new SetSectionBLL(p.Proj, p.Task) { PickXAxis = false };
+                Assert.True(bll.Add(0, 0.1, 8, 4.1));
+                var section = bll.SectionList.Last();
+                Assert.Equal(0, section.BeginE, 9);
+                Assert.Equal(4, section.EndE, 9);
+            }
+        }
+
+        [Fact]
         public void The_outline_of_points_with_a_level_top_edge_closes()
         {
             var pts = Pit.Select(t => (ICoordinate)new Coordinate(t.n, t.e)).ToList();
@@ -127,7 +147,9 @@ namespace BLL2.Tests
                     var xy = map.GetScreenPoint(e, n);
                     return bitmap.GetPixel((int)xy[0], (int)xy[1]);
                 }
-                Assert.NotEqual(At(3, 15), At(27, 15));
+                // next to the points settling and heaving 2.5 mm: settling is drawn in the negative palette's blue, heaving in the positive palette's yellow
+                Color settling = At(1, 10), heaving = At(29, 10);
+                Assert.True(settling.B > settling.G && heaving.B < heaving.G, $"{settling} {heaving}");
             }
         }
     }

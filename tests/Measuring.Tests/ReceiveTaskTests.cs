@@ -115,5 +115,31 @@ namespace Measuring.Tests
                 await running.EndATask(db, receive.ID);
             }
         }
+
+        /// <summary>The receive task's saver refuses a batch whose readings overlap its station's readings in that cycle, and says so.</summary>
+        [Fact(Timeout = 300000)]
+        public async Task A_batch_overlapping_its_stations_readings_in_the_cycle_is_reported_as_not_saved()
+        {
+            await OpenProjectAsync("i43_saver");
+            var task = new TMOSTask { TaskName = "Receive", TaskType = TaskType.UniteSingleStDataReceiveTask };
+            Assert.True(new TMOSTaskBLL(Project.DBName).Add(task));
+            var saver = new TMOS_BLL.MsBLL.DefaultOrglDCollectionSaver(Project, task);
+            Func<long, int, int, TMOS_BLL.Model.BaseDataCollection> batch = (st, from, to) =>
+            {
+                var t0 = new DateTime(2024, 1, 1, 10, 0, 0);
+                var dc = new TMOS_BLL.Model.BaseDataCollection();
+                dc.OriginalDatas.Add(new OriginalData { StationId = st, StationName = "S" + st, PointId = 9, POINT_NAME = "P", SEARCH_TIME = t0.AddMinutes(from) });
+                dc.OriginalDatas.Add(new OriginalData { StationId = st, StationName = "S" + st, PointId = 9, POINT_NAME = "P", SEARCH_TIME = t0.AddMinutes(to) });
+                dc.CycInfos.Add(new CycInfo { PointId = st, STATION_NAME = "S" + st, StartTime = t0.AddMinutes(from), EndTime = t0.AddMinutes(to) });
+                return dc;
+            };
+            // cycle 1: station 1 from 10:00 to 10:10, station 2 from 10:20 to 10:30
+            Assert.True(saver.SaveData(batch(1, 0, 10)).IsSuccess);
+            Assert.True(saver.SaveData(batch(2, 20, 30)).IsSuccess);
+            // station 1 again at 10:15, inside cycle 1 where it already has readings
+            Assert.False(saver.SaveData(batch(1, 15, 16)).IsSuccess);
+            Assert.True(new OriginalDataBLL(Project.DBName).Count(t => t.TaskId == task.ID, out long count));
+            Assert.Equal(4, count);
+        }
     }
 }

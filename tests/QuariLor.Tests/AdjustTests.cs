@@ -135,6 +135,28 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void TraverseClosingOnANorthAzimuth()
+        {
+            // As above, but B lies due north of S4 and the last direction reads 2" short, so the
+            // carried end azimuth is 359°59'58" against a known 0°: the misclosure is -2", not 360°.
+            var c = new Dictionary<string, double[]>
+            {
+                ["A"] = new double[] { 0, 0, 0 }, ["S1"] = new double[] { 0, 100, 0 }, ["S2"] = new double[] { 20, 200, 0 },
+                ["S3"] = new double[] { -10, 300, 0 }, ["S4"] = new double[] { 0, 400, 0 }, ["B"] = new double[] { 100, 400, 0 },
+            };
+            var pkg = new OneCycDataPackage();
+            foreach (var k in c.Keys)
+                pkg.CycApproValues.Add(new BaseApproximateValue { POINT_NAME = k, N = c[k][0], E = c[k][1], IsControlPoint = k == "A" || k == "S1" || k == "S4" || k == "B", IsStation = k.StartsWith("S") });
+            var legs = new[] { ("S3", "S2"), ("S3", "S4"), ("S1", "A"), ("S1", "S2"), ("S2", "S1"), ("S2", "S3"), ("S4", "S3"), ("S4", "B") };
+            foreach (var (s, t) in legs) pkg.CycDatas.Add(Obs(s, t, c[s], c[t], 11));
+            var b = pkg.CycDatas.Last();
+            b.AdjustAngle = b.dAvgHar = b.dAvgZeroAng = b.AdjustAngle - 2 / 3600.0;
+            var closure = new TraverseClassicInferor().GetClosureError(BaseAdjustor.GetTraverseDatas(pkg, m => { }), pkg.CycApproValues);
+            Assert.True(closure.IsSuccess, closure.ErrorMessage);
+            Assert.Equal(-2, closure.Content.AngleClosureError * 3600, 6);
+        }
+
+        [Fact]
         public void QuasiStableAdjustmentAndMovedPoint()
         {
             // Station S sights nine points with reference coordinates; in this cycle E rose by 20 mm.

@@ -136,5 +136,33 @@ namespace QuariLor.Tests
             var removed = all.Where(p => !withHole.Any(w => w.N == p.N && w.E == p.E)).Select(p => (p.N, p.E)).OrderBy(t => t).ToList();
             Assert.Equal(new[] { (2.0, 2.0), (2.0, 4.0), (4.0, 2.0), (4.0, 4.0) }, removed.Select(t => (Math.Round(t.N, 6), Math.Round(t.E, 6))));
         }
+
+        [Fact]
+        public void HoleInASlopedScanArea()
+        {
+            // Border heights 0..10 m; the hole lies on that slope and still removes its nodes.
+            var area = new ScanAreaDef();
+            area.BorderPoints.AddRange(new[] { new Coordinate(0, 0, 0), new Coordinate(0, 10, 0), new Coordinate(10, 10, 10), new Coordinate(10, 0, 10) });
+            var hole = new AreaDef(new[] { new Coordinate(1, 1, 1), new Coordinate(1, 4.5, 1), new Coordinate(4.5, 4.5, 4.5), new Coordinate(4.5, 1, 4.5) });
+            var all = new FullGridSurfaceSpProducter { GridOrienteWidth = 2 }.GetScanPoints(area);
+            var withHole = new FullGridSurfaceSpProducter { GridOrienteWidth = 2 }.GetScanPoints(area, hole);
+            Assert.Equal(all.Count() - 4, withHole.Count());
+        }
+
+        [Fact]
+        public void DmsAngleText()
+        {
+            // 59.96" rounds to 60" and carries into the minutes and degrees.
+            Assert.Equal("11.00000", 10.99999.DegreeAngToStringAng());
+            // 359.57 is stored just below 359.57, yet it reads as 57 minutes.
+            Assert.Equal(359.95, "359.57".ParseAngleToDegree(), 9);
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Assert.Equal(-359.1525, "-359.0909".ParseAngleToDegree(), 9);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
     }
 }

@@ -83,6 +83,23 @@ namespace Viewers.Tests
         }
 
         [SkippableFact]
+        public void AnErrorEllipseIsSampledFromEndToEndOfItsMajorAxis()
+        {
+            Skip.IfNot(XvfbDisplay.Ensure(), "no X display and no Xvfb");
+            using (var form = new Frm_CadEditor())
+            {
+                form.Show();
+                // Azimuth 90 lays the major axis along X, so the 100 samples run from X = -10 to X = 10.
+                var ellipse = form.DrawEllipse(new BaseCsPoint { X = 0, Y = 0 }, 10, 5, 90);
+
+                Assert.Equal(100, ellipse.EllipsePoints.Count);
+                Assert.Equal(-10, ellipse.EllipsePoints.Min(t => t.X), 9);
+                Assert.Equal(10, ellipse.EllipsePoints.Max(t => t.X), 9);
+                Assert.All(ellipse.EllipsePoints, t => Assert.False(double.IsNaN(t.Y)));
+            }
+        }
+
+        [SkippableFact]
         public void FitPointSizeIsATenthOfTheShortestPath()
         {
             Skip.IfNot(XvfbDisplay.Ensure(), "no X display and no Xvfb");
