@@ -226,9 +226,7 @@ namespace QuariLor.TraverseNet.Adjust
 
             // The difference is reduced into -180–180, so a wrap across 0/360 gives the small real
             // misclosure.
-            double dAngleClosureError = endAC - endBC;
-            while (dAngleClosureError > 180) { dAngleClosureError -= 360; }
-            while (dAngleClosureError < -180) { dAngleClosureError += 360; }
+            double dAngleClosureError = AngCoordCaculater.GetdAzimuth(endAC, endBC);
             return dAngleClosureError;
         }
         #endregion 计算dn de dz dazimuth

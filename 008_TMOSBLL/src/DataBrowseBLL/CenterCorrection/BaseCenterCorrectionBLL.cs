@@ -320,16 +320,7 @@ namespace TMOS_BLL.DataBrowseBLL.CenterCorrection
 
             // The azimuth difference is wrapped into ±180°, so targets on either side of north
             // give a small angle.
-            var dAzi = toAzi - fromAzi;
-            if (dAzi > 180)
-            {
-                dAzi -= 360;
-            }
-            else if (dAzi < -180)
-            {
-                dAzi += 360;
-            }
-            HarAppend = dAzi * 3600;
+            HarAppend = AngCoordCaculater.GetdAzimuth(toAzi, fromAzi) * 3600;
             HdAppend = (toHD - fromHD) * 1000;
             VDAppend = (toZ - fromZ) * 1000;
         }

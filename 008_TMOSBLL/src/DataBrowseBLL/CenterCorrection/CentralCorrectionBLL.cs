@@ -125,16 +125,7 @@ namespace TMOS_BLL.DataBrowseBLL.CenterCorrection
 
             // The direction difference is wrapped into ±180°, as in the base class; degrees become
             // arc seconds and metres become millimetres.
-            var dAzi = toAzi - fromAzi;
-            if (dAzi > 180)
-            {
-                dAzi -= 360;
-            }
-            else if (dAzi < -180)
-            {
-                dAzi += 360;
-            }
-            HarAppend = dAzi * 3600;
+            HarAppend = AngCoordCaculater.GetdAzimuth(toAzi, fromAzi) * 3600;
 
             HdAppend = (toHd - fromHd) * 1000;
             VDAppend = (toVd - fromVd) * 1000;
