@@ -529,13 +529,9 @@ namespace QuariLor.TraverseNet.Adjust
                 // as the direction, so cross weights link only observations of one sighting.
                 var hdD = hdDatas.FirstOrDefault(t => t.TargetName == item.TargetName && t.StationName == item.StationName);
                 int hdn = hdD != null ? hdD.Index : -1;
-                if (hdn >= 0)
+                if (hdn >= 0 && han >= 0)
                 {
-                    powerMatrix[hdn, hdn] = hdD.P[0, 0];
-                    if (han >= 0)
-                    {
-                        double v = powerMatrix[han, hdn] = powerMatrix[hdn, han] = hdD.P[0, 2];
-                    }
+                    double v = powerMatrix[han, hdn] = powerMatrix[hdn, han] = hdD.P[0, 2];
                 }
 
                 var vdD = vdDatas.FirstOrDefault(t => t.TargetName == item.TargetName && t.StationName == item.StationName);
@@ -543,7 +539,6 @@ namespace QuariLor.TraverseNet.Adjust
 
                 if (vdn >= 0)
                 {
-                    powerMatrix[vdn, vdn] = vdD.P[1, 1];
                     if (hdn >= 0)
                     {
                         double v = powerMatrix[hdn, vdn] = powerMatrix[vdn, hdn] = vdD.P[0, 1];
@@ -559,6 +554,8 @@ namespace QuariLor.TraverseNet.Adjust
                 }
             }
 
+            // Every distance and vertical observation has its row, sighted with a direction or not,
+            // so the diagonal weights are set for all of them here.
             foreach (var hd in hdDatas)
             {
                 if (hd.Index >= 0)
