@@ -981,7 +981,7 @@ namespace TMOS_BLL.MsBLL
                 {
                     SingleStStates.Remove(st);
 
-                    await EndATask(singleStState.Operator);
+                    await EndATask(st.Operator);
                 }
 
                 // The multi-station operator shown in Operators for the same task is ended as
