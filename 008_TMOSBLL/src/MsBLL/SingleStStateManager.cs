@@ -972,9 +972,8 @@ namespace TMOS_BLL.MsBLL
 
             if (slave.isAllowPoffTs)
             {
-                // This passes slave.Slave to isMasterAllowPoff, which walks Master links, not
-                // Slave links.
-                return isMasterAllowPoff(slave.Slave);
+                // This passes slave.Slave to isSlaveEnablePoff, which walks Slave links.
+                return isSlaveEnablePoff(slave.Slave);
             }
 
             return false;
