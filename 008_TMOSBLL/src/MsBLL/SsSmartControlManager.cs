@@ -321,6 +321,7 @@ namespace TMOS_BLL.MsBLL
                     });
                     return CommonExecuteResult.Success;
                 case MonitorEvent.Monitor_HangUpTimeOut:
+                    manager.SingleStAutoManager.StopWaitForAWhile();
                     Invoke(manager.MEASURE_STATE, async () =>
                     {
                         manager.Log($"{Description} : {FormatHelper.GetWord("EndPauseAndContinueMeasure")}...", LogType.Info);
@@ -328,6 +329,7 @@ namespace TMOS_BLL.MsBLL
                     });
                     return CommonExecuteResult.Success;
                 case MonitorEvent.OperatorCMD_Goon:
+                    manager.SingleStAutoManager.StopWaitForAWhile();
                     Invoke(manager.MEASURE_STATE, async () =>
                     {
                         manager.Log($"{Description} : {FormatHelper.GetWord("CommunicationRecoveryAndContinueMeasure")}...", LogType.Info);
