@@ -29,6 +29,7 @@ namespace TMOS_BLL.MsBLL
             Timer.Elapsed += Timer_Elapsed;
         }
         DateTime lastGetInfoTime = DateTime.Now;
+        DateTime lastUpLoadStateTime = DateTime.Now;
 
         private readonly TSExecuteResult<(int Ch, string errMsg)> defaultRes = new TSExecuteResult<(int Ch, string errMsg)>(
                  new Exception(FormatHelper.GetWord("The_task_remote_controller_has_not_been_initialized_set_up_the_task_remote_controller")));
@@ -41,17 +42,16 @@ namespace TMOS_BLL.MsBLL
         {
             if (SingleStStateManager.IsClosed) return;
             Timer.Stop();
-            // Elapsed time is taken before the query resets lastGetInfoTime, so the status upload
-            // below still sees the old value.
+            // Elapsed time is taken before the query resets lastGetInfoTime.
             var minSec = (DateTime.Now - lastGetInfoTime).TotalMilliseconds;
             if (minSec > taskControlPlatformInfo.AccessInterval && !SingleStStateManager.IsClosed)
             {
                 await GetMeasureInfoAsync();
             }
-            // Status is uploaded only when more than 30 s passed since the last query, so a short
-            // AccessInterval also limits uploads.
-            if (minSec > 30000 && !SingleStStateManager.IsClosed)
+            // Status is uploaded only when more than 30 s passed since the last upload.
+            if ((DateTime.Now - lastUpLoadStateTime).TotalMilliseconds > 30000 && !SingleStStateManager.IsClosed)
             {
+                lastUpLoadStateTime = DateTime.Now;
                 UpLoadState(UIMeasureMessage.NormalTimeTaskMsg, this.SingleStStateManager);
             }
 
