@@ -14,6 +14,8 @@ namespace TMOS_BLL.MsBLL
         OriginalDataBuffBLL originalDataBuffBLL;
         ErrorPointBuffBLL errorPointBuffBLL;
         SingleStAutoManager manager;
+        // Background buffer writes are chained on this task so they run in the order raised.
+        Task bufferWrites = Task.FromResult(0);
         public TaskStateRecorder()
         {
         }
@@ -78,8 +80,8 @@ namespace TMOS_BLL.MsBLL
                     if (orgld != null)
                     {
                         // The clone is stored on a worker thread so the measure loop is not held
-                        // up. Its order against a later delete for the same point is not fixed.
-                        Task.Run(() =>
+                        // up. It is chained so a later delete for the same point runs after it.
+                        bufferWrites = bufferWrites.ContinueWith(_ =>
                         {
                             originalDataBuffBLL.Add(CloneTool.Clone<OriginalDataBuff>(orgld));
                         });
@@ -101,8 +103,11 @@ namespace TMOS_BLL.MsBLL
                     {
                         // Records the rejected point and drops its buffered readings. Resuming
                         // then does not reuse data from a point that was rejected.
-                        errorPointBuffBLL.Add(CloneTool.Clone<ErrorPointBuff>(errorPoint));
-                        originalDataBuffBLL.Delete(p => p.PointId == errorPoint.PointId&&p.TaskId==errorPoint.TaskId&&p.StationId==errorPoint.StationId);
+                        bufferWrites = bufferWrites.ContinueWith(_ =>
+                        {
+                            errorPointBuffBLL.Add(CloneTool.Clone<ErrorPointBuff>(errorPoint));
+                            originalDataBuffBLL.Delete(p => p.PointId == errorPoint.PointId&&p.TaskId==errorPoint.TaskId&&p.StationId==errorPoint.StationId);
+                        });
                     }   
                     break;
             }
@@ -114,7 +119,7 @@ namespace TMOS_BLL.MsBLL
             // The update and both deletes run in background order on one task. They capture the
             // shared StationTask, so a later OnePointMsing can change fields before the Update
             // runs.
-            Task.Run(() =>
+            bufferWrites = bufferWrites.ContinueWith(_ =>
             {
                 stationTaskStateBLL.Update(StationTask);
                 originalDataBuffBLL.Delete(s => s.TaskId == StationTask.TaskId && s.StationId == StationTask.StationId);
