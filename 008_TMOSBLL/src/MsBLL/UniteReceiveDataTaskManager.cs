@@ -143,7 +143,8 @@ namespace TMOS_BLL.MsBLL
             this.LastDownLoadDate = DateTime.Now;
             OnReceiveData?.Invoke(this.GetMaxCyc());
             // Closed handlers never call back, so only the open ones are dispatched and counted.
-            var handlers = DataCollectionHandlers.Where(t => !t.IsClosed).ToList();
+            List<IDataCollectionHandler> handlers;
+            lock (locker) { handlers = DataCollectionHandlers.Where(t => !t.IsClosed).ToList(); }
             // With no open handlers the caller's callback fires right after saving.
             if (handlers.Count == 0)
             {

@@ -32,7 +32,10 @@ namespace TMOS_BLL.MsBLL
         private void UniteSingleStMsManager_OnClosing(BaseSingleStManager obj)
         {
             // Closing drops every handler, so later cycles are not forwarded.
-            DataCollectionHandlers.Clear();
+            lock (locker)
+            {
+                DataCollectionHandlers.Clear();
+            }
         }
 
         public void AddDataCollectionHandler(IDataCollectionHandler handler)
@@ -63,7 +66,12 @@ namespace TMOS_BLL.MsBLL
                 return;
             }
             // A failed load stops here, so handlers never get partial data.
-            foreach (var da in this.DataCollectionHandlers)
+            List<IDataCollectionHandler> handlers;
+            lock (locker)
+            {
+                handlers = new List<IDataCollectionHandler>(this.DataCollectionHandlers);
+            }
+            foreach (var da in handlers)
             {
                 if (da.IsClosed) { continue; }
                 await System.Threading.Tasks.Task.Run(() =>
