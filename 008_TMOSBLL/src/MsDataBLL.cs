@@ -23,6 +23,10 @@ namespace TMOS_BLL
         /// </summary>
         DataTable dt;
         /// <summary>
+        /// 所选周期范围的完整观测数据，检索时在其副本上筛选
+        /// </summary>
+        DataTable fullDt;
+        /// <summary>
         /// 观测数据的视图实现
         /// </summary>
         public DataTable Dt {
@@ -106,6 +110,7 @@ namespace TMOS_BLL
                 return res;
             }
             Dt = dt;
+            fullDt = this.dt;
             res.IsSuccess = true;
             return res;
         }
@@ -292,9 +297,10 @@ namespace TMOS_BLL
             var res = false;
             resultDT = new DataTable();
             //如果是相同的周期序列，则不改变视图集合，只改变视图查询条件
-            if (dt != null && SelectMaxCyc == scd.SelectMaxCyc && SelectMinCyc == scd.SelectMinCyc)
+            if (fullDt != null && SelectMaxCyc == scd.SelectMaxCyc && SelectMinCyc == scd.SelectMinCyc)
             {
-                resultDT = dt;
+                resultDT = fullDt.Copy();
+                res = true;
             }
             else
             {
