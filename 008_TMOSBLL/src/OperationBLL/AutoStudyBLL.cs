@@ -76,22 +76,51 @@ namespace TMOS_BLL.OperationBLL
             if (haveStop)
                 return;
             haveStop = true;
+            waitingReflector = false;
             SelectCss.MaskSignal();
             SelectCss.StopMeasureAndMotor();
         }
         DateTime startAutoStudyTime { get; set; }
+        TMOSProject studyProject;
+        bool reflectorHandlersAdded = false;
+        bool waitingReflector = false;
         public void AutoStudy(TMOSProject project)
         {
-            // Each call adds these handlers again, so calling AutoStudy twice on one instance
-            // fires the sky scan twice per reflector success.
-            SelectCss.DoAfterSetReflectorSuccess += (css) => AutoStudy(project, css);
-            SelectCss.DoAfterSetReflectorTimeOut += (css) => risMsgBroadCast(FormatHelper.GetWord("SetReflectorTimeOut"));
-            SelectCss.DoAfterSetReflectorAbnormal += (css, er) => risMsgBroadCast(FormatHelper.GetFormatString("SetReflectorAbormalFormat", TsControlor.CMD.ExecuteResultToString.ToFullExplainString(er)));
+            // The handlers are added once per instance and act only while a reflector change
+            // requested here is pending.
+            studyProject = project;
+            if (!reflectorHandlersAdded)
+            {
+                reflectorHandlersAdded = true;
+                SelectCss.DoAfterSetReflectorSuccess += (css) =>
+                {
+                    if (!waitingReflector)
+                        return;
+                    waitingReflector = false;
+                    AutoStudy(studyProject, css);
+                };
+                SelectCss.DoAfterSetReflectorTimeOut += (css) =>
+                {
+                    if (!waitingReflector)
+                        return;
+                    waitingReflector = false;
+                    risMsgBroadCast(FormatHelper.GetWord("SetReflectorTimeOut"));
+                };
+                SelectCss.DoAfterSetReflectorAbnormal += (css, er) =>
+                {
+                    if (!waitingReflector)
+                        return;
+                    waitingReflector = false;
+                    risMsgBroadCast(FormatHelper.GetFormatString("SetReflectorAbormalFormat", TsControlor.CMD.ExecuteResultToString.ToFullExplainString(er)));
+                };
+            }
+            waitingReflector = true;
             // The scan itself starts only from the DoAfterSetReflectorSuccess handler; a
             // successful return here only means the command was sent.
             var res = SelectCss.SetReflector(UsingReflector, true,true);
             if (res.IsSuccess == false)
             {
+                waitingReflector = false;
                 risMsgBroadCast(FormatHelper.GetFormatString("OperationFailFormat", res.ErrorMessage));
                 return;
             }
