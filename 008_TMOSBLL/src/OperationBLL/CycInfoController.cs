@@ -96,8 +96,7 @@ namespace TMOS_BLL.OperationBLL
             }
             int count = 0;
             var orbll = new OriginalDataBLL(CurrentProject.DBName);
-            // Cycles run from startCyc up to, but not including, this maximum, so the highest
-            // cycle is never repaired.
+            // Cycles run from startCyc up to and including this maximum.
             if (!orbll.Max(t => t.CYC, t => t.TaskId == taskId, out int ormaxcyc))
             {
                 risMsgBroadCast(orbll.LastException.Message);
@@ -107,7 +106,7 @@ namespace TMOS_BLL.OperationBLL
             // Capacity guesses about ten stations per cycle; it only presizes the list.
             List<CycInfo> sources = new List<CycInfo>(ormaxcyc * 10);
             DateTime lastEndTime = DateTime.MinValue;
-            for (int cyc = startCyc; cyc < ormaxcyc && isRepairing; cyc++)
+            for (int cyc = startCyc; cyc <= ormaxcyc && isRepairing; cyc++)
             {
                 risDisProcess(ormaxcyc, cyc);
                 if (!orbll.SelectDistinct(t => t.StationId, t => t.TaskId == taskId && t.CYC == cyc, out List<long> StationIds))
