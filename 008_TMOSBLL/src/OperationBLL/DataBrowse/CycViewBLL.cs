@@ -129,9 +129,9 @@ namespace TMOS_BLL.OperationBLL.DataBrowse
             cycViewBLL.OnAdjustErrorHappen -= CycViewBLL_AdjustLogMsgEvent;
             cycViewBLL.AdjustLogMsgEvent -= CycViewBLL_AdjustLogMsgEvent;
             risMsgBroadCast(FormatHelper.GetWord("FinishCulculate"));
-            // Success is returned even when the recalculation result failed. The only failure
-            // return is the missing project or task.
-            return CommonExecuteResult.Success;
+            // Failure is returned when the recalculation result failed or when the project or
+            // task is missing.
+            return result.IsSuccess ? CommonExecuteResult.Success : new CommonExecuteResult(result);
         }
 
         /// <summary>
