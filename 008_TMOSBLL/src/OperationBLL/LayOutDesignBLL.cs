@@ -111,9 +111,9 @@ namespace TMOS_BLL.OperationBLL
                 risMsgBroadCast(QuariLor.FormatHelper.GetWord("MustInputAName"));
                 return;
             }
-            // Names are compared exactly, so names that differ only in letter case count as
-            // different here.
-            if (RootGridFs.FirstOrDefault(t => t.Name == NewName) != null)
+            // Names are compared ignoring letter case, so names that differ only in letter case
+            // count as the same here.
+            if (RootGridFs.FirstOrDefault(t => string.Equals(t.Name, NewName, StringComparison.OrdinalIgnoreCase)) != null)
             {
                 risMsgBroadCast(QuariLor.FormatHelper.GetWord("CannotUseThisName"));
                 return;
