@@ -447,7 +447,8 @@ namespace TMOS_BLL.OperationBLL
                 AdjustLogMsgBroadCast($"{item} : {approxiTh.POINT_NAME}仪器中心测得的Z - {approxiLs.POINT_NAME}仪器中心测得的Z = {th:F4} - {zConict:F4}  = {height:F4}m\r\n");
             }
             // Divides by the shared-point count. When there are no shared points, as on the
-            // opposite-sighting path, the result is NaN.
+            // opposite-sighting path, the instrument height is left as it is.
+            if (pbs.Count == 0) return;
             approxiTh.STATION_HIGHT = height_sum / pbs.Count;
             approxiTh.VerInferMode = VerInferMode.UsePublicPointResection;
             AdjustLogMsgBroadCast($"{approxiTh.POINT_NAME}：仪器高 = 仪器中心垂直高 - 棱镜中心垂直高 = 均值{approxiTh.STATION_HIGHT:F4}m\r\n");
@@ -488,9 +489,9 @@ namespace TMOS_BLL.OperationBLL
             if (station.IsControlPoint)
                 return;
 
-            // Tagged the same as a control-point resection, so the main loop treats this station
-            // as fixed.
-            station.VerInferMode = VerInferMode.UseCpResection;
+            // Tagged as a shared-point resection, so the main loop does not treat this station
+            // as anchored by control points.
+            station.VerInferMode = VerInferMode.UsePublicPointResection;
             station.Z = zAvg;
 
             AdjustLogMsgBroadCast($"{station.POINT_NAME}：测站仪器中心 Z 均值 = {station.Z:F4}m\r\n");
