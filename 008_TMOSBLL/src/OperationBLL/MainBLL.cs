@@ -727,7 +727,7 @@ namespace TMOS_BLL.OperationBLL
                     POINT_NAME = item.POINT_NAME,
                     PointId = p.ID,
                     StationId = st.ID,
-                    StationName = st.StationName,
+                    StationName = item.StationName,
                     FromCyc = 1,
                     ToTarget = item.ToTarget,
                     ToPointId = target.ID,
@@ -801,11 +801,13 @@ namespace TMOS_BLL.OperationBLL
 
             foreach (var sp in coords)
             {
-                // Points without a reflector fall back to the mini prism name. The reflector id is
-                // always set to the mini prism id here, even when addReflectors already resolved a
-                // different id earlier.
+                // Points without a reflector fall back to the mini prism name and id. Points with a
+                // reflector keep the id that addReflectors resolved earlier.
                 sp.ReflectorName = sp.Reflector != null ? sp.Reflector.NAME : ReflectorDefine.L_MINI_PRISM.NAME;
-                sp.ReflectorId = TMOSReflectorDefineBLL.L_MINI_PRISM.ID;
+                if (sp.Reflector == null)
+                {
+                    sp.ReflectorId = TMOSReflectorDefineBLL.L_MINI_PRISM.ID;
+                }
                 sp.orglHar = QuariLor.FormatHelper.DegreeAngToStringAng(sp.InputHar, 1, QuariLor.AngleStrFormat.NORMAL_ANGLE);
                 sp.orglVar = QuariLor.FormatHelper.DegreeAngToStringAng(sp.InputVar, 1, QuariLor.AngleStrFormat.NORMAL_ANGLE);
                 // A point that is itself a station gets its own name as instrument name, linking
@@ -920,17 +922,16 @@ namespace TMOS_BLL.OperationBLL
                     {
                         return false;
                     }
-                    newRefDic.Add(rf, reflectorDefine.ID);
                 }
+                newRefDic.Add(rf, reflectorDefine.ID);
             }
-            // Points are matched against the newly created reflectors first, then the default
-            // reflectors. A point whose reflector name already existed in the project matches
-            // neither and keeps its current id.
+            // Points are matched by their reflector's name against the project's reflectors first,
+            // then the default reflectors.
             var _RefBylmineTemp = newRefDic.Keys;
 
             foreach (var item in coords)
             {
-                var rf = _RefBylmineTemp.FirstOrDefault(t => t.NAME == item.ReflectorName);
+                var rf = _RefBylmineTemp.FirstOrDefault(t => t.NAME == (item.Reflector?.NAME ?? item.ReflectorName));
                 if (rf == null)
                 {
                     rf = TMOSReflectorDefineBLL.DefaultReflectors.FirstOrDefault(t => t.NAME == item.ReflectorName);
@@ -938,7 +939,7 @@ namespace TMOS_BLL.OperationBLL
 
                 if (rf != null)
                 {
-                    item.ReflectorId = rf.ID;
+                    item.ReflectorId = newRefDic.TryGetValue(rf, out var newId) ? newId : rf.ID;
                     item.ReflectorName = rf.NAME;
                 }
 
