@@ -177,11 +177,14 @@ namespace TMOS_BLL.OperationBLL
                 }
                 if (!success)
                 {
-                    risMsgBroadCast(SyncStructureTool.LastException.Message);
+                    if (SyncStructureTool.LastException != null)
+                    {
+                        risMsgBroadCast(SyncStructureTool.LastException.Message);
+                    }
                     success = false;
                 }
 
-                success = projManager.ListAll(out projs);
+                success = projManager.ListAll(out projs) && success;
                 dbList = FreeSqlHelper.GetExistedDbNames(DBSetting.GetSetting());
                 dbList.Remove("fmos");
 
@@ -933,7 +936,7 @@ namespace TMOS_BLL.OperationBLL
             return await Task.Run(() =>
             {
                 bool ok = MDbStructure.Repair(dbName, setting, (value, max) => processCallback.Invoke(max, value));
-                return true;
+                return ok;
 
             });
         }
