@@ -72,7 +72,7 @@ namespace TMOS_BLL.OperationBLL.Project
         /// Builds the database StudyPoint from this record. Null strings become empty text, or the
         /// mini-prism name for the reflector, and a negative OrglSd becomes 0. InstrumentID is
         /// always -1, Mileage is always "K0+0", and the Reflector object and SetAzimuthSummy are
-        /// always null. The backed-up IsInitialPoint and IsDetailPoint values are never read here.
+        /// always null. The backed-up IsDetailPoint value is never read here.
         /// </summary>
         public StudyPoint ToStudyPoint()
         {
@@ -86,7 +86,7 @@ namespace TMOS_BLL.OperationBLL.Project
                 IsControlPoint = IsControlPoint,
                 IsVerControlPoint = IsVerControlPoint,
                 IsStation = IsStation,
-                IsInitialPoint = IsImportant,
+                IsInitialPoint = IsInitialPoint,
                 TargetHeight = TargetHeight,
                 STATION_HIGHT = StationHeight,
                 Dnn = Dnn,
