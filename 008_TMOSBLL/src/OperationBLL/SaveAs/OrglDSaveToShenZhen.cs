@@ -114,9 +114,8 @@ namespace TMOS_BLL.OperationBLL.SaveAs
 
                 FillDatas(sb, orglDatas, stations, uploadStudyPoints);
                 string fileName = Path.Combine(fileFolder, string.Format("{0}第{1}周期.{2}", SelectTask.TaskName, i, FileType));
-                // AppendString adds to an existing file, so re-exporting duplicates content;
-                // saveAs uses CreateFile instead.
-                var r = FileHelper.AppendString(fileName, sb.ToString());
+                // CreateFile writes the file afresh, as saveAs does.
+                var r = FileHelper.CreateFile(fileName, sb.ToString());
                 if (r.IsSuccess)
                 {
                     res.IsSuccess = true;
