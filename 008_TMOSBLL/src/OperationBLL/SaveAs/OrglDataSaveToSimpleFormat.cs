@@ -127,9 +127,9 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         /// <returns></returns>
         public static OriginalData GetFromSimpleFormat(string input)
         {
-            // Semicolons are stripped and empty fields removed, so a blank column shifts every
-            // later column one place left.
-            string[] rs = input.Replace(";", "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            // Semicolons are stripped and empty fields are kept, so a blank column keeps every
+            // later column in its place.
+            string[] rs = input.Replace(";", "").Split(new char[] { ',' }, StringSplitOptions.None);
             // The first 28 columns, up to cross tilt, are required; columns 29 to 34 are optional,
             // so shorter older lines still load.
             if (rs.Length < 28)
