@@ -135,7 +135,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         public static string ConvertToJson(List<TMOS_DAL.MODEL.OriginalData> cycs, string taskName)
         {
             // JavaScriptSerializer writes DateTime as "\/Date(milliseconds)\/", not as ISO text.
-            JavaScriptSerializer javascript = new JavaScriptSerializer();
+            JavaScriptSerializer javascript = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
             return javascript.Serialize(
                 from s in cycs
                 select new
