@@ -55,10 +55,18 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 currentRow = 0;
                 sheetIndex++;
             }
-            // The save result is ignored, so FileName is reported even when saving fails.
-            ePPlusHelper.Save(FileName);
+            // FileName is reported only when saving succeeds.
+            CommonExecuteResult<string> r = ePPlusHelper.Save(FileName);
             ePPlusHelper.Dispose();
-            res.Content.Add(FileName);
+            if (r.IsSuccess)
+            {
+                res.Content.Add(FileName);
+            }
+            else
+            {
+                res.InnerException = r.InnerException;
+                res.IsSuccess = false;
+            }
             return res;
         }
 
@@ -78,9 +86,8 @@ namespace TMOS_BLL.OperationBLL.SaveAs
             currentRow++;
             CycInfo st;
             // The station row, backsight and first measure are written only when the station
-            // lookup succeeds. If the lookup succeeds but finds no station, st is null and
-            // AppendBackSight dereferences it.
-            if (AppendStInfo(sb, datas[0].CYC, datas[0].StationId, SelectTask.ID, ref currentRow, sheetIndex, out st))
+            // lookup succeeds and finds a station.
+            if (AppendStInfo(sb, datas[0].CYC, datas[0].StationId, SelectTask.ID, ref currentRow, sheetIndex, out st) && st != null)
             {
                 AppendBackSight(sb, st, datas[0], ref currentRow, sheetIndex);
                 // The first observation is written here as a measure and again by
