@@ -98,7 +98,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
 
         static void AppendBackSight(StringBuilder sb, CycInfo st, OriginalData backSight, string dbName)
         {
-            if (backSight == null)
+            if (backSight == null || st == null)
             {
                 return;
             }
