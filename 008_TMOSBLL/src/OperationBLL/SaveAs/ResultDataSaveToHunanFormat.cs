@@ -60,7 +60,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         }
         private CommonExecuteResult<List<string>> outPut()
         {
-            if (string.IsNullOrEmpty(UserData) || !int.TryParse(UserData, out var _))
+            if (string.IsNullOrEmpty(UserData) || UserData.Length != 10 || !UserData.All(c => c >= '0' && c <= '9'))
             {
                 return new CommonExecuteResult<List<string>>(new Exception("必须填写测站编码，为10位数字"));
             }
@@ -84,7 +84,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
             var groups = cycs.GroupBy(t => t.CYC);//按循环分组处理
             foreach (var group in groups)
             {
-                var tempFileName = System.IO.Path.Combine(FileDir, $"{SelectProject.ProjectName}_{SelectTask.TaskName}{NAME}{cycs.Min(t => t.CYC)}-{cycs.Max(t => t.CYC)}.txt");
+                var tempFileName = System.IO.Path.Combine(FileDir, $"{SelectProject.ProjectName}_{SelectTask.TaskName}{NAME}{group.Key}-{group.Key}.txt");
                 var r = SaveFile(tempFileName, group);
                 if (r.IsSuccess)
                 {
