@@ -153,6 +153,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         public CommonExecuteResult<List<string>> saveAs(string tempFile, DataCollection dataCollection)
         {
             var res = new CommonExecuteResult<List<string>>();
+            res.Content = new List<string>();
             var statistics = new ChStatisticsBLL();
             var spbll = new StudyPointUpDateRecordBLL(dataCollection.TMOSProject.DBName);
             if (!spbll.ListALLSp(dataCollection.Task.ID, dataCollection.DataCyc, out List<Csp> sps))
