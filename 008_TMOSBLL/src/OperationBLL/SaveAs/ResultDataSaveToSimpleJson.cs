@@ -127,6 +127,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         public static string ConvertToJson(List<Cyc> cycs, string taskName)
         {
             JavaScriptSerializer js = new JavaScriptSerializer();
+            js.MaxJsonLength = int.MaxValue;
 
             // Property names are the file's field names, so renaming any of them, including the
             // lowercase "n", changes the output. JavaScriptSerializer writes Time in the
