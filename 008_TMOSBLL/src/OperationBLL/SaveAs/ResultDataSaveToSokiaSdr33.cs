@@ -137,7 +137,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
             //14."1"(40) 两个外部电池连接
 
             //匹配 "2017/10/24 11:12 2,Point009,Tolerance1, ,FS,,1.517,0.0711,0,0.000,0.000,0" 的日期
-            Match m = Regex.Match(Datas[0].SEARCH_TIME.ToString("yyyy/MM/dd HH:mm"), "^(\\d\\d\\d\\d)/(\\d\\d)/(\\d\\d)\\s(\\d\\d\\:\\d\\d)");
+            Match m = Regex.Match(Datas[0].SEARCH_TIME.ToString("yyyy/MM/dd HH:mm", System.Globalization.CultureInfo.InvariantCulture), "^(\\d\\d\\d\\d)/(\\d\\d)/(\\d\\d)\\s(\\d\\d\\:\\d\\d)");
 
             // Only the date and the hour-minute are matched, so the time field is "HH:mm" padded
             // to six characters. For 2018-01-05 11:41 the header reads "05-Jan-18 11:41 ".
