@@ -288,12 +288,13 @@ namespace TMOS_BLL.OperationBLL
             };
 
             var list = new List<TMOS_DAL.MODEL.PlatformInfo>();
+            TaskPlatForms.Clear();
             // A new placeholder entry is created and stored whenever the list query fails or
             // returns no rows, so a task always has at least one entry after this.
             if (platformInfoBLL.List(P => P.TaskId == TaskId, out list) && list.Count > 0)
             {
-                // TaskPlatForms is not cleared first, so calling Refresh twice on the same
-                // instance appends the same rows again.
+                // TaskPlatForms is cleared first, so calling Refresh twice on the same
+                // instance replaces the rows instead of appending them again.
                 TaskPlatForms.AddRange(list);
             }
             else
