@@ -33,13 +33,13 @@ namespace TMOS_BLL.OperationBLL
             {
                 return task;
             }
-            // TMOSProj must be set first. Each assignment creates new data access, but the list is
-            // only appended to and never cleared, so switching tasks piles up rules from earlier
-            // tasks.
+            // TMOSProj must be set first. Each assignment creates new data access and replaces the
+            // list with the rules of the new task.
             set
             {
                 task = value;
                 PointNameResetSettingBLL = new PointNameResetSettingBLL(TMOSProj.DBName);
+                PointNameResetSettings.Clear();
                 if (value == null)
                 {
                     return;
