@@ -317,8 +317,8 @@ namespace TMOS_BLL.OperationBLL
             }
             else
             {
-                // Cleared before loading, so a failed ListAll leaves an empty cache that later
-                // calls return until the project changes.
+                // Cleared before loading; a failed ListAll marks the cache stale again so the
+                // next call reloads it.
                 needRefreshSettingList = false;
                 lock (listLocker)
                 {
@@ -328,6 +328,7 @@ namespace TMOS_BLL.OperationBLL
                 // On a read failure an empty list is returned and the cache stays empty.
                 if (!TMOSSettingBLL.ListAll(out ls))
                 {
+                    needRefreshSettingList = true;
                     return new List<TMOSSetting>();
                 }
                 lock (listLocker)
