@@ -454,10 +454,14 @@ namespace TMOS_BLL.OperationBLL
                 }
             }
             // 最长的边
-            var topPair = pairs.OrderBy(c => c.Dir).Last();
+            var topPair = pairs.OrderBy(c => c.Dir).LastOrDefault();
             //当两个点在一个方位角45度之内，心细视为x方向
             Coordinate startCenter;
-            if (Math.Abs(topPair.Center2.N - topPair.Center1.N) > Math.Abs(topPair.Center2.E - topPair.Center1.E))
+            if (topPair == null)
+            {
+                startCenter = tCenter.Values.FirstOrDefault();
+            }
+            else if (Math.Abs(topPair.Center2.N - topPair.Center1.N) > Math.Abs(topPair.Center2.E - topPair.Center1.E))
             {
                 //视为x
                 if (topPair.Center2.N > topPair.Center1.N)
@@ -947,7 +951,7 @@ namespace TMOS_BLL.OperationBLL
                         }
                     }
                     //添加到列表里
-                    CommonExecuteResult addRes = AddSpToDb(CurrentProject, p);
+                    CommonExecuteResult addRes = AddSpToDb(project, p);
                     if (addRes.IsSuccess)
                     {
                         newSps.Add(p);
@@ -956,7 +960,10 @@ namespace TMOS_BLL.OperationBLL
             });
             // This runs after the await, on the caller's context, so the observable list is filled
             // in one batch rather than from the worker thread.
-            StudyPoints.AddRange(newSps);
+            if (project.Equals(CurrentProject))
+            {
+                StudyPoints.AddRange(newSps);
+            }
         }
 
         public Task DownLoadUpdateSp()
@@ -2483,19 +2490,19 @@ namespace TMOS_BLL.OperationBLL
             }
 
 
-            AddToAppropriateTeam(msStudyPoint);
+            AddToAppropriateTeam(project, msStudyPoint);
             return addres;
         }
 
         [Description("将学习点添加到对应点组")]
-        private void AddToAppropriateTeam(StudyPoint sp)
+        private void AddToAppropriateTeam(TMOSProject project, StudyPoint sp)
         {
             if (TeamProvider != null)
             {
                 // Each new point joins the "All" group and the group named after its station. With
                 // an empty station name the second call gets an empty group name.
-                TeamProvider.AddPointMember(CurrentProject, "All", sp.ID, sp.POINT_NAME);
-                TeamProvider.AddPointMember(CurrentProject, sp.StationName, sp.ID, sp.POINT_NAME);
+                TeamProvider.AddPointMember(project, "All", sp.ID, sp.POINT_NAME);
+                TeamProvider.AddPointMember(project, sp.StationName, sp.ID, sp.POINT_NAME);
             }
         }
 
