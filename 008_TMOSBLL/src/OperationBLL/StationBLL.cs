@@ -1566,7 +1566,7 @@ namespace TMOS_BLL.OperationBLL
 
             //检查该站名是否与所有测站名字的重复性
             var spList = StudyPointProvider.ProvideStudyPoints(project,false);
-            if (spList.Exists(p => p.POINT_NAME == station.POINT_NAME && p.ID != station.ID))
+            if (spList.Exists(p => p.POINT_NAME == StName && p.ID != station.ID))
             {
                 res.InnerException = new Exception(FormatHelper.GetWord("CannotUseTheName"));
                 risMsgBroadCast(res.ErrorMessage);
