@@ -138,6 +138,7 @@ namespace TMOS_BLL.OperationBLL
             // The elapsed time shown in the progress text is counted from this moment.
             startHelpStudyPointTime = DateTime.Now;
             isHelpingStudyPoint = true;
+            haveStop = false;
             helpStudyPoint(Ts);
             // The heartbeat hook and the connection listener are attached only while helping, and
             // pauseHelpStudyPoint detaches them again.
@@ -222,8 +223,8 @@ namespace TMOS_BLL.OperationBLL
         /// </summary>
         public void StopHelpStudyPoint()
         {
-            // After one stop, later calls do nothing. This flag is never cleared, so the same
-            // instance cannot be stopped again.
+            // After one stop, later calls do nothing. This flag is cleared when a new run starts,
+            // so that run can be stopped again.
             if (haveStop) return;
             haveStop = true;
             if (this.Ts != null)
@@ -463,6 +464,7 @@ namespace TMOS_BLL.OperationBLL
                 // This setter needs CurrentProject and TaskProvider to be set first, because it
                 // reads relations from the project's store.
                 var taskId = value.ID;
+                this.UniteCalTaskRelates.Clear();
                 this.UniteCalTaskOneCycInterval = value.UniteCalTaskOneCycInterval;
                 this.UniteMsStCount = value.UniteMsStCount;
                 // Stored relations whose related task no longer exists, or is not a
