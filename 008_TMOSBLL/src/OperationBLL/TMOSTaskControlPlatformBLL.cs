@@ -55,6 +55,8 @@ namespace TMOS_BLL.OperationBLL
             var TaskId = Task.ID;
             this.platformInfoBLL = new TaskControlPlatformInfoBLL(TMOSProj.DBName) { MsgBroadCast = risMsgBroadCast };
             TaskControlPlatForms.Clear();
+            SelectTaskControlPlatform = null;
+            this.platformInfo = null;
             // Only platforms whose SupportType matches the task type are offered.
             TaskControlPlatForms.AddRange(taskControllPlatForm.Where(t => t.SupportType == Task.TaskType));
             // When no record exists for the task, a blank one is created and stored, so Save can
