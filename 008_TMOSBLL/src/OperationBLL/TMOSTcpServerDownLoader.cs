@@ -116,7 +116,7 @@ namespace TMOS_BLL.OperationBLL
         }
 
         [Description("定时刷新界面回调")]
-        void PortMonitorTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        static void PortMonitorTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             // AutoReset is false, so the timer is stopped here and restarted only while at least
             // one server is still registered.
@@ -159,6 +159,7 @@ namespace TMOS_BLL.OperationBLL
         {
             PortMonitorTimer = new System.Timers.Timer(60000);
             PortMonitorTimer.AutoReset = false;
+            PortMonitorTimer.Elapsed += PortMonitorTimer_Elapsed;
         }
 
         /// <summary>
