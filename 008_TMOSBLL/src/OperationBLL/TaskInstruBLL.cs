@@ -87,6 +87,7 @@ namespace TMOS_BLL.OperationBLL
                     // lookup finds nothing.
                     this.SelectTeam = AllTeams.Find(s => s.ID == value.TeamId);
                     this.BaseDir = PointsInTeam.Find(p => p.POINT_NAME == value.BaseDir);
+                    this.MaxCyc = value.MaxCYC;
                     this.NextCYC = value.NextCYC;
                     risPropertyChanged("SelectTsInstr");
                 }
