@@ -210,18 +210,19 @@ namespace TMOS_BLL.OperationBLL
       }
 
       PointMemberBLL pointMemberBLL = new PointMemberBLL(db);
+
+      PointNameIDBLL pointNameIDBLL = new PointNameIDBLL(db);
+      if (!pointNameIDBLL.ListAll(out List<PointNameID> pds))
+      {
+        return new QuariLor.CommonExecuteResult<Team>(pointNameIDBLL.LastException);
+      }
+
       // Members of an existing team are all deleted before the new list is inserted, so the result
       // replaces the old list and does not merge with it.
       if (!isNew)
       {
         long teamId = theTeam.ID;
         pointMemberBLL.Delete(t => t.TeamId == teamId);
-      }
-
-      PointNameIDBLL pointNameIDBLL = new PointNameIDBLL(db);
-      if (!pointNameIDBLL.ListAll(out List<PointNameID> pds))
-      {
-        return new QuariLor.CommonExecuteResult<Team>(pointNameIDBLL.LastException);
       }
 
       List<PointMember> pmbs =
@@ -275,9 +276,9 @@ namespace TMOS_BLL.OperationBLL
       {
         MsgBroadCast = risMsgBroadCast
       };
-      // The lookup uses teambll, the current project's BLL, not tbll. If no team is found, the
+      // The lookup uses tbll, the given project's BLL. If no team is found, the
       // member is stored with TeamId -1.
-      teambll.GetModel(t => t.TEAM_NAME == teamName, out Team team);
+      tbll.GetModel(t => t.TEAM_NAME == teamName, out Team team);
 
       PointMember pointMember = new PointMember()
       {
@@ -1033,10 +1034,10 @@ namespace TMOS_BLL.OperationBLL
     {
       PointMember pm = pointMember;
       int idx = SelectTeamElements.IndexOf(pointMember);
-      if (idx < SelectTeamElements.Count - 1)
+      if (idx >= 0 && idx < SelectTeamElements.Count - 1)
       {
         // This mirrors IndexUp. The last element is never moved down, and an item not in the list
-        // (IndexOf -1) takes this branch.
+        // (IndexOf -1) is ignored.
         SelectTeamElements[idx].Idex++;
         SelectTeamElements[idx + 1].Idex--;
         List<PointMember> ties = SelectTeamElements.OrderBy(t => t.Idex).ToList();
