@@ -44,8 +44,8 @@ namespace TMOS_BLL.OperationBLL
                 {
                     this.TheMaxCYC = max;
                     // The selection defaults to the newest cycle only when the maximum cycle
-                    // number is above 1. Otherwise both selections keep their previous values.
-                    if (max > 1)
+                    // number is at least 1. Otherwise both selections keep their previous values.
+                    if (max >= 1)
                     {
                         this.SelectCyc = max;
                         this.SelectCyc2 = max;
