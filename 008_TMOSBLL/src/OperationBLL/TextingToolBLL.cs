@@ -219,8 +219,8 @@ namespace TMOS_BLL.OperationBLL
         /// <returns></returns>
         public async Task SetAngle(double angle)
         {
-            // This method does not check CSS for null and does not register the operation, so Stop
-            // and Dispose cannot reach it.
+            if (CSS == null) return;
+            // This method does not register the operation, so Stop and Dispose cannot reach it.
             using (var opt = CSS.SetAngleAsync(angle))
             {
                 var res = await opt.Start();
