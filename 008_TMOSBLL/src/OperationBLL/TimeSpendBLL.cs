@@ -98,7 +98,7 @@ namespace TMOS_BLL.OperationBLL
         {
             // Only a capacity hint: a range of 3 to 5 over 2 stations reserves 4 slots though up
             // to 6 records may follow.
-            List<CycStationTime> x = new List<CycStationTime>((SelectMaxCyc - SelectMinCyc) * StationNames.Count);
+            List<CycStationTime> x = new List<CycStationTime>(Math.Max(0, (SelectMaxCyc - SelectMinCyc) * StationNames.Count));
             long a = 0;
             foreach (var st in StationNames)
             {
