@@ -217,6 +217,7 @@ namespace TMOS_BLL.OperationBLL
                         AzimuthClosureError = 3.6;
                         TraRelatClosureError = 55000;
                         HarDiffBetweenCh = 6.0;
+                        BetweenChHdDiff = 7.0;
                         VarDiffBetweenCh = 7.0;
                         break;
                     case 1:
@@ -596,10 +597,10 @@ namespace TMOS_BLL.OperationBLL
                 {
                     return;
                 }
-                // Change is signalled before the field is assigned. The equality guards here and
+                // Change is signalled after the field is assigned. The equality guards here and
                 // in BackSightAngle stop the two setters from calling each other endlessly.
-                risPropertyChanged("BackSightAngleDms");
                 backSightAngleDms = value;
+                risPropertyChanged("BackSightAngleDms");
                 // The text is parsed into decimal degrees. Setting BackSightAngle writes back a
                 // formatted string with one decimal, so a typed value may be reformatted.
                 BackSightAngle = FormatHelper.ParseAngleToDegree(value);
