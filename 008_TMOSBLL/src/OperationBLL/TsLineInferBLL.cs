@@ -1017,6 +1017,10 @@ namespace TMOS_BLL.OperationBLL
                     }
                     foreach (var otherSt in StationsData.Where(t => t != st))
                     {
+                        if (ChangePointNamesData.Contains(oneData))
+                        {
+                            break;
+                        }
                         foreach (var otherData in otherSt.Datas)
                         {
                             if (otherData.POINT_NAME == ExpectPointName)
@@ -1308,6 +1312,7 @@ namespace TMOS_BLL.OperationBLL
                     }
                     else
                     {
+                        p.Value.ExpectPointName = p.Key.POINT_NAME;
                         p.Value.ExpectStationName = lastStationName;
                         ChangePointNamesData.Add(p.Value);
                     }
