@@ -200,8 +200,9 @@ namespace TMOS_BLL.OperationBLL
         {
             if (StudyPointProvider == null)
                 return;
-            // Appends without clearing, so calling Refresh again adds the same points a second
-            // time.
+            // Clears both lists before loading, so calling Refresh again replaces the points.
+            StudyPoints.Clear();
+            Stations.Clear();
             StudyPoints.AddRange(StudyPointProvider.ProvideStudyPoints(CurrentProject, false).Where(t => t.IsStation == false));
             Stations.AddRange(StudyPointProvider.ProvideStudyPoints(CurrentProject, false).Where(t => t.IsStation == true));
         }
