@@ -182,7 +182,8 @@ namespace TMOS_BLL
         public bool AddRange(IEnumerable<Cyc> list)
         {
             // The encryption code is computed for each item before the insert, and this happens
-            // even if the insert then fails.
+            // even if the insert then fails. The input is read once, so the coded items are the ones inserted.
+            list = list.ToList();
             foreach (Cyc item in list)
             {
                 item.CulEncrypCode();

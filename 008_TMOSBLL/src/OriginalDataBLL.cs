@@ -141,14 +141,14 @@ namespace TMOS_BLL
         /// </summary>
         public override bool AddRange(IEnumerable<OriginalData> list)
         {
-            foreach (var item in list)
+            // The input is copied so GetRange can be used and the enumerable is read only once
+            // before the codes are set.
+            var olist = new List<OriginalData>(list);
+            foreach (var item in olist)
             {
                 item.CulEncrypCode();
             }
             int subLength = 10;
-            // The input is copied so GetRange can be used and the enumerable is read only once
-            // after the codes are set.
-            var olist = new List<OriginalData>(list);
 
             for (int i = 0; i < olist.Count; i += subLength)
             {
