@@ -30,6 +30,7 @@ namespace TMOS_BLL.Patch
                     if (Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UPDATE.exe") == item.MainModule.FileName)
                     {
                         item.Kill();
+                        item.WaitForExit();
                         item.Close();
                     }
                 }
