@@ -96,7 +96,12 @@ namespace TMOS_BLL
                 risMsgBroadCast(result.ErrorMessage);
                 return result;
             }
-            blL.Add(reflectorDefine);
+            if (!blL.Add(reflectorDefine))
+            {
+                result.InnerException = blL.LastException;
+                risMsgBroadCast(result.ErrorMessage);
+                return result;
+            }
             // The cache is touched only when db is the current project. Otherwise it would mix
             // prisms from another database into this project's list.
             lock (tempListLocker)
@@ -381,6 +386,7 @@ namespace TMOS_BLL
                     tempList.Remove(reflectorDefine);
                 }
             }
+            result.IsSuccess = true;
             return result;
         }
 
