@@ -86,8 +86,12 @@ namespace TMOS_BLL.ScanStation
             currentAngle = dispersedScanProductor.GetNext();
             if (currentAngle == null) return;
             //设置转向失败处理流程
-            TS.DoAfterTurningTimeOut += css => { TS.TurnPosition(currentAngle.Har, currentAngle.Var, true); };
-            TS.DoAfterTurnPositionAbnormal += (css, er) => { TS.TurnPosition(currentAngle.Har, currentAngle.Var, true); };
+            if (!_turnHandlersAdded)
+            {
+                _turnHandlersAdded = true;
+                TS.DoAfterTurningTimeOut += css => { TS.TurnPosition(currentAngle.Har, currentAngle.Var, true); };
+                TS.DoAfterTurnPositionAbnormal += (css, er) => { TS.TurnPosition(currentAngle.Har, currentAngle.Var, true); };
+            }
 
             //设置测量失败处理流程
             TS.DoAfterGetSDAbnormal = (css, er) =>
@@ -158,6 +162,7 @@ namespace TMOS_BLL.ScanStation
         private readonly StudyPoint SelectStation;
         private Thread timmer;
         private bool _haveStart = false;
+        private bool _turnHandlersAdded = false;
         private readonly ScanPointBLL scanPointBLL;
         private bool isMeasuring = false;
         private TsAngle currentAngle;
