@@ -50,7 +50,11 @@ namespace TMOS_BLL
         {
             try
             {
-                base.List((t) => t.TaskId == taskId, out sections);
+                if (!base.List((t) => t.TaskId == taskId, out sections))
+                {
+                    sections = new List<Section>();
+                    return false;
+                }
             }
             catch (Exception ex)
             {
