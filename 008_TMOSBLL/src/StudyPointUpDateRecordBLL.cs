@@ -193,10 +193,10 @@ namespace TMOS_BLL
                 {
 
                     StudyPointUpDateRecord currentModel;
-                    // A control point with a manual record at this very cycle uses that cycle's
-                    // New values; automatic updates, or no record at all, fall back to the earlier
+                    // A control point with a record at this very cycle uses that cycle's
+                    // New values; with no record at all it falls back to the earlier
                     // cycle.
-                    if (GetModel(t => t.PointId == sp.ID && t.TaskId == taskId && t.UpdateAtCyc == cyc, out currentModel) && !currentModel.IsAutoUpdate)
+                    if (GetModel(t => t.PointId == sp.ID && t.TaskId == taskId && t.UpdateAtCyc == cyc, out currentModel))
                     {
                         sp.N = currentModel.NewN;
                         sp.E = currentModel.NewE;
@@ -256,13 +256,13 @@ namespace TMOS_BLL
 
 
         /// <summary>
-        /// Overwrites p with the newest record before cyc. With none, it seeds a cycle 0 row from
+        /// Overwrites p with the newest record before cyc, or the cycle 0 baseline. With none, it seeds a cycle 0 row from
         /// p's current values and still reports success, leaving p unchanged.
         /// </summary>
         private bool GetPreviousUpdateRecord(Csp p, long taskId, int cyc)
         {
             StudyPointUpDateRecord previousone;
-            if (GetFristDesc<int>(t => t.UpdateAtCyc, t => (t.PointId == p.ID) && t.TaskId == taskId && t.UpdateAtCyc < cyc, out previousone))
+            if (GetFristDesc<int>(t => t.UpdateAtCyc, t => (t.PointId == p.ID) && t.TaskId == taskId && (t.UpdateAtCyc < cyc || t.UpdateAtCyc == 0), out previousone))
             {
                 p.N = previousone.NewN;
                 p.E = previousone.NewE;
@@ -373,10 +373,11 @@ namespace TMOS_BLL
                 lastCyc = 0;
             }
             List<StudyPointUpDateRecord> models;
-            if (!List(t => t.TaskId == taskId && t.UpdateAtCyc == lastCyc,out models))
+            if (!List(t => t.TaskId == taskId && t.UpdateAtCyc <= lastCyc,out models))
             {
                 return false;
             }
+            models = models.GroupBy(m => m.PointId).Select(g => g.OrderByDescending(m => m.UpdateAtCyc).First()).ToList();
             TMOSDbManager<Csp> spManager = new TMOSDbManager<Csp>(this.Db);
             foreach (var item in models)
             {
