@@ -379,6 +379,18 @@ namespace TMOS_BLL
                     {
                         values[j] = Convert.ToInt32(pv).ToString();
                     }
+                    else if (pv == null)
+                    {
+                        values[j] = "NULL";
+                    }
+                    else if (pv is DateTime)
+                    {
+                        values[j] = "'" + ((DateTime) pv).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                    }
+                    else if (pv is Guid)
+                    {
+                        values[j] = "'" + pv + "'";
+                    }
                     else
                     {
                         values[j] = pv.ToString();
