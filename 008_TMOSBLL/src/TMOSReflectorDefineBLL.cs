@@ -154,7 +154,7 @@ namespace TMOS_BLL
             // Compiles the predicate to test it against the static list.
             if(DefaultReflectors.Exists(where.Compile().Invoke))
             {
-                model = DefaultReflectors.Find(where.Compile().Invoke);
+                model = DefaultReflectors.Find(where.Compile().Invoke).Clone<TMOSReflectorDefine>();
                 return true;
             }
             // The database is consulted only when no built-in matches.
@@ -177,8 +177,7 @@ namespace TMOS_BLL
                     return true;
                 }
                 // A row is stored only when its name is not a built-in name.
-                base.Add(model);
-                return true;
+                return base.Add(model);
             }
             catch (System.Exception ex)
             {
