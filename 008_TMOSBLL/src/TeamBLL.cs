@@ -42,14 +42,17 @@ namespace TMOS_BLL
         }
         /// <summary>
         /// Deletes every team with the given name, then its memberships by name only. Memberships
-        /// linked only by id stay behind, and the return values of both deletes are ignored.
+        /// linked only by id stay behind, and the return value of the membership delete is ignored.
         /// </summary>
         public override bool Delete(Team te)
         {
             PointMemberBLL pointMemberBLL = new PointMemberBLL(this.Db);
             try
             {
-                base.Delete(t => t.TEAM_NAME == te.TEAM_NAME);
+                if (!base.Delete(t => t.TEAM_NAME == te.TEAM_NAME))
+                {
+                    return false;
+                }
                 pointMemberBLL.Delete(t => t.TEAM_NAME == te.TEAM_NAME);
                 return true;
             }
@@ -72,8 +75,7 @@ namespace TMOS_BLL
                 string teamName = model.TEAM_NAME;
                 long teamId = model.ID;
                 pointMemberBLL.Delete(t => t.TEAM_NAME == teamName||t.TeamId==teamId);
-                pointMemberBLL.AddRange(model.PointMembers);
-                return true;
+                return pointMemberBLL.AddRange(model.PointMembers);
             }
             catch (Exception ex)
             {
