@@ -72,6 +72,10 @@ namespace TMOS_BLL
                 // in PointMembers is inserted. The bool results are ignored, so only a thrown
                 // exception gives false.
                 manager.Delete(t => t.GroupId == model.ID);
+                foreach (var item in model.PointMembers)
+                {
+                    item.GroupId = model.ID;
+                }
                 manager.AddRange(model.PointMembers);
                 
 
