@@ -95,8 +95,10 @@ namespace VELVIVIK.Page
                 return new CommonExecuteResult(new Exception(FormatHelper.GetWord("ProjectAndTaskMustBeSelected")));
             }
 
-            // Handlers are appended on every call and neither list is cleared first, so calling
-            // Refresh twice adds the plug-ins and entries again.
+            // Both lists are cleared first, so calling Refresh again reloads the plug-ins and
+            // entries of the current task.
+            AlarmHandlers.Clear();
+            AlarmArgss.Clear();
             AlarmHandlers.AddRange(PlugInTool.GetInstances<IAlarmHandler>(Config.PlugInDllDir, Config.CoreDllPatterns));
 
             long taskId = TMOSTask.ID ;
