@@ -76,11 +76,13 @@ namespace TMOS_BLL.WordReport
             string realTemplateFile = TemplateFile;
             if (!IsReplaceTempFile)
             {
-                // Only one "(1)" suffix is tried. If that name also exists, File.Copy throws.
-                if (File.Exists(outputFileName))
+                // A "(n)" suffix is added, counting up until the name is free.
+                string baseFileName = outputFileName;
+                int index = 1;
+                while (File.Exists(outputFileName))
                 {
-                    var  nFileName = Path.GetFileNameWithoutExtension(outputFileName) + "(1)" + Path.GetExtension(outputFileName);
-                    outputFileName=Path.Combine(Path.GetDirectoryName(outputFileName), nFileName);
+                    var  nFileName = Path.GetFileNameWithoutExtension(baseFileName) + "(" + index++ + ")" + Path.GetExtension(baseFileName);
+                    outputFileName=Path.Combine(Path.GetDirectoryName(baseFileName), nFileName);
                 }
                 File.Copy(TemplateFile, outputFileName);
                 realTemplateFile = outputFileName;
