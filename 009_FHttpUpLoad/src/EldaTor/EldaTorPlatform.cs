@@ -169,11 +169,11 @@ namespace FHttpUpLoad.EldaTor
                 model.cumulativeY = cycPt.Ac_dN;
                 model.cumulativeZ = cycPt.Ac_dZ;
 
-                // Accumulated change is multiplied by 1000 before being added to the coordinate;
-                // with E 100.0 and Ac_dE 0.002 this gives 102.0.
-                model.initialX = cycPt.E + cycPt.Ac_dE * 1000;
-                model.initialY = cycPt.N + cycPt.Ac_dN * 1000;
-                model.initialZ = cycPt.Z + cycPt.Ac_dZ * 1000;
+                // Accumulated change is in mm, so it is divided by 1000 before being subtracted from the
+                // coordinate; with E 100.0 and Ac_dE 2.0 this gives 99.998.
+                model.initialX = cycPt.E - cycPt.Ac_dE / 1000;
+                model.initialY = cycPt.N - cycPt.Ac_dN / 1000;
+                model.initialZ = cycPt.Z - cycPt.Ac_dZ / 1000;
             }
             var json = jss.Serialize(models);
 
