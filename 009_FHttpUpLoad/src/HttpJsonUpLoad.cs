@@ -59,16 +59,17 @@ namespace FHttpUpLoad
         }
 
         /// <summary>
-        /// SetResult runs only when sendString did not report success; a successful result is
-        /// returned without its body being checked.
+        /// SetResult runs only when sendString reported success, and decides from the reply body
+        /// whether the upload succeeded; a failed result is returned as it is.
         /// </summary>
         protected async Task<CommonExecuteResult<string>> SendJsonString(string json, string url)
         {
             var result = await sendString(url, json);
-            if(result.IsSuccess)
+            if(!result.IsSuccess)
             {
                 return result;
             }
+            result.IsSuccess = false;
             SetResult(result, result.Content);
             return result; 
         }
