@@ -125,7 +125,7 @@ namespace TMOS_DATA.Ctrl
                 {
                     continue;
                 }
-                string val = gridView.GetRowCellValue(e.RowHandle, item.Column).ToString().ToLower();
+                string val = Convert.ToString(gridView.GetRowCellValue(e.RowHandle, item.Column)).ToLower();
 
                 // Matching is done on lower-cased text, so a condition value of true or false also
                 // matches a cell holding 1 or 0. Every condition is checked, so when several match
