@@ -246,6 +246,7 @@ namespace AlveTix.Excel
             bool IsUserPrinter, int MaxRowOfEachSheet,int ExcelColoumnCount)
         {
             /// 填写备注信息
+            lines = new List<string>(lines);
             currentRowIndex++;
             int RemarkStartRowIndex = currentRowIndex;
             for (int i = 0; i < lines.Count; i++)
@@ -262,9 +263,9 @@ namespace AlveTix.Excel
                     RemarkStartRowIndex = 0;
                     currentRowIndex = 1;
                     sheetIndex++;
-                    // Removes the lines already written, but i is not reset, so later indexes
-                    // count from the shortened list.
+                    // Removes the lines already written; the current line is now at index 0.
                     lines.RemoveRange(0, i);
+                    i = 0;
                     continue;
                 }
                 currentRowIndex++;
