@@ -119,9 +119,10 @@ namespace AlveTix
             lock (locker)
             {
                 var r = new T[buffer.Length];
-                // The oldest item begins at the next write slot. The result always has full
-                // capacity, so before wrapping the tail slots hold default values.
-                int t_index = totalLen % buffer.Length;
+                // The oldest item begins at the next write slot once wrapped, else at slot 0.
+                // The result always has full capacity, so before wrapping the tail slots hold
+                // default values.
+                int t_index = totalLen < buffer.Length ? 0 : totalLen % buffer.Length;
                 if (buffer.Length - t_index > 0)
                 {
                     Array.Copy(buffer, t_index, r, 0, buffer.Length - t_index);
