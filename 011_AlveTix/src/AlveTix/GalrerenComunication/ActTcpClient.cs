@@ -238,7 +238,14 @@ namespace AlveTix.GalrerenComunication
                 {
                     haveConnectServer = true;
                     // 置于阻塞 
-                    connectServerManual.Reset();
+                    try
+                    {
+                        connectServerManual.Reset();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        break;
+                    }
 
                     MsgBroadCast?.Invoke($"已连接服务器{ InterfaceInfo}，网络已连接。{DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")}", this, true);
                     ConnectSeverSuccessEvent?.Invoke(this);
@@ -256,7 +263,14 @@ namespace AlveTix.GalrerenComunication
                     }
                     // 休眠是防止无意义大规模的重复消耗计算机资源，此处未作超时判定，实际产品中应该适当是要给出超时 
                     // 不触发事件，不置于阻塞 
-                    connectServerManual.Set();
+                    try
+                    {
+                        connectServerManual.Set();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        break;
+                    }
 
                     Thread.Sleep(connectThreadSleepTimeSpan);
                 }
