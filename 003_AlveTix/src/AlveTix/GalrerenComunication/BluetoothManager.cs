@@ -141,9 +141,10 @@ namespace AlveTix.GalrerenComunication
         {
             if (Monitor.TryEnter(reConectObj))
             {
+                try
+                {
                 if (IsShutDown())
                 {
-                    Monitor.Exit(reConectObj);
                     return;
                 }
                 if (this.client != null)
@@ -160,7 +161,11 @@ namespace AlveTix.GalrerenComunication
                     // client is created. This call blocks until the attempt completes.
                     ConnectBlueToothDriveAndStartReceive().Wait();
                 }
-                Monitor.Exit(reConectObj);
+                }
+                finally
+                {
+                    Monitor.Exit(reConectObj);
+                }
             }
         }
 

@@ -63,8 +63,8 @@ namespace AlveTix.GalrerenComunication
         }
         /// <summary>
         /// Handles completion of a BeginRead, in a fixed order. Bytes already read are delivered
-        /// first, then the next read is armed. Reconnection happens only if EndRead or the re-arm
-        /// failed.
+        /// first, then the next read is armed. Reconnection happens only if EndRead failed, returned
+        /// zero bytes, or the re-arm failed.
         /// </summary>
         protected async void ReceiveCallback(IAsyncResult ar)
         {
@@ -89,10 +89,15 @@ namespace AlveTix.GalrerenComunication
                 LinkBreakEvent?.Invoke(this as IBluetoothManager);
                 readSuccess = false;
             }
-            // A zero-byte read delivers nothing but still re-arms the read.
+            // A zero-byte read means the peer closed the stream, so it is treated as a link break.
             if (bytesRead > 0)
             {
                 await risNewBytesReceive(state.buffer, bytesRead);
+            }
+            else if (readSuccess)
+            {
+                LinkBreakEvent?.Invoke(this as IBluetoothManager);
+                readSuccess = false;
             }
             if (readSuccess)
             {
@@ -114,24 +119,29 @@ namespace AlveTix.GalrerenComunication
         {
             if (Monitor.TryEnter(reConectObj))
             {
-                if (IsShutDown())
+                try
+                {
+                    if (IsShutDown())
+                    {
+                        return;
+                    }
+                    if (client != null)
+                    {
+                        ClientStop(client);
+                        client = null;
+                    }
+                    if (IsBluetoothDeviceInfoCorrect)
+                    {
+                        // Monitor is reentrant and the TryEnter inside runs before any await, so
+                        // GetClient still runs on this thread. This thread blocks until the reconnect
+                        // ends.
+                        ConnectBlueToothDriveAndStartReceive().Wait();
+                    }
+                }
+                finally
                 {
                     Monitor.Exit(reConectObj);
-                    return;
                 }
-                if (client != null)
-                {
-                    ClientStop(client);
-                    client = null;
-                }
-                if (IsBluetoothDeviceInfoCorrect)
-                {
-                    // Monitor is reentrant and the TryEnter inside runs before any await, so
-                    // GetClient still runs on this thread. This thread blocks until the reconnect
-                    // ends.
-                    ConnectBlueToothDriveAndStartReceive().Wait();
-                }
-                Monitor.Exit(reConectObj);
             }
             return;
 
