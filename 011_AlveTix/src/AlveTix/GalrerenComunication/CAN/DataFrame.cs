@@ -32,8 +32,8 @@ namespace AlveTix.GalrerenComunication.CAN
         {
             return string.Join("  ", new string[] {
                         $"0x{ID:x2}",
-                        FrameType == FrameType.DATA? "数据帧" : "远程帧",
-                        ExternType == ExternType.Normal? "标准帧" : "扩展帧",
+                        FrameType == FrameType.DataFrame? "数据帧" : "远程帧",
+                        ExternType == ExternType.Standard? "标准帧" : "扩展帧",
                         string.Join(" ",Frame.Select(t=>t.ToString("x2"))),
                         Encoding.UTF8.GetString(Frame,0,(int)DataLenght).Replace("\r","\\r").Replace("\n","\\n"),
                         $"[{ ReceiveTime:mm:ss:fff}]"});
