@@ -148,11 +148,25 @@ namespace AlveTix.GalrerenComunication
             IsUseThreadPool = useThreadPool;
             this.TcpClient = TcpClient;
             this.InterfaceInfo = TcpClient.Client.RemoteEndPoint.ToString();
-            // The text after the last colon is the port, so this works for both IPv4 and IPv6
-            // endpoint strings.
-            this.Ip = this.InterfaceInfo.Substring(0, this.InterfaceInfo.LastIndexOf(":"));
-            this.LIp = Convert.ToInt64(Ip.Replace(".", string.Empty));
-            this.Port = Convert.ToInt32(this.InterfaceInfo.Substring(this.InterfaceInfo.LastIndexOf(":") + 1));
+            // Address and port are taken from the endpoint itself, so this works for both IPv4 and
+            // IPv6 endpoints.
+            System.Net.IPEndPoint endPoint = (System.Net.IPEndPoint)TcpClient.Client.RemoteEndPoint;
+            this.Ip = endPoint.Address.ToString();
+            this.LIp = AddressToId(endPoint.Address);
+            this.Port = endPoint.Port;
+        }
+
+        /// <summary>
+        /// 由地址字节生成数字标识
+        /// </summary>
+        private static long AddressToId(System.Net.IPAddress address)
+        {
+            ulong id = 0;
+            foreach (byte b in address.GetAddressBytes())
+            {
+                id = ((id << 8) | (id >> 56)) ^ b;
+            }
+            return unchecked((long)id);
         }
 
         /// <summary>
@@ -523,10 +537,17 @@ namespace AlveTix.GalrerenComunication
             if (thisDisposed) return;
             StateObject state = (StateObject)ar.AsyncState;   //获得邮寄状态
             TcpClient remoteClient = state.TcpClient;         //获得客户端
-            // TryRead returns -1 on failure and 0 when the peer has closed; only CanReadAndWrite
-            // decides whether to stop.
+            // TryRead returns -1 on failure and 0 when the peer has closed; both stop the loop.
             int bytesRead = TryRead(ar, remoteClient);         //获得已经接受的字节数
             if (!CanReadAndWrite)                        //如果设备失去活动状态
+            {
+                if (!thisDisposed)
+                {
+                    Dispose();
+                }
+                return;
+            }
+            if (bytesRead == 0)
             {
                 if (!thisDisposed)
                 {
@@ -629,8 +650,8 @@ namespace AlveTix.GalrerenComunication
         {
             IsUseIOThread = useIOThread;
             Ip = ip;
-            // The IP text is turned into a number the same way as in the server-side constructor,
-            // with the same collision and IPv6 limits.
+            // The IP text is turned into a number by removing the dots, which has collision and
+            // IPv6 limits.
             LIp = Convert.ToInt64(Ip.Replace(".", string.Empty));
             Port = port;
             InterfaceInfo = ip + ":" + port.ToString();
