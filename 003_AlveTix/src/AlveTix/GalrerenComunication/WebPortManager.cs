@@ -92,7 +92,9 @@ namespace AlveTix.GalrerenComunication
 
         private void Server_NewBytesReceive(AllClientTcpManager arg1, byte[] arg2, int count)
         {
-            NewBytesReceive?.Invoke(this, arg2, count);
+            byte[] data = new byte[count];
+            Array.Copy(arg2, data, count);
+            NewBytesReceive?.Invoke(this, data, count);
         }
 
         private void Server_OnSeverReStartListen(AllClientTcpManager arg1, DisConnectArgs arg2)

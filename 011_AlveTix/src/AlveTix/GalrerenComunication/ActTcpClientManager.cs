@@ -84,10 +84,12 @@ namespace AlveTix.GalrerenComunication
                     OnInitiativeDisConnectClient?.Invoke(this, e);
                 };
             // The bytes buffer comes from a pool and goes back to it once the inner handler
-            // returns, so subscribers must copy any data they keep.
+            // returns, so a copy is passed on; an async subscriber may read it after that.
             ActTcpClient.NewBytesReceive += (send, bytes, count) =>
             {
-               NewBytesReceive?.Invoke(this, bytes, count);
+               byte[] data = new byte[count];
+               Array.Copy(bytes, data, count);
+               NewBytesReceive?.Invoke(this, data, count);
             };
         }
 
