@@ -324,9 +324,8 @@ namespace AlveTix.IO
             for (int i = 0; i < sArray.Length; i++)
             {
                 risDisProcess(sArray.Length, i + 1, "正在读取数据");
-                // Every character of Interval is its own separator: Interval ";," splits on either
-                // ';' or ','.
-                string[] property = sArray[i].Split(Interval.ToArray());
+                // Interval is split on as a whole string, as the writer joins fields with it.
+                string[] property = sArray[i].Split(new string[] { Interval }, StringSplitOptions.None);
                 T readdata = new T();
                 // Rows with fewer fields than chosen columns are skipped. Extra fields are
                 // ignored, and field n goes to chosen property n.

@@ -67,7 +67,7 @@ namespace AlveTix.IO
                 {
                     risDisProcess(lines.Length, lineIndex + 1, "正在读取数据");
 
-                    string[] values = lines[lineIndex].Split(this.Interval.ToArray());
+                    string[] values = lines[lineIndex].Split(new string[] { this.Interval }, StringSplitOptions.None);
                     T t = new T();
                     // Short rows are skipped. Fields map to the chosen properties by position, and
                     // any extra fields are ignored.
