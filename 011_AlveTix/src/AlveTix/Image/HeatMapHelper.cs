@@ -516,9 +516,9 @@ namespace AlveTix.Image
                     }
                     else
                     {
-                        // Negative values end up in [0, 1] here, not [-1, 0], so later steps see
-                        // them as non-negative.
-                        orginalAlpha = (orginalAlpha - minNegavite) / diffnegavite;
+                        // Negative values end up in [-1, 0] here, so later steps use the
+                        // negative colours for them.
+                        orginalAlpha = (orginalAlpha - maxNegavite) / diffnegavite;
                     }
                     alphas[i, j] = orginalAlpha;
                 }
@@ -558,9 +558,13 @@ namespace AlveTix.Image
                     }
                 }
             }
-            // If every value is equal, diff is 0 and the division gives NaN or infinity. cast then
-            // limits the result to the 0..255 range.
+            // When every value is equal, using 1 avoids division by zero, and every value maps
+            // to 0.
             double diff = max - min;
+            if (diff == 0)
+            {
+                diff = 1;
+            }
             for (int i = 0; i < width; i++)
             {
                 for (int j = 0; j < height; j++)
