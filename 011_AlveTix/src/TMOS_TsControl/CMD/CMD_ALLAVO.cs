@@ -1,5 +1,6 @@
 using QuariLor;
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using TsControlor.CMD;
 
@@ -21,16 +22,16 @@ namespace TMOS_TsControl.CMD
             Match Mc = Regex.Match(Receive, MatchIsGetFullMeas);
             if (Mc.Success)
             {
-                // Convert uses the current culture, so a locale with a comma decimal separator
-                // will misread "1.5".
-                SR = Convert.ToInt32(Mc.Groups["RC"].Value);
-                Har = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["har"].Value));
-                Var = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["var"].Value));
-                CrossIncl = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["crossincl"].Value));
-                LenIncl = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["lenincl"].Value));
-                AngleAcc = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["angleacc"].Value));
-                SD = Convert.ToDouble(Mc.Groups["sd"].Value);
-                temp = Convert.ToSingle(Mc.Groups["temp"].Value);
+                // Values are parsed with the invariant culture, as the reply always uses a period
+                // as the decimal separator.
+                SR = Convert.ToInt32(Mc.Groups["RC"].Value, CultureInfo.InvariantCulture);
+                Har = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["har"].Value, CultureInfo.InvariantCulture));
+                Var = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["var"].Value, CultureInfo.InvariantCulture));
+                CrossIncl = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["crossincl"].Value, CultureInfo.InvariantCulture));
+                LenIncl = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["lenincl"].Value, CultureInfo.InvariantCulture));
+                AngleAcc = MathTool.RadToDeg(Convert.ToDouble(Mc.Groups["angleacc"].Value, CultureInfo.InvariantCulture));
+                SD = Convert.ToDouble(Mc.Groups["sd"].Value, CultureInfo.InvariantCulture);
+                temp = Convert.ToSingle(Mc.Groups["temp"].Value, CultureInfo.InvariantCulture);
             }
             return Mc;
         }

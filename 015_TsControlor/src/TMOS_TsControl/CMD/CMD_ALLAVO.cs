@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using QuariLor;
 using TsControlor.CMD;
@@ -13,14 +14,14 @@ ref double LenIncl, ref double AngleAcc, ref double SD, ref int SR, ref float te
          var match = Regex.Match(Receive, MatchIsGetFullMeas);
          if (match.Success)
          {
-            SR = Convert.ToInt32(match.Groups["RC"].Value);
-            Har = MathTool.RadToDeg(Convert.ToDouble(match.Groups["har"].Value));
-            Var = MathTool.RadToDeg(Convert.ToDouble(match.Groups["var"].Value));
-            CrossIncl = MathTool.RadToDeg(Convert.ToDouble(match.Groups["crossincl"].Value));
-            LenIncl = MathTool.RadToDeg(Convert.ToDouble(match.Groups["lenincl"].Value));
-            AngleAcc = MathTool.RadToDeg(Convert.ToDouble(match.Groups["angleacc"].Value));
-            SD = Convert.ToDouble(match.Groups["sd"].Value);
-            temp = Convert.ToSingle(match.Groups["temp"].Value);
+            SR = Convert.ToInt32(match.Groups["RC"].Value, CultureInfo.InvariantCulture);
+            Har = MathTool.RadToDeg(Convert.ToDouble(match.Groups["har"].Value, CultureInfo.InvariantCulture));
+            Var = MathTool.RadToDeg(Convert.ToDouble(match.Groups["var"].Value, CultureInfo.InvariantCulture));
+            CrossIncl = MathTool.RadToDeg(Convert.ToDouble(match.Groups["crossincl"].Value, CultureInfo.InvariantCulture));
+            LenIncl = MathTool.RadToDeg(Convert.ToDouble(match.Groups["lenincl"].Value, CultureInfo.InvariantCulture));
+            AngleAcc = MathTool.RadToDeg(Convert.ToDouble(match.Groups["angleacc"].Value, CultureInfo.InvariantCulture));
+            SD = Convert.ToDouble(match.Groups["sd"].Value, CultureInfo.InvariantCulture);
+            temp = Convert.ToSingle(match.Groups["temp"].Value, CultureInfo.InvariantCulture);
          }
          return match;
       }
