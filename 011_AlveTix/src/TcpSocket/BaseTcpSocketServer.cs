@@ -265,12 +265,12 @@ namespace TcpSocket
             {
                 // At capacity, an older session from the same Ip is dropped first; otherwise the
                 // one idle longest goes.
-                if (TcpClients.Count >= MaxTcpClientCount)
+                if (TcpClients.Count(s => !s.HaveDisposed) >= MaxTcpClientCount)
                 {
                     bool haveRemoveSaveIpClient = false;
                     for (int i = 0; i < TcpClients.Count; i++)
                     {
-                        if (TcpClients[i].Ip == tcpClient.Ip)
+                        if (!TcpClients[i].HaveDisposed && TcpClients[i].Ip == tcpClient.Ip)
                         {
                             TcpClients[i].Dispose();
                             haveRemoveSaveIpClient = true;
@@ -280,7 +280,7 @@ namespace TcpSocket
                     //为了安全
                     if (!haveRemoveSaveIpClient)
                     {
-                        var client = TcpClients.OrderBy(s => DateTime.Now - s.LastReceiveDataTime).Last();
+                        var client = TcpClients.Where(s => !s.HaveDisposed).OrderBy(s => DateTime.Now - s.LastReceiveDataTime).Last();
                         client.Dispose();
                     }
                 }
@@ -382,9 +382,14 @@ namespace TcpSocket
         /// <param name="count"></param>
         public void WriteToAllClients(byte[] data, int offset, int count)
         {
-            // The list is read without the lock; the sends are not awaited, so the catch covers
+            // A copy is taken under the lock; the sends are not awaited, so the catch covers
             // only errors thrown synchronously.
-            foreach (var item in TcpClients)
+            ISeverClient[] clients;
+            lock (TcpClients)
+            {
+                clients = TcpClients.ToArray();
+            }
+            foreach (var item in clients)
             {
                 try
                 {
