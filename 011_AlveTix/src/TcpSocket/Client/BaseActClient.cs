@@ -141,6 +141,8 @@ namespace TcpSocket.Client
                 }
                 MsgBroadCast?.Invoke(FormatHelper.GetFormatString(TCPCONST.NotReceiveDataFromSeverForAWhileTipsFormat, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")), this, true);
                 //判断客户端即将主动断开连接，这个时候服务端缓冲区已经感知移除。但客户端的缓冲区可能检测不到。所以这里让用户重写一个方法。用来实现友好的断开链接
+                try
+                {
                 var callBack = OnInitiativeDisConnectClient;
                 if (callBack != null)
                 {
@@ -162,6 +164,12 @@ namespace TcpSocket.Client
                     break;
                 }
                 ReStartConnect();
+                }
+                catch (Exception ex)
+                {
+                    connectException = ex;
+                    Thread.Sleep(HeartBreakTimeSpan);
+                }
                
             }
             // Reached only after disposal, closing the connection whichever way the loop ended.
