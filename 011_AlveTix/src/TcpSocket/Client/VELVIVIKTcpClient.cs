@@ -139,10 +139,10 @@ namespace TcpSocket.Client
         public Action<string, ICommunicator, bool> MsgBroadCast { get; set; }
 
         /// <summary>
-        /// This explicit interface property is separate storage from the public MsgBroadCast; a
-        /// value set through ICommunicator is never read by this class.
+        /// This explicit interface property shares storage with the public MsgBroadCast; a
+        /// value set through ICommunicator is used by this class.
         /// </summary>
-        Action<string, ICommunicator, bool> ICommunicator.MsgBroadCast { get; set; }
+        Action<string, ICommunicator, bool> ICommunicator.MsgBroadCast { get { return MsgBroadCast; } set { MsgBroadCast = value; } }
 
         /// <summary>
         /// 可以开始接收指令的时间
