@@ -1,7 +1,5 @@
 // Stand-in for Cowboy.Sockets framing (not served): how bytes are cut into messages.
-// Written from its callers in TcpSocket; only the two builders they use.
-using System;
-
+// Written from its callers in TcpSocket; only the builder they use.
 namespace Cowboy.Sockets
 {
     public interface IFrameBuilder
@@ -33,50 +31,6 @@ namespace Cowboy.Sockets
             payloadOffset = offset;
             payloadCount = count;
             return count > 0;
-        }
-    }
-
-    /// <summary>Frames of a fixed length: received bytes are handed on only in whole frames.</summary>
-    public class FixedLengthFrameBuilder : IFrameBuilder
-    {
-        public FixedLengthFrameBuilder(int fixedFrameLength)
-        {
-            if (fixedFrameLength <= 0) throw new ArgumentOutOfRangeException(nameof(fixedFrameLength));
-            FixedFrameLength = fixedFrameLength;
-        }
-
-        public int FixedFrameLength { get; }
-
-        public void EncodeFrame(byte[] payload, int offset, int count, out byte[] frameBuffer, out int frameBufferOffset, out int frameBufferLength)
-        {
-            // A short payload is padded with zeros up to whole frames.
-            int length = (count + FixedFrameLength - 1) / FixedFrameLength * FixedFrameLength;
-            if (length == count)
-            {
-                frameBuffer = payload;
-                frameBufferOffset = offset;
-            }
-            else
-            {
-                frameBuffer = new byte[length];
-                Array.Copy(payload, offset, frameBuffer, 0, count);
-                frameBufferOffset = 0;
-            }
-            frameBufferLength = length;
-        }
-
-        public bool TryDecodeFrame(byte[] buffer, int offset, int count, out int frameLength, out byte[] payload, out int payloadOffset, out int payloadCount)
-        {
-            frameLength = 0;
-            payload = null;
-            payloadOffset = 0;
-            payloadCount = 0;
-            if (count < FixedFrameLength) return false;
-            frameLength = FixedFrameLength;
-            payload = buffer;
-            payloadOffset = offset;
-            payloadCount = FixedFrameLength;
-            return true;
         }
     }
 }

@@ -10,10 +10,9 @@ namespace TcpSocket
     {
         public MyTcpSocketSaeaServer(string localIp, int localPort, bool timerRefresh) : base(localIp, localPort, timerRefresh)
         {
-            // Every message is cut into 3-byte frames, so a partial frame is held until its
-            // remaining bytes arrive.
+            // Received bytes are passed through as they arrive, without cutting them into frames.
             config = new TcpSocketSaeaServerConfiguration() { NoDelay = true };
-            config.FrameBuilder = new FixedLengthFrameBuilder(3);
+            config.FrameBuilder = new RawBufferFrameBuilder();
         }
         private TcpSocketSaeaServer Sever;
 
