@@ -163,10 +163,11 @@ namespace TsControlor.BLL
                         if (!ComList.Contains(t.Instrument.COM))
                         {
                             TsList[i].Stop();
-                            // Blocks on the async removal while TsListLocker is held;
-                            // RemoveTsFromList takes the same lock again, which works only because
-                            // Monitor locks are re-entrant on the same thread.
-                            RemoveTsFromList(TsList[i]).Wait();
+                            // Starts the async removal without blocking; its list removal runs at
+                            // once while TsListLocker is held. RemoveTsFromList takes the same lock
+                            // again, which works only because Monitor locks are re-entrant on the
+                            // same thread.
+                            RemoveTsFromList(TsList[i]);
                             continue;
                         }
                     }

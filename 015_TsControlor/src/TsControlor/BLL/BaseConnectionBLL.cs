@@ -145,11 +145,11 @@ namespace TsControlor.BLL
                         if (!ComList.Contains(ts.Instrument.COM))
                         {
                             TsList[i].Stop();
-                            // Blocks on the async removal while holding TsListLocker.
-                            // RemoveTsFromList takes the same lock again, which works only because
-                            // Monitor locks are re-entrant on the same thread; TsBreakConnectEvent
-                            // also runs under this lock.
-                            RemoveTsFromList(TsList[i]).Wait();
+                            // Starts the async removal without blocking; its list removal runs at
+                            // once while TsListLocker is held. RemoveTsFromList takes the same lock
+                            // again, which works only because Monitor locks are re-entrant on the
+                            // same thread; TsBreakConnectEvent starts under this lock.
+                            RemoveTsFromList(TsList[i]);
                             continue;
                         }
                     }
