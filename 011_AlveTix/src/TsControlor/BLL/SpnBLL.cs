@@ -73,9 +73,9 @@ namespace TsControlor.BLL
         public void Left()
         {
             if (CSS == null) { return; }
-            // The busy check only broadcasts a message; it does not return, so the command below
-            // is still sent.
-            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); }
+            // The busy check broadcasts a message and returns, so nothing is sent to a busy
+            // instrument.
+            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); return; }
             // Returns within 0.5 s of the previous throttled command, and the attempt also
             // restarts that 0.5 s window.
             if (IsOperationTooOften()) { return; }
@@ -88,7 +88,7 @@ namespace TsControlor.BLL
         {
             if (CSS == null)
             { return; }
-            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); }
+            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); return; }
             if (IsOperationTooOften()) { return; }
             CSS.KeepTurningUp((it) => risMsgBroadCast(ExecuteResultToString.ToFullExplainString(it)));
         }
@@ -99,7 +99,7 @@ namespace TsControlor.BLL
         {
             if (CSS == null)
             { return; }
-            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); }
+            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); return; }
             if (IsOperationTooOften()) { return; }
             CSS.KeepTurningRight((it) => risMsgBroadCast(ExecuteResultToString.ToFullExplainString(it)));
         }
@@ -122,7 +122,7 @@ namespace TsControlor.BLL
         {
             if (CSS == null)
             { return; }
-            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); }
+            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); return; }
             if (IsOperationTooOften()) { return; }
             CSS.KeepTurningDown((it) => risMsgBroadCast(ExecuteResultToString.ToFullExplainString(it)));
 
@@ -134,7 +134,7 @@ namespace TsControlor.BLL
         {
             if (CSS == null)
             { return; }
-            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); }
+            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); return; }
             if (IsOperationTooOften()) { return; }
             // Face change goes through the same busy warning and throttle as the turning commands.
             CSS.ChangeFace(true);
@@ -148,7 +148,7 @@ namespace TsControlor.BLL
         {
             if (CSS == null)
             { return; }
-            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); }
+            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); return; }
             if (IsOperationTooOften()) { return; }
             if (on)
             { CSS.LaserLightON(); }
@@ -164,7 +164,7 @@ namespace TsControlor.BLL
         {
             if (CSS == null)
             { return; }
-            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); }
+            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); return; }
 
             // Each callback clears all three handlers first, so only the first outcome reports and
             // no stale handler fires on a later search.
@@ -199,7 +199,7 @@ namespace TsControlor.BLL
         {
             if (CSS == null)
             { return; }
-            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); }
+            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); return; }
 
             // Sets the horizontal angle to 0 without auto aiming; IsCheckAngleByMsSd is off, so no
             // distance measurement is needed.
@@ -217,7 +217,7 @@ namespace TsControlor.BLL
         {
             if (CSS == null)
             { return; }
-            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); }
+            if (CSS.IsBusy()) { risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later")); return; }
             // Same as SetAngleZero with a target azimuth of 180; only the success message differs.
             CSS.SetAngle(new SetAngleParmeter()
             {

@@ -81,10 +81,11 @@ namespace TsControlor.BLL
         {
             if (CSS == null)
                 return;
-            // A busy instrument only raises a message; the command below is still sent.
+            // A busy instrument raises a message and nothing is sent to it.
             if (CSS.IsBusy())
             {
                 risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later"));
+                return;
             }
             // Throttles rapid clicks; see IsOperationTooOften.
             if (IsOperationTooOften()) return;
@@ -98,6 +99,7 @@ namespace TsControlor.BLL
             if (CSS.IsBusy())
             {
                 risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later"));
+                return;
             }
             if (IsOperationTooOften()) return;
             CSS.KeepTurningUp(it => risMsgBroadCast(ExecuteResultToString.ToFullExplainString(it)));
@@ -110,6 +112,7 @@ namespace TsControlor.BLL
             if (CSS.IsBusy())
             {
                 risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later"));
+                return;
             }
             if (IsOperationTooOften()) return;
             CSS.KeepTurningRight(it => risMsgBroadCast(ExecuteResultToString.ToFullExplainString(it)));
@@ -136,6 +139,7 @@ namespace TsControlor.BLL
             if (CSS.IsBusy())
             {
                 risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later"));
+                return;
             }
             if (IsOperationTooOften()) return;
             CSS.KeepTurningDown(it => risMsgBroadCast(ExecuteResultToString.ToFullExplainString(it)));
@@ -148,6 +152,7 @@ namespace TsControlor.BLL
             if (CSS.IsBusy())
             {
                 risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later"));
+                return;
             }
             if (IsOperationTooOften()) return;
             CSS.ChangeFace(true);
@@ -160,6 +165,7 @@ namespace TsControlor.BLL
             if (CSS.IsBusy())
             {
                 risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later"));
+                return;
             }
             if (IsOperationTooOften()) return;
             if (on)
@@ -175,6 +181,7 @@ namespace TsControlor.BLL
             if (CSS.IsBusy())
             {
                 risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later"));
+                return;
             }
             // All three handlers unhook themselves and each other, so only the first outcome
             // reports and a later search starts clean.
@@ -212,6 +219,7 @@ namespace TsControlor.BLL
             if (CSS.IsBusy())
             {
                 risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later"));
+                return;
             }
 
             // Reflectorless with no ATR and no distance check, so zeroing works without a prism.
@@ -225,6 +233,7 @@ namespace TsControlor.BLL
             if (CSS.IsBusy())
             {
                 risMsgBroadCast(FormatHelper.GetWord("The_instrument_is_busy_please_try_again_later"));
+                return;
             }
 
             CSS.SetAngle(new SetAngleParmeter()
