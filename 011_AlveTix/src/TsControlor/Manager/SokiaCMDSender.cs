@@ -19,6 +19,7 @@ namespace TsControlor.Manager
         motor motor = new motor();
 
         DateTime? lastGetSdTime = null;
+        volatile int preScanGeneration = 0;
 
         private int Speed = 16;
         private DateTime trackStart = DateTime.Now;
@@ -465,6 +466,7 @@ namespace TsControlor.Manager
             SetCmdStringReceiveCallBack(act);
             // Cleared before sending so that the first reply of this scan starts a fresh watchdog
             // and any watchdog left from an earlier scan ends silently.
+            preScanGeneration++;
             lastGetSdTime = null;
             return WriteLine(SokiaCMDJudger.CMD_ReflectorPreScan(startHar, startVar, finishHar, finishVar),true);
         }
@@ -476,23 +478,32 @@ namespace TsControlor.Manager
         /// </summary>
         private void OutPutNoPriamFoundAfterTwoSec(Action<AngleData> DoAfterTsAlysDataReceive)
         {
+            int gen = preScanGeneration;
             ThreadPool.QueueUserWorkItem(o =>
             {
-                while (lastGetSdTime.HasValue && (DateTime.Now - lastGetSdTime.Value).TotalSeconds < 2)
+                var last = lastGetSdTime;
+                while (gen == preScanGeneration && last.HasValue && (DateTime.Now - last.Value).TotalSeconds < 2)
                 {
                     Thread.Sleep(100);
+                    last = lastGetSdTime;
                 }
-                if (lastGetSdTime.HasValue)
+                if (gen == preScanGeneration && last.HasValue)
                 {
                     DoAfterTsAlysDataReceive?.Invoke(new AngleData() { ER = ExecuteResult.Sokia_PreScanFinish });
                 }
-                lastGetSdTime = null;
+                if (gen == preScanGeneration)
+                    lastGetSdTime = null;
             });
         }
         public CommonExecuteResult GetFace(Action<FaceData> callBack)
         {
             return GetHVAngle(data =>
             {
+                if (data.ER != ExecuteResult.OK)
+                {
+                    callBack?.Invoke(new FaceData() { SR = data.ER });
+                    return;
+                }
                 // Vertical angle above 180 degrees is treated as face 2, 180 itself as face 1.
                 var face = data.Var > 180 ? TMC_FACE.FACE_2 : TMC_FACE.FACE_1;
                 var res = new FaceData();
@@ -505,6 +516,7 @@ namespace TsControlor.Manager
         {
             // Clearing lastGetSdTime ends a running pre-scan watchdog without a finish report, and
             // the receive callback is dropped so late replies reach no earlier handler.
+            preScanGeneration++;
             lastGetSdTime = null;
             SetCmdStringReceiveCallBack(null);
             var res=WriteLine("*Q", true);
@@ -712,22 +724,22 @@ namespace TsControlor.Manager
 
         public CommonExecuteResult KeepTurningLeft(Action<ExecuteResult> onError)
         {
-            return Do_KeepTurn("-", Speed.ToString(), "+", "00");
+            return Do_KeepTurn("-", SpeedToString(Speed), "+", "00");
         }
 
         public CommonExecuteResult KeepTurningRight(Action<ExecuteResult> onError)
         {
-            return Do_KeepTurn("+", Speed.ToString(), "+", "00");
+            return Do_KeepTurn("+", SpeedToString(Speed), "+", "00");
         }
 
         public CommonExecuteResult KeepTurningUp(Action<ExecuteResult> onError)
         {
-            return Do_KeepTurn("+", "00", "-", Speed.ToString());
+            return Do_KeepTurn("+", "00", "-", SpeedToString(Speed));
         }
 
         public CommonExecuteResult KeepTurningDown(Action<ExecuteResult> onError)
         {
-            return Do_KeepTurn("+", "00", "+", Speed.ToString());
+            return Do_KeepTurn("+", "00", "+", SpeedToString(Speed));
         }
 
         public CommonExecuteResult KeepTurning(KeepTurnParam ktp)

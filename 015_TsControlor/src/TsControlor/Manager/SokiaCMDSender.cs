@@ -27,6 +27,7 @@ namespace TsControlor.Manager
         protected CMD_SokiaNet SokiaCMDJudger { get; set; } = new CMD_SokiaNet();
         private motor motor = new motor();
         private DateTime? lastGetSdTime = null;
+        private volatile int preScanGeneration = 0;
         /// <summary>
         /// Default speed of 16, which is the highest value SpeedToString and SetTuringSpeed allow.
         /// </summary>
@@ -547,6 +548,7 @@ namespace TsControlor.Manager
 
             SetCmdStringReceiveCallBack(onTrackAngleReceive);
             // Reset before writing so that the first reply of this scan starts a new watcher.
+            preScanGeneration++;
             lastGetSdTime = null;
             return WriteLine(SokiaCMDJudger.CMD_ReflectorPreScan(startHar, startVar, finishHar, finishVar), true);
 
@@ -554,23 +556,27 @@ namespace TsControlor.Manager
 
         private void OutPutNoPriamFoundAfterTwoSec(Action<AngleData> DoAfterTsAlysDataReceive)
         {
+            int gen = preScanGeneration;
             System.Threading.ThreadPool.QueueUserWorkItem(o =>
             {
                 // Each OK pre-scan reply refreshes lastGetSdTime, so this loop only exits once two
                 // seconds pass with no new reply. For example, replies at 0.0 s and 1.5 s end the
                 // wait at about 3.5 s.
-                while (lastGetSdTime.HasValue && (DateTime.Now - lastGetSdTime.Value).TotalSeconds < 2)
+                var last = lastGetSdTime;
+                while (gen == preScanGeneration && last.HasValue && (DateTime.Now - last.Value).TotalSeconds < 2)
                 {
                     System.Threading.Thread.Sleep(100);
+                    last = lastGetSdTime;
                 }
                 // If SetStopMeasureAndMotor cleared lastGetSdTime during the wait, no finish
                 // result is reported.
-                if (lastGetSdTime.HasValue)
+                if (gen == preScanGeneration && last.HasValue)
                 {
                     DoAfterTsAlysDataReceive?.Invoke(new AngleData { ER = ExecuteResult.Sokia_PreScanFinish });
 
                 }
-                lastGetSdTime = null;
+                if (gen == preScanGeneration)
+                    lastGetSdTime = null;
             });
         }
 
@@ -578,7 +584,11 @@ namespace TsControlor.Manager
         {
             return GetHVAngle(data =>
             {
-
+                if (data.ER != ExecuteResult.OK)
+                {
+                    callBack?.Invoke(new FaceData() { SR = data.ER });
+                    return;
+                }
                 // A vertical angle above 180° is taken as face 2, and anything up to 180° as face
                 // 1.
                 var face = data.Var > 180 ? TMC_FACE.FACE_2 : TMC_FACE.FACE_1;
@@ -593,6 +603,7 @@ namespace TsControlor.Manager
         {
             // Clearing lastGetSdTime ends any pre-scan watcher silently. Clearing the receive
             // callback keeps late replies from reaching the interrupted operation.
+            preScanGeneration++;
             lastGetSdTime = null; SetCmdStringReceiveCallBack(null);
             var res = WriteLine("*Q", true);
             // onStop runs on the thread pool, so its sleeps and follow-up commands do not delay
