@@ -32,7 +32,7 @@ namespace TsControlor.Model
         }
 
         /// <summary>
-        /// Snapshot of the first list ever built; it is filled only while empty, so SetDefault and
+        /// Snapshot of the first list built after Initial; it is filled only while empty, so SetDefault and
         /// ReSetBaseDir restore that list even after the base direction has been switched.
         /// </summary>
         readonly List<Target> initalTargetList = new List<Target>(150);
@@ -96,6 +96,7 @@ namespace TsControlor.Model
             {
                 return;
             }
+            initalTargetList.Clear();
             this.initialTargetList();
         }
 
@@ -242,6 +243,7 @@ namespace TsControlor.Model
             // moves them all to the end in their existing order. Their Index values are left
             // unchanged.
             var ts = Targets.Where(t => t.PointName == targetBeforeSkip.PointName).ToList();
+            var resume = Targets.Skip(Targets.IndexOf(targetBeforeSkip) + 1).FirstOrDefault(t => t.PointName != targetBeforeSkip.PointName);
             ts.ForEach(it =>
             {
                 this.Targets.Remove(it);
@@ -249,6 +251,10 @@ namespace TsControlor.Model
             });
 
             Targets.AddRange(ts);
+            if (resume != null && resume != CurrentTarget)
+            {
+                CurrentTarget = resume;
+            }
             return true;
         }
         public virtual T SetDefault()
@@ -323,6 +329,11 @@ namespace TsControlor.Model
 
         public virtual void ReSetBaseDir()
         {
+            if (initalTargetList.Count > 0)
+            {
+                msStudyPoints = initalTargetList.Select(t => t.StudyPoint as T).Distinct().ToList();
+                BaseDir = msStudyPoints[0];
+            }
             Targets.Clear();
             Targets.AddRange(initalTargetList);
             foreach (var item in Targets)

@@ -370,6 +370,11 @@ namespace TsControlor.Model
 
         public virtual void ReSetBaseDir()
         {
+            if (initalTargetList.Count > 0)
+            {
+                msStudyPoints = initalTargetList.Select(t => t.StudyPoint as T).Distinct().ToList();
+                BaseDir = msStudyPoints[0];
+            }
             this.Targets.Clear();
             this.Targets.AddRange(initalTargetList);
             Targets.ForEach(c => c.IsSkipOnce = false);
