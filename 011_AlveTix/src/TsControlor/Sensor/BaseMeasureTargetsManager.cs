@@ -402,6 +402,7 @@ namespace TsControlor.Sensor
                     }
                     SetTs();
                     OnMsgBroadCast?.Invoke(FormatHelper.GetWord("Jump_to_the_next_target"));
+                    getSdTime = 0;
                     CurrentTargetIndex++;
                     if (CurrentTargetIndex < TargetPositions.Count)
                     {
