@@ -53,6 +53,8 @@ namespace TsControlor.Sensor
         public CancelableOperation<TSExecuteResult<InclineData>> GetInCline()
         {
             inclineData = new InclineData();
+            crossInclines.Clear();
+            lengthInclines.Clear();
             TaskCompletionSource<TSExecuteResult<InclineData>> tcs = new TaskCompletionSource<TSExecuteResult<InclineData>>();
             Completation cmp = new Completation();  //显式标记线程已经完成
             return new CancelableOperation<TSExecuteResult<InclineData>>(async token =>
