@@ -84,7 +84,7 @@ namespace MyUiLibrary.Chart
                 var value = classPrecent.ElementAt(i);
                 // LengedStrs[i] relies on every recorded category having a caption entry, even a
                 // null one.
-                var polygon = this.drawPolygon(i, value.Value, value.Key, i < polygonList.Count ? polygonList[i].Fill : null, LengedStrs[i]);
+                var polygon = this.drawPolygon(i, value.Value, value.Key, i < polygonList.Count ? polygonList[i].Fill : classBrush[value.Key], LengedStrs[i]);
             }
         }
 
@@ -99,10 +99,16 @@ namespace MyUiLibrary.Chart
             {
                 return classBrush[classObj];
             }
-            // While hidden, nothing is recorded and Transparent is returned, so a later ReDraw
-            // will not include this category.
+            // While hidden, the category is only recorded with its brush, and a later ReDraw
+            // draws it.
             if (!IsVisible)
-                return Brushes.Transparent;
+            {
+                var hiddenBrush = (Brush)SystemBrushes.GetBrush(classPrecent.Count);
+                classPrecent.Add(classObj, precent);
+                classBrush.Add(classObj, hiddenBrush);
+                LengedStrs.Add(lengedStr);
+                return hiddenBrush;
+            }
             // Drawing happens before classPrecent.Add, so index equals the new entry's position.
             // The start angle then sums only the earlier entries.
             var polygon = this.drawPolygon(classPrecent.Count, precent, classObj, null, lengedStr);
