@@ -175,7 +175,6 @@ namespace MyUiLibrary
             gridNode.PlugIn = string.Empty;
             gridNode.GridNodes.Clear();
             gridNode.DesignName = string.Empty;
-            OnPlugInListChanged?.Invoke(this, PlugIns);
             // All nested grids below the cell are collected recursively and removed from the
             // lookup, so no Grid in the dictionary points to a discarded node.
             List<Grid> grids = new List<Grid>();
@@ -183,9 +182,13 @@ namespace MyUiLibrary
 
             foreach (var g in grids)
             {
+                RemovePlugIn(gridNodePairs[g].DesignName);
                 gridNodePairs.Remove(g);
             }
+            OnPlugInListChanged?.Invoke(this, PlugIns);
             contextMenuGrid.Children.Clear();
+            contextMenuGrid.RowDefinitions.Clear();
+            contextMenuGrid.ColumnDefinitions.Clear();
             AddNewButton(contextMenuGrid);
             SetGridEnable(contextMenuGrid);
         }
@@ -196,8 +199,27 @@ namespace MyUiLibrary
             RootGrid.UpdatePartnerName(designName, string.Empty);
         }
 
+        private void ClearCellBeforeSplit(Grid grid)
+        {
+            GridNode gridNode = gridNodePairs[grid];
+            List<Grid> grids = new List<Grid>();
+            GetDeepestGrids(grid, ref grids);
+            foreach (var g in grids)
+            {
+                RemovePlugIn(gridNodePairs[g].DesignName);
+                gridNodePairs.Remove(g);
+            }
+            RemovePlugIn(gridNode.DesignName);
+            gridNode.GridNodes.Clear();
+            gridNode.DesignName = string.Empty;
+            grid.RowDefinitions.Clear();
+            grid.ColumnDefinitions.Clear();
+            OnPlugInListChanged?.Invoke(this, PlugIns);
+        }
+
         private void AddRow(Grid contextMenuGrid)
         {
+            ClearCellBeforeSplit(contextMenuGrid);
             SetGridUnable(contextMenuGrid);
 
             GridNode gridNode = gridNodePairs[contextMenuGrid];
@@ -235,6 +257,7 @@ namespace MyUiLibrary
         {
             GridNode gridNode = gridNodePairs[contextMenuGrid];
 
+            ClearCellBeforeSplit(contextMenuGrid);
             SetGridUnable(contextMenuGrid);
             for (int i = 0; i < 2; i++)
             {
@@ -273,6 +296,13 @@ namespace MyUiLibrary
             fatherGrid.Children.Remove(contextMenuGrid);
 
             gridNodePairs.Remove(contextMenuGrid);
+            List<Grid> removedGrids = new List<Grid>();
+            GetDeepestGrids(contextMenuGrid, ref removedGrids);
+            foreach (var g in removedGrids)
+            {
+                RemovePlugIn(gridNodePairs[g].DesignName);
+                gridNodePairs.Remove(g);
+            }
 
             gridNodePairs[fatherGrid].Remove(gridNode);
 
@@ -337,6 +367,7 @@ namespace MyUiLibrary
                     // descendants are cleared, so the saved tree no longer lists it.
                     gridNodePairs[fatherGrid].Remove(fatherNode);
 
+                    RemovePlugIn(fatherNode.DesignName);
                     gridNodePairs.Remove(grids[0]);
                     foreach (var childGridChild in childGrid)
                     {
