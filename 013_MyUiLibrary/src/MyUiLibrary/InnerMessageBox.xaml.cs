@@ -9,8 +9,8 @@ namespace MyUiLibrary
     public partial class InnerMessageBox : UserControl, System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
-        /// Replaced by each MessageAsk call; the button handlers and the countdown task complete
-        /// whichever instance is current, and TrySetResult lets the first completion win.
+        /// Replaced by each MessageAsk call; the button handlers complete whichever instance is
+        /// current, each countdown task completes its own, and TrySetResult lets the first completion win.
         /// </summary>
         private volatile TaskCompletionSource<bool> tcs;
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
@@ -67,7 +67,9 @@ namespace MyUiLibrary
                 isTiming = false;
                 this.Dispatcher.Invoke(() =>
                 {
-                    this.Visibility = System.Windows.Visibility.Collapsed;
+                    var pending = tcs;
+                    if (pending == null || pending.Task.IsCompleted)
+                        this.Visibility = System.Windows.Visibility.Collapsed;
                 });
             });
 
@@ -79,7 +81,10 @@ namespace MyUiLibrary
         /// </summary>
         public async Task<bool> MessageAsk(string msg, int ShowSec = 10)
         {
-            tcs = new TaskCompletionSource<bool>();
+            var cur = new TaskCompletionSource<bool>();
+            var prev = tcs;
+            tcs = cur;
+            prev?.TrySetResult(false);
             this.Dispatcher.Invoke(() =>
             {
                 this.txt_MsgTips.Text = msg;
@@ -90,7 +95,7 @@ namespace MyUiLibrary
             Task.Run(async () =>
             {
                 //显示倒计时
-                for (int i = 0; i++ < ShowSec && tcs != null && !tcs.Task.IsCompleted;)
+                for (int i = 0; i++ < ShowSec && !cur.Task.IsCompleted;)
                 {
                     this.Dispatcher.Invoke(() =>
                     {
@@ -102,9 +107,10 @@ namespace MyUiLibrary
                 }
                 // Reached on timeout or after a click; TrySetResult leaves an existing answer
                 // unchanged.
-                tcs?.TrySetResult(false);
+                cur.TrySetResult(false);
             });
-            var res = await tcs.Task;
+            var res = await cur.Task;
+            if (tcs != cur) return res;
             this.Dispatcher.Invoke(() =>
             {
                 this.txt_MsgTips.Text = msg;
