@@ -165,8 +165,8 @@ namespace MyUiLibrary
             DefaultChart.ChartAreas[DefaultChart.ChartAreas.Count - 1].AxisY.Maximum = maxValue;
         }
         /// <summary>
-        /// Both bounds start at 0, so the range always includes zero. Values are cut toward zero by
-        /// the int cast. Example: Y values 2.7 and 5.9 give Minimum 0 and Maximum 5.
+        /// Both bounds start at 0, so the range always includes zero. Values are rounded outward to
+        /// whole numbers. Example: Y values 2.7 and 5.9 give Minimum 0 and Maximum 6.
         /// </summary>
         public void AutoSetYAxisRange()
         {
@@ -180,16 +180,16 @@ namespace MyUiLibrary
                     {
                         if (itemY > max)
                         {
-                            max = (int)itemY;
+                            max = (int)Math.Ceiling(itemY);
                         }
                         if (itemY < min)
                         {
-                            min = (int)itemY;
+                            min = (int)Math.Floor(itemY);
                         }
                     }
                 }
             }
-            // This happens when every Y lies between -1 and 1 (or there are no points). The axis
+            // This happens when every Y is 0 (or there are no points). The axis
             // is then left as it was.
             if (max == 0 && min == 0)
             {
