@@ -27,6 +27,7 @@ namespace MyUiLibrary
             InitializeComponent();
             this.Notices.CollectionChanged += Notices_CollectionChanged;
             this.timer.Elapsed += Timer_Elapsed;
+            this.timer.Start();
         }
 
         private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
