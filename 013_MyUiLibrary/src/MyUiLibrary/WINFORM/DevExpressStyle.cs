@@ -26,7 +26,7 @@ namespace MyUiLibrary.WINFORM
             {
                 if (dgv.Columns.ToList().Exists(s => s.Name == groupColum))//如果存在这个列则分組
                 {
-                    dgv.Columns[groupColum].GroupIndex = 0;//分組
+                    dgv.Columns.ToList().Find(s => s.Name == groupColum).GroupIndex = 0;//分組
                 }
             }
            
