@@ -35,7 +35,7 @@ namespace MyUiLibrary.WPF
         private void BaseSector_Loaded(object sender, RoutedEventArgs e)
         {
             Path.Data = DrawGeometry();
-            Path.StrokeThickness = 10;
+            Path.StrokeThickness = StrokeThickness;
         }
 
         public Brush Stroke
@@ -105,7 +105,7 @@ namespace MyUiLibrary.WPF
                 var tar2 = CoordMap(x, y, r, 180);
                 // The leading moves to (0,0) and (2r,2r) stretch the path bounds to the full
                 // square, so a Stretch setting scales every sector consistently.
-                var data = $"M0 0 M{r2} {r2} M{tar.X} {tar.Y} A{r} {r} 0 0 1 {tar2.X} {tar2.Y} A{r} {r} 0 0 1 {tar.X} {tar.Y}";
+                var data = FormattableString.Invariant($"M0 0 M{r2} {r2} M{tar.X} {tar.Y} A{r} {r} 0 0 1 {tar2.X} {tar2.Y} A{r} {r} 0 0 1 {tar.X} {tar.Y}");
                 var geometry = Geometry.Parse(data);
                 geometry.Freeze();
                 return geometry;
@@ -121,11 +121,11 @@ namespace MyUiLibrary.WPF
                 string data=null;
                 if(IsSector)
                 {
-                    data = $"M0 0 M{r2} {r2} M{x} {y} L{sa.X} {sa.Y} A{r} {r} 0 {l} 1 {ea.X} {ea.Y} Z";
+                    data = FormattableString.Invariant($"M0 0 M{r2} {r2} M{x} {y} L{sa.X} {sa.Y} A{r} {r} 0 {l} 1 {ea.X} {ea.Y} Z");
                 }
                 else
                 {
-                    data = $"M0 0 M{r2} {r2} M{sa.X} {sa.Y} A{r} {r} 0 {l} 1 {ea.X} {ea.Y}";
+                    data = FormattableString.Invariant($"M0 0 M{r2} {r2} M{sa.X} {sa.Y} A{r} {r} 0 {l} 1 {ea.X} {ea.Y}");
                 }
                 var geometry = Geometry.Parse(data);
                 geometry.Freeze();
