@@ -248,6 +248,9 @@ namespace MyUiLibrary.WPF
             textBlocks.ForEach(t => MianGrid.Children.Remove(t));
             rowHeaderTextBlocks.ForEach(t => MianGrid.Children.Remove(t));
             columnHeaderTextBlocks.ForEach(t => MianGrid.Children.Remove(t));
+            textBlocks.Clear();
+            rowHeaderTextBlocks.Clear();
+            columnHeaderTextBlocks.Clear();
 
             //清除上次选择
             dateTextBlock1 = null;
