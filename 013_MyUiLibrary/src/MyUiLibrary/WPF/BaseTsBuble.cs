@@ -181,10 +181,10 @@ namespace MyUiLibrary.WPF
         {
             this.Opacity = 1;
 
-            // Readings are in arc seconds: 125 shows as 2′5″. Integer division keeps the sign on
-            // the minutes, and Abs strips it from the seconds, so -125 shows as -2′5″.
-            this.Y = $"Y:{crossIncline / 60}′{Math.Abs(crossIncline % 60)}″";
-            this.X = $"X:{lenIncline / 60}′{Math.Abs(lenIncline % 60)}″";
+            // Readings are in arc seconds: 125 shows as 2′5″. The sign is written once in front,
+            // and Abs strips it from the minutes and seconds, so -125 shows as -2′5″.
+            this.Y = $"Y:{(crossIncline < 0 ? "-" : "")}{Math.Abs(crossIncline / 60)}′{Math.Abs(crossIncline % 60)}″";
+            this.X = $"X:{(lenIncline < 0 ? "-" : "")}{Math.Abs(lenIncline / 60)}′{Math.Abs(lenIncline % 60)}″";
 
             double cw = GetCanvWidth();
 
