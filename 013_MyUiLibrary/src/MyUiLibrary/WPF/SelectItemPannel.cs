@@ -78,7 +78,8 @@ namespace MyUiLibrary.WPF
             }
             // The property value is the dictionary key, so it must not be null. Items sharing one
             // value share a single label.
-            var key = typeof(T).GetProperties().FirstOrDefault(t => t.Name == DisplayMember).GetValue(item);
+            var prop = typeof(T).GetProperties().FirstOrDefault(t => t.Name == DisplayMember);
+            var key = prop.GetValue(item);
             if (borderPointLabels.ContainsKey(key))
             {
                 // A known key only re-attaches its label if it was detached; no second label is
@@ -92,12 +93,12 @@ namespace MyUiLibrary.WPF
             Label label = new Label()
             { Content = key, Width = 60, Height = 60, Margin = new Thickness(2), Cursor = System.Windows.Input.Cursors.Hand, HorizontalContentAlignment = HorizontalAlignment.Center, VerticalContentAlignment = VerticalAlignment.Center, Foreground = Brushes.White, Background = Brushes.Orange };
 
-            // A click removes the label, its key and only the item it was created for.
+            // A click removes the label, its key and every item that shares that key.
             label.MouseDown += (s, e) =>
             {
                 this.list_Points.Children.Remove(label);
                 this.borderPointLabels.Remove(key);
-                this.Items.Remove(item);
+                this.Items.RemoveAll(i => Equals(prop.GetValue(i), key));
             };
             this.borderPointLabels.Add(key, label);
             list_Points.Children.Add(label);
