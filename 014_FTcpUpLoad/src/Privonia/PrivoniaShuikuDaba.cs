@@ -101,6 +101,8 @@ namespace FTcpUpLoad.Privonia
             datas = datas.OrderBy(t => t.ID).ToList();
             // A frame with no points is never sent.
             if (datas.Count < 1) return new CommonExecuteResult<string>("数据个数少于1") { IsSuccess = false };
+            // The Z block's IDs must still fit in the single ID byte.
+            if (datas.Max(t => Convert.ToInt32(t.ID)) + maxPnId * 2 > 255) return new CommonExecuteResult<string>(new Exception("点号超出范围"));
 
             // Length field counts the bytes after it up to the CRC: 21 per point (7 bytes for each
             // of E, N, Z) plus 27 fixed bytes. For 10 points that is 237. IntToTwoBytes throws
