@@ -357,8 +357,7 @@ namespace TsControlor.BLL
                 DataBits = value.DataBits;
                 StopBits = value.StopBits;
                 BluetoothDeviceName = value.BluetoothDeviceName;
-                // A port that is set but not found in ComList leaves the previous Com as it was
-                // instead of clearing it.
+                // A port that is set but not found in ComList clears Com.
                 if (string.IsNullOrEmpty(value.COM))
                 {
                     Com = null;
@@ -368,6 +367,10 @@ namespace TsControlor.BLL
                     if (ComList.Exists(c => c.Com == value.COM))
                     {
                         Com = ComList.Find(c => c.Com == value.COM);
+                    }
+                    else
+                    {
+                        Com = null;
                     }
                 }
                 LocalIp = value.LocalIP;

@@ -301,10 +301,14 @@ namespace TsControlor.BLL
             }
             else
             {
-                // When the saved port is not in the current list, Com keeps its previous value.
+                // When the saved port is not in the current list, Com is cleared.
                 if (this.ComList.Exists(c => c.Com == value.COM))
                 {
                     this.Com = this.ComList.Find(c => c.Com == value.COM);
+                }
+                else
+                {
+                    this.Com = null;
                 }
             }
 
