@@ -454,12 +454,18 @@ namespace TsControlor.BLL
             if (res.IsSuccess)//没找到一样的仪器，则首次连接
             {
                 result.Content = res.Content;
-                var cres = await ConnectTsAsync(result.Content);
-                result.IsSuccess = cres.IsSuccess;
-                result.InnerException = cres.InnerException;
-                lock (connectingListLocker)
+                try
                 {
-                    connectingList.Remove(instrument);
+                    var cres = await ConnectTsAsync(result.Content);
+                    result.IsSuccess = cres.IsSuccess;
+                    result.InnerException = cres.InnerException;
+                }
+                finally
+                {
+                    lock (connectingListLocker)
+                    {
+                        connectingList.Remove(instrument);
+                    }
                 }
                 return result;
             }
