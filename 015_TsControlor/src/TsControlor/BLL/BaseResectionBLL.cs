@@ -344,10 +344,9 @@ namespace TsControlor.BLL
                 {
                     return new CommonExecuteResult<ResectionTarget>(new Exception("没有历史数据做参考，测量点不足2个，不能自动旋转到下一个点"));
                 }
-                // The residual is computed in metres while SdMatchRange is in centimetres; with
-                // this factor a 0.05 m difference becomes 0.5, not 5, so the scale applied here
-                // decides how tight the match really is.
-                var sdDiff = Math.Abs(sd_hist.Content.SD - sd) * 10;    //m转换成cm
+                // The residual is computed in metres while SdMatchRange is in centimetres, so a
+                // 0.05 m difference becomes 5 before the comparison.
+                var sdDiff = Math.Abs(sd_hist.Content.SD - sd) * 100;    //m转换成cm
                 if (sdDiff > this.SdMatchRange)
                 {
                     return new CommonExecuteResult<ResectionTarget>(new Exception("测站位置有变化，且测量点不足2个，不能自动旋转到下一个点"));
