@@ -152,6 +152,9 @@ namespace TsControlor.BLL.DeformationMonitoring
         }
         private void writeLogger(string msg,LogType msgType)
         {
+            Action<IMsLogger, string, LogType> handler;
+            lock (closeLock)
+            {
             // After Close the buffers are null, so queued messages are dropped here.
             if (isClosed) return;
             #region 切换新文件的时候日志文件写入
@@ -165,10 +168,12 @@ namespace TsControlor.BLL.DeformationMonitoring
             LogBuffer[msgType].AppendLine(msg);
 
             WriteLine(msg);
+            handler = LogAppendEvent;
+            }
 
-            LogAppendEvent?.Invoke(this, msg, msgType);
+            handler?.Invoke(this, msg, msgType);
 
-            LogAppendEvent?.Invoke(this, Environment.NewLine, msgType);
+            handler?.Invoke(this, Environment.NewLine, msgType);
         }
 
         FileStream fileStream { get; set; }
@@ -270,11 +275,14 @@ namespace TsControlor.BLL.DeformationMonitoring
             }
         }
         bool isClosed { get; set; }
+        private readonly object closeLock = new object();
         /// <summary>
         /// 关闭日志
         /// </summary>
         public void Close()
         {
+            lock (closeLock)
+            {
             if (isClosed) return;
             isClosed = true;
             // Clearing the event and buffers after closing means GetBufferString then returns an
@@ -291,6 +299,7 @@ namespace TsControlor.BLL.DeformationMonitoring
                     fileStream = null;
                 }
                 catch { }
+            }
             }
         }
     }
