@@ -201,6 +201,8 @@ namespace TsControlor.BLL.DeformationMonitoring
 
                 this.AlwaysCW = value.AlwaysCW;
 
+                this.AutoUpdateStudyPoint = value.AutoUpdateStudyPoint;
+
                 this.PowerOffIntervalWhileNoResponse = value.PowerOffIntervalWhileNoResponse;
 
                 this.IsOnlyCheckSd = value.IsOnlyCheckSd;
@@ -520,8 +522,7 @@ namespace TsControlor.BLL.DeformationMonitoring
 
         /// <summary>
         /// Copies every editable value into st and always returns Success; PauseWhileOverFlow is
-        /// not copied, and AutoUpdateStudyPoint is copied here but not read back in
-        /// SelectedSetting.
+        /// not copied.
         /// </summary>
         protected virtual CommonExecuteResult SetValue(T st)
         {
