@@ -22,9 +22,9 @@ namespace TsControlor.BLL.Scan
         public BaseGridScaner(TsControlor.Manager.TSComunicationManager ts, List<BaseMeasurePoint> GridPoints)
             : base()
         {
-            // The GridPoints argument is not stored, so gridPoints stays empty unless it is filled
-            // elsewhere.
+            // The GridPoints argument is kept as the list of points to scan.
             this.Ts = ts;
+            this.gridPoints = GridPoints ?? this.gridPoints;
         }
         public List<BaseMeasurePoint> GridPoints
         {
