@@ -796,9 +796,9 @@ namespace TsControlor.CMD
         { return isEdmMode(Receive, ref SR, ref EDM_MODE).Success; }
 
         /// <summary>
-        /// Accepts only a non-negative whole height, although CMD_SetHeight sends three decimals.
+        /// Accepts only a non-negative height, whole or with decimals as sent by CMD_SetHeight.
         /// </summary>
-        protected virtual string MatchIsTargetHeight { get; } = @"%R1P,0,0:(?<RC>\d+),(?<TargetHeight>\d+)";
+        protected virtual string MatchIsTargetHeight { get; } = @"%R1P,0,0:(?<RC>\d+),(?<TargetHeight>\d+(\.\d+)?)";
         protected Match isTargetHeight(string Receive, ref ExecuteResult SR, ref double TargetHeight)
         {
             Match mc = Regex.Match(Receive, MatchIsTargetHeight);

@@ -554,7 +554,7 @@ namespace TsControlor.CMD
 		protected override string MatchIsReadLockStatus { get; } = "%R1P,0,(?<SNUM>\\d+):(?<RC>\\d+),(?<LS>\\d+)";
 		protected override string MatchIsAngSwitch { get; } = "%R1P,0,(?<SNUM>\\d+):(?<RC>\\d+),(?<InclineCorr>\\d+),(?<StandAxisCorr>\\d+),(?<CollimationCorr>\\d+),(?<TiltAxisCorr>\\d+)";
 		protected override string MatchIsEdmMode { get; } = "%R1P,0,(?<SNUM>\\d+):(?<RC>\\d+),(?<EDM>\\d+)";
-		protected override string MatchIsTargetHeight { get; } = "%R1P,0,(?<SNUM>\\d+):(?<RC>\\d+),(?<TargetHeight>\\d+)";
+		protected override string MatchIsTargetHeight { get; } = "%R1P,0,(?<SNUM>\\d+):(?<RC>\\d+),(?<TargetHeight>\\d+(\\.\\d+)?)";
 		protected override string MatchIsInclineSwitch { get; } = "%R1P,0,(?<SNUM>\\d+):(?<RC>\\d+),(?<ONF>\\d+)";
 		protected override string MatchIsPrismCorr { get; } = "%R1P,0,(?<SNUM>\\d+):(?<RC>\\d+),(?<PrismCorr>\\-?\\d+(\\.\\d+)?)";
 		protected override string MatchIsAtmPpm { get; } = "%R1P,0,(?<SNUM>\\d+):(?<RC>\\d+),(?<AtmPpm>\\-?\\d+(\\.\\d+)?)";
