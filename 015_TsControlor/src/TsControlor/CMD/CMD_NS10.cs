@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace TsControlor.CMD
 {
@@ -240,13 +241,13 @@ namespace TsControlor.CMD
         }
 
         /// <summary>
-        /// The speeds are formatted with the current culture's default double format. In a culture
-        /// that uses a comma as the decimal separator, the comma would merge with the argument
+        /// The speeds are formatted with the invariant culture's default double format, so a
+        /// culture that uses a comma as the decimal separator cannot merge it with the argument
         /// separator.
         /// </summary>
         public string CMD_KeepTurning(Double hSpeedRad, Double vSpeedRad)
         {
-            return string.Format(CMDKeepTurning, hSpeedRad, vSpeedRad);
+            return string.Format(CultureInfo.InvariantCulture, CMDKeepTurning, hSpeedRad, vSpeedRad);
         }
 
         public string CMD_StopKeepTurning()
