@@ -686,8 +686,8 @@ namespace TsControlor.CMD
         /// <returns></returns>
         public bool IsFinishTurning(string Receive, ref ExecuteResult ER)
         {
-            // Any "OK" wins even if a code is also present. Any E followed by three digits is
-            // reported as Dip_Angle_Gauge, whatever the code. Returns false when neither appears.
+            // Any "OK" wins even if a code is also present. E465 counts as success; any other E
+            // followed by three digits is mapped by GetExecuteResult. Returns false when neither appears.
             string Err = "E\\d\\d\\d";
             if (Receive.Contains("OK"))
             {
@@ -696,7 +696,8 @@ namespace TsControlor.CMD
             }
             else if (System.Text.RegularExpressions.Regex.IsMatch(Receive, Err))
             {
-                ER = ExecuteResult.Dip_Angle_Gauge;
+                string code = System.Text.RegularExpressions.Regex.Match(Receive, Err).Value;
+                ER = code == "E465" ? ExecuteResult.OK : GetExecuteResult(code);
                 return true;
             }
             return false;
