@@ -397,12 +397,11 @@ namespace TsControlor.Manager
         /// <returns></returns>
         public CommonExecuteResult SetSetVelocity(double HZ_Speed, double V_Speed, Action<ExecuteResult> callBack)
         {
-            // Stops the motor controller and then starts it in constant speed mode. The stop's
-            // reply handler is replaced right away by the start call, so the stop is not
-            // confirmed. The velocity is written only after the start replies OK, and any other
-            // start result goes to the caller.
-            SetStopController(MOT_STOPMODE.MOT_NORMAL, null);
-            return SetStartController(MOT_MODE.MOT_OCONST, data =>
+            // Stops the motor controller and then starts it in constant speed mode. The start is
+            // sent only after the stop replies, whatever the stop's reply code is. The velocity
+            // is written only after the start replies OK, and any other start result goes to the
+            // caller.
+            return SetStopController(MOT_STOPMODE.MOT_NORMAL, stopRes => SetStartController(MOT_MODE.MOT_OCONST, data =>
             {
                 var SR = data;
                 if (SR == ExecuteResult.OK)
@@ -416,7 +415,7 @@ namespace TsControlor.Manager
                 {
                     callBack?.Invoke(SR);
                 }
-            });
+            }));
         }
         /// <summary>
         /// 启动马达控制
@@ -1096,9 +1095,13 @@ namespace TsControlor.Manager
 
                 ExecuteResult res = ExecuteResult.OK;
                 MOT_LOCK_STATUS eLock = MOT_LOCK_STATUS.MOT_LOCKED_OUT;
-                // This method has no branch for plain error replies. An error-only reply leaves
-                // the handler registered, and the caller gets no callback.
                 if (CmdProductor.IsReadLockStatus(Data, ref res, ref eLock))
+                {
+                    SetCmdStringReceiveCallBack(null);
+                    callBack?.Invoke(new GetReadLockStatusResult(res, eLock));
+                }
+                //返回错误
+                else if (CmdProductor.IsExecuteResult(Data, ref res))
                 {
                     SetCmdStringReceiveCallBack(null);
                     callBack?.Invoke(new GetReadLockStatusResult(res, eLock));
@@ -1954,7 +1957,7 @@ namespace TsControlor.Manager
                 int ER = 0;
                 if (CmdProductor.Is_CheckPower(cmdStr, ref dVoltage, ref dPowerMAh, ref dPercPower, ref ER))
                 {
-                    // Reports dVoltage in the percentage slot.
+                    // dVoltage is passed in Is_CheckPower's capacity slot, so it holds the percentage.
                     callBack?.Invoke(dVoltage, (ExecuteResult)ER);
                 }
             };
