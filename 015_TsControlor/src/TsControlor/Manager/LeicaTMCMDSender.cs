@@ -137,14 +137,14 @@ namespace TsControlor.Manager
         }
 
         /// <summary>
-        /// Unlike the user-defined path, ATR is switched on even when SetPrismType fails, and
-        /// callBack then reports only the ATR result.
+        /// As in the user-defined path, ATR is switched on only when SetPrismType succeeds;
+        /// otherwise callBack reports the SetPrismType result.
         /// </summary>
         private void SetLeicaPrism(BAP_PRISMTYPE PrismType, Action<ExecuteResult> callBack, bool openATR)
         {
             SetPrismType(PrismType, ER3 =>
             {
-                if (!openATR)
+                if (!openATR || ER3 != ExecuteResult.Sucess)
                 {
                     if (callBack != null)
                     {
@@ -197,14 +197,14 @@ namespace TsControlor.Manager
         }
 
         /// <summary>
-        /// When closeATR is true, the target-type result is replaced by the ATR-off result, so a
-        /// failed target-type command is not reported.
+        /// When closeATR is true and the target type is set, the ATR-off result is reported; a
+        /// failed target-type command is reported as it is.
         /// </summary>
         protected CommonExecuteResult SetReflectLess(Action<ExecuteResult> callBack, bool closeATR)
         {
             return SetTargetType(BAP_TARGET_TYPE.BAP_REFL_LESS, ER1 =>
             {
-                if (closeATR)
+                if (closeATR && ER1 == ExecuteResult.Sucess)
                 {
                     SetUserAtrState(ON_OFF_TYPE.OFF, ER5 =>
                     {
