@@ -5,6 +5,7 @@ using TsControlor.CMD;
 using System.Threading;
 using sp = AlveTix.StringHelper;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using System.Threading.Tasks;
 using MathNet.Numerics.LinearAlgebra;
 using QuataLor.Async;
@@ -167,19 +168,24 @@ namespace TsControlor.Manager
                 Match aTR_KeepOnMatch = Regex.Match(cmd, str);
                 if (!aTR_KeepOnMatch.Success)
                 {
-                    // Replies that do not match are ignored, so callBack is never called for them
-                    // and the caller sees no timeout here.
+                    // An error reply carrying only a return code goes to callBack; other replies
+                    // that do not match are ignored, and the caller sees no timeout here.
+                    var result = ExecuteResult.OK;
+                    if (CmdProductor.IsExecuteResult(cmd, ref result) && result != ExecuteResult.OK)
+                    {
+                        callBack?.Invoke(name, default(Coordinate), reflectorDefine, result);
+                    }
                     return;
                 }
                 // %R1P, 0, 0: 0, 17.340, 27.162, 0.324, 2, 0.000, P0001
 
                 int rc = Convert.ToInt32(aTR_KeepOnMatch.Groups["RC"].Value);
-                double pe = Convert.ToDouble(aTR_KeepOnMatch.Groups["PE"].Value);
-                double pn = Convert.ToDouble(aTR_KeepOnMatch.Groups["PN"].Value);
-                double pz = Convert.ToDouble(aTR_KeepOnMatch.Groups["PZ"].Value);
+                double pe = Convert.ToDouble(aTR_KeepOnMatch.Groups["PE"].Value, CultureInfo.InvariantCulture);
+                double pn = Convert.ToDouble(aTR_KeepOnMatch.Groups["PN"].Value, CultureInfo.InvariantCulture);
+                double pz = Convert.ToDouble(aTR_KeepOnMatch.Groups["PZ"].Value, CultureInfo.InvariantCulture);
                 var caName = Convert.ToString(aTR_KeepOnMatch.Groups["NAME"].Value);
                 ReflectorType pt = (ReflectorType)Convert.ToInt32(aTR_KeepOnMatch.Groups["PT"].Value);
-                double pc = Convert.ToDouble(aTR_KeepOnMatch.Groups["PC"].Value);
+                double pc = Convert.ToDouble(aTR_KeepOnMatch.Groups["PC"].Value, CultureInfo.InvariantCulture);
                 // Coordinate is built as (north, east, height) although the reply gives east
                 // first.
                 callBack?.Invoke(caName, new Coordinate(pn, pe, pz), new TsControlor.Model.ReflectorDefine()
@@ -188,9 +194,9 @@ namespace TsControlor.Manager
                     Prism_Constant = pc,
                 }, (ExecuteResult)rc);
             });
-            // The prism constant is formatted with the current culture, so a comma decimal
-            // separator would also go into the command.
-            return WriteLine(string.Format("%R1Q,{0}:{1},{2},{3},{4}", CMDSN, name, (int)reflectorDefine.RefressType, reflectorDefine.Prism_Constant, escapeTime));
+            // The prism constant is formatted with the invariant culture, so a dot is always the
+            // decimal separator in the command.
+            return WriteLine(string.Format("%R1Q,{0}:{1},{2},{3},{4}", CMDSN, name, (int)reflectorDefine.RefressType, reflectorDefine.Prism_Constant.ToString(CultureInfo.InvariantCulture), escapeTime));
         }
 
         public override void Close()
