@@ -827,24 +827,24 @@ namespace TsControlor.Manager
         {
             // Only the horizontal axis moves. A vertical speed of "00" holds the telescope still
             // whatever its direction sign.
-            return Do_KeepTurn("-", Speed.ToString(), "+", "00");
+            return Do_KeepTurn("-", SpeedToString(Speed), "+", "00");
         }
 
         public CommonExecuteResult KeepTurningRight(Action<ExecuteResult> onError)
         {
-            return Do_KeepTurn("+", Speed.ToString(), "+", "00");
+            return Do_KeepTurn("+", SpeedToString(Speed), "+", "00");
         }
 
         public CommonExecuteResult KeepTurningUp(Action<ExecuteResult> onError)
         {
             // For vertical turning, "-" means up and "+" means down, with the horizontal speed
             // held at "00".
-            return Do_KeepTurn("+", "00", "-", Speed.ToString());
+            return Do_KeepTurn("+", "00", "-", SpeedToString(Speed));
         }
 
         public CommonExecuteResult KeepTurningDown(Action<ExecuteResult> onError)
         {
-            return Do_KeepTurn("+", "00", "+", Speed.ToString());
+            return Do_KeepTurn("+", "00", "+", SpeedToString(Speed));
         }
 
         public CommonExecuteResult KeepTurning(KeepTurnParam ktp)
