@@ -123,6 +123,7 @@ namespace TsControlor.Manager
                 var re = baseSendReceiveController.Start();
                 if (!re.IsSuccess)
                 {
+                    baseSendReceiveController = null;
                     return re;
                 }
                 cmdManager = new CmdManager(baseSendReceiveController);
@@ -175,6 +176,7 @@ namespace TsControlor.Manager
                     // This flag is cleared so that GetVersion is not skipped by a poll the failed
                     // link may have left running.
                     isGettingVersion = false;
+                    isGetVersion = false;
                     GetVersion();
                 }
                 return re;
