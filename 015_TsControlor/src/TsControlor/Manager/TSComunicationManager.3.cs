@@ -216,9 +216,13 @@ namespace TsControlor.Manager
             var sdResult = new ChSdResult();
             DoAfterFinishTurning = delegate (TSComunicationManager css)
             {
-                // Unlike the other method, the result of this angle request is not checked here.
-                // Failures show up only through the angle callbacks.
-                GetAngle(true);
+                // As in the other method, a failed angle request is reported as a communication fault.
+                var res = GetAngle(true);
+                if (!res.IsSuccess)
+                {
+                    chSdParmeter.InnerLogDisplayCallBack?.Invoke(this, FormatHelper.GetWord("Communication_anomaly"));
+                    chSdParmeter.NotIgnorableErrorCallBack(this, new SdError() { ResultCode = SdErrorCode.ComnAbnormal });
+                }
             };
             DoAfterGetAngle = delegate (TSComunicationManager css, AngleData angle)
             {
@@ -432,7 +436,9 @@ namespace TsControlor.Manager
             GetOtherFacePosition(lastFaceData, out double targetHar, out double targetVar);
             // Angles are in degrees and the allowance is in arc seconds, hence the factor 3600.
             // With the default of 100″, an error of 0.03° (108″) on either circle fails the check.
-            if (Math.Abs(thisFaceData.Har - targetHar) * 3600 > turnPositionAllowError ||
+            double harDiff = Math.Abs(thisFaceData.Har - targetHar);
+            harDiff = Math.Min(harDiff, 360 - harDiff);
+            if (harDiff * 3600 > turnPositionAllowError ||
                 Math.Abs(thisFaceData.Var - targetVar) * 3600 > turnPositionAllowError)
             {
                 return false;
