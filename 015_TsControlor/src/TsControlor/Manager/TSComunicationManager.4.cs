@@ -30,14 +30,15 @@ namespace TsControlor.Manager
         /// <param name="InnerLogDisplayCallBack"></param>
         private void setCommoErrorCallBlack(Action<TSComunicationManager, SetAngleError> NotIgnorableErrorCallBack, Action<TSComunicationManager, string> InnerLogDisplayCallBack)
         {
+            NotIgnorableErrorCallBack = NotIgnorableErrorCallBack ?? ((c, e) => { });
       
             // Every handler below is stored in a shared property, so each public measuring call
             // rebinds them and only the most recent call's callbacks receive errors.
             DoAfterTurningTimeOut = (css) =>
             {
                 InnerLogDisplayCallBack?.Invoke(css, FormatHelper.GetWord("MakePositionTimeOut"));
-                // Unlike the log callback, the error callback is invoked without a null check, so
-                // callers must always supply it.
+                // A missing error callback was replaced by a no-op at the start of this method, so
+                // callers may omit it.
                 NotIgnorableErrorCallBack(css, new SetAngleError() { ResultCode = SetAngleErrorCode.TimeOut, });
             };//转动仪器超时
 
