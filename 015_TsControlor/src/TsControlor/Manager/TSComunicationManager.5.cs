@@ -134,6 +134,28 @@ namespace TsControlor.Manager
             {
                 return TsBusyExecuteResult;
             }
+            bool isWaiting = true;
+            bool timedOut = false;
+            ExecuteResult? abnormal = null;
+            // These assignments replace any callbacks the caller set earlier, and they are not
+            // restored after this method returns. They are set before sending so that the timer
+            // and an early reply both use them.
+            this.DoAfterTurningTimeOut = (ts) =>
+            {
+                timedOut = true;
+                isWaiting = false;
+            };
+
+            this.DoAfterTurnPositionAbnormal = (ts, er) =>
+            {
+                abnormal = er;
+                isWaiting = false;
+            };
+
+            this.DoAfterFinishTurning = (ts) =>
+            {
+                isWaiting = false;
+            };
             // Passes false so that a failed send returns at once, rather than arming a timer that
             // would then be waited on.
             CommonExecuteResult res = TurnPosition(har, var, false);
@@ -143,33 +165,22 @@ namespace TsControlor.Manager
             }
             else
             {
-                bool isWaiting = true;
-                // These assignments replace any callbacks the caller set earlier, and they are not
-                // restored after this method returns.
-                this.DoAfterTurningTimeOut = (ts) =>
-                {
-                    isWaiting = false;
-                    res = TSExecutionTimeoutResult;
-                };
-
-                this.DoAfterTurnPositionAbnormal = (ts, er) =>
-                {
-                    isWaiting = false;
-                    res.IsSuccess = false;
-                    // Mutates the same result object that the send returned, turning it into a
-                    // failure that carries the explained device code.
-                    res.InnerException = new Exception(ExecuteResultToString.ToFullExplainString(er));
-                };
-
-                this.DoAfterFinishTurning = (ts) =>
-                {
-                    isWaiting = false;
-                };
                 // Disposal also ends the wait. In that case res keeps the successful send result,
                 // because no callback ran.
                 while (!haveDisposed && isWaiting)
                 {
                     Thread.Sleep(300);
+                }
+                if (timedOut)
+                {
+                    res = TSExecutionTimeoutResult;
+                }
+                else if (abnormal.HasValue)
+                {
+                    res.IsSuccess = false;
+                    // Mutates the same result object that the send returned, turning it into a
+                    // failure that carries the explained device code.
+                    res.InnerException = new Exception(ExecuteResultToString.ToFullExplainString(abnormal.Value));
                 }
                 return res;
             }
@@ -839,8 +850,7 @@ namespace TsControlor.Manager
         }
 
         /// <summary>
-        /// Unlike the other handlers, this one never calls StopTimming. The timer armed in GetFace
-        /// may therefore still fire DoAfterGetFaceTimeOut after a reply has arrived.
+        /// Stops the timer armed in GetFace, then reports the face or the abnormal result.
         /// </summary>
         private void doAfterGetFace(FaceData fd)
         {
@@ -848,6 +858,7 @@ namespace TsControlor.Manager
             {
                 return;
             }
+            StopTimming();
             if (fd.SR == ExecuteResult.OK)
             {
                 DoAfterGetFace?.Invoke(this, fd.Face);
@@ -892,7 +903,7 @@ namespace TsControlor.Manager
         }
 
         /// <summary>
-        /// The result code is not checked, and the timer is not stopped. Any reply is turned into a
+        /// The timer is stopped, but the result code is not checked. Any reply is turned into a
         /// Coordinate built in N, E, H order, plus the instrument height dHi.
         /// </summary>
         private void doAfterGetGetStationCoord(GetStationResult coord)
@@ -901,6 +912,7 @@ namespace TsControlor.Manager
             {
                 return;
             }
+            StopTimming();
             DoAfterGetStationCoord?.Invoke(this, new Coordinate(coord.dN0, coord.dE0, coord.dH0), coord.dHi);
         }
         /// <summary>
