@@ -336,6 +336,8 @@ namespace TsControlor.Manager
             {
                 if (CmdManager.GetInstrumentName(getInstrumentName).IsSuccess)
                     StartTimming(doAfterGetInstrumentNameTimeOut);
+                else
+                    DoAfterGetInstrumentNameTimeOut?.Invoke(this);
             }
             else
                 DoAfterGetInstrumentNameTimeOut?.Invoke(this);
@@ -444,7 +446,12 @@ namespace TsControlor.Manager
         public CommonExecuteResult GetPrismConst(bool startTimingEvenIfSendFail = true)
         {
             if (haveDisposed) return HaveDisposedRes;
-            var cer= CmdManager.GetRefectorConst(DoAfterGetPrismConst);
+            var cer= CmdManager.GetRefectorConst(prismConst =>
+            {
+                if (haveDisposed) return;
+                StopTimming();
+                DoAfterGetPrismConst?.Invoke(prismConst);
+            });
             if (cer.IsSuccess || startTimingEvenIfSendFail)
             {
                 getInstrumentTypeTimes = 0;
@@ -528,6 +535,8 @@ namespace TsControlor.Manager
         {
             // The previous controller is cleared first, so a failed or unsupported method leaves
             // SendReceiveController null rather than the old link.
+            if (haveStarted)
+                return new CommonExecuteResult(new Exception(FormatHelper.GetWord("The_instrument_has_been_connected_but_not_released")));
             SendReceiveController = null;
             switch (Instrument.Connect_METHOD)
             {
