@@ -143,16 +143,20 @@ namespace TsControlor.Model
                     {
                         lastestYaw = QuariLor.AngCoordCaculater.GetAzimuth(pt.Y, pt.X, dirPointY, dirPointX);
                     }
+
+                    tsYawFittingCoordsBuff[0].Free();
+                    tsYawFittingCoordsBuff.RemoveAt(0);
                     
                     return true;
                 }
                 else
                 {
                     var azi = QuariLor.AngCoordCaculater.GetAzimuth(firstPoint.Y, firstPoint.X, pt.Y, pt.X);
-                    // The difference is taken without wrapping at 360, so headings just either
-                    // side of north, such as 359 and 1, count as a 358 degree change and the point
-                    // is rejected.
-                    if (System.Math.Abs(azi - lastestYaw) > AzimuthChangeThreshold)
+                    // The difference is wrapped at 360, so headings just either side of north,
+                    // such as 359 and 1, count as a 2 degree change.
+                    var aziDiff = System.Math.Abs(azi - lastestYaw);
+                    if (aziDiff > 180) aziDiff = 360 - aziDiff;
+                    if (aziDiff > AzimuthChangeThreshold)
                     {
                         return false;
                     }
@@ -180,7 +184,7 @@ namespace TsControlor.Model
                             // If the heading has turned more than twice AzimuthChangeThreshold (6
                             // degrees by default) since the first segment, the oldest point is
                             // dropped and yaw00 is measured again from the new first two points.
-                            if(System.Math.Abs(yaw00 - lastestYaw) > AzimuthChangeThreshold * 2)
+                            if(System.Math.Abs(AngCoordCaculater.GetdHar(lastestYaw, yaw00)) > AzimuthChangeThreshold * 2)
                             {
                                 tsYawFittingCoordsBuff[0].Free();
                                 tsYawFittingCoordsBuff.RemoveAt(0);
@@ -289,7 +293,7 @@ namespace TsControlor.Model
             // side the track bends to; a diff between 0 and 180 means it bends to the right.
             var azi1 = QuariLor.AngCoordCaculater.GetAzimuth(buf[0].Y, buf[0].X, pt.Y, pt.X);
             var azi2 = QuariLor.AngCoordCaculater.GetAzimuth(buf[0].Y, buf[0].X, buf[1].Y, buf[1].X);
-            var diff = azi1 - azi2;
+            var diff = AngCoordCaculater.GetdHar(azi2, azi1);
             //找各坐标的公共方向
             //量1=控制输出的方向向量(不是方向)
             //量2=新输出方向上，投影为单位步长，对应的坐标偏移OFFSET量
@@ -365,9 +369,9 @@ namespace TsControlor.Model
             ctrlVectorX += correctOffset;//将修正X坐标作为下一个拟合点
 
             //拟合的下一点坐标
-            dirPointX = pt.X + ctrlVectorX * lineDir_VectorX.X +
+            dirPointX = buf[0].X + ctrlVectorX * lineDir_VectorX.X +
                 ctrlVectorY * lineDir_VectorY.X;
-            dirPointY = pt.Y + ctrlVectorX * lineDir_VectorX.Y +
+            dirPointY = buf[0].Y + ctrlVectorX * lineDir_VectorX.Y +
                 ctrlVectorY * lineDir_VectorY.Y;
             lineDir_VectorX.Free();
             lineDir_VectorY.Free();
