@@ -33,8 +33,8 @@ namespace TsControlor.Model
         }
 
         /// <summary>
-        /// Snapshot of the first list ever built. It is filled only once, so SetDefault and
-        /// ReSetBaseDir restore that first order even after the method or base direction changes.
+        /// Snapshot of the first list built by Initial. It is filled once per Initial, so SetDefault and
+        /// ReSetBaseDir restore that order even after the method or base direction changes.
         /// </summary>
         private readonly List<Target> initalTargetList = new List<Target>(150);
 
@@ -114,6 +114,7 @@ namespace TsControlor.Model
             {
                 return;
             }
+            initalTargetList.Clear();
             initialTargetList();
         }
 
@@ -270,11 +271,17 @@ namespace TsControlor.Model
             // The target moves on first; when the skipped target is the last one nothing is moved
             // and false is returned.
             var c = this.CurrentTarget;
-            bool isOk = this.Next();
+            int next = this.Targets.IndexOf(c) + 1;
+            while (next < this.Targets.Count && this.Targets[next].PointName == c.PointName)
+            {
+                next++;
+            }
+            bool isOk = next < this.Targets.Count;
             if (!isOk)
             {
                 return false;
             }
+            this.CurrentTarget = this.Targets[next];
             // Every face of the skipped point moves to the end, keeping their order, and is
             // flagged so the round can measure them in time left after the others.
             List<Target> skipedTargets = Targets.Where(t => t.PointName == c.PointName).ToList();
