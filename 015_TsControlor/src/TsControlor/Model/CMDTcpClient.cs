@@ -168,13 +168,24 @@ namespace TsControlor.Model
             TcpClient = new TcpClient();
             try
             {
-                // The state is set to connected in the callback without calling EndConnect, so a
-                // failed asynchronous connect is not reported here.
+                // The callback completes the connect with EndConnect; a failed asynchronous
+                // connect is reported and the client is released.
                 TcpClient.BeginConnect(HostName, SeverPort, (ar) =>
                 {
+                    var client = (TcpClient)ar.AsyncState;
+                    try
+                    {
+                        client.EndConnect(ar);
+                    }
+                    catch (Exception ex)
+                    {
+                        MsgBroadCast?.Invoke(ex.Message, this, true);
+                        if (ReferenceEquals(this.TcpClient, client)) DisposeTcpClient();
+                        return;
+                    }
                     State = "已连接服务器";
                     ReadyForConnetInstrEvent?.Invoke(this);
-                }, null);
+                }, TcpClient);
                 result.IsSuccess = true;
             }
             catch (Exception er)
