@@ -367,9 +367,9 @@ namespace TsControlor.Model
                         double tempHdDiff = Math.Abs(hd1 - hd2) * 1000;
                         var tempIndexError = Math.Abs(indexError1 - indexError2);
                         var tempVarReadDiff = Math.Abs((Var1 - Var2) * 3600);
-                        // This difference keeps its sign, so the pair order decides whether a
-                        // spread is recorded; a negative value never beats the starting maximum.
-                        var tempZeroAngleDiff = (A1 - A2) * 3600;
+                        // The magnitude of this difference is taken, so the pair order does not
+                        // decide whether a spread is recorded.
+                        var tempZeroAngleDiff = Math.Abs((A1 - A2) * 3600);
                         if (tempHdDiff > mulChQuality.MaxHdDiff)
                         {
                             mulChQuality.MaxHdDiff = tempHdDiff;
