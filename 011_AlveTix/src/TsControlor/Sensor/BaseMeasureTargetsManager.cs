@@ -213,6 +213,7 @@ namespace TsControlor.Sensor
                     risDoAfterInstrumentConnectAbnormal();
                     return false;
                 }
+                tsGetSdTime = DateTime.Now;
                 return true;
             }
             return false;

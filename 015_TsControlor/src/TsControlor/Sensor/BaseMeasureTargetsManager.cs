@@ -141,6 +141,7 @@ namespace TsControlor.Sensor
                 risDoAfterInstrumentConnectAbnormal();
                 return false;
             }
+            tsGetSdTime = DateTime.Now;
             return true;
         }
 
@@ -312,6 +313,7 @@ namespace TsControlor.Sensor
                     }
                     SetTs();
                     OnMsgBroadCast?.Invoke(FormatHelper.GetWord("Jump_to_the_next_target"));
+                    getSdTime = 0;
                     this.CurrentTargetIndex++;
                     if (CurrentTargetIndex < TargetPositions.Count)
                     {
