@@ -612,8 +612,9 @@ namespace TsControlor.Sensor
         [Description("测站断开后，timmer也要中断")]
         protected void risDoAfterInstrumentConnectAbnormal()
         {
+            var handler = DoAfterInstrumentAbnormal;
             Stop();
-            DoAfterInstrumentAbnormal?.Invoke();
+            handler?.Invoke();
         }
 
         private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
@@ -657,6 +658,11 @@ namespace TsControlor.Sensor
 
         protected virtual void ReStart()
         {
+            if (timer == null)
+            {
+                timer = new System.Timers.Timer() { Interval = 1000, AutoReset = false };
+                timer.Elapsed += Timer_Elapsed;
+            }
             IsStopped = false;
         }
 
@@ -679,7 +685,7 @@ namespace TsControlor.Sensor
 
         /// <summary>
         /// Only the first call has effect. It clears every callback and disposes the timer, so a
-        /// stopped manager cannot restart its watchdog.
+        /// stopped manager cannot restart its watchdog until ReStart.
         /// </summary>
         public virtual void Stop()
         {

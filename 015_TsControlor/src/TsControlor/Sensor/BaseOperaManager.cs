@@ -44,8 +44,9 @@ namespace TsControlor.Sensor
         [Description("测站断开后，timmer也要中断")]
         protected void risDoAfterInstrumentConnectAbnormal()
         {
+            var handler = DoAfterInstrumentAbnormal;
             this.Stop();
-            DoAfterInstrumentAbnormal?.Invoke();
+            handler?.Invoke();
         }
 
 
@@ -94,6 +95,13 @@ namespace TsControlor.Sensor
         }
         protected virtual void ReStart()
         {
+            if (timer == null)
+            {
+                timer = new System.Timers.Timer();
+                timer.Interval = 1000;
+                timer.AutoReset = false;
+                timer.Elapsed += Timer_Elapsed;
+            }
             this.IsStopped = false;
         }
 
@@ -111,7 +119,7 @@ namespace TsControlor.Sensor
 
         /// <summary>
         /// Runs only once. The message callbacks are cleared so late instrument replies tell the
-        /// caller nothing, and the timer is disposed, so StartTimmer does nothing after this.
+        /// caller nothing, and the timer is disposed, so StartTimmer does nothing until ReStart.
         /// </summary>
         public virtual void Stop()
         {
