@@ -100,7 +100,7 @@ namespace TsControlor.Sensor
                 var pcom = new ComManager(Param.COM, Param.BaudRate, parity, Param.DataBits, stopBits);
                 pcom.ReadyForConnetInstrEvent = async _ =>
                 {
-                    await ReadyForConnetInstrEvent?.Invoke(this);
+                    await (ReadyForConnetInstrEvent?.Invoke(this) ?? Task.CompletedTask);
                 };
                 pcom.MsgBroadCast = (s, c, b) =>
                 {
@@ -122,7 +122,7 @@ namespace TsControlor.Sensor
 
                 client.ReadyForConnetInstrEvent = async _ =>
                 {
-                    await ReadyForConnetInstrEvent?.Invoke(this);
+                    await (ReadyForConnetInstrEvent?.Invoke(this) ?? Task.CompletedTask);
                 };
                 client.MsgBroadCast = (s, c, b) =>
                 {
@@ -142,7 +142,7 @@ namespace TsControlor.Sensor
 
                 server.ReadyForConnetInstrEvent = async _ =>
                 {
-                    await ReadyForConnetInstrEvent?.Invoke(this);
+                    await (ReadyForConnetInstrEvent?.Invoke(this) ?? Task.CompletedTask);
                 };
                 server.MsgBroadCast = (s, c, b) =>
                 {
@@ -162,7 +162,7 @@ namespace TsControlor.Sensor
                 var pcom = new BluetoothManager(BluetoothDeviceInfo, "0000");
                 pcom.ReadyForConnetInstrEvent = async _ =>
                 {
-                    await ReadyForConnetInstrEvent?.Invoke(this);
+                    await (ReadyForConnetInstrEvent?.Invoke(this) ?? Task.CompletedTask);
                 };
                 pcom.MsgBroadCast = (s, c, b) =>
                 {
@@ -179,10 +179,16 @@ namespace TsControlor.Sensor
             // The forwarder reads this class's NewBytesReceive, whose getter returns
             // comm.NewBytesReceive, which is this forwarder. Both the handler and the sender
             // passed on must be checked before changing this.
-            this.comm.NewBytesReceive = async (sender, bytes, len) =>
+            Func<IDataReceiver, byte[], int, Task> forwarder = null;
+            forwarder = async (sender, bytes, len) =>
             {
-                await NewBytesReceive?.Invoke(this, bytes, len);
+                var handler = NewBytesReceive;
+                if (handler != null && handler != forwarder)
+                {
+                    await handler(this, bytes, len);
+                }
             };
+            this.comm.NewBytesReceive = forwarder;
             // Each call to Start adds one more handler to the new comm.
             this.comm.PropertyChanged += (b, e) =>
             {
