@@ -100,6 +100,7 @@ namespace TsControlor.Sensor
             {
                 this.DoAfterInstrumentAbnormal?.Invoke();
                 releaseCallBack();
+                base.Stop();
             }
             else
             {
@@ -109,6 +110,7 @@ namespace TsControlor.Sensor
                 {
                     this.DoAfterInstrumentAbnormal?.Invoke();
                     releaseCallBack();
+                    base.Stop();
                 }
             }
 
