@@ -389,6 +389,8 @@ namespace TsControlor.Sensor
             // Set must come before Dispose so a thread blocked in WaitOne wakes and sees the stop
             // flag.
             manual.Set();
+            var worker = ProcessCoordinateThread;
+            if (worker != null && worker != Thread.CurrentThread) worker.Join();
             manual.Dispose();
             ProcessCoordinateThread = null;
             OnDataReceive = null;
