@@ -615,7 +615,7 @@ namespace TsControlor
         /// <summary>
         /// 转动摄像镜头至目标点，“确认”，点击“下一个目标点”
         /// </summary>
-        public const string RotateThCameraLensToTheTargetPointConfirmAndClickNext = "ClickOnTheCornerOfTheImageConfirmAndThenClickNext";
+        public const string RotateThCameraLensToTheTargetPointConfirmAndClickNext = "RotateThCameraLensToTheTargetPointConfirmAndClickNext";
         /// <summary>
         /// 校准
         /// </summary>

@@ -41,9 +41,7 @@ namespace TsControlor
 			// ExecutingTurn is registered again further down with a trailing ellipsis. Which of
 			// the two texts is kept depends on how FormatHelper.AddFormat handles a repeated key.
 			FormatHelper.AddFormat(ExecutingTurn, "正在旋转");
-			// This literal key is repeated on the next line with a different text. Only one of the
-			// two can be returned for the key, depending on how AddFormat treats a repeat.
-			FormatHelper.AddFormat("ClickOnTheCornerOfTheImageConfirmAndThenClickNext", "相机镜头旋转到目标点,确定后点击‘下一步’");
+			FormatHelper.AddFormat(RotateThCameraLensToTheTargetPointConfirmAndClickNext, "相机镜头旋转到目标点,确定后点击‘下一步’");
 			FormatHelper.AddFormat("ClickOnTheCornerOfTheImageConfirmAndThenClickNext", "点击图像上的角点,确定后点击‘下一步’按钮");
 			FormatHelper.AddFormat(FinishTurn, "完成旋转");
 			FormatHelper.AddFormat(Next, "下一步");
