@@ -526,7 +526,7 @@ namespace TMOS_BLL.MsBLL
             //2.权限判断
             if (TMOSTask.TaskType != TaskType.MultiStFxdMs && AuthorityExtend.RestrictIntrumentTypeOrId(GetAuthorityBLL.Authority) && string.IsNullOrWhiteSpace(ts.InstrumentID))
             {
-                return new CommonExecuteResult<TMOSTS>(new Exception(FormatHelper.GetWord("The_instrument_has_not_been_initialized_please_initialize_it_first_format")));
+                return new CommonExecuteResult<TMOSTS>(new Exception(FormatHelper.GetWord("The_instrument_has_not_been_initialized_please_initialize_it_first_format", Station.Instrument_Name)));
             }
             return  new CommonExecuteResult<TMOSTS>(ts);
         }

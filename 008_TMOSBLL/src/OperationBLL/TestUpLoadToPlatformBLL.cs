@@ -139,7 +139,7 @@ namespace TMOS_BLL.OperationBLL
             var team = getTeam();
             for (int cyc = this.SelectCyc; cyc <= this.SelectCyc2 && !token.IsCancellationRequested; cyc++)
             {
-                risDisProcess(max, process++, FormatHelper.GetWord("ExecutingUpLoadThePeroidData"));
+                risDisProcess(max, process++, FormatHelper.GetWord("ExecutingUpLoadThePeroidData", cyc));
                 // Logs from the previous cycle are broadcast at the start of the next pass. The
                 // last cycle's logs are flushed after the loop.
                 if (Platform.Logs.Count > 0)

@@ -458,7 +458,7 @@ namespace TsControlor
                 }
                 else
                 {
-                    this.Msg = FormatHelper.GetWord("Current_Horizontal_Partition_Search_Times");
+                    this.Msg = FormatHelper.GetWord("Current_Horizontal_Partition_Search_Times", currentHorAreaSearchTime);
                     GetSd(CurrentSearchArea.GetSearchAreaPosition());
                 }
             }

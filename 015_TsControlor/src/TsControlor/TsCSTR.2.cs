@@ -344,9 +344,8 @@ namespace TsControlor
 			FormatHelper.AddFormat(LoginFailedFormat, "登录失败: {0}");
 			FormatHelper.AddFormat(OutputDataIng, "正在输出数据...");
 			FormatHelper.AddFormat(Coordinate_Datum, "坐标基准");
-			// This literal holds named braces rather than a numeric index. Callers must not pass
-			// it to string.Format expecting substitution by position.
-			FormatHelper.AddFormat(Current_Horizontal_Partition_Search_Times, "当前【水平分区】搜索次数：{currentHorAreaSearchTime}，再次搜索");
+			// {0} is the current horizontal-partition search count.
+			FormatHelper.AddFormat(Current_Horizontal_Partition_Search_Times, "当前【水平分区】搜索次数：{0}，再次搜索");
 			FormatHelper.AddFormat(CumulativedZ, "累计dZ");
 			FormatHelper.AddFormat(Internal_error_PortStatus_Manager_cannot_be_null, "内部错误：PortStatusManager不能为null");
 			FormatHelper.AddFormat(Select_X_axis_direction_title, "选择X轴方向:");
@@ -597,9 +596,8 @@ namespace TsControlor
 			FormatHelper.AddFormat(MaxTask5DF28FBE, "任务已达到最大上限");
 			FormatHelper.AddFormat(ProtectCover522465AD, "判断保护罩已开启");
 			FormatHelper.AddFormat(MustName586B5199, "必须填写名称");
-			// This and several later texts contain named braces such as
-			// {CurrentState.Description}. These are not numeric placeholders, so the caller must
-			// supply the text by other means.
+			// This text contains a named brace, {CurrentState.Description}. It is not a numeric
+			// placeholder, so the caller must supply the text by other means.
 			FormatHelper.AddFormat(State5F53524D, "当前状态：{CurrentState.Description}");
 			FormatHelper.AddFormat(Instrument5F53524DFormat, "当前仪器ID：{0}");
 			FormatHelper.AddFormat(Automatic_leveling_and_seat_adjustment_completed, "自动安平基坐调整完成");
@@ -781,7 +779,7 @@ namespace TsControlor
 			FormatHelper.AddFormat(Conversion_results, "转换成果");
 			FormatHelper.AddFormat(NoTargetFoundFormat, "没发现目标：{0}");
 			FormatHelper.AddFormat(Deserialization_error_format, "反序列化错误，内容：{0}");
-			FormatHelper.AddFormat(CovertToPlyFileFormat, "正在转换为ply模型文件：{mxDxfFileName}...");
+			FormatHelper.AddFormat(CovertToPlyFileFormat, "正在转换为ply模型文件：{0}...");
 			FormatHelper.AddFormat(Client, "客户端");
 			FormatHelper.AddFormat(HeartbeatTest, "心跳测试");
 			FormatHelper.AddFormat(PeriodRangeConvergenceFormat, "{0}第{1}-{2}周期净空收敛");
@@ -1072,7 +1070,7 @@ namespace TsControlor
 			FormatHelper.AddFormat(MeanSquareErrorRainfallFormat, "雨量中误差：{0:F2}mm");
 			FormatHelper.AddFormat(TypeFailedConfirmOpenPlease8BBE5907, "打开设备失败,请检查设备类型和设备索引号是否正确");
 			FormatHelper.AddFormat(Actual_measurement, "实测");
-			FormatHelper.AddFormat(The_instrument_has_not_been_initialized_please_initialize_it_first_format, "{Station.Instrument_Name}仪器未初始化，请先进行初始化");
+			FormatHelper.AddFormat(The_instrument_has_not_been_initialized_please_initialize_it_first_format, "{0}仪器未初始化，请先进行初始化");
 			FormatHelper.AddFormat(Simple_Hexadecimal_Protocol, "简单十六进制协议");
 			FormatHelper.AddFormat(Distance_measurement_anomal_format, "测距异常：{0}");
 			FormatHelper.AddFormat(SimpleCoordOuputBestReportNameFormat, "{0}第{1}-{2}周期多点单周期坐标");
@@ -1232,8 +1230,8 @@ namespace TsControlor
 			FormatHelper.AddFormat(Occurred_during_distance_measurement_format, "测距时发生：{0}");
 			FormatHelper.AddFormat(Extended_frame, "扩展帧 ");
 			FormatHelper.AddFormat(Value, "值");
-			// This text holds a named brace instead of {0}.
-			FormatHelper.AddFormat(ExecutingUpLoadThePeroidData, "正在上传第{cyc}周期");
+			// {0} is the period number.
+			FormatHelper.AddFormat(ExecutingUpLoadThePeroidData, "正在上传第{0}周期");
 			FormatHelper.AddFormat(DataReceiveFromCANFormat, "接收到CAN ID:0x{0:X8} {1:G} {2:G} 长度:{3:D1} 数据:");
 			FormatHelper.AddFormat(DirectionHorizontalFormat, "水平方向：{0:F4}");
 			FormatHelper.AddFormat(RemarkHeader, "    备注    ");
@@ -1474,8 +1472,8 @@ namespace TsControlor
 			FormatHelper.AddFormat(ProtectCoverConnectIngFormat, "保护罩{0}正在连接中...");
 			FormatHelper.AddFormat(FoundationDitchCycReportUserDataTips, "必须设置好点组、断面、三级预警值，平面以N方向为水平位移方向#用户数据，以英文逗号间隔，输入：监测人员,联系方式,监测单位,工况");
 			FormatHelper.AddFormat(AdjExcelIntroduce, "必须有2个以上控制点，足够推算其余点坐标；");
-			// This text contains {Cyc} rather than a numeric index.
-			FormatHelper.AddFormat(LoopFailedCycleDataNoCalculatePleaseCaRoundDataFstFormat, "第{Cyc}周期计算失败，原因：没有测回数据，请先进行测回统计。");
+			// {0} is the period number.
+			FormatHelper.AddFormat(LoopFailedCycleDataNoCalculatePleaseCaRoundDataFstFormat, "第{0}周期计算失败，原因：没有测回数据，请先进行测回统计。");
 			FormatHelper.AddFormat(InstrumentPowerBreak, "仪器已断电");
 			FormatHelper.AddFormat(AdjustmentMode, "平差模式");
 			FormatHelper.AddFormat(Rainfall, "雨量");
