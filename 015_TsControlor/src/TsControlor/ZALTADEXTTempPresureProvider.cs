@@ -35,7 +35,7 @@ namespace TsControlor
                 }
                 var tp = new Model.TempPressure()
                 {
-                    Pressure = Math.Min(Math.Max(Convert.ToDouble(m.Groups["pressure"].Value), 102500d), 105000d),
+                    Pressure = Convert.ToDouble(m.Groups["pressure"].Value),
                     Temperature = Convert.ToDouble(m.Groups["temp"].Value)
                 };
                 return tp;
