@@ -81,6 +81,7 @@ namespace FDorleRaUpLoad
                 MyTcpClient.CloseAndDisposeTcpClient(client);
                 return ExecuteResult.SetInnerExecption(e);
             }
+            MyTcpClient.CloseAndDisposeTcpClient(client);
             // Zero bytes means the server closed the connection without replying.
             if (length < 1)
                 return ExecuteResult.SetInnerExecption(new Exception("服务器响应超时"));
