@@ -113,7 +113,7 @@ namespace JalvoNo
         public static Geometry3D GetGeometry(this FmosCylinder fmosCylinder)
         {
             MeshBuilder builder = new MeshBuilder(false, false, false);
-            builder.AddCylinder(new Point3D(fmosCylinder.P1.X, fmosCylinder.P1.Y, fmosCylinder.P1.Z), new Point3D(fmosCylinder.P2.X, fmosCylinder.P2.Y, fmosCylinder.P2.Z), fmosCylinder.Radius, 32, true, true);
+            builder.AddCylinder(new Point3D(fmosCylinder.P1.X, fmosCylinder.P1.Y, fmosCylinder.P1.Z), new Point3D(fmosCylinder.P2.X, fmosCylinder.P2.Y, fmosCylinder.P2.Z), fmosCylinder.Radius * 2, 32, true, true);
             return builder.ToMesh(false);
         }
 
