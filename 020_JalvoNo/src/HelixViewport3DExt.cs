@@ -202,7 +202,7 @@ namespace JalvoNo
 
         public void DrawAxis(double centerX, double centerY, double centerZ, double AxistLenght = 10, double Diameter = 0.1)
         {
-            DrawAxis(new Point3D(centerX, centerY, centerZ) - basic, AxistLenght, Diameter);
+            DrawAxis(new Point3D(centerX, centerY, centerZ), AxistLenght, Diameter);
         }
         public void RemoveAxis()
         {
@@ -312,7 +312,7 @@ namespace JalvoNo
 
                 // The file is opened once here only to read the header colour and then closed
                 // before the importer opens it again.
-                using (var flow = new System.IO.FileStream(taldefenFlow, System.IO.FileMode.Open))
+                using (var flow = new System.IO.FileStream(taldefenFlow, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 using (var read = new System.IO.StreamReader(flow))
                 {
                     string line = null;
@@ -421,7 +421,7 @@ namespace JalvoNo
         /// <param name="minorDistance"></param>
         public void DrawGrid(double centerX, double centerY, double centerZ, double wholeWidth = 5, double minorDistance = 1)
         {
-            DrawGrid(new Point3D(centerX, centerY, centerZ) - basic, wholeWidth, wholeWidth, minorDistance);
+            DrawGrid(new Point3D(centerX, centerY, centerZ), wholeWidth, wholeWidth, minorDistance);
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace JalvoNo
         /// <param name="minorDistance"></param>
         public void DrawGrid(double centerX, double centerY, double centerZ, double xWidth,double yWidth, double minorDistance = 1)
         {
-            DrawGrid(new Point3D(centerX, centerY, centerZ) - basic, xWidth,yWidth, minorDistance);
+            DrawGrid(new Point3D(centerX, centerY, centerZ), xWidth,yWidth, minorDistance);
         }
         public void DrawGrid(Point3D Center, double xWidth,double yWidth, double minorDistance = 1)
         {
@@ -477,21 +477,21 @@ namespace JalvoNo
                 Y = centerY,
                 Z = centerZ
             };
-            DrawGrid(point - basic, Lenght, Lenght, 1);
-            DrawAxis(point - basic, Lenght, Diameter);
+            DrawGrid(point, Lenght, Lenght, 1);
+            DrawAxis(point, Lenght, Diameter);
         }
 
         public void SetGridAndAxis(Point3D point, double Lenght, double Diameter = 0.1)
         {
             if (Lenght <= 0)
                 return;
-            DrawGrid(point - basic, Lenght,Lenght, 1);
-            DrawAxis(point - basic, Lenght, Diameter);
+            DrawGrid(point, Lenght,Lenght, 1);
+            DrawAxis(point, Lenght, Diameter);
         }
 
         public void SetAxis(Point3D point, double Lenght, double Diameter = 0.1)
         {
-            DrawAxis(point - basic, Lenght, Diameter);
+            DrawAxis(point, Lenght, Diameter);
         }
 
         public void SetCameraDefaultPos(double x = 0, double y = 0, double z = 0)
@@ -612,9 +612,8 @@ namespace JalvoNo
 
         public void ReSetText(TextBlock txt, Point3D position)
         {
-            // The position is stored as given, without subtracting the origin offset, unlike
-            // DrawText.
-            Overlay.SetPosition3D(txt, position);
+            // The origin offset is subtracted, as in DrawText.
+            Overlay.SetPosition3D(txt, position - basic);
         }
 
         public TextBlock DrawText(Point3D position, string txt, double fontSize = 18, Color? color = null)
@@ -624,14 +623,13 @@ namespace JalvoNo
             {
                 brush = new SolidColorBrush(color.Value);
             }
-            // The offset is subtracted here and again in the brush overload, so text from this
-            // overload is shifted twice.
-            return DrawText(position - basic, txt, fontSize, brush);
+            // The offset is subtracted in the brush overload.
+            return DrawText(position, txt, fontSize, brush);
         }
 
         public TextBlock DrawText(double x, double y, double z, string txt, double fontSize = 18, Brush brush = null)
         {
-            return DrawText(new Point3D(x, y, z) - basic, txt, fontSize, brush);
+            return DrawText(new Point3D(x, y, z), txt, fontSize, brush);
         }
 
         public TextVisual3D DrawText2(Point3D position, string text)
@@ -816,7 +814,7 @@ namespace JalvoNo
         /// <param name="radius"></param>
         public Ellipse DrawPoint(double x, double y, double z, double radius = 4, Brush bresh = null)
         {
-            return DrawPoint(new Point3D(x, y, z) - basic, radius, bresh);
+            return DrawPoint(new Point3D(x, y, z), radius, bresh);
         }
 
         /// <summary>
@@ -945,6 +943,7 @@ namespace JalvoNo
         #region 鼠标跳起通过设置不透明度改变材质颜色
         private void HeightLight(MeshElement3D geometry)
         {
+            if (geometry.Fill == null) return;
             // The brush is cloned before changing opacity because a shared or frozen brush such as
             // one from Brushes cannot be modified in place.
             var brush = geometry.Fill.Clone();
@@ -954,6 +953,7 @@ namespace JalvoNo
 
         private void DownLight(MeshElement3D geometry)
         {
+            if (geometry.Fill == null) return;
             var brush = geometry.Fill.Clone();
             brush.Opacity = 1;
             geometry.Fill = brush;
