@@ -122,9 +122,8 @@ namespace AlteNia
                         ctrlType = 2;
                     }
                 }
-                // Reflector is dereferenced here, so every exported point needs a matching
-                // reflector.
-                sb.AppendLine($"{point.POINT_NAME},{((point.Reflector.haveRefl) ? "atr" : "noref")},{point.N},{point.E},{point.Z},{ctrlType}");
+                // A point without a matching reflector is written as noref.
+                sb.AppendLine($"{point.POINT_NAME},{((point.Reflector?.haveRefl == true) ? "atr" : "noref")},{point.N},{point.E},{point.Z},{ctrlType}");
             }
 
             var instrumentBLL = new InstrumentBLL(dataCollection.TMOSProject.DBName);
