@@ -70,8 +70,9 @@ namespace AlteNia
             foreach (CycInfo stInfo in dataCollection.CycInfos)
             {
                 var stOris = dataCollection.OriginalDatas.Where(t => t.StationId == stInfo.PointId);
+                if (!stOris.Any()) continue;
                 // Rounds are zero-based CH values, so the round count is the highest CH plus one.
-                // Max throws for a station with no observations.
+                // A station with no observations is skipped above.
                 int period = stOris.Max(t => t.CH) + 1;
                 // A vertical angle above 180 degrees marks face-two readings, written as 1 in the
                 // station header.
@@ -108,7 +109,7 @@ namespace AlteNia
             + $",{MathTool.DegToRad(d.Var).ToString("F5")}"//5
             + $",{d.SD.ToString("F5")}"//6 距离
             + $",{sp.TargetHeight.ToString("F5")}"//7 棱镜高
-            + $",{sp.Reflector.Prism_Constant.ToString("F2")}"//8 棱镜常数
+            + $",{(sp.Reflector?.Prism_Constant ?? 0).ToString("F2")}"//8 棱镜常数
             + $",{0.00}"//9 棱镜偏距
             + $",{stInfo.Temperature}"//10 摄氏度
             + $",{stInfo.Pressure}"//11 mmhg
