@@ -108,13 +108,16 @@ namespace AlteNia.ZentaRen
                 }));
 
                 res = await client.SendData("calc-data", Encoding.UTF8.GetBytes(json));
+                if (!res.IsSuccess)
+                {
+                    return new CommonExecuteResult<string>(res);
+                }
                 if (Debugger.IsAttached)
                 {
                     Console.WriteLine(json);
                 }
             }
-            // Only the last send's result is checked, so an earlier failed message is not
-            // reported.
+            // A failed message ends the upload above, so an earlier failure is reported.
             if (res.IsSuccess)
             {
                 return new CommonExecuteResult<string>("");
