@@ -4,6 +4,7 @@ using QuariLor;
 using QuariLor.TIN;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Linq;
@@ -185,8 +186,8 @@ namespace NetDxfExtend
                 bool is_continue = false;
                 for (int j = 0; j < sourcePolylines.Count; j++)
                 {
-                    // Faces are compared by Index, which getPolylines sets only for faces built
-                    // from lines.
+                    // Faces are compared by Index, which getPolylines sets for every face it
+                    // stores.
                     if (sourcePolylines[j].Index == allPolylines[i].Index)
                     {
                         is_continue = true;
@@ -315,9 +316,10 @@ namespace NetDxfExtend
 
                 if (entityObject is netDxf.Entities.Face3D face3D)
                 {
-                    // Faces from Face3D keep Index at 0, the same as the first face built from
-                    // lines.
-                    polylines.Add(GetPolyline(face3D, insert.Block.Name));
+                    // Faces from Face3D get their own Index, like faces built from lines.
+                    var facePolyline = GetPolyline(face3D, insert.Block.Name);
+                    facePolyline.Index = polylines.Count;
+                    polylines.Add(facePolyline);
                     continue;
                 }
             }
@@ -429,9 +431,9 @@ namespace NetDxfExtend
             for (int i = 0; i < allPoints.Count; i++)
             {
                 var pt = allPoints[i];
-                // The numbers are joined using the current culture, so a comma decimal separator
-                // would break the format.
-                stringBuilder.AppendLine(string.Join(" ",pt.X,pt.Y,pt.Z));
+                // The numbers are written using the invariant culture, so the decimal separator
+                // is always a dot.
+                stringBuilder.AppendLine(string.Join(" ",pt.X.ToString(CultureInfo.InvariantCulture),pt.Y.ToString(CultureInfo.InvariantCulture),pt.Z.ToString(CultureInfo.InvariantCulture)));
             }
             for (int i=0;i<allFaces.Count;i++)
             {

@@ -20,8 +20,8 @@ namespace NetDxfExtend
         public string BlockName { get; set; }
 
         /// <summary>
-        /// Position in the face list when added from lines; used to tell faces apart while
-        /// chaining.
+        /// Position in the face list when added from lines or a 3D face; used to tell faces
+        /// apart while chaining.
         /// </summary>
         public int Index { get; set; }
 
