@@ -58,8 +58,11 @@ namespace NetDxfExtend
                 nextVec[0] = nextPt.X - MidPt.X;
                 nextVec[1] = nextPt.Y - MidPt.Y;
                 nextVec[2] = nextPt.Z - MidPt.Z;
-                if (VectorTool.GetAngle(lastVec, nextVec) == 0) continue;
-                Normal = VectorTool.GetUnit(VectorTool.CrossProduct(lastVec, nextVec));
+                // A straight corner, its neighbors collinear either way, has a cross product of
+                // about zero length and is skipped (GetAngle is in degrees and in the XY plane only).
+                var cross = VectorTool.CrossProduct(lastVec, nextVec);
+                if (VectorTool.GetLenght(cross[0], cross[1], cross[2]) <= 1e-5 * VectorTool.GetLenght(lastVec[0], lastVec[1], lastVec[2]) * VectorTool.GetLenght(nextVec[0], nextVec[1], nextVec[2])) continue;
+                Normal = VectorTool.GetUnit(cross);
                 Origin = new double[3] { MidPt.X, MidPt.Y, MidPt.Z };
                 YAxis = VectorTool.GetUnit(nextVec);
                 // YAxis and Normal are unit vectors at right angles, so their cross product XAxis
@@ -70,14 +73,13 @@ namespace NetDxfExtend
         }
 
         /// <summary>
-        /// Tests for exact zero distance from the plane with no tolerance, so rounding error
-        /// rejects points that are nearly on the face.
+        /// Tests whether the distance from the plane is within 1e-5.
         /// </summary>
         public bool IsPointOnFace(Vector3 point)
         {
             double[] vec = VectorTool.Reduce(new double[] { point.X, point.Y, point.Z }, Origin);
             var dot= VectorTool.DotProduct(vec, Normal);
-            return dot == 0;
+            return Math.Abs(dot) < 1e-5;
         }
 
         public Polyline SetPoints(IEnumerable<XYZ> points)
