@@ -198,7 +198,7 @@ namespace FShanghaiUpLoad
                 return;
             }
             // A setting is skipped when its project is no longer listed, when any lookup query
-            // fails, or when its schedule, team or task ID no longer matches. Skipped settings are
+            // fails, or when its schedule or task ID no longer matches. Skipped settings are
             // dropped from the file on the next save.
             foreach (var setting in settings)
             {
@@ -206,26 +206,26 @@ namespace FShanghaiUpLoad
                 if (prj == null) continue;
                 var taskBLL = new TMOSTaskBLL(setting.ProjectDb); taskBLL.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
                 List<TMOSTask> tasks;
-                if (!taskBLL.ListAll(out tasks)) continue;
+                if (!pjTasks.TryGetValue(prj.DBName, out tasks) && !taskBLL.ListAll(out tasks)) continue;
                 // These caches are filled here so that later project selections reuse the same
                 // lists.
-                pjTasks.Add(prj.DBName, tasks);
+                if (!pjTasks.ContainsKey(prj.DBName)) pjTasks.Add(prj.DBName, tasks);
                 var teamBLL = new TeamBLL(setting.ProjectDb); teamBLL.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
                 List<Team> teams;
-                if (!teamBLL.ListAll(out teams)) continue;
-                pjTeams.Add(prj.DBName, teams);
+                if (!pjTeams.TryGetValue(prj.DBName, out teams) && !teamBLL.ListAll(out teams)) continue;
+                if (!pjTeams.ContainsKey(prj.DBName)) pjTeams.Add(prj.DBName, teams);
                 var dtBLL = new DateTaskBLL(setting.ProjectDb); dtBLL.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
                 List<DateTask> dts;
-                if (!dtBLL.ListALL(out dts)) continue;
-                pjDts.Add(prj.DBName, dts);
+                if (!pjDts.TryGetValue(prj.DBName, out dts) && !dtBLL.ListALL(out dts)) continue;
+                if (!pjDts.ContainsKey(prj.DBName)) pjDts.Add(prj.DBName, dts);
                 var param = new TaskUpLoadParam(setting);
                 param.DateTask = dts.FirstOrDefault(t => t.ID == setting.DateTaskId);
                 param.Team = teams.FirstOrDefault(t => t.ID == setting.TeamId);
                 param.Task = tasks.FirstOrDefault(t => t.ID == setting.TaskId);
                 param.TMOSProject = prj;
-                // A missing team also drops the setting. Add and Update store -1 when no team is
-                // chosen, so such an entry does not survive a reload.
-                if (param.DateTask == null || param.Team == null || param.Task == null || param.TMOSProject == null) continue;
+                // A missing team does not drop the setting. Add and Update store -1 when no team is
+                // chosen, and such an entry is restored without a team.
+                if (param.DateTask == null || param.Task == null || param.TMOSProject == null) continue;
                 TaskUpLoadParams.Add(param);
             }
         }
