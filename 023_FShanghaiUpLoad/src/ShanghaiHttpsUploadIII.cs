@@ -394,7 +394,7 @@ namespace FShanghaiUpLoad
             List<Cyc> willLog = new List<Cyc>();
             foreach (var item in dataCollection.Cycs)
             {
-                var cInfo = cycBindBaseKeys.FirstOrDefault(t => t.ID == item.ID);
+                var cInfo = cycBindBaseKeys.FirstOrDefault(t => t.PointId == item.PointId);
                 if (cInfo == null)
                 {
                     continue;
@@ -409,7 +409,8 @@ namespace FShanghaiUpLoad
                     continue;
                 }
 
-                if (!cycBLL.GetModel(t => t.CYC == bsCyc && t.TaskId == taskId, out var tcyc))
+                var bsPid = item.PointId;
+                if (!cycBLL.GetModel(t => t.CYC == bsCyc && t.TaskId == taskId && t.PointId == bsPid, out var tcyc))
                 {
                     continue;
                 }
