@@ -60,6 +60,7 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
             else
             {
                 MeasuringTimeTask = timeTask;
+                haveClosed = false;
                 tm_CycTimmer.Start();
             }
         }
