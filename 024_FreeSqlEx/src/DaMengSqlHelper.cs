@@ -61,10 +61,15 @@ namespace FreeSqlEx
         /// <returns></returns>
         public CommonExecuteResult TestConnection(IDBAccount dBAccount, string sysdb = "SYSDBA")
         {
+            bool wasCached;
+            lock (FreeSqls)
+            {
+                wasCached = FreeSqls.ContainsKey(sysdb);
+            }
             try
             {
                 // Registers the sysdb connection in the shared cache; the finally block removes
-                // and disposes it again.
+                // and disposes it again unless it was cached before the test.
                 IFreeSql fsql = GetSpecificDbFreeSql(sysdb, dBAccount);
                 var sql = "SELECT TABLESPACE_NAME FROM DBA_TABLESPACES";
                 var storageTableSql = " SELECT COUNT(*) from \"SYSDBA\".\"##HISTOGRAMS_TABLE\" ";
@@ -78,7 +83,10 @@ namespace FreeSqlEx
             finally
             {
                 //测试过后不保存子数据库的连接字符串．
-                TryRelease(sysdb);
+                if (!wasCached)
+                {
+                    TryRelease(sysdb);
+                }
             }
         }
 
@@ -237,7 +245,7 @@ namespace FreeSqlEx
                 {
                     e.Command.CommandText = e.Command.CommandText.Replace(tableName, $"{db}_{tableName}");
                 }
-                if (e.Command.CommandText.Contains(tableName.ToUpper()))
+                if (tableName != tableName.ToUpper() && e.Command.CommandText.Contains(tableName.ToUpper()))
                 {
                     e.Command.CommandText = e.Command.CommandText.Replace(tableName.ToUpper(), $"{db}_{tableName.ToUpper()}");
                 }
