@@ -91,10 +91,13 @@ namespace FreeSqlEx
 
         /// <summary>
         /// Always connects to information_schema, whatever db is passed, and releases that cached
-        /// connection afterwards so a probe leaves no pooled instance behind.
+        /// connection afterwards when the probe created it, so a probe leaves no pooled instance behind.
         /// </summary>
         public CommonExecuteResult TestConnection(IDBAccount dBAccount, string db = MysqlSysDb)
         {
+            lock (FreeSqls)
+            {
+            bool existed = FreeSqls.ContainsKey(MysqlSysDb);
             try
             {
                 var fsql = FreeSqlHelper.GetSpecificDbFreeSql(MysqlSysDb, dBAccount);
@@ -110,7 +113,11 @@ namespace FreeSqlEx
             }
             finally
             {
-                TryRelease(MysqlSysDb);
+                if (!existed)
+                {
+                    TryRelease(MysqlSysDb);
+                }
+            }
             }
         }
 
@@ -350,15 +357,13 @@ namespace FreeSqlEx
                         continue;
                     }
                 }
-                // Matched by the property name, so a property mapped to another column name
-                // through ColumnAttribute.Name makes its real column look obsolete, and the
-                // comparison is case-sensitive.
+                // Matched by the property name, ignoring case.
                 modelColumnNames.Add(item.Name);
             }
             for (int i = 0; i < collumnNames.Count; i++)
             {
                 var item = collumnNames[i];
-                if (!modelColumnNames.Contains(item))
+                if (!modelColumnNames.Contains(item, StringComparer.OrdinalIgnoreCase))
                 {
                     try
                     {
