@@ -285,7 +285,7 @@ namespace FreeSqlEx
             for (int i = 0; i < collumnNames.Count; i++)
             {
                 var item = collumnNames[i];
-                if (!modelColumnNames.Contains(item))
+                if (!modelColumnNames.Contains(item, StringComparer.OrdinalIgnoreCase))
                 {
                     try
                     {
