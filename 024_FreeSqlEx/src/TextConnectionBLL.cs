@@ -152,6 +152,9 @@ namespace FreeSqlEx
                 UserID = UserID,
                 PassWord = PassWord,
                 DBType = DBType,
+                IsUseSSL = IsUseSSL,
+                IsUseCertificate = IsUseCertificate,
+                CAFile = CAFile,
             };
 
 
@@ -177,8 +180,7 @@ namespace FreeSqlEx
                 dbSetting.DBType = DBType;
                 dbSetting.IsUseSSL = IsUseSSL;
                 dbSetting.IsUseCertificate = IsUseCertificate;
-                // SSL and certificate options are stored here, but the DBAccount used for the test
-                // above does not include them.
+                // SSL and certificate options are stored here, as used for the test above.
                 dbSetting.CAFile = CAFile;
                 dbSetting.SaveSetting();
 
