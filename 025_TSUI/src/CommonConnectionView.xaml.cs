@@ -64,6 +64,12 @@ namespace TSUI
                     Instrument.IsRememberBluetooth = true;
                     commSettingView.InstrumentSettingBLL.BluetoothAddress = Instrument.BluetoothAddress;
                 }
+                if (Ts != null)
+                {
+                    Ts.TsMsgBroadCastEvent -= Ts_TsMsgBroadCastEvent;
+                    Ts.Stop();
+                    Ts = null;
+                }
                 TSComunicationManager ts = TsConstructor(Instrument,BluetoothDeviceInfo);
 
                 // Only a timeout is reported here; other start failures show no message.
