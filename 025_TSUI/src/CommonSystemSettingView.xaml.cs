@@ -279,11 +279,10 @@ namespace TSUI
             var frm = new Frm_SelectReflector(ReflectorProvider());
             if (frm.ShowDialog() != true) return;
 
-            // Uses a fresh parameter object from the provider rather than the one edited in this
-            // view, so the result depends on what the provider returns.
+            // Uses the parameter object edited in this view.
             var res = await TotalStation.GetSingleFaceSdDatasAsync(frm.SelectedReflector, new GetSdParmeter(TotalStation.IsATROpen)
             {
-                CheckReadingDiffParam = CheckReadingDiffParamProvider(),
+                CheckReadingDiffParam = CheckReadingDiffParam,
                 IsContinueWhileIgnorableErrorCallBack = (ts, msg) => msgBox.MessageAsk(FormatHelper.GetWord("ConfirmContinueWhileExceptionHappendFormat", TsControlor.CMD.ExecuteResultToString.ToFullExplainString(msg)), 10)
             }) ;
             if (!res.IsSuccess)
