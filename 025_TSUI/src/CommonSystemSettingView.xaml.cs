@@ -146,7 +146,8 @@ namespace TSUI
             // The loop re-evaluates once a second whether buttons may be used: a station must be
             // set and not be busy.
             if (tsStateCancellationTokenSource == null || tsStateCancellationTokenSource.IsCancellationRequested) tsStateCancellationTokenSource = new CancellationTokenSource();
-            while (tsStateCancellationTokenSource != null && !tsStateCancellationTokenSource.IsCancellationRequested)
+            var token = tsStateCancellationTokenSource.Token;
+            while (!token.IsCancellationRequested)
             {
 
                 this.Dispatcher.Invoke(() =>

@@ -54,7 +54,8 @@ namespace TSUI
             // Reuse the source only while it is live, so a control loaded again after being
             // unloaded starts a new loop.
             if (cancellationTokenSource == null || cancellationTokenSource.IsCancellationRequested) cancellationTokenSource = new CancellationTokenSource();
-            while (cancellationTokenSource != null && !cancellationTokenSource.IsCancellationRequested)
+            var token = cancellationTokenSource.Token;
+            while (!token.IsCancellationRequested)
             {
                 UpdateView();
                 await Task.Delay(1000);
