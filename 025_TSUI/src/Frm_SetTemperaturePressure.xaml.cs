@@ -71,7 +71,8 @@ namespace TSUI
 
         private async void btn_Ok_Click(object sender, RoutedEventArgs e)
         {
-            // Ts is used without a null check; the Loaded guard does not cover this button.
+            // As in the Loaded handler, nothing is done when no instrument is set.
+            if (Ts is null) return;
             msgBox.MessageShow(FormatHelper.GetWord(nameof(TWord.ExecutingSetting)));
 
             //main
