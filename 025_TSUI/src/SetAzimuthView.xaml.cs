@@ -56,7 +56,7 @@ namespace TSUI
         /// <summary>
         /// 是否使用指定后视点定向
         /// </summary>
-        public bool IsUseSpecifiedBackSight { get => isUseSpecifiedBackSight; set { isUseSpecifiedBackSight = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsUseSpecifiedBackSight))); } }
+        public bool IsUseSpecifiedBackSight { get => isUseSpecifiedBackSight; set { isUseSpecifiedBackSight = value; updateAzimuth(); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsUseSpecifiedBackSight))); } }
         bool isUseSpecifiedBackSight = false;
         /// <summary>
         /// 是否重测支标高方向
