@@ -422,7 +422,7 @@ namespace DalvoFen
                     {
 
                     }
-                    string workbookFileName = res.Substring(res.IndexOf(":\"") + 2, (res.LastIndexOf("\"") - 2) - res.IndexOf(":"));
+                    string workbookFileName = res.Substring(res.IndexOf(":\"") + 2, (res.LastIndexOf("\"") - 2) - res.IndexOf(":\""));
                     res = http.DataImport(workbookFileName, SelectedJcx.PKID, SelectedXm.PKID);
                     if (string.IsNullOrEmpty(res))
                     {
