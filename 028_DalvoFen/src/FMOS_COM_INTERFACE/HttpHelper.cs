@@ -61,7 +61,7 @@ namespace FMOS_COM_INTERFACE
             try
             {
                 HttpTool.WebClient webClient = new WebClient();
-                string url = string.Format("http://{0}:{1}/Machine/Account/Login?UserName={2}&Password={3}&Token={4}", ServerIp, Port, UserName, Password, Token);
+                string url = string.Format("http://{0}:{1}/Machine/Account/Login?UserName={2}&Password={3}&Token={4}", ServerIp, Port, Uri.EscapeDataString(UserName ?? ""), Uri.EscapeDataString(Password ?? ""), Uri.EscapeDataString(Token ?? ""));
                 string responseText = webClient.OpenReadWithHttps(url, "");
                 return responseText;
             }
