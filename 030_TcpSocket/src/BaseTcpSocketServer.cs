@@ -131,7 +131,14 @@ namespace TcpSocket
                     var closeAction = OnSeverReStartListen;
                     if (closeAction !=null)
                     {
-                        await closeAction(this, eventArgs);
+                        try
+                        {
+                            await closeAction(this, eventArgs);
+                        }
+                        catch (Exception ex)
+                        {
+                            risMsgBroadCast(ex.Message, true);
+                        }
                     }
                     // A handler can set CancelReConnect to keep the current listener.
                     if (!eventArgs.CancelReConnect)
@@ -152,7 +159,14 @@ namespace TcpSocket
                         if (existTimeOutClient)
                         {
                             var eventArgs = new DisConnectClientArgs();
-                            await clientReceiveDataTimeOut(this, eventArgs);
+                            try
+                            {
+                                await clientReceiveDataTimeOut(this, eventArgs);
+                            }
+                            catch (Exception ex)
+                            {
+                                risMsgBroadCast(ex.Message, true);
+                            }
                             // Re-checks disposal because Stop may have run while the handler was
                             // awaited.
                             if (!haveDisposed && !eventArgs.CancelReConnect)
@@ -351,12 +365,17 @@ namespace TcpSocket
         }
 
         /// <summary>
-        /// Sends are not awaited and the list is enumerated without the lock; exceptions from the
+        /// Sends are not awaited and the list is snapshotted under the lock; exceptions from the
         /// send tasks are not caught here.
         /// </summary>
         public void WriteToAllClients(byte[] data, int offset, int count)
         {
-            foreach (var client in TcpClients)
+            ISeverClient[] clients;
+            lock (TcpClients)
+            {
+                clients = TcpClients.ToArray();
+            }
+            foreach (var client in clients)
             {
                 try
                 {

@@ -149,7 +149,8 @@ namespace TcpSocket
         }
 
         /// <summary>
-        /// Async void: an exception thrown after an await cannot be caught by a caller.
+        /// Async void: an exception thrown after an await cannot be caught by a caller, so the
+        /// handlers' exceptions are broadcast here.
         /// </summary>
         private async void acceptClientThreadCallBack()
         {
@@ -172,7 +173,7 @@ namespace TcpSocket
 
                     DisConnectArgs args = new DisConnectArgs();
                     var reStartCall = OnSeverReStartListen;
-                    if (reStartCall != null) await reStartCall(this, args);
+                    if (reStartCall != null) { try { await reStartCall(this, args); } catch (Exception ex) { risMsgBroadCast(ex.Message, true); } }
                     if (!args.CancelReConnect) reNewTcpListenerAndStartListen();
                 }
                 else
@@ -190,7 +191,7 @@ namespace TcpSocket
                         if (existTimeOutClient)
                         {
                             var ee = new DisConnectClientArgs();
-                            await aaa(this, ee);
+                            try { await aaa(this, ee); } catch (Exception ex) { risMsgBroadCast(ex.Message, true); }
                             // Idle clients are dropped only when a handler is set and does not
                             // cancel; with no handler nothing is dropped here.
                             if (!haveDisposed && !ee.CancelReConnect) disposeLongTimeNoResponeClients();
