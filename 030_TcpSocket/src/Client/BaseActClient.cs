@@ -152,16 +152,16 @@ namespace TcpSocket.Client
                 if (callBack != null)
                 {
                     DisConnectClientArgs ee = new DisConnectClientArgs();
-                    await callBack(this, ee);
+                    try { await callBack(this, ee); } catch (Exception ex) { connectException = ex; }
                     // A veto or disposal waits one interval before the next check; otherwise the
                     // loop goes straight on to reconnect.
                     if (HaveDisposed || ee.CancelReConnect) { Thread.Sleep(HeartBreakTimeSpan); continue; }
                 }
                 MsgBroadCast?.Invoke(FormatHelper.GetWord(WordID.WillTryReconnectSever), this, true);
-                // No sleep follows the reconnect, so the next check runs at once and relies on
+                // No sleep follows a reconnect that returns normally, so the next check runs at once and relies on
                 // ReStartConnect refreshing LastReceiveDataTime or HaveConnectServer.
                 if (!HaveDisposed)
-                    ReStartConnect();
+                    try { ReStartConnect(); } catch (Exception ex) { connectException = ex; Thread.Sleep(HeartBreakTimeSpan); }
             }
             // Reached only after disposal, when the loop ends.
             StopConnect();
