@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 namespace TcpSocket
 {
     /// <summary>
-    /// Server built on TcpSocketSaeaServer with Nagle disabled and fixed-length framing.
+    /// Server built on TcpSocketSaeaServer with Nagle disabled and raw buffer framing.
     /// </summary>
     public class MyTcpSocketSaeaServer : BaseTcpSocketServer, ITcpSocketSaeaServerEventDispatcher
     {
@@ -19,9 +19,9 @@ namespace TcpSocket
 
                 NoDelay = true
             };
-            // Fixed-length framing with the argument 3, so data is delivered in frames that
-            // builder cuts to that length.
-            config.FrameBuilder =new FixedLengthFrameBuilder(3);
+            // Raw buffer framing, so data is delivered as received and sent as given,
+            // without cutting it to a fixed length.
+            config.FrameBuilder =new RawBufferFrameBuilder();
         }
 
 
