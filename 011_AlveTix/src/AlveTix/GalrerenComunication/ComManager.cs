@@ -265,7 +265,10 @@ namespace AlveTix.GalrerenComunication
             {
                 // Exact, case-sensitive match against the port names the system reports.
                 List<string> blist = SerialPort.GetPortNames().ToList();
-                if (!blist.Contains(SP.PortName))
+                SerialPort sp = SP;
+                if (sp == null)
+                    return false;
+                if (!blist.Contains(sp.PortName))
                 {
                     risMsgBroadCast("所选串口不存在", false);
                     return false;
