@@ -40,7 +40,7 @@ namespace AlveTix
             (CommonExecuteResult, List<GeoPoint[]>, List<GeoPoint>) r = (CommonExecuteResult.Success, new List<GeoPoint[]>(), new List<GeoPoint>());
             try
             {
-                fs = new FileStream(fileName, FileMode.Open);
+                fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             }
             catch (Exception e)
             {
@@ -151,13 +151,12 @@ namespace AlveTix
                     GeoPoint[] f = new GeoPoint[fc];
                     for (int i = 0; i < fc; i++)
                     {
-                        if (!int.TryParse(strs[i + 1], out int ip))
+                        if (i + 1 >= strs.Length || !int.TryParse(strs[i + 1], out int ip) || ip < 0 || ip >= pts.Count)
                         {
                             r.Item1 = new CommonExecuteResult(new FormatException("Invalid face data: " + line));
                             return r;
                         }
-                        // Face indices are not range-checked against the vertices read; an index
-                        // out of range throws.
+                        // Face indices are range-checked against the vertices read.
                         f[i] = pts[ip];
                     }
                     faceIndices.Add(f);
