@@ -51,6 +51,20 @@ namespace AlveTix.Tests
         }
 
         [Fact]
+        public void PlyWithAFaceIndexPastTheVerticesIsReportedAsInvalid()
+        {
+            var pts = new List<GeoPoint> { new GeoPoint(0, 0, 0), new GeoPoint(1, 0, 0), new GeoPoint(0, 1, 0) };
+            string file = Path.Combine(Path.GetTempPath(), "alvetix-" + Guid.NewGuid().ToString("N") + ".ply");
+            File.WriteAllText(file, ModelFileHelper.GetPLYString(pts, new List<int[]> { new[] { 0, 1, 5 } }));
+
+            var (res, faces, _) = ModelFileHelper.LoadPLY(file);
+
+            Assert.False(res.IsSuccess);
+            Assert.Empty(faces);
+            File.Delete(file);
+        }
+
+        [Fact]
         public void XyzLinesGiveNamedPoints()
         {
             Assert.True(ModelFileHelper.GetXYZ("P1, 100.5, 200.25, 3 P2 101 201 4", out GeoPoint[] pts));
@@ -65,6 +79,35 @@ namespace AlveTix.Tests
 
             Assert.False(ModelFileHelper.GetXYZ("1,2", out pts));
             Assert.Null(pts);
+        }
+    }
+
+    public class ColumnFileTests
+    {
+        public class Row
+        {
+            [QuariLor.Pro(DisplayName = "Name")] public string Name { get; set; }
+            [QuariLor.Pro(DisplayName = "N")] public double N { get; set; }
+            [QuariLor.Pro(DisplayName = "E")] public double E { get; set; }
+        }
+
+        [Fact]
+        public void AFileWrittenWithATwoCharacterSeparatorIsReadBackIntoItsColumns()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "alvetix-" + Guid.NewGuid().ToString("N") + ".txt");
+            var output = new AlveTix.IO.OutputSettingBLL(typeof(Row)) { FileFullName = file, Interval = ", " };
+            var input = new AlveTix.IO.InputSettingBLL(typeof(Row)) { FileFullName = file, Interval = ", " };
+            foreach (var name in new[] { "Name", "N", "E" })
+            {
+                output.AddProp(name);
+                input.AddProp(name);
+            }
+            Assert.True(output.Invoke(new[] { new Row { Name = "P1", N = 100.5, E = 200.25 } }).IsSuccess);
+
+            var row = Assert.Single(input.Invoke<Row>());
+            Assert.Equal("P1", row.Name);
+            Assert.Equal(new[] { 100.5, 200.25 }, new[] { row.N, row.E });
+            File.Delete(file);
         }
     }
 

@@ -22,5 +22,13 @@ namespace AlveTix.Tests
             Assert.False(com.WriteBytes(new byte[] { 1 }, 1).IsSuccess);
             com.Stop();
         }
+
+        [Fact]
+        public void AStoppedPortFailsToStartAgainWithoutAnException()
+        {
+            var com = new ComManager(new ComParam { COM = "COM_NOT_THERE_78", BaudRate = 9600 });
+            com.Stop();
+            Assert.False(com.Start().IsSuccess);
+        }
     }
 }

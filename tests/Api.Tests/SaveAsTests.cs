@@ -57,6 +57,17 @@ namespace Api.Tests
         }
 
         [Fact]
+        public void A_line_whose_station_name_is_empty_reads_back_into_its_own_columns()
+        {
+            var row = new OriginalData { TaskId = 7, CYC = 3, CH = 2, StationId = 1, StationName = "", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.1234, POINT_HAR = "10.3000", POINT_VAR = "89.1500" };
+            var back = OrglDataSaveToSimpleFormat.GetFromSimpleFormat(OrglDataSaveToSimpleFormat.ToSimpleFormat(row, "T1"));
+            Assert.Equal("", back.StationName);
+            Assert.Equal(3, back.CYC);
+            Assert.Equal(7, back.TaskId);
+            Assert.Equal(10.5, back.Har, 5);
+        }
+
+        [Fact]
         public async Task A_folder_that_does_not_exist_fails_the_export()
         {
             var bll = new OrglDOutputBLL(m.Main.SpBLL) { CurrentProject = m.Proj, Task = m.Task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = Path.Combine(Path.GetTempPath(), "apitest_none", "no") };

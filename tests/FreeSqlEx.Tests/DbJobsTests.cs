@@ -87,6 +87,21 @@ namespace FreeSqlEx.Tests
         }
 
         [Fact]
+        public void CheckTable_keeps_a_column_whose_name_differs_from_its_property_only_in_case()
+        {
+            var db = NewDb(Db + "_case");
+            var account = Account();
+            // the table as an older version of the program left it, its point name column in lower case, with a row
+            FreeSqlHelper.GetSpecificDbFreeSql(db, account).CodeFirst.SyncStructure(typeof(FxPointLowerCase));
+            Assert.True(new BaseDbManager<FxPointLowerCase>(db, account).AddRange(new[] { new FxPointLowerCase { point_name = "P1", Time = DateTime.Today } }));
+
+            Assert.True(SyncStructureTool.CheckTable<FxPoint>(db, account));
+
+            Assert.True(new BaseDbManager<FxPoint>(db, account).ListAll(out var rows));
+            Assert.Equal("P1", Assert.Single(rows).POINT_NAME);
+        }
+
+        [Fact]
         public void SyncStructure_gives_the_table_the_index_the_model_names()
         {
             var db = NewDb(Db + "_index");

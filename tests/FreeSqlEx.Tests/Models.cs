@@ -3,7 +3,8 @@ using FreeSql.DataAnnotations;
 
 namespace FreeSqlEx.Tests
 {
-    // Test data: a small model of a measured point per cycle, and the same table one version later with a column more.
+    // Test data: a small model of a measured point per cycle, the same table one version later with a column more, and
+    // one earlier with the point name column in lower case.
     [Table(Name = "fx_point")]
     [Index("cycIndex", "CYC,POINT_NAME")]
     public class FxPoint
@@ -24,6 +25,16 @@ namespace FreeSqlEx.Tests
     public class FxPointV2 : FxPoint
     {
         public double SD { get; set; }
+    }
+
+    [Table(Name = "fx_point")]
+    public class FxPointLowerCase
+    {
+        [Column(IsIdentity = true, IsPrimary = true)]
+        public long ID { get; set; }
+        public string point_name { get; set; }
+        [Column(DbType = "datetime")]
+        public DateTime Time { get; set; }
     }
 
     [Table(Name = "fx_log")]

@@ -60,4 +60,29 @@ namespace PlugIns.Tests
             return res;
         }
     }
+
+    /// <summary>
+    /// A project database on MariaDB (localhost root/123456), built as a new project's is (MDbStructure.Structure),
+    /// for the platforms that read the project's points; dropped again on Dispose.
+    /// </summary>
+    sealed class ProjectDb : IDisposable
+    {
+        static readonly AlveTix.DBSetting Account = new AlveTix.DBSetting { DBType = AlveTix.DBSetting.DBTYPE_MYSQL };
+
+        public string Name { get; }
+
+        public ProjectDb(string name)
+        {
+            Name = name;
+            Dispose();
+            Assert.True(FreeSqlEx.FreeSqlHelper.CreateDbWhileDbNoExisted(name, Account).IsSuccess);
+            Assert.True(TMOS_BLL.MDbStructure.Structure(name, Account, null));
+        }
+
+        public void Dispose()
+        {
+            FreeSqlEx.FreeSqlHelper.ReleaseAllHelpers(Account);
+            FreeSqlEx.FreeSqlHelper.GetFreeSql("information_schema", Account).Ado.ExecuteNonQuery("DROP DATABASE IF EXISTS `" + Name + "`");
+        }
+    }
 }

@@ -71,6 +71,43 @@ namespace PlugIns.Tests
     }
 
     /// <summary>
+    /// 009 EldaTor (华力方元监测平台): one JSON array of the cycle's points, each with its angles and distances
+    /// averaged over the rounds, its coordinate, its changes (mm) and the coordinate it was first measured at.
+    /// </summary>
+    public class EldaTorUploadTests
+    {
+        [Fact]
+        public async Task EachPointArrivesWithTheCoordinateItWasFirstMeasuredAt()
+        {
+            using (var db = new ProjectDb("plugins_eldator"))
+            using (var platform = new JsonSuccessPlatform())
+            {
+                var spbll = new TMOS_BLL.StudyPointBLL(db.Name);
+                Assert.True(spbll.Add(new StudyPoint { POINT_NAME = "P1" }));
+                Assert.True(spbll.ListAll(out var sps));
+                var dc = Cycle.Make();
+                dc.TMOSProject.DBName = db.Name;
+                dc.Cycs.RemoveAt(1);
+                dc.Cycs[0].PointId = sps.Single().ID;
+                dc.Chs.Add(new Ch { StationId = 1, PointId = sps.Single().ID, L_SD = 120.1, R_SD = 120.2 });
+                FHttpUpLoad.EldaTor.EldaTorPlatform.URL = platform.Root + "/report-property";
+
+                var res = await Cycle.Send(new PlatformInfo { PlatformName = "华力方元监测平台", IsUpLoadOriginalData = false }, dc);
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                dynamic pts = new JavaScriptSerializer().DeserializeObject(platform.Requests.Single().BodyText);
+                Assert.Equal("P1", pts[0]["pointCode"]);
+                Assert.Equal(2000.5678m, pts[0]["measureX"]);
+                Assert.Equal(-1.25m, pts[0]["cumulativeX"]);
+                // E 2000.5678 m after an accumulated change of -1.25 mm: first measured at 2000.56905 m
+                Assert.Equal(2000.56905, (double)pts[0]["initialX"], 6);
+                Assert.Equal(1000.1209, (double)pts[0]["initialY"], 6);
+                Assert.Equal(10.2465, (double)pts[0]["initialZ"], 6);
+            }
+        }
+    }
+
+    /// <summary>
     /// 018 FSmosPlatform: a token from auth (HMAC password), then two module/insert posts: this cycle's
     /// changes (statisticsType 5), then the accumulated ones (0).
     /// </summary>

@@ -103,6 +103,37 @@ namespace PlugIns.Tests
     }
 
     /// <summary>
+    /// 014 PrivoniaShuikuDaba (hydrology frames, FramePlatform): each point's accumulated E, N and Z changes under a
+    /// one-byte ID: the number its name ends with, that number plus the project's highest, and plus twice that.
+    /// </summary>
+    public class PrivoniaUploadTests
+    {
+        [Fact]
+        public async Task PointNumbersWhoseIdsDoNotFitInAByteAreNotSent()
+        {
+            using (var db = new ProjectDb("plugins_privonia"))
+            using (var platform = new FramePlatform())
+            {
+                var spbll = new TMOS_BLL.StudyPointBLL(db.Name);
+                Assert.True(spbll.Add(new StudyPoint { POINT_NAME = "JC90" }));
+                Assert.True(spbll.ListAll(out var sps));
+                var dc = Cycle.Make();
+                dc.TMOSProject.DBName = db.Name;
+                dc.Cycs.RemoveAt(1);
+                dc.Cycs[0].PointId = sps.Single().ID;
+                var args = AlveTix.OtherModel.PlatFormTool.GetBase64String(new FTcpUpLoad.Privonia.PrivoniaArgs { MonitoringStationAddress = "0012345678" });
+
+                var res = await Cycle.Send(new PlatformInfo { PlatformName = "示例市小型水库大坝安全监测", Ip = "127.0.0.1", Port = platform.Port, UserData = args }, dc);
+
+                // point 90's Z block ID would be 270, which the one ID byte sends as 14 (another point's)
+                Assert.False(res.IsSuccess);
+                Assert.Contains("点号超出范围", res.ErrorMessage);
+                Assert.Empty(platform.Received);
+            }
+        }
+    }
+
+    /// <summary>
     /// 002 SeldeNex, the manual send (UpLoadToHuananPlatformBLL, Frm_Send): the chosen file's bytes to the server
     /// and port set in the dialog. Initial/Send keep them in 服务信息.ini at Application.StartupPath, which under
     /// the test host is the SDK's folder, so the test calls what Send then runs: the platform's WriteData.

@@ -125,7 +125,7 @@ namespace TcpSocket.Tests
         }
 
         [Fact]
-        public async Task Saea_server_hands_on_received_bytes_in_three_byte_frames()
+        public async Task Saea_server_hands_on_received_bytes_as_they_arrive()
         {
             int port = Loopback.FreePort();
             var server = new MyTcpSocketSaeaServer(Loopback.Ip, port, false);
@@ -148,10 +148,10 @@ namespace TcpSocket.Tests
                 {
                     peer.Send("ABCDE");
                     await oneFrame.Within("first frame");
-                    lock (frames) Assert.Equal(new[] { "ABC" }, frames);
+                    lock (frames) Assert.Equal(new[] { "ABCDE" }, frames);
                     peer.Send("F");
                     await twoFrames.Within("second frame");
-                    Assert.Equal(new[] { "ABC", "DEF" }, frames);
+                    Assert.Equal(new[] { "ABCDE", "F" }, frames);
                 }
             }
             finally

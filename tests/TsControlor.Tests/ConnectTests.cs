@@ -1,5 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using InTheHand.Net.Sockets;
+using QuariLor;
+using TsControlor.BLL;
+using TsControlor.Manager;
+using TsControlor.Model;
 using Xunit;
 
 namespace TsControlor.Tests
@@ -24,6 +31,41 @@ namespace TsControlor.Tests
             // the name is everything after the last comma of the answer, quotes included
             var name = await Ts.GetInstrumentNameAsync().Start();
             Assert.Equal("\"TM50 0.5\"", name.Content);
+        }
+
+        /// <summary>The program's connection BLL is abstract (008 derives its own); this one makes a manager per connect.</summary>
+        class TestConnectionBLL : BaseConnectionBLL
+        {
+            public readonly List<TSComunicationManager> Created = new List<TSComunicationManager>();
+            protected override void GetInstrumentsList() { }
+            protected override void SetNewTsConnectCallBack(TSComunicationManager newTs) { }
+            protected override Task TestConnection(TSComunicationManager Ts) => Task.CompletedTask;
+            public override CommonExecuteResult<TSComunicationManager> GetConnectedTs(BaseInstrument baseInstrument) => new CommonExecuteResult<TSComunicationManager>();
+            protected override CommonExecuteResult<TSComunicationManager> CreateTs(BaseInstrument instrument, BluetoothDeviceInfo BluetoothDeviceInfo)
+            {
+                var ts = new TestTs(instrument);
+                Created.Add(ts);
+                return new CommonExecuteResult<TSComunicationManager>(ts);
+            }
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task CreateOrActiveTs_ConnectsAgainAfterAConnectCallbackThrew()
+        {
+            var bll = new TestConnectionBLL();
+            try
+            {
+                bll.TsConnnectEvent = ts => throw new InvalidOperationException("connect callback");
+                await Assert.ThrowsAsync<InvalidOperationException>(() => bll.CreateOrActiveTsAsync(Ts.Instrument, null));
+
+                bll.TsConnnectEvent = null;
+                var res = await bll.CreateOrActiveTsAsync(Ts.Instrument, null);
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+            }
+            finally
+            {
+                bll.Created.ForEach(t => t.Stop());
+            }
         }
     }
 }

@@ -86,6 +86,16 @@ namespace TsControlor.Tests
         }
 
         [Fact(Timeout = 30000)]
+        public async Task TurnPositionSync_ReturnsATimeoutWhenTheInstrumentDoesNotAnswer()
+        {
+            await ConnectAsync();
+            Station.PoweredOn = false;   // a powered-off instrument answers nothing but power-on
+            var res = await Task.Run(() => Ts.TurnPositionSync("100", "80"));
+            Assert.False(res.IsSuccess);
+            Assert.Contains(Station.Received, l => l.StartsWith("%R1Q,9027:"));
+        }
+
+        [Fact(Timeout = 30000)]
         public async Task PowerOffOnAndBattery_OfTheInstrument()
         {
             await ConnectAsync();

@@ -107,6 +107,43 @@ namespace Viewers.Tests
         }
 
         [Fact]
+        public void AFaceWithAVertexMidwayOnItsFirstEdgeIsSplitIntoTrianglesCoveringIt()
+        {
+            // A 4 x 3 rectangle drawn as five lines, its second point halfway along the first edge.
+            var outline = new[] { new[] { 0.0, 0 }, new[] { 2.0, 0 }, new[] { 4.0, 0 }, new[] { 4.0, 3 }, new[] { 0.0, 3 } };
+            var entities = new List<(int, object)[]>();
+            for (int i = 0; i < 5; i++)
+                entities.Add(Line(outline[i][0], outline[i][1], 0, outline[(i + 1) % 5][0], outline[(i + 1) % 5][1], 0));
+            var doc = DxfDocument.Load(new MemoryStream(Encoding.ASCII.GetBytes(Dxf(entities.ToArray()))));
+
+            var faces = new Dxf2PlyConverter { IsSuppleFace = false }.GetPolylines(doc);
+
+            double area = faces.Sum(f => Math.Abs((f.Points[1].X - f.Points[0].X) * (f.Points[2].Y - f.Points[0].Y) - (f.Points[2].X - f.Points[0].X) * (f.Points[1].Y - f.Points[0].Y)) / 2);
+            Assert.Equal(12, area, 9);
+        }
+
+        [Fact]
+        public void TheMissingTopOfABoxOfLineAnd3DFacesIsInferred()
+        {
+            // A unit box without its top: the bottom drawn as four lines, the four sides as 3D faces.
+            var c = new[] { new[] { 0.0, 0 }, new[] { 1.0, 0 }, new[] { 1.0, 1 }, new[] { 0.0, 1 } };
+            var entities = new List<(int, object)[]>();
+            for (int i = 0; i < 4; i++)
+                entities.Add(Line(c[i][0], c[i][1], 0, c[(i + 1) % 4][0], c[(i + 1) % 4][1], 0));
+            for (int i = 0; i < 4; i++)
+            {
+                var p = c[i];
+                var q = c[(i + 1) % 4];
+                entities.Add(Face(new[] { p[0], p[1], 0 }, new[] { q[0], q[1], 0 }, new[] { q[0], q[1], 1 }, new[] { p[0], p[1], 1 }));
+            }
+            var doc = DxfDocument.Load(new MemoryStream(Encoding.ASCII.GetBytes(Dxf(entities.ToArray()))));
+
+            var faces = new Dxf2PlyConverter().GetPolylines(doc);
+
+            Assert.Contains(faces, f => f.Points.Count == 4 && f.Points.All(p => p.Z == 1));
+        }
+
+        [Fact]
         public void ModelSpaceEntitiesOutsideInsertsAreIgnored()
         {
             var dxf = Dxf().Replace("0\nINSERT\n8\n0\n2\nPART\n10\n0\n20\n0\n30\n0\n",
