@@ -81,39 +81,32 @@ namespace TMOS_BLL.OperationBLL
             SelectCss.StopMeasureAndMotor();
         }
         DateTime startAutoStudyTime { get; set; }
-        TMOSProject studyProject;
-        bool reflectorHandlersAdded = false;
         bool waitingReflector = false;
         public void AutoStudy(TMOSProject project)
         {
-            // The handlers are added once per instance and act only while a reflector change
+            // The handlers replace those of an earlier run and act only while a reflector change
             // requested here is pending.
-            studyProject = project;
-            if (!reflectorHandlersAdded)
+            SelectCss.DoAfterSetReflectorSuccess = (css) =>
             {
-                reflectorHandlersAdded = true;
-                SelectCss.DoAfterSetReflectorSuccess += (css) =>
-                {
-                    if (!waitingReflector)
-                        return;
-                    waitingReflector = false;
-                    AutoStudy(studyProject, css);
-                };
-                SelectCss.DoAfterSetReflectorTimeOut += (css) =>
-                {
-                    if (!waitingReflector)
-                        return;
-                    waitingReflector = false;
-                    risMsgBroadCast(FormatHelper.GetWord("SetReflectorTimeOut"));
-                };
-                SelectCss.DoAfterSetReflectorAbnormal += (css, er) =>
-                {
-                    if (!waitingReflector)
-                        return;
-                    waitingReflector = false;
-                    risMsgBroadCast(FormatHelper.GetFormatString("SetReflectorAbormalFormat", TsControlor.CMD.ExecuteResultToString.ToFullExplainString(er)));
-                };
-            }
+                if (!waitingReflector)
+                    return;
+                waitingReflector = false;
+                AutoStudy(project, css);
+            };
+            SelectCss.DoAfterSetReflectorTimeOut = (css) =>
+            {
+                if (!waitingReflector)
+                    return;
+                waitingReflector = false;
+                risMsgBroadCast(FormatHelper.GetWord("SetReflectorTimeOut"));
+            };
+            SelectCss.DoAfterSetReflectorAbnormal = (css, er) =>
+            {
+                if (!waitingReflector)
+                    return;
+                waitingReflector = false;
+                risMsgBroadCast(FormatHelper.GetFormatString("SetReflectorAbormalFormat", TsControlor.CMD.ExecuteResultToString.ToFullExplainString(er)));
+            };
             waitingReflector = true;
             // The scan itself starts only from the DoAfterSetReflectorSuccess handler; a
             // successful return here only means the command was sent.
