@@ -77,13 +77,7 @@ namespace TMOS_BLL.WordReport
             if (!IsReplaceTempFile)
             {
                 // A "(n)" suffix is added, counting up until the name is free.
-                string baseFileName = outputFileName;
-                int index = 1;
-                while (File.Exists(outputFileName))
-                {
-                    var  nFileName = Path.GetFileNameWithoutExtension(baseFileName) + "(" + index++ + ")" + Path.GetExtension(baseFileName);
-                    outputFileName=Path.Combine(Path.GetDirectoryName(baseFileName), nFileName);
-                }
+                outputFileName = FileHelper.SetFileNameNoRepeat(outputFileName);
                 File.Copy(TemplateFile, outputFileName);
                 realTemplateFile = outputFileName;
             }
