@@ -436,9 +436,7 @@ namespace TsControlor.Manager
             GetOtherFacePosition(lastFaceData, out double targetHar, out double targetVar);
             // Angles are in degrees and the allowance is in arc seconds, hence the factor 3600.
             // With the default of 100″, an error of 0.03° (108″) on either circle fails the check.
-            double harDiff = Math.Abs(thisFaceData.Har - targetHar);
-            harDiff = Math.Min(harDiff, 360 - harDiff);
-            if (harDiff * 3600 > turnPositionAllowError ||
+            if (Math.Abs(AngCoordCaculater.GetdHar(targetHar, thisFaceData.Har)) * 3600 > turnPositionAllowError ||
                 Math.Abs(thisFaceData.Var - targetVar) * 3600 > turnPositionAllowError)
             {
                 return false;

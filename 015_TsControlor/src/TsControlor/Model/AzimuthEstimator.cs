@@ -154,9 +154,7 @@ namespace TsControlor.Model
                     var azi = QuariLor.AngCoordCaculater.GetAzimuth(firstPoint.Y, firstPoint.X, pt.Y, pt.X);
                     // The difference is wrapped at 360, so headings just either side of north,
                     // such as 359 and 1, count as a 2 degree change.
-                    var aziDiff = System.Math.Abs(azi - lastestYaw);
-                    if (aziDiff > 180) aziDiff = 360 - aziDiff;
-                    if (aziDiff > AzimuthChangeThreshold)
+                    if (System.Math.Abs(AngCoordCaculater.GetdHar(lastestYaw, azi)) > AzimuthChangeThreshold)
                     {
                         return false;
                     }
