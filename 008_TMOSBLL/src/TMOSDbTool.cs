@@ -361,9 +361,9 @@ namespace TMOS_BLL
                     PropertyInfo info = propertyInfos[j];
                     object pv = info.GetValue(t);
 
-                    if (info.PropertyType == typeof(DateTime))
+                    if (pv is DateTime)
                     {
-                        // DateTime values lose fractional seconds here.
+                        // DateTime values, nullable ones included, lose fractional seconds here.
                         values[j] = "'" + ((DateTime) pv).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                     }
                     else if (info.PropertyType == typeof(string))
@@ -382,10 +382,6 @@ namespace TMOS_BLL
                     else if (pv == null)
                     {
                         values[j] = "NULL";
-                    }
-                    else if (pv is DateTime)
-                    {
-                        values[j] = "'" + ((DateTime) pv).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                     }
                     else if (pv is Guid)
                     {

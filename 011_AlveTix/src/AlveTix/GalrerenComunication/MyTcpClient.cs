@@ -539,15 +539,7 @@ namespace AlveTix.GalrerenComunication
             TcpClient remoteClient = state.TcpClient;         //获得客户端
             // TryRead returns -1 on failure and 0 when the peer has closed; both stop the loop.
             int bytesRead = TryRead(ar, remoteClient);         //获得已经接受的字节数
-            if (!CanReadAndWrite)                        //如果设备失去活动状态
-            {
-                if (!thisDisposed)
-                {
-                    Dispose();
-                }
-                return;
-            }
-            if (bytesRead == 0)
+            if (!CanReadAndWrite || bytesRead == 0)      //如果设备失去活动状态
             {
                 if (!thisDisposed)
                 {

@@ -364,14 +364,7 @@ namespace TsControlor.BLL
                 }
                 else
                 {
-                    if (ComList.Exists(c => c.Com == value.COM))
-                    {
-                        Com = ComList.Find(c => c.Com == value.COM);
-                    }
-                    else
-                    {
-                        Com = null;
-                    }
+                    Com = ComList.Find(c => c.Com == value.COM);
                 }
                 LocalIp = value.LocalIP;
                 LocalPort = value.Localport;

@@ -302,14 +302,7 @@ namespace TsControlor.BLL
             else
             {
                 // When the saved port is not in the current list, Com is cleared.
-                if (this.ComList.Exists(c => c.Com == value.COM))
-                {
-                    this.Com = this.ComList.Find(c => c.Com == value.COM);
-                }
-                else
-                {
-                    this.Com = null;
-                }
+                this.Com = this.ComList.Find(c => c.Com == value.COM);
             }
 
             this.LocalIp = value.LocalIP;
