@@ -591,6 +591,11 @@ namespace TsControlor.Sensor
 
         public BaseOperaManager()
         {
+            createTimer();
+        }
+
+        private void createTimer()
+        {
             // One-shot, one-second timer, restarted by hand on each tick so ticks never overlap.
             timer = new System.Timers.Timer() { Interval = 1000, AutoReset = false };
             timer.Elapsed += Timer_Elapsed;
@@ -660,8 +665,7 @@ namespace TsControlor.Sensor
         {
             if (timer == null)
             {
-                timer = new System.Timers.Timer() { Interval = 1000, AutoReset = false };
-                timer.Elapsed += Timer_Elapsed;
+                createTimer();
             }
             IsStopped = false;
         }

@@ -23,6 +23,11 @@ namespace TsControlor.Sensor
 
         public BaseOperaManager()
         {
+            createTimer();
+        }
+
+        private void createTimer()
+        {
             timer = new System.Timers.Timer();
             timer.Interval = 1000;
             timer.AutoReset = false;
@@ -97,10 +102,7 @@ namespace TsControlor.Sensor
         {
             if (timer == null)
             {
-                timer = new System.Timers.Timer();
-                timer.Interval = 1000;
-                timer.AutoReset = false;
-                timer.Elapsed += Timer_Elapsed;
+                createTimer();
             }
             this.IsStopped = false;
         }
