@@ -177,14 +177,7 @@ namespace MyUiLibrary
             gridNode.DesignName = string.Empty;
             // All nested grids below the cell are collected recursively and removed from the
             // lookup, so no Grid in the dictionary points to a discarded node.
-            List<Grid> grids = new List<Grid>();
-            GetDeepestGrids(contextMenuGrid, ref grids);
-
-            foreach (var g in grids)
-            {
-                RemovePlugIn(gridNodePairs[g].DesignName);
-                gridNodePairs.Remove(g);
-            }
+            RemoveNestedGrids(contextMenuGrid);
             OnPlugInListChanged?.Invoke(this, PlugIns);
             contextMenuGrid.Children.Clear();
             contextMenuGrid.RowDefinitions.Clear();
@@ -199,9 +192,11 @@ namespace MyUiLibrary
             RootGrid.UpdatePartnerName(designName, string.Empty);
         }
 
-        private void ClearCellBeforeSplit(Grid grid)
+        /// <summary>
+        /// Removes the plug-ins of every grid nested below the given one, and those grids from the lookup.
+        /// </summary>
+        private void RemoveNestedGrids(Grid grid)
         {
-            GridNode gridNode = gridNodePairs[grid];
             List<Grid> grids = new List<Grid>();
             GetDeepestGrids(grid, ref grids);
             foreach (var g in grids)
@@ -209,6 +204,12 @@ namespace MyUiLibrary
                 RemovePlugIn(gridNodePairs[g].DesignName);
                 gridNodePairs.Remove(g);
             }
+        }
+
+        private void ClearCellBeforeSplit(Grid grid)
+        {
+            GridNode gridNode = gridNodePairs[grid];
+            RemoveNestedGrids(grid);
             RemovePlugIn(gridNode.DesignName);
             gridNode.GridNodes.Clear();
             gridNode.DesignName = string.Empty;
@@ -296,13 +297,7 @@ namespace MyUiLibrary
             fatherGrid.Children.Remove(contextMenuGrid);
 
             gridNodePairs.Remove(contextMenuGrid);
-            List<Grid> removedGrids = new List<Grid>();
-            GetDeepestGrids(contextMenuGrid, ref removedGrids);
-            foreach (var g in removedGrids)
-            {
-                RemovePlugIn(gridNodePairs[g].DesignName);
-                gridNodePairs.Remove(g);
-            }
+            RemoveNestedGrids(contextMenuGrid);
 
             gridNodePairs[fatherGrid].Remove(gridNode);
 
