@@ -62,7 +62,7 @@ namespace TMOS_BLL
             // The catch turns every failure into null. Partial results are never returned.
             try
             {
-                CycInfo info1 = new CycInfo();
+                CycInfo info = new CycInfo();
                 // DataColumnCollection.Contains matches column names case-insensitively, so "id"
                 // also satisfies this check.
                 if (row.Table.Columns.Contains("ID"))
@@ -70,325 +70,325 @@ namespace TMOS_BLL
                     // A database NULL arrives as DBNull.Value, not null, so the null test does not
                     // filter it. DBNull.ToString() is empty, the TryParse fails, and ID stays at
                     // its default.
-                    object obj2 = row["ID"];
+                    object idValue = row["ID"];
                     // Parsing goes through ToString with the current culture. A decimal column
                     // holding 12.0 becomes "12.0", which long.TryParse rejects, so ID would stay
                     // at its default.
-                    if ((obj2 != null) && long.TryParse(obj2.ToString(), out long num))
+                    if ((idValue != null) && long.TryParse(idValue.ToString(), out long id))
                     {
-                        info1.ID = num;
+                        info.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("CYC"))
                 {
-                    object obj3 = row["CYC"];
-                    if ((obj3 != null) && int.TryParse(obj3.ToString(), out int num2))
+                    object cycValue = row["CYC"];
+                    if ((cycValue != null) && int.TryParse(cycValue.ToString(), out int cyc))
                     {
-                        info1.CYC = num2;
+                        info.CYC = cyc;
                     }
                 }
                 if (row.Table.Columns.Contains("N"))
                 {
-                    object obj4 = row["N"];
+                    object nValue = row["N"];
                     // double.TryParse uses the current culture. "1,5" is 1.5 under a comma-decimal
                     // culture but 15 under en-US, where the comma is read as a group separator.
                     // Values written as text on one machine may parse differently on another.
-                    if ((obj4 != null) && double.TryParse(obj4.ToString(), out double num3))
+                    if ((nValue != null) && double.TryParse(nValue.ToString(), out double n))
                     {
-                        info1.N = num3;
+                        info.N = n;
                     }
                 }
                 if (row.Table.Columns.Contains("E"))
                 {
-                    object obj5 = row["E"];
-                    if ((obj5 != null) && double.TryParse(obj5.ToString(), out double num4))
+                    object eValue = row["E"];
+                    if ((eValue != null) && double.TryParse(eValue.ToString(), out double e))
                     {
-                        info1.E = num4;
+                        info.E = e;
                     }
                 }
                 if (row.Table.Columns.Contains("Z"))
                 {
-                    object obj6 = row["Z"];
-                    if ((obj6 != null) && double.TryParse(obj6.ToString(), out double num5))
+                    object zValue = row["Z"];
+                    if ((zValue != null) && double.TryParse(zValue.ToString(), out double z))
                     {
-                        info1.Z = num5;
+                        info.Z = z;
                     }
                 }
                 if (row.Table.Columns.Contains("STATION_HIGHT"))
                 {
-                    object obj7 = row["STATION_HIGHT"];
-                    if ((obj7 != null) && double.TryParse(obj7.ToString(), out double num6))
+                    object stationHightValue = row["STATION_HIGHT"];
+                    if ((stationHightValue != null) && double.TryParse(stationHightValue.ToString(), out double stationHight))
                     {
-                        info1.STATION_HIGHT = num6;
+                        info.STATION_HIGHT = stationHight;
                     }
                 }
                 if (row.Table.Columns.Contains("BACKSIGNT_NAME"))
                 {
-                    object obj8 = row["BACKSIGNT_NAME"];
+                    object backsigntNameValue = row["BACKSIGNT_NAME"];
                     // For text columns, DBNull is not null, so a database NULL becomes an empty
                     // string here rather than a null BACKSIGNT_NAME.
-                    if (obj8 != null)
+                    if (backsigntNameValue != null)
                     {
-                        info1.BACKSIGNT_NAME = row["BACKSIGNT_NAME"].ToString();
+                        info.BACKSIGNT_NAME = row["BACKSIGNT_NAME"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("BACKSIGNT_ANGLE"))
                 {
-                    object obj9 = row["BACKSIGNT_ANGLE"];
-                    if ((obj9 != null) && double.TryParse(obj9.ToString(), out double num7))
+                    object backsigntAngleValue = row["BACKSIGNT_ANGLE"];
+                    if ((backsigntAngleValue != null) && double.TryParse(backsigntAngleValue.ToString(), out double backsigntAngle))
                     {
-                        info1.BACKSIGNT_ANGLE = num7;
+                        info.BACKSIGNT_ANGLE = backsigntAngle;
                     }
                 }
                 if (row.Table.Columns.Contains("InstrumentType"))
                 {
-                    object obj10 = row["InstrumentType"];
+                    object instrumentTypeValue = row["InstrumentType"];
                     // The int is cast to the enum without a range check. Any integer, including
                     // one with no defined InstrumentType member, is stored as-is.
-                    if ((obj10 != null) && int.TryParse(obj10.ToString(), out int num8))
+                    if ((instrumentTypeValue != null) && int.TryParse(instrumentTypeValue.ToString(), out int instrumentType))
                     {
-                        info1.InstrumentType = (InstrumentType) num8;
+                        info.InstrumentType = (InstrumentType) instrumentType;
                     }
                 }
                 if (row.Table.Columns.Contains("STATION_NAME"))
                 {
-                    object obj11 = row["STATION_NAME"];
-                    if (obj11 != null)
+                    object stationNameValue = row["STATION_NAME"];
+                    if (stationNameValue != null)
                     {
-                        info1.STATION_NAME = row["STATION_NAME"].ToString();
+                        info.STATION_NAME = row["STATION_NAME"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Remark"))
                 {
-                    object obj12 = row["Remark"];
-                    if (obj12 != null)
+                    object remarkValue = row["Remark"];
+                    if (remarkValue != null)
                     {
-                        info1.Remark = row["Remark"].ToString();
+                        info.Remark = row["Remark"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("TsName"))
                 {
-                    object obj13 = row["TsName"];
-                    if (obj13 != null)
+                    object tsNameValue = row["TsName"];
+                    if (tsNameValue != null)
                     {
-                        info1.TsName = row["TsName"].ToString();
+                        info.TsName = row["TsName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Time"))
                 {
-                    object obj14 = row["Time"];
+                    object timeValue = row["Time"];
                     // DateTime.TryParse uses the current culture. "03/04/2020" is March 4 under
                     // en-US but 3 April under en-GB. A NULL or unparseable value leaves Time at
                     // its default.
-                    if ((obj14 != null) && DateTime.TryParse(obj14.ToString(), out DateTime time))
+                    if ((timeValue != null) && DateTime.TryParse(timeValue.ToString(), out DateTime time))
                     {
-                        info1.Time = time;
+                        info.Time = time;
                     }
                 }
                 if (row.Table.Columns.Contains("StartTime"))
                 {
-                    object obj15 = row["StartTime"];
-                    if ((obj15 != null) && DateTime.TryParse(obj15.ToString(), out DateTime time2))
+                    object startTimeValue = row["StartTime"];
+                    if ((startTimeValue != null) && DateTime.TryParse(startTimeValue.ToString(), out DateTime startTime))
                     {
-                        info1.StartTime = time2;
+                        info.StartTime = startTime;
                     }
                 }
                 if (row.Table.Columns.Contains("EndTime"))
                 {
-                    object obj16 = row["EndTime"];
-                    if ((obj16 != null) && DateTime.TryParse(obj16.ToString(), out DateTime time3))
+                    object endTimeValue = row["EndTime"];
+                    if ((endTimeValue != null) && DateTime.TryParse(endTimeValue.ToString(), out DateTime endTime))
                     {
-                        info1.EndTime = time3;
+                        info.EndTime = endTime;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object obj17 = row["TaskId"];
-                    if ((obj17 != null) && long.TryParse(obj17.ToString(), out long num10))
+                    object taskIdValue = row["TaskId"];
+                    if ((taskIdValue != null) && long.TryParse(taskIdValue.ToString(), out long taskId))
                     {
-                        info1.TaskId = num10;
+                        info.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    object obj18 = row["PointId"];
-                    if ((obj18 != null) && long.TryParse(obj18.ToString(), out long num11))
+                    object pointIdValue = row["PointId"];
+                    if ((pointIdValue != null) && long.TryParse(pointIdValue.ToString(), out long pointId))
                     {
-                        info1.PointId = num11;
+                        info.PointId = pointId;
                     }
                 }
                 if (row.Table.Columns.Contains("BackSightId"))
                 {
-                    object obj19 = row["BackSightId"];
-                    if ((obj19 != null) && long.TryParse(obj19.ToString(), out long num12))
+                    object backSightIdValue = row["BackSightId"];
+                    if ((backSightIdValue != null) && long.TryParse(backSightIdValue.ToString(), out long backSightId))
                     {
-                        info1.BackSightId = num12;
+                        info.BackSightId = backSightId;
                     }
                 }
                 if (row.Table.Columns.Contains("DirMethod"))
                 {
-                    object obj20 = row["DirMethod"];
+                    object dirMethodValue = row["DirMethod"];
                     // The cast is unchecked, as with InstrumentType. Undefined DirMethod values
                     // pass through.
-                    if ((obj20 != null) && int.TryParse(obj20.ToString(), out int num13))
+                    if ((dirMethodValue != null) && int.TryParse(dirMethodValue.ToString(), out int dirMethod))
                     {
-                        info1.DirMethod = (DirMethod) num13;
+                        info.DirMethod = (DirMethod) dirMethod;
                     }
                 }
                 if (row.Table.Columns.Contains("IsCpUnStable"))
                 {
-                    object obj21 = row["IsCpUnStable"];
+                    object isCpUnStableValue = row["IsCpUnStable"];
                     // Unlike the numeric columns, a boolean column always assigns a value once the
                     // column exists. Text that cannot be read sets the flag to false rather than
                     // keeping the default.
-                    if (obj21 != null)
+                    if (isCpUnStableValue != null)
                     {
                         // bool.TryParse accepts "True" or "False" in any letter case, with
                         // surrounding white space. A bit column's value prints as one of these.
-                        if (!bool.TryParse(obj21.ToString(), out bool flag))
+                        if (!bool.TryParse(isCpUnStableValue.ToString(), out bool isCpUnStable))
                         {
                             // Integer-stored flags are handled here: exactly "1" means true. "0",
                             // "2", "-1", " 1" and an empty string from DBNull all give false.
-                            flag = obj21.ToString() == "1";
+                            isCpUnStable = isCpUnStableValue.ToString() == "1";
                         }
-                        info1.IsCpUnStable = flag;
+                        info.IsCpUnStable = isCpUnStable;
                     }
                 }
                 if (row.Table.Columns.Contains("IsCheckedCp"))
                 {
-                    object obj22 = row["IsCheckedCp"];
-                    if (obj22 != null)
+                    object isCheckedCpValue = row["IsCheckedCp"];
+                    if (isCheckedCpValue != null)
                     {
-                        if (!bool.TryParse(obj22.ToString(), out bool flag2))
+                        if (!bool.TryParse(isCheckedCpValue.ToString(), out bool isCheckedCp))
                         {
-                            flag2 = obj22.ToString() == "1";
+                            isCheckedCp = isCheckedCpValue.ToString() == "1";
                         }
-                        info1.IsCheckedCp = flag2;
+                        info.IsCheckedCp = isCheckedCp;
                     }
                 }
                 if (row.Table.Columns.Contains("ResectionRecordId"))
                 {
-                    object obj23 = row["ResectionRecordId"];
-                    if (obj23 != null)
+                    object resectionRecordIdValue = row["ResectionRecordId"];
+                    if (resectionRecordIdValue != null)
                     {
                         // ResectionRecordId is kept as text, so any column type is accepted. A
                         // database NULL becomes an empty string.
-                        info1.ResectionRecordId = row["ResectionRecordId"].ToString();
+                        info.ResectionRecordId = row["ResectionRecordId"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("BackSightTargetHeight"))
                 {
-                    object obj24 = row["BackSightTargetHeight"];
-                    if ((obj24 != null) && double.TryParse(obj24.ToString(), out double num14))
+                    object backSightTargetHeightValue = row["BackSightTargetHeight"];
+                    if ((backSightTargetHeightValue != null) && double.TryParse(backSightTargetHeightValue.ToString(), out double backSightTargetHeight))
                     {
-                        info1.BackSightTargetHeight = num14;
+                        info.BackSightTargetHeight = backSightTargetHeight;
                     }
                 }
                 if (row.Table.Columns.Contains("BackSightN"))
                 {
-                    object obj25 = row["BackSightN"];
-                    if ((obj25 != null) && double.TryParse(obj25.ToString(), out double num15))
+                    object backSightNValue = row["BackSightN"];
+                    if ((backSightNValue != null) && double.TryParse(backSightNValue.ToString(), out double backSightN))
                     {
-                        info1.BackSightN = num15;
+                        info.BackSightN = backSightN;
                     }
                 }
                 if (row.Table.Columns.Contains("BackSightE"))
                 {
-                    object obj26 = row["BackSightE"];
-                    if ((obj26 != null) && double.TryParse(obj26.ToString(), out double num16))
+                    object backSightEValue = row["BackSightE"];
+                    if ((backSightEValue != null) && double.TryParse(backSightEValue.ToString(), out double backSightE))
                     {
-                        info1.BackSightE = num16;
+                        info.BackSightE = backSightE;
                     }
                 }
                 if (row.Table.Columns.Contains("BackSightZ"))
                 {
-                    object obj27 = row["BackSightZ"];
-                    if ((obj27 != null) && double.TryParse(obj27.ToString(), out double num17))
+                    object backSightZValue = row["BackSightZ"];
+                    if ((backSightZValue != null) && double.TryParse(backSightZValue.ToString(), out double backSightZ))
                     {
-                        info1.BackSightZ = num17;
+                        info.BackSightZ = backSightZ;
                     }
                 }
                 if (row.Table.Columns.Contains("Temperature"))
                 {
-                    object obj28 = row["Temperature"];
-                    if ((obj28 != null) && double.TryParse(obj28.ToString(), out double num18))
+                    object temperatureValue = row["Temperature"];
+                    if ((temperatureValue != null) && double.TryParse(temperatureValue.ToString(), out double temperature))
                     {
-                        info1.Temperature = num18;
+                        info.Temperature = temperature;
                     }
                 }
                 if (row.Table.Columns.Contains("Pressure"))
                 {
-                    object obj29 = row["Pressure"];
-                    if ((obj29 != null) && double.TryParse(obj29.ToString(), out double num19))
+                    object pressureValue = row["Pressure"];
+                    if ((pressureValue != null) && double.TryParse(pressureValue.ToString(), out double pressure))
                     {
-                        info1.Pressure = num19;
+                        info.Pressure = pressure;
                     }
                 }
                 if (row.Table.Columns.Contains("Humidity"))
                 {
-                    object obj30 = row["Humidity"];
-                    if ((obj30 != null) && double.TryParse(obj30.ToString(), out double num20))
+                    object humidityValue = row["Humidity"];
+                    if ((humidityValue != null) && double.TryParse(humidityValue.ToString(), out double humidity))
                     {
-                        info1.Humidity = num20;
+                        info.Humidity = humidity;
                     }
                 }
                 if (row.Table.Columns.Contains("IsSetTempPressInToTs"))
                 {
-                    object obj31 = row["IsSetTempPressInToTs"];
-                    if (obj31 != null)
+                    object isSetTempPressInToTsValue = row["IsSetTempPressInToTs"];
+                    if (isSetTempPressInToTsValue != null)
                     {
-                        if (!bool.TryParse(obj31.ToString(), out bool flag3))
+                        if (!bool.TryParse(isSetTempPressInToTsValue.ToString(), out bool isSetTempPressInToTs))
                         {
-                            flag3 = obj31.ToString() == "1";
+                            isSetTempPressInToTs = isSetTempPressInToTsValue.ToString() == "1";
                         }
-                        info1.IsSetTempPressInToTs = flag3;
+                        info.IsSetTempPressInToTs = isSetTempPressInToTs;
                     }
                 }
                 if (row.Table.Columns.Contains("InstrumentId"))
                 {
-                    object obj32 = row["InstrumentId"];
-                    if (obj32 != null)
+                    object instrumentIdValue = row["InstrumentId"];
+                    if (instrumentIdValue != null)
                     {
                         // InstrumentId is text like ResectionRecordId. An empty string here means
                         // the column held NULL or was empty.
-                        info1.InstrumentId = row["InstrumentId"].ToString();
+                        info.InstrumentId = row["InstrumentId"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("CrossIncline"))
                 {
-                    object obj33 = row["CrossIncline"];
-                    if ((obj33 != null) && double.TryParse(obj33.ToString(), out double num21))
+                    object crossInclineValue = row["CrossIncline"];
+                    if ((crossInclineValue != null) && double.TryParse(crossInclineValue.ToString(), out double crossIncline))
                     {
-                        info1.CrossIncline = num21;
+                        info.CrossIncline = crossIncline;
                     }
                 }
                 if (row.Table.Columns.Contains("LengthIncline"))
                 {
-                    object obj34 = row["LengthIncline"];
-                    if ((obj34 != null) && double.TryParse(obj34.ToString(), out double num22))
+                    object lengthInclineValue = row["LengthIncline"];
+                    if ((lengthInclineValue != null) && double.TryParse(lengthInclineValue.ToString(), out double lengthIncline))
                     {
-                        info1.LengthIncline = num22;
+                        info.LengthIncline = lengthIncline;
                     }
                 }
                 if (row.Table.Columns.Contains("EarthR"))
                 {
-                    object obj35 = row["EarthR"];
-                    if ((obj35 != null) && double.TryParse(obj35.ToString(), out double num23))
+                    object earthRValue = row["EarthR"];
+                    if ((earthRValue != null) && double.TryParse(earthRValue.ToString(), out double earthR))
                     {
-                        info1.EarthR = num23;
+                        info.EarthR = earthR;
                     }
                 }
                 if (row.Table.Columns.Contains("AtmosphRfrtIndexK"))
                 {
-                    object obj36 = row["AtmosphRfrtIndexK"];
-                    if ((obj36 != null) && double.TryParse(obj36.ToString(), out double num24))
+                    object atmosphRfrtIndexKValue = row["AtmosphRfrtIndexK"];
+                    if ((atmosphRfrtIndexKValue != null) && double.TryParse(atmosphRfrtIndexKValue.ToString(), out double atmosphRfrtIndexK))
                     {
-                        info1.AtmosphRfrtIndexK = num24;
+                        info.AtmosphRfrtIndexK = atmosphRfrtIndexK;
                     }
                 }
                 // At this point every present and readable column has been applied. Members whose
                 // columns were missing, NULL or unparseable keep the CycInfo constructor's values.
-                return info1;
+                return info;
             }
             catch
             {
@@ -434,183 +434,183 @@ namespace TMOS_BLL
         {
             try
             {
-                PlatformInfo info1 = new PlatformInfo();
+                PlatformInfo info = new PlatformInfo();
                 if (row.Table.Columns.Contains("ID"))
                 {
                     // A database NULL is DBNull.Value, which passes the null test. The parse then
                     // fails and ID keeps its default.
-                    object obj2 = row["ID"];
-                    if ((obj2 != null) && long.TryParse(obj2.ToString(), out long num))
+                    object idValue = row["ID"];
+                    if ((idValue != null) && long.TryParse(idValue.ToString(), out long id))
                     {
-                        info1.ID = num;
+                        info.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUpLoadOriginalData"))
                 {
-                    object obj3 = row["IsUpLoadOriginalData"];
+                    object isUpLoadOriginalDataValue = row["IsUpLoadOriginalData"];
                     // The flag is always assigned once the column exists. Anything other than
                     // "True" or "False" in any case, or exactly "1", gives false.
-                    if (obj3 != null)
+                    if (isUpLoadOriginalDataValue != null)
                     {
-                        if (!bool.TryParse(obj3.ToString(), out bool flag))
+                        if (!bool.TryParse(isUpLoadOriginalDataValue.ToString(), out bool isUpLoadOriginalData))
                         {
-                            flag = obj3.ToString() == "1";
+                            isUpLoadOriginalData = isUpLoadOriginalDataValue.ToString() == "1";
                         }
-                        info1.IsUpLoadOriginalData = flag;
+                        info.IsUpLoadOriginalData = isUpLoadOriginalData;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUpLoadResltData"))
                 {
-                    object obj4 = row["IsUpLoadResltData"];
-                    if (obj4 != null)
+                    object isUpLoadResltDataValue = row["IsUpLoadResltData"];
+                    if (isUpLoadResltDataValue != null)
                     {
-                        if (!bool.TryParse(obj4.ToString(), out bool flag2))
+                        if (!bool.TryParse(isUpLoadResltDataValue.ToString(), out bool isUpLoadResltData))
                         {
-                            flag2 = obj4.ToString() == "1";
+                            isUpLoadResltData = isUpLoadResltDataValue.ToString() == "1";
                         }
-                        info1.IsUpLoadResltData = flag2;
+                        info.IsUpLoadResltData = isUpLoadResltData;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUpLoadAccordingToTeam"))
                 {
-                    object obj5 = row["IsUpLoadAccordingToTeam"];
-                    if (obj5 != null)
+                    object isUpLoadAccordingToTeamValue = row["IsUpLoadAccordingToTeam"];
+                    if (isUpLoadAccordingToTeamValue != null)
                     {
-                        if (!bool.TryParse(obj5.ToString(), out bool flag3))
+                        if (!bool.TryParse(isUpLoadAccordingToTeamValue.ToString(), out bool isUpLoadAccordingToTeam))
                         {
-                            flag3 = obj5.ToString() == "1";
+                            isUpLoadAccordingToTeam = isUpLoadAccordingToTeamValue.ToString() == "1";
                         }
-                        info1.IsUpLoadAccordingToTeam = flag3;
+                        info.IsUpLoadAccordingToTeam = isUpLoadAccordingToTeam;
                     }
                 }
                 if (row.Table.Columns.Contains("TeamId"))
                 {
-                    object obj6 = row["TeamId"];
+                    object teamIdValue = row["TeamId"];
                     // TeamId parses as long. A decimal or floating column value such as "5.0"
                     // fails and leaves the default.
-                    if ((obj6 != null) && long.TryParse(obj6.ToString(), out long num2))
+                    if ((teamIdValue != null) && long.TryParse(teamIdValue.ToString(), out long teamId))
                     {
-                        info1.TeamId = num2;
+                        info.TeamId = teamId;
                     }
                 }
                 if (row.Table.Columns.Contains("TeamName"))
                 {
-                    object obj7 = row["TeamName"];
-                    if (obj7 != null)
+                    object teamNameValue = row["TeamName"];
+                    if (teamNameValue != null)
                     {
-                        info1.TeamName = row["TeamName"].ToString();
+                        info.TeamName = row["TeamName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("PlatFormDisplayName"))
                 {
-                    object obj8 = row["PlatFormDisplayName"];
-                    if (obj8 != null)
+                    object platFormDisplayNameValue = row["PlatFormDisplayName"];
+                    if (platFormDisplayNameValue != null)
                     {
-                        info1.PlatFormDisplayName = row["PlatFormDisplayName"].ToString();
+                        info.PlatFormDisplayName = row["PlatFormDisplayName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("PlatformName"))
                 {
-                    object obj9 = row["PlatformName"];
-                    if (obj9 != null)
+                    object platformNameValue = row["PlatformName"];
+                    if (platformNameValue != null)
                     {
-                        info1.PlatformName = row["PlatformName"].ToString();
+                        info.PlatformName = row["PlatformName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Ip"))
                 {
-                    object obj10 = row["Ip"];
-                    if (obj10 != null)
+                    object ipValue = row["Ip"];
+                    if (ipValue != null)
                     {
-                        info1.Ip = row["Ip"].ToString();
+                        info.Ip = row["Ip"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Port"))
                 {
-                    object obj11 = row["Port"];
+                    object portValue = row["Port"];
                     // Port is parsed as int with no range check. 0, negative numbers or values
                     // above 65535 are stored as read.
-                    if ((obj11 != null) && int.TryParse(obj11.ToString(), out int num3))
+                    if ((portValue != null) && int.TryParse(portValue.ToString(), out int port))
                     {
-                        info1.Port = num3;
+                        info.Port = port;
                     }
                 }
                 if (row.Table.Columns.Contains("UserName"))
                 {
-                    object obj12 = row["UserName"];
-                    if (obj12 != null)
+                    object userNameValue = row["UserName"];
+                    if (userNameValue != null)
                     {
-                        info1.UserName = row["UserName"].ToString();
+                        info.UserName = row["UserName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("PassWord"))
                 {
-                    object obj13 = row["PassWord"];
-                    if (obj13 != null)
+                    object passWordValue = row["PassWord"];
+                    if (passWordValue != null)
                     {
                         // A NULL password column yields an empty string, not null. Code that
                         // checks for a missing password by testing for null will not see it.
-                        info1.PassWord = row["PassWord"].ToString();
+                        info.PassWord = row["PassWord"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("UserData"))
                 {
-                    object obj14 = row["UserData"];
-                    if (obj14 != null)
+                    object userDataValue = row["UserData"];
+                    if (userDataValue != null)
                     {
-                        info1.UserData = row["UserData"].ToString();
+                        info.UserData = row["UserData"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object obj15 = row["TaskId"];
-                    if ((obj15 != null) && long.TryParse(obj15.ToString(), out long num4))
+                    object taskIdValue = row["TaskId"];
+                    if ((taskIdValue != null) && long.TryParse(taskIdValue.ToString(), out long taskId))
                     {
-                        info1.TaskId = num4;
+                        info.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("Url"))
                 {
-                    object obj16 = row["Url"];
-                    if (obj16 != null)
+                    object urlValue = row["Url"];
+                    if (urlValue != null)
                     {
-                        info1.Url = row["Url"].ToString();
+                        info.Url = row["Url"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("CycDataUrl"))
                 {
-                    object obj17 = row["CycDataUrl"];
-                    if (obj17 != null)
+                    object cycDataUrlValue = row["CycDataUrl"];
+                    if (cycDataUrlValue != null)
                     {
-                        info1.CycDataUrl = row["CycDataUrl"].ToString();
+                        info.CycDataUrl = row["CycDataUrl"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("OrglDFormat"))
                 {
-                    object obj18 = row["OrglDFormat"];
-                    if (obj18 != null)
+                    object orglDFormatValue = row["OrglDFormat"];
+                    if (orglDFormatValue != null)
                     {
-                        info1.OrglDFormat = row["OrglDFormat"].ToString();
+                        info.OrglDFormat = row["OrglDFormat"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("ResultDFormat"))
                 {
-                    object obj19 = row["ResultDFormat"];
-                    if (obj19 != null)
+                    object resultDFormatValue = row["ResultDFormat"];
+                    if (resultDFormatValue != null)
                     {
-                        info1.ResultDFormat = row["ResultDFormat"].ToString();
+                        info.ResultDFormat = row["ResultDFormat"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Description"))
                 {
-                    object obj20 = row["Description"];
-                    if (obj20 != null)
+                    object descriptionValue = row["Description"];
+                    if (descriptionValue != null)
                     {
-                        info1.Description = row["Description"].ToString();
+                        info.Description = row["Description"].ToString();
                     }
                 }
                 // Members whose columns were absent keep the PlatformInfo constructor's values.
-                return info1;
+                return info;
             }
             catch
             {
@@ -647,146 +647,146 @@ namespace TMOS_BLL
         {
             try
             {
-                AutoReportRegist regist1 = new AutoReportRegist();
+                AutoReportRegist regist = new AutoReportRegist();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj2 = row["ID"];
-                    if ((obj2 != null) && long.TryParse(obj2.ToString(), out long num))
+                    object idValue = row["ID"];
+                    if ((idValue != null) && long.TryParse(idValue.ToString(), out long id))
                     {
-                        regist1.ID = num;
+                        regist.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("SettingName"))
                 {
-                    object obj3 = row["SettingName"];
-                    if (obj3 != null)
+                    object settingNameValue = row["SettingName"];
+                    if (settingNameValue != null)
                     {
-                        regist1.SettingName = row["SettingName"].ToString();
+                        regist.SettingName = row["SettingName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("SettingId"))
                 {
-                    object obj4 = row["SettingId"];
+                    object settingIdValue = row["SettingId"];
                     // SettingId parses as long. A NULL or non-integer text such as "3.0" leaves
                     // the default.
-                    if ((obj4 != null) && long.TryParse(obj4.ToString(), out long num2))
+                    if ((settingIdValue != null) && long.TryParse(settingIdValue.ToString(), out long settingId))
                     {
-                        regist1.SettingId = num2;
+                        regist.SettingId = settingId;
                     }
                 }
                 if (row.Table.Columns.Contains("ReportName"))
                 {
-                    object obj5 = row["ReportName"];
-                    if (obj5 != null)
+                    object reportNameValue = row["ReportName"];
+                    if (reportNameValue != null)
                     {
-                        regist1.ReportName = row["ReportName"].ToString();
+                        regist.ReportName = row["ReportName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object obj6 = row["TaskId"];
-                    if ((obj6 != null) && long.TryParse(obj6.ToString(), out long num3))
+                    object taskIdValue = row["TaskId"];
+                    if ((taskIdValue != null) && long.TryParse(taskIdValue.ToString(), out long taskId))
                     {
-                        regist1.TaskId = num3;
+                        regist.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("RemoveDBNullRow"))
                 {
-                    object obj7 = row["RemoveDBNullRow"];
+                    object removeDBNullRowValue = row["RemoveDBNullRow"];
                     // Like every flag reader here, the flag is set to false when the value is
                     // neither a bool literal nor exactly "1". It does not keep its previous value.
-                    if (obj7 != null)
+                    if (removeDBNullRowValue != null)
                     {
-                        if (!bool.TryParse(obj7.ToString(), out bool flag))
+                        if (!bool.TryParse(removeDBNullRowValue.ToString(), out bool removeDBNullRow))
                         {
-                            flag = obj7.ToString() == "1";
+                            removeDBNullRow = removeDBNullRowValue.ToString() == "1";
                         }
-                        regist1.RemoveDBNullRow = flag;
+                        regist.RemoveDBNullRow = removeDBNullRow;
                     }
                 }
                 if (row.Table.Columns.Contains("CycRange"))
                 {
-                    object obj8 = row["CycRange"];
+                    object cycRangeValue = row["CycRange"];
                     // CycRange is stored as parsed, with no bounds. Zero or negative values pass
                     // through.
-                    if ((obj8 != null) && int.TryParse(obj8.ToString(), out int num4))
+                    if ((cycRangeValue != null) && int.TryParse(cycRangeValue.ToString(), out int cycRange))
                     {
-                        regist1.CycRange = num4;
+                        regist.CycRange = cycRange;
                     }
                 }
                 if (row.Table.Columns.Contains("TeamId"))
                 {
-                    object obj9 = row["TeamId"];
-                    if ((obj9 != null) && long.TryParse(obj9.ToString(), out long num5))
+                    object teamIdValue = row["TeamId"];
+                    if ((teamIdValue != null) && long.TryParse(teamIdValue.ToString(), out long teamId))
                     {
-                        regist1.TeamId = num5;
+                        regist.TeamId = teamId;
                     }
                 }
                 if (row.Table.Columns.Contains("IsOutPutChart"))
                 {
-                    object obj10 = row["IsOutPutChart"];
-                    if (obj10 != null)
+                    object isOutPutChartValue = row["IsOutPutChart"];
+                    if (isOutPutChartValue != null)
                     {
-                        if (!bool.TryParse(obj10.ToString(), out bool flag2))
+                        if (!bool.TryParse(isOutPutChartValue.ToString(), out bool isOutPutChart))
                         {
-                            flag2 = obj10.ToString() == "1";
+                            isOutPutChart = isOutPutChartValue.ToString() == "1";
                         }
-                        regist1.IsOutPutChart = flag2;
+                        regist.IsOutPutChart = isOutPutChart;
                     }
                 }
                 if (row.Table.Columns.Contains("UserData"))
                 {
-                    object obj11 = row["UserData"];
-                    if (obj11 != null)
+                    object userDataValue = row["UserData"];
+                    if (userDataValue != null)
                     {
-                        regist1.UserData = row["UserData"].ToString();
+                        regist.UserData = row["UserData"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("IsUsePointNameReplace"))
                 {
-                    object obj12 = row["IsUsePointNameReplace"];
-                    if (obj12 != null)
+                    object isUsePointNameReplaceValue = row["IsUsePointNameReplace"];
+                    if (isUsePointNameReplaceValue != null)
                     {
-                        if (!bool.TryParse(obj12.ToString(), out bool flag3))
+                        if (!bool.TryParse(isUsePointNameReplaceValue.ToString(), out bool isUsePointNameReplace))
                         {
-                            flag3 = obj12.ToString() == "1";
+                            isUsePointNameReplace = isUsePointNameReplaceValue.ToString() == "1";
                         }
-                        regist1.IsUsePointNameReplace = flag3;
+                        regist.IsUsePointNameReplace = isUsePointNameReplace;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseOutputFilter"))
                 {
-                    object obj13 = row["IsUseOutputFilter"];
-                    if (obj13 != null)
+                    object isUseOutputFilterValue = row["IsUseOutputFilter"];
+                    if (isUseOutputFilterValue != null)
                     {
-                        if (!bool.TryParse(obj13.ToString(), out bool flag4))
+                        if (!bool.TryParse(isUseOutputFilterValue.ToString(), out bool isUseOutputFilter))
                         {
-                            flag4 = obj13.ToString() == "1";
+                            isUseOutputFilter = isUseOutputFilterValue.ToString() == "1";
                         }
-                        regist1.IsUseOutputFilter = flag4;
+                        regist.IsUseOutputFilter = isUseOutputFilter;
                     }
                 }
                 if (row.Table.Columns.Contains("FilterLevel"))
                 {
-                    object obj14 = row["FilterLevel"];
-                    if ((obj14 != null) && int.TryParse(obj14.ToString(), out int num6))
+                    object filterLevelValue = row["FilterLevel"];
+                    if ((filterLevelValue != null) && int.TryParse(filterLevelValue.ToString(), out int filterLevel))
                     {
                         // The unchecked cast lets any integer become an AlarmLeval, including
                         // values with no named member.
-                        regist1.FilterLevel = (AlarmLeval) num6;
+                        regist.FilterLevel = (AlarmLeval) filterLevel;
                     }
                 }
                 if (row.Table.Columns.Contains("TeamName"))
                 {
-                    object obj15 = row["TeamName"];
-                    if (obj15 != null)
+                    object teamNameValue = row["TeamName"];
+                    if (teamNameValue != null)
                     {
-                        regist1.TeamName = row["TeamName"].ToString();
+                        regist.TeamName = row["TeamName"].ToString();
                     }
                 }
                 // Columns that were missing leave their members at the AutoReportRegist
                 // constructor's values.
-                return regist1;
+                return regist;
             }
             catch
             {
@@ -824,133 +824,133 @@ namespace TMOS_BLL
         {
             try
             {
-                SMSModuleParam param1 = new SMSModuleParam();
+                SMSModuleParam param = new SMSModuleParam();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj2 = row["ID"];
-                    if ((obj2 != null) && long.TryParse(obj2.ToString(), out long num))
+                    object idValue = row["ID"];
+                    if ((idValue != null) && long.TryParse(idValue.ToString(), out long id))
                     {
-                        param1.ID = num;
+                        param.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("ComSmsHardwareType"))
                 {
-                    object obj3 = row["ComSmsHardwareType"];
-                    if (obj3 != null)
+                    object comSmsHardwareTypeValue = row["ComSmsHardwareType"];
+                    if (comSmsHardwareTypeValue != null)
                     {
                         // ComSmsHardwareType is read as text, not as an enum. Whatever string the
                         // column holds is stored unchanged.
-                        param1.ComSmsHardwareType = row["ComSmsHardwareType"].ToString();
+                        param.ComSmsHardwareType = row["ComSmsHardwareType"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("SendSMSMethod"))
                 {
-                    object obj4 = row["SendSMSMethod"];
-                    if ((obj4 != null) && int.TryParse(obj4.ToString(), out int num2))
+                    object sendSMSMethodValue = row["SendSMSMethod"];
+                    if ((sendSMSMethodValue != null) && int.TryParse(sendSMSMethodValue.ToString(), out int sendSMSMethod))
                     {
-                        param1.SendSMSMethod = (SendSMSMethod) num2;
+                        param.SendSMSMethod = (SendSMSMethod) sendSMSMethod;
                     }
                 }
                 if (row.Table.Columns.Contains("COM"))
                 {
-                    object obj5 = row["COM"];
-                    if (obj5 != null)
+                    object comValue = row["COM"];
+                    if (comValue != null)
                     {
                         // COM is kept as text. A NULL column gives an empty port name, which
                         // differs from a null one.
-                        param1.COM = row["COM"].ToString();
+                        param.COM = row["COM"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Connect_METHOD"))
                 {
-                    object obj6 = row["Connect_METHOD"];
-                    if ((obj6 != null) && int.TryParse(obj6.ToString(), out int num3))
+                    object connectMethodValue = row["Connect_METHOD"];
+                    if ((connectMethodValue != null) && int.TryParse(connectMethodValue.ToString(), out int connectMethod))
                     {
-                        param1.Connect_METHOD = (ConnectMethod) num3;
+                        param.Connect_METHOD = (ConnectMethod) connectMethod;
                     }
                 }
                 if (row.Table.Columns.Contains("BaudRate"))
                 {
-                    object obj7 = row["BaudRate"];
-                    if ((obj7 != null) && int.TryParse(obj7.ToString(), out int num4))
+                    object baudRateValue = row["BaudRate"];
+                    if ((baudRateValue != null) && int.TryParse(baudRateValue.ToString(), out int baudRate))
                     {
                         // BaudRate and DataBits are not range-checked. Any int, including 0, is
                         // stored.
-                        param1.BaudRate = num4;
+                        param.BaudRate = baudRate;
                     }
                 }
                 if (row.Table.Columns.Contains("DataBits"))
                 {
-                    object obj8 = row["DataBits"];
-                    if ((obj8 != null) && int.TryParse(obj8.ToString(), out int num5))
+                    object dataBitsValue = row["DataBits"];
+                    if ((dataBitsValue != null) && int.TryParse(dataBitsValue.ToString(), out int dataBits))
                     {
-                        param1.DataBits = num5;
+                        param.DataBits = dataBits;
                     }
                 }
                 if (row.Table.Columns.Contains("StopBits"))
                 {
-                    object obj9 = row["StopBits"];
-                    if ((obj9 != null) && int.TryParse(obj9.ToString(), out int num6))
+                    object stopBitsValue = row["StopBits"];
+                    if ((stopBitsValue != null) && int.TryParse(stopBitsValue.ToString(), out int stopBits))
                     {
                         // System.IO.Ports.StopBits defines None as 0, One as 1, Two as 2 and
                         // OnePointFive as 3. Because the cast is unchecked, a stored 4 still
                         // becomes a StopBits value.
-                        param1.StopBits = (StopBits) num6;
+                        param.StopBits = (StopBits) stopBits;
                     }
                 }
                 if (row.Table.Columns.Contains("Parity"))
                 {
-                    object obj10 = row["Parity"];
-                    if ((obj10 != null) && int.TryParse(obj10.ToString(), out int num7))
+                    object parityValue = row["Parity"];
+                    if ((parityValue != null) && int.TryParse(parityValue.ToString(), out int parity))
                     {
                         // System.IO.Ports.Parity defines None as 0, Odd as 1, Even as 2, Mark as 3
                         // and Space as 4. Other integers pass through the cast unchanged.
-                        param1.Parity = (Parity) num7;
+                        param.Parity = (Parity) parity;
                     }
                 }
                 if (row.Table.Columns.Contains("Platform"))
                 {
-                    object obj11 = row["Platform"];
-                    if (obj11 != null)
+                    object platformValue = row["Platform"];
+                    if (platformValue != null)
                     {
-                        param1.Platform = row["Platform"].ToString();
+                        param.Platform = row["Platform"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Uid"))
                 {
-                    object obj12 = row["Uid"];
-                    if (obj12 != null)
+                    object uidValue = row["Uid"];
+                    if (uidValue != null)
                     {
-                        param1.Uid = row["Uid"].ToString();
+                        param.Uid = row["Uid"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("PassWord"))
                 {
-                    object obj13 = row["PassWord"];
-                    if (obj13 != null)
+                    object passWordValue = row["PassWord"];
+                    if (passWordValue != null)
                     {
-                        param1.PassWord = row["PassWord"].ToString();
+                        param.PassWord = row["PassWord"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Name"))
                 {
-                    object obj14 = row["Name"];
-                    if (obj14 != null)
+                    object nameValue = row["Name"];
+                    if (nameValue != null)
                     {
-                        param1.Name = row["Name"].ToString();
+                        param.Name = row["Name"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Parmeters"))
                 {
-                    object obj15 = row["Parmeters"];
-                    if (obj15 != null)
+                    object parmetersValue = row["Parmeters"];
+                    if (parmetersValue != null)
                     {
                         // Parmeters is copied as raw text. Its format is not checked here.
-                        param1.Parmeters = row["Parmeters"].ToString();
+                        param.Parmeters = row["Parmeters"].ToString();
                     }
                 }
                 // Members whose columns were absent keep the SMSModuleParam constructor's values.
-                return param1;
+                return param;
             }
             catch
             {
