@@ -17,17 +17,17 @@ namespace TMOS_BLL
             // must check for null. This includes a null row or a row with no table.
             try
             {
-                var e = new TMOSTask();
+                var task = new TMOSTask();
                 // Numeric columns are turned into text and parsed back rather than cast. The
                 // database type can then be any integer, decimal or string type. For example, a
                 // stored 42 or "42" gives ID 42, but "42.0" fails long parsing and leaves ID
                 // unchanged.
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var oj1 = row["ID"];
-                    if (oj1 != null && long.TryParse(oj1.ToString(), out long id))
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        e.ID = id;
+                        task.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskName"))
@@ -35,40 +35,40 @@ namespace TMOS_BLL
                     // A database null comes back as DBNull, which is not null, so it passes this
                     // check. It then becomes an empty string in the text fields. In the parsed
                     // fields TryParse fails on it and the property keeps its default.
-                    var oj1 = row["TaskName"];
-                    if (oj1 != null)
+                    var taskNameValue = row["TaskName"];
+                    if (taskNameValue != null)
                     {
-                        e.TaskName = row["TaskName"].ToString();
+                        task.TaskName = row["TaskName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("CoordAppIterateStepLen"))
                 {
-                    var oj1 = row["CoordAppIterateStepLen"];
+                    var coordAppIterateStepLenValue = row["CoordAppIterateStepLen"];
                     // double.TryParse uses the current culture's number format. The decimal
                     // separator stored in the text must therefore match the culture the process
                     // runs under.
-                    if (oj1 != null && double.TryParse(oj1.ToString(), out double cc))
+                    if (coordAppIterateStepLenValue != null && double.TryParse(coordAppIterateStepLenValue.ToString(), out double coordAppIterateStepLen))
                     {
-                        e.CoordAppIterateStepLen = cc;
+                        task.CoordAppIterateStepLen = coordAppIterateStepLen;
                     }
                 }
                 if (row.Table.Columns.Contains("MeasureMethod"))
                 {
-                    var oj1 = row["MeasureMethod"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int mm))
+                    var measureMethodValue = row["MeasureMethod"];
+                    if (measureMethodValue != null && int.TryParse(measureMethodValue.ToString(), out int measureMethod))
                     {
                         // The parsed integer is cast directly to the enum. The stored number must
                         // equal the enum member's numeric value, and any integer is accepted by
                         // the cast.
-                        e.MeasureMethod = (TsControlor.Model.MsMethod)mm;
+                        task.MeasureMethod = (TsControlor.Model.MsMethod)measureMethod;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskType"))  
                 {
-                    var oj1 = row["TaskType"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int type))
+                    var taskTypeValue = row["TaskType"];
+                    if (taskTypeValue != null && int.TryParse(taskTypeValue.ToString(), out int taskType))
                     {
-                        e.TaskType = (TaskType)type;
+                        task.TaskType = (TaskType)taskType;
                     }
                 }
                 // Yes/no columns are read in two steps. First bool.TryParse accepts "True"/"False"
@@ -76,818 +76,818 @@ namespace TMOS_BLL
                 // "0", an empty string from a database null, "yes" or " 1" all give false.
                 if (row.Table.Columns.Contains("VariationSetSection") ) 
                 {
-                    var oj1 = row["VariationSetSection"];
-                    if (oj1 != null )
+                    var variationSetSectionValue = row["VariationSetSection"];
+                    if (variationSetSectionValue != null )
                     {
                         // Unlike the numeric columns, an unparsable yes/no value does not leave
                         // the property alone. It always assigns false once the column exists. The
                         // order matters: the "1" test runs only after TryParse fails, because
                         // TryParse sets its out value to false on failure.
-                        if (!bool.TryParse(oj1.ToString(), out bool vss))
+                        if (!bool.TryParse(variationSetSectionValue.ToString(), out bool variationSetSection))
                         {
-                            vss = oj1.ToString() == "1";
+                            variationSetSection = variationSetSectionValue.ToString() == "1";
                         }
-                        e.VariationSetSection = vss;
+                        task.VariationSetSection = variationSetSection;
                     }
                 }
                 if (row.Table.Columns.Contains("CoordinateSetSection")) 
                 {
-                    var oj1 = row["CoordinateSetSection"];
-                    if (oj1 != null )
+                    var coordinateSetSectionValue = row["CoordinateSetSection"];
+                    if (coordinateSetSectionValue != null )
                     {
-                        if(!bool.TryParse( oj1.ToString(),out bool css))
+                        if(!bool.TryParse( coordinateSetSectionValue.ToString(),out bool coordinateSetSection))
                         {
-                            css = oj1.ToString() == "1";
+                            coordinateSetSection = coordinateSetSectionValue.ToString() == "1";
                         }
-                        e.CoordinateSetSection = css;
+                        task.CoordinateSetSection = coordinateSetSection;
                     }
                 }
                 if (row.Table.Columns.Contains("AutoUpLoadToPlatform")) 
                 {
-                    var oj1 = row["AutoUpLoadToPlatform"];
-                    if (oj1 != null)
+                    var autoUpLoadToPlatformValue = row["AutoUpLoadToPlatform"];
+                    if (autoUpLoadToPlatformValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool AtP))
+                        if (!bool.TryParse(autoUpLoadToPlatformValue.ToString(), out bool autoUpLoadToPlatform))
                         {
-                            AtP = oj1.ToString() == "1";
+                            autoUpLoadToPlatform = autoUpLoadToPlatformValue.ToString() == "1";
                         }
-                        e.AutoUpLoadToPlatform = AtP;
+                        task.AutoUpLoadToPlatform = autoUpLoadToPlatform;
                     }
                 }
                 if (row.Table.Columns.Contains("BaseDir"))
                 {
-                    var oj1 = row["BaseDir"];
-                    if (oj1 != null)
+                    var baseDirValue = row["BaseDir"];
+                    if (baseDirValue != null)
                     {
-                        e.BaseDir = row["BaseDir"].ToString();
+                        task.BaseDir = row["BaseDir"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("DateTaskName"))
                 {
-                    var oj1 = row["DateTaskName"];
-                    if (oj1 != null)
+                    var dateTaskNameValue = row["DateTaskName"];
+                    if (dateTaskNameValue != null)
                     {
-                        e.DateTaskName = row["DateTaskName"].ToString();
+                        task.DateTaskName = row["DateTaskName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("DefaultTeam"))
                 {
-                    var oj1 = row["DefaultTeam"];
-                    if (oj1 != null)
+                    var defaultTeamValue = row["DefaultTeam"];
+                    if (defaultTeamValue != null)
                     {
-                        e.DefaultTeam = row["DefaultTeam"].ToString();
+                        task.DefaultTeam = row["DefaultTeam"].ToString();
                     }
                 }
                 // TeamId is parsed as long like ID. A non-numeric value leaves it at its default
                 // rather than failing the whole row.
                 if (row.Table.Columns.Contains("TeamId"))
                 {
-                    var oj1 = row["TeamId"];
-                    if (oj1 != null && long.TryParse(oj1.ToString(), out long TD))
+                    var teamIdValue = row["TeamId"];
+                    if (teamIdValue != null && long.TryParse(teamIdValue.ToString(), out long teamId))
                     {
-                        e.TeamId = TD;
+                        task.TeamId = teamId;
                     }
                 }
                 if (row.Table.Columns.Contains("ReportTeam"))
                 {
-                    var oj1 = row["ReportTeam"];
-                    if (oj1 != null)
+                    var reportTeamValue = row["ReportTeam"];
+                    if (reportTeamValue != null)
                     {
-                        e.ReportTeam  = row["ReportTeam"].ToString();
+                        task.ReportTeam  = row["ReportTeam"].ToString();
                     }
                 }
                if (row.Table.Columns.Contains("AllowQuasiSteadySdDiff"))
                 {
-                    var oj1 = row["AllowQuasiSteadySdDiff"];
-                    if (oj1 != null && double.TryParse(oj1.ToString(), out double AQS))
+                    var allowQuasiSteadySdDiffValue = row["AllowQuasiSteadySdDiff"];
+                    if (allowQuasiSteadySdDiffValue != null && double.TryParse(allowQuasiSteadySdDiffValue.ToString(), out double allowQuasiSteadySdDiff))
                     {
-                        e.AllowQuasiSteadySdDiff = AQS;
+                        task.AllowQuasiSteadySdDiff = allowQuasiSteadySdDiff;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseCoordinateBase")) 
                 {
-                    var oj1 = row["IsUseCoordinateBase"];
-                    if (oj1 != null )
+                    var isUseCoordinateBaseValue = row["IsUseCoordinateBase"];
+                    if (isUseCoordinateBaseValue != null )
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool UCB))
+                        if (!bool.TryParse(isUseCoordinateBaseValue.ToString(), out bool isUseCoordinateBase))
                         {
-                            UCB = oj1.ToString() == "1";
+                            isUseCoordinateBase = isUseCoordinateBaseValue.ToString() == "1";
                         } 
-                        e.IsUseCoordinateBase = UCB;
+                        task.IsUseCoordinateBase = isUseCoordinateBase;
                     }
                 }
                 if (row.Table.Columns.Contains("IsOnlyAdjustHor")) 
                 {
-                    var oj1 = row["IsOnlyAdjustHor"];
-                    if (oj1 != null )
+                    var isOnlyAdjustHorValue = row["IsOnlyAdjustHor"];
+                    if (isOnlyAdjustHorValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool AH))
+                        if(!bool.TryParse(isOnlyAdjustHorValue.ToString(), out bool isOnlyAdjustHor))
                         {
-                            AH = oj1.ToString() == "1";
+                            isOnlyAdjustHor = isOnlyAdjustHorValue.ToString() == "1";
                         }
-                        e.IsOnlyAdjustHor = AH;
+                        task.IsOnlyAdjustHor = isOnlyAdjustHor;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseInterationSolveMatrix")) 
                 {
-                    var oj1 = row["IsUseInterationSolveMatrix"];
-                    if (oj1 != null )
+                    var isUseInterationSolveMatrixValue = row["IsUseInterationSolveMatrix"];
+                    if (isUseInterationSolveMatrixValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool IIM))
+                        if(!bool.TryParse(isUseInterationSolveMatrixValue.ToString(), out bool isUseInterationSolveMatrix))
                         {
-                            IIM = oj1.ToString() == "1";
+                            isUseInterationSolveMatrix = isUseInterationSolveMatrixValue.ToString() == "1";
                         }
-                        e.IsUseInterationSolveMatrix = IIM;
+                        task.IsUseInterationSolveMatrix = isUseInterationSolveMatrix;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseUniqueHdObs")) 
                 {
-                    var oj1 = row["IsUseUniqueHdObs"];
-                    if (oj1 != null )
+                    var isUseUniqueHdObsValue = row["IsUseUniqueHdObs"];
+                    if (isUseUniqueHdObsValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool UHO))
+                        if(!bool.TryParse(isUseUniqueHdObsValue.ToString(), out bool isUseUniqueHdObs))
                         {
-                            UHO = oj1.ToString() == "1";
+                            isUseUniqueHdObs = isUseUniqueHdObsValue.ToString() == "1";
                         }
-                        e.IsUseUniqueHdObs = UHO;
+                        task.IsUseUniqueHdObs = isUseUniqueHdObs;
                     }
                 }
                 // StationId and StationName are read separately. Nothing here checks that they
                 // refer to the same station.
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    var oj1 = row["StationId"];
-                    if (oj1 != null && long.TryParse(oj1.ToString(), out long Sd))
+                    var stationIdValue = row["StationId"];
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out long stationId))
                     {
-                        e.StationId = Sd;
+                        task.StationId = stationId;
                     }
                 }
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    var oj1 = row["StationName"];
-                    if (oj1 != null)
+                    var stationNameValue = row["StationName"];
+                    if (stationNameValue != null)
                     {
-                        e.StationName = row["StationName"].ToString();
+                        task.StationName = row["StationName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("REMARK"))
                 {
-                    var oj1 = row["REMARK"];
-                    if (oj1 != null)
+                    var remarkValue = row["REMARK"];
+                    if (remarkValue != null)
                     {
-                        e.REMARK = row["REMARK"].ToString();
+                        task.REMARK = row["REMARK"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("AutoRun")) 
                 {
-                    var oj1 = row["AutoRun"];
-                    if (oj1 != null)
+                    var autoRunValue = row["AutoRun"];
+                    if (autoRunValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool auto))
+                        if (!bool.TryParse(autoRunValue.ToString(), out bool autoRun))
                         {
-                            auto = oj1.ToString() == "1";
+                            autoRun = autoRunValue.ToString() == "1";
                         }
-                        e.AutoRun = auto;
+                        task.AutoRun = autoRun;
                     }
                 }
                 if(row.Table.Columns.Contains("AutoDeleteUseLessCyc")) 
                 {
-                    var oj1 = row["AutoDeleteUseLessCyc"];
-                    if (oj1 != null)
+                    var autoDeleteUseLessCycValue = row["AutoDeleteUseLessCyc"];
+                    if (autoDeleteUseLessCycValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool AD))
+                        if (!bool.TryParse(autoDeleteUseLessCycValue.ToString(), out bool autoDeleteUseLessCyc))
                         {
-                            AD = oj1.ToString() == "1";
+                            autoDeleteUseLessCyc = autoDeleteUseLessCycValue.ToString() == "1";
                         }
-                        e.AutoDeleteUseLessCyc = AD;
+                        task.AutoDeleteUseLessCyc = autoDeleteUseLessCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("SettingName"))
                 {
-                    var oj1 = row["SettingName"];
-                    if (oj1 != null)
+                    var settingNameValue = row["SettingName"];
+                    if (settingNameValue != null)
                     {
-                        e.SettingName = row["SettingName"].ToString();
+                        task.SettingName = row["SettingName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("DelCpCountNoEnoughtCyc"))
                 {
-                    var oj1 = row["DelCpCountNoEnoughtCyc"];
-                    if (oj1 != null)
+                    var delCpCountNoEnoughtCycValue = row["DelCpCountNoEnoughtCyc"];
+                    if (delCpCountNoEnoughtCycValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool de))
+                        if (!bool.TryParse(delCpCountNoEnoughtCycValue.ToString(), out bool delCpCountNoEnoughtCyc))
                         {
-                            de = oj1.ToString() == "1";
+                            delCpCountNoEnoughtCyc = delCpCountNoEnoughtCycValue.ToString() == "1";
                         }
-                        e.DelCpCountNoEnoughtCyc = de;
+                        task.DelCpCountNoEnoughtCyc = delCpCountNoEnoughtCyc;
                     }
                 }
                 // CpCountLimit is read as an int without any range check, so zero or negative
                 // values pass through unchanged.
                 if (row.Table.Columns.Contains("CpCountLimit"))
                 {
-                    var oj1 = row["CpCountLimit"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int cl))
+                    var cpCountLimitValue = row["CpCountLimit"];
+                    if (cpCountLimitValue != null && int.TryParse(cpCountLimitValue.ToString(), out int cpCountLimit))
                     {
-                        e.CpCountLimit = cl;
+                        task.CpCountLimit = cpCountLimit;
                     }
                 }
                 if (row.Table.Columns.Contains("SuppleDataCycSearchRange"))
                 {
-                    var oj1 = row["SuppleDataCycSearchRange"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int su))
+                    var suppleDataCycSearchRangeValue = row["SuppleDataCycSearchRange"];
+                    if (suppleDataCycSearchRangeValue != null && int.TryParse(suppleDataCycSearchRangeValue.ToString(), out int suppleDataCycSearchRange))
                     {
-                        e.SuppleDataCycSearchRange = su;
+                        task.SuppleDataCycSearchRange = suppleDataCycSearchRange;
                     }
                 }
                 if (row.Table.Columns.Contains("IsAutoSuppleData"))
                 {
-                    var oj1 = row["IsAutoSuppleData"];
-                    if (oj1 != null)
+                    var isAutoSuppleDataValue = row["IsAutoSuppleData"];
+                    if (isAutoSuppleDataValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool ias))
+                        if (!bool.TryParse(isAutoSuppleDataValue.ToString(), out bool isAutoSuppleData))
                         {
-                            ias = oj1.ToString() == "1";
+                            isAutoSuppleData = isAutoSuppleDataValue.ToString() == "1";
                         }
-                        e.IsAutoSuppleData = ias;
+                        task.IsAutoSuppleData = isAutoSuppleData;
                     }
                 }
                 if (row.Table.Columns.Contains("IsOnlyCalEnoughStCyc"))
                 {
-                    var oj1 = row["IsOnlyCalEnoughStCyc"];
-                    if (oj1 != null)
+                    var isOnlyCalEnoughStCycValue = row["IsOnlyCalEnoughStCyc"];
+                    if (isOnlyCalEnoughStCycValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool Ioc))
+                        if (!bool.TryParse(isOnlyCalEnoughStCycValue.ToString(), out bool isOnlyCalEnoughStCyc))
                         {
-                            Ioc = oj1.ToString() == "1";
+                            isOnlyCalEnoughStCyc = isOnlyCalEnoughStCycValue.ToString() == "1";
                         }
-                        e.IsOnlyCalEnoughStCyc = Ioc;
+                        task.IsOnlyCalEnoughStCyc = isOnlyCalEnoughStCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("IsAutoUpdateSp"))
                 {
-                    var oj1 = row["IsAutoUpdateSp"];
-                    if (oj1 != null)
+                    var isAutoUpdateSpValue = row["IsAutoUpdateSp"];
+                    if (isAutoUpdateSpValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool US))
+                        if (!bool.TryParse(isAutoUpdateSpValue.ToString(), out bool isAutoUpdateSp))
                         {
-                            US = oj1.ToString() == "1";
+                            isAutoUpdateSp = isAutoUpdateSpValue.ToString() == "1";
                         }
-                        e.IsAutoUpdateSp = US;
+                        task.IsAutoUpdateSp = isAutoUpdateSp;
                     }
                 }
                 if (row.Table.Columns.Contains("IsAutoUpdateCp"))
                 {
-                    var oj1 = row["IsAutoUpdateCp"];
-                    if (oj1 != null)
+                    var isAutoUpdateCpValue = row["IsAutoUpdateCp"];
+                    if (isAutoUpdateCpValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool UC))
+                        if (!bool.TryParse(isAutoUpdateCpValue.ToString(), out bool isAutoUpdateCp))
                         {
-                            UC = oj1.ToString() == "1";
+                            isAutoUpdateCp = isAutoUpdateCpValue.ToString() == "1";
                         }
-                        e.IsAutoUpdateCp = UC;
+                        task.IsAutoUpdateCp = isAutoUpdateCp;
                     }
                 }
                 if (row.Table.Columns.Contains("IsAutoSetBaseCyc"))
                 {
-                    var oj1 = row["IsAutoSetBaseCyc"];
-                    if (oj1 != null)
+                    var isAutoSetBaseCycValue = row["IsAutoSetBaseCyc"];
+                    if (isAutoSetBaseCycValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool SB))
+                        if (!bool.TryParse(isAutoSetBaseCycValue.ToString(), out bool isAutoSetBaseCyc))
                         {
-                            SB = oj1.ToString() == "1";
+                            isAutoSetBaseCyc = isAutoSetBaseCycValue.ToString() == "1";
                         }
-                        e.IsAutoSetBaseCyc = SB;
+                        task.IsAutoSetBaseCyc = isAutoSetBaseCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("IsPauseIfReflectlessOrTape"))
                 {
-                    var oj1 = row["IsPauseIfReflectlessOrTape"];
-                    if (oj1 != null)
+                    var isPauseIfReflectlessOrTapeValue = row["IsPauseIfReflectlessOrTape"];
+                    if (isPauseIfReflectlessOrTapeValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool IT))
+                        if (!bool.TryParse(isPauseIfReflectlessOrTapeValue.ToString(), out bool isPauseIfReflectlessOrTape))
                         {
-                            IT = oj1.ToString() == "1";
+                            isPauseIfReflectlessOrTape = isPauseIfReflectlessOrTapeValue.ToString() == "1";
                         }
-                        e.IsPauseIfReflectlessOrTape = IT;
+                        task.IsPauseIfReflectlessOrTape = isPauseIfReflectlessOrTape;
                     }
                 }
                 if (row.Table.Columns.Contains("UseRemoteControl")) 
                 {
-                    var oj1 = row["UseRemoteControl"];
-                    if (oj1 != null)
+                    var useRemoteControlValue = row["UseRemoteControl"];
+                    if (useRemoteControlValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool RC))
+                        if (!bool.TryParse(useRemoteControlValue.ToString(), out bool useRemoteControl))
                         {
-                            RC = oj1.ToString() == "1";
+                            useRemoteControl = useRemoteControlValue.ToString() == "1";
                         }
-                        e.UseRemoteControl = RC;
+                        task.UseRemoteControl = useRemoteControl;
                     }
                 }
                 if (row.Table.Columns.Contains("IsDVdToAvgdVdLimitUseFixValue")) 
                 {
-                    var oj1 = row["IsDVdToAvgdVdLimitUseFixValue"];
-                    if (oj1 != null )
+                    var isDVdToAvgdVdLimitUseFixValueValue = row["IsDVdToAvgdVdLimitUseFixValue"];
+                    if (isDVdToAvgdVdLimitUseFixValueValue != null )
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool Limit))
+                        if (!bool.TryParse(isDVdToAvgdVdLimitUseFixValueValue.ToString(), out bool isDVdToAvgdVdLimitUseFixValue))
                         {
-                            Limit = oj1.ToString() == "1";
+                            isDVdToAvgdVdLimitUseFixValue = isDVdToAvgdVdLimitUseFixValueValue.ToString() == "1";
                         }
-                        e.IsDVdToAvgdVdLimitUseFixValue = Limit;
+                        task.IsDVdToAvgdVdLimitUseFixValue = isDVdToAvgdVdLimitUseFixValue;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseUpLoadFilter")) 
                 {
-                    var oj1 = row["IsUseUpLoadFilter"];
-                    if (oj1 != null)
+                    var isUseUpLoadFilterValue = row["IsUseUpLoadFilter"];
+                    if (isUseUpLoadFilterValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool Fil))
+                        if (!bool.TryParse(isUseUpLoadFilterValue.ToString(), out bool isUseUpLoadFilter))
                         {
-                            Fil = oj1.ToString() == "1";
+                            isUseUpLoadFilter = isUseUpLoadFilterValue.ToString() == "1";
                         }
-                        e.IsUseUpLoadFilter = Fil;
+                        task.IsUseUpLoadFilter = isUseUpLoadFilter;
                     }
                 }
                 // The integer is cast to AlarmLeval, so the stored number must use that enum's
                 // numeric values.
                 if (row.Table.Columns.Contains("FilterLeval"))
                 {
-                    var oj1 = row["FilterLeval"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int aL))
+                    var filterLevalValue = row["FilterLeval"];
+                    if (filterLevalValue != null && int.TryParse(filterLevalValue.ToString(), out int filterLeval))
                     {
-                        e.FilterLeval = (AlarmLeval)aL;
+                        task.FilterLeval = (AlarmLeval)filterLeval;
                     }
                 }
                 if (row.Table.Columns.Contains("UniteMsStCount"))
                 {
-                    var oj1 = row["UniteMsStCount"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int sCount))
+                    var uniteMsStCountValue = row["UniteMsStCount"];
+                    if (uniteMsStCountValue != null && int.TryParse(uniteMsStCountValue.ToString(), out int uniteMsStCount))
                     {
-                        e.UniteMsStCount = sCount;
+                        task.UniteMsStCount = uniteMsStCount;
                     }
                 }
                 // The stored integer is cast to CancelUpdLoadCondition without checking that a
                 // member with that value exists.
                 if (row.Table.Columns.Contains("CancelUpdLoadCondition"))
                 {
-                    var oj1 = row["CancelUpdLoadCondition"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int IL))
+                    var cancelUpdLoadConditionValue = row["CancelUpdLoadCondition"];
+                    if (cancelUpdLoadConditionValue != null && int.TryParse(cancelUpdLoadConditionValue.ToString(), out int cancelUpdLoadCondition))
                     {
-                        e.CancelUpdLoadCondition = (CancelUpdLoadCondition)IL;
+                        task.CancelUpdLoadCondition = (CancelUpdLoadCondition)cancelUpdLoadCondition;
                     }
                 }
                 // Read as a double and stored as given. Nothing here scales or limits it to a
                 // percentage range.
                 if (row.Table.Columns.Contains("MaxOverRatePercent"))
                 {
-                    var oj1 = row["MaxOverRatePercent"];
-                    if (oj1 != null && double.TryParse(oj1.ToString(), out double op))
+                    var maxOverRatePercentValue = row["MaxOverRatePercent"];
+                    if (maxOverRatePercentValue != null && double.TryParse(maxOverRatePercentValue.ToString(), out double maxOverRatePercent))
                     {
-                        e.MaxOverRatePercent = op;
+                        task.MaxOverRatePercent = maxOverRatePercent;
                     }
                 }
                 if (row.Table.Columns.Contains("CalculationMethod"))
                 {
-                    var oj1 = row["CalculationMethod"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int ol))
+                    var calculationMethodValue = row["CalculationMethod"];
+                    if (calculationMethodValue != null && int.TryParse(calculationMethodValue.ToString(), out int calculationMethod))
                     {
-                        e.CalculationMethod = (CalculationMethod)ol;
+                        task.CalculationMethod = (CalculationMethod)calculationMethod;
                     }
                 }
                 if (row.Table.Columns.Contains("AdjustorName"))
                 {
-                    var oj1 = row["AdjustorName"];
-                    if (oj1 != null)
+                    var adjustorNameValue = row["AdjustorName"];
+                    if (adjustorNameValue != null)
                     {
-                        e.AdjustorName = row["AdjustorName"].ToString();
+                        task.AdjustorName = row["AdjustorName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("UniteCalTaskOneCycInterval"))
                 {
-                    var oj1 = row["UniteCalTaskOneCycInterval"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int ui))
+                    var uniteCalTaskOneCycIntervalValue = row["UniteCalTaskOneCycInterval"];
+                    if (uniteCalTaskOneCycIntervalValue != null && int.TryParse(uniteCalTaskOneCycIntervalValue.ToString(), out int uniteCalTaskOneCycInterval))
                     {
-                        e.UniteCalTaskOneCycInterval = ui;
+                        task.UniteCalTaskOneCycInterval = uniteCalTaskOneCycInterval;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskPriority"))
                 {
-                    var oj1 = row["TaskPriority"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int ui))
+                    var taskPriorityValue = row["TaskPriority"];
+                    if (taskPriorityValue != null && int.TryParse(taskPriorityValue.ToString(), out int taskPriority))
                     {
-                        e.TaskPriority = ui;
+                        task.TaskPriority = taskPriority;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxCyc"))
                 {
-                    var oj1 = row["MaxCyc"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int oz))
+                    var maxCycValue = row["MaxCyc"];
+                    if (maxCycValue != null && int.TryParse(maxCycValue.ToString(), out int maxCyc))
                     {
-                        e.MaxCyc = oz;
+                        task.MaxCyc = maxCyc;
                     }
                 }
                 // DateTime.TryParse uses the current culture's date format. Text written under a
                 // different culture may fail and leave MaxDate at its default.
                 if (row.Table.Columns.Contains("MaxDate"))
                 {
-                    var oj1 = row["MaxDate"];
-                    if (oj1 != null && System.DateTime.TryParse(oj1.ToString(), out System.DateTime sd))
+                    var maxDateValue = row["MaxDate"];
+                    if (maxDateValue != null && System.DateTime.TryParse(maxDateValue.ToString(), out System.DateTime maxDate))
                     {
-                        e.MaxDate = sd;
+                        task.MaxDate = maxDate;
                     }
                 }
                 if (row.Table.Columns.Contains("StCount"))
                 {
-                    var oj1 = row["StCount"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int cn))
+                    var stCountValue = row["StCount"];
+                    if (stCountValue != null && int.TryParse(stCountValue.ToString(), out int stCount))
                     {
-                        e.StCount = cn;
+                        task.StCount = stCount;
                     }
                 }
                 if (row.Table.Columns.Contains("PointCount"))
                 {
-                    var oj1 = row["PointCount"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int pn))
+                    var pointCountValue = row["PointCount"];
+                    if (pointCountValue != null && int.TryParse(pointCountValue.ToString(), out int pointCount))
                     {
-                        e.PointCount = pn;
+                        task.PointCount = pointCount;
                     }
                 }
                 if (row.Table.Columns.Contains("ReportDir"))
                 {
-                    var oj1 = row["ReportDir"];
-                    if (oj1 != null)
+                    var reportDirValue = row["ReportDir"];
+                    if (reportDirValue != null)
                     {
-                        e.ReportDir = row["ReportDir"].ToString();
+                        task.ReportDir = row["ReportDir"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("IsAutoSendExcelEmail")) 
                 {
-                    var oj1 = row["IsAutoSendExcelEmail"];
-                    if (oj1 != null )
+                    var isAutoSendExcelEmailValue = row["IsAutoSendExcelEmail"];
+                    if (isAutoSendExcelEmailValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(),out bool se))
+                        if(!bool.TryParse(isAutoSendExcelEmailValue.ToString(),out bool isAutoSendExcelEmail))
                         {
-                            se = oj1.ToString() == "1";
+                            isAutoSendExcelEmail = isAutoSendExcelEmailValue.ToString() == "1";
                         }
-                        e.IsAutoSendExcelEmail = se;
+                        task.IsAutoSendExcelEmail = isAutoSendExcelEmail;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseAlarm"))
                 {
-                    var oj1 = row["IsUseAlarm"];
-                    if (oj1 != null)
+                    var isUseAlarmValue = row["IsUseAlarm"];
+                    if (isUseAlarmValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool use))
+                        if (!bool.TryParse(isUseAlarmValue.ToString(), out bool isUseAlarm))
                         {
-                            use = oj1.ToString() == "1";
+                            isUseAlarm = isUseAlarmValue.ToString() == "1";
                         }
-                        e.IsUseAlarm = use;
+                        task.IsUseAlarm = isUseAlarm;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseTaskObserve")) 
                 {
-                    var oj1 = row["IsUseTaskObserve"];
-                    if (oj1 != null)
+                    var isUseTaskObserveValue = row["IsUseTaskObserve"];
+                    if (isUseTaskObserveValue != null)
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool ob))
+                        if(!bool.TryParse(isUseTaskObserveValue.ToString(), out bool isUseTaskObserve))
                         {
-                            ob = oj1.ToString() == "1";
+                            isUseTaskObserve = isUseTaskObserveValue.ToString() == "1";
                         }
-                        e.IsUseTaskObserve = ob;
+                        task.IsUseTaskObserve = isUseTaskObserve;
                     }
                 }
                 if (row.Table.Columns.Contains("IsAutoReport"))
                 {
-                    var oj1 = row["IsAutoReport"];
-                    if (oj1 != null)
+                    var isAutoReportValue = row["IsAutoReport"];
+                    if (isAutoReportValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool aR))
+                        if (!bool.TryParse(isAutoReportValue.ToString(), out bool isAutoReport))
                         {
-                            aR = oj1.ToString() == "1";
+                            isAutoReport = isAutoReportValue.ToString() == "1";
                         }
-                        e.IsAutoReport = aR;
+                        task.IsAutoReport = isAutoReport;
                     }
                 }
                 // Three enums below come from QuariLor.TraverseNet.Adjust. Their stored
                 // integers must match that library's numeric values.
                 if (row.Table.Columns.Contains("AssessStblePointMethod"))
                 {
-                    var oj1 = row["AssessStblePointMethod"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int Ass))
+                    var assessStblePointMethodValue = row["AssessStblePointMethod"];
+                    if (assessStblePointMethodValue != null && int.TryParse(assessStblePointMethodValue.ToString(), out int assessStblePointMethod))
                     {
-                        e.AssessStblePointMethod = (QuariLor.TraverseNet.Adjust.AssessStblePointMethod)Ass;
+                        task.AssessStblePointMethod = (QuariLor.TraverseNet.Adjust.AssessStblePointMethod)assessStblePointMethod;
                     }
                 }
                 if (row.Table.Columns.Contains("IsContinue"))
                 {
-                    var oj1 = row["IsContinue"];
-                    if (oj1 != null)
+                    var isContinueValue = row["IsContinue"];
+                    if (isContinueValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool IC))
+                        if (!bool.TryParse(isContinueValue.ToString(), out bool isContinue))
                         {
-                            IC = oj1.ToString() == "1";
+                            isContinue = isContinueValue.ToString() == "1";
                         }
-                        e.IsContinue = IC;
+                        task.IsContinue = isContinue;
                     }
                 }
                 if (row.Table.Columns.Contains("ChCount"))
                 {
-                    var oj1 = row["ChCount"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int on))
+                    var chCountValue = row["ChCount"];
+                    if (chCountValue != null && int.TryParse(chCountValue.ToString(), out int chCount))
                     {
-                        e.ChCount = on;
+                        task.ChCount = chCount;
                     }
                 }
                 if (row.Table.Columns.Contains("IsMeasureOneCyc")) 
                 {
-                    var oj1 = row["IsMeasureOneCyc"];
-                    if (oj1 != null )
+                    var isMeasureOneCycValue = row["IsMeasureOneCyc"];
+                    if (isMeasureOneCycValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool MOC))
+                        if(!bool.TryParse(isMeasureOneCycValue.ToString(), out bool isMeasureOneCyc))
                         {
-                            MOC = oj1.ToString() == "1";
+                            isMeasureOneCyc = isMeasureOneCycValue.ToString() == "1";
                         }
-                        e.IsMeasureOneCyc = MOC;
+                        task.IsMeasureOneCyc = isMeasureOneCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseIndenpendProgressRunTask")) 
                 {
-                    var oj1 = row["IsUseIndenpendProgressRunTask"];
-                    if (oj1 != null )
+                    var isUseIndenpendProgressRunTaskValue = row["IsUseIndenpendProgressRunTask"];
+                    if (isUseIndenpendProgressRunTaskValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool la))
+                        if(!bool.TryParse(isUseIndenpendProgressRunTaskValue.ToString(), out bool isUseIndenpendProgressRunTask))
                         {
-                            la = oj1.ToString() == "1";
+                            isUseIndenpendProgressRunTask = isUseIndenpendProgressRunTaskValue.ToString() == "1";
                         }
-                        e.IsUseIndenpendProgressRunTask = la;
+                        task.IsUseIndenpendProgressRunTask = isUseIndenpendProgressRunTask;
                     }
                 }
                 // Cast directly to PrioriAccuracyCulMethod, so the stored number must match that
                 // enum's numeric values.
                 if (row.Table.Columns.Contains("PrioriAccuracyCulMethod")) 
                 {
-                    var oj1 = row["PrioriAccuracyCulMethod"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int Pcc))
+                    var prioriAccuracyCulMethodValue = row["PrioriAccuracyCulMethod"];
+                    if (prioriAccuracyCulMethodValue != null && int.TryParse(prioriAccuracyCulMethodValue.ToString(), out int prioriAccuracyCulMethod))
                     {
-                        e.PrioriAccuracyCulMethod = (QuariLor.TraverseNet.Adjust.PrioriAccuracyCulMethod)Pcc;
+                        task.PrioriAccuracyCulMethod = (QuariLor.TraverseNet.Adjust.PrioriAccuracyCulMethod)prioriAccuracyCulMethod;
                     }
                 }
                 if (row.Table.Columns.Contains("AcceptDisToSp"))
                 {
-                    var oj1 = row["AcceptDisToSp"];
-                    if (oj1 != null && double.TryParse(oj1.ToString(), out double dd))
+                    var acceptDisToSpValue = row["AcceptDisToSp"];
+                    if (acceptDisToSpValue != null && double.TryParse(acceptDisToSpValue.ToString(), out double acceptDisToSp))
                     {
-                        e.AcceptDisToSp = dd;
+                        task.AcceptDisToSp = acceptDisToSp;
                     }
                 }
                 if (row.Table.Columns.Contains("IsAcceptDisToSpFix")) 
                 {
-                    var oj1 = row["IsAcceptDisToSpFix"];
-                    if (oj1 != null)
+                    var isAcceptDisToSpFixValue = row["IsAcceptDisToSpFix"];
+                    if (isAcceptDisToSpFixValue != null)
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool fix))
+                        if(!bool.TryParse(isAcceptDisToSpFixValue.ToString(), out bool isAcceptDisToSpFix))
                         {
-                            fix = oj1.ToString() == "1";
+                            isAcceptDisToSpFix = isAcceptDisToSpFixValue.ToString() == "1";
                         }
-                        e.IsAcceptDisToSpFix = fix;
+                        task.IsAcceptDisToSpFix = isAcceptDisToSpFix;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseSpareCpWhileCpNoEnough")) 
                 {
-                    var oj1 = row["IsUseSpareCpWhileCpNoEnough"];
-                    if (oj1 != null)
+                    var isUseSpareCpWhileCpNoEnoughValue = row["IsUseSpareCpWhileCpNoEnough"];
+                    if (isUseSpareCpWhileCpNoEnoughValue != null)
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool ds))
+                        if(!bool.TryParse(isUseSpareCpWhileCpNoEnoughValue.ToString(), out bool isUseSpareCpWhileCpNoEnough))
                         {
-                            ds = oj1.ToString() == "1";
+                            isUseSpareCpWhileCpNoEnough = isUseSpareCpWhileCpNoEnoughValue.ToString() == "1";
                         }
-                        e.IsUseSpareCpWhileCpNoEnough = ds;
+                        task.IsUseSpareCpWhileCpNoEnough = isUseSpareCpWhileCpNoEnough;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseAppendConstrain")) 
                 {
-                    var oj1 = row["IsUseAppendConstrain"];
-                    if (oj1 != null)
+                    var isUseAppendConstrainValue = row["IsUseAppendConstrain"];
+                    if (isUseAppendConstrainValue != null)
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool uc))
+                        if(!bool.TryParse(isUseAppendConstrainValue.ToString(), out bool isUseAppendConstrain))
                         {
-                            uc = oj1.ToString() == "1";
+                            isUseAppendConstrain = isUseAppendConstrainValue.ToString() == "1";
                         }
-                        e.IsUseAppendConstrain = uc;
+                        task.IsUseAppendConstrain = isUseAppendConstrain;
                     }
                 }
                 if ( row.Table.Columns.Contains("IsAdjObsdataAppCorrValue")) 
                 {
-                    var oj1 = row["IsAdjObsdataAppCorrValue"];
-                    if (oj1 != null )
+                    var isAdjObsdataAppCorrValueValue = row["IsAdjObsdataAppCorrValue"];
+                    if (isAdjObsdataAppCorrValueValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool df))
+                        if(!bool.TryParse(isAdjObsdataAppCorrValueValue.ToString(), out bool isAdjObsdataAppCorrValue))
                         {
-                            df = oj1.ToString() == "1";
+                            isAdjObsdataAppCorrValue = isAdjObsdataAppCorrValueValue.ToString() == "1";
                         }
-                        e.IsAdjObsdataAppCorrValue = df;
+                        task.IsAdjObsdataAppCorrValue = isAdjObsdataAppCorrValue;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseCentralCorrection")) 
                 {
-                    var oj1 = row["IsUseCentralCorrection"];
-                    if (oj1 != null )
+                    var isUseCentralCorrectionValue = row["IsUseCentralCorrection"];
+                    if (isUseCentralCorrectionValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(),out bool dr))
+                        if(!bool.TryParse(isUseCentralCorrectionValue.ToString(),out bool isUseCentralCorrection))
                         {
-                            dr = oj1.ToString() == "1";
+                            isUseCentralCorrection = isUseCentralCorrectionValue.ToString() == "1";
                         }
-                        e.IsUseCentralCorrection = dr;
+                        task.IsUseCentralCorrection = isUseCentralCorrection;
                     }
                 }
                 if(row.Table.Columns.Contains("IsUseOrglDReplacement"))
                 {
-                    var oj1 = row["IsUseOrglDReplacement"];
-                    if(oj1!=null)
+                    var isUseOrglDReplacementValue = row["IsUseOrglDReplacement"];
+                    if(isUseOrglDReplacementValue!=null)
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool cy))
+                        if(!bool.TryParse(isUseOrglDReplacementValue.ToString(), out bool isUseOrglDReplacement))
                         {
-                            cy = oj1.ToString() == "1";
+                            isUseOrglDReplacement = isUseOrglDReplacementValue.ToString() == "1";
                         }
-                        e.IsUseOrglDReplacement = cy;
+                        task.IsUseOrglDReplacement = isUseOrglDReplacement;
                     }
                 }
                 if(row.Table.Columns.Contains("IsAlwaysUseOrglDReplacement"))
                 {
-                    var oj1 = row["IsAlwaysUseOrglDReplacement"];
-                    if(oj1!=null)
+                    var isAlwaysUseOrglDReplacementValue = row["IsAlwaysUseOrglDReplacement"];
+                    if(isAlwaysUseOrglDReplacementValue!=null)
                     {
-                        if(!bool.TryParse(oj1.ToString(),out bool cu))
+                        if(!bool.TryParse(isAlwaysUseOrglDReplacementValue.ToString(),out bool isAlwaysUseOrglDReplacement))
                         {
-                            cu = oj1.ToString() == "1";
+                            isAlwaysUseOrglDReplacement = isAlwaysUseOrglDReplacementValue.ToString() == "1";
                         }
-                        e.IsAlwaysUseOrglDReplacement = cu;
+                        task.IsAlwaysUseOrglDReplacement = isAlwaysUseOrglDReplacement;
                     }
                 }
                 // The integer is cast to SelectQsPointMode, so the stored number must match that
                 // enum's numeric values.
                 if(row.Table.Columns.Contains("SelectQsPointMode"))
                 {
-                    var oj1 = row["SelectQsPointMode"];
-                    if(oj1!=null&&int.TryParse(oj1.ToString(),out int sp))
+                    var selectQsPointModeValue = row["SelectQsPointMode"];
+                    if(selectQsPointModeValue!=null&&int.TryParse(selectQsPointModeValue.ToString(),out int selectQsPointMode))
                     {
-                        e.SelectQsPointMode =(SelectQsPointMode)sp;
+                        task.SelectQsPointMode =(SelectQsPointMode)selectQsPointMode;
                     }
                 }
                 if (row.Table.Columns.Contains("DVdToAvgdVdLimit"))
                 {
-                    var oj1 = row["DVdToAvgdVdLimit"];
-                    if (oj1 != null && double.TryParse(oj1.ToString(), out double dv))
+                    var dVdToAvgdVdLimitValue = row["DVdToAvgdVdLimit"];
+                    if (dVdToAvgdVdLimitValue != null && double.TryParse(dVdToAvgdVdLimitValue.ToString(), out double dVdToAvgdVdLimit))
                     {
-                        e.DVdToAvgdVdLimit = dv;
+                        task.DVdToAvgdVdLimit = dVdToAvgdVdLimit;
                     }
                 }
                 if (row.Table.Columns.Contains("UseCurvatureReftCorrection")) 
                 {
-                    var oj1 = row["UseCurvatureReftCorrection"];
-                    if (oj1 != null )
+                    var useCurvatureReftCorrectionValue = row["UseCurvatureReftCorrection"];
+                    if (useCurvatureReftCorrectionValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool cr))
+                        if(!bool.TryParse(useCurvatureReftCorrectionValue.ToString(), out bool useCurvatureReftCorrection))
                         {
-                            cr = oj1.ToString() == "1";
+                            useCurvatureReftCorrection = useCurvatureReftCorrectionValue.ToString() == "1";
                         }
-                        e.UseCurvatureReftCorrection = cr;
+                        task.UseCurvatureReftCorrection = useCurvatureReftCorrection;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseExtraBsToCulAppSt")) 
                 {
-                    var oj1 = row["IsUseExtraBsToCulAppSt"];
-                    if (oj1 != null )
+                    var isUseExtraBsToCulAppStValue = row["IsUseExtraBsToCulAppSt"];
+                    if (isUseExtraBsToCulAppStValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool ee))
+                        if(!bool.TryParse(isUseExtraBsToCulAppStValue.ToString(), out bool isUseExtraBsToCulAppSt))
                         {
-                            ee = oj1.ToString() == "1";
+                            isUseExtraBsToCulAppSt = isUseExtraBsToCulAppStValue.ToString() == "1";
                         }
-                        e.IsUseExtraBsToCulAppSt = ee;
+                        task.IsUseExtraBsToCulAppSt = isUseExtraBsToCulAppSt;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseFullCmbToCulAppSt")) 
                 {
-                    var oj1 = row["IsUseFullCmbToCulAppSt"];
-                    if (oj1 != null)
+                    var isUseFullCmbToCulAppStValue = row["IsUseFullCmbToCulAppSt"];
+                    if (isUseFullCmbToCulAppStValue != null)
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool t))
+                        if(!bool.TryParse(isUseFullCmbToCulAppStValue.ToString(), out bool isUseFullCmbToCulAppSt))
                         {
-                            t = oj1.ToString() == "1";
+                            isUseFullCmbToCulAppSt = isUseFullCmbToCulAppStValue.ToString() == "1";
                         }
-                        e.IsUseFullCmbToCulAppSt = t;
+                        task.IsUseFullCmbToCulAppSt = isUseFullCmbToCulAppSt;
                     }
                 }
                 if (row.Table.Columns.Contains("QsAdjdNEThreshold"))
                 {
-                    var oj1 = row["QsAdjdNEThreshold"];
-                    if (oj1 != null && double.TryParse(oj1.ToString(), out double Qs))
+                    var qsAdjdNEThresholdValue = row["QsAdjdNEThreshold"];
+                    if (qsAdjdNEThresholdValue != null && double.TryParse(qsAdjdNEThresholdValue.ToString(), out double qsAdjdNEThreshold))
                     {
-                        e.QsAdjdNEThreshold = Qs;
+                        task.QsAdjdNEThreshold = qsAdjdNEThreshold;
                     }
                 }
                 if (row.Table.Columns.Contains("UseZeroAngle") )
                 {
-                    var oj1 = row["UseZeroAngle"];
-                    if (oj1 != null )
+                    var useZeroAngleValue = row["UseZeroAngle"];
+                    if (useZeroAngleValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool o))
+                        if(!bool.TryParse(useZeroAngleValue.ToString(), out bool useZeroAngle))
                         {
-                            o = oj1.ToString() == "1";
+                            useZeroAngle = useZeroAngleValue.ToString() == "1";
                         }
-                        e.UseZeroAngle = o;
+                        task.UseZeroAngle = useZeroAngle;
                     }
                 }
                 if (row.Table.Columns.Contains("ReCalStudyPoint"))
                 {
-                    var oj1 = row["ReCalStudyPoint"];
-                    if (oj1 != null )
+                    var reCalStudyPointValue = row["ReCalStudyPoint"];
+                    if (reCalStudyPointValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool pp))
+                        if(!bool.TryParse(reCalStudyPointValue.ToString(), out bool reCalStudyPoint))
                         {
-                            pp = oj1.ToString() == "1";
+                            reCalStudyPoint = reCalStudyPointValue.ToString() == "1";
                         }
-                        e.ReCalStudyPoint = pp;
+                        task.ReCalStudyPoint = reCalStudyPoint;
                     }
                 }
                 if (row.Table.Columns.Contains("UseIteration")) 
                 {
-                    var oj1 = row["UseIteration"];
-                    if (oj1 != null )
+                    var useIterationValue = row["UseIteration"];
+                    if (useIterationValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool d))
+                        if(!bool.TryParse(useIterationValue.ToString(), out bool useIteration))
                         {
-                            d = oj1.ToString() == "1";
+                            useIteration = useIterationValue.ToString() == "1";
                         }
-                        e.UseIteration = d;
+                        task.UseIteration = useIteration;
                     }
                 }
                 // MaxIterationTimes is stored as parsed, so zero or negative values are kept as
                 // they are.
                 if (row.Table.Columns.Contains("MaxIterationTimes"))
                 {
-                    var oj1 = row["MaxIterationTimes"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int dc))
+                    var maxIterationTimesValue = row["MaxIterationTimes"];
+                    if (maxIterationTimesValue != null && int.TryParse(maxIterationTimesValue.ToString(), out int maxIterationTimes))
                     {
-                        e.MaxIterationTimes = dc;
+                        task.MaxIterationTimes = maxIterationTimes;
                     }
                 }
                 if (row.Table.Columns.Contains("DVPV"))
                 {
-                    var oj1 = row["DVPV"];
-                    if (oj1 != null && double.TryParse(oj1.ToString(), out double dvp))
+                    var dvpvValue = row["DVPV"];
+                    if (dvpvValue != null && double.TryParse(dvpvValue.ToString(), out double dvpv))
                     {
-                        e.DVPV = dvp;
+                        task.DVPV = dvpv;
                     }
                 }
                 if (row.Table.Columns.Contains("CalAdjustAcc")) 
                 {
-                    var oj1 = row["CalAdjustAcc"];
-                    if (oj1 != null )
+                    var calAdjustAccValue = row["CalAdjustAcc"];
+                    if (calAdjustAccValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool ad))
+                        if(!bool.TryParse(calAdjustAccValue.ToString(), out bool calAdjustAcc))
                         {
-                            ad = oj1.ToString() == "1";
+                            calAdjustAcc = calAdjustAccValue.ToString() == "1";
                         }
-                        e.CalAdjustAcc = ad;
+                        task.CalAdjustAcc = calAdjustAcc;
                     }
                 }
                 if (row.Table.Columns.Contains("NezCombAdj")) 
                 {
-                    var oj1 = row["NezCombAdj"];
-                    if (oj1 != null )
+                    var nezCombAdjValue = row["NezCombAdj"];
+                    if (nezCombAdjValue != null )
                     {
-                        if(!bool.TryParse(oj1.ToString(), out bool dz))
+                        if(!bool.TryParse(nezCombAdjValue.ToString(), out bool nezCombAdj))
                         {
-                            dz = oj1.ToString() == "1";
+                            nezCombAdj = nezCombAdjValue.ToString() == "1";
                         }
-                        e.NezCombAdj = dz;
+                        task.NezCombAdj = nezCombAdj;
                     }
                 }
                 // Cast directly to SetWeightMethod, so the stored number must match that enum's
                 // numeric values.
                 if (row.Table.Columns.Contains("SetWeightMethod")) 
                 {
-                    var oj1 = row["SetWeightMethod"];
-                    if (oj1 != null && int.TryParse(oj1.ToString(), out int sw))
+                    var setWeightMethodValue = row["SetWeightMethod"];
+                    if (setWeightMethodValue != null && int.TryParse(setWeightMethodValue.ToString(), out int setWeightMethod))
                     {
-                        e.SetWeightMethod = (QuariLor.TraverseNet.Adjust.SetWeightMethod)sw;
+                        task.SetWeightMethod = (QuariLor.TraverseNet.Adjust.SetWeightMethod)setWeightMethod;
                     }
                 }
                 if (row.Table.Columns.Contains("InferTraverFirst"))
                 {
-                    var oj1 = row["InferTraverFirst"];
-                    if (oj1 != null)
+                    var inferTraverFirstValue = row["InferTraverFirst"];
+                    if (inferTraverFirstValue != null)
                     {
-                        if (!bool.TryParse(oj1.ToString(), out bool it))
+                        if (!bool.TryParse(inferTraverFirstValue.ToString(), out bool inferTraverFirst))
                         {
-                            it = oj1.ToString() == "1";
+                            inferTraverFirst = inferTraverFirstValue.ToString() == "1";
                         }
-                        e.InferTraverFirst = it;
+                        task.InferTraverFirst = inferTraverFirst;
                     }
                 }
                 // Returned only when every column read above finished without an exception.
-                return e;
+                return task;
 
             }
             catch { return null; }
@@ -895,13 +895,13 @@ namespace TMOS_BLL
 
         public static I Clone<I>(this Team model) where I : Team, new()
         {
-            var Team = new I()
+            var team = new I()
             {
                 ID = model.ID,
                 TEAM_NAME = model.TEAM_NAME,
                 REMARK = model.REMARK,
             };
-            return Team;
+            return team;
         }
 
         /// <summary>
@@ -912,34 +912,34 @@ namespace TMOS_BLL
         {
             try
             {
-                var e = new Team();
+                var team = new Team();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var oj1 = row["ID"];
-                    // An ID that cannot be read as a long leaves e.ID at its default rather than
+                    var idValue = row["ID"];
+                    // An ID that cannot be read as a long leaves team.ID at its default rather than
                     // rejecting the row.
-                    if (oj1 != null && long.TryParse(oj1.ToString(), out long id))
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        e.ID = id;
+                        team.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("TEAM_NAME"))
                 {
-                    var oj1 = row["TEAM_NAME"];
-                    if (oj1 != null)
+                    var teamNameValue = row["TEAM_NAME"];
+                    if (teamNameValue != null)
                     {
-                        e.TEAM_NAME = row["TEAM_NAME"].ToString();
+                        team.TEAM_NAME = row["TEAM_NAME"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("REMARK"))
                 {
-                    var oj1 = row["REMARK"];
-                    if (oj1 != null)
+                    var remarkValue = row["REMARK"];
+                    if (remarkValue != null)
                     {
-                        e.REMARK = row["REMARK"].ToString();
+                        team.REMARK = row["REMARK"].ToString();
                     }
                 }
-                return e;
+                return team;
             }
             catch { return null; }
         }
@@ -952,7 +952,7 @@ namespace TMOS_BLL
         /// </summary>
         public static I Clone<I>(this TaskInstrument model) where I : TaskInstrument, new()
         {
-            var i = new I()
+            var copy = new I()
             {
                 ID = model.ID,
                 StationName = model.StationName,
@@ -964,7 +964,7 @@ namespace TMOS_BLL
                 NextCYC = model.NextCYC,
                 TaskId = model.TaskId,
             };
-            return i;
+            return copy;
         }
     }
 }
