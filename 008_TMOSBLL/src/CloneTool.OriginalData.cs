@@ -20,120 +20,120 @@ namespace TMOS_BLL
                 var model = new TMOS_DAL.MODEL.OriginalData();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var idObj = row["ID"];
+                    var idValue = row["ID"];
                     // Values are parsed from their string form rather than cast, so the same code
                     // accepts a column whether the provider returns it as a number, a decimal or
                     // text. A database NULL arrives as DBNull, which is not null here but whose
                     // text is empty, so the parse fails and the default stays.
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                         model.ID = id;
                 }
                 if (row.Table.Columns.Contains("CYC"))
                 {
-                    var idObj = row["CYC"];
+                    var cycValue = row["CYC"];
                     // An integer parse rejects text with a fractional part, such as "3.0", so a
                     // cycle stored as a floating type leaves CYC at its default.
-                    if (idObj != null && int.TryParse(idObj.ToString(), out int id))
-                        model.CYC = id;
+                    if (cycValue != null && int.TryParse(cycValue.ToString(), out int cyc))
+                        model.CYC = cyc;
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var idObj = row["TaskId"];
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
-                        model.TaskId = id;
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out long taskId))
+                        model.TaskId = taskId;
                 }
 
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    var idObj = row["PointId"];
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
-                        model.PointId = id;
+                    var pointIdValue = row["PointId"];
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out long pointId))
+                        model.PointId = pointId;
                 }
 
 
 
                 if (row.Table.Columns.Contains("IsExcluded"))
                 {
-                    var idObj = row["IsExcluded"];
-                    if (idObj != null)
+                    var isExcludedValue = row["IsExcluded"];
+                    if (isExcludedValue != null)
                     {
                         // Accepts both "True"/"False" text and a numeric flag. When the text is
                         // not a boolean, only the exact string "1" counts as true, so "0", an
                         // empty value from NULL, or any other number all give false.
-                        if (!bool.TryParse(idObj.ToString(), out bool IsExcluded))
+                        if (!bool.TryParse(isExcludedValue.ToString(), out bool isExcluded))
                         {
-                            IsExcluded = idObj.ToString() == "1";
+                            isExcluded = isExcludedValue.ToString() == "1";
                         }
                         // Unlike the other columns, this one is always assigned once the column
                         // exists, so a NULL or unreadable value sets false rather than keeping the
                         // default.
-                        model.IsExcluded = IsExcluded;
+                        model.IsExcluded = isExcluded;
                     }
                 }
 
                 if (row.Table.Columns.Contains("SuppleFromId"))
                 {
-                    var idObj = row["SuppleFromId"];
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
-                        model.SuppleFromId = id;
+                    var suppleFromIdValue = row["SuppleFromId"];
+                    if (suppleFromIdValue != null && long.TryParse(suppleFromIdValue.ToString(), out long suppleFromId))
+                        model.SuppleFromId = suppleFromId;
                 }
 
 
                 if (row.Table.Columns.Contains("N"))
                 {
-                    var idObj = row["N"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.N = id;
+                    var nValue = row["N"];
+                    if (nValue != null && double.TryParse(nValue.ToString(), out double n))
+                        model.N = n;
                 }
 
                 if (row.Table.Columns.Contains("E"))
                 {
-                    var idObj = row["E"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.E = id;
+                    var eValue = row["E"];
+                    if (eValue != null && double.TryParse(eValue.ToString(), out double e))
+                        model.E = e;
                 }
 
 
                 if (row.Table.Columns.Contains("Z"))
                 {
-                    var idObj = row["Z"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.Z = id;
+                    var zValue = row["Z"];
+                    if (zValue != null && double.TryParse(zValue.ToString(), out double z))
+                        model.Z = z;
                 }
 
 
                 if (row.Table.Columns.Contains("dN"))
                 {
-                    var idObj = row["dN"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.dN = id;
+                    var dNValue = row["dN"];
+                    if (dNValue != null && double.TryParse(dNValue.ToString(), out double dN))
+                        model.dN = dN;
                 }
 
 
                 if (row.Table.Columns.Contains("dE"))
                 {
-                    var idObj = row["dE"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.dE = id;
+                    var dEValue = row["dE"];
+                    if (dEValue != null && double.TryParse(dEValue.ToString(), out double dE))
+                        model.dE = dE;
                 }
 
 
 
                 if (row.Table.Columns.Contains("dZ"))
                 {
-                    var idObj = row["dZ"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.dZ = id;
+                    var dZValue = row["dZ"];
+                    if (dZValue != null && double.TryParse(dZValue.ToString(), out double dZ))
+                        model.dZ = dZ;
                 }
 
                 if (row.Table.Columns.Contains("SEARCH_TIME"))
                 {
-                    var idObj = row["SEARCH_TIME"];
+                    var searchTimeValue = row["SEARCH_TIME"];
                     // DateTime parsing of the text uses the current culture. A value that DataRow
                     // returned as a DateTime goes through ToString and back in the same culture,
                     // but a date stored as text in another format may fail and leave the default.
-                    if (idObj != null && System.DateTime.TryParse(idObj.ToString(), out System.DateTime id))
-                        model.SEARCH_TIME = id;
+                    if (searchTimeValue != null && System.DateTime.TryParse(searchTimeValue.ToString(), out System.DateTime searchTime))
+                        model.SEARCH_TIME = searchTime;
                 }
 
 
@@ -142,195 +142,195 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("dSD"))
                 {
-                    var idObj = row["dSD"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.dSD = id;
+                    var dSDValue = row["dSD"];
+                    if (dSDValue != null && double.TryParse(dSDValue.ToString(), out double dSD))
+                        model.dSD = dSD;
                 }
 
 
                 if (row.Table.Columns.Contains("DoubleC"))
                 {
-                    var idObj = row["DoubleC"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.DoubleC = id;
+                    var doubleCValue = row["DoubleC"];
+                    if (doubleCValue != null && double.TryParse(doubleCValue.ToString(), out double doubleC))
+                        model.DoubleC = doubleC;
                 }
 
                 if (row.Table.Columns.Contains("LRdSd"))
                 {
-                    var idObj = row["LRdSd"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.LRdSd = id;
+                    var lRdSdValue = row["LRdSd"];
+                    if (lRdSdValue != null && double.TryParse(lRdSdValue.ToString(), out double lRdSd))
+                        model.LRdSd = lRdSd;
                 }
 
                 if (row.Table.Columns.Contains("Face"))
                 {
-                    var idObj = row["Face"];
+                    var faceValue = row["Face"];
                     // The integer is cast straight to the enum, so a value with no matching member
                     // is kept as that raw number instead of being rejected.
-                    if (idObj != null && int.TryParse(idObj.ToString(), out int id))
-                        model.Face = (TsControlor.CMD.TMC_FACE)id;
+                    if (faceValue != null && int.TryParse(faceValue.ToString(), out int face))
+                        model.Face = (TsControlor.CMD.TMC_FACE)face;
                 }
 
                 if (row.Table.Columns.Contains("IndexError"))
                 {
-                    var idObj = row["IndexError"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.IndexError = id;
+                    var indexErrorValue = row["IndexError"];
+                    if (indexErrorValue != null && double.TryParse(indexErrorValue.ToString(), out double indexError))
+                        model.IndexError = indexError;
                 }
 
 
 
                 if (row.Table.Columns.Contains("MaxHarDiff"))
                 {
-                    var idObj = row["MaxHarDiff"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.MaxHarDiff = id;
+                    var maxHarDiffValue = row["MaxHarDiff"];
+                    if (maxHarDiffValue != null && double.TryParse(maxHarDiffValue.ToString(), out double maxHarDiff))
+                        model.MaxHarDiff = maxHarDiff;
                 }
 
                 if (row.Table.Columns.Contains("MaxVarDiff"))
                 {
-                    var idObj = row["MaxVarDiff"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.MaxVarDiff = id;
+                    var maxVarDiffValue = row["MaxVarDiff"];
+                    if (maxVarDiffValue != null && double.TryParse(maxVarDiffValue.ToString(), out double maxVarDiff))
+                        model.MaxVarDiff = maxVarDiff;
                 }
 
 
                 if (row.Table.Columns.Contains("MaxSdDiff"))
                 {
-                    var idObj = row["MaxSdDiff"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.MaxSdDiff = id;
+                    var maxSdDiffValue = row["MaxSdDiff"];
+                    if (maxSdDiffValue != null && double.TryParse(maxSdDiffValue.ToString(), out double maxSdDiff))
+                        model.MaxSdDiff = maxSdDiff;
                 }
 
                 if (row.Table.Columns.Contains("EncrypCode"))
                 {
-                    var idObj = row["EncrypCode"];
+                    var encrypCodeValue = row["EncrypCode"];
                     // Text columns are copied without parsing, so a database NULL becomes an empty
                     // string rather than null.
-                    if (idObj != null)
+                    if (encrypCodeValue != null)
                         model.EncrypCode = row["EncrypCode"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("TimeSpent"))
                 {
-                    var idObj = row["TimeSpent"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.TimeSpent = id;
+                    var timeSpentValue = row["TimeSpent"];
+                    if (timeSpentValue != null && double.TryParse(timeSpentValue.ToString(), out double timeSpent))
+                        model.TimeSpent = timeSpent;
                 }
 
                 if (row.Table.Columns.Contains("Temperature"))
                 {
-                    var idObj = row["Temperature"];
-                    if (idObj != null && float.TryParse(idObj.ToString(), out float id))
-                        model.Temperature = id;
+                    var temperatureValue = row["Temperature"];
+                    if (temperatureValue != null && float.TryParse(temperatureValue.ToString(), out float temperature))
+                        model.Temperature = temperature;
                 }
 
 
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    var idObj = row["StationName"];
-                    if (idObj != null)
+                    var stationNameValue = row["StationName"];
+                    if (stationNameValue != null)
                         model.StationName = row["StationName"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("CH"))
                 {
-                    var idObj = row["CH"];
-                    if (idObj != null && int.TryParse(idObj.ToString(), out int id))
-                        model.CH = id;
+                    var chValue = row["CH"];
+                    if (chValue != null && int.TryParse(chValue.ToString(), out int ch))
+                        model.CH = ch;
                 }
 
 
 
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    var idObj = row["POINT_NAME"];
-                    if (idObj != null)
+                    var pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                         model.POINT_NAME = row["POINT_NAME"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("Har"))
                 {
-                    var idObj = row["Har"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.Har = id;
+                    var harValue = row["Har"];
+                    if (harValue != null && double.TryParse(harValue.ToString(), out double har))
+                        model.Har = har;
                 }
 
                 if (row.Table.Columns.Contains("Var"))
                 {
-                    var idObj = row["Var"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.Var = id;
+                    var varValue = row["Var"];
+                    if (varValue != null && double.TryParse(varValue.ToString(), out double varAngle))
+                        model.Var = varAngle;
                 }
 
                 if (row.Table.Columns.Contains("SD"))
                 {
-                    var idObj = row["SD"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.SD = id;
+                    var sdValue = row["SD"];
+                    if (sdValue != null && double.TryParse(sdValue.ToString(), out double sd))
+                        model.SD = sd;
                 }
 
                 if (row.Table.Columns.Contains("HarAcc"))
                 {
-                    var idObj = row["HarAcc"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.HarAcc = id;
+                    var harAccValue = row["HarAcc"];
+                    if (harAccValue != null && double.TryParse(harAccValue.ToString(), out double harAcc))
+                        model.HarAcc = harAcc;
                 }
 
                 if (row.Table.Columns.Contains("VarAcc"))
                 {
-                    var idObj = row["VarAcc"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.VarAcc = id;
+                    var varAccValue = row["VarAcc"];
+                    if (varAccValue != null && double.TryParse(varAccValue.ToString(), out double varAcc))
+                        model.VarAcc = varAcc;
                 }
 
 
                 if (row.Table.Columns.Contains("SdAcc"))
                 {
-                    var idObj = row["SdAcc"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.SdAcc = id;
+                    var sdAccValue = row["SdAcc"];
+                    if (sdAccValue != null && double.TryParse(sdAccValue.ToString(), out double sdAcc))
+                        model.SdAcc = sdAcc;
                 }
 
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    var idObj = row["StationId"];
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
-                        model.StationId = id;
+                    var stationIdValue = row["StationId"];
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out long stationId))
+                        model.StationId = stationId;
                 }
 
                 if (row.Table.Columns.Contains("TargetHeight"))
                 {
-                    var idObj = row["TargetHeight"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.TargetHeight = id;
+                    var targetHeightValue = row["TargetHeight"];
+                    if (targetHeightValue != null && double.TryParse(targetHeightValue.ToString(), out double targetHeight))
+                        model.TargetHeight = targetHeight;
                 }
 
                 if (row.Table.Columns.Contains("POINT_HAR"))
                 {
-                    var idObj = row["POINT_HAR"];
-                    if (idObj != null)
+                    var pointHarValue = row["POINT_HAR"];
+                    if (pointHarValue != null)
                         model.POINT_HAR = row["POINT_HAR"].ToString();
                 }
                 if (row.Table.Columns.Contains("POINT_VAR"))
                 {
-                    var idObj = row["POINT_VAR"];
-                    if (idObj != null)
+                    var pointVarValue = row["POINT_VAR"];
+                    if (pointVarValue != null)
                         model.POINT_VAR = row["POINT_VAR"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("CrossIncl"))
                 {
-                    var idObj = row["CrossIncl"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.CrossIncl = id;
+                    var crossInclValue = row["CrossIncl"];
+                    if (crossInclValue != null && double.TryParse(crossInclValue.ToString(), out double crossIncl))
+                        model.CrossIncl = crossIncl;
                 }
 
                 if (row.Table.Columns.Contains("LenIncl"))
                 {
-                    var idObj = row["LenIncl"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        model.LenIncl = id;
+                    var lenInclValue = row["LenIncl"];
+                    if (lenInclValue != null && double.TryParse(lenInclValue.ToString(), out double lenIncl))
+                        model.LenIncl = lenIncl;
                 }
                 // Reached only after every column present has been tried; properties for absent
                 // columns keep the values set by the model's constructor.
@@ -379,67 +379,67 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var idObj = row["ID"];
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                         data.ID = id;
                 }
 
                 if (row.Table.Columns.Contains("StartUseFromCyc"))
                 {
-                    var idObj = row["StartUseFromCyc"];
+                    var startUseFromCycValue = row["StartUseFromCyc"];
                     // Cycle numbers are read as int, so a value beyond the int range or with a
                     // decimal point is skipped rather than truncated.
-                    if (idObj != null && int.TryParse(idObj.ToString(), out int id))
-                        data.StartUseFromCyc = id;
+                    if (startUseFromCycValue != null && int.TryParse(startUseFromCycValue.ToString(), out int startUseFromCyc))
+                        data.StartUseFromCyc = startUseFromCyc;
                 }
 
                 if (row.Table.Columns.Contains("SourceCyc"))
                 {
-                    var idObj = row["SourceCyc"];
-                    if (idObj != null && int.TryParse(idObj.ToString(), out int id))
-                        data.SourceCyc = id;
+                    var sourceCycValue = row["SourceCyc"];
+                    if (sourceCycValue != null && int.TryParse(sourceCycValue.ToString(), out int sourceCyc))
+                        data.SourceCyc = sourceCyc;
                 }
 
                 if (row.Table.Columns.Contains("Time"))
                 {
-                    var idObj = row["Time"];
-                    if (idObj != null && DateTime.TryParse(idObj.ToString(), out DateTime id))
-                        data.Time = id;
+                    var timeValue = row["Time"];
+                    if (timeValue != null && DateTime.TryParse(timeValue.ToString(), out DateTime time))
+                        data.Time = time;
                 }
 
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    var idObj = row["POINT_NAME"];
-                    if (idObj != null)
+                    var pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                         data.POINT_NAME = row["POINT_NAME"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    var idObj = row["StationName"];
-                    if (idObj != null)
+                    var stationNameValue = row["StationName"];
+                    if (stationNameValue != null)
                         data.StationName = row["StationName"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var idObj = row["TaskId"];
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
-                        data.TaskId = id;
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out long taskId))
+                        data.TaskId = taskId;
                 }
 
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    var idObj = row["PointId"];
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
-                        data.PointId = id;
+                    var pointIdValue = row["PointId"];
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out long pointId))
+                        data.PointId = pointId;
                 }
 
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    var idObj = row["StationId"];
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
-                        data.StationId = id;
+                    var stationIdValue = row["StationId"];
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out long stationId))
+                        data.StationId = stationId;
                 }
 
                 return data;
@@ -482,46 +482,46 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var idObj = row["ID"];
-                    if (idObj != null && long.TryParse(idObj.ToString(), out long id))
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                         data.ID = id;
                 }
 
                 if (row.Table.Columns.Contains("DistanceToPlaneLimit"))
                 {
-                    var idObj = row["DistanceToPlaneLimit"];
-                    if (idObj != null && double.TryParse(idObj.ToString(), out double id))
-                        data.DistanceToPlaneLimit = id;
+                    var distanceToPlaneLimitValue = row["DistanceToPlaneLimit"];
+                    if (distanceToPlaneLimitValue != null && double.TryParse(distanceToPlaneLimitValue.ToString(), out double distanceToPlaneLimit))
+                        data.DistanceToPlaneLimit = distanceToPlaneLimit;
                 }
 
                 if (row.Table.Columns.Contains("Alpha"))
                 {
-                    var idObj = row["Alpha"];
+                    var alphaValue = row["Alpha"];
                     // Colour channels are read as plain ints with no range check, so a value
                     // outside 0 to 255 is stored as it is.
-                    if (idObj != null && int.TryParse(idObj.ToString(), out int id))
-                        data.Alpha = id;
+                    if (alphaValue != null && int.TryParse(alphaValue.ToString(), out int alpha))
+                        data.Alpha = alpha;
                 }
 
                 if (row.Table.Columns.Contains("Red"))
                 {
-                    var idObj = row["Red"];
-                    if (idObj != null && int.TryParse(idObj.ToString(), out int id))
-                        data.Red = id;
+                    var redValue = row["Red"];
+                    if (redValue != null && int.TryParse(redValue.ToString(), out int red))
+                        data.Red = red;
                 }
 
                 if (row.Table.Columns.Contains("Green"))
                 {
-                    var idObj = row["Green"];
-                    if (idObj != null && int.TryParse(idObj.ToString(), out int id))
-                        data.Green = id;
+                    var greenValue = row["Green"];
+                    if (greenValue != null && int.TryParse(greenValue.ToString(), out int green))
+                        data.Green = green;
                 }
 
                 if (row.Table.Columns.Contains("Blue"))
                 {
-                    var idObj = row["Blue"];
-                    if (idObj != null && int.TryParse(idObj.ToString(), out int id))
-                        data.Blue = id;
+                    var blueValue = row["Blue"];
+                    if (blueValue != null && int.TryParse(blueValue.ToString(), out int blue))
+                        data.Blue = blue;
                 }
 
                 return data;
