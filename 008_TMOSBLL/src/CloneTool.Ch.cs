@@ -63,459 +63,459 @@ namespace TMOS_BLL
 
             try
             {
-                Ch temp = new Ch();
+                Ch model = new Ch();
 
                 if (row.Table.Columns.Contains("ID"))
                 {
                     // A database NULL comes back from the row indexer as DBNull.Value, not null,
                     // and its ToString() is empty. The TryParse calls therefore fail on NULL and
                     // leave the default in place.
-                    var val = row["ID"];
-                    if(val !=null)
+                    var idValue = row["ID"];
+                    if(idValue !=null)
                     {
-                        long value;
+                        long id;
                         // Going through ToString() means this works whether the column is typed as
                         // a number or as text. A value such as "12.0", or one beyond the range of
                         // long, fails to parse and is skipped.
-                        if(long.TryParse(val.ToString(),out value))
+                        if(long.TryParse(idValue.ToString(),out id))
                         {
-                            temp.ID = value;
+                            model.ID = id;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("Choose"))
                 {
-                    var val = row["Choose"];
-                    if (val != null)
+                    var chooseValue = row["Choose"];
+                    if (chooseValue != null)
                     {
-                        bool value;
+                        bool choose;
                         // bool.TryParse accepts only "True" or "False", ignoring case and
                         // surrounding white space. Numeric flag columns therefore drop to the
                         // fallback on the next line.
-                        if (!bool.TryParse(val.ToString(), out value))
+                        if (!bool.TryParse(chooseValue.ToString(), out choose))
                         {
                             // Only the exact text "1" counts as true. Any other text, including
                             // "0", "-1", "" from a NULL, or " 1", is stored as false. Unlike the
                             // numeric columns, a flag column that is present always overwrites the
                             // default, even when its value cannot be read.
-                            value =val.ToString()=="1";
+                            choose =chooseValue.ToString()=="1";
                         }
-                        temp.Choose = value;
+                        model.Choose = choose;
                     }
                 }
                 if (row.Table.Columns.Contains("DisplayID"))
                 {
-                    var val = row["DisplayID"];
-                    if (val != null)
+                    var displayIDValue = row["DisplayID"];
+                    if (displayIDValue != null)
                     {
-                        int value;
-                        if (int.TryParse(val.ToString(), out value))
+                        int displayID;
+                        if (int.TryParse(displayIDValue.ToString(), out displayID))
                         {
-                            temp.DisplayID = value;
+                            model.DisplayID = displayID;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("CYC"))
                 {
-                    var val = row["CYC"];
-                    if (val != null)
+                    var cycValue = row["CYC"];
+                    if (cycValue != null)
                     {
-                        int value;
-                        if (int.TryParse(val.ToString(), out value))
+                        int cyc;
+                        if (int.TryParse(cycValue.ToString(), out cyc))
                         {
-                            temp.CYC = value;
+                            model.CYC = cyc;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("dSdToSp"))
                 {
-                    var val = row["dSdToSp"];
-                    if (val != null)
+                    var dSdToSpValue = row["dSdToSp"];
+                    if (dSdToSpValue != null)
                     {
-                        double value;
+                        double dSdToSp;
                         // double.TryParse with no culture argument uses the current culture. A
                         // value a DataRow already holds as a double is turned into text and read
                         // back in that same culture, so it survives. Text stored in the database
                         // with a different decimal separator, for example "1,5" read where "." is
                         // the separator, can be misread or rejected.
-                        if (double.TryParse(val.ToString(), out value))
+                        if (double.TryParse(dSdToSpValue.ToString(), out dSdToSp))
                         {
-                            temp.dSdToSp = value;
+                            model.dSdToSp = dSdToSp;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var val = row["TaskId"];
-                    if (val != null)
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long taskId;
+                        if (long.TryParse(taskIdValue.ToString(), out taskId))
                         {
-                            temp.TaskId = value;
+                            model.TaskId = taskId;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    var val = row["PointId"];
-                    if (val != null)
+                    var pointIdValue = row["PointId"];
+                    if (pointIdValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long pointId;
+                        if (long.TryParse(pointIdValue.ToString(), out pointId))
                         {
-                            temp.PointId = value;
+                            model.PointId = pointId;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    var val = row["StationId"];
-                    if (val != null)
+                    var stationIdValue = row["StationId"];
+                    if (stationIdValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long stationId;
+                        if (long.TryParse(stationIdValue.ToString(), out stationId))
                         {
-                            temp.StationId = value;
+                            model.StationId = stationId;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    var val = row["StationName"];
-                    if (val != null)
+                    var stationNameValue = row["StationName"];
+                    if (stationNameValue != null)
                     {
 
                         // String columns are taken as text without any parsing. A database NULL
                         // therefore becomes an empty string rather than null.
-                        temp.StationName = row["StationName"].ToString();
+                        model.StationName = row["StationName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Time"))
                 {
-                    var val = row["Time"];
-                    DateTime value;
+                    var timeValue = row["Time"];
+                    DateTime time;
                     // The null check runs first, so ToString() is never called on null.
                     // DateTime.TryParse also uses the current culture. For a column typed as
                     // DateTime this is a round trip through the same culture. For a text column,
                     // the culture decides whether day or month comes first.
-                    if (val != null && DateTime.TryParse(val.ToString(), out value))
+                    if (timeValue != null && DateTime.TryParse(timeValue.ToString(), out time))
                     {
                         {
 
                             // On failure Time keeps its default from new Ch(), so it cannot be
                             // told apart from a row that had no Time column at all.
-                            temp.Time = value;
+                            model.Time = time;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("DoubleC"))
                 {
-                    var val = row["DoubleC"];
-                    if (val != null)
+                    var doubleCValue = row["DoubleC"];
+                    if (doubleCValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double doubleC;
+                        if (double.TryParse(doubleCValue.ToString(), out doubleC))
                         {
-                            temp.DoubleC = value;
+                            model.DoubleC = doubleC;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("IndexError"))
                 {
-                    var val = row["IndexError"];
-                    if (val != null)
+                    var indexErrorValue = row["IndexError"];
+                    if (indexErrorValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double indexError;
+                        if (double.TryParse(indexErrorValue.ToString(), out indexError))
                         {
-                            temp.IndexError = value;
+                            model.IndexError = indexError;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("LHar"))
                 {
-                    var val = row["LHar"];
-                    if (val != null)
+                    var lHarValue = row["LHar"];
+                    if (lHarValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double lHar;
+                        if (double.TryParse(lHarValue.ToString(), out lHar))
                         {
-                            temp.LHar = value;
+                            model.LHar = lHar;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("RHar"))
                 {
-                    var val = row["RHar"];
-                    if (val != null)
+                    var rHarValue = row["RHar"];
+                    if (rHarValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double rHar;
+                        if (double.TryParse(rHarValue.ToString(), out rHar))
                         {
-                            temp.RHar = value;
+                            model.RHar = rHar;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("IsControlPoint"))
                 {
-                    var val = row["IsControlPoint"];
-                    if (val != null)
+                    var isControlPointValue = row["IsControlPoint"];
+                    if (isControlPointValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(val.ToString(), out value))
+                        bool isControlPoint;
+                        if (!bool.TryParse(isControlPointValue.ToString(), out isControlPoint))
                         {
                             // Same rule as Choose: only "True"/"False" text or the exact text "1"
                             // yields true; everything else is false.
-                            value = val.ToString() == "1";
+                            isControlPoint = isControlPointValue.ToString() == "1";
                         }
-                        temp.IsControlPoint = value;
+                        model.IsControlPoint = isControlPoint;
                     }
                 }
                 if (row.Table.Columns.Contains("IsPublicPoint"))
                 {
-                    var val = row["IsPublicPoint"];
-                    if (val != null)
+                    var isPublicPointValue = row["IsPublicPoint"];
+                    if (isPublicPointValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(val.ToString(), out value))
+                        bool isPublicPoint;
+                        if (!bool.TryParse(isPublicPointValue.ToString(), out isPublicPoint))
                         {
                             // Same rule as Choose: only "True"/"False" text or the exact text "1"
                             // yields true; everything else is false.
-                            value = val.ToString() == "1";
+                            isPublicPoint = isPublicPointValue.ToString() == "1";
                         }
-                        temp.IsPublicPoint = value;
+                        model.IsPublicPoint = isPublicPoint;
                     }
                 }
                 if (row.Table.Columns.Contains("IsDeleted"))
                 {
-                    var val = row["IsDeleted"];
-                    if (val != null)
+                    var isDeletedValue = row["IsDeleted"];
+                    if (isDeletedValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(val.ToString(), out value))
+                        bool isDeleted;
+                        if (!bool.TryParse(isDeletedValue.ToString(), out isDeleted))
                         {
                             // Same rule as Choose: only "True"/"False" text or the exact text "1"
                             // yields true; everything else is false.
-                            value = val.ToString() == "1";
+                            isDeleted = isDeletedValue.ToString() == "1";
                         }
-                        temp.IsDeleted = value;
+                        model.IsDeleted = isDeleted;
                     }
                 }
                 if (row.Table.Columns.Contains("MsOrder"))
                 {
-                    var val = row["MsOrder"];
-                    if (val != null)
+                    var msOrderValue = row["MsOrder"];
+                    if (msOrderValue != null)
                     {
-                        int value;
-                        if (int.TryParse(val.ToString(), out value))
+                        int msOrder;
+                        if (int.TryParse(msOrderValue.ToString(), out msOrder))
                         {
-                            temp.MsOrder = value;
+                            model.MsOrder = msOrder;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("CH"))
                 {
-                    var val = row["CH"];
-                    if (val != null)
+                    var chValue = row["CH"];
+                    if (chValue != null)
                     {
-                        int value;
-                        if (int.TryParse(val.ToString(), out value))
+                        int ch;
+                        if (int.TryParse(chValue.ToString(), out ch))
                         {
-                            temp.CH = value;
+                            model.CH = ch;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    var val = row["POINT_NAME"];
-                    if (val != null)
+                    var pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                     {
 
-                        temp.POINT_NAME = row["POINT_NAME"].ToString();
+                        model.POINT_NAME = row["POINT_NAME"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("L_Har"))
                 {
-                    var val = row["L_Har"];
-                    if (val != null)
+                    var lHarValue = row["L_Har"];
+                    if (lHarValue != null)
                     {
 
                         // Unlike LHar and RHar, these angle columns are kept as the text the row
                         // produces, so their format follows whatever that text is. For a numeric
                         // column type that is the current culture's formatting.
-                        temp.L_Har = row["L_Har"].ToString();
+                        model.L_Har = row["L_Har"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("R_Har"))
                 {
-                    var val = row["R_Har"];
-                    if (val != null)
+                    var rHarValue = row["R_Har"];
+                    if (rHarValue != null)
                     {
 
-                        temp.R_Har = row["R_Har"].ToString();
+                        model.R_Har = row["R_Har"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("AvgHar"))
                 {
-                    var val = row["AvgHar"];
-                    if (val != null)
+                    var avgHarValue = row["AvgHar"];
+                    if (avgHarValue != null)
                     {
 
-                        temp.AvgHar = row["AvgHar"].ToString();
+                        model.AvgHar = row["AvgHar"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("L_Var"))
                 {
-                    var val = row["L_Var"];
-                    if (val != null)
+                    var lVarValue = row["L_Var"];
+                    if (lVarValue != null)
                     {
 
-                        temp.L_Var = row["L_Var"].ToString();
+                        model.L_Var = row["L_Var"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("R_Var"))
                 {
-                    var val = row["R_Var"];
-                    if (val != null)
+                    var rVarValue = row["R_Var"];
+                    if (rVarValue != null)
                     {
 
-                        temp.R_Var = row["R_Var"].ToString();
+                        model.R_Var = row["R_Var"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("AvgVar"))
                 {
-                    var val = row["AvgVar"];
-                    if (val != null)
+                    var avgVarValue = row["AvgVar"];
+                    if (avgVarValue != null)
                     {
 
-                        temp.AvgVar = row["AvgVar"].ToString();
+                        model.AvgVar = row["AvgVar"].ToString();
                     }
                 }
                 // The distances are parsed as numbers, unlike the L_Har/L_Var text fields above.
                 if (row.Table.Columns.Contains("L_SD"))
                 {
-                    var val = row["L_SD"];
-                    if (val != null)
+                    var lSdValue = row["L_SD"];
+                    if (lSdValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double lSd;
+                        if (double.TryParse(lSdValue.ToString(), out lSd))
                         {
-                            temp.L_SD = value;
+                            model.L_SD = lSd;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("R_SD"))
                 {
-                    var val = row["R_SD"];
-                    if (val != null)
+                    var rSdValue = row["R_SD"];
+                    if (rSdValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double rSd;
+                        if (double.TryParse(rSdValue.ToString(), out rSd))
                         {
-                            temp.R_SD = value;
+                            model.R_SD = rSd;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("CrossInclinationZero"))
                 {
-                    var val = row["CrossInclinationZero"];
-                    if (val != null)
+                    var crossInclinationZeroValue = row["CrossInclinationZero"];
+                    if (crossInclinationZeroValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double crossInclinationZero;
+                        if (double.TryParse(crossInclinationZeroValue.ToString(), out crossInclinationZero))
                         {
-                            temp.CrossInclinationZero = value;
+                            model.CrossInclinationZero = crossInclinationZero;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("LengthInclinationZero"))
                 {
-                    var val = row["LengthInclinationZero"];
-                    if (val != null)
+                    var lengthInclinationZeroValue = row["LengthInclinationZero"];
+                    if (lengthInclinationZeroValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double lengthInclinationZero;
+                        if (double.TryParse(lengthInclinationZeroValue.ToString(), out lengthInclinationZero))
                         {
-                            temp.LengthInclinationZero = value;
+                            model.LengthInclinationZero = lengthInclinationZero;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("dSD"))
                 {
-                    var val = row["dSD"];
-                    if (val != null)
+                    var dSDValue = row["dSD"];
+                    if (dSDValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double dSD;
+                        if (double.TryParse(dSDValue.ToString(), out dSD))
                         {
-                            temp.dSD = value;
+                            model.dSD = dSD;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("TargetHeight"))
                 {
-                    var val = row["TargetHeight"];
-                    if (val != null)
+                    var targetHeightValue = row["TargetHeight"];
+                    if (targetHeightValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double targetHeight;
+                        if (double.TryParse(targetHeightValue.ToString(), out targetHeight))
                         {
-                            temp.TargetHeight = value;
+                            model.TargetHeight = targetHeight;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("dAvgHar"))
                 {
-                    var val = row["dAvgHar"];
-                    if (val != null)
+                    var dAvgHarValue = row["dAvgHar"];
+                    if (dAvgHarValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double dAvgHar;
+                        if (double.TryParse(dAvgHarValue.ToString(), out dAvgHar))
                         {
-                            temp.dAvgHar = value;
+                            model.dAvgHar = dAvgHar;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("dAvgVar"))
                 {
-                    var val = row["dAvgVar"];
-                    if (val != null)
+                    var dAvgVarValue = row["dAvgVar"];
+                    if (dAvgVarValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double dAvgVar;
+                        if (double.TryParse(dAvgVarValue.ToString(), out dAvgVar))
                         {
-                            temp.dAvgVar = value;
+                            model.dAvgVar = dAvgVar;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("Azimuth"))
                 {
-                    var val = row["Azimuth"];
-                    if (val != null)
+                    var azimuthValue = row["Azimuth"];
+                    if (azimuthValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double azimuth;
+                        if (double.TryParse(azimuthValue.ToString(), out azimuth))
                         {
-                            temp.Azimuth = value;
+                            model.Azimuth = azimuth;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("dAvgSD"))
                 {
-                    var val = row["dAvgSD"];
-                    if (val != null)
+                    var dAvgSDValue = row["dAvgSD"];
+                    if (dAvgSDValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double dAvgSD;
+                        if (double.TryParse(dAvgSDValue.ToString(), out dAvgSD))
                         {
-                            temp.dAvgSD = value;
+                            model.dAvgSD = dAvgSD;
                         }
                     }
                 }
                 // Reached only if no column read threw; a column that merely fails to parse never
                 // reaches the catch.
-                return temp;
+                return model;
 
 
             }
@@ -555,145 +555,145 @@ namespace TMOS_BLL
         {
             try
             {
-                ChDtQlyStc temp = new ChDtQlyStc();
+                ChDtQlyStc model = new ChDtQlyStc();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var val = row["ID"];
-                    if (val != null)
+                    var idValue = row["ID"];
+                    if (idValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long id;
+                        if (long.TryParse(idValue.ToString(), out id))
                         {
-                            temp.ID = value;
+                            model.ID = id;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("CYC"))
                 {
-                    var val = row["CYC"];
-                    if (val != null)
+                    var cycValue = row["CYC"];
+                    if (cycValue != null)
                     {
-                        int value;
-                        if (int.TryParse(val.ToString(), out value))
+                        int cyc;
+                        if (int.TryParse(cycValue.ToString(), out cyc))
                         {
-                            temp.CYC = value;
+                            model.CYC = cyc;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    var val = row["POINT_NAME"];
-                    if (val != null)
+                    var pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                     {
-                        temp.POINT_NAME = row["POINT_NAME"].ToString();
+                        model.POINT_NAME = row["POINT_NAME"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Max2cDiff"))
                 {
-                    var val = row["Max2cDiff"];
-                    if (val != null)
+                    var max2cDiffValue = row["Max2cDiff"];
+                    if (max2cDiffValue != null)
                     {
-                        double value;
+                        double max2cDiff;
                         // The maximum differences are parsed in the current culture. A NULL or
                         // non-numeric value leaves the default from new ChDtQlyStc().
-                        if (double.TryParse(val.ToString(), out value))
+                        if (double.TryParse(max2cDiffValue.ToString(), out max2cDiff))
                         {
-                            temp.Max2cDiff = value;
+                            model.Max2cDiff = max2cDiff;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("MaxIndexErrorDiff"))
                 {
-                    var val = row["MaxIndexErrorDiff"];
-                    if (val != null)
+                    var maxIndexErrorDiffValue = row["MaxIndexErrorDiff"];
+                    if (maxIndexErrorDiffValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double maxIndexErrorDiff;
+                        if (double.TryParse(maxIndexErrorDiffValue.ToString(), out maxIndexErrorDiff))
                         {
-                            temp.MaxIndexErrorDiff = value;
+                            model.MaxIndexErrorDiff = maxIndexErrorDiff;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("MaxSdDiff"))
                 {
-                    var val = row["MaxSdDiff"];
-                    if (val != null)
+                    var maxSdDiffValue = row["MaxSdDiff"];
+                    if (maxSdDiffValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double maxSdDiff;
+                        if (double.TryParse(maxSdDiffValue.ToString(), out maxSdDiff))
                         {
-                            temp.MaxSdDiff = value;
+                            model.MaxSdDiff = maxSdDiff;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("MaxRegZeroDiff"))
                 {
-                    var val = row["MaxRegZeroDiff"];
-                    if (val != null)
+                    var maxRegZeroDiffValue = row["MaxRegZeroDiff"];
+                    if (maxRegZeroDiffValue != null)
                     {
-                        double value;
-                        if (double.TryParse(val.ToString(), out value))
+                        double maxRegZeroDiff;
+                        if (double.TryParse(maxRegZeroDiffValue.ToString(), out maxRegZeroDiff))
                         {
-                            temp.MaxRegZeroDiff = value;
+                            model.MaxRegZeroDiff = maxRegZeroDiff;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    var val = row["StationName"];
-                    if (val != null)
+                    var stationNameValue = row["StationName"];
+                    if (stationNameValue != null)
                     {
-                        temp.StationName = row["StationName"].ToString();
+                        model.StationName = row["StationName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Time"))
                 {
-                    var val = row["Time"];
-                    DateTime value;
+                    var timeValue = row["Time"];
+                    DateTime time;
                     // As in ToCh, a Time that cannot be read keeps its default and looks the same
                     // as a missing column.
-                    if (val != null && DateTime.TryParse(val.ToString(), out value))
+                    if (timeValue != null && DateTime.TryParse(timeValue.ToString(), out time))
                     {
-                        temp.Time = value;
+                        model.Time = time;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var val = row["TaskId"];
-                    if (val != null)
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long taskId;
+                        if (long.TryParse(taskIdValue.ToString(), out taskId))
                         {
-                            temp.TaskId = value;
+                            model.TaskId = taskId;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    var val = row["PointId"];
-                    if (val != null)
+                    var pointIdValue = row["PointId"];
+                    if (pointIdValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long pointId;
+                        if (long.TryParse(pointIdValue.ToString(), out pointId))
                         {
-                            temp.PointId = value;
+                            model.PointId = pointId;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    var val = row["StationId"];
-                    if (val != null)
+                    var stationIdValue = row["StationId"];
+                    if (stationIdValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long stationId;
+                        if (long.TryParse(stationIdValue.ToString(), out stationId))
                         {
-                            temp.StationId = value;
+                            model.StationId = stationId;
                         }
                     }
                 }
-                return temp;
+                return model;
             }
             catch
             {
@@ -727,82 +727,82 @@ namespace TMOS_BLL
         {
             try
             {
-                ConvergenceMate temp = new ConvergenceMate();
+                ConvergenceMate model = new ConvergenceMate();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var val = row["ID"];
-                    if (val != null)
+                    var idValue = row["ID"];
+                    if (idValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long id;
+                        if (long.TryParse(idValue.ToString(), out id))
                         {
-                            temp.ID = value;
+                            model.ID = id;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("Name"))
                 {
-                    var val = row["Name"];
-                    if (val != null)
+                    var nameValue = row["Name"];
+                    if (nameValue != null)
                     {
-                        temp.Name = row["Name"].ToString();
+                        model.Name = row["Name"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var val = row["TaskId"];
-                    if (val != null)
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long taskId;
+                        if (long.TryParse(taskIdValue.ToString(), out taskId))
                         {
-                            temp.TaskId = value;
+                            model.TaskId = taskId;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("Point1Name"))
                 {
-                    var val = row["Point1Name"];
-                    if (val != null)
+                    var point1NameValue = row["Point1Name"];
+                    if (point1NameValue != null)
                     {
-                        temp.Point1Name = row["Point1Name"].ToString();
+                        model.Point1Name = row["Point1Name"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Point1Id"))
                 {
-                    var val = row["Point1Id"];
-                    if (val != null)
+                    var point1IdValue = row["Point1Id"];
+                    if (point1IdValue != null)
                     {
-                        long value;
+                        long point1Id;
                         // Point1Id and Point2Id are read separately. A pair with only one readable
                         // id still comes back as a record, with the other id left at its default.
-                        if (long.TryParse(val.ToString(), out value))
+                        if (long.TryParse(point1IdValue.ToString(), out point1Id))
                         {
-                            temp.Point1Id = value;
+                            model.Point1Id = point1Id;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("Point2Name"))
                 {
-                    var val = row["Point2Name"];
-                    if (val != null)
+                    var point2NameValue = row["Point2Name"];
+                    if (point2NameValue != null)
                     {
-                        temp.Point2Name = row["Point2Name"].ToString();
+                        model.Point2Name = row["Point2Name"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Point2Id"))
                 {
-                    var val = row["Point2Id"];
-                    if (val != null)
+                    var point2IdValue = row["Point2Id"];
+                    if (point2IdValue != null)
                     {
-                        long value;
-                        if (long.TryParse(val.ToString(), out value))
+                        long point2Id;
+                        if (long.TryParse(point2IdValue.ToString(), out point2Id))
                         {
-                            temp.Point2Id = value;
+                            model.Point2Id = point2Id;
                         }
                     }
                 }
-                return temp;
+                return model;
             }
             catch
             {

@@ -34,75 +34,75 @@ namespace TMOS_BLL
                 AccVarAppendConst model = new AccVarAppendConst();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj = row["ID"];
+                    object idValue = row["ID"];
                     // A database null is a DBNull value, not a C# null, so it passes this check
                     // but then fails the parse. ID therefore stays at its default when the cell is
                     // empty.
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        model.ID = val;
+                        model.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object obj = row["TaskId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out long taskId))
                     {
-                        model.TaskId = val;
+                        model.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("FromCyc"))
                 {
-                    object obj = row["FromCyc"];
+                    object fromCycValue = row["FromCyc"];
                     // int.TryParse rejects values outside the Int32 range and text such as "3.0",
                     // so FromCyc keeps its default in those cases rather than being truncated.
-                    if (obj != null && int.TryParse(obj.ToString(), out int val))
+                    if (fromCycValue != null && int.TryParse(fromCycValue.ToString(), out int fromCyc))
                     {
-                        model.FromCyc = val;
+                        model.FromCyc = fromCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    object obj = row["POINT_NAME"];
+                    object pointNameValue = row["POINT_NAME"];
                     // DBNull also passes this check, so a database null still overwrites
                     // POINT_NAME with the text of DBNull instead of leaving it unset.
-                    if (obj != null)
+                    if (pointNameValue != null)
                     {
                         model.POINT_NAME = row["POINT_NAME"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    object obj = row["PointId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object pointIdValue = row["PointId"];
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out long pointId))
                     {
-                        model.PointId = val;
+                        model.PointId = pointId;
                     }
                 }
                 if (row.Table.Columns.Contains("AccdNAppend"))
                 {
-                    object obj = row["AccdNAppend"];
+                    object accdNAppendValue = row["AccdNAppend"];
                     // double.TryParse uses the current culture here. A value stored with a
                     // different decimal separator may be read as a different number or rejected.
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    if (accdNAppendValue != null && double.TryParse(accdNAppendValue.ToString(), out double accdNAppend))
                     {
-                        model.AccdNAppend = val;
+                        model.AccdNAppend = accdNAppend;
                     }
                 }
                 if (row.Table.Columns.Contains("AccdEAppend"))
                 {
-                    object obj = row["AccdEAppend"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object accdEAppendValue = row["AccdEAppend"];
+                    if (accdEAppendValue != null && double.TryParse(accdEAppendValue.ToString(), out double accdEAppend))
                     {
-                        model.AccdEAppend = val;
+                        model.AccdEAppend = accdEAppend;
                     }
                 }
                 if (row.Table.Columns.Contains("AccdZAppend"))
                 {
-                    object obj = row["AccdZAppend"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object accdZAppendValue = row["AccdZAppend"];
+                    if (accdZAppendValue != null && double.TryParse(accdZAppendValue.ToString(), out double accdZAppend))
                     {
-                        model.AccdZAppend = val;
+                        model.AccdZAppend = accdZAppend;
                     }
                 }
                 // Only returned once every present column has been read. An exception at any later
@@ -135,34 +135,34 @@ namespace TMOS_BLL
                 AdjustorArgs model = new AdjustorArgs();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj = row["ID"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        model.ID = val;
+                        model.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object obj = row["TaskId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out long taskId))
                     {
-                        model.TaskId = val;
+                        model.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("AdjustorName"))
                 {
-                    object obj = row["AdjustorName"];
-                    if (obj != null)
+                    object adjustorNameValue = row["AdjustorName"];
+                    if (adjustorNameValue != null)
                     {
                         model.AdjustorName = row["AdjustorName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("UserData"))
                 {
-                    object obj = row["UserData"];
+                    object userDataValue = row["UserData"];
                     // UserData is taken as raw text with no parsing, so whatever format it holds
                     // is passed through unchanged.
-                    if (obj != null)
+                    if (userDataValue != null)
                     {
                         model.UserData = row["UserData"].ToString();
                     }
@@ -200,72 +200,72 @@ namespace TMOS_BLL
                 ApiSmsPowerCtrlParmeter model = new ApiSmsPowerCtrlParmeter();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj = row["ID"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        model.ID = val;
+                        model.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("InstrumentName"))
                 {
-                    object obj = row["InstrumentName"];
-                    if (obj != null)
+                    object instrumentNameValue = row["InstrumentName"];
+                    if (instrumentNameValue != null)
                     {
                         model.InstrumentName = row["InstrumentName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("CMD_PowerOn"))
                 {
-                    object obj = row["CMD_PowerOn"];
-                    if (obj != null)
+                    object cmdPowerOnValue = row["CMD_PowerOn"];
+                    if (cmdPowerOnValue != null)
                     {
                         model.CMD_PowerOn = row["CMD_PowerOn"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("CMD_PowerOff"))
                 {
-                    object obj = row["CMD_PowerOff"];
-                    if (obj != null)
+                    object cmdPowerOffValue = row["CMD_PowerOff"];
+                    if (cmdPowerOffValue != null)
                     {
                         model.CMD_PowerOff = row["CMD_PowerOff"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Uid"))
                 {
-                    object obj = row["Uid"];
-                    if (obj != null)
+                    object uidValue = row["Uid"];
+                    if (uidValue != null)
                     {
                         model.Uid = row["Uid"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("PassWord"))
                 {
-                    object obj = row["PassWord"];
-                    if (obj != null)
+                    object passWordValue = row["PassWord"];
+                    if (passWordValue != null)
                     {
                         model.PassWord = row["PassWord"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Parmeters"))
                 {
-                    object obj = row["Parmeters"];
-                    if (obj != null)
+                    object parmetersValue = row["Parmeters"];
+                    if (parmetersValue != null)
                     {
                         model.Parmeters = row["Parmeters"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Tel"))
                 {
-                    object obj = row["Tel"];
-                    if (obj != null)
+                    object telValue = row["Tel"];
+                    if (telValue != null)
                     {
                         model.Tel = row["Tel"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("SmsPlatformName"))
                 {
-                    object obj = row["SmsPlatformName"];
-                    if (obj != null)
+                    object smsPlatformNameValue = row["SmsPlatformName"];
+                    if (smsPlatformNameValue != null)
                     {
                         model.SmsPlatformName = row["SmsPlatformName"].ToString();
                     }
@@ -325,217 +325,217 @@ namespace TMOS_BLL
                 TMOSAppendConstrain model = new TMOSAppendConstrain();
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object obj = row["TaskId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out long taskId))
                     {
-                        model.TaskId = val;
+                        model.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj = row["ID"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        model.ID = val;
+                        model.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("P1Id"))
                 {
-                    object obj = row["P1Id"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object p1IdValue = row["P1Id"];
+                    if (p1IdValue != null && long.TryParse(p1IdValue.ToString(), out long p1Id))
                     {
-                        model.P1Id = val;
+                        model.P1Id = p1Id;
                     }
                 }
                 if (row.Table.Columns.Contains("P2Id"))
                 {
-                    object obj = row["P2Id"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object p2IdValue = row["P2Id"];
+                    if (p2IdValue != null && long.TryParse(p2IdValue.ToString(), out long p2Id))
                     {
-                        model.P2Id = val;
+                        model.P2Id = p2Id;
                     }
                 }
                 if (row.Table.Columns.Contains("AppendConstrainType"))
                 {
-                    object obj = row["AppendConstrainType"];
+                    object appendConstrainTypeValue = row["AppendConstrainType"];
                     // Only integer text is accepted. The parsed number is then cast to the enum
                     // without any range check, so a number with no named member still becomes the
                     // constraint type.
-                    if (obj != null && int.TryParse(obj.ToString(), out int val))
+                    if (appendConstrainTypeValue != null && int.TryParse(appendConstrainTypeValue.ToString(), out int appendConstrainType))
                     {
-                        model.AppendConstrainType = (AppendConstrainType)val;
+                        model.AppendConstrainType = (AppendConstrainType)appendConstrainType;
                     }
                 }
                 if (row.Table.Columns.Contains("FromCyc"))
                 {
-                    object obj = row["FromCyc"];
-                    if (obj != null && int.TryParse(obj.ToString(), out int val))
+                    object fromCycValue = row["FromCyc"];
+                    if (fromCycValue != null && int.TryParse(fromCycValue.ToString(), out int fromCyc))
                     {
-                        model.FromCyc = val;
+                        model.FromCyc = fromCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("P1N"))
                 {
-                    object obj = row["P1N"];
+                    object p1nValue = row["P1N"];
                     // The coordinate and d-term columns all go through the same culture-dependent
                     // double parse. A cell that fails it keeps 0 or whatever the constructor sets,
                     // so it cannot be told apart from a stored zero.
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    if (p1nValue != null && double.TryParse(p1nValue.ToString(), out double p1n))
                     {
-                        model.P1N = val;
+                        model.P1N = p1n;
                     }
                 }
                 if (row.Table.Columns.Contains("P1E"))
                 {
-                    object obj = row["P1E"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p1eValue = row["P1E"];
+                    if (p1eValue != null && double.TryParse(p1eValue.ToString(), out double p1e))
                     {
-                        model.P1E = val;
+                        model.P1E = p1e;
                     }
                 }
                 if (row.Table.Columns.Contains("P1Z"))
                 {
-                    object obj = row["P1Z"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p1zValue = row["P1Z"];
+                    if (p1zValue != null && double.TryParse(p1zValue.ToString(), out double p1z))
                     {
-                        model.P1Z = val;
+                        model.P1Z = p1z;
                     }
                 }
                 if (row.Table.Columns.Contains("P2N"))
                 {
-                    object obj = row["P2N"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p2nValue = row["P2N"];
+                    if (p2nValue != null && double.TryParse(p2nValue.ToString(), out double p2n))
                     {
-                        model.P2N = val;
+                        model.P2N = p2n;
                     }
                 }
                 if (row.Table.Columns.Contains("P2E"))
                 {
-                    object obj = row["P2E"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p2eValue = row["P2E"];
+                    if (p2eValue != null && double.TryParse(p2eValue.ToString(), out double p2e))
                     {
-                        model.P2E = val;
+                        model.P2E = p2e;
                     }
                 }
                 if (row.Table.Columns.Contains("P2Z"))
                 {
-                    object obj = row["P2Z"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p2zValue = row["P2Z"];
+                    if (p2zValue != null && double.TryParse(p2zValue.ToString(), out double p2z))
                     {
-                        model.P2Z = val;
+                        model.P2Z = p2z;
                     }
                 }
                 if (row.Table.Columns.Contains("P1dNN"))
                 {
-                    object obj = row["P1dNN"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p1dNNValue = row["P1dNN"];
+                    if (p1dNNValue != null && double.TryParse(p1dNNValue.ToString(), out double p1dNN))
                     {
-                        model.P1dNN = val;
+                        model.P1dNN = p1dNN;
                     }
                 }
                 if (row.Table.Columns.Contains("P1dEE"))
                 {
-                    object obj = row["P1dEE"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p1dEEValue = row["P1dEE"];
+                    if (p1dEEValue != null && double.TryParse(p1dEEValue.ToString(), out double p1dEE))
                     {
-                        model.P1dEE = val;
+                        model.P1dEE = p1dEE;
                     }
                 }
                 if (row.Table.Columns.Contains("P1dZZ"))
                 {
-                    object obj = row["P1dZZ"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p1dZZValue = row["P1dZZ"];
+                    if (p1dZZValue != null && double.TryParse(p1dZZValue.ToString(), out double p1dZZ))
                     {
-                        model.P1dZZ = val;
+                        model.P1dZZ = p1dZZ;
                     }
                 }
                 if (row.Table.Columns.Contains("P1dNE"))
                 {
-                    object obj = row["P1dNE"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p1dNEValue = row["P1dNE"];
+                    if (p1dNEValue != null && double.TryParse(p1dNEValue.ToString(), out double p1dNE))
                     {
-                        model.P1dNE = val;
+                        model.P1dNE = p1dNE;
                     }
                 }
                 if (row.Table.Columns.Contains("P1dNZ"))
                 {
-                    object obj = row["P1dNZ"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p1dNZValue = row["P1dNZ"];
+                    if (p1dNZValue != null && double.TryParse(p1dNZValue.ToString(), out double p1dNZ))
                     {
-                        model.P1dNZ = val;
+                        model.P1dNZ = p1dNZ;
                     }
                 }
                 if (row.Table.Columns.Contains("P1dEZ"))
                 {
-                    object obj = row["P1dEZ"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p1dEZValue = row["P1dEZ"];
+                    if (p1dEZValue != null && double.TryParse(p1dEZValue.ToString(), out double p1dEZ))
                     {
-                        model.P1dEZ = val;
+                        model.P1dEZ = p1dEZ;
                     }
                 }
                 if (row.Table.Columns.Contains("P2dNN"))
                 {
-                    object obj = row["P2dNN"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p2dNNValue = row["P2dNN"];
+                    if (p2dNNValue != null && double.TryParse(p2dNNValue.ToString(), out double p2dNN))
                     {
-                        model.P2dNN = val;
+                        model.P2dNN = p2dNN;
                     }
                 }
                 if (row.Table.Columns.Contains("P2dEE"))
                 {
-                    object obj = row["P2dEE"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p2dEEValue = row["P2dEE"];
+                    if (p2dEEValue != null && double.TryParse(p2dEEValue.ToString(), out double p2dEE))
                     {
-                        model.P2dEE = val;
+                        model.P2dEE = p2dEE;
                     }
                 }
                 if (row.Table.Columns.Contains("P2dZZ"))
                 {
-                    object obj = row["P2dZZ"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p2dZZValue = row["P2dZZ"];
+                    if (p2dZZValue != null && double.TryParse(p2dZZValue.ToString(), out double p2dZZ))
                     {
-                        model.P2dZZ = val;
+                        model.P2dZZ = p2dZZ;
                     }
                 }
                 if (row.Table.Columns.Contains("P2dNE"))
                 {
-                    object obj = row["P2dNE"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p2dNEValue = row["P2dNE"];
+                    if (p2dNEValue != null && double.TryParse(p2dNEValue.ToString(), out double p2dNE))
                     {
-                        model.P2dNE = val;
+                        model.P2dNE = p2dNE;
                     }
                 }
                 if (row.Table.Columns.Contains("P2dNZ"))
                 {
-                    object obj = row["P2dNZ"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p2dNZValue = row["P2dNZ"];
+                    if (p2dNZValue != null && double.TryParse(p2dNZValue.ToString(), out double p2dNZ))
                     {
-                        model.P2dNZ = val;
+                        model.P2dNZ = p2dNZ;
                     }
                 }
                 if (row.Table.Columns.Contains("P2dEZ"))
                 {
-                    object obj = row["P2dEZ"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object p2dEZValue = row["P2dEZ"];
+                    if (p2dEZValue != null && double.TryParse(p2dEZValue.ToString(), out double p2dEZ))
                     {
-                        model.P2dEZ = val;
+                        model.P2dEZ = p2dEZ;
                     }
                 }
                 if (row.Table.Columns.Contains("IsKnowEdge"))
                 {
-                    object obj = row["IsKnowEdge"];
-                    if (obj != null)
+                    object isKnowEdgeValue = row["IsKnowEdge"];
+                    if (isKnowEdgeValue != null)
                     {
                         // bool.TryParse accepts "True" or "False" in any letter case, with
                         // surrounding white space. Any other text falls through to the "1" check.
-                        if (!bool.TryParse(obj.ToString(), out bool val))
+                        if (!bool.TryParse(isKnowEdgeValue.ToString(), out bool isKnowEdge))
                         {
                             // Only the exact text "1" counts as true here. "0", "yes", " 1" and a
                             // database null all become false, and this overwrites the default
                             // rather than keeping it.
-                            val = obj.ToString() == "1";
+                            isKnowEdge = isKnowEdgeValue.ToString() == "1";
                         }
-                        model.IsKnowEdge = val;
+                        model.IsKnowEdge = isKnowEdge;
                     }
                 }
                 return model;
@@ -568,52 +568,52 @@ namespace TMOS_BLL
                 CalcalationIgnoreDataSetting model = new CalcalationIgnoreDataSetting();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj = row["ID"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        model.ID = val;
+                        model.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object obj = row["TaskId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out long taskId))
                     {
-                        model.TaskId = val;
+                        model.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("PointName"))
                 {
-                    object obj = row["PointName"];
-                    if (obj != null)
+                    object pointNameValue = row["PointName"];
+                    if (pointNameValue != null)
                     {
                         model.PointName = row["PointName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    object obj = row["StationName"];
-                    if (obj != null)
+                    object stationNameValue = row["StationName"];
+                    if (stationNameValue != null)
                     {
                         model.StationName = row["StationName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    object obj = row["StationId"];
+                    object stationIdValue = row["StationId"];
                     // An id that is absent, a database null, or outside the Int64 range leaves
                     // StationId at its default.
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out long stationId))
                     {
-                        model.StationId = val;
+                        model.StationId = stationId;
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    object obj = row["PointId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object pointIdValue = row["PointId"];
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out long pointId))
                     {
-                        model.PointId = val;
+                        model.PointId = pointId;
                     }
                 }
                 return model;
@@ -658,56 +658,56 @@ namespace TMOS_BLL
                 TMOSCenteringCorr model = new TMOSCenteringCorr();
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object obj = row["TaskId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out long taskId))
                     {
-                        model.TaskId = val;
+                        model.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj = row["ID"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        model.ID = val;
+                        model.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    object obj = row["PointId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object pointIdValue = row["PointId"];
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out long pointId))
                     {
-                        model.PointId = val;
+                        model.PointId = pointId;
                     }
                 }
                 if (row.Table.Columns.Contains("ToPointId"))
                 {
-                    object obj = row["ToPointId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object toPointIdValue = row["ToPointId"];
+                    if (toPointIdValue != null && long.TryParse(toPointIdValue.ToString(), out long toPointId))
                     {
-                        model.ToPointId = val;
+                        model.ToPointId = toPointId;
                     }
                 }
                 if (row.Table.Columns.Contains("FromCyc"))
                 {
-                    object obj = row["FromCyc"];
-                    if (obj != null && int.TryParse(obj.ToString(), out int val))
+                    object fromCycValue = row["FromCyc"];
+                    if (fromCycValue != null && int.TryParse(fromCycValue.ToString(), out int fromCyc))
                     {
-                        model.FromCyc = val;
+                        model.FromCyc = fromCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    object obj = row["StationId"];
-                    if (obj != null && long.TryParse(obj.ToString(), out long val))
+                    object stationIdValue = row["StationId"];
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out long stationId))
                     {
-                        model.StationId = val;
+                        model.StationId = stationId;
                     }
                 }
                 if (row.Table.Columns.Contains("ToTarget"))
                 {
-                    object obj = row["ToTarget"];
-                    if (obj != null)
+                    object toTargetValue = row["ToTarget"];
+                    if (toTargetValue != null)
                     {
                         // ToTarget is kept as text, and a database null in this column still
                         // assigns the text of DBNull.
@@ -716,75 +716,75 @@ namespace TMOS_BLL
                 }
                 if (row.Table.Columns.Contains("IsHorCorr"))
                 {
-                    object obj = row["IsHorCorr"];
-                    if (obj != null)
+                    object isHorCorrValue = row["IsHorCorr"];
+                    if (isHorCorrValue != null)
                     {
                         // Same two-step flag rule as IsKnowEdge: first a case-insensitive "True"
                         // or "False", otherwise true only for the exact text "1".
-                        if (!bool.TryParse(obj.ToString(), out bool val))
+                        if (!bool.TryParse(isHorCorrValue.ToString(), out bool isHorCorr))
                         {
                             // A database null or any value other than "1" sets IsHorCorr to false,
                             // even if the constructor default were true.
-                            val = obj.ToString() == "1";
+                            isHorCorr = isHorCorrValue.ToString() == "1";
                         }
-                        model.IsHorCorr = val;
+                        model.IsHorCorr = isHorCorr;
                     }
                 }
                 if (row.Table.Columns.Contains("IsVerCorr"))
                 {
-                    object obj = row["IsVerCorr"];
-                    if (obj != null)
+                    object isVerCorrValue = row["IsVerCorr"];
+                    if (isVerCorrValue != null)
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool val))
+                        if (!bool.TryParse(isVerCorrValue.ToString(), out bool isVerCorr))
                         {
                             // Same rule as IsHorCorr. The two flags are parsed separately, so rows
                             // may enable either one, both or neither.
-                            val = obj.ToString() == "1";
+                            isVerCorr = isVerCorrValue.ToString() == "1";
                         }
-                        model.IsVerCorr = val;
+                        model.IsVerCorr = isVerCorr;
                     }
                 }
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    object obj = row["StationName"];
-                    if (obj != null)
+                    object stationNameValue = row["StationName"];
+                    if (stationNameValue != null)
                     {
                         model.StationName = row["StationName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    object obj = row["POINT_NAME"];
-                    if (obj != null)
+                    object pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                     {
                         model.POINT_NAME = row["POINT_NAME"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("HdAppend"))
                 {
-                    object obj = row["HdAppend"];
+                    object hdAppendValue = row["HdAppend"];
                     // HdAppend, HarAppend and VDAppend are parsed independently with the current
                     // culture. A failed parse keeps the default, which is indistinguishable from a
                     // stored zero.
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    if (hdAppendValue != null && double.TryParse(hdAppendValue.ToString(), out double hdAppend))
                     {
-                        model.HdAppend = val;
+                        model.HdAppend = hdAppend;
                     }
                 }
                 if (row.Table.Columns.Contains("HarAppend"))
                 {
-                    object obj = row["HarAppend"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object harAppendValue = row["HarAppend"];
+                    if (harAppendValue != null && double.TryParse(harAppendValue.ToString(), out double harAppend))
                     {
-                        model.HarAppend = val;
+                        model.HarAppend = harAppend;
                     }
                 }
                 if (row.Table.Columns.Contains("VDAppend"))
                 {
-                    object obj = row["VDAppend"];
-                    if (obj != null && double.TryParse(obj.ToString(), out double val))
+                    object vdAppendValue = row["VDAppend"];
+                    if (vdAppendValue != null && double.TryParse(vdAppendValue.ToString(), out double vdAppend))
                     {
-                        model.VDAppend = val;
+                        model.VDAppend = vdAppend;
                     }
                 }
                 return model;
