@@ -80,315 +80,315 @@ namespace TMOS_BLL
                 OriginalDataBuff model = new OriginalDataBuff();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object value = row["ID"];
+                    object idValue = row["ID"];
                     // DBNull.Value is not null, so it reaches TryParse as an empty string, which
                     // fails, and the member is left unset rather than reset.
-                    if (value != null && long.TryParse(value.ToString(), out var id))
+                    if (idValue != null && long.TryParse(idValue.ToString(), out var id))
                     {
                         model.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("CYC"))
                 {
-                    object value = row["CYC"];
-                    if (value != null && int.TryParse(value.ToString(), out var CYC))
+                    object cycValue = row["CYC"];
+                    if (cycValue != null && int.TryParse(cycValue.ToString(), out var cyc))
                     {
-                        model.CYC = CYC;
+                        model.CYC = cyc;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object value = row["TaskId"];
-                    if (value != null && long.TryParse(value.ToString(), out var TaskId))
+                    object taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out var taskId))
                     {
-                        model.TaskId = TaskId;
+                        model.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    object value = row["PointId"];
-                    if (value != null && long.TryParse(value.ToString(), out var PointId))
+                    object pointIdValue = row["PointId"];
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out var pointId))
                     {
-                        model.PointId = PointId;
+                        model.PointId = pointId;
                     }
                 }
                 if (row.Table.Columns.Contains("IsExcluded"))
                 {
-                    object value = row["IsExcluded"];
-                    if (value != null)
+                    object isExcludedValue = row["IsExcluded"];
+                    if (isExcludedValue != null)
                     {
                         // bool.TryParse accepts only "True" or "False" in any case; numeric flag
                         // columns arrive as "0" or "1", so anything else falls back to comparing
                         // with "1". A DBNull or unexpected value therefore becomes false rather
                         // than staying unset, unlike the other columns.
-                        if (!bool.TryParse(value.ToString(), out var IsExcluded))
+                        if (!bool.TryParse(isExcludedValue.ToString(), out var isExcluded))
                         {
-                            IsExcluded = value.ToString() == "1";
+                            isExcluded = isExcludedValue.ToString() == "1";
                         }
-                        model.IsExcluded = IsExcluded;
+                        model.IsExcluded = isExcluded;
                     }
                 }
                 if (row.Table.Columns.Contains("SuppleFromId"))
                 {
-                    object value = row["SuppleFromId"];
-                    if (value != null && long.TryParse(value.ToString(), out var SuppleFromId))
+                    object suppleFromIdValue = row["SuppleFromId"];
+                    if (suppleFromIdValue != null && long.TryParse(suppleFromIdValue.ToString(), out var suppleFromId))
                     {
-                        model.SuppleFromId = SuppleFromId;
+                        model.SuppleFromId = suppleFromId;
                     }
                 }
                 if (row.Table.Columns.Contains("N"))
                 {
-                    object value = row["N"];
+                    object nValue = row["N"];
                     // TryParse here uses the current culture; a value stored as text with a
                     // decimal point can fail or misread under a culture that uses a comma, while
                     // numeric column values round-trip through ToString in that same culture.
-                    if (value != null && double.TryParse(value.ToString(), out var N))
+                    if (nValue != null && double.TryParse(nValue.ToString(), out var n))
                     {
-                        model.N = N;
+                        model.N = n;
                     }
                 }
                 if (row.Table.Columns.Contains("E"))
                 {
-                    object value = row["E"];
-                    if (value != null && double.TryParse(value.ToString(), out var E))
+                    object eValue = row["E"];
+                    if (eValue != null && double.TryParse(eValue.ToString(), out var e))
                     {
-                        model.E = E;
+                        model.E = e;
                     }
                 }
                 if (row.Table.Columns.Contains("Z"))
                 {
-                    object value = row["Z"];
-                    if (value != null && double.TryParse(value.ToString(), out var Z))
+                    object zValue = row["Z"];
+                    if (zValue != null && double.TryParse(zValue.ToString(), out var z))
                     {
-                        model.Z = Z;
+                        model.Z = z;
                     }
                 }
                 if (row.Table.Columns.Contains("dN"))
                 {
-                    object value = row["dN"];
-                    if (value != null && double.TryParse(value.ToString(), out var dN))
+                    object dNValue = row["dN"];
+                    if (dNValue != null && double.TryParse(dNValue.ToString(), out var dN))
                     {
                         model.dN = dN;
                     }
                 }
                 if (row.Table.Columns.Contains("dE"))
                 {
-                    object value = row["dE"];
-                    if (value != null && double.TryParse(value.ToString(), out var dE))
+                    object dEValue = row["dE"];
+                    if (dEValue != null && double.TryParse(dEValue.ToString(), out var dE))
                     {
                         model.dE = dE;
                     }
                 }
                 if (row.Table.Columns.Contains("dZ"))
                 {
-                    object value = row["dZ"];
-                    if (value != null && double.TryParse(value.ToString(), out var dZ))
+                    object dZValue = row["dZ"];
+                    if (dZValue != null && double.TryParse(dZValue.ToString(), out var dZ))
                     {
                         model.dZ = dZ;
                     }
                 }
                 if (row.Table.Columns.Contains("SEARCH_TIME"))
                 {
-                    object value = row["SEARCH_TIME"];
+                    object searchTimeValue = row["SEARCH_TIME"];
                     // DateTime.TryParse also follows the current culture's date order, so a text
                     // column such as "03/04/2024" can land on a different month and day depending
                     // on machine settings.
-                    if (value != null && DateTime.TryParse(value.ToString(), out var SEARCH_TIME))
+                    if (searchTimeValue != null && DateTime.TryParse(searchTimeValue.ToString(), out var searchTime))
                     {
-                        model.SEARCH_TIME = SEARCH_TIME;
+                        model.SEARCH_TIME = searchTime;
                     }
                 }
                 if (row.Table.Columns.Contains("dSD"))
                 {
-                    object value = row["dSD"];
-                    if (value != null && double.TryParse(value.ToString(), out var dSD))
+                    object dSDValue = row["dSD"];
+                    if (dSDValue != null && double.TryParse(dSDValue.ToString(), out var dSD))
                     {
                         model.dSD = dSD;
                     }
                 }
                 if (row.Table.Columns.Contains("DoubleC"))
                 {
-                    object value = row["DoubleC"];
-                    if (value != null && double.TryParse(value.ToString(), out var DoubleC))
+                    object doubleCValue = row["DoubleC"];
+                    if (doubleCValue != null && double.TryParse(doubleCValue.ToString(), out var doubleC))
                     {
-                        model.DoubleC = DoubleC;
+                        model.DoubleC = doubleC;
                     }
                 }
                 if (row.Table.Columns.Contains("LRdSd"))
                 {
-                    object value = row["LRdSd"];
-                    if (value != null && double.TryParse(value.ToString(), out var LRdSd))
+                    object lRdSdValue = row["LRdSd"];
+                    if (lRdSdValue != null && double.TryParse(lRdSdValue.ToString(), out var lRdSd))
                     {
-                        model.LRdSd = LRdSd;
+                        model.LRdSd = lRdSd;
                     }
                 }
                 if (row.Table.Columns.Contains("Face"))
                 {
-                    object value = row["Face"];
+                    object faceValue = row["Face"];
                     // The int is cast straight to TMC_FACE without checking it is a defined
                     // member, so an out-of-range number is kept as an undefined enum value.
-                    if (value != null && int.TryParse(value.ToString(), out var Face))
+                    if (faceValue != null && int.TryParse(faceValue.ToString(), out var face))
                     {
-                        model.Face = (TMC_FACE)Face;
+                        model.Face = (TMC_FACE)face;
                     }
                 }
                 if (row.Table.Columns.Contains("IndexError"))
                 {
-                    object value = row["IndexError"];
-                    if (value != null && double.TryParse(value.ToString(), out var IndexError))
+                    object indexErrorValue = row["IndexError"];
+                    if (indexErrorValue != null && double.TryParse(indexErrorValue.ToString(), out var indexError))
                     {
-                        model.IndexError = IndexError;
+                        model.IndexError = indexError;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxHarDiff"))
                 {
-                    object value = row["MaxHarDiff"];
-                    if (value != null && double.TryParse(value.ToString(), out var MaxHarDiff))
+                    object maxHarDiffValue = row["MaxHarDiff"];
+                    if (maxHarDiffValue != null && double.TryParse(maxHarDiffValue.ToString(), out var maxHarDiff))
                     {
-                        model.MaxHarDiff = MaxHarDiff;
+                        model.MaxHarDiff = maxHarDiff;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxVarDiff"))
                 {
-                    object value = row["MaxVarDiff"];
-                    if (value != null && double.TryParse(value.ToString(), out var MaxVarDiff))
+                    object maxVarDiffValue = row["MaxVarDiff"];
+                    if (maxVarDiffValue != null && double.TryParse(maxVarDiffValue.ToString(), out var maxVarDiff))
                     {
-                        model.MaxVarDiff = MaxVarDiff;
+                        model.MaxVarDiff = maxVarDiff;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxSdDiff"))
                 {
-                    object value = row["MaxSdDiff"];
-                    if (value != null && double.TryParse(value.ToString(), out var MaxSdDiff))
+                    object maxSdDiffValue = row["MaxSdDiff"];
+                    if (maxSdDiffValue != null && double.TryParse(maxSdDiffValue.ToString(), out var maxSdDiff))
                     {
-                        model.MaxSdDiff = MaxSdDiff;
+                        model.MaxSdDiff = maxSdDiff;
                     }
                 }
                 if (row.Table.Columns.Contains("EncrypCode"))
                 {
-                    object value = row["EncrypCode"];
+                    object encrypCodeValue = row["EncrypCode"];
                     // String columns skip parsing; a DBNull value becomes an empty string through
                     // ToString, so an empty result can mean either an empty or a null database
                     // value.
-                    if (value != null)
+                    if (encrypCodeValue != null)
                     {
                         model.EncrypCode = row["EncrypCode"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("TimeSpent"))
                 {
-                    object value = row["TimeSpent"];
+                    object timeSpentValue = row["TimeSpent"];
                     // The column Temperature is read in its own block below, as both Clone
                     // methods copy it.
-                    if (value != null && double.TryParse(value.ToString(), out var TimeSpent))
+                    if (timeSpentValue != null && double.TryParse(timeSpentValue.ToString(), out var timeSpent))
                     {
-                        model.TimeSpent = TimeSpent;
+                        model.TimeSpent = timeSpent;
                     }
                 }
                 if (row.Table.Columns.Contains("Temperature"))
                 {
-                    object value = row["Temperature"];
-                    if (value != null && float.TryParse(value.ToString(), out var Temperature))
+                    object temperatureValue = row["Temperature"];
+                    if (temperatureValue != null && float.TryParse(temperatureValue.ToString(), out var temperature))
                     {
-                        model.Temperature = Temperature;
+                        model.Temperature = temperature;
                     }
                 }
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    object value = row["StationName"];
-                    if (value != null)
+                    object stationNameValue = row["StationName"];
+                    if (stationNameValue != null)
                     {
                         model.StationName = row["StationName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("CH"))
                 {
-                    object value = row["CH"];
+                    object chValue = row["CH"];
                     // CH is parsed as int; a value larger than int.MaxValue or with a fractional
                     // part fails and leaves the member unset.
-                    if (value != null && int.TryParse(value.ToString(), out var CH))
+                    if (chValue != null && int.TryParse(chValue.ToString(), out var ch))
                     {
-                        model.CH = CH;
+                        model.CH = ch;
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    object value = row["POINT_NAME"];
-                    if (value != null)
+                    object pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                     {
                         model.POINT_NAME = row["POINT_NAME"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("Har"))
                 {
-                    object value = row["Har"];
-                    if (value != null && double.TryParse(value.ToString(), out var Har))
+                    object harValue = row["Har"];
+                    if (harValue != null && double.TryParse(harValue.ToString(), out var har))
                     {
-                        model.Har = Har;
+                        model.Har = har;
                     }
                 }
                 if (row.Table.Columns.Contains("Var"))
                 {
-                    object value = row["Var"];
-                    if (value != null && double.TryParse(value.ToString(), out var Var))
+                    object varValue = row["Var"];
+                    if (varValue != null && double.TryParse(varValue.ToString(), out var varAngle))
                     {
-                        model.Var = Var;
+                        model.Var = varAngle;
                     }
                 }
                 if (row.Table.Columns.Contains("SD"))
                 {
-                    object value = row["SD"];
-                    if (value != null && double.TryParse(value.ToString(), out var SD))
+                    object sdValue = row["SD"];
+                    if (sdValue != null && double.TryParse(sdValue.ToString(), out var sd))
                     {
-                        model.SD = SD;
+                        model.SD = sd;
                     }
                 }
                 if (row.Table.Columns.Contains("HarAcc"))
                 {
-                    object value = row["HarAcc"];
-                    if (value != null && double.TryParse(value.ToString(), out var HarAcc))
+                    object harAccValue = row["HarAcc"];
+                    if (harAccValue != null && double.TryParse(harAccValue.ToString(), out var harAcc))
                     {
-                        model.HarAcc = HarAcc;
+                        model.HarAcc = harAcc;
                     }
                 }
                 if (row.Table.Columns.Contains("VarAcc"))
                 {
-                    object value = row["VarAcc"];
-                    if (value != null && double.TryParse(value.ToString(), out var VarAcc))
+                    object varAccValue = row["VarAcc"];
+                    if (varAccValue != null && double.TryParse(varAccValue.ToString(), out var varAcc))
                     {
-                        model.VarAcc = VarAcc;
+                        model.VarAcc = varAcc;
                     }
                 }
                 if (row.Table.Columns.Contains("SdAcc"))
                 {
-                    object value = row["SdAcc"];
-                    if (value != null && double.TryParse(value.ToString(), out var SdAcc))
+                    object sdAccValue = row["SdAcc"];
+                    if (sdAccValue != null && double.TryParse(sdAccValue.ToString(), out var sdAcc))
                     {
-                        model.SdAcc = SdAcc;
+                        model.SdAcc = sdAcc;
                     }
                 }
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    object value = row["StationId"];
+                    object stationIdValue = row["StationId"];
                     // Ids use long; for example "12345678901" parses, while "1.0" fails and leaves
                     // the id unset.
-                    if (value != null && long.TryParse(value.ToString(), out var StationId))
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out var stationId))
                     {
-                        model.StationId = StationId;
+                        model.StationId = stationId;
                     }
                 }
                 if (row.Table.Columns.Contains("TargetHeight"))
                 {
-                    object value = row["TargetHeight"];
-                    if (value != null && double.TryParse(value.ToString(), out var TargetHeight))
+                    object targetHeightValue = row["TargetHeight"];
+                    if (targetHeightValue != null && double.TryParse(targetHeightValue.ToString(), out var targetHeight))
                     {
-                        model.TargetHeight = TargetHeight;
+                        model.TargetHeight = targetHeight;
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_HAR"))
                 {
-                    object value = row["POINT_HAR"];
-                    if (value != null)
+                    object pointHarValue = row["POINT_HAR"];
+                    if (pointHarValue != null)
                     {
                         // POINT_HAR and POINT_VAR are stored as strings, so their text is kept
                         // exactly as ToString renders the cell, with no numeric parsing.
@@ -397,26 +397,26 @@ namespace TMOS_BLL
                 }
                 if (row.Table.Columns.Contains("POINT_VAR"))
                 {
-                    object value = row["POINT_VAR"];
-                    if (value != null)
+                    object pointVarValue = row["POINT_VAR"];
+                    if (pointVarValue != null)
                     {
                         model.POINT_VAR = row["POINT_VAR"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("CrossIncl"))
                 {
-                    object value = row["CrossIncl"];
-                    if (value != null && double.TryParse(value.ToString(), out var CrossIncl))
+                    object crossInclValue = row["CrossIncl"];
+                    if (crossInclValue != null && double.TryParse(crossInclValue.ToString(), out var crossIncl))
                     {
-                        model.CrossIncl = CrossIncl;
+                        model.CrossIncl = crossIncl;
                     }
                 }
                 if (row.Table.Columns.Contains("LenIncl"))
                 {
-                    object value = row["LenIncl"];
-                    if (value != null && double.TryParse(value.ToString(), out var LenIncl))
+                    object lenInclValue = row["LenIncl"];
+                    if (lenInclValue != null && double.TryParse(lenInclValue.ToString(), out var lenIncl))
                     {
-                        model.LenIncl = LenIncl;
+                        model.LenIncl = lenIncl;
                     }
                 }
                 // StudyPoint is not read from the row, so it stays at its default even though both

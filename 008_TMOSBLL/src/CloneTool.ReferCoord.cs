@@ -30,50 +30,50 @@ namespace TMOS_BLL
                 // empty string, TryParse fails, and ID stays at its default.
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var v = row["ID"];
+                    var idValue = row["ID"];
                     // Parsing goes through ToString(), so a column typed as decimal that holds
                     // 12.0 fails long.TryParse and ID stays at its default.
-                    if (v != null && long.TryParse(v.ToString(), out var id))
+                    if (idValue != null && long.TryParse(idValue.ToString(), out var id))
                         model.ID = id;
                 }
 
                 if (row.Table.Columns.Contains("ReferName"))
                 {
-                    var v = row["ReferName"];
+                    var referNameValue = row["ReferName"];
                     // A DBNull cell passes this check and ReferName becomes an empty string, not
                     // null. Code that tests for "no name" must treat both as empty.
-                    if (v != null)
+                    if (referNameValue != null)
                         model.ReferName = row["ReferName"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("AvgSd"))
                 {
-                    var v = row["AvgSd"];
+                    var avgSdValue = row["AvgSd"];
                     // double.TryParse uses the current culture. A value stored as 1.5 becomes text
                     // like "1,5" under some cultures, and the same culture is used to parse it
                     // back.
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.AvgSd = d;
+                    if (avgSdValue != null && double.TryParse(avgSdValue.ToString(), out var avgSd))
+                        model.AvgSd = avgSd;
                 }
 
                 if (row.Table.Columns.Contains("AvgHar"))
                 {
-                    var v = row["AvgHar"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.AvgHar = d;
+                    var avgHarValue = row["AvgHar"];
+                    if (avgHarValue != null && double.TryParse(avgHarValue.ToString(), out var avgHar))
+                        model.AvgHar = avgHar;
                 }
 
                 if (row.Table.Columns.Contains("AvgVar"))
                 {
-                    var v = row["AvgVar"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.AvgVar = d;
+                    var avgVarValue = row["AvgVar"];
+                    if (avgVarValue != null && double.TryParse(avgVarValue.ToString(), out var avgVar))
+                        model.AvgVar = avgVar;
                 }
 
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    var v = row["POINT_NAME"];
-                    if (v != null)
+                    var pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                         model.POINT_NAME = row["POINT_NAME"].ToString();
                 }
 
@@ -81,96 +81,96 @@ namespace TMOS_BLL
                 // keeps its default, so the coordinate can come out partly filled.
                 if (row.Table.Columns.Contains("N"))
                 {
-                    var v = row["N"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.N = d;
+                    var nValue = row["N"];
+                    if (nValue != null && double.TryParse(nValue.ToString(), out var n))
+                        model.N = n;
                 }
 
                 if (row.Table.Columns.Contains("E"))
                 {
-                    var v = row["E"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.E = d;
+                    var eValue = row["E"];
+                    if (eValue != null && double.TryParse(eValue.ToString(), out var e))
+                        model.E = e;
                 }
 
                 if (row.Table.Columns.Contains("Z"))
                 {
-                    var v = row["Z"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Z = d;
+                    var zValue = row["Z"];
+                    if (zValue != null && double.TryParse(zValue.ToString(), out var z))
+                        model.Z = z;
                 }
 
                 // The column may hold a boolean or a numeric flag, depending on the source table.
                 if (row.Table.Columns.Contains("IsControlPoint"))
                 {
-                    var v = row["IsControlPoint"];
-                    if (v != null)
+                    var isControlPointValue = row["IsControlPoint"];
+                    if (isControlPointValue != null)
                     {
                         // bool.TryParse accepts "True" or "false" in any letter case. Otherwise
                         // only the exact text "1" counts as true, and "0", "", "2" or "yes" all
                         // become false.
-                        if (!bool.TryParse(v.ToString(), out var b))
-                            b = v.ToString() == "1";
+                        if (!bool.TryParse(isControlPointValue.ToString(), out var isControlPoint))
+                            isControlPoint = isControlPointValue.ToString() == "1";
                         // An unparsable value sets false here instead of keeping the default,
                         // unlike the numeric fields above.
-                        model.IsControlPoint = b;
+                        model.IsControlPoint = isControlPoint;
                     }
                 }
 
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var v = row["TaskId"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
-                        model.TaskId = id;
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out var taskId))
+                        model.TaskId = taskId;
                 }
 
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    var v = row["PointId"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
-                        model.PointId = id;
+                    var pointIdValue = row["PointId"];
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out var pointId))
+                        model.PointId = pointId;
                 }
 
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    var v = row["StationId"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
-                        model.StationId = id;
+                    var stationIdValue = row["StationId"];
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out var stationId))
+                        model.StationId = stationId;
                 }
 
                 if (row.Table.Columns.Contains("AccXy"))
                 {
-                    var v = row["AccXy"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.AccXy = d;
+                    var accXyValue = row["AccXy"];
+                    if (accXyValue != null && double.TryParse(accXyValue.ToString(), out var accXy))
+                        model.AccXy = accXy;
                 }
 
                 if (row.Table.Columns.Contains("AccZ"))
                 {
-                    var v = row["AccZ"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.AccZ = d;
+                    var accZValue = row["AccZ"];
+                    if (accZValue != null && double.TryParse(accZValue.ToString(), out var accZ))
+                        model.AccZ = accZ;
                 }
 
                 if (row.Table.Columns.Contains("SpdN"))
                 {
-                    var v = row["SpdN"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.SpdN = d;
+                    var spdNValue = row["SpdN"];
+                    if (spdNValue != null && double.TryParse(spdNValue.ToString(), out var spdN))
+                        model.SpdN = spdN;
                 }
 
                 if (row.Table.Columns.Contains("SpdE"))
                 {
-                    var v = row["SpdE"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.SpdE = d;
+                    var spdEValue = row["SpdE"];
+                    if (spdEValue != null && double.TryParse(spdEValue.ToString(), out var spdE))
+                        model.SpdE = spdE;
                 }
 
                 if (row.Table.Columns.Contains("SpdZ"))
                 {
-                    var v = row["SpdZ"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.SpdZ = d;
+                    var spdZValue = row["SpdZ"];
+                    if (spdZValue != null && double.TryParse(spdZValue.ToString(), out var spdZ))
+                        model.SpdZ = spdZ;
                 }
 
                 // Columns not listed here, such as any extra fields of ReferCoord, are never
@@ -215,28 +215,28 @@ namespace TMOS_BLL
                 var model = new TMOS_DAL.MODEL.ReportPointNameReplace();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var v = row["ID"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out var id))
                         model.ID = id;
                 }
                 if (row.Table.Columns.Contains("SourcePointName"))
                 {
-                    var v = row["SourcePointName"];
-                    if (v != null)
+                    var sourcePointNameValue = row["SourcePointName"];
+                    if (sourcePointNameValue != null)
                         model.SourcePointName = row["SourcePointName"].ToString();
                 }
                 if (row.Table.Columns.Contains("TargetPointName"))
                 {
-                    var v = row["TargetPointName"];
-                    if (v != null)
+                    var targetPointNameValue = row["TargetPointName"];
+                    if (targetPointNameValue != null)
                         model.TargetPointName = row["TargetPointName"].ToString();
                 }
                 // TaskId: long 类型（BasePointNameResetSetting）
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var v = row["TaskId"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
-                        model.TaskId = id;
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out var taskId))
+                        model.TaskId = taskId;
                 }
                 // Missing columns leave the property defaults, so an empty source name is possible
                 // and is passed on as is.
@@ -292,118 +292,118 @@ namespace TMOS_BLL
                 var model = new TMOS_DAL.MODEL.ResectionRecord();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var v = row["ID"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out var id))
                         model.ID = id;
                 }
                 if (row.Table.Columns.Contains("SEARCH_TIME"))
                 {
-                    var v = row["SEARCH_TIME"];
+                    var searchTimeValue = row["SEARCH_TIME"];
                     // The DateTime is turned into text and parsed again with the current culture.
                     // The default text form has no fractional seconds, so 10:15:30.750 comes back
                     // as 10:15:30.
-                    if (v != null && DateTime.TryParse(v.ToString(), out var dt))
-                        model.SEARCH_TIME = dt;
+                    if (searchTimeValue != null && DateTime.TryParse(searchTimeValue.ToString(), out var searchTime))
+                        model.SEARCH_TIME = searchTime;
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    var v = row["PointId"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
-                        model.PointId = id;
+                    var pointIdValue = row["PointId"];
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out var pointId))
+                        model.PointId = pointId;
                 }
 
                 // TsControlor.Model.BaseResectionRecord 属性
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    var v = row["POINT_NAME"];
-                    if (v != null)
+                    var pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                         model.POINT_NAME = row["POINT_NAME"].ToString();
                 }
                 // Har, Var, SD, HD and VD are each parsed on their own. No check is made that they
                 // agree with each other.
                 if (row.Table.Columns.Contains("Har"))
                 {
-                    var v = row["Har"];
+                    var harValue = row["Har"];
                     // The double goes through ToString() and back. On .NET Framework the default
                     // form keeps 15 significant digits, so the last digit of a full-precision
                     // value can change.
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Har = d;
+                    if (harValue != null && double.TryParse(harValue.ToString(), out var har))
+                        model.Har = har;
                 }
                 if (row.Table.Columns.Contains("Var"))
                 {
-                    var v = row["Var"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Var = d;
+                    var varValue = row["Var"];
+                    if (varValue != null && double.TryParse(varValue.ToString(), out var varAngle))
+                        model.Var = varAngle;
                 }
                 if (row.Table.Columns.Contains("SD"))
                 {
-                    var v = row["SD"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.SD = d;
+                    var sdValue = row["SD"];
+                    if (sdValue != null && double.TryParse(sdValue.ToString(), out var sd))
+                        model.SD = sd;
                 }
                 if (row.Table.Columns.Contains("HD"))
                 {
-                    var v = row["HD"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.HD = d;
+                    var hdValue = row["HD"];
+                    if (hdValue != null && double.TryParse(hdValue.ToString(), out var hd))
+                        model.HD = hd;
                 }
                 if (row.Table.Columns.Contains("VD"))
                 {
-                    var v = row["VD"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.VD = d;
+                    var vdValue = row["VD"];
+                    if (vdValue != null && double.TryParse(vdValue.ToString(), out var vd))
+                        model.VD = vd;
                 }
                 if (row.Table.Columns.Contains("N"))
                 {
-                    var v = row["N"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.N = d;
+                    var nValue = row["N"];
+                    if (nValue != null && double.TryParse(nValue.ToString(), out var n))
+                        model.N = n;
                 }
                 if (row.Table.Columns.Contains("E"))
                 {
-                    var v = row["E"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.E = d;
+                    var eValue = row["E"];
+                    if (eValue != null && double.TryParse(eValue.ToString(), out var e))
+                        model.E = e;
                 }
                 if (row.Table.Columns.Contains("Z"))
                 {
-                    var v = row["Z"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Z = d;
+                    var zValue = row["Z"];
+                    if (zValue != null && double.TryParse(zValue.ToString(), out var z))
+                        model.Z = z;
                 }
                 if (row.Table.Columns.Contains("TargetHeight"))
                 {
-                    var v = row["TargetHeight"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.TargetHeight = d;
+                    var targetHeightValue = row["TargetHeight"];
+                    if (targetHeightValue != null && double.TryParse(targetHeightValue.ToString(), out var targetHeight))
+                        model.TargetHeight = targetHeight;
                 }
                 // If an Inversed column is missing or empty, its value stays at the default and
                 // looks the same as a real zero.
                 if (row.Table.Columns.Contains("InversedN"))
                 {
-                    var v = row["InversedN"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.InversedN = d;
+                    var inversedNValue = row["InversedN"];
+                    if (inversedNValue != null && double.TryParse(inversedNValue.ToString(), out var inversedN))
+                        model.InversedN = inversedN;
                 }
                 if (row.Table.Columns.Contains("InversedE"))
                 {
-                    var v = row["InversedE"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.InversedE = d;
+                    var inversedEValue = row["InversedE"];
+                    if (inversedEValue != null && double.TryParse(inversedEValue.ToString(), out var inversedE))
+                        model.InversedE = inversedE;
                 }
                 if (row.Table.Columns.Contains("InversedZ"))
                 {
-                    var v = row["InversedZ"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.InversedZ = d;
+                    var inversedZValue = row["InversedZ"];
+                    if (inversedZValue != null && double.TryParse(inversedZValue.ToString(), out var inversedZ))
+                        model.InversedZ = inversedZ;
                 }
                 if (row.Table.Columns.Contains("ResectionRecordId"))
                 {
-                    var v = row["ResectionRecordId"];
+                    var resectionRecordIdValue = row["ResectionRecordId"];
                     // A DBNull cell gives an empty string, which is different from a missing
                     // column, which leaves the property at its default.
-                    if (v != null)
+                    if (resectionRecordIdValue != null)
                         model.ResectionRecordId = row["ResectionRecordId"].ToString();
                 }
                 // Columns with other names are ignored, so a query that renames or aliases a
@@ -446,53 +446,53 @@ namespace TMOS_BLL
                 var model = new TMOS_DAL.MODEL.ScanPoint();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var v = row["ID"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out var id))
                         model.ID = id;
                 }
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    var v = row["StationId"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
-                        model.StationId = id;
+                    var stationIdValue = row["StationId"];
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out var stationId))
+                        model.StationId = stationId;
                 }
                 if (row.Table.Columns.Contains("N"))
                 {
-                    var v = row["N"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.N = d;
+                    var nValue = row["N"];
+                    if (nValue != null && double.TryParse(nValue.ToString(), out var n))
+                        model.N = n;
                 }
                 if (row.Table.Columns.Contains("E"))
                 {
-                    var v = row["E"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.E = d;
+                    var eValue = row["E"];
+                    if (eValue != null && double.TryParse(eValue.ToString(), out var e))
+                        model.E = e;
                 }
                 if (row.Table.Columns.Contains("Z"))
                 {
-                    var v = row["Z"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Z = d;
+                    var zValue = row["Z"];
+                    if (zValue != null && double.TryParse(zValue.ToString(), out var z))
+                        model.Z = z;
                 }
                 if (row.Table.Columns.Contains("Har"))
                 {
-                    var v = row["Har"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Har = d;
+                    var harValue = row["Har"];
+                    if (harValue != null && double.TryParse(harValue.ToString(), out var har))
+                        model.Har = har;
                 }
                 if (row.Table.Columns.Contains("Var"))
                 {
-                    var v = row["Var"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Var = d;
+                    var varValue = row["Var"];
+                    if (varValue != null && double.TryParse(varValue.ToString(), out var varAngle))
+                        model.Var = varAngle;
                 }
                 // The column is named "Sd" here and "SD" in ToResectionRecord. A DataTable column
                 // lookup ignores case, so both forms are found.
                 if (row.Table.Columns.Contains("Sd"))
                 {
-                    var v = row["Sd"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Sd = d;
+                    var sdValue = row["Sd"];
+                    if (sdValue != null && double.TryParse(sdValue.ToString(), out var sd))
+                        model.Sd = sd;
                 }
                 return model;
             }
@@ -539,57 +539,57 @@ namespace TMOS_BLL
                 var model = new TMOS_DAL.MODEL.SectionThreeD();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var v = row["ID"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out var id))
                         model.ID = id;
                 }
                 if (row.Table.Columns.Contains("NAME"))
                 {
-                    var v = row["NAME"];
-                    if (v != null)
+                    var nameValue = row["NAME"];
+                    if (nameValue != null)
                         model.NAME = row["NAME"].ToString();
                 }
                 if (row.Table.Columns.Contains("BeginN"))
                 {
-                    var v = row["BeginN"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.BeginN = d;
+                    var beginNValue = row["BeginN"];
+                    if (beginNValue != null && double.TryParse(beginNValue.ToString(), out var beginN))
+                        model.BeginN = beginN;
                 }
                 if (row.Table.Columns.Contains("BeginE"))
                 {
-                    var v = row["BeginE"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.BeginE = d;
+                    var beginEValue = row["BeginE"];
+                    if (beginEValue != null && double.TryParse(beginEValue.ToString(), out var beginE))
+                        model.BeginE = beginE;
                 }
                 if (row.Table.Columns.Contains("BeginZ"))
                 {
-                    var v = row["BeginZ"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.BeginZ = d;
+                    var beginZValue = row["BeginZ"];
+                    if (beginZValue != null && double.TryParse(beginZValue.ToString(), out var beginZ))
+                        model.BeginZ = beginZ;
                 }
                 if (row.Table.Columns.Contains("EndN"))
                 {
-                    var v = row["EndN"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.EndN = d;
+                    var endNValue = row["EndN"];
+                    if (endNValue != null && double.TryParse(endNValue.ToString(), out var endN))
+                        model.EndN = endN;
                 }
                 if (row.Table.Columns.Contains("EndE"))
                 {
-                    var v = row["EndE"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.EndE = d;
+                    var endEValue = row["EndE"];
+                    if (endEValue != null && double.TryParse(endEValue.ToString(), out var endE))
+                        model.EndE = endE;
                 }
                 if (row.Table.Columns.Contains("EndZ"))
                 {
-                    var v = row["EndZ"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.EndZ = d;
+                    var endZValue = row["EndZ"];
+                    if (endZValue != null && double.TryParse(endZValue.ToString(), out var endZ))
+                        model.EndZ = endZ;
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var v = row["TaskId"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
-                        model.TaskId = id;
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out var taskId))
+                        model.TaskId = taskId;
                 }
                 // The begin and end points are not checked. A row with no end columns gives a
                 // section that ends at the default coordinates.
@@ -628,37 +628,37 @@ namespace TMOS_BLL
                 var model = new TMOS_DAL.MODEL.SendDataFailRecord();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var v = row["ID"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out var id))
                         model.ID = id;
                 }
                 if (row.Table.Columns.Contains("CYC"))
                 {
-                    var v = row["CYC"];
+                    var cycValue = row["CYC"];
                     // CYC is parsed as int. A stored value above int.MaxValue, such as 3000000000,
                     // fails to parse and CYC keeps its default.
-                    if (v != null && int.TryParse(v.ToString(), out var d))
-                        model.CYC = d;
+                    if (cycValue != null && int.TryParse(cycValue.ToString(), out var cyc))
+                        model.CYC = cyc;
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var v = row["TaskId"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
-                        model.TaskId = id;
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out var taskId))
+                        model.TaskId = taskId;
                 }
                 if (row.Table.Columns.Contains("ReTryTime"))
                 {
-                    var v = row["ReTryTime"];
+                    var reTryTimeValue = row["ReTryTime"];
                     // ReTryTime is parsed as int too, so a decimal text like "2.0" fails and keeps
                     // the default.
-                    if (v != null && int.TryParse(v.ToString(), out var sec))
-                        model.ReTryTime = sec;
+                    if (reTryTimeValue != null && int.TryParse(reTryTimeValue.ToString(), out var reTryTime))
+                        model.ReTryTime = reTryTime;
                 }
                 if (row.Table.Columns.Contains("PlatFormInfoId"))
                 {
-                    var v = row["PlatFormInfoId"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
-                        model.PlatFormInfoId = id;
+                    var platFormInfoIdValue = row["PlatFormInfoId"];
+                    if (platFormInfoIdValue != null && long.TryParse(platFormInfoIdValue.ToString(), out var platFormInfoId))
+                        model.PlatFormInfoId = platFormInfoId;
                 }
                 return model;
             }
@@ -698,8 +698,8 @@ namespace TMOS_BLL
                 var model = new TMOS_DAL.MODEL.AlarmValue();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var v = row["ID"];
-                    if (v != null && long.TryParse(v.ToString(), out var id))
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out var id))
                         model.ID = id;
                 }
                 // The column name must match ALarmValueName, apart from letter case, because the
@@ -707,47 +707,47 @@ namespace TMOS_BLL
                 // notice.
                 if (row.Table.Columns.Contains("ALarmValueName"))
                 {
-                    var v = row["ALarmValueName"];
-                    if (v != null)
+                    var aLarmValueNameValue = row["ALarmValueName"];
+                    if (aLarmValueNameValue != null)
                         model.ALarmValueName = row["ALarmValueName"].ToString();
                 }
                 // A missing threshold column leaves its value at the default, which cannot be told
                 // apart from a threshold that is set to zero.
                 if (row.Table.Columns.Contains("This_rN"))
                 {
-                    var v = row["This_rN"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.This_rN = d;
+                    var thisRNValue = row["This_rN"];
+                    if (thisRNValue != null && double.TryParse(thisRNValue.ToString(), out var thisRN))
+                        model.This_rN = thisRN;
                 }
                 if (row.Table.Columns.Contains("This_rE"))
                 {
-                    var v = row["This_rE"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.This_rE = d;
+                    var thisREValue = row["This_rE"];
+                    if (thisREValue != null && double.TryParse(thisREValue.ToString(), out var thisRE))
+                        model.This_rE = thisRE;
                 }
                 if (row.Table.Columns.Contains("This_rZ"))
                 {
-                    var v = row["This_rZ"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.This_rZ = d;
+                    var thisRZValue = row["This_rZ"];
+                    if (thisRZValue != null && double.TryParse(thisRZValue.ToString(), out var thisRZ))
+                        model.This_rZ = thisRZ;
                 }
                 if (row.Table.Columns.Contains("Ac_rN"))
                 {
-                    var v = row["Ac_rN"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Ac_rN = d;
+                    var acRNValue = row["Ac_rN"];
+                    if (acRNValue != null && double.TryParse(acRNValue.ToString(), out var acRN))
+                        model.Ac_rN = acRN;
                 }
                 if (row.Table.Columns.Contains("Ac_rE"))
                 {
-                    var v = row["Ac_rE"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Ac_rE = d;
+                    var acREValue = row["Ac_rE"];
+                    if (acREValue != null && double.TryParse(acREValue.ToString(), out var acRE))
+                        model.Ac_rE = acRE;
                 }
                 if (row.Table.Columns.Contains("Ac_rZ"))
                 {
-                    var v = row["Ac_rZ"];
-                    if (v != null && double.TryParse(v.ToString(), out var d))
-                        model.Ac_rZ = d;
+                    var acRZValue = row["Ac_rZ"];
+                    if (acRZValue != null && double.TryParse(acRZValue.ToString(), out var acRZ))
+                        model.Ac_rZ = acRZ;
                 }
                 return model;
             }

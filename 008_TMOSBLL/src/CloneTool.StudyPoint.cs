@@ -28,159 +28,159 @@ namespace TMOS_BLL
                     // A DBNull cell is not null, so it passes this check and DBNull.ToString()
                     // yields an empty string; the name becomes "" rather than staying at its
                     // default.
-                    var cb = row[nameof(newModel.POINT_NAME)];
-                    if (cb != null)
+                    var pointNameValue = row[nameof(newModel.POINT_NAME)];
+                    if (pointNameValue != null)
                     {
                         newModel.POINT_NAME = row[nameof(newModel.POINT_NAME)].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.N)))
                 {
-                    var cb = row[nameof(newModel.N)];
+                    var nValue = row[nameof(newModel.N)];
                     // DBNull and blank strings fail TryParse, so a null coordinate in the table
                     // leaves N at its default instead of turning it into 0 from the cell. Parsing
                     // uses the current culture, so a value stored as text with a different decimal
                     // separator may also be skipped.
-                    if (cb != null && double.TryParse(cb.ToString(), out double n))
+                    if (nValue != null && double.TryParse(nValue.ToString(), out double n))
                     {
                         newModel.N = n;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.E)))
                 {
-                    var cb = row[nameof(newModel.E)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double e))
+                    var eValue = row[nameof(newModel.E)];
+                    if (eValue != null && double.TryParse(eValue.ToString(), out double e))
                     {
                         newModel.E = e;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.Z)))
                 {
-                    var cb = row[nameof(newModel.Z)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double z))
+                    var zValue = row[nameof(newModel.Z)];
+                    if (zValue != null && double.TryParse(zValue.ToString(), out double z))
                     {
                         newModel.Z = z;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.IsControlPoint)))
                 {
-                    var cb = row[nameof(newModel.IsControlPoint)];
-                    if (cb != null)
+                    var isControlPointValue = row[nameof(newModel.IsControlPoint)];
+                    if (isControlPointValue != null)
                     {
                         // Flags are accepted either as "True"/"False" (any case, as bool.TryParse
                         // allows) or as the numeric text "1". Any other text, including "0", "-1",
                         // "2" or an empty DBNull, ends as false, so a nonzero value other than 1
                         // does not count as set.
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(isControlPointValue.ToString(), out bool isControlPoint))
                         {
                             // For example, a bit column read as 1 gives "1" and so true, while a
                             // DBNull cell gives "" and so false, overwriting any default of true.
-                            v = cb.ToString() == "1";
+                            isControlPoint = isControlPointValue.ToString() == "1";
                         }
-                        newModel.IsControlPoint = v;
+                        newModel.IsControlPoint = isControlPoint;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.IsStation)))
                 {
-                    var cb = row[nameof(newModel.IsStation)];
-                    if (cb != null)
+                    var isStationValue = row[nameof(newModel.IsStation)];
+                    if (isStationValue != null)
                     {
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(isStationValue.ToString(), out bool isStation))
                         {
-                            v = cb.ToString() == "1";
+                            isStation = isStationValue.ToString() == "1";
                         }
-                        newModel.IsStation = v;
+                        newModel.IsStation = isStation;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.IsPublicPoint)))
                 {
-                    var cb = row[nameof(newModel.IsPublicPoint)];
-                    if (cb != null)
+                    var isPublicPointValue = row[nameof(newModel.IsPublicPoint)];
+                    if (isPublicPointValue != null)
                     {
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(isPublicPointValue.ToString(), out bool isPublicPoint))
                         {
-                            v = cb.ToString() == "1";
+                            isPublicPoint = isPublicPointValue.ToString() == "1";
                         }
-                        newModel.IsPublicPoint = v;
+                        newModel.IsPublicPoint = isPublicPoint;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.IsInitialPoint)))
                 {
-                    var cb = row[nameof(newModel.IsInitialPoint)];
-                    if (cb != null)
+                    var isInitialPointValue = row[nameof(newModel.IsInitialPoint)];
+                    if (isInitialPointValue != null)
                     {
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(isInitialPointValue.ToString(), out bool isInitialPoint))
                         {
-                            v = cb.ToString() == "1";
+                            isInitialPoint = isInitialPointValue.ToString() == "1";
                         }
-                        newModel.IsInitialPoint = v;
+                        newModel.IsInitialPoint = isInitialPoint;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.TargetHeight)))
                 {
-                    var cb = row[nameof(newModel.TargetHeight)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var targetHeightValue = row[nameof(newModel.TargetHeight)];
+                    if (targetHeightValue != null && double.TryParse(targetHeightValue.ToString(), out double targetHeight))
                     {
-                        newModel.TargetHeight = v;
+                        newModel.TargetHeight = targetHeight;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.STATION_HIGHT)))
                 {
-                    var cb = row[nameof(newModel.STATION_HIGHT)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var stationHightValue = row[nameof(newModel.STATION_HIGHT)];
+                    if (stationHightValue != null && double.TryParse(stationHightValue.ToString(), out double stationHight))
                     {
-                        newModel.STATION_HIGHT = v;
+                        newModel.STATION_HIGHT = stationHight;
                     }
                 }
 
 
                 if (row.Table.Columns.Contains(nameof(newModel.Dnn)))
                 {
-                    var cb = row[nameof(newModel.Dnn)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var dnnValue = row[nameof(newModel.Dnn)];
+                    if (dnnValue != null && double.TryParse(dnnValue.ToString(), out double dnn))
                     {
-                        newModel.Dnn = v;
+                        newModel.Dnn = dnn;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.Dee)))
                 {
-                    var cb = row[nameof(newModel.Dee)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var deeValue = row[nameof(newModel.Dee)];
+                    if (deeValue != null && double.TryParse(deeValue.ToString(), out double dee))
                     {
-                        newModel.Dee = v;
+                        newModel.Dee = dee;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.Dzz)))
                 {
-                    var cb = row[nameof(newModel.Dzz)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var dzzValue = row[nameof(newModel.Dzz)];
+                    if (dzzValue != null && double.TryParse(dzzValue.ToString(), out double dzz))
                     {
-                        newModel.Dzz = v;
+                        newModel.Dzz = dzz;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.Dne)))
                 {
-                    var cb = row[nameof(newModel.Dne)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var dneValue = row[nameof(newModel.Dne)];
+                    if (dneValue != null && double.TryParse(dneValue.ToString(), out double dne))
                     {
-                        newModel.Dne = v;
+                        newModel.Dne = dne;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.Dnz)))
                 {
-                    var cb = row[nameof(newModel.Dnz)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var dnzValue = row[nameof(newModel.Dnz)];
+                    if (dnzValue != null && double.TryParse(dnzValue.ToString(), out double dnz))
                     {
-                        newModel.Dnz = v;
+                        newModel.Dnz = dnz;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(newModel.Dez)))
                 {
-                    var cb = row[nameof(newModel.Dez)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var dezValue = row[nameof(newModel.Dez)];
+                    if (dezValue != null && double.TryParse(dezValue.ToString(), out double dez))
                     {
-                        newModel.Dez = v;
+                        newModel.Dez = dez;
                     }
                 }
 
@@ -189,20 +189,20 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.ID)))
                 {
-                    var cb = row[nameof(newModel.ID)];
+                    var idValue = row[nameof(newModel.ID)];
                     // The ID is parsed as text, so an ID stored as a decimal like "12.0" fails
                     // long.TryParse and leaves ID at its default.
-                    if (cb != null && long.TryParse(cb.ToString(), out long v))
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        newModel.ID = v;
+                        newModel.ID = id;
                     }
                 }
 
 
                 if (row.Table.Columns.Contains(nameof(newModel.orglHar)))
                 {
-                    var cb = row[nameof(newModel.orglHar)];
-                    if (cb != null)
+                    var orglHarValue = row[nameof(newModel.orglHar)];
+                    if (orglHarValue != null)
                     {
                         // The original angle columns are copied as raw strings with no parsing,
                         // keeping whatever format the table holds; orglSd alongside them is parsed
@@ -214,8 +214,8 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.orglVar)))
                 {
-                    var cb = row[nameof(newModel.orglVar)];
-                    if (cb != null)
+                    var orglVarValue = row[nameof(newModel.orglVar)];
+                    if (orglVarValue != null)
                     {
                         newModel.orglVar = row[nameof(newModel.orglVar)].ToString();
                     }
@@ -224,37 +224,37 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.orglSd)))
                 {
-                    var cb = row[nameof(newModel.orglSd)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var orglSdValue = row[nameof(newModel.orglSd)];
+                    if (orglSdValue != null && double.TryParse(orglSdValue.ToString(), out double orglSd))
                     {
-                        newModel.orglSd = v;
+                        newModel.orglSd = orglSd;
                     }
                 }
 
 
                 if (row.Table.Columns.Contains(nameof(newModel.Har)))
                 {
-                    var cb = row[nameof(newModel.Har)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var harValue = row[nameof(newModel.Har)];
+                    if (harValue != null && double.TryParse(harValue.ToString(), out double har))
                     {
-                        newModel.Har = v;
+                        newModel.Har = har;
                     }
                 }
 
 
                 if (row.Table.Columns.Contains(nameof(newModel.Var)))
                 {
-                    var cb = row[nameof(newModel.Var)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var varValue = row[nameof(newModel.Var)];
+                    if (varValue != null && double.TryParse(varValue.ToString(), out double varAngle))
                     {
-                        newModel.Var = v;
+                        newModel.Var = varAngle;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.StationName)))
                 {
-                    var cb = row[nameof(newModel.StationName)];
-                    if (cb != null)
+                    var stationNameValue = row[nameof(newModel.StationName)];
+                    if (stationNameValue != null)
                     {
                         newModel.StationName = row[nameof(newModel.StationName)].ToString();
                     }
@@ -262,121 +262,121 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.SEARCH_TIME)))
                 {
-                    var cb = row[nameof(newModel.SEARCH_TIME)];
+                    var searchTimeValue = row[nameof(newModel.SEARCH_TIME)];
                     // DateTime.TryParse uses the current culture on the string form of the cell,
                     // so a DateTime column round-trips through ToString in the same culture; a
                     // blank or DBNull cell leaves SEARCH_TIME at its default.
-                    if (cb != null && DateTime.TryParse(cb.ToString(), out DateTime v))
+                    if (searchTimeValue != null && DateTime.TryParse(searchTimeValue.ToString(), out DateTime searchTime))
                     {
-                        newModel.SEARCH_TIME = v;
+                        newModel.SEARCH_TIME = searchTime;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.OnlyAngleUseful)))
                 {
-                    var cb = row[nameof(newModel.OnlyAngleUseful)];
-                    if (cb != null)
+                    var onlyAngleUsefulValue = row[nameof(newModel.OnlyAngleUseful)];
+                    if (onlyAngleUsefulValue != null)
                     {
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(onlyAngleUsefulValue.ToString(), out bool onlyAngleUseful))
                         {
-                            v = cb.ToString() == "1";
+                            onlyAngleUseful = onlyAngleUsefulValue.ToString() == "1";
                         }
-                        newModel.OnlyAngleUseful = v;
+                        newModel.OnlyAngleUseful = onlyAngleUseful;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.IsSpareControlPoint)))
                 {
-                    var cb = row[nameof(newModel.IsSpareControlPoint)];
-                    if (cb != null)
+                    var isSpareControlPointValue = row[nameof(newModel.IsSpareControlPoint)];
+                    if (isSpareControlPointValue != null)
                     {
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(isSpareControlPointValue.ToString(), out bool isSpareControlPoint))
                         {
-                            v = cb.ToString() == "1";
+                            isSpareControlPoint = isSpareControlPointValue.ToString() == "1";
                         }
-                        newModel.IsSpareControlPoint = v;
+                        newModel.IsSpareControlPoint = isSpareControlPoint;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.StationId)))
                 {
-                    var cb = row[nameof(newModel.StationId)];
-                    if (cb != null && long.TryParse(cb.ToString(), out long v))
+                    var stationIdValue = row[nameof(newModel.StationId)];
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out long stationId))
                     {
-                        newModel.StationId = v;
+                        newModel.StationId = stationId;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.DoubleC)))
                 {
-                    var cb = row[nameof(newModel.DoubleC)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var doubleCValue = row[nameof(newModel.DoubleC)];
+                    if (doubleCValue != null && double.TryParse(doubleCValue.ToString(), out double doubleC))
                     {
-                        newModel.DoubleC = v;
+                        newModel.DoubleC = doubleC;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.IndexError)))
                 {
-                    var cb = row[nameof(newModel.IndexError)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var indexErrorValue = row[nameof(newModel.IndexError)];
+                    if (indexErrorValue != null && double.TryParse(indexErrorValue.ToString(), out double indexError))
                     {
-                        newModel.IndexError = v;
+                        newModel.IndexError = indexError;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.TwoFaceSdDiff)))
                 {
-                    var cb = row[nameof(newModel.TwoFaceSdDiff)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var twoFaceSdDiffValue = row[nameof(newModel.TwoFaceSdDiff)];
+                    if (twoFaceSdDiffValue != null && double.TryParse(twoFaceSdDiffValue.ToString(), out double twoFaceSdDiff))
                     {
-                        newModel.TwoFaceSdDiff = v;
+                        newModel.TwoFaceSdDiff = twoFaceSdDiff;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.MaxHarDiff)))
                 {
-                    var cb = row[nameof(newModel.MaxHarDiff)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var maxHarDiffValue = row[nameof(newModel.MaxHarDiff)];
+                    if (maxHarDiffValue != null && double.TryParse(maxHarDiffValue.ToString(), out double maxHarDiff))
                     {
-                        newModel.MaxHarDiff = v;
+                        newModel.MaxHarDiff = maxHarDiff;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.MaxVarDiff)))
                 {
-                    var cb = row[nameof(newModel.MaxVarDiff)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var maxVarDiffValue = row[nameof(newModel.MaxVarDiff)];
+                    if (maxVarDiffValue != null && double.TryParse(maxVarDiffValue.ToString(), out double maxVarDiff))
                     {
-                        newModel.MaxVarDiff = v;
+                        newModel.MaxVarDiff = maxVarDiff;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.MaxSdDiff)))
                 {
-                    var cb = row[nameof(newModel.MaxSdDiff)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var maxSdDiffValue = row[nameof(newModel.MaxSdDiff)];
+                    if (maxSdDiffValue != null && double.TryParse(maxSdDiffValue.ToString(), out double maxSdDiff))
                     {
-                        newModel.MaxSdDiff = v;
+                        newModel.MaxSdDiff = maxSdDiff;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.DirMethod)))
                 {
-                    var cb = row[nameof(newModel.DirMethod)];
+                    var dirMethodValue = row[nameof(newModel.DirMethod)];
                     // The integer is cast straight to the enum without checking it is defined, so
                     // an unknown number is stored as an undefined DirMethod value rather than
                     // rejected.
-                    if (cb != null && int.TryParse(cb.ToString(), out int v))
+                    if (dirMethodValue != null && int.TryParse(dirMethodValue.ToString(), out int dirMethod))
                     {
-                        newModel.DirMethod = (TsControlor.BLL.DirMethod)v;
+                        newModel.DirMethod = (TsControlor.BLL.DirMethod)dirMethod;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.ResectionRecordId)))
                 {
-                    var cb = row[nameof(newModel.ResectionRecordId)];
-                    if (cb != null)
+                    var resectionRecordIdValue = row[nameof(newModel.ResectionRecordId)];
+                    if (resectionRecordIdValue != null)
                     {
                         // The resection record identifier is kept as text, unlike the numeric IDs
                         // parsed with long.TryParse above and below.
@@ -386,8 +386,8 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.BACKSIGNT_NAME)))
                 {
-                    var cb = row[nameof(newModel.BACKSIGNT_NAME)];
-                    if (cb != null)
+                    var backsigntNameValue = row[nameof(newModel.BACKSIGNT_NAME)];
+                    if (backsigntNameValue != null)
                     {
                         newModel.BACKSIGNT_NAME = row[nameof(newModel.BACKSIGNT_NAME)].ToString();
                     }
@@ -395,8 +395,8 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.BACKSIGNT_ANGLE)))
                 {
-                    var cb = row[nameof(newModel.BACKSIGNT_ANGLE)];
-                    if (cb != null)
+                    var backsigntAngleValue = row[nameof(newModel.BACKSIGNT_ANGLE)];
+                    if (backsigntAngleValue != null)
                     {
                         newModel.BACKSIGNT_ANGLE = row[nameof(newModel.BACKSIGNT_ANGLE)].ToString();
                     }
@@ -404,8 +404,8 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.Instrument_Name)))
                 {
-                    var cb = row[nameof(newModel.Instrument_Name)];
-                    if (cb != null)
+                    var instrumentNameValue = row[nameof(newModel.Instrument_Name)];
+                    if (instrumentNameValue != null)
                     {
                         newModel.Instrument_Name = row[nameof(newModel.Instrument_Name)].ToString();
                     }
@@ -413,26 +413,26 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.InstrumentID)))
                 {
-                    var cb = row[nameof(newModel.InstrumentID)];
-                    if (cb != null && long.TryParse(cb.ToString(), out long v))
+                    var instrumentIDValue = row[nameof(newModel.InstrumentID)];
+                    if (instrumentIDValue != null && long.TryParse(instrumentIDValue.ToString(), out long instrumentID))
                     {
-                        newModel.InstrumentID = v;
+                        newModel.InstrumentID = instrumentID;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.BackSightId)))
                 {
-                    var cb = row[nameof(newModel.BackSightId)];
-                    if (cb != null && long.TryParse(cb.ToString(), out long v))
+                    var backSightIdValue = row[nameof(newModel.BackSightId)];
+                    if (backSightIdValue != null && long.TryParse(backSightIdValue.ToString(), out long backSightId))
                     {
-                        newModel.BackSightId = v;
+                        newModel.BackSightId = backSightId;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.REMARK)))
                 {
-                    var cb = row[nameof(newModel.REMARK)];
-                    if (cb != null)
+                    var remarkValue = row[nameof(newModel.REMARK)];
+                    if (remarkValue != null)
                     {
                         newModel.REMARK = row[nameof(newModel.REMARK)].ToString();
                     }
@@ -440,8 +440,8 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.ReflectorName)))
                 {
-                    var cb = row[nameof(newModel.ReflectorName)];
-                    if (cb != null)
+                    var reflectorNameValue = row[nameof(newModel.ReflectorName)];
+                    if (reflectorNameValue != null)
                     {
                         newModel.ReflectorName = row[nameof(newModel.ReflectorName)].ToString();
                     }
@@ -449,17 +449,17 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.ReflectorId)))
                 {
-                    var cb = row[nameof(newModel.ReflectorId)];
-                    if (cb != null && long.TryParse(cb.ToString(), out long v))
+                    var reflectorIdValue = row[nameof(newModel.ReflectorId)];
+                    if (reflectorIdValue != null && long.TryParse(reflectorIdValue.ToString(), out long reflectorId))
                     {
-                        newModel.ReflectorId = v;
+                        newModel.ReflectorId = reflectorId;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.Mileage)))
                 {
-                    var cb = row[nameof(newModel.Mileage)];
-                    if (cb != null)
+                    var mileageValue = row[nameof(newModel.Mileage)];
+                    if (mileageValue != null)
                     {
                         newModel.Mileage = row[nameof(newModel.Mileage)].ToString();
                     }
@@ -467,85 +467,85 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains(nameof(newModel.ExpectedLHar)))
                 {
-                    var cb = row[nameof(newModel.ExpectedLHar)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var expectedLHarValue = row[nameof(newModel.ExpectedLHar)];
+                    if (expectedLHarValue != null && double.TryParse(expectedLHarValue.ToString(), out double expectedLHar))
                     {
-                        newModel.ExpectedLHar = v;
+                        newModel.ExpectedLHar = expectedLHar;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.ExpectedLVar)))
                 {
-                    var cb = row[nameof(newModel.ExpectedLVar)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var expectedLVarValue = row[nameof(newModel.ExpectedLVar)];
+                    if (expectedLVarValue != null && double.TryParse(expectedLVarValue.ToString(), out double expectedLVar))
                     {
-                        newModel.ExpectedLVar = v;
+                        newModel.ExpectedLVar = expectedLVar;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.ExpectedRHar)))
                 {
-                    var cb = row[nameof(newModel.ExpectedRHar)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var expectedRHarValue = row[nameof(newModel.ExpectedRHar)];
+                    if (expectedRHarValue != null && double.TryParse(expectedRHarValue.ToString(), out double expectedRHar))
                     {
-                        newModel.ExpectedRHar = v;
+                        newModel.ExpectedRHar = expectedRHar;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.ExpectedRVar)))
                 {
-                    var cb = row[nameof(newModel.ExpectedRVar)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var expectedRVarValue = row[nameof(newModel.ExpectedRVar)];
+                    if (expectedRVarValue != null && double.TryParse(expectedRVarValue.ToString(), out double expectedRVar))
                     {
-                        newModel.ExpectedRVar = v;
+                        newModel.ExpectedRVar = expectedRVar;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.ExpectedSd)))
                 {
-                    var cb = row[nameof(newModel.ExpectedSd)];
-                    if (cb != null && double.TryParse(cb.ToString(), out double v))
+                    var expectedSdValue = row[nameof(newModel.ExpectedSd)];
+                    if (expectedSdValue != null && double.TryParse(expectedSdValue.ToString(), out double expectedSd))
                     {
-                        newModel.ExpectedSd = v;
+                        newModel.ExpectedSd = expectedSd;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.IsImportant)))
                 {
-                    var cb = row[nameof(newModel.IsImportant)];
-                    if (cb != null)
+                    var isImportantValue = row[nameof(newModel.IsImportant)];
+                    if (isImportantValue != null)
                     {
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(isImportantValue.ToString(), out bool isImportant))
                         {
-                            v = cb.ToString() == "1";
+                            isImportant = isImportantValue.ToString() == "1";
                         }
-                        newModel.IsImportant = v;
+                        newModel.IsImportant = isImportant;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.IsChoosed)))
                 {
-                    var cb = row[nameof(newModel.IsChoosed)];
-                    if (cb != null)
+                    var isChoosedValue = row[nameof(newModel.IsChoosed)];
+                    if (isChoosedValue != null)
                     {
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(isChoosedValue.ToString(), out bool isChoosed))
                         {
-                            v = cb.ToString() == "1";
+                            isChoosed = isChoosedValue.ToString() == "1";
                         }
-                        newModel.IsChoosed = v;
+                        newModel.IsChoosed = isChoosed;
                     }
                 }
 
                 if (row.Table.Columns.Contains(nameof(newModel.IsVerControlPoint)))
                 {
-                    var cb = row[nameof(newModel.IsVerControlPoint)];
-                    if (cb != null)
+                    var isVerControlPointValue = row[nameof(newModel.IsVerControlPoint)];
+                    if (isVerControlPointValue != null)
                     {
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(isVerControlPointValue.ToString(), out bool isVerControlPoint))
                         {
-                            v = cb.ToString() == "1";
+                            isVerControlPoint = isVerControlPointValue.ToString() == "1";
                         }
-                        newModel.IsVerControlPoint = v;
+                        newModel.IsVerControlPoint = isVerControlPoint;
                     }
                 }
 
@@ -574,26 +574,26 @@ namespace TMOS_BLL
         /// </summary>
         public static I Clone<I>(this Summy model) where I:Summy,new()
         {
-            I simy = new I()
+            I copy = new I()
             {
 
             };
             // Every field here is assigned by plain copy; any field that refers to an object is
             // shared with the source rather than duplicated.
-            simy.ID = model.ID;
-            simy.CYC = model.CYC;
-            simy.CH = model.CH;
-            simy.StationCount = model.StationCount;
-            simy.count = model.count;
-            simy.pCount = model.pCount;
-            simy.CpCount = model.CpCount;
-            simy.SupplePointCount = model.SupplePointCount;
-            simy.PublicPointCount = model.PublicPointCount;
-            simy.OppObsStationCount = model.OppObsStationCount;
-            simy.Time = model.Time;
-            simy.TaskId = model.TaskId;
-            simy.IsCpCountNotExpected = model.IsCpCountNotExpected;
-            return simy;
+            copy.ID = model.ID;
+            copy.CYC = model.CYC;
+            copy.CH = model.CH;
+            copy.StationCount = model.StationCount;
+            copy.count = model.count;
+            copy.pCount = model.pCount;
+            copy.CpCount = model.CpCount;
+            copy.SupplePointCount = model.SupplePointCount;
+            copy.PublicPointCount = model.PublicPointCount;
+            copy.OppObsStationCount = model.OppObsStationCount;
+            copy.Time = model.Time;
+            copy.TaskId = model.TaskId;
+            copy.IsCpCountNotExpected = model.IsCpCountNotExpected;
+            return copy;
         }
         /// <summary>
         /// Same column-by-column rules as ToStudyPoint: columns are matched by property name,
@@ -608,116 +608,116 @@ namespace TMOS_BLL
                 };
                 if (row.Table.Columns.Contains(nameof(model.ID)))
                 {
-                    var cb = row[nameof(model.ID)];
-                    if (cb != null && long.TryParse(cb.ToString(), out long v))
+                    var idValue = row[nameof(model.ID)];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
                     {
-                        model.ID = v;
+                        model.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.CYC)))
                 {
-                    var cb = row[nameof(model.CYC)];
+                    var cycValue = row[nameof(model.CYC)];
                     // A cycle number beyond int range or written with a decimal point fails to
                     // parse and leaves CYC at its default.
-                    if (cb != null && int.TryParse(cb.ToString(), out int v))
+                    if (cycValue != null && int.TryParse(cycValue.ToString(), out int cyc))
                     {
-                        model.CYC = v;
+                        model.CYC = cyc;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.CH)))
                 {
-                    var cb = row[nameof(model.CH)];
-                    if (cb != null && int.TryParse(cb.ToString(), out int v))
+                    var chValue = row[nameof(model.CH)];
+                    if (chValue != null && int.TryParse(chValue.ToString(), out int ch))
                     {
-                        model.CH = v;
+                        model.CH = ch;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.StationCount)))
                 {
-                    var cb = row[nameof(model.StationCount)];
-                    if (cb != null && int.TryParse(cb.ToString(), out int v))
+                    var stationCountValue = row[nameof(model.StationCount)];
+                    if (stationCountValue != null && int.TryParse(stationCountValue.ToString(), out int stationCount))
                     {
-                        model.StationCount = v;
+                        model.StationCount = stationCount;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.count)))
                 {
-                    var cb = row[nameof(model.count)];
+                    var countValue = row[nameof(model.count)];
                     // count is parsed as a long while the other counts use int, so a value beyond
                     // the int range is kept here but would be dropped for the other count columns.
-                    if (cb != null && long.TryParse(cb.ToString(), out long v))
+                    if (countValue != null && long.TryParse(countValue.ToString(), out long count))
                     {
-                        model.count = v;
+                        model.count = count;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.pCount)))
                 {
-                    var cb = row[nameof(model.pCount)];
-                    if (cb != null && int.TryParse(cb.ToString(), out int v))
+                    var pCountValue = row[nameof(model.pCount)];
+                    if (pCountValue != null && int.TryParse(pCountValue.ToString(), out int pCount))
                     {
-                        model.pCount = v;
+                        model.pCount = pCount;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.CpCount)))
                 {
-                    var cb = row[nameof(model.CpCount)];
-                    if (cb != null && int.TryParse(cb.ToString(), out int v))
+                    var cpCountValue = row[nameof(model.CpCount)];
+                    if (cpCountValue != null && int.TryParse(cpCountValue.ToString(), out int cpCount))
                     {
-                        model.CpCount = v;
+                        model.CpCount = cpCount;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.SupplePointCount)))
                 {
-                    var cb = row[nameof(model.SupplePointCount)];
-                    if (cb != null && int.TryParse(cb.ToString(), out int v))
+                    var supplePointCountValue = row[nameof(model.SupplePointCount)];
+                    if (supplePointCountValue != null && int.TryParse(supplePointCountValue.ToString(), out int supplePointCount))
                     {
-                        model.SupplePointCount = v;
+                        model.SupplePointCount = supplePointCount;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.PublicPointCount)))
                 {
-                    var cb = row[nameof(model.PublicPointCount)];
-                    if (cb != null && int.TryParse(cb.ToString(), out int v))
+                    var publicPointCountValue = row[nameof(model.PublicPointCount)];
+                    if (publicPointCountValue != null && int.TryParse(publicPointCountValue.ToString(), out int publicPointCount))
                     {
-                        model.PublicPointCount = v;
+                        model.PublicPointCount = publicPointCount;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.OppObsStationCount)))
                 {
-                    var cb = row[nameof(model.OppObsStationCount)];
-                    if (cb != null && int.TryParse(cb.ToString(), out int v))
+                    var oppObsStationCountValue = row[nameof(model.OppObsStationCount)];
+                    if (oppObsStationCountValue != null && int.TryParse(oppObsStationCountValue.ToString(), out int oppObsStationCount))
                     {
-                        model.OppObsStationCount = v;
+                        model.OppObsStationCount = oppObsStationCount;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.Time)))
                 {
-                    var cb = row[nameof(model.Time)];
-                    if (cb != null && DateTime.TryParse(cb.ToString(), out DateTime v))
+                    var timeValue = row[nameof(model.Time)];
+                    if (timeValue != null && DateTime.TryParse(timeValue.ToString(), out DateTime time))
                     {
-                        model.Time = v;
+                        model.Time = time;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.TaskId)))
                 {
-                    var cb = row[nameof(model.TaskId)];
-                    if (cb != null && long.TryParse(cb.ToString(), out long v))
+                    var taskIdValue = row[nameof(model.TaskId)];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out long taskId))
                     {
-                        model.TaskId = v;
+                        model.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains(nameof(model.IsCpCountNotExpected)))
                 {
-                    var cb = row[nameof(model.IsCpCountNotExpected)];
-                    if (cb != null)
+                    var isCpCountNotExpectedValue = row[nameof(model.IsCpCountNotExpected)];
+                    if (isCpCountNotExpectedValue != null)
                     {
                         // Same flag rule as in ToStudyPoint: "True"/"False" text or "1" counts as
                         // true, and anything else, including DBNull, sets false.
-                        if (!bool.TryParse(cb.ToString(), out bool v))
+                        if (!bool.TryParse(isCpCountNotExpectedValue.ToString(), out bool isCpCountNotExpected))
                         {
-                            v = cb.ToString() == "1";
+                            isCpCountNotExpected = isCpCountNotExpectedValue.ToString() == "1";
                         }
-                        model.IsCpCountNotExpected = v;
+                        model.IsCpCountNotExpected = isCpCountNotExpected;
                     }
                 }
 
@@ -734,101 +734,101 @@ namespace TMOS_BLL
         #region TMOSTask
         public static I Clone<I>(this TMOSTask model) where I : TMOSTask, new()
         {
-            I Clone = new I();
+            I copy = new I();
             // The ID is copied too, so the clone refers to the same stored task unless the caller
             // resets ID before saving it as a new one.
-            Clone.ID = model.ID;
-            Clone.TaskName = model.TaskName;
-            Clone.CoordAppIterateStepLen = model.CoordAppIterateStepLen;
-            Clone.MeasureMethod = model.MeasureMethod;
-            Clone.TaskType = model.TaskType;
+            copy.ID = model.ID;
+            copy.TaskName = model.TaskName;
+            copy.CoordAppIterateStepLen = model.CoordAppIterateStepLen;
+            copy.MeasureMethod = model.MeasureMethod;
+            copy.TaskType = model.TaskType;
             // The section settings are copied by assignment; if they are reference types, the
             // clone and the source share the same section objects, and a change through one shows
             // in the other.
-            Clone.VariationSetSection = model.VariationSetSection;
-            Clone.CoordinateSetSection = model.CoordinateSetSection;
-            Clone.AutoUpLoadToPlatform = model.AutoUpLoadToPlatform;
-            Clone.BaseDir = model.BaseDir;
-            Clone.DateTaskName = model.DateTaskName;
-            Clone.DefaultTeam = model.DefaultTeam;
-            Clone.TeamId = model.TeamId;
-            Clone.ReportTeam = model.ReportTeam;
-            Clone.AllowQuasiSteadySdDiff = model.AllowQuasiSteadySdDiff;
-            Clone.IsUseCoordinateBase = model.IsUseCoordinateBase;
-            Clone.IsOnlyAdjustHor = model.IsOnlyAdjustHor;
-            Clone.IsUseInterationSolveMatrix = model.IsUseInterationSolveMatrix;
-            Clone.IsUseUniqueHdObs = model.IsUseUniqueHdObs;
-            Clone.StationId = model.StationId;
-            Clone.StationName = model.StationName;
-            Clone.REMARK = model.REMARK;
-            Clone.AutoRun = model.AutoRun;
-            Clone.AutoDeleteUseLessCyc = model.AutoDeleteUseLessCyc;
-            Clone.SettingName = model.SettingName;
-            Clone.DelCpCountNoEnoughtCyc = model.DelCpCountNoEnoughtCyc;
-            Clone.CpCountLimit = model.CpCountLimit;
-            Clone.SuppleDataCycSearchRange = model.SuppleDataCycSearchRange;
-            Clone.IsAutoSuppleData = model.IsAutoSuppleData;
-            Clone.IsOnlyCalEnoughStCyc = model.IsOnlyCalEnoughStCyc;
-            Clone.IsAutoUpdateSp = model.IsAutoUpdateSp;
-            Clone.IsAutoUpdateCp = model.IsAutoUpdateCp;
-            Clone.IsAutoSetBaseCyc = model.IsAutoSetBaseCyc;
-            Clone.IsPauseIfReflectlessOrTape = model.IsPauseIfReflectlessOrTape;
-            Clone.UseRemoteControl = model.UseRemoteControl;
-            Clone.IsDVdToAvgdVdLimitUseFixValue = model.IsDVdToAvgdVdLimitUseFixValue;
-            Clone.IsUseUpLoadFilter = model.IsUseUpLoadFilter;
-            Clone.FilterLeval = model.FilterLeval;
-            Clone.UniteMsStCount = model.UniteMsStCount;
-            Clone.CancelUpdLoadCondition = model.CancelUpdLoadCondition;
-            Clone.MaxOverRatePercent = model.MaxOverRatePercent;
-            Clone.CalculationMethod = model.CalculationMethod;
+            copy.VariationSetSection = model.VariationSetSection;
+            copy.CoordinateSetSection = model.CoordinateSetSection;
+            copy.AutoUpLoadToPlatform = model.AutoUpLoadToPlatform;
+            copy.BaseDir = model.BaseDir;
+            copy.DateTaskName = model.DateTaskName;
+            copy.DefaultTeam = model.DefaultTeam;
+            copy.TeamId = model.TeamId;
+            copy.ReportTeam = model.ReportTeam;
+            copy.AllowQuasiSteadySdDiff = model.AllowQuasiSteadySdDiff;
+            copy.IsUseCoordinateBase = model.IsUseCoordinateBase;
+            copy.IsOnlyAdjustHor = model.IsOnlyAdjustHor;
+            copy.IsUseInterationSolveMatrix = model.IsUseInterationSolveMatrix;
+            copy.IsUseUniqueHdObs = model.IsUseUniqueHdObs;
+            copy.StationId = model.StationId;
+            copy.StationName = model.StationName;
+            copy.REMARK = model.REMARK;
+            copy.AutoRun = model.AutoRun;
+            copy.AutoDeleteUseLessCyc = model.AutoDeleteUseLessCyc;
+            copy.SettingName = model.SettingName;
+            copy.DelCpCountNoEnoughtCyc = model.DelCpCountNoEnoughtCyc;
+            copy.CpCountLimit = model.CpCountLimit;
+            copy.SuppleDataCycSearchRange = model.SuppleDataCycSearchRange;
+            copy.IsAutoSuppleData = model.IsAutoSuppleData;
+            copy.IsOnlyCalEnoughStCyc = model.IsOnlyCalEnoughStCyc;
+            copy.IsAutoUpdateSp = model.IsAutoUpdateSp;
+            copy.IsAutoUpdateCp = model.IsAutoUpdateCp;
+            copy.IsAutoSetBaseCyc = model.IsAutoSetBaseCyc;
+            copy.IsPauseIfReflectlessOrTape = model.IsPauseIfReflectlessOrTape;
+            copy.UseRemoteControl = model.UseRemoteControl;
+            copy.IsDVdToAvgdVdLimitUseFixValue = model.IsDVdToAvgdVdLimitUseFixValue;
+            copy.IsUseUpLoadFilter = model.IsUseUpLoadFilter;
+            copy.FilterLeval = model.FilterLeval;
+            copy.UniteMsStCount = model.UniteMsStCount;
+            copy.CancelUpdLoadCondition = model.CancelUpdLoadCondition;
+            copy.MaxOverRatePercent = model.MaxOverRatePercent;
+            copy.CalculationMethod = model.CalculationMethod;
             // The adjustor name is copied as is; the clone uses the same adjustment choice as the
             // source until it is changed.
-            Clone.AdjustorName = model.AdjustorName;
-            Clone.UniteCalTaskOneCycInterval = model.UniteCalTaskOneCycInterval;
-            Clone.TaskPriority = model.TaskPriority;
-            Clone.MaxCyc = model.MaxCyc;
-            Clone.MaxDate = model.MaxDate;
-            Clone.StCount = model.StCount;
-            Clone.PointCount = model.PointCount;
-            Clone.ReportDir = model.ReportDir;
-            Clone.IsAutoSendExcelEmail = model.IsAutoSendExcelEmail;
-            Clone.IsUseAlarm = model.IsUseAlarm;
-            Clone.IsUseTaskObserve = model.IsUseTaskObserve;
-            Clone.IsAutoReport = model.IsAutoReport;
-            Clone.AssessStblePointMethod = model.AssessStblePointMethod;
-            Clone.IsContinue = model.IsContinue;
-            Clone.ChCount = model.ChCount;
-            Clone.IsMeasureOneCyc = model.IsMeasureOneCyc;
-            Clone.IsUseIndenpendProgressRunTask = model.IsUseIndenpendProgressRunTask;
-            Clone.PrioriAccuracyCulMethod = model.PrioriAccuracyCulMethod;
-            Clone.AcceptDisToSp=model.AcceptDisToSp;
-            Clone.IsAcceptDisToSpFix = model.IsAcceptDisToSpFix;
-            Clone.IsUseSpareCpWhileCpNoEnough = model.IsUseSpareCpWhileCpNoEnough;
-            Clone.IsUseAppendConstrain = model.IsUseAppendConstrain;
-            Clone.IsAdjObsdataAppCorrValue = model.IsAdjObsdataAppCorrValue;
-            Clone.IsUseCentralCorrection = model.IsUseCentralCorrection;
-            Clone.IsUseOrglDReplacement = model.IsUseOrglDReplacement;
-            Clone.IsAlwaysUseOrglDReplacement = model.IsAlwaysUseOrglDReplacement;
-            Clone.SelectQsPointMode = model.SelectQsPointMode;
-            Clone.DVdToAvgdVdLimit = model.DVdToAvgdVdLimit;
-            Clone.UseCurvatureReftCorrection = model.UseCurvatureReftCorrection;
-            Clone.IsUseExtraBsToCulAppSt = model.IsUseExtraBsToCulAppSt;
-            Clone.IsUseFullCmbToCulAppSt = model.IsUseFullCmbToCulAppSt;
-            Clone.QsAdjdNEThreshold = model.QsAdjdNEThreshold;
-            Clone.UseZeroAngle = model.UseZeroAngle;
-            Clone.ReCalStudyPoint = model.ReCalStudyPoint;
-            Clone.UseIteration = model.UseIteration;
+            copy.AdjustorName = model.AdjustorName;
+            copy.UniteCalTaskOneCycInterval = model.UniteCalTaskOneCycInterval;
+            copy.TaskPriority = model.TaskPriority;
+            copy.MaxCyc = model.MaxCyc;
+            copy.MaxDate = model.MaxDate;
+            copy.StCount = model.StCount;
+            copy.PointCount = model.PointCount;
+            copy.ReportDir = model.ReportDir;
+            copy.IsAutoSendExcelEmail = model.IsAutoSendExcelEmail;
+            copy.IsUseAlarm = model.IsUseAlarm;
+            copy.IsUseTaskObserve = model.IsUseTaskObserve;
+            copy.IsAutoReport = model.IsAutoReport;
+            copy.AssessStblePointMethod = model.AssessStblePointMethod;
+            copy.IsContinue = model.IsContinue;
+            copy.ChCount = model.ChCount;
+            copy.IsMeasureOneCyc = model.IsMeasureOneCyc;
+            copy.IsUseIndenpendProgressRunTask = model.IsUseIndenpendProgressRunTask;
+            copy.PrioriAccuracyCulMethod = model.PrioriAccuracyCulMethod;
+            copy.AcceptDisToSp=model.AcceptDisToSp;
+            copy.IsAcceptDisToSpFix = model.IsAcceptDisToSpFix;
+            copy.IsUseSpareCpWhileCpNoEnough = model.IsUseSpareCpWhileCpNoEnough;
+            copy.IsUseAppendConstrain = model.IsUseAppendConstrain;
+            copy.IsAdjObsdataAppCorrValue = model.IsAdjObsdataAppCorrValue;
+            copy.IsUseCentralCorrection = model.IsUseCentralCorrection;
+            copy.IsUseOrglDReplacement = model.IsUseOrglDReplacement;
+            copy.IsAlwaysUseOrglDReplacement = model.IsAlwaysUseOrglDReplacement;
+            copy.SelectQsPointMode = model.SelectQsPointMode;
+            copy.DVdToAvgdVdLimit = model.DVdToAvgdVdLimit;
+            copy.UseCurvatureReftCorrection = model.UseCurvatureReftCorrection;
+            copy.IsUseExtraBsToCulAppSt = model.IsUseExtraBsToCulAppSt;
+            copy.IsUseFullCmbToCulAppSt = model.IsUseFullCmbToCulAppSt;
+            copy.QsAdjdNEThreshold = model.QsAdjdNEThreshold;
+            copy.UseZeroAngle = model.UseZeroAngle;
+            copy.ReCalStudyPoint = model.ReCalStudyPoint;
+            copy.UseIteration = model.UseIteration;
             // The iteration limit is copied with UseIteration just above, so a clone iterates, or
             // does not, the same way as the source.
-            Clone.MaxIterationTimes = model.MaxIterationTimes;
-            Clone.DVPV = model.DVPV;
-            Clone.CalAdjustAcc = model.CalAdjustAcc;
-            Clone.NezCombAdj = model.NezCombAdj;
-            Clone.SetWeightMethod = model.SetWeightMethod;
-            Clone.InferTraverFirst = model.InferTraverFirst;
+            copy.MaxIterationTimes = model.MaxIterationTimes;
+            copy.DVPV = model.DVPV;
+            copy.CalAdjustAcc = model.CalAdjustAcc;
+            copy.NezCombAdj = model.NezCombAdj;
+            copy.SetWeightMethod = model.SetWeightMethod;
+            copy.InferTraverFirst = model.InferTraverFirst;
             // The returned object is a new instance of I, never the source model itself, so
             // reassigning its properties does not affect the original task.
-            return Clone;
+            return copy;
         }
         #endregion
     }
