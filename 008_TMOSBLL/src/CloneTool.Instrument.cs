@@ -92,15 +92,15 @@ namespace TMOS_BLL
                 // For numeric columns the parse then fails and the default stays in place.
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj = row["ID"];
-                    if (!(obj is null))
+                    object idValue = row["ID"];
+                    if (!(idValue is null))
                     {
                         // The value is read through its string form, so a column stored as int,
                         // long, decimal or text all parse. A fractional text such as "12.0" does
                         // not parse as long and leaves ID unchanged.
-                        if (long.TryParse(obj.ToString(), out long target))
+                        if (long.TryParse(idValue.ToString(), out long id))
                         {
-                            model.ID = target;
+                            model.ID = id;
                         }
                     }
                 }
@@ -108,63 +108,63 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("AutoConnect"))
                 {
-                    object obj = row["AutoConnect"];
-                    if (!(obj is null))
+                    object autoConnectValue = row["AutoConnect"];
+                    if (!(autoConnectValue is null))
                     {
                         // bool.TryParse accepts "True" or "false" in any letter case. Any other
                         // text counts as true only when it is exactly "1", so "0", "yes", " 1" and
                         // a database NULL's empty string all give false. A bool column is
                         // therefore always assigned when present, unlike the numeric columns,
                         // which stay at their defaults on bad input.
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(autoConnectValue.ToString(), out bool autoConnect))
                         {
-                            target = (obj.ToString() == "1");
+                            autoConnect = (autoConnectValue.ToString() == "1");
                         }
-                        model.AutoConnect = target;
+                        model.AutoConnect = autoConnect;
                     }
                 }
 
 
                 if (row.Table.Columns.Contains("IsUseTempPressureSensor"))
                 {
-                    object obj = row["IsUseTempPressureSensor"];
-                    if (!(obj is null))
+                    object isUseTempPressureSensorValue = row["IsUseTempPressureSensor"];
+                    if (!(isUseTempPressureSensorValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(isUseTempPressureSensorValue.ToString(), out bool isUseTempPressureSensor))
                         {
-                            target = (obj.ToString() == "1");
+                            isUseTempPressureSensor = (isUseTempPressureSensorValue.ToString() == "1");
                         }
-                        model.IsUseTempPressureSensor = target;
+                        model.IsUseTempPressureSensor = isUseTempPressureSensor;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseRainFallSensor"))
                 {
-                    object obj = row["IsUseRainFallSensor"];
-                    if (!(obj is null))
+                    object isUseRainFallSensorValue = row["IsUseRainFallSensor"];
+                    if (!(isUseRainFallSensorValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(isUseRainFallSensorValue.ToString(), out bool isUseRainFallSensor))
                         {
-                            target = (obj.ToString() == "1");
+                            isUseRainFallSensor = (isUseRainFallSensorValue.ToString() == "1");
                         }
-                        model.IsUseRainFallSensor = target;
+                        model.IsUseRainFallSensor = isUseRainFallSensor;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseWindSpeedSensor"))
                 {
-                    object obj = row["IsUseWindSpeedSensor"];
-                    if (!(obj is null))
+                    object isUseWindSpeedSensorValue = row["IsUseWindSpeedSensor"];
+                    if (!(isUseWindSpeedSensorValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(isUseWindSpeedSensorValue.ToString(), out bool isUseWindSpeedSensor))
                         {
-                            target = (obj.ToString() == "1");
+                            isUseWindSpeedSensor = (isUseWindSpeedSensorValue.ToString() == "1");
                         }
-                        model.IsUseWindSpeedSensor = target;
+                        model.IsUseWindSpeedSensor = isUseWindSpeedSensor;
                     }
                 }
                 if (row.Table.Columns.Contains("Remark"))
                 {
-                    object obj = row["Remark"];
-                    if (!(obj is null))
+                    object remarkValue = row["Remark"];
+                    if (!(remarkValue is null))
                     {
                         // A database NULL gives an empty string here, not null, because
                         // DBNull.Value.ToString() returns "".
@@ -173,65 +173,65 @@ namespace TMOS_BLL
                 }
                 if (row.Table.Columns.Contains("PoonWhileConnect"))
                 {
-                    object obj = row["PoonWhileConnect"];
-                    if (!(obj is null))
+                    object poonWhileConnectValue = row["PoonWhileConnect"];
+                    if (!(poonWhileConnectValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(poonWhileConnectValue.ToString(), out bool poonWhileConnect))
                         {
-                            target = (obj.ToString() == "1");
+                            poonWhileConnect = (poonWhileConnectValue.ToString() == "1");
                         }
-                        model.PoonWhileConnect = target;
+                        model.PoonWhileConnect = poonWhileConnect;
                     }
                 }
                 if (row.Table.Columns.Contains("CmnModuleType"))
                 {
-                    object obj = row["CmnModuleType"];
-                    if (!(obj is null))
+                    object cmnModuleTypeValue = row["CmnModuleType"];
+                    if (!(cmnModuleTypeValue is null))
                     {
                         model.CmnModuleType = row["CmnModuleType"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseCmnModule"))
                 {
-                    object obj = row["IsUseCmnModule"];
-                    if (!(obj is null))
+                    object isUseCmnModuleValue = row["IsUseCmnModule"];
+                    if (!(isUseCmnModuleValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(isUseCmnModuleValue.ToString(), out bool isUseCmnModule))
                         {
-                            target = (obj.ToString() == "1");
+                            isUseCmnModule = (isUseCmnModuleValue.ToString() == "1");
                         }
-                        model.IsUseCmnModule = target;
+                        model.IsUseCmnModule = isUseCmnModule;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxTrySetPoonTime"))
                 {
-                    object obj = row["MaxTrySetPoonTime"];
-                    if (!(obj is null))
+                    object maxTrySetPoonTimeValue = row["MaxTrySetPoonTime"];
+                    if (!(maxTrySetPoonTimeValue is null))
                     {
                         // A value that does not parse as int, such as "2.5" or text outside the
                         // int range, leaves the default retry count in place.
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(maxTrySetPoonTimeValue.ToString(), out int maxTrySetPoonTime))
                         {
-                            model.MaxTrySetPoonTime = target;
+                            model.MaxTrySetPoonTime = maxTrySetPoonTime;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("IsConvertToByteSendPowerCmd"))
                 {
-                    object obj = row["IsConvertToByteSendPowerCmd"];
-                    if (!(obj is null))
+                    object isConvertToByteSendPowerCmdValue = row["IsConvertToByteSendPowerCmd"];
+                    if (!(isConvertToByteSendPowerCmdValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(isConvertToByteSendPowerCmdValue.ToString(), out bool isConvertToByteSendPowerCmd))
                         {
-                            target = (obj.ToString() == "1");
+                            isConvertToByteSendPowerCmd = (isConvertToByteSendPowerCmdValue.ToString() == "1");
                         }
-                        model.IsConvertToByteSendPowerCmd = target;
+                        model.IsConvertToByteSendPowerCmd = isConvertToByteSendPowerCmd;
                     }
                 }
                 if (row.Table.Columns.Contains("PowerControlName"))
                 {
-                    object obj = row["PowerControlName"];
-                    if (!(obj is null))
+                    object powerControlNameValue = row["PowerControlName"];
+                    if (!(powerControlNameValue is null))
                     {
                         model.PowerControlName = row["PowerControlName"].ToString();
                     }
@@ -240,38 +240,38 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("ReceiveCANId"))
                 {
-                    object obj = row["ReceiveCANId"];
-                    if (!(obj is null))
+                    object receiveCANIdValue = row["ReceiveCANId"];
+                    if (!(receiveCANIdValue is null))
                     {
                         // CAN ids are read as plain decimal integers; hex text such as "0x1A" does
                         // not parse, so the id keeps its default.
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(receiveCANIdValue.ToString(), out int receiveCANId))
                         {
-                            model.ReceiveCANId = target;
+                            model.ReceiveCANId = receiveCANId;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("SendCANId"))
                 {
-                    object obj = row["SendCANId"];
-                    if (!(obj is null))
+                    object sendCANIdValue = row["SendCANId"];
+                    if (!(sendCANIdValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(sendCANIdValue.ToString(), out int sendCANId))
                         {
-                            model.SendCANId = target;
+                            model.SendCANId = sendCANId;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("CANChannel"))
                 {
-                    object obj = row["CANChannel"];
-                    if (!(obj is null))
+                    object canChannelValue = row["CANChannel"];
+                    if (!(canChannelValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(canChannelValue.ToString(), out int canChannel))
                         {
                             // The integer is cast to the enum without a range check, so a number
                             // with no named member is stored as is.
-                            model.CANChannel = (AlveTix.GalrerenComunication.Interface.CANChannel)target;
+                            model.CANChannel = (AlveTix.GalrerenComunication.Interface.CANChannel)canChannel;
                         }
                     }
                 }
@@ -279,155 +279,155 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("SdMode"))
                 {
-                    object obj = row["SdMode"];
-                    if (!(obj is null))
+                    object sdModeValue = row["SdMode"];
+                    if (!(sdModeValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(sdModeValue.ToString(), out int sdMode))
                         {
                             // Any integer is accepted by this cast, including values outside the
                             // declared TMC_INCLINE_PRG members.
-                            model.SdMode = (TMC_INCLINE_PRG)target;
+                            model.SdMode = (TMC_INCLINE_PRG)sdMode;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("ConnectMethod"))
                 {
-                    object obj = row["ConnectMethod"];
-                    if (!(obj is null))
+                    object connectMethodValue = row["ConnectMethod"];
+                    if (!(connectMethodValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(connectMethodValue.ToString(), out int connectMethod))
                         {
-                            model.ConnectMethod = (AlveTix.GalrerenComunication.ConnectMethod)target;
+                            model.ConnectMethod = (AlveTix.GalrerenComunication.ConnectMethod)connectMethod;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("InstrumentType"))
                 {
-                    object obj = row["InstrumentType"];
-                    if (!(obj is null))
+                    object instrumentTypeValue = row["InstrumentType"];
+                    if (!(instrumentTypeValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(instrumentTypeValue.ToString(), out int instrumentType))
                         {
-                            model.InstrumentType = (TsControl.Model.InstrumentType)target;
+                            model.InstrumentType = (TsControl.Model.InstrumentType)instrumentType;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("HarSRange"))
                 {
-                    object obj = row["HarSRange"];
-                    if (!(obj is null))
+                    object harSRangeValue = row["HarSRange"];
+                    if (!(harSRangeValue is null))
                     {
                         // double.TryParse uses the current culture here, so "1.5" may fail to
                         // parse, or parse differently, where the decimal separator is a comma.
-                        if (double.TryParse(obj.ToString(), out double target))
+                        if (double.TryParse(harSRangeValue.ToString(), out double harSRange))
                         {
-                            model.HarSRange = target;
+                            model.HarSRange = harSRange;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("VarSRange"))
                 {
-                    object obj = row["VarSRange"];
-                    if (!(obj is null))
+                    object varSRangeValue = row["VarSRange"];
+                    if (!(varSRangeValue is null))
                     {
-                        if (double.TryParse(obj.ToString(), out double target))
+                        if (double.TryParse(varSRangeValue.ToString(), out double varSRange))
                         {
-                            model.VarSRange = target;
+                            model.VarSRange = varSRange;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("PONTimesEach"))
                 {
-                    object obj = row["PONTimesEach"];
-                    if (!(obj is null))
+                    object ponTimesEachValue = row["PONTimesEach"];
+                    if (!(ponTimesEachValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(ponTimesEachValue.ToString(), out int ponTimesEach))
                         {
-                            model.PONTimesEach = target;
+                            model.PONTimesEach = ponTimesEach;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("PONInterval"))
                 {
-                    object obj = row["PONInterval"];
-                    if (!(obj is null))
+                    object ponIntervalValue = row["PONInterval"];
+                    if (!(ponIntervalValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(ponIntervalValue.ToString(), out int ponInterval))
                         {
-                            model.PONInterval = target;
+                            model.PONInterval = ponInterval;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("PONTimes"))
                 {
-                    object obj = row["PONTimes"];
-                    if (!(obj is null))
+                    object ponTimesValue = row["PONTimes"];
+                    if (!(ponTimesValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(ponTimesValue.ToString(), out int ponTimes))
                         {
-                            model.PONTimes = target;
+                            model.PONTimes = ponTimes;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("PowerControl"))
                 {
-                    object obj = row["PowerControl"];
-                    if (!(obj is null))
+                    object powerControlValue = row["PowerControl"];
+                    if (!(powerControlValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(powerControlValue.ToString(), out bool powerControl))
                         {
-                            target = (obj.ToString() == "1");
+                            powerControl = (powerControlValue.ToString() == "1");
                         }
-                        model.PowerControl = target;
+                        model.PowerControl = powerControl;
                     }
                 }
                 if (row.Table.Columns.Contains("ReceiveTimeOut"))
                 {
-                    object obj = row["ReceiveTimeOut"];
-                    if (!(obj is null))
+                    object receiveTimeOutValue = row["ReceiveTimeOut"];
+                    if (!(receiveTimeOutValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(receiveTimeOutValue.ToString(), out int receiveTimeOut))
                         {
-                            model.ReceiveTimeOut = target;
+                            model.ReceiveTimeOut = receiveTimeOut;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("IsRememberBluetooth"))
                 {
-                    object obj = row["IsRememberBluetooth"];
-                    if (!(obj is null))
+                    object isRememberBluetoothValue = row["IsRememberBluetooth"];
+                    if (!(isRememberBluetoothValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(isRememberBluetoothValue.ToString(), out bool isRememberBluetooth))
                         {
-                            target = (obj.ToString() == "1");
+                            isRememberBluetooth = (isRememberBluetoothValue.ToString() == "1");
                         }
-                        model.IsRememberBluetooth = target;
+                        model.IsRememberBluetooth = isRememberBluetooth;
                     }
                 }
                 if (row.Table.Columns.Contains("IsUseProtectCover"))
                 {
-                    object obj = row["IsUseProtectCover"];
-                    if (!(obj is null))
+                    object isUseProtectCoverValue = row["IsUseProtectCover"];
+                    if (!(isUseProtectCoverValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(isUseProtectCoverValue.ToString(), out bool isUseProtectCover))
                         {
-                            target = (obj.ToString() == "1");
+                            isUseProtectCover = (isUseProtectCoverValue.ToString() == "1");
                         }
-                        model.IsUseProtectCover = target;
+                        model.IsUseProtectCover = isUseProtectCover;
                     }
                 }
                 if (row.Table.Columns.Contains("Name"))
                 {
-                    object obj = row["Name"];
-                    if (!(obj is null))
+                    object nameValue = row["Name"];
+                    if (!(nameValue is null))
                     {
                         model.Name = row["Name"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("COM"))
                 {
-                    object obj = row["COM"];
-                    if (!(obj is null))
+                    object comValue = row["COM"];
+                    if (!(comValue is null))
                     {
                         model.COM = row["COM"].ToString();
                     }
@@ -436,126 +436,126 @@ namespace TMOS_BLL
                 // ConnectMethod, so the two can differ.
                 if (row.Table.Columns.Contains("Connect_METHOD"))
                 {
-                    object obj = row["Connect_METHOD"];
-                    if (!(obj is null))
+                    object connectMethodValue = row["Connect_METHOD"];
+                    if (!(connectMethodValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(connectMethodValue.ToString(), out int connectMethod))
                         {
-                            model.Connect_METHOD = (AlveTix.GalrerenComunication.ConnectMethod)target;
+                            model.Connect_METHOD = (AlveTix.GalrerenComunication.ConnectMethod)connectMethod;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("BaudRate"))
                 {
-                    object obj = row["BaudRate"];
-                    if (!(obj is null))
+                    object baudRateValue = row["BaudRate"];
+                    if (!(baudRateValue is null))
                     {
                         // BaudRate is taken as any parsed integer; 9600 stays 9600, and no check
                         // against standard rates is made here.
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(baudRateValue.ToString(), out int baudRate))
                         {
-                            model.BaudRate = target;
+                            model.BaudRate = baudRate;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("DataBits"))
                 {
-                    object obj = row["DataBits"];
-                    if (!(obj is null))
+                    object dataBitsValue = row["DataBits"];
+                    if (!(dataBitsValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(dataBitsValue.ToString(), out int dataBits))
                         {
-                            model.DataBits = target;
+                            model.DataBits = dataBits;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("Localport"))
                 {
-                    object obj = row["Localport"];
-                    if (!(obj is null))
+                    object localportValue = row["Localport"];
+                    if (!(localportValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(localportValue.ToString(), out int localport))
                         {
-                            model.Localport = target;
+                            model.Localport = localport;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("LocalIP"))
                 {
-                    object obj = row["LocalIP"];
-                    if (!(obj is null))
+                    object localIPValue = row["LocalIP"];
+                    if (!(localIPValue is null))
                     {
                         model.LocalIP = row["LocalIP"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("TimeRefresh"))
                 {
-                    object obj = row["TimeRefresh"];
-                    if (!(obj is null))
+                    object timeRefreshValue = row["TimeRefresh"];
+                    if (!(timeRefreshValue is null))
                     {
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(timeRefreshValue.ToString(), out bool timeRefresh))
                         {
-                            target = (obj.ToString() == "1");
+                            timeRefresh = (timeRefreshValue.ToString() == "1");
                         }
-                        model.TimeRefresh = target;
+                        model.TimeRefresh = timeRefresh;
                     }
                 }
                 if (row.Table.Columns.Contains("RemoteIP"))
                 {
-                    object obj = row["RemoteIP"];
-                    if (!(obj is null))
+                    object remoteIPValue = row["RemoteIP"];
+                    if (!(remoteIPValue is null))
                     {
                         model.RemoteIP = row["RemoteIP"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("RemotePort"))
                 {
-                    object obj = row["RemotePort"];
-                    if (!(obj is null))
+                    object remotePortValue = row["RemotePort"];
+                    if (!(remotePortValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(remotePortValue.ToString(), out int remotePort))
                         {
-                            model.RemotePort = target;
+                            model.RemotePort = remotePort;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("BluetoothDeviceName"))
                 {
-                    object obj = row["BluetoothDeviceName"];
-                    if (!(obj is null))
+                    object bluetoothDeviceNameValue = row["BluetoothDeviceName"];
+                    if (!(bluetoothDeviceNameValue is null))
                     {
                         model.BluetoothDeviceName = row["BluetoothDeviceName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("BluetoothAddress"))
                 {
-                    object obj = row["BluetoothAddress"];
-                    if (!(obj is null))
+                    object bluetoothAddressValue = row["BluetoothAddress"];
+                    if (!(bluetoothAddressValue is null))
                     {
                         model.BluetoothAddress = row["BluetoothAddress"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("StopBits"))
                 {
-                    object obj = row["StopBits"];
-                    if (!(obj is null))
+                    object stopBitsValue = row["StopBits"];
+                    if (!(stopBitsValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(stopBitsValue.ToString(), out int stopBits))
                         {
                             // StopBits and Parity come from integer codes cast to the
                             // communication library's enums with no validation.
-                            model.StopBits = (AlveTix.GalrerenComunication.StopBits)target;
+                            model.StopBits = (AlveTix.GalrerenComunication.StopBits)stopBits;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("Parity"))
                 {
-                    object obj = row["Parity"];
-                    if (!(obj is null))
+                    object parityValue = row["Parity"];
+                    if (!(parityValue is null))
                     {
-                        if (int.TryParse(obj.ToString(), out int target))
+                        if (int.TryParse(parityValue.ToString(), out int parity))
                         {
-                            model.Parity = (AlveTix.GalrerenComunication.Parity)target;
+                            model.Parity = (AlveTix.GalrerenComunication.Parity)parity;
                         }
                     }
                 }
@@ -614,19 +614,19 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object obj = row["ID"];
-                    if (!(obj is null))
+                    object idValue = row["ID"];
+                    if (!(idValue is null))
                     {
-                        if (long.TryParse(obj.ToString(), out long target))
+                        if (long.TryParse(idValue.ToString(), out long id))
                         {
-                            model.ID = target;
+                            model.ID = id;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("NAME"))
                 {
-                    object obj = row["NAME"];
-                    if (!(obj is null))
+                    object nameValue = row["NAME"];
+                    if (!(nameValue is null))
                     {
                         // A database NULL in a text column becomes an empty string.
                         model.NAME = row["NAME"].ToString();
@@ -634,123 +634,123 @@ namespace TMOS_BLL
                 }
                 if (row.Table.Columns.Contains("beginName"))
                 {
-                    object obj = row["beginName"];
-                    if (!(obj is null))
+                    object beginNameValue = row["beginName"];
+                    if (!(beginNameValue is null))
                     {
                         model.beginName = row["beginName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("EndName"))
                 {
-                    object obj = row["EndName"];
-                    if (!(obj is null))
+                    object endNameValue = row["EndName"];
+                    if (!(endNameValue is null))
                     {
                         model.EndName = row["EndName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object obj = row["TaskId"];
-                    if (!(obj is null))
+                    object taskIdValue = row["TaskId"];
+                    if (!(taskIdValue is null))
                     {
                         // TaskId is read as long; a value such as "7.0" does not parse and leaves
                         // TaskId at its default.
-                        if (long.TryParse(obj.ToString(), out long target))
+                        if (long.TryParse(taskIdValue.ToString(), out long taskId))
                         {
-                            model.TaskId = target;
+                            model.TaskId = taskId;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("EDirPointName"))
                 {
-                    object obj = row["EDirPointName"];
-                    if (!(obj is null))
+                    object eDirPointNameValue = row["EDirPointName"];
+                    if (!(eDirPointNameValue is null))
                     {
                         model.EDirPointName = row["EDirPointName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("IsChoosed"))
                 {
-                    object obj = row["IsChoosed"];
-                    if (!(obj is null))
+                    object isChoosedValue = row["IsChoosed"];
+                    if (!(isChoosedValue is null))
                     {
                         // Only "true"/"false" in any letter case or exactly "1" can give true;
                         // everything else, including a NULL, gives false.
-                        if (!bool.TryParse(obj.ToString(), out bool target))
+                        if (!bool.TryParse(isChoosedValue.ToString(), out bool isChoosed))
                         {
-                            target = (obj.ToString() == "1");
+                            isChoosed = (isChoosedValue.ToString() == "1");
                         }
-                        model.IsChoosed = target;
+                        model.IsChoosed = isChoosed;
                     }
                 }
 
 
                 if (row.Table.Columns.Contains("BaseN"))
                 {
-                    object obj = row["BaseN"];
-                    if (!(obj is null))
+                    object baseNValue = row["BaseN"];
+                    if (!(baseNValue is null))
                     {
                         // Coordinates are parsed with the current culture's number format, so a
                         // comma-decimal locale may reject "1234.567", which leaves the coordinate
                         // at its default.
-                        if (double.TryParse(obj.ToString(), out double target))
+                        if (double.TryParse(baseNValue.ToString(), out double baseN))
                         {
-                            model.BaseN = target;
+                            model.BaseN = baseN;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("BaseE"))
                 {
-                    object obj = row["BaseE"];
-                    if (!(obj is null))
+                    object baseEValue = row["BaseE"];
+                    if (!(baseEValue is null))
                     {
-                        if (double.TryParse(obj.ToString(), out double target))
+                        if (double.TryParse(baseEValue.ToString(), out double baseE))
                         {
-                            model.BaseE = target;
+                            model.BaseE = baseE;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("BeginN"))
                 {
-                    object obj = row["BeginN"];
-                    if (!(obj is null))
+                    object beginNValue = row["BeginN"];
+                    if (!(beginNValue is null))
                     {
-                        if (double.TryParse(obj.ToString(), out double target))
+                        if (double.TryParse(beginNValue.ToString(), out double beginN))
                         {
-                            model.BeginN = target;
+                            model.BeginN = beginN;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("BeginE"))
                 {
-                    object obj = row["BeginE"];
-                    if (!(obj is null))
+                    object beginEValue = row["BeginE"];
+                    if (!(beginEValue is null))
                     {
-                        if (double.TryParse(obj.ToString(), out double target))
+                        if (double.TryParse(beginEValue.ToString(), out double beginE))
                         {
-                            model.BeginE = target;
+                            model.BeginE = beginE;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("EndN"))
                 {
-                    object obj = row["EndN"];
-                    if (!(obj is null))
+                    object endNValue = row["EndN"];
+                    if (!(endNValue is null))
                     {
-                        if (double.TryParse(obj.ToString(), out double target))
+                        if (double.TryParse(endNValue.ToString(), out double endN))
                         {
-                            model.EndN = target;
+                            model.EndN = endN;
                         }
                     }
                 }
                 if (row.Table.Columns.Contains("EndE"))
                 {
-                    object obj = row["EndE"];
-                    if (!(obj is null))
+                    object endEValue = row["EndE"];
+                    if (!(endEValue is null))
                     {
-                        if (double.TryParse(obj.ToString(), out double target))
+                        if (double.TryParse(endEValue.ToString(), out double endE))
                         {
-                            model.EndE = target;
+                            model.EndE = endE;
                         }
                     }
                 }

@@ -26,46 +26,46 @@ namespace TMOS_BLL
                 // column.
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object o = row["ID"];
-                    long _ID;
+                    object idValue = row["ID"];
+                    long id;
                     // A DataRow indexer does not return null for an existing column. A database
                     // NULL arrives as DBNull.Value, whose ToString() is an empty string. That
                     // fails long.TryParse, so a NULL ID is skipped rather than becoming 0 by
                     // assignment. Values outside the long range or with a fraction, such as
                     // "12.0", are skipped the same way.
-                    if (o != null && long.TryParse(o.ToString(), out _ID))
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        model.ID = _ID;
+                        model.ID = id;
                     }
 
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object o = row["TaskId"];
-                    long _TaskId;
-                    if (o != null && long.TryParse(o.ToString(), out _TaskId))
+                    object taskIdValue = row["TaskId"];
+                    long taskId;
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out taskId))
                     {
-                        model.TaskId = _TaskId;
+                        model.TaskId = taskId;
                     }
 
                 }
                 if (row.Table.Columns.Contains("RelayTaskId"))
                 {
-                    object o = row["RelayTaskId"];
-                    long _RelayTaskId;
-                    if (o != null && long.TryParse(o.ToString(), out _RelayTaskId))
+                    object relayTaskIdValue = row["RelayTaskId"];
+                    long relayTaskId;
+                    if (relayTaskIdValue != null && long.TryParse(relayTaskIdValue.ToString(), out relayTaskId))
                     {
-                        model.RelayTaskId = _RelayTaskId;
+                        model.RelayTaskId = relayTaskId;
                     }
 
                 }
                 if (row.Table.Columns.Contains("TaskName"))
                 {
-                    object o = row["TaskName"];
+                    object taskNameValue = row["TaskName"];
                     // The null check never filters anything here, because a NULL column is DBNull.
                     // DBNull.ToString() yields an empty string, so a NULL TaskName becomes "" and
                     // never null.
-                    if (o != null)
+                    if (taskNameValue != null)
                     {
 
                         model.TaskName = row["TaskName"].ToString();
@@ -75,22 +75,22 @@ namespace TMOS_BLL
                 }
                 if (row.Table.Columns.Contains("IsChoosed"))
                 {
-                    object o = row["IsChoosed"];
-                    if (o != null)
+                    object isChoosedValue = row["IsChoosed"];
+                    if (isChoosedValue != null)
                     {
-                        bool value;
+                        bool isChoosed;
                         // Flags are accepted in two forms. bool.TryParse takes "True" or "false"
                         // in any letter case, with surrounding white space trimmed. When that
                         // fails, only the exact text "1" counts as true.
-                        if (!bool.TryParse(o.ToString(), out value))
+                        if (!bool.TryParse(isChoosedValue.ToString(), out isChoosed))
                         {
                             // Every other text gives false, including "0", "2", " 1", "yes" and
                             // the empty string from a NULL column. Unlike the numeric fields, a
                             // flag column that is present is therefore always assigned, so NULL
                             // overwrites any default with false.
-                            value = o.ToString() == "1";
+                            isChoosed = isChoosedValue.ToString() == "1";
                         }
-                        model.IsChoosed = value;
+                        model.IsChoosed = isChoosed;
                     }
 
                 }
@@ -148,38 +148,38 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object o = row["ID"];
-                    long _ID;
-                    if (o != null && long.TryParse(o.ToString(), out _ID))
+                    object idValue = row["ID"];
+                    long id;
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        model.ID = _ID;
+                        model.ID = id;
                     }
 
                 }
                 if (row.Table.Columns.Contains("CYC"))
                 {
-                    object o = row["CYC"];
-                    int _CYC;
-                    if (o != null && int.TryParse(o.ToString(), out _CYC))
+                    object cycValue = row["CYC"];
+                    int cyc;
+                    if (cycValue != null && int.TryParse(cycValue.ToString(), out cyc))
                     {
-                        model.CYC = _CYC;
+                        model.CYC = cyc;
                     }
 
                 }
                 if (row.Table.Columns.Contains("CH"))
                 {
-                    object o = row["CH"];
-                    int _CH;
-                    if (o != null && int.TryParse(o.ToString(), out _CH))
+                    object chValue = row["CH"];
+                    int ch;
+                    if (chValue != null && int.TryParse(chValue.ToString(), out ch))
                     {
-                        model.CH = _CH;
+                        model.CH = ch;
                     }
 
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    object o = row["POINT_NAME"];
-                    if (o != null)
+                    object pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                     {
 
                         model.POINT_NAME = row["POINT_NAME"].ToString();
@@ -189,67 +189,67 @@ namespace TMOS_BLL
                 }
                 if (row.Table.Columns.Contains("WarmMsg"))
                 {
-                    object o = row["WarmMsg"];
+                    object warmMsgValue = row["WarmMsg"];
                     // WarmMsg is stored as its integer code. Any integer that parses is cast to
                     // ExecuteResult unchecked, so a number with no matching enum member still
                     // produces a value instead of being rejected.
-                    int _WarmMsg;
-                    if (o != null && int.TryParse(o.ToString(), out _WarmMsg))
+                    int warmMsg;
+                    if (warmMsgValue != null && int.TryParse(warmMsgValue.ToString(), out warmMsg))
                     {
-                        model.WarmMsg = (TsControlor.CMD.ExecuteResult)_WarmMsg;
+                        model.WarmMsg = (TsControlor.CMD.ExecuteResult)warmMsg;
                     }
 
                 }
                 if (row.Table.Columns.Contains("Face"))
                 {
-                    object o = row["Face"];
-                    int _Face;
+                    object faceValue = row["Face"];
+                    int face;
                     // As with WarmMsg, the number is cast to TMC_FACE without checking that it
                     // names a defined member.
-                    if (o != null && int.TryParse(o.ToString(), out _Face))
+                    if (faceValue != null && int.TryParse(faceValue.ToString(), out face))
                     {
-                        model.Face = (TsControlor.CMD.TMC_FACE)_Face;
+                        model.Face = (TsControlor.CMD.TMC_FACE)face;
                     }
 
                 }
                 if (row.Table.Columns.Contains("Time"))
                 {
-                    object o = row["Time"];
-                    DateTime _Time;
+                    object timeValue = row["Time"];
+                    DateTime time;
                     // Parsing goes through text in the current culture. A DateTime column
                     // round-trips because ToString() and TryParse use the same culture. Text
                     // stored in another culture's format may fail, in which case Time is left
                     // unset, or it may swap day and month.
-                    if (o != null && DateTime.TryParse(o.ToString(), out _Time))
+                    if (timeValue != null && DateTime.TryParse(timeValue.ToString(), out time))
                     {
-                        model.Time = _Time;
+                        model.Time = time;
                     }
 
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    object o = row["TaskId"];
-                    long _TaskId;
-                    if (o != null && long.TryParse(o.ToString(), out _TaskId))
+                    object taskIdValue = row["TaskId"];
+                    long taskId;
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out taskId))
                     {
-                        model.TaskId = _TaskId;
+                        model.TaskId = taskId;
                     }
 
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    object o = row["PointId"];
-                    long _PointId;
-                    if (o != null && long.TryParse(o.ToString(), out _PointId))
+                    object pointIdValue = row["PointId"];
+                    long pointId;
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out pointId))
                     {
-                        model.PointId = _PointId;
+                        model.PointId = pointId;
                     }
 
                 }
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    object o = row["StationName"];
-                    if (o != null)
+                    object stationNameValue = row["StationName"];
+                    if (stationNameValue != null)
                     {
 
                         model.StationName = row["StationName"].ToString();
@@ -259,11 +259,11 @@ namespace TMOS_BLL
                 }
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    object o = row["StationId"];
-                    long _StationId;
-                    if (o != null && long.TryParse(o.ToString(), out _StationId))
+                    object stationIdValue = row["StationId"];
+                    long stationId;
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out stationId))
                     {
-                        model.StationId = _StationId;
+                        model.StationId = stationId;
                     }
 
                 }
@@ -360,118 +360,118 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    object o = row["ID"];
-                    long _ID;
-                    if (o != null && long.TryParse(o.ToString(), out _ID))
+                    object idValue = row["ID"];
+                    long id;
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        model.ID = _ID;
+                        model.ID = id;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IsNotifyOneChOverflow"))
                 {
-                    object o = row["IsNotifyOneChOverflow"];
-                    if (o != null)
+                    object isNotifyOneChOverflowValue = row["IsNotifyOneChOverflow"];
+                    if (isNotifyOneChOverflowValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isNotifyOneChOverflow;
+                        if (!bool.TryParse(isNotifyOneChOverflowValue.ToString(), out isNotifyOneChOverflow))
                         {
                             // This is the same two-form flag rule as IsChoosed: "True"/"False"
                             // text or an exact "1". Anything else, including NULL, is false.
-                            value = o.ToString() == "1";
+                            isNotifyOneChOverflow = isNotifyOneChOverflowValue.ToString() == "1";
                         }
-                        model.IsNotifyOneChOverflow = value;
+                        model.IsNotifyOneChOverflow = isNotifyOneChOverflow;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IsNotifyPointReadingDiffOverFlow"))
                 {
-                    object o = row["IsNotifyPointReadingDiffOverFlow"];
-                    if (o != null)
+                    object isNotifyPointReadingDiffOverFlowValue = row["IsNotifyPointReadingDiffOverFlow"];
+                    if (isNotifyPointReadingDiffOverFlowValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isNotifyPointReadingDiffOverFlow;
+                        if (!bool.TryParse(isNotifyPointReadingDiffOverFlowValue.ToString(), out isNotifyPointReadingDiffOverFlow))
                         {
-                            value = o.ToString() == "1";
+                            isNotifyPointReadingDiffOverFlow = isNotifyPointReadingDiffOverFlowValue.ToString() == "1";
                         }
-                        model.IsNotifyPointReadingDiffOverFlow = value;
+                        model.IsNotifyPointReadingDiffOverFlow = isNotifyPointReadingDiffOverFlow;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IsNotifyOneCycOrgldOverflow"))
                 {
-                    object o = row["IsNotifyOneCycOrgldOverflow"];
-                    if (o != null)
+                    object isNotifyOneCycOrgldOverflowValue = row["IsNotifyOneCycOrgldOverflow"];
+                    if (isNotifyOneCycOrgldOverflowValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isNotifyOneCycOrgldOverflow;
+                        if (!bool.TryParse(isNotifyOneCycOrgldOverflowValue.ToString(), out isNotifyOneCycOrgldOverflow))
                         {
-                            value = o.ToString() == "1";
+                            isNotifyOneCycOrgldOverflow = isNotifyOneCycOrgldOverflowValue.ToString() == "1";
                         }
-                        model.IsNotifyOneCycOrgldOverflow = value;
+                        model.IsNotifyOneCycOrgldOverflow = isNotifyOneCycOrgldOverflow;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IsNotifyNewestCycSendFail"))
                 {
-                    object o = row["IsNotifyNewestCycSendFail"];
-                    if (o != null)
+                    object isNotifyNewestCycSendFailValue = row["IsNotifyNewestCycSendFail"];
+                    if (isNotifyNewestCycSendFailValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isNotifyNewestCycSendFail;
+                        if (!bool.TryParse(isNotifyNewestCycSendFailValue.ToString(), out isNotifyNewestCycSendFail))
                         {
-                            value = o.ToString() == "1";
+                            isNotifyNewestCycSendFail = isNotifyNewestCycSendFailValue.ToString() == "1";
                         }
-                        model.IsNotifyNewestCycSendFail = value;
+                        model.IsNotifyNewestCycSendFail = isNotifyNewestCycSendFail;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IsNotifyCycCalFail"))
                 {
-                    object o = row["IsNotifyCycCalFail"];
-                    if (o != null)
+                    object isNotifyCycCalFailValue = row["IsNotifyCycCalFail"];
+                    if (isNotifyCycCalFailValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isNotifyCycCalFail;
+                        if (!bool.TryParse(isNotifyCycCalFailValue.ToString(), out isNotifyCycCalFail))
                         {
-                            value = o.ToString() == "1";
+                            isNotifyCycCalFail = isNotifyCycCalFailValue.ToString() == "1";
                         }
-                        model.IsNotifyCycCalFail = value;
+                        model.IsNotifyCycCalFail = isNotifyCycCalFail;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IsAutoSetTempAndPress"))
                 {
-                    object o = row["IsAutoSetTempAndPress"];
-                    if (o != null)
+                    object isAutoSetTempAndPressValue = row["IsAutoSetTempAndPress"];
+                    if (isAutoSetTempAndPressValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isAutoSetTempAndPress;
+                        if (!bool.TryParse(isAutoSetTempAndPressValue.ToString(), out isAutoSetTempAndPress))
                         {
-                            value = o.ToString() == "1";
+                            isAutoSetTempAndPress = isAutoSetTempAndPressValue.ToString() == "1";
                         }
-                        model.IsAutoSetTempAndPress = value;
+                        model.IsAutoSetTempAndPress = isAutoSetTempAndPress;
                     }
 
                 }
                 if (row.Table.Columns.Contains("AutoShutDowATRMode"))
                 {
-                    object o = row["AutoShutDowATRMode"];
-                    if (o != null)
+                    object autoShutDowATRModeValue = row["AutoShutDowATRMode"];
+                    if (autoShutDowATRModeValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool autoShutDowATRMode;
+                        if (!bool.TryParse(autoShutDowATRModeValue.ToString(), out autoShutDowATRMode))
                         {
-                            value = o.ToString() == "1";
+                            autoShutDowATRMode = autoShutDowATRModeValue.ToString() == "1";
                         }
-                        model.AutoShutDowATRMode = value;
+                        model.AutoShutDowATRMode = autoShutDowATRMode;
                     }
 
                 }
                 if (row.Table.Columns.Contains("Name"))
                 {
-                    object o = row["Name"];
-                    if (o != null)
+                    object nameValue = row["Name"];
+                    if (nameValue != null)
                     {
 
                         // A NULL Name becomes an empty string, not null, through
@@ -483,25 +483,25 @@ namespace TMOS_BLL
                 }
                 if (row.Table.Columns.Contains("IsGrossErrorCheck"))
                 {
-                    object o = row["IsGrossErrorCheck"];
-                    if (o != null)
+                    object isGrossErrorCheckValue = row["IsGrossErrorCheck"];
+                    if (isGrossErrorCheckValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isGrossErrorCheck;
+                        if (!bool.TryParse(isGrossErrorCheckValue.ToString(), out isGrossErrorCheck))
                         {
-                            value = o.ToString() == "1";
+                            isGrossErrorCheck = isGrossErrorCheckValue.ToString() == "1";
                         }
-                        model.IsGrossErrorCheck = value;
+                        model.IsGrossErrorCheck = isGrossErrorCheck;
                     }
 
                 }
                 if (row.Table.Columns.Contains("MaxGrossErrorOverFlowTimes"))
                 {
-                    object o = row["MaxGrossErrorOverFlowTimes"];
-                    int _MaxGrossErrorOverFlowTimes;
-                    if (o != null && int.TryParse(o.ToString(), out _MaxGrossErrorOverFlowTimes))
+                    object maxGrossErrorOverFlowTimesValue = row["MaxGrossErrorOverFlowTimes"];
+                    int maxGrossErrorOverFlowTimes;
+                    if (maxGrossErrorOverFlowTimesValue != null && int.TryParse(maxGrossErrorOverFlowTimesValue.ToString(), out maxGrossErrorOverFlowTimes))
                     {
-                        model.MaxGrossErrorOverFlowTimes = _MaxGrossErrorOverFlowTimes;
+                        model.MaxGrossErrorOverFlowTimes = maxGrossErrorOverFlowTimes;
                     }
 
                 }
@@ -509,435 +509,435 @@ namespace TMOS_BLL
                 // "1.5", fails int.TryParse and leaves dN unchanged rather than rounding it.
                 if (row.Table.Columns.Contains("dN"))
                 {
-                    object o = row["dN"];
-                    int _dN;
-                    if (o != null && int.TryParse(o.ToString(), out _dN))
+                    object dNValue = row["dN"];
+                    int dN;
+                    if (dNValue != null && int.TryParse(dNValue.ToString(), out dN))
                     {
-                        model.dN = _dN;
+                        model.dN = dN;
                     }
 
                 }
                 if (row.Table.Columns.Contains("dE"))
                 {
-                    object o = row["dE"];
-                    int _dE;
-                    if (o != null && int.TryParse(o.ToString(), out _dE))
+                    object dEValue = row["dE"];
+                    int dE;
+                    if (dEValue != null && int.TryParse(dEValue.ToString(), out dE))
                     {
-                        model.dE = _dE;
+                        model.dE = dE;
                     }
 
                 }
                 if (row.Table.Columns.Contains("dZ"))
                 {
-                    object o = row["dZ"];
-                    int _dZ;
-                    if (o != null && int.TryParse(o.ToString(), out _dZ))
+                    object dZValue = row["dZ"];
+                    int dZ;
+                    if (dZValue != null && int.TryParse(dZValue.ToString(), out dZ))
                     {
-                        model.dZ = _dZ;
+                        model.dZ = dZ;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IsOnlyCheckSd"))
                 {
-                    object o = row["IsOnlyCheckSd"];
-                    if (o != null)
+                    object isOnlyCheckSdValue = row["IsOnlyCheckSd"];
+                    if (isOnlyCheckSdValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isOnlyCheckSd;
+                        if (!bool.TryParse(isOnlyCheckSdValue.ToString(), out isOnlyCheckSd))
                         {
-                            value = o.ToString() == "1";
+                            isOnlyCheckSd = isOnlyCheckSdValue.ToString() == "1";
                         }
-                        model.IsOnlyCheckSd = value;
+                        model.IsOnlyCheckSd = isOnlyCheckSd;
                     }
 
                 }
                 if (row.Table.Columns.Contains("DoubleC"))
                 {
-                    object o = row["DoubleC"];
-                    int _DoubleC;
-                    if (o != null && int.TryParse(o.ToString(), out _DoubleC))
+                    object doubleCValue = row["DoubleC"];
+                    int doubleC;
+                    if (doubleCValue != null && int.TryParse(doubleCValue.ToString(), out doubleC))
                     {
-                        model.DoubleC = _DoubleC;
+                        model.DoubleC = doubleC;
                     }
 
                 }
                 if (row.Table.Columns.Contains("GetSdTimes"))
                 {
-                    object o = row["GetSdTimes"];
-                    int _GetSdTimes;
-                    if (o != null && int.TryParse(o.ToString(), out _GetSdTimes))
+                    object getSdTimesValue = row["GetSdTimes"];
+                    int getSdTimes;
+                    if (getSdTimesValue != null && int.TryParse(getSdTimesValue.ToString(), out getSdTimes))
                     {
-                        model.GetSdTimes = _GetSdTimes;
+                        model.GetSdTimes = getSdTimes;
                     }
 
                 }
                 if (row.Table.Columns.Contains("ReSearchInterval"))
                 {
-                    object o = row["ReSearchInterval"];
-                    int _ReSearchInterval;
-                    if (o != null && int.TryParse(o.ToString(), out _ReSearchInterval))
+                    object reSearchIntervalValue = row["ReSearchInterval"];
+                    int reSearchInterval;
+                    if (reSearchIntervalValue != null && int.TryParse(reSearchIntervalValue.ToString(), out reSearchInterval))
                     {
-                        model.ReSearchInterval = _ReSearchInterval;
+                        model.ReSearchInterval = reSearchInterval;
                     }
 
                 }
                 if (row.Table.Columns.Contains("HarReadingDiff"))
                 {
-                    object o = row["HarReadingDiff"];
-                    int _HarReadingDiff;
-                    if (o != null && int.TryParse(o.ToString(), out _HarReadingDiff))
+                    object harReadingDiffValue = row["HarReadingDiff"];
+                    int harReadingDiff;
+                    if (harReadingDiffValue != null && int.TryParse(harReadingDiffValue.ToString(), out harReadingDiff))
                     {
-                        model.HarReadingDiff = _HarReadingDiff;
+                        model.HarReadingDiff = harReadingDiff;
                     }
 
                 }
                 if (row.Table.Columns.Contains("VarReadingDiff"))
                 {
-                    object o = row["VarReadingDiff"];
-                    int _VarReadingDiff;
-                    if (o != null && int.TryParse(o.ToString(), out _VarReadingDiff))
+                    object varReadingDiffValue = row["VarReadingDiff"];
+                    int varReadingDiff;
+                    if (varReadingDiffValue != null && int.TryParse(varReadingDiffValue.ToString(), out varReadingDiff))
                     {
-                        model.VarReadingDiff = _VarReadingDiff;
+                        model.VarReadingDiff = varReadingDiff;
                     }
 
                 }
                 if (row.Table.Columns.Contains("SdReadingDiff"))
                 {
-                    object o = row["SdReadingDiff"];
-                    int _SdReadingDiff;
-                    if (o != null && int.TryParse(o.ToString(), out _SdReadingDiff))
+                    object sdReadingDiffValue = row["SdReadingDiff"];
+                    int sdReadingDiff;
+                    if (sdReadingDiffValue != null && int.TryParse(sdReadingDiffValue.ToString(), out sdReadingDiff))
                     {
-                        model.SdReadingDiff = _SdReadingDiff;
+                        model.SdReadingDiff = sdReadingDiff;
                     }
 
                 }
                 if (row.Table.Columns.Contains("HdReadingDiff"))
                 {
-                    object o = row["HdReadingDiff"];
-                    int _HdReadingDiff;
-                    if (o != null && int.TryParse(o.ToString(), out _HdReadingDiff))
+                    object hdReadingDiffValue = row["HdReadingDiff"];
+                    int hdReadingDiff;
+                    if (hdReadingDiffValue != null && int.TryParse(hdReadingDiffValue.ToString(), out hdReadingDiff))
                     {
-                        model.HdReadingDiff = _HdReadingDiff;
+                        model.HdReadingDiff = hdReadingDiff;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IndexError"))
                 {
-                    object o = row["IndexError"];
-                    int _IndexError;
-                    if (o != null && int.TryParse(o.ToString(), out _IndexError))
+                    object indexErrorValue = row["IndexError"];
+                    int indexError;
+                    if (indexErrorValue != null && int.TryParse(indexErrorValue.ToString(), out indexError))
                     {
-                        model.IndexError = _IndexError;
+                        model.IndexError = indexError;
                     }
 
                 }
                 if (row.Table.Columns.Contains("HalfChRegZeroDiff"))
                 {
-                    object o = row["HalfChRegZeroDiff"];
-                    int _HalfChRegZeroDiff;
-                    if (o != null && int.TryParse(o.ToString(), out _HalfChRegZeroDiff))
+                    object halfChRegZeroDiffValue = row["HalfChRegZeroDiff"];
+                    int halfChRegZeroDiff;
+                    if (halfChRegZeroDiffValue != null && int.TryParse(halfChRegZeroDiffValue.ToString(), out halfChRegZeroDiff))
                     {
-                        model.HalfChRegZeroDiff = _HalfChRegZeroDiff;
+                        model.HalfChRegZeroDiff = halfChRegZeroDiff;
                     }
 
                 }
                 if (row.Table.Columns.Contains("BetweenChRegZeroDiff"))
                 {
-                    object o = row["BetweenChRegZeroDiff"];
-                    int _BetweenChRegZeroDiff;
-                    if (o != null && int.TryParse(o.ToString(), out _BetweenChRegZeroDiff))
+                    object betweenChRegZeroDiffValue = row["BetweenChRegZeroDiff"];
+                    int betweenChRegZeroDiff;
+                    if (betweenChRegZeroDiffValue != null && int.TryParse(betweenChRegZeroDiffValue.ToString(), out betweenChRegZeroDiff))
                     {
-                        model.BetweenChRegZeroDiff = _BetweenChRegZeroDiff;
+                        model.BetweenChRegZeroDiff = betweenChRegZeroDiff;
                     }
 
                 }
                 if (row.Table.Columns.Contains("BetweenCh2CDiff"))
                 {
-                    object o = row["BetweenCh2CDiff"];
-                    int _BetweenCh2CDiff;
-                    if (o != null && int.TryParse(o.ToString(), out _BetweenCh2CDiff))
+                    object betweenCh2CDiffValue = row["BetweenCh2CDiff"];
+                    int betweenCh2CDiff;
+                    if (betweenCh2CDiffValue != null && int.TryParse(betweenCh2CDiffValue.ToString(), out betweenCh2CDiff))
                     {
-                        model.BetweenCh2CDiff = _BetweenCh2CDiff;
+                        model.BetweenCh2CDiff = betweenCh2CDiff;
                     }
 
                 }
                 if (row.Table.Columns.Contains("BetweenChIndexErrorDiff"))
                 {
-                    object o = row["BetweenChIndexErrorDiff"];
-                    int _BetweenChIndexErrorDiff;
-                    if (o != null && int.TryParse(o.ToString(), out _BetweenChIndexErrorDiff))
+                    object betweenChIndexErrorDiffValue = row["BetweenChIndexErrorDiff"];
+                    int betweenChIndexErrorDiff;
+                    if (betweenChIndexErrorDiffValue != null && int.TryParse(betweenChIndexErrorDiffValue.ToString(), out betweenChIndexErrorDiff))
                     {
-                        model.BetweenChIndexErrorDiff = _BetweenChIndexErrorDiff;
+                        model.BetweenChIndexErrorDiff = betweenChIndexErrorDiff;
                     }
 
                 }
                 if (row.Table.Columns.Contains("BetweenChSdDiff"))
                 {
-                    object o = row["BetweenChSdDiff"];
-                    int _BetweenChSdDiff;
-                    if (o != null && int.TryParse(o.ToString(), out _BetweenChSdDiff))
+                    object betweenChSdDiffValue = row["BetweenChSdDiff"];
+                    int betweenChSdDiff;
+                    if (betweenChSdDiffValue != null && int.TryParse(betweenChSdDiffValue.ToString(), out betweenChSdDiff))
                     {
-                        model.BetweenChSdDiff = _BetweenChSdDiff;
+                        model.BetweenChSdDiff = betweenChSdDiff;
                     }
 
                 }
                 if (row.Table.Columns.Contains("dSD"))
                 {
-                    object o = row["dSD"];
-                    int _dSD;
-                    if (o != null && int.TryParse(o.ToString(), out _dSD))
+                    object dSDValue = row["dSD"];
+                    int dSD;
+                    if (dSDValue != null && int.TryParse(dSDValue.ToString(), out dSD))
                     {
-                        model.dSD = _dSD;
+                        model.dSD = dSD;
                     }
 
                 }
                 if (row.Table.Columns.Contains("CloseInstrument"))
                 {
-                    object o = row["CloseInstrument"];
-                    if (o != null)
+                    object closeInstrumentValue = row["CloseInstrument"];
+                    if (closeInstrumentValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool closeInstrument;
+                        if (!bool.TryParse(closeInstrumentValue.ToString(), out closeInstrument))
                         {
-                            value = o.ToString() == "1";
+                            closeInstrument = closeInstrumentValue.ToString() == "1";
                         }
-                        model.CloseInstrument = value;
+                        model.CloseInstrument = closeInstrument;
                     }
 
                 }
                 if (row.Table.Columns.Contains("InstruMaxNoResponseTime"))
                 {
-                    object o = row["InstruMaxNoResponseTime"];
-                    int _InstruMaxNoResponseTime;
-                    if (o != null && int.TryParse(o.ToString(), out _InstruMaxNoResponseTime))
+                    object instruMaxNoResponseTimeValue = row["InstruMaxNoResponseTime"];
+                    int instruMaxNoResponseTime;
+                    if (instruMaxNoResponseTimeValue != null && int.TryParse(instruMaxNoResponseTimeValue.ToString(), out instruMaxNoResponseTime))
                     {
-                        model.InstruMaxNoResponseTime = _InstruMaxNoResponseTime;
+                        model.InstruMaxNoResponseTime = instruMaxNoResponseTime;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IgnoreSomeTsWarning"))
                 {
-                    object o = row["IgnoreSomeTsWarning"];
-                    if (o != null)
+                    object ignoreSomeTsWarningValue = row["IgnoreSomeTsWarning"];
+                    if (ignoreSomeTsWarningValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool ignoreSomeTsWarning;
+                        if (!bool.TryParse(ignoreSomeTsWarningValue.ToString(), out ignoreSomeTsWarning))
                         {
-                            value = o.ToString() == "1";
+                            ignoreSomeTsWarning = ignoreSomeTsWarningValue.ToString() == "1";
                         }
-                        model.IgnoreSomeTsWarning = value;
+                        model.IgnoreSomeTsWarning = ignoreSomeTsWarning;
                     }
 
                 }
                 if (row.Table.Columns.Contains("CheckPOON"))
                 {
-                    object o = row["CheckPOON"];
-                    if (o != null)
+                    object checkPOONValue = row["CheckPOON"];
+                    if (checkPOONValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool checkPOON;
+                        if (!bool.TryParse(checkPOONValue.ToString(), out checkPOON))
                         {
-                            value = o.ToString() == "1";
+                            checkPOON = checkPOONValue.ToString() == "1";
                         }
-                        model.CheckPOON = value;
+                        model.CheckPOON = checkPOON;
                     }
 
                 }
                 if (row.Table.Columns.Contains("MaxCycMsTime"))
                 {
-                    object o = row["MaxCycMsTime"];
-                    int _MaxCycMsTime;
-                    if (o != null && int.TryParse(o.ToString(), out _MaxCycMsTime))
+                    object maxCycMsTimeValue = row["MaxCycMsTime"];
+                    int maxCycMsTime;
+                    if (maxCycMsTimeValue != null && int.TryParse(maxCycMsTimeValue.ToString(), out maxCycMsTime))
                     {
-                        model.MaxCycMsTime = _MaxCycMsTime;
+                        model.MaxCycMsTime = maxCycMsTime;
                     }
 
                 }
                 if (row.Table.Columns.Contains("RestrictCycMsTime"))
                 {
-                    object o = row["RestrictCycMsTime"];
-                    if (o != null)
+                    object restrictCycMsTimeValue = row["RestrictCycMsTime"];
+                    if (restrictCycMsTimeValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool restrictCycMsTime;
+                        if (!bool.TryParse(restrictCycMsTimeValue.ToString(), out restrictCycMsTime))
                         {
-                            value = o.ToString() == "1";
+                            restrictCycMsTime = restrictCycMsTimeValue.ToString() == "1";
                         }
-                        model.RestrictCycMsTime = value;
+                        model.RestrictCycMsTime = restrictCycMsTime;
                     }
 
                 }
                 if (row.Table.Columns.Contains("CheckAngle"))
                 {
-                    object o = row["CheckAngle"];
-                    if (o != null)
+                    object checkAngleValue = row["CheckAngle"];
+                    if (checkAngleValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool checkAngle;
+                        if (!bool.TryParse(checkAngleValue.ToString(), out checkAngle))
                         {
-                            value = o.ToString() == "1";
+                            checkAngle = checkAngleValue.ToString() == "1";
                         }
-                        model.CheckAngle = value;
+                        model.CheckAngle = checkAngle;
                     }
 
                 }
                 if (row.Table.Columns.Contains("ReSearchTime"))
                 {
-                    object o = row["ReSearchTime"];
-                    int _ReSearchTime;
-                    if (o != null && int.TryParse(o.ToString(), out _ReSearchTime))
+                    object reSearchTimeValue = row["ReSearchTime"];
+                    int reSearchTime;
+                    if (reSearchTimeValue != null && int.TryParse(reSearchTimeValue.ToString(), out reSearchTime))
                     {
-                        model.ReSearchTime = _ReSearchTime;
+                        model.ReSearchTime = reSearchTime;
                     }
 
                 }
                 if (row.Table.Columns.Contains("CpExtraReSearchTime"))
                 {
-                    object o = row["CpExtraReSearchTime"];
-                    int _CpExtraReSearchTime;
-                    if (o != null && int.TryParse(o.ToString(), out _CpExtraReSearchTime))
+                    object cpExtraReSearchTimeValue = row["CpExtraReSearchTime"];
+                    int cpExtraReSearchTime;
+                    if (cpExtraReSearchTimeValue != null && int.TryParse(cpExtraReSearchTimeValue.ToString(), out cpExtraReSearchTime))
                     {
-                        model.CpExtraReSearchTime = _CpExtraReSearchTime;
+                        model.CpExtraReSearchTime = cpExtraReSearchTime;
                     }
 
                 }
                 if (row.Table.Columns.Contains("AutoPause"))
                 {
-                    object o = row["AutoPause"];
-                    if (o != null)
+                    object autoPauseValue = row["AutoPause"];
+                    if (autoPauseValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool autoPause;
+                        if (!bool.TryParse(autoPauseValue.ToString(), out autoPause))
                         {
-                            value = o.ToString() == "1";
+                            autoPause = autoPauseValue.ToString() == "1";
                         }
-                        model.AutoPause = value;
+                        model.AutoPause = autoPause;
                     }
 
                 }
                 if (row.Table.Columns.Contains("AlwaysCW"))
                 {
-                    object o = row["AlwaysCW"];
-                    if (o != null)
+                    object alwaysCWValue = row["AlwaysCW"];
+                    if (alwaysCWValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool alwaysCW;
+                        if (!bool.TryParse(alwaysCWValue.ToString(), out alwaysCW))
                         {
-                            value = o.ToString() == "1";
+                            alwaysCW = alwaysCWValue.ToString() == "1";
                         }
-                        model.AlwaysCW = value;
+                        model.AlwaysCW = alwaysCW;
                     }
 
                 }
                 if (row.Table.Columns.Contains("AutoUpdateStudyPoint"))
                 {
-                    object o = row["AutoUpdateStudyPoint"];
-                    if (o != null)
+                    object autoUpdateStudyPointValue = row["AutoUpdateStudyPoint"];
+                    if (autoUpdateStudyPointValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool autoUpdateStudyPoint;
+                        if (!bool.TryParse(autoUpdateStudyPointValue.ToString(), out autoUpdateStudyPoint))
                         {
-                            value = o.ToString() == "1";
+                            autoUpdateStudyPoint = autoUpdateStudyPointValue.ToString() == "1";
                         }
-                        model.AutoUpdateStudyPoint = value;
+                        model.AutoUpdateStudyPoint = autoUpdateStudyPoint;
                     }
 
                 }
                 if (row.Table.Columns.Contains("TurningAngleRegis"))
                 {
-                    object o = row["TurningAngleRegis"];
-                    double _TurningAngleRegis;
+                    object turningAngleRegisValue = row["TurningAngleRegis"];
+                    double turningAngleRegis;
                     // double.TryParse uses the current culture and allows thousands separators.
                     // Under a culture whose group separator is ".", text such as "1.5" parses as
                     // 15 rather than failing. A double-typed column still round-trips, because
                     // ToString() uses the same culture.
-                    if (o != null && double.TryParse(o.ToString(), out _TurningAngleRegis))
+                    if (turningAngleRegisValue != null && double.TryParse(turningAngleRegisValue.ToString(), out turningAngleRegis))
                     {
-                        model.TurningAngleRegis = _TurningAngleRegis;
+                        model.TurningAngleRegis = turningAngleRegis;
                     }
 
                 }
                 if (row.Table.Columns.Contains("PowerOffAllowInterval"))
                 {
-                    object o = row["PowerOffAllowInterval"];
-                    int _PowerOffAllowInterval;
-                    if (o != null && int.TryParse(o.ToString(), out _PowerOffAllowInterval))
+                    object powerOffAllowIntervalValue = row["PowerOffAllowInterval"];
+                    int powerOffAllowInterval;
+                    if (powerOffAllowIntervalValue != null && int.TryParse(powerOffAllowIntervalValue.ToString(), out powerOffAllowInterval))
                     {
-                        model.PowerOffAllowInterval = _PowerOffAllowInterval;
+                        model.PowerOffAllowInterval = powerOffAllowInterval;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IsHdGrossErrorCheck"))
                 {
-                    object o = row["IsHdGrossErrorCheck"];
-                    if (o != null)
+                    object isHdGrossErrorCheckValue = row["IsHdGrossErrorCheck"];
+                    if (isHdGrossErrorCheckValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isHdGrossErrorCheck;
+                        if (!bool.TryParse(isHdGrossErrorCheckValue.ToString(), out isHdGrossErrorCheck))
                         {
-                            value = o.ToString() == "1";
+                            isHdGrossErrorCheck = isHdGrossErrorCheckValue.ToString() == "1";
                         }
-                        model.IsHdGrossErrorCheck = value;
+                        model.IsHdGrossErrorCheck = isHdGrossErrorCheck;
                     }
 
                 }
                 if (row.Table.Columns.Contains("RestartCycAndInstruWhileNoResponse"))
                 {
-                    object o = row["RestartCycAndInstruWhileNoResponse"];
-                    if (o != null)
+                    object restartCycAndInstruWhileNoResponseValue = row["RestartCycAndInstruWhileNoResponse"];
+                    if (restartCycAndInstruWhileNoResponseValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool restartCycAndInstruWhileNoResponse;
+                        if (!bool.TryParse(restartCycAndInstruWhileNoResponseValue.ToString(), out restartCycAndInstruWhileNoResponse))
                         {
-                            value = o.ToString() == "1";
+                            restartCycAndInstruWhileNoResponse = restartCycAndInstruWhileNoResponseValue.ToString() == "1";
                         }
-                        model.RestartCycAndInstruWhileNoResponse = value;
+                        model.RestartCycAndInstruWhileNoResponse = restartCycAndInstruWhileNoResponse;
                     }
 
                 }
                 if (row.Table.Columns.Contains("PowerOffIntervalWhileNoResponse"))
                 {
-                    object o = row["PowerOffIntervalWhileNoResponse"];
-                    int _PowerOffIntervalWhileNoResponse;
-                    if (o != null && int.TryParse(o.ToString(), out _PowerOffIntervalWhileNoResponse))
+                    object powerOffIntervalWhileNoResponseValue = row["PowerOffIntervalWhileNoResponse"];
+                    int powerOffIntervalWhileNoResponse;
+                    if (powerOffIntervalWhileNoResponseValue != null && int.TryParse(powerOffIntervalWhileNoResponseValue.ToString(), out powerOffIntervalWhileNoResponse))
                     {
-                        model.PowerOffIntervalWhileNoResponse = _PowerOffIntervalWhileNoResponse;
+                        model.PowerOffIntervalWhileNoResponse = powerOffIntervalWhileNoResponse;
                     }
 
                 }
                 if (row.Table.Columns.Contains("CpExtraMsTime"))
                 {
-                    object o = row["CpExtraMsTime"];
-                    int _CpExtraMsTime;
-                    if (o != null && int.TryParse(o.ToString(), out _CpExtraMsTime))
+                    object cpExtraMsTimeValue = row["CpExtraMsTime"];
+                    int cpExtraMsTime;
+                    if (cpExtraMsTimeValue != null && int.TryParse(cpExtraMsTimeValue.ToString(), out cpExtraMsTime))
                     {
-                        model.CpExtraMsTime = _CpExtraMsTime;
+                        model.CpExtraMsTime = cpExtraMsTime;
                     }
 
                 }
                 if (row.Table.Columns.Contains("LRdSd"))
                 {
-                    object o = row["LRdSd"];
-                    double _LRdSd;
+                    object lRdSdValue = row["LRdSd"];
+                    double lRdSd;
                     // This is parsed like TurningAngleRegis, so the same culture rule applies to
                     // the separator.
-                    if (o != null && double.TryParse(o.ToString(), out _LRdSd))
+                    if (lRdSdValue != null && double.TryParse(lRdSdValue.ToString(), out lRdSd))
                     {
-                        model.LRdSd = _LRdSd;
+                        model.LRdSd = lRdSd;
                     }
 
                 }
                 if (row.Table.Columns.Contains("IsSkipAtFirstError"))
                 {
-                    object o = row["IsSkipAtFirstError"];
-                    if (o != null)
+                    object isSkipAtFirstErrorValue = row["IsSkipAtFirstError"];
+                    if (isSkipAtFirstErrorValue != null)
                     {
-                        bool value;
-                        if (!bool.TryParse(o.ToString(), out value))
+                        bool isSkipAtFirstError;
+                        if (!bool.TryParse(isSkipAtFirstErrorValue.ToString(), out isSkipAtFirstError))
                         {
-                            value = o.ToString() == "1";
+                            isSkipAtFirstError = isSkipAtFirstErrorValue.ToString() == "1";
                         }
-                        model.IsSkipAtFirstError = value;
+                        model.IsSkipAtFirstError = isSkipAtFirstError;
                     }
 
                 }

@@ -53,46 +53,46 @@ namespace TMOS_BLL
                 // default that the constructor gave it, so a partial SELECT still yields a record.
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var cell = row["ID"];
-                    long data;
+                    var idValue = row["ID"];
+                    long id;
                     // The cell is converted to text and then parsed. That way the same code
                     // accepts a numeric cell, a string cell or a cell of another integer type. A
                     // DBNull cell or non-numeric text fails the parse, and the property keeps its
                     // default instead of throwing.
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        item.ID = data;
+                        item.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var cell = row["TaskId"];
-                    long data;
+                    var taskIdValue = row["TaskId"];
+                    long taskId;
                     // A value outside the long range fails TryParse and is skipped, so no overflow
                     // exception reaches the catch.
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out taskId))
                     {
-                        item.TaskId = data;
+                        item.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("ArgsType"))
                 {
-                    var cell = row["ArgsType"];
-                    int data;
+                    var argsTypeValue = row["ArgsType"];
+                    int argsType;
                     // The int parse rejects fractional text such as "2.0" and values above
                     // int.MaxValue. In both cases ArgsType stays at its default.
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    if (argsTypeValue != null && int.TryParse(argsTypeValue.ToString(), out argsType))
                     {
-                        item.ArgsType = data;
+                        item.ArgsType = argsType;
                     }
                 }
                 if (row.Table.Columns.Contains("UserData"))
                 {
-                    var cell = row["UserData"];
+                    var userDataValue = row["UserData"];
                     // A DataRow indexer returns DBNull.Value rather than null for an empty cell,
                     // so this check lets DBNull through. UserData then receives DBNull's text form
                     // instead of staying at its default.
-                    if (cell != null)
+                    if (userDataValue != null)
                     {
                         item.UserData = row["UserData"].ToString();
                     }
@@ -148,107 +148,107 @@ namespace TMOS_BLL
                 StationTaskState item = new StationTaskState();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var cell = row["ID"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var idValue = row["ID"];
+                    long id;
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        item.ID = data;
+                        item.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("CYC"))
                 {
-                    var cell = row["CYC"];
-                    int data;
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    var cycValue = row["CYC"];
+                    int cyc;
+                    if (cycValue != null && int.TryParse(cycValue.ToString(), out cyc))
                     {
-                        item.CYC = data;
+                        item.CYC = cyc;
                     }
                 }
                 if (row.Table.Columns.Contains("CH"))
                 {
-                    var cell = row["CH"];
-                    int data;
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    var chValue = row["CH"];
+                    int ch;
+                    if (chValue != null && int.TryParse(chValue.ToString(), out ch))
                     {
-                        item.CH = data;
+                        item.CH = ch;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var cell = row["TaskId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var taskIdValue = row["TaskId"];
+                    long taskId;
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out taskId))
                     {
-                        item.TaskId = data;
+                        item.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    var cell = row["StationId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var stationIdValue = row["StationId"];
+                    long stationId;
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out stationId))
                     {
-                        item.StationId = data;
+                        item.StationId = stationId;
                     }
                 }
                 if (row.Table.Columns.Contains("TeamId"))
                 {
-                    var cell = row["TeamId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var teamIdValue = row["TeamId"];
+                    long teamId;
+                    if (teamIdValue != null && long.TryParse(teamIdValue.ToString(), out teamId))
                     {
-                        item.TeamId = data;
+                        item.TeamId = teamId;
                     }
                 }
                 if (row.Table.Columns.Contains("TeamSize"))
                 {
-                    var cell = row["TeamSize"];
+                    var teamSizeValue = row["TeamSize"];
                     // TeamSize is read as a long, like the id columns. A cell holding "3" gives 3,
                     // and "3.5" leaves the default.
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    long teamSize;
+                    if (teamSizeValue != null && long.TryParse(teamSizeValue.ToString(), out teamSize))
                     {
-                        item.TeamSize = data;
+                        item.TeamSize = teamSize;
                     }
                 }
                 if (row.Table.Columns.Contains("CurrentPointId"))
                 {
-                    var cell = row["CurrentPointId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var currentPointIdValue = row["CurrentPointId"];
+                    long currentPointId;
+                    if (currentPointIdValue != null && long.TryParse(currentPointIdValue.ToString(), out currentPointId))
                     {
-                        item.CurrentPointId = data;
+                        item.CurrentPointId = currentPointId;
                     }
                 }
                 if (row.Table.Columns.Contains("IsLeftSide"))
                 {
-                    var cell = row["IsLeftSide"];
-                    if (cell != null)
+                    var isLeftSideValue = row["IsLeftSide"];
+                    if (isLeftSideValue != null)
                     {
                         // Text such as "True" or "false" goes through bool.TryParse. Any other
                         // text counts as true only when it is exactly "1". For example, "1" gives
                         // true, while "0", "yes" and DBNull give false.
-                        if (!bool.TryParse(cell.ToString(), out bool data))
+                        if (!bool.TryParse(isLeftSideValue.ToString(), out bool isLeftSide))
                         {
-                            data = cell.ToString() == "1";
+                            isLeftSide = isLeftSideValue.ToString() == "1";
                         }
                         // Unlike the numeric columns, this assignment always runs once the column
                         // exists. An unreadable cell therefore overwrites the default with false
                         // rather than leaving it alone.
-                        item.IsLeftSide = data;
+                        item.IsLeftSide = isLeftSide;
                     }
                 }
                 if (row.Table.Columns.Contains("UsedMsMethod"))
                 {
-                    var cell = row["UsedMsMethod"];
-                    int data;
+                    var usedMsMethodValue = row["UsedMsMethod"];
+                    int usedMsMethod;
                     // The number is cast to MsMethod without a range check. Any int that parses is
                     // stored, even one that matches no named member.
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    if (usedMsMethodValue != null && int.TryParse(usedMsMethodValue.ToString(), out usedMsMethod))
                     {
                         // The cast keeps the raw number. For example, a cell holding 7 becomes
                         // (MsMethod)7 whether or not that value is defined.
-                        item.UsedMsMethod = (TsControlor.Model.MsMethod)data;
+                        item.UsedMsMethod = (TsControlor.Model.MsMethod)usedMsMethod;
                     }
                 }
 
@@ -294,54 +294,54 @@ namespace TMOS_BLL
                 TaskTeam item = new TaskTeam();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var cell = row["ID"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var idValue = row["ID"];
+                    long id;
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        item.ID = data;
+                        item.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var cell = row["TaskId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var taskIdValue = row["TaskId"];
+                    long taskId;
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out taskId))
                     {
-                        item.TaskId = data;
+                        item.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("TeamId"))
                 {
-                    var cell = row["TeamId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var teamIdValue = row["TeamId"];
+                    long teamId;
+                    if (teamIdValue != null && long.TryParse(teamIdValue.ToString(), out teamId))
                     {
-                        item.TeamId = data;
+                        item.TeamId = teamId;
                     }
                 }
                 if (row.Table.Columns.Contains("BaseDirPointId"))
                 {
-                    var cell = row["BaseDirPointId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var baseDirPointIdValue = row["BaseDirPointId"];
+                    long baseDirPointId;
+                    if (baseDirPointIdValue != null && long.TryParse(baseDirPointIdValue.ToString(), out baseDirPointId))
                     {
-                        item.BaseDirPointId = data;
+                        item.BaseDirPointId = baseDirPointId;
                     }
                 }
                 if (row.Table.Columns.Contains("TeamName"))
                 {
-                    var cell = row["TeamName"];
+                    var teamNameValue = row["TeamName"];
                     // As with the other text columns, DBNull passes this check and is stored as
                     // its text form.
-                    if (cell != null)
+                    if (teamNameValue != null)
                     {
                         item.TeamName = row["TeamName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("BaseDir"))
                 {
-                    var cell = row["BaseDir"];
-                    if (cell != null)
+                    var baseDirValue = row["BaseDir"];
+                    if (baseDirValue != null)
                     {
                         item.BaseDir = row["BaseDir"].ToString();
                     }
@@ -403,169 +403,169 @@ namespace TMOS_BLL
                 TempPressureProviderInfo item = new TempPressureProviderInfo();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var cell = row["ID"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var idValue = row["ID"];
+                    long id;
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        item.ID = data;
+                        item.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("ProviderName"))
                 {
-                    var cell = row["ProviderName"];
-                    if (cell != null)
+                    var providerNameValue = row["ProviderName"];
+                    if (providerNameValue != null)
                     {
                         item.ProviderName = row["ProviderName"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("InstrumentId"))
                 {
-                    var cell = row["InstrumentId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var instrumentIdValue = row["InstrumentId"];
+                    long instrumentId;
+                    if (instrumentIdValue != null && long.TryParse(instrumentIdValue.ToString(), out instrumentId))
                     {
-                        item.InstrumentId = data;
+                        item.InstrumentId = instrumentId;
                     }
                 }
                 if (row.Table.Columns.Contains("UserData"))
                 {
-                    var cell = row["UserData"];
-                    if (cell != null)
+                    var userDataValue = row["UserData"];
+                    if (userDataValue != null)
                     {
                         item.UserData = row["UserData"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("SeverIp"))
                 {
-                    var cell = row["SeverIp"];
-                    if (cell != null)
+                    var severIpValue = row["SeverIp"];
+                    if (severIpValue != null)
                     {
                         item.SeverIp = row["SeverIp"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("SeverPort"))
                 {
-                    var cell = row["SeverPort"];
+                    var severPortValue = row["SeverPort"];
                     // The port must parse as an int. A non-numeric cell leaves the default port.
-                    int data;
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    int severPort;
+                    if (severPortValue != null && int.TryParse(severPortValue.ToString(), out severPort))
                     {
-                        item.SeverPort = data;
+                        item.SeverPort = severPort;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxTempMeanError"))
                 {
-                    var cell = row["MaxTempMeanError"];
+                    var maxTempMeanErrorValue = row["MaxTempMeanError"];
                     // The limits below are stored independently. Nothing here checks that a Min
                     // value is below its Max.
-                    double data;
+                    double maxTempMeanError;
                     // Doubles are parsed with the current culture. Text written with a different
                     // decimal separator than the running machine uses can fail the parse or be
                     // read with a different value, and then the limit keeps its default.
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    if (maxTempMeanErrorValue != null && double.TryParse(maxTempMeanErrorValue.ToString(), out maxTempMeanError))
                     {
-                        item.MaxTempMeanError = data;
+                        item.MaxTempMeanError = maxTempMeanError;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxPressMeanError"))
                 {
-                    var cell = row["MaxPressMeanError"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var maxPressMeanErrorValue = row["MaxPressMeanError"];
+                    double maxPressMeanError;
+                    if (maxPressMeanErrorValue != null && double.TryParse(maxPressMeanErrorValue.ToString(), out maxPressMeanError))
                     {
-                        item.MaxPressMeanError = data;
+                        item.MaxPressMeanError = maxPressMeanError;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxHumidityMeanError"))
                 {
-                    var cell = row["MaxHumidityMeanError"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var maxHumidityMeanErrorValue = row["MaxHumidityMeanError"];
+                    double maxHumidityMeanError;
+                    if (maxHumidityMeanErrorValue != null && double.TryParse(maxHumidityMeanErrorValue.ToString(), out maxHumidityMeanError))
                     {
-                        item.MaxHumidityMeanError = data;
+                        item.MaxHumidityMeanError = maxHumidityMeanError;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxTemp"))
                 {
-                    var cell = row["MaxTemp"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var maxTempValue = row["MaxTemp"];
+                    double maxTemp;
+                    if (maxTempValue != null && double.TryParse(maxTempValue.ToString(), out maxTemp))
                     {
-                        item.MaxTemp = data;
+                        item.MaxTemp = maxTemp;
                     }
                 }
                 if (row.Table.Columns.Contains("MinTemp"))
                 {
-                    var cell = row["MinTemp"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var minTempValue = row["MinTemp"];
+                    double minTemp;
+                    if (minTempValue != null && double.TryParse(minTempValue.ToString(), out minTemp))
                     {
-                        item.MinTemp = data;
+                        item.MinTemp = minTemp;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxPress"))
                 {
-                    var cell = row["MaxPress"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var maxPressValue = row["MaxPress"];
+                    double maxPress;
+                    if (maxPressValue != null && double.TryParse(maxPressValue.ToString(), out maxPress))
                     {
-                        item.MaxPress = data;
+                        item.MaxPress = maxPress;
                     }
                 }
                 if (row.Table.Columns.Contains("MinPress"))
                 {
-                    var cell = row["MinPress"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var minPressValue = row["MinPress"];
+                    double minPress;
+                    if (minPressValue != null && double.TryParse(minPressValue.ToString(), out minPress))
                     {
-                        item.MinPress = data;
+                        item.MinPress = minPress;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxHumidity"))
                 {
-                    var cell = row["MaxHumidity"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var maxHumidityValue = row["MaxHumidity"];
+                    double maxHumidity;
+                    if (maxHumidityValue != null && double.TryParse(maxHumidityValue.ToString(), out maxHumidity))
                     {
-                        item.MaxHumidity = data;
+                        item.MaxHumidity = maxHumidity;
                     }
                 }
                 if (row.Table.Columns.Contains("MinHumidity"))
                 {
-                    var cell = row["MinHumidity"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var minHumidityValue = row["MinHumidity"];
+                    double minHumidity;
+                    if (minHumidityValue != null && double.TryParse(minHumidityValue.ToString(), out minHumidity))
                     {
-                        item.MinHumidity = data;
+                        item.MinHumidity = minHumidity;
                     }
                 }
                 if (row.Table.Columns.Contains("ReadInterval"))
                 {
-                    var cell = row["ReadInterval"];
+                    var readIntervalValue = row["ReadInterval"];
                     // The timing values are read as ints, so fractional text leaves their
                     // defaults.
-                    int data;
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    int readInterval;
+                    if (readIntervalValue != null && int.TryParse(readIntervalValue.ToString(), out readInterval))
                     {
-                        item.ReadInterval = data;
+                        item.ReadInterval = readInterval;
                     }
                 }
                 if (row.Table.Columns.Contains("MinReadTime"))
                 {
-                    var cell = row["MinReadTime"];
-                    int data;
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    var minReadTimeValue = row["MinReadTime"];
+                    int minReadTime;
+                    if (minReadTimeValue != null && int.TryParse(minReadTimeValue.ToString(), out minReadTime))
                     {
-                        item.MinReadTime = data;
+                        item.MinReadTime = minReadTime;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxReadTime"))
                 {
-                    var cell = row["MaxReadTime"];
-                    int data;
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    var maxReadTimeValue = row["MaxReadTime"];
+                    int maxReadTime;
+                    if (maxReadTimeValue != null && int.TryParse(maxReadTimeValue.ToString(), out maxReadTime))
                     {
-                        item.MaxReadTime = data;
+                        item.MaxReadTime = maxReadTime;
                     }
                 }
 
@@ -610,45 +610,45 @@ namespace TMOS_BLL
                 ThreeDPointGroup item = new ThreeDPointGroup();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var cell = row["ID"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var idValue = row["ID"];
+                    long id;
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        item.ID = data;
+                        item.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("FitType"))
                 {
-                    var cell = row["FitType"];
-                    int data;
+                    var fitTypeValue = row["FitType"];
+                    int fitType;
                     // FitType is cast from the stored int without checking that it names a defined
                     // member.
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    if (fitTypeValue != null && int.TryParse(fitTypeValue.ToString(), out fitType))
                     {
-                        item.FitType = (TMOS_DAL.MODEL.FitType)data;
+                        item.FitType = (TMOS_DAL.MODEL.FitType)fitType;
                     }
                 }
                 if (row.Table.Columns.Contains("Name"))
                 {
-                    var cell = row["Name"];
-                    if (cell != null)
+                    var nameValue = row["Name"];
+                    if (nameValue != null)
                     {
                         item.Name = row["Name"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("IsChoosed"))
                 {
-                    var cell = row["IsChoosed"];
-                    if (cell != null)
+                    var isChoosedValue = row["IsChoosed"];
+                    if (isChoosedValue != null)
                     {
                         // The same rule applies as for IsLeftSide. "True" and "False" parse
                         // directly, "1" means true, and anything else, including DBNull, sets
                         // false.
-                        if (!bool.TryParse(cell.ToString(), out bool data))
+                        if (!bool.TryParse(isChoosedValue.ToString(), out bool isChoosed))
                         {
-                            data = cell.ToString() == "1";
+                            isChoosed = isChoosedValue.ToString() == "1";
                         }
-                        item.IsChoosed = data;
+                        item.IsChoosed = isChoosed;
                     }
                 }
 
@@ -698,75 +698,75 @@ namespace TMOS_BLL
                 ThreeDPointGroupMember item = new ThreeDPointGroupMember();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var cell = row["ID"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var idValue = row["ID"];
+                    long id;
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        item.ID = data;
+                        item.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
-                    var cell = row["POINT_NAME"];
-                    if (cell != null)
+                    var pointNameValue = row["POINT_NAME"];
+                    if (pointNameValue != null)
                     {
                         item.POINT_NAME = row["POINT_NAME"].ToString();
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
                 {
-                    var cell = row["PointId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var pointIdValue = row["PointId"];
+                    long pointId;
+                    if (pointIdValue != null && long.TryParse(pointIdValue.ToString(), out pointId))
                     {
-                        item.PointId = data;
+                        item.PointId = pointId;
                     }
                 }
                 if (row.Table.Columns.Contains("GroupId"))
                 {
-                    var cell = row["GroupId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var groupIdValue = row["GroupId"];
+                    long groupId;
+                    if (groupIdValue != null && long.TryParse(groupIdValue.ToString(), out groupId))
                     {
-                        item.GroupId = data;
+                        item.GroupId = groupId;
                     }
                 }
                 // StudyPoint is read first, because N, E and Z are stored on it.
                 if (row.Table.Columns.Contains("StudyPoint"))
                 {
-                    var cell = row["StudyPoint"];
-                    if (cell != null)
+                    var studyPointValue = row["StudyPoint"];
+                    if (studyPointValue != null)
                     {
-                        item.StudyPoint = cell as StudyPoint ?? item.StudyPoint;
+                        item.StudyPoint = studyPointValue as StudyPoint ?? item.StudyPoint;
                     }
                 }
                 if (row.Table.Columns.Contains("N"))
                 {
-                    var cell = row["N"];
-                    double data;
+                    var nValue = row["N"];
+                    double n;
                     // Coordinates are parsed as doubles with the current culture, so the decimal
                     // separator in the stored text must match the machine's culture.
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    if (nValue != null && double.TryParse(nValue.ToString(), out n))
                     {
-                        item.N = data;
+                        item.N = n;
                     }
                 }
                 if (row.Table.Columns.Contains("E"))
                 {
-                    var cell = row["E"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var eValue = row["E"];
+                    double e;
+                    if (eValue != null && double.TryParse(eValue.ToString(), out e))
                     {
-                        item.E = data;
+                        item.E = e;
                     }
                 }
                 if (row.Table.Columns.Contains("Z"))
                 {
-                    var cell = row["Z"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var zValue = row["Z"];
+                    double z;
+                    if (zValue != null && double.TryParse(zValue.ToString(), out z))
                     {
-                        item.Z = data;
+                        item.Z = z;
                     }
                 }
 
@@ -824,151 +824,151 @@ namespace TMOS_BLL
                 TraverseSetting item = new TraverseSetting();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var cell = row["ID"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var idValue = row["ID"];
+                    long id;
+                    if (idValue != null && long.TryParse(idValue.ToString(), out id))
                     {
-                        item.ID = data;
+                        item.ID = id;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var cell = row["TaskId"];
-                    long data;
-                    if (cell != null && long.TryParse(cell.ToString(), out data))
+                    var taskIdValue = row["TaskId"];
+                    long taskId;
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out taskId))
                     {
-                        item.TaskId = data;
+                        item.TaskId = taskId;
                     }
                 }
                 if (row.Table.Columns.Contains("CHCount"))
                 {
-                    var cell = row["CHCount"];
-                    int data;
+                    var chCountValue = row["CHCount"];
+                    int chCount;
                     // CHCount is read as an int. Fractional or out-of-range text leaves the
                     // default.
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    if (chCountValue != null && int.TryParse(chCountValue.ToString(), out chCount))
                     {
-                        item.CHCount = data;
+                        item.CHCount = chCount;
                     }
                 }
                 if (row.Table.Columns.Contains("MaxTraverseLenght"))
                 {
-                    var cell = row["MaxTraverseLenght"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var maxTraverseLenghtValue = row["MaxTraverseLenght"];
+                    double maxTraverseLenght;
+                    if (maxTraverseLenghtValue != null && double.TryParse(maxTraverseLenghtValue.ToString(), out maxTraverseLenght))
                     {
-                        item.MaxTraverseLenght = data;
+                        item.MaxTraverseLenght = maxTraverseLenght;
                     }
                 }
                 if (row.Table.Columns.Contains("AvgTraverseLenght"))
                 {
-                    var cell = row["AvgTraverseLenght"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var avgTraverseLenghtValue = row["AvgTraverseLenght"];
+                    double avgTraverseLenght;
+                    if (avgTraverseLenghtValue != null && double.TryParse(avgTraverseLenghtValue.ToString(), out avgTraverseLenght))
                     {
-                        item.AvgTraverseLenght = data;
+                        item.AvgTraverseLenght = avgTraverseLenght;
                     }
                 }
                 if (row.Table.Columns.Contains("HarMeanError"))
                 {
-                    var cell = row["HarMeanError"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var harMeanErrorValue = row["HarMeanError"];
+                    double harMeanError;
+                    if (harMeanErrorValue != null && double.TryParse(harMeanErrorValue.ToString(), out harMeanError))
                     {
-                        item.HarMeanError = data;
+                        item.HarMeanError = harMeanError;
                     }
                 }
                 if (row.Table.Columns.Contains("AvgHdMeanError"))
                 {
-                    var cell = row["AvgHdMeanError"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var avgHdMeanErrorValue = row["AvgHdMeanError"];
+                    double avgHdMeanError;
+                    if (avgHdMeanErrorValue != null && double.TryParse(avgHdMeanErrorValue.ToString(), out avgHdMeanError))
                     {
-                        item.AvgHdMeanError = data;
+                        item.AvgHdMeanError = avgHdMeanError;
                     }
                 }
                 if (row.Table.Columns.Contains("RelativeHdMeanError"))
                 {
-                    var cell = row["RelativeHdMeanError"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var relativeHdMeanErrorValue = row["RelativeHdMeanError"];
+                    double relativeHdMeanError;
+                    if (relativeHdMeanErrorValue != null && double.TryParse(relativeHdMeanErrorValue.ToString(), out relativeHdMeanError))
                     {
-                        item.RelativeHdMeanError = data;
+                        item.RelativeHdMeanError = relativeHdMeanError;
                     }
                 }
                 if (row.Table.Columns.Contains("AzimuthClosureError"))
                 {
-                    var cell = row["AzimuthClosureError"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var azimuthClosureErrorValue = row["AzimuthClosureError"];
+                    double azimuthClosureError;
+                    if (azimuthClosureErrorValue != null && double.TryParse(azimuthClosureErrorValue.ToString(), out azimuthClosureError))
                     {
-                        item.AzimuthClosureError = data;
+                        item.AzimuthClosureError = azimuthClosureError;
                     }
                 }
                 if (row.Table.Columns.Contains("TraRelatClosureError"))
                 {
-                    var cell = row["TraRelatClosureError"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var traRelatClosureErrorValue = row["TraRelatClosureError"];
+                    double traRelatClosureError;
+                    if (traRelatClosureErrorValue != null && double.TryParse(traRelatClosureErrorValue.ToString(), out traRelatClosureError))
                     {
-                        item.TraRelatClosureError = data;
+                        item.TraRelatClosureError = traRelatClosureError;
                     }
                 }
                 if (row.Table.Columns.Contains("HarDiffBetweenCh"))
                 {
-                    var cell = row["HarDiffBetweenCh"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var harDiffBetweenChValue = row["HarDiffBetweenCh"];
+                    double harDiffBetweenCh;
+                    if (harDiffBetweenChValue != null && double.TryParse(harDiffBetweenChValue.ToString(), out harDiffBetweenCh))
                     {
-                        item.HarDiffBetweenCh = data;
+                        item.HarDiffBetweenCh = harDiffBetweenCh;
                     }
                 }
                 if (row.Table.Columns.Contains("BetweenChHdDiff"))
                 {
-                    var cell = row["BetweenChHdDiff"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var betweenChHdDiffValue = row["BetweenChHdDiff"];
+                    double betweenChHdDiff;
+                    if (betweenChHdDiffValue != null && double.TryParse(betweenChHdDiffValue.ToString(), out betweenChHdDiff))
                     {
-                        item.BetweenChHdDiff = data;
+                        item.BetweenChHdDiff = betweenChHdDiff;
                     }
                 }
                 if (row.Table.Columns.Contains("VarDiffBetweenCh"))
                 {
-                    var cell = row["VarDiffBetweenCh"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var varDiffBetweenChValue = row["VarDiffBetweenCh"];
+                    double varDiffBetweenCh;
+                    if (varDiffBetweenChValue != null && double.TryParse(varDiffBetweenChValue.ToString(), out varDiffBetweenCh))
                     {
-                        item.VarDiffBetweenCh = data;
+                        item.VarDiffBetweenCh = varDiffBetweenCh;
                     }
                 }
                 if (row.Table.Columns.Contains("BetweenChIndexErrorDiff"))
                 {
-                    var cell = row["BetweenChIndexErrorDiff"];
-                    int data;
+                    var betweenChIndexErrorDiffValue = row["BetweenChIndexErrorDiff"];
+                    int betweenChIndexErrorDiff;
                     // This tolerance is read as an int while its neighbours are doubles. A stored
                     // value such as "2.5" fails this parse and leaves the default.
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    if (betweenChIndexErrorDiffValue != null && int.TryParse(betweenChIndexErrorDiffValue.ToString(), out betweenChIndexErrorDiff))
                     {
-                        item.BetweenChIndexErrorDiff = data;
+                        item.BetweenChIndexErrorDiff = betweenChIndexErrorDiff;
                     }
                 }
                 if (row.Table.Columns.Contains("DoubleCDiffInnerCh"))
                 {
-                    var cell = row["DoubleCDiffInnerCh"];
-                    double data;
-                    if (cell != null && double.TryParse(cell.ToString(), out data))
+                    var doubleCDiffInnerChValue = row["DoubleCDiffInnerCh"];
+                    double doubleCDiffInnerCh;
+                    if (doubleCDiffInnerChValue != null && double.TryParse(doubleCDiffInnerChValue.ToString(), out doubleCDiffInnerCh))
                     {
-                        item.DoubleCDiffInnerCh = data;
+                        item.DoubleCDiffInnerCh = doubleCDiffInnerCh;
                     }
                 }
                 if (row.Table.Columns.Contains("HdReadingDiff"))
                 {
-                    var cell = row["HdReadingDiff"];
+                    var hdReadingDiffValue = row["HdReadingDiff"];
                     // This is also read as an int, so fractional text leaves the default.
-                    int data;
-                    if (cell != null && int.TryParse(cell.ToString(), out data))
+                    int hdReadingDiff;
+                    if (hdReadingDiffValue != null && int.TryParse(hdReadingDiffValue.ToString(), out hdReadingDiff))
                     {
-                        item.HdReadingDiff = data;
+                        item.HdReadingDiff = hdReadingDiff;
                     }
                 }
 

@@ -23,70 +23,70 @@ namespace TMOS_BLL
                 var targetInstru = new TaskInstrument();
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var value = row["ID"];
+                    var idValue = row["ID"];
                     // DBNull is not null and gives an empty string, which fails TryParse, so a
                     // NULL database value leaves ID at its default.
-                    if (value != null && long.TryParse(value.ToString(), out long valueOut))
-                        targetInstru.ID = valueOut;
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
+                        targetInstru.ID = id;
                 }
 
 
                 if (row.Table.Columns.Contains("StationName"))
                 {
-                    var value = row["StationName"];
+                    var stationNameValue = row["StationName"];
                     // For a DBNull value this null check passes and ToString gives an empty
                     // string, so a NULL text column becomes "" and not null.
-                    if (value != null)
+                    if (stationNameValue != null)
                         targetInstru.StationName = row["StationName"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("StationId"))
                 {
-                    var value = row["StationId"];
-                    if (value != null && long.TryParse(value.ToString(), out long valueOut))
-                        targetInstru.StationId = valueOut;
+                    var stationIdValue = row["StationId"];
+                    if (stationIdValue != null && long.TryParse(stationIdValue.ToString(), out long stationId))
+                        targetInstru.StationId = stationId;
                 }
 
                 if (row.Table.Columns.Contains("TeamName"))
                 {
-                    var value = row["TeamName"];
-                    if (value != null)
+                    var teamNameValue = row["TeamName"];
+                    if (teamNameValue != null)
                         targetInstru.TeamName = row["TeamName"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("TeamId"))
                 {
-                    var value = row["TeamId"];
-                    if (value != null && long.TryParse(value.ToString(), out long valueOut))
-                        targetInstru.TeamId = valueOut;
+                    var teamIdValue = row["TeamId"];
+                    if (teamIdValue != null && long.TryParse(teamIdValue.ToString(), out long teamId))
+                        targetInstru.TeamId = teamId;
                 }
 
                 if (row.Table.Columns.Contains("BaseDir"))
                 {
-                    var value = row["BaseDir"];
-                    if (value != null)
+                    var baseDirValue = row["BaseDir"];
+                    if (baseDirValue != null)
                         targetInstru.BaseDir = row["BaseDir"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("MaxCYC"))
                 {
-                    var value = row["MaxCYC"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        targetInstru.MaxCYC = valueOut;
+                    var maxCYCValue = row["MaxCYC"];
+                    if (maxCYCValue != null && int.TryParse(maxCYCValue.ToString(), out int maxCYC))
+                        targetInstru.MaxCYC = maxCYC;
                 }
 
                 if (row.Table.Columns.Contains("NextCYC"))
                 {
-                    var value = row["NextCYC"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        targetInstru.NextCYC = valueOut;
+                    var nextCYCValue = row["NextCYC"];
+                    if (nextCYCValue != null && int.TryParse(nextCYCValue.ToString(), out int nextCYC))
+                        targetInstru.NextCYC = nextCYC;
                 }
 
                 if (row.Table.Columns.Contains("TaskId"))
                 {
-                    var value = row["TaskId"];
-                    if (value != null && long.TryParse(value.ToString(), out long valueOut))
-                        targetInstru.TaskId = valueOut;
+                    var taskIdValue = row["TaskId"];
+                    if (taskIdValue != null && long.TryParse(taskIdValue.ToString(), out long taskId))
+                        targetInstru.TaskId = taskId;
                 }
 
                 // Only returned when every lookup succeeded. The catch below swallows every
@@ -125,39 +125,39 @@ namespace TMOS_BLL
                 var targetObj = new DateTask();
                 if (row.Table.Columns.Contains("END_DATE"))
                 {
-                    var value = row["END_DATE"];
+                    var endDateValue = row["END_DATE"];
                     // A NULL or unparsable date leaves END_DATE at its default and does not fail
                     // the row.
-                    if (value != null && DateTime.TryParse(value.ToString(), out DateTime valueOut))
-                        targetObj.END_DATE = valueOut;
+                    if (endDateValue != null && DateTime.TryParse(endDateValue.ToString(), out DateTime endDate))
+                        targetObj.END_DATE = endDate;
                 }
 
                 if (row.Table.Columns.Contains("START_DATE"))
                 {
-                    var value = row["START_DATE"];
-                    if (value != null && DateTime.TryParse(value.ToString(), out DateTime valueOut))
-                        targetObj.START_DATE = valueOut;
+                    var startDateValue = row["START_DATE"];
+                    if (startDateValue != null && DateTime.TryParse(startDateValue.ToString(), out DateTime startDate))
+                        targetObj.START_DATE = startDate;
                 }
 
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var value = row["ID"];
-                    if (value != null)
-                        if (long.TryParse(value.ToString(), out long valueOut))
-                            targetObj.ID = valueOut;
+                    var idValue = row["ID"];
+                    if (idValue != null)
+                        if (long.TryParse(idValue.ToString(), out long id))
+                            targetObj.ID = id;
                 }
 
                 if (row.Table.Columns.Contains("DateTimeName"))
                 {
-                    var value = row["DateTimeName"];
-                    if (value != null)
+                    var dateTimeNameValue = row["DateTimeName"];
+                    if (dateTimeNameValue != null)
                         targetObj.DateTimeName = row["DateTimeName"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("REMARK"))
                 {
-                    var value = row["REMARK"];
-                    if (value != null)
+                    var remarkValue = row["REMARK"];
+                    if (remarkValue != null)
                         targetObj.REMARK = row["REMARK"].ToString();
                 }
                 return targetObj;
@@ -201,70 +201,70 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var value = row["ID"];
-                    if (value != null && long.TryParse(value.ToString(), out long valueOut))
-                        targetObj.ID = valueOut;
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
+                        targetObj.ID = id;
                 }
                 if (row.Table.Columns.Contains("HaveMsToday"))
                 {
-                    var value = row["HaveMsToday"];
-                    if (value != null)
+                    var haveMsTodayValue = row["HaveMsToday"];
+                    if (haveMsTodayValue != null)
                     {
                         // bool.TryParse accepts only "True" or "False", so numeric storage is
                         // handled as well: "1" gives true and anything else, including "0" and
                         // empty, gives false.
-                        if (!bool.TryParse(value.ToString(), out bool valueOut))
-                            valueOut = value.ToString() == "1";
-                        targetObj.HaveMsToday = valueOut;
+                        if (!bool.TryParse(haveMsTodayValue.ToString(), out bool haveMsToday))
+                            haveMsToday = haveMsTodayValue.ToString() == "1";
+                        targetObj.HaveMsToday = haveMsToday;
                     }
                 }
                 if (row.Table.Columns.Contains("TargetExcuteTime"))
                 {
-                    var value = row["TargetExcuteTime"];
-                    if (value != null && DateTime.TryParse(value.ToString(), out DateTime valueOut))
-                        targetObj.TargetExcuteTime = valueOut;
+                    var targetExcuteTimeValue = row["TargetExcuteTime"];
+                    if (targetExcuteTimeValue != null && DateTime.TryParse(targetExcuteTimeValue.ToString(), out DateTime targetExcuteTime))
+                        targetObj.TargetExcuteTime = targetExcuteTime;
                 }
                 if (row.Table.Columns.Contains("CH"))
                 {
-                    var value = row["CH"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        targetObj.CH = valueOut;
+                    var chValue = row["CH"];
+                    if (chValue != null && int.TryParse(chValue.ToString(), out int ch))
+                        targetObj.CH = ch;
                 }
                 if (row.Table.Columns.Contains("DateTaskName"))
                 {
-                    var value = row["DateTaskName"];
-                    if (value != null)
+                    var dateTaskNameValue = row["DateTaskName"];
+                    if (dateTaskNameValue != null)
                         targetObj.DateTaskName = row["DateTaskName"].ToString();
                 }
                 if (row.Table.Columns.Contains("Indx"))
                 {
-                    var value = row["Indx"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        targetObj.Indx = valueOut;
+                    var indxValue = row["Indx"];
+                    if (indxValue != null && int.TryParse(indxValue.ToString(), out int indx))
+                        targetObj.Indx = indx;
                 }
                 if (row.Table.Columns.Contains("TimingHour"))
                 {
-                    var value = row["TimingHour"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        targetObj.TimingHour = valueOut;
+                    var timingHourValue = row["TimingHour"];
+                    if (timingHourValue != null && int.TryParse(timingHourValue.ToString(), out int timingHour))
+                        targetObj.TimingHour = timingHour;
                 }
                 if (row.Table.Columns.Contains("TimingMinute"))
                 {
-                    var value = row["TimingMinute"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        targetObj.TimingMinute = valueOut;
+                    var timingMinuteValue = row["TimingMinute"];
+                    if (timingMinuteValue != null && int.TryParse(timingMinuteValue.ToString(), out int timingMinute))
+                        targetObj.TimingMinute = timingMinute;
                 }
                 if (row.Table.Columns.Contains("StartTimeType"))
                 {
-                    var value = row["StartTimeType"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        targetObj.StartTimeType = (AlveTix.OtherModel.TimeTaskStartTime)valueOut;
+                    var startTimeTypeValue = row["StartTimeType"];
+                    if (startTimeTypeValue != null && int.TryParse(startTimeTypeValue.ToString(), out int startTimeType))
+                        targetObj.StartTimeType = (AlveTix.OtherModel.TimeTaskStartTime)startTimeType;
                 }
                 if (row.Table.Columns.Contains("mInterval"))
                 {
-                    var value = row["mInterval"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        targetObj.mInterval = valueOut;
+                    var mIntervalValue = row["mInterval"];
+                    if (mIntervalValue != null && int.TryParse(mIntervalValue.ToString(), out int mInterval))
+                        targetObj.mInterval = mInterval;
                 }
 
 
@@ -301,51 +301,51 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var value = row["ID"];
-                    if (value != null && long.TryParse(value.ToString(), out long valueOut))
-                        info.ID = valueOut;
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
+                        info.ID = id;
                 }
 
                 if (row.Table.Columns.Contains("ProviderName"))
                 {
-                    var value = row["ProviderName"];
-                    if (value != null)
+                    var providerNameValue = row["ProviderName"];
+                    if (providerNameValue != null)
                         info.ProviderName = row["ProviderName"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("InstrumentId"))
                 {
-                    var value = row["InstrumentId"];
-                    if (value != null && long.TryParse(value.ToString(), out long valueOut))
-                        info.InstrumentId = valueOut;
+                    var instrumentIdValue = row["InstrumentId"];
+                    if (instrumentIdValue != null && long.TryParse(instrumentIdValue.ToString(), out long instrumentId))
+                        info.InstrumentId = instrumentId;
                 }
 
                 if (row.Table.Columns.Contains("UserData"))
                 {
-                    var value = row["UserData"];
-                    if (value != null)
+                    var userDataValue = row["UserData"];
+                    if (userDataValue != null)
                         info.UserData = row["UserData"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("ReadInterval"))
                 {
-                    var value = row["ReadInterval"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        info.ReadInterval = valueOut;
+                    var readIntervalValue = row["ReadInterval"];
+                    if (readIntervalValue != null && int.TryParse(readIntervalValue.ToString(), out int readInterval))
+                        info.ReadInterval = readInterval;
                 }
 
                 if (row.Table.Columns.Contains("MinReadTime"))
                 {
-                    var value = row["MinReadTime"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        info.MinReadTime = valueOut;
+                    var minReadTimeValue = row["MinReadTime"];
+                    if (minReadTimeValue != null && int.TryParse(minReadTimeValue.ToString(), out int minReadTime))
+                        info.MinReadTime = minReadTime;
                 }
 
                 if (row.Table.Columns.Contains("MaxReadTime"))
                 {
-                    var value = row["MaxReadTime"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        info.MaxReadTime = valueOut;
+                    var maxReadTimeValue = row["MaxReadTime"];
+                    if (maxReadTimeValue != null && int.TryParse(maxReadTimeValue.ToString(), out int maxReadTime))
+                        info.MaxReadTime = maxReadTime;
                 }
 
 
@@ -384,59 +384,59 @@ namespace TMOS_BLL
 
                 if (row.Table.Columns.Contains("ID"))
                 {
-                    var value = row["ID"];
-                    if (value != null && long.TryParse(value.ToString(), out long valueOut))
-                        info.ID = valueOut;
+                    var idValue = row["ID"];
+                    if (idValue != null && long.TryParse(idValue.ToString(), out long id))
+                        info.ID = id;
                 }
 
                 if (row.Table.Columns.Contains("ProviderName"))
                 {
-                    var value = row["ProviderName"];
-                    if (value != null)
+                    var providerNameValue = row["ProviderName"];
+                    if (providerNameValue != null)
                         info.ProviderName = row["ProviderName"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("InstrumentId"))
                 {
-                    var value = row["InstrumentId"];
-                    if (value != null && long.TryParse(value.ToString(), out long valueOut))
-                        info.InstrumentId = valueOut;
+                    var instrumentIdValue = row["InstrumentId"];
+                    if (instrumentIdValue != null && long.TryParse(instrumentIdValue.ToString(), out long instrumentId))
+                        info.InstrumentId = instrumentId;
                 }
 
                 if (row.Table.Columns.Contains("UserData"))
                 {
-                    var value = row["UserData"];
-                    if (value != null)
+                    var userDataValue = row["UserData"];
+                    if (userDataValue != null)
                         info.UserData = row["UserData"].ToString();
                 }
 
                 if (row.Table.Columns.Contains("MaxMeanError"))
                 {
-                    var value = row["MaxMeanError"];
+                    var maxMeanErrorValue = row["MaxMeanError"];
                     // Parsed with the current culture, so under a culture that uses a decimal
                     // comma the text "0.5" may not parse as intended.
-                    if (value != null && double.TryParse(value.ToString(), out double valueOut))
-                        info.MaxMeanError = valueOut;
+                    if (maxMeanErrorValue != null && double.TryParse(maxMeanErrorValue.ToString(), out double maxMeanError))
+                        info.MaxMeanError = maxMeanError;
                 }
                 if (row.Table.Columns.Contains("ReadInterval"))
                 {
-                    var value = row["ReadInterval"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        info.ReadInterval = valueOut;
+                    var readIntervalValue = row["ReadInterval"];
+                    if (readIntervalValue != null && int.TryParse(readIntervalValue.ToString(), out int readInterval))
+                        info.ReadInterval = readInterval;
                 }
 
                 if (row.Table.Columns.Contains("MinReadTime"))
                 {
-                    var value = row["MinReadTime"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        info.MinReadTime = valueOut;
+                    var minReadTimeValue = row["MinReadTime"];
+                    if (minReadTimeValue != null && int.TryParse(minReadTimeValue.ToString(), out int minReadTime))
+                        info.MinReadTime = minReadTime;
                 }
 
                 if (row.Table.Columns.Contains("MaxReadTime"))
                 {
-                    var value = row["MaxReadTime"];
-                    if (value != null && int.TryParse(value.ToString(), out int valueOut))
-                        info.MaxReadTime = valueOut;
+                    var maxReadTimeValue = row["MaxReadTime"];
+                    if (maxReadTimeValue != null && int.TryParse(maxReadTimeValue.ToString(), out int maxReadTime))
+                        info.MaxReadTime = maxReadTime;
                 }
 
 
