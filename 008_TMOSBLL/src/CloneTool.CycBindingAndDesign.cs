@@ -14,22 +14,22 @@ namespace TMOS_BLL
         /// </summary>
         public static I Clone<I>(this CycBindingBaseKey model) where I : CycBindingBaseKey, new()
         {
-            I i = new I();
-            i.CYC = model.CYC;
-            i.DisplayCyc = model.DisplayCyc;
-            i.ID = model.ID;
-            i.POINT_NAME = model.POINT_NAME;
-            i.BaseCyc = model.BaseCyc;
-            i.BaseKey = model.BaseKey;
-            i.InheritAc = model.InheritAc;
-            i.InheritCyc = model.InheritCyc;
-            i.InheritCYC = model.InheritCYC;
-            i.InheritPoint = model.InheritPoint;
-            i.IsChoosed = model.IsChoosed;
-            i.TaskId = model.TaskId;
-            i.PointId = model.PointId;
-            i.InheritPointId = model.InheritPointId;
-            return i;
+            I copy = new I();
+            copy.CYC = model.CYC;
+            copy.DisplayCyc = model.DisplayCyc;
+            copy.ID = model.ID;
+            copy.POINT_NAME = model.POINT_NAME;
+            copy.BaseCyc = model.BaseCyc;
+            copy.BaseKey = model.BaseKey;
+            copy.InheritAc = model.InheritAc;
+            copy.InheritCyc = model.InheritCyc;
+            copy.InheritCYC = model.InheritCYC;
+            copy.InheritPoint = model.InheritPoint;
+            copy.IsChoosed = model.IsChoosed;
+            copy.TaskId = model.TaskId;
+            copy.PointId = model.PointId;
+            copy.InheritPointId = model.InheritPointId;
+            return copy;
         }
         /// <summary>
         /// Builds a binding from a row whose table may hold only some of these columns. A column
@@ -41,7 +41,7 @@ namespace TMOS_BLL
         {
             try
             {
-                CycBindingBaseKey id = new CycBindingBaseKey();
+                CycBindingBaseKey model = new CycBindingBaseKey();
                 if (row.Table.Columns.Contains("CYC"))
                 {
                     object o_CYC = row["CYC"];
@@ -52,7 +52,7 @@ namespace TMOS_BLL
                         // then fails and CYC keeps its default. A NULL cycle therefore cannot be
                         // told apart from an unset one.
                         if (int.TryParse(o_CYC.ToString(), out _CYC))
-                            id.CYC = _CYC;
+                            model.CYC = _CYC;
                     }
                 }
                 if (row.Table.Columns.Contains("DisplayCyc"))
@@ -61,7 +61,7 @@ namespace TMOS_BLL
                     // A string column holding a DB null becomes an empty string here, not null.
                     // Code that reads DisplayCyc should test for empty rather than null.
                     if (o_DisplayCyc != null)
-                        id.DisplayCyc = row["DisplayCyc"].ToString();
+                        model.DisplayCyc = row["DisplayCyc"].ToString();
                 }
                 if (row.Table.Columns.Contains("ID"))
                 {
@@ -70,14 +70,14 @@ namespace TMOS_BLL
                     {
                         long _ID;
                         if (long.TryParse(o_ID.ToString(), out _ID))
-                            id.ID = _ID;
+                            model.ID = _ID;
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
                     object o_POINT_NAME = row["POINT_NAME"];
                     if (o_POINT_NAME != null)
-                        id.POINT_NAME = row["POINT_NAME"].ToString();
+                        model.POINT_NAME = row["POINT_NAME"].ToString();
                 }
                 if (row.Table.Columns.Contains("BaseCyc"))
                 {
@@ -86,14 +86,14 @@ namespace TMOS_BLL
                     {
                         int _BaseCyc;
                         if (int.TryParse(o_BaseCyc.ToString(), out _BaseCyc))
-                            id.BaseCyc = _BaseCyc;
+                            model.BaseCyc = _BaseCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("BaseKey"))
                 {
                     object o_BaseKey = row["BaseKey"];
                     if (o_BaseKey != null)
-                        id.BaseKey = row["BaseKey"].ToString();
+                        model.BaseKey = row["BaseKey"].ToString();
                 }
                 if (row.Table.Columns.Contains("InheritAc"))
                 {
@@ -107,7 +107,7 @@ namespace TMOS_BLL
                         // and overwrites any default the model sets.
                         if (!bool.TryParse(o_InheritAc.ToString(), out _InheritAc))
                             _InheritAc = o_InheritAc.ToString() == "1";
-                        id.InheritAc = _InheritAc;
+                        model.InheritAc = _InheritAc;
 
                     }
                 }
@@ -115,7 +115,7 @@ namespace TMOS_BLL
                 {
                     object o_InheritCyc = row["InheritCyc"];
                     if (o_InheritCyc != null)
-                        id.InheritCyc = row["InheritCyc"].ToString();
+                        model.InheritCyc = row["InheritCyc"].ToString();
                 }
                 // This column name differs from InheritCyc only by case.
                 // DataColumnCollection.Contains ignores case, and the row indexer also finds
@@ -129,14 +129,14 @@ namespace TMOS_BLL
                     {
                         int _InheritCYC;
                         if (int.TryParse(o_InheritCYC.ToString(), out _InheritCYC))
-                            id.InheritCYC = _InheritCYC;
+                            model.InheritCYC = _InheritCYC;
                     }
                 }
                 if (row.Table.Columns.Contains("InheritPoint"))
                 {
                     object o_InheritPoint = row["InheritPoint"];
                     if (o_InheritPoint != null)
-                        id.InheritPoint = row["InheritPoint"].ToString();
+                        model.InheritPoint = row["InheritPoint"].ToString();
                 }
                 if (row.Table.Columns.Contains("IsChoosed"))
                 {
@@ -148,7 +148,7 @@ namespace TMOS_BLL
                         // "yes" or a DB null gives false.
                         if (!bool.TryParse(o_IsChoosed.ToString(), out _IsChoosed))
                             _IsChoosed = o_IsChoosed.ToString() == "1";
-                        id.IsChoosed = _IsChoosed;
+                        model.IsChoosed = _IsChoosed;
 
                     }
                 }
@@ -159,7 +159,7 @@ namespace TMOS_BLL
                     {
                         long _TaskId;
                         if (long.TryParse(o_TaskId.ToString(), out _TaskId))
-                            id.TaskId = _TaskId;
+                            model.TaskId = _TaskId;
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
@@ -169,7 +169,7 @@ namespace TMOS_BLL
                     {
                         long _PointId;
                         if (long.TryParse(o_PointId.ToString(), out _PointId))
-                            id.PointId = _PointId;
+                            model.PointId = _PointId;
                     }
                 }
                 if (row.Table.Columns.Contains("InheritPointId"))
@@ -179,10 +179,10 @@ namespace TMOS_BLL
                     {
                         long _InheritPointId;
                         if (long.TryParse(o_InheritPointId.ToString(), out _InheritPointId))
-                            id.InheritPointId = _InheritPointId;
+                            model.InheritPointId = _InheritPointId;
                     }
                 }
-                return id;
+                return model;
             }
             catch
             {
@@ -199,13 +199,13 @@ namespace TMOS_BLL
         /// </summary>
         public static I Clone<I>(this CycDeleteRecord model) where I : CycDeleteRecord, new()
         {
-            I i = new I();
-            i.ID = model.ID;
-            i.CYC = model.CYC;
-            i.Time = model.Time;
-            i.Remark = model.Remark;
-            i.TaskId = model.TaskId;
-            return i;
+            I copy = new I();
+            copy.ID = model.ID;
+            copy.CYC = model.CYC;
+            copy.Time = model.Time;
+            copy.Remark = model.Remark;
+            copy.TaskId = model.TaskId;
+            return copy;
         }
         /// <summary>
         /// Reads a deletion record from a row. Absent or unparsable columns keep their defaults,
@@ -215,7 +215,7 @@ namespace TMOS_BLL
         {
             try
             {
-                CycDeleteRecord id = new CycDeleteRecord();
+                CycDeleteRecord model = new CycDeleteRecord();
                 if (row.Table.Columns.Contains("ID"))
                 {
                     object o_ID = row["ID"];
@@ -223,7 +223,7 @@ namespace TMOS_BLL
                     {
                         long _ID;
                         if (long.TryParse(o_ID.ToString(), out _ID))
-                            id.ID = _ID;
+                            model.ID = _ID;
                     }
                 }
                 if (row.Table.Columns.Contains("CYC"))
@@ -233,7 +233,7 @@ namespace TMOS_BLL
                     {
                         int _CYC;
                         if (int.TryParse(o_CYC.ToString(), out _CYC))
-                            id.CYC = _CYC;
+                            model.CYC = _CYC;
                     }
                 }
                 if (row.Table.Columns.Contains("Time"))
@@ -248,14 +248,14 @@ namespace TMOS_BLL
                         // fail to parse and leave Time at default(DateTime), or may parse with day
                         // and month swapped.
                         if (DateTime.TryParse(o_Time.ToString(), out _Time))
-                            id.Time = _Time;
+                            model.Time = _Time;
                     }
                 }
                 if (row.Table.Columns.Contains("Remark"))
                 {
                     object o_Remark = row["Remark"];
                     if (o_Remark != null)
-                        id.Remark = row["Remark"].ToString();
+                        model.Remark = row["Remark"].ToString();
                 }
                 if (row.Table.Columns.Contains("TaskId"))
                 {
@@ -264,10 +264,10 @@ namespace TMOS_BLL
                     {
                         long _TaskId;
                         if (long.TryParse(o_TaskId.ToString(), out _TaskId))
-                            id.TaskId = _TaskId;
+                            model.TaskId = _TaskId;
                     }
                 }
-                return id;
+                return model;
             }
             catch
             {
@@ -281,26 +281,26 @@ namespace TMOS_BLL
         /// </summary>
         public static I Clone<I>(this CycFixCoordinateBase model) where I : CycFixCoordinateBase, new()
         {
-            I i = new I();
-            i.ID = model.ID;
-            i.PointId = model.PointId;
-            i.TaskId = model.TaskId;
-            i.StationId = model.StationId;
-            i.POINT_NAME = model.POINT_NAME;
-            i.StationName = model.StationName;
-            i.Time = model.Time;
-            i.dAvgHar = model.dAvgHar;
-            i.dAvgVar = model.dAvgVar;
-            i.dAvgSD = model.dAvgSD;
-            i.N = model.N;
-            i.E = model.E;
-            i.Z = model.Z;
-            i.SourceCyc = model.SourceCyc;
-            i.CalculationMethod = model.CalculationMethod;
-            i.Name = model.Name;
-            i.StartUseCyc = model.StartUseCyc;
-            i.IsChoosed = model.IsChoosed;
-            return i;
+            I copy = new I();
+            copy.ID = model.ID;
+            copy.PointId = model.PointId;
+            copy.TaskId = model.TaskId;
+            copy.StationId = model.StationId;
+            copy.POINT_NAME = model.POINT_NAME;
+            copy.StationName = model.StationName;
+            copy.Time = model.Time;
+            copy.dAvgHar = model.dAvgHar;
+            copy.dAvgVar = model.dAvgVar;
+            copy.dAvgSD = model.dAvgSD;
+            copy.N = model.N;
+            copy.E = model.E;
+            copy.Z = model.Z;
+            copy.SourceCyc = model.SourceCyc;
+            copy.CalculationMethod = model.CalculationMethod;
+            copy.Name = model.Name;
+            copy.StartUseCyc = model.StartUseCyc;
+            copy.IsChoosed = model.IsChoosed;
+            return copy;
         }
         /// <summary>
         /// Reads one fixed coordinate for a cycle. Each column is optional, and a failure at any
@@ -310,7 +310,7 @@ namespace TMOS_BLL
         {
             try
             {
-                CycFixCoordinateBase id = new CycFixCoordinateBase();
+                CycFixCoordinateBase model = new CycFixCoordinateBase();
                 if (row.Table.Columns.Contains("ID"))
                 {
                     object o_ID = row["ID"];
@@ -318,7 +318,7 @@ namespace TMOS_BLL
                     {
                         long _ID;
                         if (long.TryParse(o_ID.ToString(), out _ID))
-                            id.ID = _ID;
+                            model.ID = _ID;
                     }
                 }
                 if (row.Table.Columns.Contains("PointId"))
@@ -328,7 +328,7 @@ namespace TMOS_BLL
                     {
                         long _PointId;
                         if (long.TryParse(o_PointId.ToString(), out _PointId))
-                            id.PointId = _PointId;
+                            model.PointId = _PointId;
                     }
                 }
                 if (row.Table.Columns.Contains("TaskId"))
@@ -338,7 +338,7 @@ namespace TMOS_BLL
                     {
                         long _TaskId;
                         if (long.TryParse(o_TaskId.ToString(), out _TaskId))
-                            id.TaskId = _TaskId;
+                            model.TaskId = _TaskId;
                     }
                 }
                 if (row.Table.Columns.Contains("StationId"))
@@ -348,20 +348,20 @@ namespace TMOS_BLL
                     {
                         long _StationId;
                         if (long.TryParse(o_StationId.ToString(), out _StationId))
-                            id.StationId = _StationId;
+                            model.StationId = _StationId;
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
                     object o_POINT_NAME = row["POINT_NAME"];
                     if (o_POINT_NAME != null)
-                        id.POINT_NAME = row["POINT_NAME"].ToString();
+                        model.POINT_NAME = row["POINT_NAME"].ToString();
                 }
                 if (row.Table.Columns.Contains("StationName"))
                 {
                     object o_StationName = row["StationName"];
                     if (o_StationName != null)
-                        id.StationName = row["StationName"].ToString();
+                        model.StationName = row["StationName"].ToString();
                 }
                 if (row.Table.Columns.Contains("Time"))
                 {
@@ -370,7 +370,7 @@ namespace TMOS_BLL
                     {
                         DateTime _Time;
                         if (DateTime.TryParse(o_Time.ToString(), out _Time))
-                            id.Time = _Time;
+                            model.Time = _Time;
                     }
                 }
                 if (row.Table.Columns.Contains("dAvgHar"))
@@ -383,7 +383,7 @@ namespace TMOS_BLL
                         // under a culture that uses a comma as the decimal separator may fail,
                         // leaving the field at 0, or may be read as a different number.
                         if (double.TryParse(o_dAvgHar.ToString(), out _dAvgHar))
-                            id.dAvgHar = _dAvgHar;
+                            model.dAvgHar = _dAvgHar;
                     }
                 }
                 if (row.Table.Columns.Contains("dAvgVar"))
@@ -393,7 +393,7 @@ namespace TMOS_BLL
                     {
                         double _dAvgVar;
                         if (double.TryParse(o_dAvgVar.ToString(), out _dAvgVar))
-                            id.dAvgVar = _dAvgVar;
+                            model.dAvgVar = _dAvgVar;
                     }
                 }
                 if (row.Table.Columns.Contains("dAvgSD"))
@@ -403,7 +403,7 @@ namespace TMOS_BLL
                     {
                         double _dAvgSD;
                         if (double.TryParse(o_dAvgSD.ToString(), out _dAvgSD))
-                            id.dAvgSD = _dAvgSD;
+                            model.dAvgSD = _dAvgSD;
                     }
                 }
                 if (row.Table.Columns.Contains("N"))
@@ -415,7 +415,7 @@ namespace TMOS_BLL
                         // N, E and Z are parsed the same way. A failed parse leaves 0 instead of
                         // raising an error, so a coordinate of 0 may mean the value was missing.
                         if (double.TryParse(o_N.ToString(), out _N))
-                            id.N = _N;
+                            model.N = _N;
                     }
                 }
                 if (row.Table.Columns.Contains("E"))
@@ -425,7 +425,7 @@ namespace TMOS_BLL
                     {
                         double _E;
                         if (double.TryParse(o_E.ToString(), out _E))
-                            id.E = _E;
+                            model.E = _E;
                     }
                 }
                 if (row.Table.Columns.Contains("Z"))
@@ -435,7 +435,7 @@ namespace TMOS_BLL
                     {
                         double _Z;
                         if (double.TryParse(o_Z.ToString(), out _Z))
-                            id.Z = _Z;
+                            model.Z = _Z;
                     }
                 }
                 if (row.Table.Columns.Contains("SourceCyc"))
@@ -445,7 +445,7 @@ namespace TMOS_BLL
                     {
                         int _SourceCyc;
                         if (int.TryParse(o_SourceCyc.ToString(), out _SourceCyc))
-                            id.SourceCyc = _SourceCyc;
+                            model.SourceCyc = _SourceCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("CalculationMethod"))
@@ -457,14 +457,14 @@ namespace TMOS_BLL
                         // The int is cast to the enum without a range check. Any integer, for
                         // example 99, is stored even if CalculationMethod defines no such member.
                         if (int.TryParse(o_CalculationMethod.ToString(), out _CalculationMethod))
-                            id.CalculationMethod = (CalculationMethod)_CalculationMethod;
+                            model.CalculationMethod = (CalculationMethod)_CalculationMethod;
                     }
                 }
                 if (row.Table.Columns.Contains("Name"))
                 {
                     object o_Name = row["Name"];
                     if (o_Name != null)
-                        id.Name = row["Name"].ToString();
+                        model.Name = row["Name"].ToString();
                 }
                 if (row.Table.Columns.Contains("StartUseCyc"))
                 {
@@ -473,7 +473,7 @@ namespace TMOS_BLL
                     {
                         int _StartUseCyc;
                         if (int.TryParse(o_StartUseCyc.ToString(), out _StartUseCyc))
-                            id.StartUseCyc = _StartUseCyc;
+                            model.StartUseCyc = _StartUseCyc;
                     }
                 }
                 if (row.Table.Columns.Contains("IsChoosed"))
@@ -486,11 +486,11 @@ namespace TMOS_BLL
                         // false.
                         if (!bool.TryParse(o_IsChoosed.ToString(), out _IsChoosed))
                             _IsChoosed = o_IsChoosed.ToString() == "1";
-                        id.IsChoosed = _IsChoosed;
+                        model.IsChoosed = _IsChoosed;
 
                     }
                 }
-                return id;
+                return model;
             }
             catch
             {
@@ -504,15 +504,15 @@ namespace TMOS_BLL
         /// </summary>
         public static I Clone<I>(this DesignMeasurePath model) where I : DesignMeasurePath, new()
         {
-            I i = new I();
-            i.ID = model.ID;
-            i.SpId1 = model.SpId1;
-            i.SpId2 = model.SpId2;
-            i.DesignSpId1 = model.DesignSpId1;
-            i.DesignSpId2 = model.DesignSpId2;
-            i.Point1 = model.Point1;
-            i.Point2 = model.Point2;
-            return i;
+            I copy = new I();
+            copy.ID = model.ID;
+            copy.SpId1 = model.SpId1;
+            copy.SpId2 = model.SpId2;
+            copy.DesignSpId1 = model.DesignSpId1;
+            copy.DesignSpId2 = model.DesignSpId2;
+            copy.Point1 = model.Point1;
+            copy.Point2 = model.Point2;
+            return copy;
         }
         /// <summary>
         /// Fills only ID and the four point ids from the row. Point1 and Point2 stay at their
@@ -522,7 +522,7 @@ namespace TMOS_BLL
         {
             try
             {
-                DesignMeasurePath id = new DesignMeasurePath();
+                DesignMeasurePath model = new DesignMeasurePath();
                 if (row.Table.Columns.Contains("ID"))
                 {
                     object o_ID = row["ID"];
@@ -530,7 +530,7 @@ namespace TMOS_BLL
                     {
                         long _ID;
                         if (long.TryParse(o_ID.ToString(), out _ID))
-                            id.ID = _ID;
+                            model.ID = _ID;
                     }
                 }
                 if (row.Table.Columns.Contains("SpId1"))
@@ -540,7 +540,7 @@ namespace TMOS_BLL
                     {
                         long _SpId1;
                         if (long.TryParse(o_SpId1.ToString(), out _SpId1))
-                            id.SpId1 = _SpId1;
+                            model.SpId1 = _SpId1;
                     }
                 }
                 if (row.Table.Columns.Contains("SpId2"))
@@ -550,7 +550,7 @@ namespace TMOS_BLL
                     {
                         long _SpId2;
                         if (long.TryParse(o_SpId2.ToString(), out _SpId2))
-                            id.SpId2 = _SpId2;
+                            model.SpId2 = _SpId2;
                     }
                 }
                 if (row.Table.Columns.Contains("DesignSpId1"))
@@ -560,7 +560,7 @@ namespace TMOS_BLL
                     {
                         long _DesignSpId1;
                         if (long.TryParse(o_DesignSpId1.ToString(), out _DesignSpId1))
-                            id.DesignSpId1 = _DesignSpId1;
+                            model.DesignSpId1 = _DesignSpId1;
                     }
                 }
                 if (row.Table.Columns.Contains("DesignSpId2"))
@@ -570,10 +570,10 @@ namespace TMOS_BLL
                     {
                         long _DesignSpId2;
                         if (long.TryParse(o_DesignSpId2.ToString(), out _DesignSpId2))
-                            id.DesignSpId2 = _DesignSpId2;
+                            model.DesignSpId2 = _DesignSpId2;
                     }
                 }
-                return id;
+                return model;
             }
             catch
             {
@@ -588,25 +588,25 @@ namespace TMOS_BLL
         /// </summary>
         public static I Clone<I>(this TMOS_DAL.MODEL.DesignStudyPoint model) where I : TMOS_DAL.MODEL.DesignStudyPoint, new()
         {
-            I i = new I();
-            i.ID = model.ID;
-            i.POINT_NAME = model.POINT_NAME;
-            i.N = model.N;
-            i.E = model.E;
-            i.Z = model.Z;
-            i.IsControlPoint = model.IsControlPoint;
-            i.IsVerControlPoint = model.IsVerControlPoint;
-            i.IsStation = model.IsStation;
-            i.IsInitialPoint = model.IsInitialPoint;
-            i.TargetHeight = model.TargetHeight;
-            i.STATION_HIGHT = model.STATION_HIGHT;
-            i.Dnn = model.Dnn;
-            i.Dee = model.Dee;
-            i.Dzz = model.Dzz;
-            i.Dne = model.Dne;
-            i.Dnz = model.Dnz;
-            i.Dez = model.Dez;
-            return i;
+            I copy = new I();
+            copy.ID = model.ID;
+            copy.POINT_NAME = model.POINT_NAME;
+            copy.N = model.N;
+            copy.E = model.E;
+            copy.Z = model.Z;
+            copy.IsControlPoint = model.IsControlPoint;
+            copy.IsVerControlPoint = model.IsVerControlPoint;
+            copy.IsStation = model.IsStation;
+            copy.IsInitialPoint = model.IsInitialPoint;
+            copy.TargetHeight = model.TargetHeight;
+            copy.STATION_HIGHT = model.STATION_HIGHT;
+            copy.Dnn = model.Dnn;
+            copy.Dee = model.Dee;
+            copy.Dzz = model.Dzz;
+            copy.Dne = model.Dne;
+            copy.Dnz = model.Dnz;
+            copy.Dez = model.Dez;
+            return copy;
         }
         /// <summary>
         /// Reads a designed point from a row. An unparsable covariance term becomes 0, which reads
@@ -616,7 +616,7 @@ namespace TMOS_BLL
         {
             try
             {
-                TMOS_DAL.MODEL.DesignStudyPoint id = new TMOS_DAL.MODEL.DesignStudyPoint();
+                TMOS_DAL.MODEL.DesignStudyPoint model = new TMOS_DAL.MODEL.DesignStudyPoint();
                 if (row.Table.Columns.Contains("ID"))
                 {
                     object o_ID = row["ID"];
@@ -624,14 +624,14 @@ namespace TMOS_BLL
                     {
                         long _ID;
                         if (long.TryParse(o_ID.ToString(), out _ID))
-                            id.ID = _ID;
+                            model.ID = _ID;
                     }
                 }
                 if (row.Table.Columns.Contains("POINT_NAME"))
                 {
                     object o_POINT_NAME = row["POINT_NAME"];
                     if (o_POINT_NAME != null)
-                        id.POINT_NAME = row["POINT_NAME"].ToString();
+                        model.POINT_NAME = row["POINT_NAME"].ToString();
                 }
                 if (row.Table.Columns.Contains("N"))
                 {
@@ -640,7 +640,7 @@ namespace TMOS_BLL
                     {
                         double _N;
                         if (double.TryParse(o_N.ToString(), out _N))
-                            id.N = _N;
+                            model.N = _N;
                     }
                 }
                 if (row.Table.Columns.Contains("E"))
@@ -650,7 +650,7 @@ namespace TMOS_BLL
                     {
                         double _E;
                         if (double.TryParse(o_E.ToString(), out _E))
-                            id.E = _E;
+                            model.E = _E;
                     }
                 }
                 if (row.Table.Columns.Contains("Z"))
@@ -660,7 +660,7 @@ namespace TMOS_BLL
                     {
                         double _Z;
                         if (double.TryParse(o_Z.ToString(), out _Z))
-                            id.Z = _Z;
+                            model.Z = _Z;
                     }
                 }
                 // These four role flags use the 0/1-or-text rule. A row with NULL for a flag marks
@@ -673,7 +673,7 @@ namespace TMOS_BLL
                         bool _IsControlPoint;
                         if (!bool.TryParse(o_IsControlPoint.ToString(), out _IsControlPoint))
                             _IsControlPoint = o_IsControlPoint.ToString() == "1";
-                        id.IsControlPoint = _IsControlPoint;
+                        model.IsControlPoint = _IsControlPoint;
 
                     }
                 }
@@ -685,7 +685,7 @@ namespace TMOS_BLL
                         bool _IsVerControlPoint;
                         if (!bool.TryParse(o_IsVerControlPoint.ToString(), out _IsVerControlPoint))
                             _IsVerControlPoint = o_IsVerControlPoint.ToString() == "1";
-                        id.IsVerControlPoint = _IsVerControlPoint;
+                        model.IsVerControlPoint = _IsVerControlPoint;
 
                     }
                 }
@@ -697,7 +697,7 @@ namespace TMOS_BLL
                         bool _IsStation;
                         if (!bool.TryParse(o_IsStation.ToString(), out _IsStation))
                             _IsStation = o_IsStation.ToString() == "1";
-                        id.IsStation = _IsStation;
+                        model.IsStation = _IsStation;
 
                     }
                 }
@@ -709,7 +709,7 @@ namespace TMOS_BLL
                         bool _IsInitialPoint;
                         if (!bool.TryParse(o_IsInitialPoint.ToString(), out _IsInitialPoint))
                             _IsInitialPoint = o_IsInitialPoint.ToString() == "1";
-                        id.IsInitialPoint = _IsInitialPoint;
+                        model.IsInitialPoint = _IsInitialPoint;
 
                     }
                 }
@@ -720,7 +720,7 @@ namespace TMOS_BLL
                     {
                         double _TargetHeight;
                         if (double.TryParse(o_TargetHeight.ToString(), out _TargetHeight))
-                            id.TargetHeight = _TargetHeight;
+                            model.TargetHeight = _TargetHeight;
                     }
                 }
                 // The column name STATION_HIGHT must stay spelled as it is, because it matches the
@@ -732,7 +732,7 @@ namespace TMOS_BLL
                     {
                         double _STATION_HIGHT;
                         if (double.TryParse(o_STATION_HIGHT.ToString(), out _STATION_HIGHT))
-                            id.STATION_HIGHT = _STATION_HIGHT;
+                            model.STATION_HIGHT = _STATION_HIGHT;
                     }
                 }
                 if (row.Table.Columns.Contains("Dnn"))
@@ -742,7 +742,7 @@ namespace TMOS_BLL
                     {
                         double _Dnn;
                         if (double.TryParse(o_Dnn.ToString(), out _Dnn))
-                            id.Dnn = _Dnn;
+                            model.Dnn = _Dnn;
                     }
                 }
                 if (row.Table.Columns.Contains("Dee"))
@@ -752,7 +752,7 @@ namespace TMOS_BLL
                     {
                         double _Dee;
                         if (double.TryParse(o_Dee.ToString(), out _Dee))
-                            id.Dee = _Dee;
+                            model.Dee = _Dee;
                     }
                 }
                 if (row.Table.Columns.Contains("Dzz"))
@@ -762,7 +762,7 @@ namespace TMOS_BLL
                     {
                         double _Dzz;
                         if (double.TryParse(o_Dzz.ToString(), out _Dzz))
-                            id.Dzz = _Dzz;
+                            model.Dzz = _Dzz;
                     }
                 }
                 if (row.Table.Columns.Contains("Dne"))
@@ -772,7 +772,7 @@ namespace TMOS_BLL
                     {
                         double _Dne;
                         if (double.TryParse(o_Dne.ToString(), out _Dne))
-                            id.Dne = _Dne;
+                            model.Dne = _Dne;
                     }
                 }
                 if (row.Table.Columns.Contains("Dnz"))
@@ -782,7 +782,7 @@ namespace TMOS_BLL
                     {
                         double _Dnz;
                         if (double.TryParse(o_Dnz.ToString(), out _Dnz))
-                            id.Dnz = _Dnz;
+                            model.Dnz = _Dnz;
                     }
                 }
                 if (row.Table.Columns.Contains("Dez"))
@@ -792,10 +792,10 @@ namespace TMOS_BLL
                     {
                         double _Dez;
                         if (double.TryParse(o_Dez.ToString(), out _Dez))
-                            id.Dez = _Dez;
+                            model.Dez = _Dez;
                     }
                 }
-                return id;
+                return model;
             }
             catch
             {
@@ -810,23 +810,23 @@ namespace TMOS_BLL
         /// </summary>
         public static I Clone<I>(this DownLoadPlatformInfo model) where I : DownLoadPlatformInfo, new()
         {
-            I i = new I();
-            i.ID = model.ID;
-            i.LocalIp = model.LocalIp;
-            i.LocalPort = model.LocalPort;
-            i.PlatformName = model.PlatformName;
-            i.Ip = model.Ip;
-            i.Port = model.Port;
-            i.UserName = model.UserName;
-            i.PassWord = model.PassWord;
-            i.UserData = model.UserData;
-            i.TaskId = model.TaskId;
-            i.Url = model.Url;
-            i.CycDataUrl = model.CycDataUrl;
-            i.OrglDFormat = model.OrglDFormat;
-            i.ResultDFormat = model.ResultDFormat;
-            i.Description = model.Description;
-            return i;
+            I copy = new I();
+            copy.ID = model.ID;
+            copy.LocalIp = model.LocalIp;
+            copy.LocalPort = model.LocalPort;
+            copy.PlatformName = model.PlatformName;
+            copy.Ip = model.Ip;
+            copy.Port = model.Port;
+            copy.UserName = model.UserName;
+            copy.PassWord = model.PassWord;
+            copy.UserData = model.UserData;
+            copy.TaskId = model.TaskId;
+            copy.Url = model.Url;
+            copy.CycDataUrl = model.CycDataUrl;
+            copy.OrglDFormat = model.OrglDFormat;
+            copy.ResultDFormat = model.ResultDFormat;
+            copy.Description = model.Description;
+            return copy;
         }
     }
 }
