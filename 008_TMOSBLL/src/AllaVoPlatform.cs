@@ -201,8 +201,7 @@ namespace TMOS_BLL
                             complete.CommonSafeComplete(ex, callback);
                         }
                     }
-                    var exRes = await complete.Task;
-                    return exRes;
+                    return await complete.Task;
 
                 }
                 finally

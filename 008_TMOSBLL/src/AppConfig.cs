@@ -38,8 +38,7 @@ namespace TMOS_BLL
                 var json = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigFileName));
                 var serializer = new JavaScriptSerializer();
                 // JSON properties with no match on AppConfig are ignored; missing ones stay null.
-                var config = serializer.Deserialize<AppConfig>(json);
-                return config;
+                return serializer.Deserialize<AppConfig>(json);
             }
             catch
             {

@@ -105,8 +105,7 @@ namespace TMOS_BLL.API
                 // instruments.
                 Tss.Add(await this.GetTs(inst, pj, false));
             }
-            var res = new CommonHttpResponseData().SetContent(Tss);
-            return res;
+            return new CommonHttpResponseData().SetContent(Tss);
         }
     }
     /// <summary>

@@ -546,8 +546,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 item.TaskId = Task.ID;
                 item.ReferName = referName;
             }
-            var taskRun = System.Threading.Tasks.Task.FromResult(new CommonExecuteResult<List<ReferCoord>>(outRes));
-            return taskRun;
+            return System.Threading.Tasks.Task.FromResult(new CommonExecuteResult<List<ReferCoord>>(outRes));
         }
     }
 }

@@ -513,8 +513,7 @@ namespace TMOS_BLL.DataBrowseBLL
         /// <returns></returns>
         public async Task<bool> Refresh()
         {
-            bool success = await CycVBLL.Refresh();
-            return success;
+            return await CycVBLL.Refresh();
         }
 
 

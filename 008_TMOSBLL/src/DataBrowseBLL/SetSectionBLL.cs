@@ -254,8 +254,7 @@ namespace TMOS_BLL.DataBrowseBLL
         {
             if (SelectSection == null)
                 return false;
-            var res = await Delete(SelectSection);
-            return res;
+            return await Delete(SelectSection);
         }
 
 

@@ -51,8 +51,7 @@ namespace TMOS_BLL.DataBrowseBLL
             }
             // The work is synchronous, so an already completed task is returned rather than
             // starting a thread.
-            var task = System.Threading.Tasks.Task.FromResult(new CommonExecuteResult<List<ReferCoord>>(referCoords));
-            return task;
+            return System.Threading.Tasks.Task.FromResult(new CommonExecuteResult<List<ReferCoord>>(referCoords));
         }
     }
 }

@@ -427,8 +427,7 @@ namespace TMOS_BLL.DataBrowseBLL
             await SetSelectMindt(minDt);
             await SetSelectMaxdt(maxDt);
             isEnableSearch = true;
-            var success = await Refresh();
-            return success;
+            return await Refresh();
         }
         public async Task<bool> Refresh(int startCyc, int endCyc)
         {
@@ -436,8 +435,7 @@ namespace TMOS_BLL.DataBrowseBLL
             await SetSelectMinCyc(startCyc);
             await SetSelectMaxCyc(endCyc);
             isEnableSearch = true;
-            var success = await Refresh();
-            return success;
+            return await Refresh();
         }
         public async Task<bool> Refresh()
         {
@@ -528,8 +526,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 return false;
             }
             refresherCollection.HaveUpdateRefreshers.Add(Refresher);
-            var success = await Refresher.Refresh();
-            return success;
+            return await Refresher.Refresh();
         }
         private async Task ProjBLL_FinishCheckSelectedProjectEvent(TMOSProject TMOSProject)
         {

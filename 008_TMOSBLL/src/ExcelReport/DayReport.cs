@@ -180,8 +180,7 @@ namespace TMOS_BLL.ExcelReport
             // FileFormat is a static field, so it is initialized before any instance constructor
             // or this static method can read it.
             var fileName = string.Format(FileFormat, taskName, SelectCyc);
-            var filePath = System.IO.Path.Combine(FileDir, fileName + ".xlsx");
-            return filePath;
+            return System.IO.Path.Combine(FileDir, fileName + ".xlsx");
         }
             
         /// <summary>

@@ -56,8 +56,7 @@ namespace TMOS_BLL.ExcelReport
             //先求网的近似值
             tarveseNetInferor.InferApproximateValues(traInput);
             TraverseClassicInferor classicalInferor = new TraverseClassicInferor();
-            var closureErrorRes = classicalInferor.GetClosureError(traverse, package.CycApproValues);
-            return closureErrorRes;
+            return classicalInferor.GetClosureError(traverse, package.CycApproValues);
         }
         private async Task<AdjustInput> GetAdjustInput()
         {

@@ -180,8 +180,7 @@ namespace TMOS_BLL.Model
                     {
                         tcs.CommonSafeComplete(writeSuccess.InnerException,cmp);
                     }
-                    var r = await tcs.Task;
-                    return r;
+                    return await tcs.Task;
                 }
             }
 

@@ -35,8 +35,7 @@ namespace TMOS_BLL.MsBLL
                 }
 
             }
-            var res = true;
-            return res;
+            return true;
         }
     }
 }

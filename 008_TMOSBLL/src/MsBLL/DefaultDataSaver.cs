@@ -318,8 +318,7 @@ namespace TMOS_BLL.MsBLL
                     // An empty cache reports period 1, not 0.
                     return 1;
                 }
-                var re =  buffers.Max(t => t.CYC);
-                return re;
+                return buffers.Max(t => t.CYC);
             }
         }
 

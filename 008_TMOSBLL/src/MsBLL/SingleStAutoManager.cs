@@ -2162,8 +2162,7 @@ namespace TMOS_BLL.MsBLL
             // Error points are counted twice when working out the progress remainder.
             var errorPointCount = RuningParameter.ErrorPoints.Count * 2;
             int haveMeasuredCount = measuredCount + errorPointCount;
-            var theRestCount = msPointList.TargetsCount - haveMeasuredCount;
-            return theRestCount;
+            return msPointList.TargetsCount - haveMeasuredCount;
         }
         /// <summary>
         /// 获取原始集合的数量

@@ -221,8 +221,7 @@ namespace TMOS_BLL.MsBLL
             SelectedAutoDownLoadFromPlatForm.SetDownLoadSetting(downLoadPlatformInfo);
             this.Description = SelectedAutoDownLoadFromPlatForm.GetDescription(downLoadPlatformInfo);
             CommonProcessLoop.Start(this.handleDataCollectionAsync);
-            var res = SelectedAutoDownLoadFromPlatForm.StartDownLoad();
-            return res;
+            return SelectedAutoDownLoadFromPlatForm.StartDownLoad();
         }
 
         private DateTime? lastDownLoadDate = null;

@@ -935,8 +935,7 @@ namespace TMOS_BLL.OperationBLL
         {
             return await Task.Run(() =>
             {
-                bool ok = MDbStructure.Repair(dbName, setting, (value, max) => processCallback.Invoke(max, value));
-                return ok;
+                return MDbStructure.Repair(dbName, setting, (value, max) => processCallback.Invoke(max, value));
 
             });
         }

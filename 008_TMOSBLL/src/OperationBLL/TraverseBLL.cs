@@ -892,8 +892,7 @@ namespace TMOS_BLL.OperationBLL
             getSdPara.GetSdDataCallBack = OnGetSd;
             // Each measurement repeats the reading twice so the reading differences can be checked
             // against the limits.
-            var setting = getSdPara.Apply(it => it.CheckReadingDiffParam.GetSdRepeatTime = 2);
-            return setting;
+            return getSdPara.Apply(it => it.CheckReadingDiffParam.GetSdRepeatTime = 2);
         }
 
         [Description("保存导线设置")]

@@ -773,8 +773,7 @@ namespace TMOS_BLL.OperationBLL
                     result.AppendLine($@"{data.POINT_NAME},{data.N:f4},{data.E:f4},{data.Z:f4},{data.STATION_HIGHT:f4}");
                 }
             }
-            var ace = FileHelper.AppendString(fileName, result.ToString(), true);
-            return ace;
+            return FileHelper.AppendString(fileName, result.ToString(), true);
         }
 
 

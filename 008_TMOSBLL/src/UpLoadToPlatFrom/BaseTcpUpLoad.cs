@@ -58,8 +58,7 @@ namespace TMOS_BLL.UpLoadToPlatFrom
                 { File.Delete(re.Content); }
                 catch { }
 
-                var result = await WriteData(bytes);
-                return result;
+                return await WriteData(bytes);
             }
             else
             {
@@ -90,8 +89,7 @@ namespace TMOS_BLL.UpLoadToPlatFrom
                 { File.Delete(re.Content); }
                 catch { }
 
-                var result = await WriteData(bytes);
-                return result;
+                return await WriteData(bytes);
             }
             else
             {

@@ -422,8 +422,7 @@ namespace TMOS_BLL.DataBrowseBLL.CheckControlPoint
             List<long> dfds = chs.Select(c => c.StationId).Distinct().ToList();
             // Station records are cloned, so the adjustment cannot change the instances that the
             // data-access object returned.
-            var cycs = stBLL.ListEventIfNoExist(Task.ID, this.SelectedCyc, dfds).Select(c => CloneTool.Clone<StInfo>(c)).ToList();
-            return cycs;
+            return stBLL.ListEventIfNoExist(Task.ID, this.SelectedCyc, dfds).Select(c => CloneTool.Clone<StInfo>(c)).ToList();
         }
 
         /// <summary>

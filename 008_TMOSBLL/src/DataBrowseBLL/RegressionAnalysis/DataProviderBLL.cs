@@ -133,8 +133,7 @@ namespace TMOS_BLL.DataBrowseBLL.RegressionAnalysis
             {
                 intervals[i - 1] = Xs[i] - Xs[i - 1];
             }
-            var avgInterval = intervals.Average();
-            return avgInterval;
+            return intervals.Average();
         }
         #endregion
 

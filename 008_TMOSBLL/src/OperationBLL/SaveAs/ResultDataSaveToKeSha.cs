@@ -105,8 +105,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 }
             }
             stw.AppendLine("\r\n");
-            var res2 = FileHelper.AppendString(FileName, stw.ToString());
-            return res2;
+            return FileHelper.AppendString(FileName, stw.ToString());
         }
         /// <summary>
         /// Each height line is station, target, height difference, horizontal distance, then a
@@ -147,8 +146,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
 
             // The height file name is derived by replacing ".in2", so a name without that
             // extension is appended to FileName itself.
-            var res2 = FileHelper.AppendString(FileName.Replace(".in2", "高程.in1"), stw.ToString());
-            return res2;
+            return FileHelper.AppendString(FileName.Replace(".in2", "高程.in1"), stw.ToString());
         }
         public CommonExecuteResult<List<string>> saveAs(string tempFile, DataCollection dataCollection)
         {

@@ -89,8 +89,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                     sb.AppendLine(string.Format("{0},{1:F5},{2},{3},{4:F5},{5}", Measure, resultData.POINT_NAME, FormatHelper.DegreeAngToStringAng(resultData.dAvgHar, 1, AngleStrFormat.NORMAL_ANGLE), FormatHelper.DegreeAngToStringAng(resultData.dAvgVar, 1, AngleStrFormat.NORMAL_ANGLE), resultData.dAvgSD, resultData.TargetHeight));
                 }
             }
-            CommonExecuteResult r = FileHelper.CreateFile(FileName, sb.ToString());
-            return r;
+            return FileHelper.CreateFile(FileName, sb.ToString());
         }
 
         public async Task<CommonExecuteResult<List<string>>> SaveAs(string tempFile, DataCollection dataCollection)

@@ -262,8 +262,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     }
                 }
             }
-            var results = mds.Values.ToList();
-            return results;
+            return mds.Values.ToList();
         }
 
         /// <summary>

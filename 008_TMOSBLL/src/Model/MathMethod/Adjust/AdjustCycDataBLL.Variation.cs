@@ -451,8 +451,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             CycInfoBLL CycInfoBLL = new CycInfoBLL(db);
             // Each record is cloned into a StInfo, so callers get new objects rather than the
             // items returned by the query.
-            var infos = CycInfoBLL.ListEventIfNoExist(taskId, targetCYC, StationIds).Select(c => CloneTool.Clone<StInfo>(c)).ToList();
-            return infos;
+            return CycInfoBLL.ListEventIfNoExist(taskId, targetCYC, StationIds).Select(c => CloneTool.Clone<StInfo>(c)).ToList();
         }
         #endregion
     }

@@ -199,8 +199,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     continue;
                 }
                 //平均后的周期数据没有重复的站点，最后只能是1个周期
-                var avgedRes = new CommonExecuteResult<List<CulCyc>>( CycStatistics.GetAvgCYCbyStGroup(chRes.Content));
-                return avgedRes;
+                return new CommonExecuteResult<List<CulCyc>>( CycStatistics.GetAvgCYCbyStGroup(chRes.Content));
             }
             return new CommonExecuteResult<List<CulCyc>>();
         }
@@ -414,8 +413,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                     if (queryRes.Count() > 0)
                     {
                         int cyc = queryRes.Max(t => t.Key);
-                        var res = totalAccVarAppendConsts.FirstOrDefault(t => t.Key == cyc).Value;
-                        return res;
+                        return totalAccVarAppendConsts.FirstOrDefault(t => t.Key == cyc).Value;
                     }
                     return new List<AccVarAppendConst>(0);
                 }

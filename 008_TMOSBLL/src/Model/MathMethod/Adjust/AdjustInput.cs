@@ -134,8 +134,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 absdata.AddRange(allInput.UnAdjustCycData.Where(t => t.StationId == stid));
             }
 
-            var res = SplitAjustInput(absdata, allInput);
-            return res;
+            return SplitAjustInput(absdata, allInput);
 
         }
         [Description("提取出仅仅unAdjustCycData需要的数据")]

@@ -544,8 +544,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             {
                 var dE = t.E - csp.E;
                 var dN = t.N - csp.N;
-                var dD = Math.Sqrt(dE * dE + dN * dN);
-                return dD;
+                return Math.Sqrt(dE * dE + dN * dN);
             }))
             {
                 if (nears.Count >= SurfaceFittingArgs.MinNearSamplePointCount)
