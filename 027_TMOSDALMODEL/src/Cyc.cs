@@ -19,7 +19,7 @@ namespace TMOS_DAL.MODEL
         /// <summary>
         /// 平均水平度盘均值
         /// </summary>
-        [Pro(DisplayName = "Cyc_AvgHar", Index = 1.1,  IsMajorProperty = true, Unit = (Unit)5)]
+        [Pro(DisplayName = "Cyc_AvgHar", Index = 1.1,  IsMajorProperty = true, Unit = Unit.DMS)]
         public string AvgHar { get; set; } = "0.0000";
 
 
@@ -28,14 +28,14 @@ namespace TMOS_DAL.MODEL
         /// <summary>
         /// 后视坐标和角度改化
         /// </summary>
-        [Pro(DisplayName = "Cyc_CorrectAzimuth", Index = 1.2,  IsMajorProperty = true, Unit = (Unit)5)]
+        [Pro(DisplayName = "Cyc_CorrectAzimuth", Index = 1.2,  IsMajorProperty = true, Unit = Unit.DMS)]
         public string CorrectAzimuth { get; set; } = "0.0000";
 
 
         /// <summary>
         /// 平均垂直度盘均值
         /// </summary>
-        [Pro(DisplayName = "Cyc_AvgVar", Index = 1.3,  IsMajorProperty = true, Unit = (Unit)5)]
+        [Pro(DisplayName = "Cyc_AvgVar", Index = 1.3,  IsMajorProperty = true, Unit = Unit.DMS)]
         public string AvgVar { get; set; } = "0.0000";
 
 
@@ -43,7 +43,7 @@ namespace TMOS_DAL.MODEL
         /// <summary>
         /// 本期和上期后视改化的差值
         /// </summary>
-        [Pro(DisplayName = "Cyc_dCorrectAzimuth", Index = 1.4,  IsMajorProperty = true, Unit = (Unit)4)]
+        [Pro(DisplayName = "Cyc_dCorrectAzimuth", Index = 1.4,  IsMajorProperty = true, Unit = Unit.Deg)]
         public override double dCorrectAzimuth { get; set; } = 0;
 
 
@@ -52,32 +52,32 @@ namespace TMOS_DAL.MODEL
         /// <summary>
         /// 本期斜距和上一期的斜距的差值
         /// </summary>
-        [Pro(DisplayName = "Cyc_dAvgSD", Index = 1.5,IsMajorProperty = true, Unit = (Unit)1)]
+        [Pro(DisplayName = "Cyc_dAvgSD", Index = 1.5,IsMajorProperty = true, Unit = Unit.M)]
         public override double dAvgSD { get; set; } = 0;
 
         /// <summary>
         /// 当前期--上期 水平角变化量均值
         /// </summary>
-        [Pro(DisplayName = "Cyc_dAvgHar", Index = 1.6,  IsMajorProperty = true, Unit = (Unit)4)]
+        [Pro(DisplayName = "Cyc_dAvgHar", Index = 1.6,  IsMajorProperty = true, Unit = Unit.Deg)]
         public override double dAvgHar { get; set; } = 0;
 
         /// <summary>
         /// 当前期--上一期垂直角变化均值
         /// </summary>
-        [Pro(DisplayName = "Cyc_dAvgVar", Index = 1.7, IsMajorProperty = true, Unit = (Unit)4)]
+        [Pro(DisplayName = "Cyc_dAvgVar", Index = 1.7, IsMajorProperty = true, Unit = Unit.Deg)]
         public override double dAvgVar { get; set; } = 0;
 
         /// <summary>
         /// 垂直加常数本期值与上期值的差值
         /// </summary>
-        [Pro(DisplayName = "Cyc_dAvgZeroAng", Index = 1.8, IsMajorProperty = true, Unit = (Unit)4)]
+        [Pro(DisplayName = "Cyc_dAvgZeroAng", Index = 1.8, IsMajorProperty = true, Unit = Unit.Deg)]
         public override double dAvgZeroAng { get; set; } = 0;
 
 
         /// <summary>
         /// 是否是控制点
         /// </summary>
-        [Pro(DisplayName = "IsControlPoint", Index = 1.8, IsMajorProperty = true, Unit = (Unit)4)]
+        [Pro(DisplayName = "IsControlPoint", Index = 1.8, IsMajorProperty = true, Unit = Unit.Deg)]
         public override bool IsControlPoint { get; set; } = false;
 
         /// <summary>
@@ -96,40 +96,40 @@ namespace TMOS_DAL.MODEL
         /// <summary>
         /// 本次变化量水平角改正数
         /// </summary>
-        [Pro(DisplayName = "Cyc_This_dAvgHar", Index = 19, IsMajorProperty = false, Unit = (Unit)7)]
+        [Pro(DisplayName = "Cyc_This_dAvgHar", Index = 19, IsMajorProperty = false, Unit = Unit.Sec)]
         public double This_dAvgHar { get; set; } = 0;
 
-        [Pro(DisplayName = "Cyc_This_dAvgVar", Index = 20, IsMajorProperty = false, Unit = (Unit)7)]
+        [Pro(DisplayName = "Cyc_This_dAvgVar", Index = 20, IsMajorProperty = false, Unit = Unit.Sec)]
         public double This_dAvgVar { get; set; } = 0;
 
 
-        [Pro(DisplayName = "Cyc_This_dAvgSd", Index = 21, IsMajorProperty = false, Unit = (Unit)2)]
+        [Pro(DisplayName = "Cyc_This_dAvgSd", Index = 21, IsMajorProperty = false, Unit = Unit.MM)]
         public double This_dAvgSd { get; set; } = 0;
 
         /// <summary>
         /// 累计变化量的水平角改正数
         /// </summary>
-        [Pro(DisplayName = "Cyc_Ac_dAvgHar", Index = 22, IsMajorProperty = false, Unit = (Unit)7)]
+        [Pro(DisplayName = "Cyc_Ac_dAvgHar", Index = 22, IsMajorProperty = false, Unit = Unit.Sec)]
         public double Ac_dAvgHar { get; set; } = 0;
-        [Pro(DisplayName = "Cyc_Ac_dAvgVar", Index = 23, IsMajorProperty = false, Unit = (Unit)7)]
+        [Pro(DisplayName = "Cyc_Ac_dAvgVar", Index = 23, IsMajorProperty = false, Unit = Unit.Sec)]
         public double Ac_dAvgVar { get; set; } = 0;
-        [Pro(DisplayName = "Cyc_Ac_dAvgSd", Index = 24, IsMajorProperty = false, Unit = (Unit)2)]
+        [Pro(DisplayName = "Cyc_Ac_dAvgSd", Index = 24, IsMajorProperty = false, Unit = Unit.MM)]
         public double Ac_dAvgSd { get; set; } = 0;
 
-        [Pro(DisplayName = " 后验平面精度", Index = 25, IsMajorProperty = false, Unit = (Unit)2)]
+        [Pro(DisplayName = " 后验平面精度", Index = 25, IsMajorProperty = false, Unit = Unit.MM)]
         public override double AccXy { get; set; } = 0;
 
-        [Pro(DisplayName = "后验高程精度", Index = 26, IsMajorProperty = false, Unit = (Unit)2)]
+        [Pro(DisplayName = "后验高程精度", Index = 26, IsMajorProperty = false, Unit = Unit.MM)]
         public override double AccZ { get; set; } = 0;
 
-        [Pro(DisplayName = "Cyc_SpdN", Index = 27, IsMajorProperty = false, Unit = (Unit)2)]
+        [Pro(DisplayName = "Cyc_SpdN", Index = 27, IsMajorProperty = false, Unit = Unit.MM)]
         public double SpdN { get; set; } = 0;
 
         [Column(DbType = "double")]
-        [Pro(DisplayName = "Cyc_SpdE", Index = 28, IsMajorProperty = false, Unit = (Unit)2)]
+        [Pro(DisplayName = "Cyc_SpdE", Index = 28, IsMajorProperty = false, Unit = Unit.MM)]
         public double SpdE { get; set; } = 0;
 
-        [Pro(DisplayName = "Cyc_SpdZ", Index =29, IsMajorProperty = false, Unit = (Unit)2)]
+        [Pro(DisplayName = "Cyc_SpdZ", Index =29, IsMajorProperty = false, Unit = Unit.MM)]
         public double SpdZ { get; set; } = 0;
 
         public Int64 TaskId { get; set; } = -1;

@@ -162,7 +162,7 @@ namespace TMOS_BLL.DataBrowseBLL
             }
         }
 
-        static LQSurfaceFitMethod lQSurfaceFitMethod = 0;
+        static LQSurfaceFitMethod lQSurfaceFitMethod = LQSurfaceFitMethod.AUTO;
         static Dictionary<LQSurfaceFitMethod, LQSFDescriptionAttribute> LQSurfaceFitMethodDesc;
         /// <summary>
         /// The value must have an entry in LQSurfaceFitMethodDesc, or the lookup below throws.

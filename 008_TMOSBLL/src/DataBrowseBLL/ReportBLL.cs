@@ -521,7 +521,7 @@ namespace TMOS_BLL.DataBrowseBLL
         /// Starts at level 0; since the setter skips equal values, choosing level 0 first does not
         /// set AlarmName.
         /// </summary>
-        private AlarmLeval filterLevel = 0;//过滤限差
+        private AlarmLeval filterLevel = AlarmLeval.Thrid;//过滤限差
 
         /// <summary>
         /// 过滤等级

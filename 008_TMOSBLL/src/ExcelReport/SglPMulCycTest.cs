@@ -46,7 +46,7 @@ namespace TMOS_BLL.ExcelReport
             // The file name ends with a word for the change mode. VarModel value 0 selects the
             // per-cycle change and any other value selects the cumulative change, matching the
             // column choice in FillData.
-            fileName += (int)VarModel == 0 ? FormatHelper.GetWord("This_change_amount") : FormatHelper.GetWord("CumulativeVariation");
+            fileName += VarModel == VarModel.This ? FormatHelper.GetWord("This_change_amount") : FormatHelper.GetWord("CumulativeVariation");
             string filepath = GetFileFullName(FileDir, fileName);
             // Indexed by point, not by sheet. Points that are skipped keep a zero entry, which
             // SetChart passes over.

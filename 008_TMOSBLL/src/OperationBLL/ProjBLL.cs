@@ -796,7 +796,7 @@ namespace TMOS_BLL.OperationBLL
             }
             else
             {
-                if (setting.DBType == 2)
+                if (setting.DBType == DBSetting.DBTYPE_SQLITE)
                 {
                     BackUpSqliteDbFile(pj, setting);
                 }

@@ -67,7 +67,7 @@ namespace TMOS_BLL.DataBrowseBLL.OutputExcel
             // other value writes a single sheet.
             switch (GroupMode)
             {
-                case 1:
+                case GroupByCyc:
                     #region 逐期分表
                     //输出到同一工作簿不同表格
                     IEnumerable<IGrouping<int, T>> datasByCyc = dt.GroupBy(s => s.CYC);
@@ -114,7 +114,7 @@ namespace TMOS_BLL.DataBrowseBLL.OutputExcel
                     #endregion
                     break;
 
-                case 2:
+                case GroupByPointName:
                     #region 按点位输出
                     IEnumerable<IGrouping<string, T>> datasByPns = dt.GroupBy(s => s.POINT_NAME);
                     int count = 0;
