@@ -171,7 +171,7 @@ namespace TMOS_BLL.ExcelReport
                 foreach (var item in baseCyc)
                 {
                     risProcessChange(baseCyc.Count, index++, FormatHelper.GetWord("Fill_the_reference_period"));
-                    long pid = (long)item.PointId;
+                    long pid = item.PointId;
                     if (!pointRowIdex.ContainsKey(pid))
                     {
                         continue;

@@ -83,9 +83,7 @@ namespace TMOS_BLL.Model
             // 根据类型继续求参
             if (p is Cyc cycData)
             {
-                // The explicit cast suggests the source type differs from double; a null value
-                // would throw here.
-                this.Z_NoProjection = (double)cycData.Z_NoProjection;
+                this.Z_NoProjection = cycData.Z_NoProjection;
 
                 this.CYC = cycData.CYC;
 

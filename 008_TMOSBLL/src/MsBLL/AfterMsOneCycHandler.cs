@@ -718,7 +718,7 @@ namespace TMOS_BLL.MsBLL
                 }
                 {
                     //获取周期测站信息
-                    var stInfos = AdjustCycDataBLL.GetStInfo(dataCollection.OriginalDatas.Select(c => (long)c.StationId).Distinct(), targetCyc, Task.ID, TMOSProject.DBName);
+                    var stInfos = AdjustCycDataBLL.GetStInfo(dataCollection.OriginalDatas.Select(c => c.StationId).Distinct(), targetCyc, Task.ID, TMOSProject.DBName);
                     dataCollection.CycInfos.AddRange(stInfos);
                 }
 
