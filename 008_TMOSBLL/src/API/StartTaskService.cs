@@ -95,10 +95,10 @@ namespace TMOS_BLL.API
                 // not an error.
                 if (stationBLL.GetModel(t => t.ID == stid, out StudyPoint st))
                 {
-                    var kk = instrLst.FirstOrDefault(t => t.ID == st.InstrumentID);
-                    if (kk != null)
+                    var instrument = instrLst.FirstOrDefault(t => t.ID == st.InstrumentID);
+                    if (instrument != null)
                     {
-                        res.Add(kk);
+                        res.Add(instrument);
                     }
                 }
             }
@@ -113,12 +113,12 @@ namespace TMOS_BLL.API
                     long stid = cur.StationId;
                     if (stationBLL.GetModel(t => t.ID == stid, out StudyPoint st))
                     {
-                        var kk = instrLst.FirstOrDefault(t => t.ID == st.InstrumentID);
-                        if (kk != null)
+                        var instrument = instrLst.FirstOrDefault(t => t.ID == st.InstrumentID);
+                        if (instrument != null)
                         {
                             // The same instrument can be added more than once if several linked
                             // stations share it.
-                            res.Add(kk);
+                            res.Add(instrument);
                         }
                     }
                 }

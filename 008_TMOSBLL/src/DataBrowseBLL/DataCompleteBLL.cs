@@ -506,25 +506,25 @@ namespace TMOS_BLL.DataBrowseBLL
             {
                 // The days of each range are split into four equal quarters of size Days.Count /
                 // 4; any remainder falls into the last group, which the fourth loop fills from the
-                // end. With fewer than 4 days i1 is 0 and only that last loop runs.
-                int i1 = item.Days.Count / 4;
-                for (int i = 0; i < i1; i++)
+                // end. With fewer than 4 days quarterSize is 0 and only that last loop runs.
+                int quarterSize = item.Days.Count / 4;
+                for (int i = 0; i < quarterSize; i++)
                 {
                     // First quarter: day i takes its source cycle 2i+1 cycles back. Example:
                     // DstCyc 20 at i 2 gives SrcCyc 15.
                     item.Days[i].SrcCyc = item.Days[i].DstCyc - i - (i + 1);
                 }
-                for (int i = i1, cmd = 0; i < 2 * i1; i++, cmd++)
+                for (int i = quarterSize, cmd = 0; i < 2 * quarterSize; i++, cmd++)
                 {
-                    // Second quarter: source is a fixed 2*i1 cycles before the target.
-                    item.Days[i].SrcCyc = item.Days[i].DstCyc - 2 * i1;
+                    // Second quarter: source is a fixed 2*quarterSize cycles before the target.
+                    item.Days[i].SrcCyc = item.Days[i].DstCyc - 2 * quarterSize;
                 }
-                for (int i = i1 * 2; i < i1 * 3; i++)
+                for (int i = quarterSize * 2; i < quarterSize * 3; i++)
                 {
-                    // Third quarter: source is a fixed 2*i1 cycles after the target.
-                    item.Days[i].SrcCyc = item.Days[i].DstCyc + 2 * i1;
+                    // Third quarter: source is a fixed 2*quarterSize cycles after the target.
+                    item.Days[i].SrcCyc = item.Days[i].DstCyc + 2 * quarterSize;
                 }
-                for (int i = item.Days.Count - 1, cmd = 0; i >= 3 * i1; i--, cmd++)
+                for (int i = item.Days.Count - 1, cmd = 0; i >= 3 * quarterSize; i--, cmd++)
                 {
                     // Last group, counted from the end: the source is 2*cmd+1 cycles after the
                     // target, so the last day uses the next cycle.
@@ -533,7 +533,7 @@ namespace TMOS_BLL.DataBrowseBLL
             }
             foreach (var range in ranges)
             {
-                int i1 = range.Days.Count / 4;
+                int quarterSize = range.Days.Count / 4;
                 foreach (var day in range.Days)
                 {
                     int srcCyc = day.SrcCyc;
@@ -546,7 +546,7 @@ namespace TMOS_BLL.DataBrowseBLL
                     // The search direction comes from the position of the range in the list,
                     // compared against the day-quarter size; within the quarter bounds it scans
                     // upward first.
-                    bool isAddSrcCyc = (idx >= i1 && idx < 2 * i1) || (idx >= 2 * i1 && idx < 3 * i1);
+                    bool isAddSrcCyc = (idx >= quarterSize && idx < 2 * quarterSize) || (idx >= 2 * quarterSize && idx < 3 * quarterSize);
 
                     // Scans from the chosen source cycle in one direction until it finds a cycle
                     // with data, staying within 1 to maxCyc.

@@ -200,15 +200,15 @@ namespace TMOS_BLL.DataBrowseBLL
             var cyc = beginCyc;
             var MaxCYC = maxCyc;
             var TaskID = taskId;
-            OriginalDataBLL bll0 = new(db);
-            CycInfoBLL bll1 = new(db);
-            ErrorPointBLL bll2 = new(db);
-            ChBLL bll3 = new(db);
-            CycBLL bll4 = new(db) { TableName = "TMOS_cycquasisteady" };
-            CycBLL bll5 = new(db) { TableName = "TMOS_traverseinfer" };
-            CycBLL bll6 = new(db) { TableName = "TMOS_simplequasisteady" };
-            CycBLL bll7 = new(db) { TableName = "TMOS_settlementfitting" };
-            CycBLL bll8 = new(db) { TableName = "TMOS_sigmaquasisteady" };
+            OriginalDataBLL originalDataBLL = new(db);
+            CycInfoBLL cycInfoBLL = new(db);
+            ErrorPointBLL errorPointBLL = new(db);
+            ChBLL chBLL = new(db);
+            CycBLL quasiSteadyCycBLL = new(db) { TableName = "TMOS_cycquasisteady" };
+            CycBLL traverseInferCycBLL = new(db) { TableName = "TMOS_traverseinfer" };
+            CycBLL simpleQuasiSteadyCycBLL = new(db) { TableName = "TMOS_simplequasisteady" };
+            CycBLL settlementFittingCycBLL = new(db) { TableName = "TMOS_settlementfitting" };
+            CycBLL sigmaQuasiSteadyCycBLL = new(db) { TableName = "TMOS_sigmaquasisteady" };
             #region 整理周期
             int i = cyc;
             int step = 1;
@@ -221,24 +221,24 @@ namespace TMOS_BLL.DataBrowseBLL
                 processDis?.Invoke(MaxCYC, step++, FormatHelper.GetWord("ExecutingSetPeriodIndex"));
                 // If the count query fails, the loop stops and the cycles from i upward stay as
                 // they are.
-                if (!bll0.Count(d => d.CYC == i && d.TaskId == TaskID, out long count)) break;
+                if (!originalDataBLL.Count(d => d.CYC == i && d.TaskId == TaskID, out long count)) break;
                 // i only advances when the cycle has data. After a shift the same i is tested
                 // again, because the next cycle has moved into it.
                 if (count != 0) { i++; continue; }
                 // The other tables are shifted only when the original data update succeeds. The
                 // five result tables are shifted only when the CH table also succeeds, so every
                 // table moves together with its parent data.
-                if (bll0.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID))
+                if (originalDataBLL.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID))
                 {
-                    bll1.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
-                    bll2.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
-                    if (bll3.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID))
+                    cycInfoBLL.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
+                    errorPointBLL.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
+                    if (chBLL.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID))
                     {
-                        bll4.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
-                        bll5.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
-                        bll6.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
-                        bll7.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
-                        bll8.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
+                        quasiSteadyCycBLL.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
+                        traverseInferCycBLL.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
+                        simpleQuasiSteadyCycBLL.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
+                        settlementFittingCycBLL.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
+                        sigmaQuasiSteadyCycBLL.Update(c => c.CYC, c => c.CYC - 1, c => c.CYC > i && c.TaskId == TaskID);
                     }
                 }
                 // The bound shrinks on every empty cycle, whether the updates succeeded or not.

@@ -614,7 +614,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 }
                 PointAlarmValueBLL db = new PointAlarmValueBLL(SelectProj.DBName);
                 List<PointAlarmValue> pointAlarms = db.GetPointAlarmValue(Task.ID, FilterLevel);
-                int i2 = 0;
+                int rowIndex = 0;
                 foreach (DataRow item in rows)
                 {
                     long pid = Convert.ToInt64(item["PointId"]);
@@ -629,7 +629,7 @@ namespace TMOS_BLL.DataBrowseBLL
                             point.IsChoosed = true;
                         }
                     }
-                    risDisProcess(rows.Count, i2++, FormatHelper.GetWord("ExecutingFilt"));
+                    risDisProcess(rows.Count, rowIndex++, FormatHelper.GetWord("ExecutingFilt"));
                 }
                 // Reports 1 of 1 so the progress display shows completion even when there were no
                 // rows.

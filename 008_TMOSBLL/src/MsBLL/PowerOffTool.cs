@@ -56,21 +56,21 @@ namespace TMOS_BLL.MsBLL
             if (TS.Instrument.PowerControl)
             {
                 Msg = FormatHelper.GetWord("SetModulePowerOff");
-                var s1 = await supperPoweroff(token);
-                if (!s1)
+                var isPoweredOff = await supperPoweroff(token);
+                if (!isPoweredOff)
                 {
                     LastExecuteTime = DateTime.MinValue;
                 }
-                return s1;
+                return isPoweredOff;
             }
             else
             {
-                var s2 = await closeProtectCover(TS, token);
-                if (!s2)
+                var isCoverClosed = await closeProtectCover(TS, token);
+                if (!isCoverClosed)
                 {
                     LastExecuteTime = DateTime.MinValue;
                 }
-                return s2;
+                return isCoverClosed;
             }
         }
         private async Task<bool> tsPowerOff(System.Threading.CancellationToken token)

@@ -1427,9 +1427,9 @@ namespace TMOS_BLL.MsBLL
             msPointList.UpdataTagets(RuningParameter.MeasuringPoint.POINT_NAME, RuningParameter.MeasuringPoint.Har, RuningParameter.MeasuringPoint.Var);
             if (this.RuningParameter.TMOSSetting.RestrictCycMsTime)
             {
-                var t1 = RuningParameter.CurrentCycStartMeasureTime.AddMinutes(this.RuningParameter.TMOSSetting.MaxCycMsTime);
-                var t2 = (t1 - DateTime.Now).TotalMinutes;
-                Log(FormatHelper.GetFormatString("TimeLimitInThisPeriodRemainFormat", t2.ToString("F1")));
+                var cycDeadline = RuningParameter.CurrentCycStartMeasureTime.AddMinutes(this.RuningParameter.TMOSSetting.MaxCycMsTime);
+                var remainingMinutes = (cycDeadline - DateTime.Now).TotalMinutes;
+                Log(FormatHelper.GetFormatString("TimeLimitInThisPeriodRemainFormat", remainingMinutes.ToString("F1")));
             }
             //设置目标点
             await SetCurrentTargetAndCheckIndex().ConfigureAwait(false);

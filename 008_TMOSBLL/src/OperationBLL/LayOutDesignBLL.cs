@@ -172,8 +172,8 @@ namespace TMOS_BLL.OperationBLL
             get
             {
                 // TypeSign "1" means multi-station; every other value is shown as single-station.
-                string s1 = RootGrid.TypeSign == "1" ? QuariLor.FormatHelper.GetWord("MultStView") : QuariLor.FormatHelper.GetWord("SingleStationView");
-                return Name + "(" + s1 + ")";
+                string viewKind = RootGrid.TypeSign == "1" ? QuariLor.FormatHelper.GetWord("MultStView") : QuariLor.FormatHelper.GetWord("SingleStationView");
+                return Name + "(" + viewKind + ")";
             }
         }
         /// <summary>
@@ -188,8 +188,8 @@ namespace TMOS_BLL.OperationBLL
             n.SetUpdateHandler(null);
             try
             {
-                var str1 = js.Serialize(n);
-                File.WriteAllText(FileName, str1);
+                var layoutJson = js.Serialize(n);
+                File.WriteAllText(FileName, layoutJson);
             }
             catch (Exception)
             {

@@ -482,45 +482,45 @@ namespace TMOS_BLL.OperationBLL
             }
             // Throws when the instance was built with a null provider.
             var sdls = StudyPointProvider.ProvideStudyPoints(CurrentProject,false);
-            StudyPoint t1 = null;
-            StudyPoint t2 = null;
+            StudyPoint closestA = null;
+            StudyPoint closestB = null;
             // Finds the closest pair of study points that are more than 0.05 apart; nearer pairs
             // are treated as the same point and skipped.
-            double maxDis = double.MaxValue;
+            double minDis = double.MaxValue;
             foreach (StudyPoint item in sdls)
             {
-                foreach (StudyPoint item1 in sdls)
+                foreach (StudyPoint other in sdls)
                 {
-                    if (item.Equals(item1))
+                    if (item.Equals(other))
                     {
                         continue;
                     }
-                    var curdis = VectorTool.GetTwoCoordinateDistance(item.N, item.E, item.Z, item1.N, item1.E, item1.Z);
+                    var curdis = VectorTool.GetTwoCoordinateDistance(item.N, item.E, item.Z, other.N, other.E, other.Z);
                     // Every pair is compared in both orders, an O(n²) scan; the strict less-than
                     // keeps the first pair found at the minimum.
-                    if (curdis > 0.05 && curdis < maxDis)
+                    if (curdis > 0.05 && curdis < minDis)
                     {
-                        maxDis = curdis;
-                        t1 = item;
-                        t2 = item1;
+                        minDis = curdis;
+                        closestA = item;
+                        closestB = other;
                     }
                 }
             }
             // With fewer than two distinct points, or all points within 0.05, the tolerances stay
             // unchanged.
-            if (t1 == null || t2 == null)
+            if (closestA == null || closestB == null)
             {
                 return;
             }
             //第二部
-            double f1 = Math.Abs(t1.N - t2.N) * 1000.0;
-            double f2 = Math.Abs(t1.E - t2.E) * 1000.0;
-            double f3 = Math.Abs(t1.Z - t2.Z) * 1000.0;
-            // f is the largest of the three axis differences.
-            double f = f1 > f2 ? (f1 > f3 ? f1 : f3) : (f2 > f3 ? f2 : f3);
+            double diffN = Math.Abs(closestA.N - closestB.N) * 1000.0;
+            double diffE = Math.Abs(closestA.E - closestB.E) * 1000.0;
+            double diffZ = Math.Abs(closestA.Z - closestB.Z) * 1000.0;
+            // maxDiff is the largest of the three axis differences.
+            double maxDiff = diffN > diffE ? (diffN > diffZ ? diffN : diffZ) : (diffE > diffZ ? diffE : diffZ);
             // The tolerance is one third of that, truncated. For example, differences of 0.012,
-            // 0.030 and 0.004 give f of 30 and a tolerance of 10 on every axis.
-            var d = f / 3;
+            // 0.030 and 0.004 give maxDiff of 30 and a tolerance of 10 on every axis.
+            var d = maxDiff / 3;
             var pointd = (int)d;
             // A result below 1 after truncation leaves the existing tolerances as they are.
             if (pointd > 0)

@@ -629,24 +629,24 @@ namespace TMOS_BLL.OperationBLL
                 bll.Add(newModel);
             }
 
-            HdVdHarCorrectionBLL bll1 = new HdVdHarCorrectionBLL(CurrentProject.DBName);
+            HdVdHarCorrectionBLL hdVdHarCorrectionBLL = new HdVdHarCorrectionBLL(CurrentProject.DBName);
             // Rows with TaskId -1 serve as templates. They are retagged with the new task's ID and
             // added again, so every new task starts with its own copy. The -1 template rows are
             // left in the database.
-            bll1.List(t => t.TaskId == -1, out var models);
-            models.ForEach(t => t.TaskId = task.ID);
-            bll1.AddRange(models);
+            hdVdHarCorrectionBLL.List(t => t.TaskId == -1, out var hdVdHarCorrections);
+            hdVdHarCorrections.ForEach(t => t.TaskId = task.ID);
+            hdVdHarCorrectionBLL.AddRange(hdVdHarCorrections);
 
 
-            TMOSCenteringCorrBLL bll2 = new TMOSCenteringCorrBLL(CurrentProject.DBName);
-            bll2.List(t => t.TaskId == -1, out var models2);
-            models2.ForEach(t => t.TaskId = task.ID);
-            bll2.AddRange(models2);
+            TMOSCenteringCorrBLL centeringCorrBLL = new TMOSCenteringCorrBLL(CurrentProject.DBName);
+            centeringCorrBLL.List(t => t.TaskId == -1, out var centeringCorrs);
+            centeringCorrs.ForEach(t => t.TaskId = task.ID);
+            centeringCorrBLL.AddRange(centeringCorrs);
 
-            PointNameResetSettingBLL bll3 = new PointNameResetSettingBLL(CurrentProject.DBName);
-            bll3.List(t => t.TaskId == -1, out var models3);
-            models3.ForEach(t => t.TaskId = task.ID);
-            bll3.AddRange(models3);
+            PointNameResetSettingBLL pointNameResetSettingBLL = new PointNameResetSettingBLL(CurrentProject.DBName);
+            pointNameResetSettingBLL.List(t => t.TaskId == -1, out var pointNameResetSettings);
+            pointNameResetSettings.ForEach(t => t.TaskId = task.ID);
+            pointNameResetSettingBLL.AddRange(pointNameResetSettings);
 
             res.IsSuccess = true;
             return res;
@@ -780,9 +780,9 @@ namespace TMOS_BLL.OperationBLL
             List<long> Sts = new List<long>();
             if (task.TaskType == TaskType.MultiStFxdMs)
             {
-                TaskInstrumentBLL bll1 = new TaskInstrumentBLL(CurrentProject.DBName) { MsgBroadCast = this.risMsgBroadCast };
+                TaskInstrumentBLL taskInstrumentBLL = new TaskInstrumentBLL(CurrentProject.DBName) { MsgBroadCast = this.risMsgBroadCast };
                 // If the station list cannot be read, no instrument is changed.
-                if (!bll1.Select(s => s.StationId, out Sts))
+                if (!taskInstrumentBLL.Select(s => s.StationId, out Sts))
                     return;
             }
             else

@@ -172,9 +172,9 @@ namespace TMOS_BLL.OperationBLL
                 DateTaskList.Clear();
                 DateTaskList.AddRange(now);
             }
-            var dt2 = DateTime.Now.AddMinutes(1);
-            Hour = dt2.Hour;
-            Minute = dt2.Minute;
+            var nextMinute = DateTime.Now.AddMinutes(1);
+            Hour = nextMinute.Hour;
+            Minute = nextMinute.Minute;
         }
 
         public List<DateTask> ProvideDateTasks(TMOSProject TMOSProject)

@@ -155,9 +155,9 @@ namespace TMOS_BLL.DataBrowseBLL.OutputExcel
 
                     // The rows are already cycle-sorted; grouping and reordering keeps that order
                     // and rebuilds the single list.
-                    var t1 = dt.GroupBy(s => s.CYC).OrderBy(s => s.Key);
+                    var cycGroups = dt.GroupBy(s => s.CYC).OrderBy(s => s.Key);
 
-                    foreach (var item in t1)
+                    foreach (var item in cycGroups)
                         tpds.AddRange(item);
 
                     using (EPPlusHelper xmlHelper = new EPPlusHelper())
