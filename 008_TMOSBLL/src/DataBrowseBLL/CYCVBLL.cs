@@ -175,15 +175,15 @@ namespace TMOS_BLL.DataBrowseBLL
                         // to int.
                         int pId = Convert.ToInt32(OverFlowPoints.Rows[i]["PointId"]);
                         int cyc = Convert.ToInt32(OverFlowPoints.Rows[i]["CYC"]);
-                        List<TMOS_DAL.MODEL.OriginalData> lis;
+                        List<TMOS_DAL.MODEL.OriginalData> thisCycObservations;
                         // If the current-cycle query fails, this point is skipped, and its
                         // stations get no rows.
-                        if (ori.List(m => m.TaskId == this.Task.ID && m.CYC == cyc && m.PointId == pId, out lis))
+                        if (ori.List(m => m.TaskId == this.Task.ID && m.CYC == cyc && m.PointId == pId, out thisCycObservations))
                         {
                             // Each point gets one result row per station that observed it in this
                             // cycle, and each station's base cycles are queried separately.
-                            var q = from m in lis group m by m.StationId into M select M;
-                            foreach (var meaureElments in q)
+                            var byStation = from m in thisCycObservations group m by m.StationId into M select M;
+                            foreach (var meaureElments in byStation)
                             {
                                 long stationId = meaureElments.Key;
                                 CycOverflowPointTest op = new CycOverflowPointTest
@@ -203,20 +203,20 @@ namespace TMOS_BLL.DataBrowseBLL
                                 // recorded cycle simply match nothing.
                                 int SelectedBaseMinCyc = cyc - SelectedRecordedCycCount;
                                 int SelectedBaseMaxCyc = cyc - 1;
-                                List<TMOS_DAL.MODEL.OriginalData> liss;
-                                if (ori.List(m => m.TaskId == this.Task.ID && m.CYC >= SelectedBaseMinCyc && m.CYC <= SelectedBaseMaxCyc && m.PointId == pId && m.StationId == stationId, out liss))
+                                List<TMOS_DAL.MODEL.OriginalData> baseObservations;
+                                if (ori.List(m => m.TaskId == this.Task.ID && m.CYC >= SelectedBaseMinCyc && m.CYC <= SelectedBaseMaxCyc && m.PointId == pId && m.StationId == stationId, out baseObservations))
                                 {
-                                    List<double> sds = liss.Select(c => c.SD).ToList();
-                                    int num = sds.Count();
-                                    double[] vars = liss.Select(c =>AngCoordCaculater.GetLeftVar( c.Var)).ToArray();//测角控制的左限作为该实验控制
-                                    double[] hars = new double[num];
-                                    for (int j = 0; j < liss.Count; j++)
+                                    List<double> sds = baseObservations.Select(c => c.SD).ToList();
+                                    int baseCount = sds.Count();
+                                    double[] vars = baseObservations.Select(c =>AngCoordCaculater.GetLeftVar( c.Var)).ToArray();//测角控制的左限作为该实验控制
+                                    double[] hars = new double[baseCount];
+                                    for (int j = 0; j < baseObservations.Count; j++)
                                     {
-                                        hars[j] = AngCoordCaculater.GetLeftHar(liss[j].Har, liss[j].Var);
+                                        hars[j] = AngCoordCaculater.GetLeftHar(baseObservations[j].Har, baseObservations[j].Var);
                                     }
                                     // Enumerable.Average throws InvalidOperationException when no
                                     // base records were returned for this point and station.
-                                    if (num == 0)
+                                    if (baseCount == 0)
                                     {
                                         continue;
                                     }
@@ -225,12 +225,12 @@ namespace TMOS_BLL.DataBrowseBLL
                                     op.BaseCycsAvgHar = AngCoordCaculater.AvgHar(hars);
                                     op.BaseCycsAvgVarStr = FormatHelper.DegreeAngToStringAng(op.BaseCycsAvgVar, 1);
                                     op.BaseCycsAvgHarStr = FormatHelper.DegreeAngToStringAng(op.BaseCycsAvgHar, 1);
-                                    op.Freedom = num - 1;
+                                    op.Freedom = baseCount - 1;
                                     //计算均方差
                                     op.BaseCycsSdMeanError = 0;
                                     op.BaseCycsVarMeanError = 0;
                                     op.BaseCycsHarMeanError = 0;
-                                    for (int j = 0; j < liss.Count; j++)
+                                    for (int j = 0; j < baseObservations.Count; j++)
                                     {
                                         op.BaseCycsSdMeanError = op.BaseCycsSdMeanError + (sds[j] - op.BaseCycsAvgSd) * (sds[j] - op.BaseCycsAvgSd);
                                         op.BaseCycsVarMeanError = op.BaseCycsVarMeanError + (vars[j] - op.BaseCycsAvgVar) * (vars[j] - op.BaseCycsAvgVar);

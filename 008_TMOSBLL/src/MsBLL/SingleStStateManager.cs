@@ -422,13 +422,13 @@ namespace TMOS_BLL.MsBLL
         /// <returns></returns>
         private bool setStateFromState(IState fromState, IState toState)
         {
-            var flag = true;
+            var isSet = true;
             // Compares types, not instances. A freshly built state of the same class as the
             // current one therefore counts as a match.
             if (currentState.GetType() != fromState.GetType())
             {
                 Log(FormatHelper.GetWord("SourceConflictToCurrentStateFormat", fromState.Description, currentState.Description));
-                flag = false;
+                isSet = false;
             }
             else
             {
@@ -436,7 +436,7 @@ namespace TMOS_BLL.MsBLL
             }
 
             Log($"{FormatHelper.GetWord("CurrentState")} : {currentState.Description}");
-            return flag;
+            return isSet;
         }
 
         /// <summary>

@@ -350,7 +350,7 @@ namespace TMOS_BLL.OperationBLL
         [Description("后方交会计算测站Z")]
         private void GetCpReverseZ(StDatas thisStDatas, List<InferApproCoord> ApproxiValues)
         {
-            int num = 0;
+            int controlPointCount = 0;
             foreach (var item in thisStDatas.Datas)
             {
                 var p = ApproxiValues.FirstOrDefault(a => a.POINT_NAME == item.POINT_NAME);
@@ -358,12 +358,12 @@ namespace TMOS_BLL.OperationBLL
                 // loop exits at the first one found.
                 if (p.IsControlPoint)
                 {
-                    num++;
+                    controlPointCount++;
                     break;
                 }
             }
 
-            if (num == 0)
+            if (controlPointCount == 0)
                 return;
 
             AdjustLogMsgBroadCast("\r\n\r\n[" + thisStDatas.StationName + "]\r\n");

@@ -22,8 +22,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
         private async Task<CommonExecuteResult<List<CycInfo>>> GetCycInfo(int cyc, IEnumerable<long> Cpids)
         {
             long taskId = Task.ID;
-            var flag = cycinfobll.List(t => t.CYC == cyc && t.TaskId == taskId, out var cycInfo);
-            if (!flag)
+            var isListed = cycinfobll.List(t => t.CYC == cyc && t.TaskId == taskId, out var cycInfo);
+            if (!isListed)
             {
                 return new CommonExecuteResult<List<CycInfo>> { InnerException = cycinfobll.LastException };
             }
@@ -85,8 +85,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 cbk.BaseKey = baseCyc.ToString();
                 cbk.CYC = baseCyc;
             }
-            var flag = cycBindingbll.AddRange(cycBindingBaseKeys);
-            if (!flag)
+            var isSaved = cycBindingbll.AddRange(cycBindingBaseKeys);
+            if (!isSaved)
             {
                 return new CommonExecuteResult { InnerException = cycBindingbll.LastException };
             }
@@ -100,8 +100,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             var lastStableCyc = lastStableCycInfo.CYC;
             // Every binding from the base cycle onward inherits its accumulated values from the
             // last stable cycle.
-            flag = cycBindingbll.Update(t => t.InheritAc, true, t => t.TaskId == taskId && t.CYC >= baseCyc);
-            if (!flag || !cycBindingbll.Update(t => t.InheritCyc, lastStableCyc.ToString(), t => t.TaskId == taskId && t.CYC >= baseCyc))
+            isSaved = cycBindingbll.Update(t => t.InheritAc, true, t => t.TaskId == taskId && t.CYC >= baseCyc);
+            if (!isSaved || !cycBindingbll.Update(t => t.InheritCyc, lastStableCyc.ToString(), t => t.TaskId == taskId && t.CYC >= baseCyc))
             {
                 OnImportantMsgEvent?.Invoke(baseCyc, $"{baseCyc}自动设置基准周期失败：{cycBindingbll.LastException?.Message}");
             }

@@ -265,21 +265,21 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             {
                 // Only the first constant found for a point is applied. Any later duplicate for
                 // the same point is ignored.
-                var tt = appendConsts.FirstOrDefault(t => t.PointId == cycdata.PointId);
-                if (tt != null)
+                var appendConst = appendConsts.FirstOrDefault(t => t.PointId == cycdata.PointId);
+                if (appendConst != null)
                 {
                     // The constant is added on top of the computed cumulative value. Calling this
                     // twice for the same cycle objects would add it twice.
-                    cycdata.Ac_dN += tt.AccdNAppend;
-                    cycdata.Ac_dE += tt.AccdEAppend;
-                    cycdata.Ac_dZ += tt.AccdZAppend;
+                    cycdata.Ac_dN += appendConst.AccdNAppend;
+                    cycdata.Ac_dE += appendConst.AccdEAppend;
+                    cycdata.Ac_dZ += appendConst.AccdZAppend;
 
                     // The cumulative displacement fields use a unit 1000 times smaller than the
                     // coordinates, so the same constant is divided by 1000 here. For example, an
                     // AccdNAppend of 5 adds 5 to Ac_dN but 0.005 to N.
-                    cycdata.N += tt.AccdNAppend / 1000;
-                    cycdata.E += tt.AccdEAppend / 1000;
-                    cycdata.Z += tt.AccdZAppend / 1000;
+                    cycdata.N += appendConst.AccdNAppend / 1000;
+                    cycdata.E += appendConst.AccdEAppend / 1000;
+                    cycdata.Z += appendConst.AccdZAppend / 1000;
                 }
             }
         }
@@ -424,16 +424,16 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
         /// </summary>
         static bool IsStCountNoEnought(string dbName, long taskId, int selectCyc)
         {
-            long num = 0;
+            long instrumentCount = 0;
             TaskInstrumentBLL tibll = new TaskInstrumentBLL(dbName);
-            tibll.Count(s => s.TaskId == taskId, out num);
+            tibll.Count(s => s.TaskId == taskId, out instrumentCount);
             OriginalDataBLL odbll = new OriginalDataBLL(dbName);
             List<long> ids = null;
             if (odbll.SelectDistinct(s => s.StationId, s => s.TaskId == taskId && s.CYC == selectCyc, out ids))
             {
                 // Station ids are counted distinctly, so repeated observations from one station
                 // count only once.
-                if (ids.Count < num) return true;
+                if (ids.Count < instrumentCount) return true;
             }
             return false;
         }
