@@ -42,13 +42,13 @@ namespace TsControlor
                 }
                // The buffer is cleared only after a successful parse, so partial frames build up
                // across calls until they match.
-               var  res2 = getValue(frameBuff, bufferCount);
+               var  value = getValue(frameBuff, bufferCount);
                
-                if (res2 != null)
+                if (value != null)
                 {
                     bufferCount = 0;
                 }
-                return res2;
+                return value;
             }
         }
         protected abstract T getValue(byte[] buffers, int bufferCount);

@@ -226,18 +226,18 @@ namespace TsControlor.BLL
                     this.EnableOpera = true;
                     return new CommonExecuteResult<ResectionTarget>(measureRes);
                 }
-                var res1 = measureRes.Content;
+                var faceResult = measureRes.Content;
                 // Repeat differences are only meaningful when more than one reading was taken.
-                if (res1.AvgSdData.GetSdTimes > 1 )
+                if (faceResult.AvgSdData.GetSdTimes > 1 )
                 {
                     this.risMsgBroadCast(string.Join(" ",
-                 FormatHelper.GetFormatString("HarRepeatReadingDifferenceFormat", res1.AvgSdData.MaxHarDiff),
-                 FormatHelper.GetFormatString("VarRepeatReadingDifferenceFormat", res1.AvgSdData.MaxVarDiff),
-                 FormatHelper.GetFormatString("SdRepeatReadingDifferenceFormat", res1.AvgSdData.MaxSdDiff)
+                 FormatHelper.GetFormatString("HarRepeatReadingDifferenceFormat", faceResult.AvgSdData.MaxHarDiff),
+                 FormatHelper.GetFormatString("VarRepeatReadingDifferenceFormat", faceResult.AvgSdData.MaxVarDiff),
+                 FormatHelper.GetFormatString("SdRepeatReadingDifferenceFormat", faceResult.AvgSdData.MaxSdDiff)
                  ));
                 }
                 //将精密光电测量值，存储到Search对象中，然后自动旋转到下一个控制点上，并且获得初步下一个点坐标数据
-                var buildRes = this.SetMeasurePointValueAndCulNextTargetPosition(resectionTarget, ts, res1.AvgSdData);
+                var buildRes = this.SetMeasurePointValueAndCulNextTargetPosition(resectionTarget, ts, faceResult.AvgSdData);
                 this.EnableOpera = true;
                 return buildRes;
             }
@@ -564,11 +564,11 @@ namespace TsControlor.BLL
                 }
             }
             //测量的点是历史点 也是约束点
-            var t1 = reverseList.Select(t => t.Target.Clone()).ToList();
-            t1.ForEach(c => c.IsControlPoint = true);
-            var r1 = GetBaseApproximateValues(reverseList);
+            var controlTargets = reverseList.Select(t => t.Target.Clone()).ToList();
+            controlTargets.ForEach(c => c.IsControlPoint = true);
+            var approximateValues = GetBaseApproximateValues(reverseList);
             List<KeyValuePair<BaseApproximateValue, IAdjData>> rl = new List<KeyValuePair<BaseApproximateValue, IAdjData>>();
-            foreach (var s in r1)
+            foreach (var s in approximateValues)
             {
                 // Each approximate value is paired with its observation by name; a duplicate name
                 // pairs with the first match.
@@ -584,12 +584,12 @@ namespace TsControlor.BLL
             BaseApproximateValue staV = GetBaseApproximateValues(r.Content);
             // Station height is zeroed for the adjustment.
             staV.StationHeight = 0.0;
-            r1.Add(staV);
+            approximateValues.Add(staV);
             var ba = new BaseAdjustor(calParam);
             ba.IsLogDetail = true;
             //添加日志响应
             ba.AdjustLogMsgEvent += (string msg, Object sender) => { LogMsgBroadCastEvent(msg, sender); };
-            var jtres = ba.Resection(reverseList.ToList<IAdjData>(), r1, new StInstrPrecision { StationName = ResultStation.STATION_NAME, Precision = ResultStation.InstrumentType.GetInstrumentPrecision() });
+            var jtres = ba.Resection(reverseList.ToList<IAdjData>(), approximateValues, new StInstrPrecision { StationName = ResultStation.STATION_NAME, Precision = ResultStation.InstrumentType.GetInstrumentPrecision() });
             if (!jtres.IsSuccess)
             {
                 return jtres;
@@ -608,7 +608,7 @@ namespace TsControlor.BLL
             {
                 // Residuals are copied back by point name; every target in the list has an
                 // approximate value built from the same list, so Find always succeeds.
-                BaseApproximateValue approx = r1.Find(p => p.POINT_NAME == c.POINT_NAME);
+                BaseApproximateValue approx = approximateValues.Find(p => p.POINT_NAME == c.POINT_NAME);
                 c.InversedN = approx.InversedN;
                 c.InversedE = approx.InversedE;
                 c.InversedZ = approx.InversedZ;

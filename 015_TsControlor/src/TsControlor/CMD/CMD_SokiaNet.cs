@@ -750,60 +750,60 @@ namespace TsControlor.CMD
             // Works on the absolute value; the sign is added at the end. Minutes and seconds are
             // truncated, not rounded.
             double d = Math.Abs(dJiao);
-            int d1 = Convert.ToInt32(Math.Floor(d));
-            double d2 = (d - d1) * 60;
-            int d3 = Convert.ToInt32(Math.Floor(d2));
-            double d4 = (d2 - d3) * 60;
-            int d5 = Convert.ToInt32(Math.Floor(d4));
-            string str1 = "";
+            int degrees = Convert.ToInt32(Math.Floor(d));
+            double fractionalMinutes = (d - degrees) * 60;
+            int minutes = Convert.ToInt32(Math.Floor(fractionalMinutes));
+            double fractionalSeconds = (fractionalMinutes - minutes) * 60;
+            int seconds = Convert.ToInt32(Math.Floor(fractionalSeconds));
+            string dms = "";
             // Removes 360 only once, so 725 degrees gives "365".
-            if (d1 >= 360)
-                d1 -= 360;
+            if (degrees >= 360)
+                degrees -= 360;
             // Degrees are padded to three digits, and minutes and seconds to two. For example,
             // 12.5 gives "+0123000".
-            if (d1 < 10)
+            if (degrees < 10)
             {
-                str1 = "00" + d1.ToString();
+                dms = "00" + degrees.ToString();
             }
-            else if (d1 < 100)
+            else if (degrees < 100)
             {
-                str1 = "0" + d1.ToString();
+                dms = "0" + degrees.ToString();
             }
             else
             {
-                str1 = d1.ToString();
+                dms = degrees.ToString();
             }
 
-            if (d3 < 10)
+            if (minutes < 10)
             {
-                str1 += "0" + d3.ToString();
+                dms += "0" + minutes.ToString();
             }
             else
             {
-                str1 += d3.ToString();
+                dms += minutes.ToString();
             }
 
-            if (d5 < 10)
+            if (seconds < 10)
             {
-                str1 += "0" + d5.ToString();
+                dms += "0" + seconds.ToString();
             }
             else
             {
-                str1 += d5.ToString();
+                dms += seconds.ToString();
             }
 
 
             // Zero takes the else branch, so 0 becomes "-0000000".
             if (dJiao > 0)
             {
-                str1 = "+" + str1;
+                dms = "+" + dms;
             }
             else
             {
-                str1 = "-" + str1;
+                dms = "-" + dms;
             }
 
-            return str1;
+            return dms;
         }
 
         public static string DHAPosition(string Position)

@@ -146,10 +146,10 @@ namespace TsControlor.Manager
             Pedestal.OnSetFail = Pedestal.OnSetFinish = Pedestal.OnSetTimeOut = (p) =>
             {
                 OnMsgBroadCast?.Invoke(FormatHelper.GetWord("The_total_station_has_successfully_checked_and_set_up_automatic_leveling"));
-                var reTmp1 = Ts.GetAngle(true);
-                if (!reTmp1.IsSuccess)
+                var getAngleRes = Ts.GetAngle(true);
+                if (!getAngleRes.IsSuccess)
                 {
-                    OnMsgBroadCast?.Invoke(reTmp1.ErrorMessage);
+                    OnMsgBroadCast?.Invoke(getAngleRes.ErrorMessage);
                 }
             };
             var re = Pedestal.Set();

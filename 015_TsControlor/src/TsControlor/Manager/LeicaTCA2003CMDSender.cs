@@ -1890,22 +1890,22 @@ namespace TsControlor.Manager
                     var re = tempPressRes as LeicaTemperatureAndPressureResult;
                     re.Pressure = pres;
                     re.Temperature = temp;
-                    using (var op1 = this.Execute<ExecuteResult>(callBack => setTemperatureAndPressure(re, callBack), timeOutMs).WithToken(token.Token).SetName("setTemperatureAndPressure"))
+                    using (var setOpt = this.Execute<ExecuteResult>(callBack => setTemperatureAndPressure(re, callBack), timeOutMs).WithToken(token.Token).SetName("setTemperatureAndPressure"))
                     {
-                        var temInstrumentIDRes = await op1.Start();
-                        if (!temInstrumentIDRes.IsSuccess)
+                        var setTempPressRes = await setOpt.Start();
+                        if (!setTempPressRes.IsSuccess)
                         {
-                            tcs.CommonSafeComplete(new TSExecuteResult<TempPressure>(temInstrumentIDRes), completation);
+                            tcs.CommonSafeComplete(new TSExecuteResult<TempPressure>(setTempPressRes), completation);
                             return await tcs.Task;
                         }
-                        if (temInstrumentIDRes.Content == ExecuteResult.OK)
+                        if (setTempPressRes.Content == ExecuteResult.OK)
                         {
                             tcs.CommonSafeComplete(new TSExecuteResult<TempPressure>(re), completation);
                             return await tcs.Task;
                         }
                         else
                         {
-                            tcs.CommonSafeComplete(new TSExecuteResult<TempPressure>(ExecuteResultToString.ToException(temInstrumentIDRes.Content)), completation);
+                            tcs.CommonSafeComplete(new TSExecuteResult<TempPressure>(ExecuteResultToString.ToException(setTempPressRes.Content)), completation);
                             return await tcs.Task;
                         }
                     }

@@ -289,26 +289,26 @@ namespace TsControlor.Manager
             CancellationTokenSource?.Cancel();
             CancellationTokenSource?.Dispose();
             CancellationTokenSource = null;
-            TSExecuteResult<string> res1;
-            using (var opt1 = ts.GetInstrumentIDAsync(10_000))
+            TSExecuteResult<string> idRes;
+            using (var opt = ts.GetInstrumentIDAsync(10_000))
             {
-                CurrentOperating = opt1;
-                res1 = await opt1.Start().ConfigureAwait(false);
+                CurrentOperating = opt;
+                idRes = await opt.Start().ConfigureAwait(false);
                 // An outside cancel ends startup at once; a plain failure to read the ID is only
                 // logged and the setup steps still run.
-                if (res1.IsOutterCancel)
+                if (idRes.IsOutterCancel)
                 {
-                    return res1;
+                    return idRes;
                 }
             }
-            if (res1.IsSuccess)
+            if (idRes.IsSuccess)
             {
-                ts.InstrumentID = res1.Content;
-                Log(QuariLor.FormatHelper.GetFormatString("InitializationFinishFormat", res1.Content));
+                ts.InstrumentID = idRes.Content;
+                Log(QuariLor.FormatHelper.GetFormatString("InitializationFinishFormat", idRes.Content));
             }
             else
             {
-                Log(res1.ErrorMessage);
+                Log(idRes.ErrorMessage);
             }
 
             CancellationTokenSource = new CancellationTokenSource();
@@ -333,7 +333,7 @@ namespace TsControlor.Manager
             }
             // The result reflects only the instrument ID query; the setup commands below it do not
             // change it.
-            return res1;
+            return idRes;
         }
         [System.Diagnostics.DebuggerHidden]
         private  void SetReceiveCallBack(Action<string> cmdStringReceiveCallBack, bool shutDownReceiveIfCallBackNull = false) => SetCmdStringReceiveCallBack(cmdStringReceiveCallBack, shutDownReceiveIfCallBackNull);

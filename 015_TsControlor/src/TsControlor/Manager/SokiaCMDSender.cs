@@ -1181,9 +1181,9 @@ namespace TsControlor.Manager
 
                 // After writing, the constant is read again. OK is reported only when the
                 // read-back state matches. A mismatch gives no callback.
-                Get_InstrumentConst(cmd1 =>
+                Get_InstrumentConst(instrumentConst =>
                 {
-                    if (!isNeedSetTiltAngCmp(cmd1.TiltAngCmp, onoff))
+                    if (!isNeedSetTiltAngCmp(instrumentConst.TiltAngCmp, onoff))
                     {
                         DoAfterTsAlysDataReceive?.Invoke(ExecuteResult.OK);
                     }

@@ -82,11 +82,11 @@ namespace TsControlor.BLL.MeasureSection
             var nv = fitCircle.SurfaceParmeties.GetNormal();
             var stp = new Coordinate(StN, StE, StZ);
             //向量stp->圆心
-            var v2 = stp - fitCircle.Center;
+            var centerToStation = stp - fitCircle.Center;
             // The dot product of the plane normal with the vector from circle centre to station is
             // negative when the normal points away from the station, so the normal is flipped to
             // face the station.
-            var v = nv * v2;
+            var v = nv * centerToStation;
             if (v < 0) nv = -1 * nv;
             // A negative offset reverses the direction, moving points away from the station by the
             // absolute value.
@@ -98,10 +98,10 @@ namespace TsControlor.BLL.MeasureSection
                 var p = item.Clone();
                 // The offset is in centimetres and coordinates are in metres, so 25 cm moves each
                 // point 0.25 along the normal.
-                var p2 = VectorTool.MovePointAlongVector(nv, p, Math.Abs(MovePointAlongStLenght / 100));
-                p.N = p2.N;
-                p.E = p2.E;
-                p.Z = p2.Z;
+                var movedPoint = VectorTool.MovePointAlongVector(nv, p, Math.Abs(MovePointAlongStLenght / 100));
+                p.N = movedPoint.N;
+                p.E = movedPoint.E;
+                p.Z = movedPoint.Z;
                 list.Add(p);
             }
             return list;
