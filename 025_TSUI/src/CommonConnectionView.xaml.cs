@@ -110,7 +110,7 @@ namespace TSUI
             }
         }
 
-        private void Ts_TsMsgBroadCastEvent(TSComunicationManager ts, string arg2, bool isCmd)
+        private void Ts_TsMsgBroadCastEvent(TSComunicationManager ts, string msg, bool isCmd)
         {
             // Command echoes are logged only while IsBroadCastCmd is on; other messages always
             // are.
@@ -124,7 +124,7 @@ namespace TSUI
                     {
                         txt_log.Clear();
                     }
-                    txt_log.AppendText(arg2);
+                    txt_log.AppendText(msg);
                     txt_log.AppendText(Environment.NewLine);
                     txt_log.ScrollToEnd();
                 });

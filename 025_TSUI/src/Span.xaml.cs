@@ -41,9 +41,9 @@ namespace TSUI
             }
         }
 
-        private void SpnBLL_MsgBroadCastEvent(string arg1, object arg2)
+        private void SpnBLL_MsgBroadCastEvent(string msg, object sender)
         {
-          in_MessageBox.MessageShow(arg1);
+          in_MessageBox.MessageShow(msg);
         }
 
 

@@ -63,14 +63,14 @@ namespace TsControlor.Sensor
         /// Echoes received bytes only after the OnNewBytesReceive handler has finished, so the echo
         /// order follows the handler.
         /// </summary>
-        async Task Comm_NewBytesReceive(AlveTix.GalrerenComunication.IDataReceiver arg1, byte[] arg2, int count)
+        async Task Comm_NewBytesReceive(AlveTix.GalrerenComunication.IDataReceiver receiver, byte[] bytes, int count)
         {
             var handler = OnNewBytesReceive;
             if (handler != null)
             {
-                await handler.Invoke(arg2, count);
+                await handler.Invoke(bytes, count);
             }
-            BroadCmd(arg2, count);
+            BroadCmd(bytes, count);
         }
 
         #region EventAddEntry

@@ -159,9 +159,9 @@ namespace TsControlor
                 }
             }
         }
-        private Task TS_TsMsgBroadCastEvent(ITS arg1, string arg2)
+        private Task TS_TsMsgBroadCastEvent(ITS ts, string msg)
         {
-            Msg = arg2;
+            Msg = msg;
             return Task.CompletedTask;
         }
 
@@ -177,10 +177,10 @@ namespace TsControlor
             return Task.CompletedTask;
         }
 
-        private Task TS_OnReBuildConnection(ITS arg1, DisConnectArgs arg2)
+        private Task TS_OnReBuildConnection(ITS ts, DisConnectArgs args)
         {
             // Reconnection is always allowed, so a dropped link is retried rather than abandoned.
-            arg2.CancelReConnect = false;
+            args.CancelReConnect = false;
             return Task.CompletedTask;
         }
 

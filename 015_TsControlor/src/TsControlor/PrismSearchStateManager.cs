@@ -30,9 +30,9 @@ namespace TsControlor
             prismSearchManager.OnMsgBroadCast += PrismSearchManager_OnMsgBroadCast;
         }
 
-        private void PrismSearchManager_OnMsgBroadCast(PrismSearchManager arg1, string arg2)
+        private void PrismSearchManager_OnMsgBroadCast(PrismSearchManager manager, string msg)
         {
-            MsLogger.WriteLogger(arg2, LogType.MeasureMsg);
+            MsLogger.WriteLogger(msg, LogType.MeasureMsg);
         }
 
         private void HandleFinishTotalSearch(PrismSearchManager manager)

@@ -88,9 +88,9 @@ namespace TsControlor.BLL.DeformationMonitoring
         /// The isCmd flag is dropped, so command echoes and instrument messages reach listeners
         /// alike.
         /// </summary>
-        private void CSS_TsMsgBroadCastEvent(TSComunicationManager arg1, string arg2, bool isCmd)
+        private void CSS_TsMsgBroadCastEvent(TSComunicationManager ts, string msg, bool isCmd)
         {
-            this.TsMsgBroadCastEvent?.Invoke(this, arg2);
+            this.TsMsgBroadCastEvent?.Invoke(this, msg);
         }
 
         /// <summary>
