@@ -53,10 +53,10 @@ namespace TsControlor
                bufferLenght = 0;
             }
             // 把收到的数据拷贝到缓冲
-            Array.Copy(newBytes, 0, buffer, (int)bufferLenght, count);
-            bufferLenght += (int)count;
+            Array.Copy(newBytes, 0, buffer, bufferLenght, count);
+            bufferLenght += count;
             // 判断缓冲中是否包含指令回复
-            if (MathTool.Contains(buffer, (int)bufferLenght, shouldResponse, out _))
+            if (MathTool.Contains(buffer, bufferLenght, shouldResponse, out _))
             {
                return true;
             }

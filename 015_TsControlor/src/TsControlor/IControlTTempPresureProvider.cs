@@ -54,7 +54,7 @@ namespace TsControlor
         /// </summary>
         protected override Task<CommonExecuteResult<ICommManager>> start()
         {
-            return new CommonExecuteResult<ICommManager>((ICommManager)new TSCommManager(TS)).ToResult();
+            return new CommonExecuteResult<ICommManager>(new TSCommManager(TS)).ToResult();
         }
     }
 

@@ -157,7 +157,7 @@ namespace TsControlor
 
             // Reuses the instrument's own command channel when the cover shares its link;
             // otherwise it builds a separate sender on the manager's communicator.
-            if (ConnArgs.IsSaveAs((CommunicationParam)ts.Instrument))
+            if (ConnArgs.IsSaveAs(ts.Instrument))
             {
                 cmdSender = ts.GetCMDSender() as BaseLineCmdSendReceiver;
             }
@@ -545,7 +545,7 @@ namespace TsControlor
             public override void Close()
             {
                 base.Close();
-                ((IDataReceiver)DataCommunicator).Stop();
+                DataCommunicator.Stop();
             }
         }
 

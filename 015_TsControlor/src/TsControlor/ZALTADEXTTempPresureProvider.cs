@@ -45,7 +45,7 @@ namespace TsControlor
 
         protected override Task<CommonExecuteResult<ICommManager>> start()
         {
-            return new CommonExecuteResult<ICommManager>((ICommManager)new TSCommManager(TS)).ToResult();
+            return new CommonExecuteResult<ICommManager>(new TSCommManager(TS)).ToResult();
         }
     }
 }

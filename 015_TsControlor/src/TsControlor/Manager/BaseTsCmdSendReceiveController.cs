@@ -157,7 +157,7 @@ namespace TsControlor.Manager
 
         public void WriteACK()
         {
-            ((IDataSender)DataCommunicator).WriteBytes(ACK, 1);
+            DataCommunicator.WriteBytes(ACK, 1);
         }
         #region ART
 

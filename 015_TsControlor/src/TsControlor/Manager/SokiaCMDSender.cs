@@ -1050,7 +1050,7 @@ namespace TsControlor.Manager
                 // result, and nothing is written to the instrument.
                 if (!bcRes.IsSuccess || bcRes.IsOutterCancel)
                 {
-                    CancelableOperationExtend.CommonSafeComplete(tcs, new TSExecuteResult<TempPressure>((CommonExecuteResult)bcRes), completation);
+                    CancelableOperationExtend.CommonSafeComplete(tcs, new TSExecuteResult<TempPressure>(bcRes), completation);
                     return await tcs.Task;
                 }
 

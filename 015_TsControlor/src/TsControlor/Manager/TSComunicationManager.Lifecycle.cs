@@ -129,7 +129,7 @@ namespace TsControlor.Manager {
 			this.PropertyChanged = null;
 			MaskSignal();
 			if(this.SendReceiveController != null)
-				((IDataReceiver)this.SendReceiveController).Stop();
+				this.SendReceiveController.Stop();
 		}
 		public void DisConnectTempPressureProvider()
 		{
@@ -347,7 +347,7 @@ namespace TsControlor.Manager {
 		public virtual void MaskSignal() {
 			StopTimming();
 			if(CmdManager != null) {
-				((ICmdSendAndReceiver)CmdManager).SetCmdStringReceiveCallBack(null, false);
+				CmdManager.SetCmdStringReceiveCallBack(null, false);
 			}
 			DoAfterTimmerTimeOut = null;
 			DoAfterGetFace = null;
@@ -409,7 +409,7 @@ namespace TsControlor.Manager {
 		}
 
         public QuariLor.CommonExecuteResult WriteLine(string cmd) {
-            return ((ICmdSendAndReceiver)CmdManager).WriteLine(cmd, false);
+            return CmdManager.WriteLine(cmd, false);
         }
     }
 }

@@ -111,9 +111,8 @@ namespace TsControlor.Manager
             {
                 return new CommonExecuteResult().SetInnerExecption(FormatHelper.GetWord("Port_closed"));
             }
-            // The "as" cast yields null if CmdManager does not implement ISetTsAction, and this
-            // call would then throw.
-            CommonExecuteResult er = (CmdManager as ISetTsAction).SetTurnToPosition(har, var, doAfter_Turning);
+            // A null CmdManager makes this call throw.
+            CommonExecuteResult er = CmdManager.SetTurnToPosition(har, var, doAfter_Turning);
             if (er.IsSuccess || startTimingEvenIfSendFail)
             {
                 StartTimming(DoAfterTurningTimeOut);
@@ -197,7 +196,7 @@ namespace TsControlor.Manager
             {
                 return new CommonExecuteResult().SetInnerExecption(FormatHelper.GetWord("Port_closed"));
             }
-            CommonExecuteResult er = (CmdManager as ISetTsAction).SetTurnToPosition(har, var, doAfter_Turning);
+            CommonExecuteResult er = CmdManager.SetTurnToPosition(har, var, doAfter_Turning);
             if (er.IsSuccess || startTimingEvenIfSendFail)
             {
                 StartTimming(DoAfterTurningTimeOut);
@@ -937,7 +936,7 @@ namespace TsControlor.Manager
             {
                 return HaveDisposedRes;
             }
-            CommonExecuteResult er = (CmdManager as IGetTsData).GetHightPrecSD(haveRef, doAfter_GetSD);
+            CommonExecuteResult er = CmdManager.GetHightPrecSD(haveRef, doAfter_GetSD);
             if (er.IsSuccess || startTimingEvenIfSendFail)
             {
                 StartTimming(css => { StopMeasureAndMotor(); DoAfterGetSDTimeOut?.Invoke(css); });
@@ -956,7 +955,7 @@ namespace TsControlor.Manager
             {
                 return HaveDisposedRes;
             }
-            CommonExecuteResult er = (CmdManager as IGetTsData).GetHightPrecSD(haveRef, isFirstRead, doAfter_GetSD);
+            CommonExecuteResult er = CmdManager.GetHightPrecSD(haveRef, isFirstRead, doAfter_GetSD);
             if (er.IsSuccess || startTimingEvenIfSendFail)
             {
                 StartTimming(css => { StopMeasureAndMotor(); DoAfterGetSDTimeOut?.Invoke(css); });

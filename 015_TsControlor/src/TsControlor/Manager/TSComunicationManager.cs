@@ -85,9 +85,8 @@ namespace TsControlor.Manager
                 {
                     return new TSExecuteResult<SDdata>(HaveDisposedRes).ToResult();
                 }).Apply(it => { CurrentOperating = it; });
-            // GetHightPrecSD is only on IGetTsData, so the cast fails at run time if CmdManager
-            // does not implement it. haveRef selects the reflector or no-reflector measurement.
-            return this.Execute<SDdata, TSComunicationManager>(callBack => ((IGetTsData)CmdManager).GetHightPrecSD(haveRef, callBack), timeOutTime)
+            // haveRef selects the reflector or no-reflector measurement.
+            return this.Execute<SDdata, TSComunicationManager>(callBack => CmdManager.GetHightPrecSD(haveRef, callBack), timeOutTime)
                 .SetName(nameof(GetRichSdAsync)).Apply(it => { CurrentOperating = it; });
         }
 
@@ -136,9 +135,8 @@ namespace TsControlor.Manager
                 {
                     return new TSExecuteResult<ExecuteResult>(HaveDisposedRes).ToResult();
                 }).Apply(it => { CurrentOperating = it; });
-            // SetTurnToPosition is reached through ISetTsAction, with the same cast requirement as
-            // above. har and var are passed as given.
-            return this.Execute <ExecuteResult>(callBack => ((ISetTsAction)CmdManager).SetTurnToPosition(har, var, callBack), timeOutTime)
+            // har and var are passed as given.
+            return this.Execute <ExecuteResult>(callBack => CmdManager.SetTurnToPosition(har, var, callBack), timeOutTime)
                 .SetName(nameof(TurnPositionAsync)).Apply(it => { CurrentOperating = it; });
         }
 

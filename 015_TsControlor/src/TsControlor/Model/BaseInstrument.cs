@@ -83,7 +83,7 @@ namespace TsControlor.Model
 
         public bool IsSaveAs(BaseInstrument instrument)
         {
-            return base.IsSaveAs((CommunicationParam)instrument);
+            return base.IsSaveAs(instrument);
         }
     }  
 }
