@@ -73,7 +73,7 @@ namespace TsControlor.Sensor
                     tcs.CommonSafeComplete(res, cmp);
                     return await tcs.Task;
                 }
-                if (res.IsSuccess && ((int)res.Content) != 0)//如果能旋转，但是returns不是0，代表Ts报错
+                if (res.IsSuccess && res.Content != ExecuteResult.OK)//如果能旋转，但是returns不是0，代表Ts报错
                 {
                     this.ShowErrorMsg(res.Content);
                 }
@@ -99,7 +99,7 @@ namespace TsControlor.Sensor
                 {
 
                 }
-                else if ((int)res.Content.ER != 0)
+                else if (res.Content.ER != ExecuteResult.OK)
                 {
                     this.ShowErrorMsg(res.Content.ER);
                 }
