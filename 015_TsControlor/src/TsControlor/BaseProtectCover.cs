@@ -91,8 +91,7 @@ namespace TsControlor
                 Logger?.Invoke(msg, this as IProtectCover);
             };
             CommManager = cm;
-            var res = await cm.Start();
-            return res;
+            return await cm.Start();
         }
 
         private bool isClosed = false;

@@ -634,8 +634,7 @@ namespace TsControlor.BLL
 
         protected BaseApproximateValue GetBaseApproximateValues(ICoordinate station)
         {
-            var ba = new BaseApproximateValue(station) { POINT_NAME = "后交测站", IsStation = true, IsControlPoint = false, IsVerControlPoint = false };
-            return ba;
+            return new BaseApproximateValue(station) { POINT_NAME = "后交测站", IsStation = true, IsControlPoint = false, IsVerControlPoint = false };
         }
         /// <summary>
         /// 获取后交测站参考值

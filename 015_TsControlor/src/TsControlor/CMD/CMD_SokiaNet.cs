@@ -206,8 +206,7 @@ namespace TsControlor.CMD
             // example, "12.3456" becomes "0123456".
             string HaR = DHAPosition(Har);
             string VaR = DHAPosition(Var);
-            string cmd = string.Format("*DHA{0}VA{1},,,,", HaR, VaR);
-            return cmd;
+            return string.Format("*DHA{0}VA{1},,,,", HaR, VaR);
 
         }
 
@@ -228,8 +227,7 @@ namespace TsControlor.CMD
             // Signed relative turns, each built by DHIRange.
             string HDH = DHIRange(dH);
             string HDV = DHIRange(dV);
-            string cmd = string.Format("*DHI{0}VI{1},,,,", HDH, HDV);
-            return cmd;
+            return string.Format("*DHI{0}VI{1},,,,", HDH, HDV);
         }
         //3.1.23	获取徕卡免棱镜模式下的望远镜倾斜角和斜距
         //	发送测量指令，徕卡全站仪进入电子测距免棱镜模式，驱动马达转动到给定的水平角和竖直角位置，完成测量，输出经免棱镜模 式修正后的角度测量值和斜距测量值。
@@ -833,8 +831,7 @@ namespace TsControlor.CMD
         public static string ChangeDoubleToString(double DATA)
         {
             // Always three decimals in the current culture, for example 1.5 becomes "1.500".
-            string Str_Temp = DATA.ToString("F3");
-            return Str_Temp;
+            return DATA.ToString("F3");
         }
         public bool Is_GetIntrumentID(string Receive, ref string Xinghao, ref string ID)
         {

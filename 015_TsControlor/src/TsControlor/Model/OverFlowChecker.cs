@@ -321,8 +321,7 @@ namespace TsControlor.Model
         public static double GetAbsdHar(double har1, double har2)
         {
             // GetdHar comes back in degrees; times 3600 gives seconds.
-            double sInSec = AngCoordCaculater.GetdHar(har1, har2) * 3600;
-            return sInSec;
+            return AngCoordCaculater.GetdHar(har1, har2) * 3600;
         }
 
         public static void TestGetAbsdHar()

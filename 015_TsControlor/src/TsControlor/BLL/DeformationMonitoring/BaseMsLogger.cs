@@ -249,8 +249,7 @@ namespace TsControlor.BLL.DeformationMonitoring
 
         string DeFaultGetLogFileName()
         {
-            var fileName = Path.Combine(DefaultDirc, FileName);
-            return fileName;
+            return Path.Combine(DefaultDirc, FileName);
         }
         public string GetBufferString(LogType logType)
         {

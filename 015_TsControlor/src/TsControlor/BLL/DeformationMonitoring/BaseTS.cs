@@ -98,8 +98,7 @@ namespace TsControlor.BLL.DeformationMonitoring
         /// </summary>
         public CommonExecuteResult GetRichSD(bool haveRef, bool isFirstRead)
         {
-            var back = Ts.GetRichSD(haveRef, isFirstRead);
-            return back;
+            return Ts.GetRichSD(haveRef, isFirstRead);
         }
 
         /// <summary>
@@ -162,8 +161,7 @@ namespace TsControlor.BLL.DeformationMonitoring
         {
             // IsAutoSetATR is always true here, so every reflector change also asks for automatic
             // ATR.
-            var value = Ts.SetReflectorAsync(Reflector, this.IsAutoSetATR, Ts.Instrument.ReceiveTimeOut * 1000);
-            return value;
+            return Ts.SetReflectorAsync(Reflector, this.IsAutoSetATR, Ts.Instrument.ReceiveTimeOut * 1000);
         }
 
 
@@ -178,8 +176,7 @@ namespace TsControlor.BLL.DeformationMonitoring
         public CancelableOperation<TSExecuteResult<AngleData>> GetAngleAsync()
         {
             // Uses a fixed 10000 ms timeout rather than the instrument's ReceiveTimeOut.
-            var val = Ts.GetAngleAsync(10000);
-            return val;
+            return Ts.GetAngleAsync(10000);
         }
 
         /// <summary>
@@ -187,15 +184,13 @@ namespace TsControlor.BLL.DeformationMonitoring
         /// </summary>
         public CancelableOperation<TSExecuteResult<ExecuteResult>> TurnPositionAsync(double har, double @var)
         {
-            var val = Ts.TurnPositionAsync(har, @var, this.Ts.Instrument.ReceiveTimeOut * 1000);
-            return val;
+            return Ts.TurnPositionAsync(har, @var, this.Ts.Instrument.ReceiveTimeOut * 1000);
         }
 
         public CancelableOperation<TSExecuteResult<ExecuteResult>> SetATRByUserAsync(bool onoff)
         {
             // Fixed 10000 ms timeout, as with GetAngleAsync.
-            var cmd = Ts.SetUserAtrStateAsync(onoff ? ON_OFF_TYPE.ON : ON_OFF_TYPE.OFF, 10000);
-            return cmd;
+            return Ts.SetUserAtrStateAsync(onoff ? ON_OFF_TYPE.ON : ON_OFF_TYPE.OFF, 10000);
         }
         #endregion 方法
     }

@@ -421,9 +421,7 @@ namespace TsControlor.BLL.TsGpsBaseLineAdjustor
             Log?.Invoke(oneStLinesList[0].StationName + "  小范围坐标K：\r\n" + DisplayMatrix(K), null);
             // Covariance propagation: the line-length covariance is K·D·Kᵀ, one row and column per
             // line.
-            Matrix<double> dSigma = K * DdXdYdZ * K.Transpose();
-
-            return dSigma;
+            return K * DdXdYdZ * K.Transpose();
         }
 
         /// <summary>
