@@ -286,30 +286,30 @@ namespace TsControlor.Sensor
             getSdTime++;
             if (getSdTime > MaxTryTimePerPrism && OnTargetMsAbormal != null)
             {
-                var obj = new OnTargetAbormalArgs<T>();
-                obj.PointPosition = TargetPositions[CurrentTargetIndex];
+                var args = new OnTargetAbormalArgs<T>();
+                args.PointPosition = TargetPositions[CurrentTargetIndex];
                 // Saves the earlier SD so a reading set by the handler can be told apart from an
                 // old one, to mark the target Skip or Complete.
-                double lastSd = obj.PointPosition.LSDdata != null ? obj.PointPosition.LSDdata.SD : 0;
+                double lastSd = args.PointPosition.LSDdata != null ? args.PointPosition.LSDdata.SD : 0;
 
-                OnTargetMsAbormal(obj);
+                OnTargetMsAbormal(args);
 
-                if (!obj.IsContinueMs)
+                if (!args.IsContinueMs)
                 {
-                    obj.PointPosition.State = FormatHelper.GetWord("MeasureStop");
+                    args.PointPosition.State = FormatHelper.GetWord("MeasureStop");
                     this.Stop();
                     return;
                 }
 
-                if (obj.IsMeasureNext)
+                if (args.IsMeasureNext)
                 {
-                    if (obj.PointPosition.LSDdata == null || obj.PointPosition.LSDdata.SD == lastSd)
+                    if (args.PointPosition.LSDdata == null || args.PointPosition.LSDdata.SD == lastSd)
                     {
-                        obj.PointPosition.State = FormatHelper.GetWord("Skip");
+                        args.PointPosition.State = FormatHelper.GetWord("Skip");
                     }
                     else
                     {
-                        obj.PointPosition.State = FormatHelper.GetWord("MeasurementComplete");
+                        args.PointPosition.State = FormatHelper.GetWord("MeasurementComplete");
                     }
                     SetTs();
                     OnMsgBroadCast?.Invoke(FormatHelper.GetWord("Jump_to_the_next_target"));

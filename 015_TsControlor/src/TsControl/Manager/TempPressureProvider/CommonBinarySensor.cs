@@ -288,14 +288,14 @@ namespace TsControl.Manager.TempPressureProvider
                 ComManager.OnNewBytesReceive = (bytes, count) =>
                 {
                     //解析到了气压
-                    var temp = GetValue(bytes, count);
-                    if (temp == null)
+                    var value = GetValue(bytes, count);
+                    if (value == null)
                     {
                         //没找到
                         return Task.CompletedTask;
                     }
 
-                    tcs.CommonSafeComplete(new TSExecuteResult<T>(temp), completation);
+                    tcs.CommonSafeComplete(new TSExecuteResult<T>(value), completation);
                     return Task.CompletedTask;
                 };
 

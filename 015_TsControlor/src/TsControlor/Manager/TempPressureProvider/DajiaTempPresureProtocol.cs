@@ -117,23 +117,23 @@ namespace TsControlor.Manager.TempPressureProvider
         /// </summary>
         protected override TempPressure getValue(byte[] buffers, int buffflag)
         {
-            byte[] r0 = new byte[2];
-            r0[0] = buffers[1];
-            r0[1] = buffers[0];
+            byte[] word = new byte[2];
+            word[0] = buffers[1];
+            word[1] = buffers[0];
 
-            var _temp = BitConverter.ToUInt16(r0, 0) * 0.01;
+            var temperature = BitConverter.ToUInt16(word, 0) * 0.01;
 
 
 
             // Pressure comes from bytes 6 and 7 at a 0.1 scale, e.g. 3D 01 gives 15617 * 0.1 =
             // 1561.7.
-            r0[0] = buffers[7];
-            r0[1] = buffers[6];
+            word[0] = buffers[7];
+            word[1] = buffers[6];
 
-            var _pp = BitConverter.ToUInt16(r0, 0) * 0.1;
+            var pressure = BitConverter.ToUInt16(word, 0) * 0.1;
 
 
-            return new TempPressure() { Temperature = _temp, Pressure = _pp };
+            return new TempPressure() { Temperature = temperature, Pressure = pressure };
         }
 
         public static void test2()
