@@ -27,15 +27,15 @@ ref double LenIncl, ref double AngleAcc, ref double SD, ref int SR, ref float te
       }
       public bool Is_GetFullMeas(string Receive, ref double Har, ref double Var, ref double CrossIncl, ref double LenIncl, ref double AngleAcc, ref double SD, ref int SR, ref float temp)
       {
-         var b = isGetFullMeas(Receive, ref Har, ref Var, ref CrossIncl, ref LenIncl, ref AngleAcc, ref SD, ref SR, ref temp).Success;
-         if (!b)
+         var recognised = isGetFullMeas(Receive, ref Har, ref Var, ref CrossIncl, ref LenIncl, ref AngleAcc, ref SD, ref SR, ref temp).Success;
+         if (!recognised)
          {
             if (isExecuteResult(Receive, ref SR).Success)
             {
-               b = true;
+               recognised = true;
             }
          }
-         return b;
+         return recognised;
       }
 
       protected override string CMDGetFullMeasFormat { get; } = "%R1Q,200007:{0},{1}";

@@ -518,8 +518,8 @@ namespace TsControlor.BLL
             }
             // The reference station is looked up from the first list entry even if that target was
             // not measured; it may be null.
-            var v = this.GetReferSt(this.SearchDates[0].Target);
-            ICoordinate referSt = v.IsSuccess? v.Content : null;
+            var referStRes = this.GetReferSt(this.SearchDates[0].Target);
+            ICoordinate referSt = referStRes.IsSuccess? referStRes.Content : null;
             CommonExecuteResult<Coordinate> r = BaseAdjustor.CountST(rl, referSt);
 
             if (r.IsSuccess)
@@ -786,15 +786,15 @@ namespace TsControlor.BLL
             {
                 this.ResultStation.InstrumentType = SelectCss.Instrument.InstrumentType;
             }
-            CommonExecuteResult b = HouJiao(reverseList, ResultStation, calP, this.risLogMsgBroadCastEvent);
+            CommonExecuteResult resectionRes = HouJiao(reverseList, ResultStation, calP, this.risLogMsgBroadCastEvent);
             // ResultDates is refreshed before the success check, so it holds the attempted list
             // even when the adjustment fails.
             this.ResultDates.Clear();
             this.ResultDates.AddRange(reverseList);
             this.ResultStation.RisPropertyChanged();
-            if (!b.IsSuccess)
+            if (!resectionRes.IsSuccess)
             {
-                return new CommonExecuteResult<string>(new Exception("后方交会失败：" + b.ErrorMessage));
+                return new CommonExecuteResult<string>(new Exception("后方交会失败：" + resectionRes.ErrorMessage));
             }
             StringBuilder sb = new StringBuilder();
             sb.Append(SetString("测站E", 18));
@@ -885,14 +885,14 @@ namespace TsControlor.BLL
         public async Task<CommonExecuteResult<ResectionTarget>> SetAngleAftetGetSd(TSComunicationManager ts)
         {
             //第一个设置角度前的操作部分
-            CommonExecuteResult<SigleFaceSdResult> b = await ts.GetSingleFaceSdDatasAsync(ReflectorDefine.L_MINI_PRISM,
+            CommonExecuteResult<SigleFaceSdResult> sdRes = await ts.GetSingleFaceSdDatasAsync(ReflectorDefine.L_MINI_PRISM,
                this.getSdParmeter().Apply(it => it.CheckReadingDiffParam.GetSdRepeatTime = 1));
-            if (!b.IsSuccess)
+            if (!sdRes.IsSuccess)
             {
-                return new CommonExecuteResult<ResectionTarget>(b);
+                return new CommonExecuteResult<ResectionTarget>(sdRes);
             }
             //此时测站坐标有可能是整改后的坐标
-            var sd = b.Content.AvgSdData.SD;
+            var sd = sdRes.Content.AvgSdData.SD;
 
             // The target whose distance from the current station best matches the reading is
             // chosen; an empty list throws here.

@@ -145,8 +145,8 @@ namespace TsControl.Manager.RainGauge
             var word = new byte[2];
             word[0] = buffers[1];
             word[1] = buffers[0];
-            double en = BitConverter.ToUInt16(word, 0) * 0.1;
-            return new RainFall { Value = en };
+            double rainFall = BitConverter.ToUInt16(word, 0) * 0.1;
+            return new RainFall { Value = rainFall };
          }
 
          return null;
