@@ -191,11 +191,11 @@ namespace FHttpUpLoad
                     using (var client = new System.Net.Http.HttpClient(handler))
                     {
                         client.Timeout = new TimeSpan(0, 0, 30);
-                        using (FormUrlEncodedContent content3 = new System.Net.Http.FormUrlEncodedContent(nameValueCollection))
+                        using (FormUrlEncodedContent content = new System.Net.Http.FormUrlEncodedContent(nameValueCollection))
                         {
                             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", token);
-                            System.Net.Http.HttpResponseMessage response1 = client.PostAsync(url, content3).Result;
-                            nRet.Content = response1.Content.ReadAsStringAsync().Result;
+                            System.Net.Http.HttpResponseMessage response = client.PostAsync(url, content).Result;
+                            nRet.Content = response.Content.ReadAsStringAsync().Result;
                             nRet.IsSuccess = true;
                             return nRet;
                         }

@@ -119,16 +119,16 @@ namespace FHttpUpLoad
         /// Maps OriginalDatas to RawDatas and Cycs to ResultDatas. Times use "yyyy-MM-dd HH:mm:ss"
         /// with no zone.
         /// </summary>
-        SouthIotData GetIotData(DataCollection dataTableCollection)
+        SouthIotData GetIotData(DataCollection dataCollection)
         {
             SouthIotData res = new SouthIotData();
-            res.RawDatas=dataTableCollection.OriginalDatas.Select(t=>new RawData() {
+            res.RawDatas=dataCollection.OriginalDatas.Select(t=>new RawData() {
              PointName=t.POINT_NAME,
              Cyc=t.CYC,
             Ch=t.CH,Har=t.Har,SD=t.SD,StationName=t.StationName,TargetHeight=t.TargetHeight,Var=t.Var,
             Time=t.SEARCH_TIME.ToString("yyyy-MM-dd HH:mm:ss")
             }).ToArray();
-            res.ResultDatas= dataTableCollection.Cycs.Select(t => new ResultData()
+            res.ResultDatas= dataCollection.Cycs.Select(t => new ResultData()
             {
                 PointName = t.POINT_NAME,
                 N=t.N,E=t.E,Z=t.Z,

@@ -205,13 +205,13 @@ namespace FHttpUpLoad.EldaTor
                 return res;
             }
 
-            Result obj = null;
+            Result reply = null;
             try
             {
                 // The reply must parse as JSON with success true; unparsable, null or false
                 // replies all fail with the raw reply in the message.
-                obj = jss.Deserialize<Result>(reContent);          
-                if (obj == null || !obj.success)
+                reply = jss.Deserialize<Result>(reContent);          
+                if (reply == null || !reply.success)
                 {
                     return new QuariLor.CommonExecuteResult<string>(new Exception($"上传失败，服务器返回：{reContent}"));
                 }
