@@ -116,16 +116,16 @@ namespace FTcpUpLoad
             {
                 // A reply that is not valid JSON throws and is reported by the catch below along
                 // with the raw reply.
-                Result ress = jss.Deserialize<Result>(resstr);
+                Result reply = jss.Deserialize<Result>(resstr);
 
-                if (ress == null)
+                if (reply == null)
                 {
                     return new CommonExecuteResult<string>(new Exception("反序列化失败，服务器返回：" + resstr));
                 }
 
                 // Any returnCode other than zero counts as a failure, even when errorString is
                 // empty.
-                if (ress.returnCode != 0)
+                if (reply.returnCode != 0)
                 {
                     return new CommonExecuteResult<string>(new Exception("上传失败，服务器返回：" + resstr));
                 }

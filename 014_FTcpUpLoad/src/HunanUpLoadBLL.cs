@@ -65,12 +65,12 @@ namespace FTcpUpLoad
             foreach (var bytesStr in arr)
             {
                 byte[] bytes = ByteHelper.HexStringToBytes(bytesStr);
-                CommonExecuteResult <byte[]> sendstr = await writeData(bytes);
+                CommonExecuteResult <byte[]> frameRes = await writeData(bytes);
                 // Overall success is set by the last successful frame, so a single success makes
                 // the upload succeed.
-                if (sendstr.IsSuccess) resAll = sendstr;
+                if (frameRes.IsSuccess) resAll = frameRes;
                 // Keeps the last non-empty reply.
-                if (sendstr.Content != null && sendstr.Content.Length != 0) resAll.Content = sendstr.Content;
+                if (frameRes.Content != null && frameRes.Content.Length != 0) resAll.Content = frameRes.Content;
             }
 
            // The reply is reported as space-separated hex, for example bytes 0x01 0xAB give "01

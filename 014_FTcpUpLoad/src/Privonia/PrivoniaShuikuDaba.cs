@@ -92,9 +92,9 @@ namespace FTcpUpLoad.Privonia
 
                 if (sp != null)
                 {
-                    var re = cyc.Clone();
-                    re.ID = Convert.ToInt32(sp.POINT_NAME);
-                    datas.Add(re);
+                    var renumbered = cyc.Clone();
+                    renumbered.ID = Convert.ToInt32(sp.POINT_NAME);
+                    datas.Add(renumbered);
                 }
             }
             // Each component block is written in ascending point-number order.
@@ -135,8 +135,8 @@ namespace FTcpUpLoad.Privonia
             bytes.Add(0x3);
             // The CRC covers every byte from the start marker through the 0x03 end byte. It is
             // appended high byte first.
-            var rcr16 = CRC.CRC_16_MODBUS(bytes.ToArray(), bytes.Count);
-            bytes.AddRange(new byte[] { rcr16[1], rcr16[0] });//crc校验 
+            var crc16 = CRC.CRC_16_MODBUS(bytes.ToArray(), bytes.Count);
+            bytes.AddRange(new byte[] { crc16[1], crc16[0] });//crc校验 
 
             var res = await writeData(bytes.ToArray());
             if (!res.IsSuccess)
@@ -153,11 +153,11 @@ namespace FTcpUpLoad.Privonia
         private (List<PointNameID> pnids, int maxPnId) getPointNameIds(string dbName)
         {
             List<PointNameID> pnids = new List<PointNameID>();
-            TMOSDbManager<PointNameID> TMOSDbManagerPointNameID = new TMOSDbManager<PointNameID>(dbName);
+            TMOSDbManager<PointNameID> pointNameIdManager = new TMOSDbManager<PointNameID>(dbName);
             int maxPnId = 0;
-            if (TMOSDbManagerPointNameID.ListAll(out var allaPointNames))
+            if (pointNameIdManager.ListAll(out var allPointNames))
             {
-                foreach (var item in allaPointNames)
+                foreach (var item in allPointNames)
                 {
                     if (item.IsControlPoint == true)
                     {
@@ -166,13 +166,13 @@ namespace FTcpUpLoad.Privonia
 
                     // Only the trailing digits of a point name are kept, for example "JC12" gives
                     // "12". Names without trailing digits are skipped.
-                    var Matchs = Regex.Match(item.POINT_NAME, matchPointName);
-                    if (Matchs.Success == false)
+                    var match = Regex.Match(item.POINT_NAME, matchPointName);
+                    if (match.Success == false)
                     {
                         continue;
                     }
 
-                    var pointName = Matchs.Groups["PointName"].Value;
+                    var pointName = match.Groups["PointName"].Value;
                     // When several names share the same trailing number, the first one listed wins
                     // and the later ones are dropped.
                     if (pnids.FirstOrDefault(t => t.POINT_NAME == pointName) != null)
@@ -220,32 +220,32 @@ namespace FTcpUpLoad.Privonia
                 // Only the low byte of the ID is written, so an ID above 255 wraps. With maxPnId
                 // 100, the Z ID of point 60 is 260, which is sent as 4.
                 var ID = Convert.ToInt32(p.ID) + size;
-                byte[] pid_2 = new byte[] { (byte)ID };
+                byte[] idBytes = new byte[] { (byte)ID };
                 // The value is converted to thousandths, made absolute and capped at 999999 so it
                 // fits in three BCD bytes. For example, -12.3456 becomes 12345, encoded as 01 23
                 // 45, and the sign goes in its own byte.
-                var value5 = IntToBCD(Math.Min((int)Math.Abs(getValue(p) * 1000), 999999));//保证3字节
+                var bcdValue = IntToBCD(Math.Min((int)Math.Abs(getValue(p) * 1000), 999999));//保证3字节
                 // IntToBCD returns 1 to 3 bytes for values up to 999999. The shorter results are
                 // left-padded with zero bytes to a fixed width of 3.
-                if (value5.Length == 1)
+                if (bcdValue.Length == 1)
                 {
-                    value5 = new byte[] { 0, 0, value5[0] };
+                    bcdValue = new byte[] { 0, 0, bcdValue[0] };
                 }
-                else if (value5.Length == 2)
+                else if (bcdValue.Length == 2)
                 {
-                    value5 = new byte[] { 0, value5[0], value5[1] };
+                    bcdValue = new byte[] { 0, bcdValue[0], bcdValue[1] };
                 }
                 else
                 {
-                    var l = value5.Length;
-                    value5 = new byte[] { value5[l - 3], value5[l - 2], value5[l - 1] };
+                    var l = bcdValue.Length;
+                    bcdValue = new byte[] { bcdValue[l - 3], bcdValue[l - 2], bcdValue[l - 1] };
                 }
 
-                bytes.AddRange(new byte[] { 0xFF, pid_2[pid_2.Length - 1] });//源地址源端口
+                bytes.AddRange(new byte[] { 0xFF, idBytes[idBytes.Length - 1] });//源地址源端口
                 bytes.AddRange(new byte[] { Convert.ToByte('#') });//固定控制码
                 // The sign byte is 0 for zero or positive values and 255 for negative ones. The
                 // BCD magnitude itself is always unsigned.
-                bytes.AddRange(new byte[] { Math.Sign(getValue(p)) >= 0 ? (byte)0 : (byte)255/*符号位*/, value5[0], value5[1], value5[2] });
+                bytes.AddRange(new byte[] { Math.Sign(getValue(p)) >= 0 ? (byte)0 : (byte)255/*符号位*/, bcdValue[0], bcdValue[1], bcdValue[2] });
             }
         }
 
