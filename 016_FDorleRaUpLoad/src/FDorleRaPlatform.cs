@@ -85,8 +85,8 @@ namespace FDorleRaUpLoad
             // Zero bytes means the server closed the connection without replying.
             if (length < 1)
                 return ExecuteResult.SetInnerExecption(new Exception("服务器响应超时"));
-            int a = G_DOT_PACK.JudgePack(buffer, length);
-            switch (a)
+            int replyCode = G_DOT_PACK.JudgePack(buffer, length);
+            switch (replyCode)
             {
                 case -66:
                     return ExecuteResult.SetInnerExecption(new Exception("数据包异常(程序报错)"));
