@@ -194,18 +194,18 @@ namespace FSmosPlatform
             var url = upLoadUrl;
 
             // The token is sent as a header on the content, not as a form field.
-            var tockenDataRes = await HttpPost2(url, new KeyValuePair<string, string>[] { new KeyValuePair<string, string>("platformId", platformId ?? string.Empty), new KeyValuePair<string, string>("moduleId", moduleId), new KeyValuePair<string, string>("data", json) }, new KeyValuePair<string, string>("token", token));
-            if (!tockenDataRes.IsSuccess)
+            var postRes = await HttpPost2(url, new KeyValuePair<string, string>[] { new KeyValuePair<string, string>("platformId", platformId ?? string.Empty), new KeyValuePair<string, string>("moduleId", moduleId), new KeyValuePair<string, string>("data", json) }, new KeyValuePair<string, string>("token", token));
+            if (!postRes.IsSuccess)
             {
-                res.InnerException = tockenDataRes.InnerException;
+                res.InnerException = postRes.InnerException;
                 return res;
             }
-            UpLoadReturn loginMessage;
+            UpLoadReturn uploadReply;
             try
             {
                 // Unlike the login call, a reply that cannot be parsed is returned without the raw
                 // server text.
-                loginMessage = (UpLoadReturn)JavaScriptSerializer.Deserialize(tockenDataRes.Content, typeof(UpLoadReturn));
+                uploadReply = (UpLoadReturn)JavaScriptSerializer.Deserialize(postRes.Content, typeof(UpLoadReturn));
             }
             catch (Exception ex)
             {
@@ -213,9 +213,9 @@ namespace FSmosPlatform
                 return res;
             }
 
-            if (loginMessage.status != "0")
+            if (uploadReply.status != "0")
             {
-                res.InnerException = new Exception(loginMessage.info);
+                res.InnerException = new Exception(uploadReply.info);
                 return res;
             }
 
@@ -261,11 +261,11 @@ namespace FSmosPlatform
         /// </summary>
         private static string GetPassWord(string passWord, string dtStr)
         {
-            var p1 = SHA1(passWord);
-            var p2 = MD5(p1);
+            var sha1Hex = SHA1(passWord);
+            var md5Hex = MD5(sha1Hex);
 
-            var p3 = HmacSHA256(dtStr, p2);
-            return p3;
+            var signature = HmacSHA256(dtStr, md5Hex);
+            return signature;
         }
 
 
@@ -309,13 +309,13 @@ namespace FSmosPlatform
                             formContext.Headers.Remove("Content-Type");
                             formContext.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 
-                            string dfsdfd = formContext.ReadAsStringAsync().Result;
+                            string formText = formContext.ReadAsStringAsync().Result;
 
                             // Any HTTP status counts as success here, because only exceptions are
                             // caught. Callers judge the result only by the status field in the
                             // JSON body.
                             var res = http.PostAsync(url, formContext).Result;
-                            var h = res.RequestMessage.ToString();
+                            var requestText = res.RequestMessage.ToString();
 
                             returnValue.Content = res.Content.ReadAsStringAsync().Result;
                             returnValue.IsSuccess = true;
@@ -326,11 +326,11 @@ namespace FSmosPlatform
                     }
                 }
             }
-            catch (Exception b)
+            catch (Exception ex)
             {
                 // Timeouts and connection failures come back as a failed result instead of being
                 // thrown.
-                returnValue.InnerException = b;
+                returnValue.InnerException = ex;
                 return returnValue;
             }
         }
@@ -351,16 +351,16 @@ namespace FSmosPlatform
 
         #region crypt
         /// <summary>
-        /// The first argument is the HMAC message and the second is the key, so the parameter names
-        /// do not describe their roles. The result is 64 lowercase hex characters.
+        /// The first argument is the HMAC message and the second is the key. The result is 64
+        /// lowercase hex characters.
         /// </summary>
-        private static string HmacSHA256(string secret, string signKey)
+        private static string HmacSHA256(string message, string key)
         {
 
             string signRet = string.Empty;
-            using (HMACSHA256 mac = new HMACSHA256(Encoding.UTF8.GetBytes(signKey)))
+            using (HMACSHA256 mac = new HMACSHA256(Encoding.UTF8.GetBytes(key)))
             {
-                byte[] hash = mac.ComputeHash(Encoding.UTF8.GetBytes(secret));
+                byte[] hash = mac.ComputeHash(Encoding.UTF8.GetBytes(message));
                 signRet = BitConverter.ToString(hash).Replace("-", "").ToLower();
             }
             return signRet;
