@@ -19,7 +19,7 @@ namespace AlteNia
     {
         private SetPlatformInfoBLL controller = null;
 
-        private AlteNiaPlanform AlteNiaPlanfor;
+        private AlteNiaPlanform platform;
 
         public SetPlatformInfoBLL Controller
         {
@@ -37,7 +37,7 @@ namespace AlteNia
 
         public AlteNiaConfigView(AlteNiaPlanform alteNiaPlanform)
         {
-            this.AlteNiaPlanfor = alteNiaPlanform;
+            this.platform = alteNiaPlanform;
             InitializeComponent();
         }
 
@@ -48,12 +48,12 @@ namespace AlteNia
         /// </summary>
         private async void btn_UpLoadConfig_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            if (this.AlteNiaPlanfor.SelectTask is null)
+            if (this.platform.SelectTask is null)
             {
                 return;
             }
-            var cycInfoBLL = new CycInfoBLL(this.AlteNiaPlanfor.SelectProject.DBName);
-            long taskId = this.AlteNiaPlanfor.SelectTask.ID;
+            var cycInfoBLL = new CycInfoBLL(this.platform.SelectProject.DBName);
+            long taskId = this.platform.SelectTask.ID;
             int cyc = 0;
             // cyc stays 0 when Max writes nothing back, so the picker then offers no cycles.
             cycInfoBLL.Max(t => t.CYC, t => t.TaskId == taskId, out cyc);
@@ -66,9 +66,9 @@ namespace AlteNia
                 // Settings are saved and handed to the platform before building the data, so both
                 // uploads use the values just entered.
                 controller.Save();
-                this.AlteNiaPlanfor.SetUpLoadSetting(this.controller.PlatformInfo);
-                var dataCollection = AfterMsOneCycHandler.GetDataCollection(this.AlteNiaPlanfor.SelectProject, this.AlteNiaPlanfor.SelectTask, (int)frmSelectOne.Selection, (Team)null);
-                var executeR = await this.AlteNiaPlanfor.UpLoadConfig(dataCollection);
+                this.platform.SetUpLoadSetting(this.controller.PlatformInfo);
+                var dataCollection = AfterMsOneCycHandler.GetDataCollection(this.platform.SelectProject, this.platform.SelectTask, (int)frmSelectOne.Selection, (Team)null);
+                var executeR = await this.platform.UpLoadConfig(dataCollection);
                 // Collects success content and errors from both uploads into one message.
                 var sb = new System.Text.StringBuilder();
                 if (executeR.IsSuccess)
@@ -83,7 +83,7 @@ namespace AlteNia
                     sb.AppendLine($"上传配置文件时，发生：{executeR.ErrorMessage}");
                 }
 
-                executeR = await this.AlteNiaPlanfor.UpLoadInitial((int)frmSelectOne.Selection);
+                executeR = await this.platform.UpLoadInitial((int)frmSelectOne.Selection);
                 if (executeR.IsSuccess)
                 {
                     if (!string.IsNullOrEmpty(executeR.Content))

@@ -109,17 +109,17 @@ namespace AlteNia
             };
             var taskId = this.SelectTask.ID;
 
-            TMOSDbManager<PointId> tMOSDbManager=new TMOSDbManager<PointId>(SelectProject.DBName);
-            tMOSDbManager.ListAll(out var pids);
-            CycBindingBaseKeyBLL tableInfoBLL = new CycBindingBaseKeyBLL(SelectProject.DBName);
+            TMOSDbManager<PointId> pointIdManager=new TMOSDbManager<PointId>(SelectProject.DBName);
+            pointIdManager.ListAll(out var pids);
+            CycBindingBaseKeyBLL cycBindingBaseKeyBLL = new CycBindingBaseKeyBLL(SelectProject.DBName);
             List<CycBindingBaseKey> baseKeys = null;
-            tableInfoBLL.ListALL(cyc, taskId, pids, out baseKeys);
+            cycBindingBaseKeyBLL.ListALL(cyc, taskId, pids, out baseKeys);
             
             CycBLL cycBLL = new CycBLL(TMOS_BLL.TaskExtend.GetAdjustorName(SelectTask), SelectProject.DBName);
 
             // Base-cycle rows are loaded in bulk for the single most likely base cycle. Keys whose
             // BaseCyc differs from it are not found in cycADs and are looked up one by one below.
-            int usingBaseCyc = tableInfoBLL.GetMostLikelyBaseCyc(cyc, taskId);
+            int usingBaseCyc = cycBindingBaseKeyBLL.GetMostLikelyBaseCyc(cyc, taskId);
             List<Cyc> cycADs = null;
             cycBLL.List(p => p.TaskId == taskId && p.CYC == usingBaseCyc, out cycADs);
 
@@ -300,12 +300,12 @@ namespace AlteNia
         }
 
 
-        private CommonExecuteResult<string> Convert(string json, string dateType, Func<string, string> codeConvert)
+        private CommonExecuteResult<string> Convert(string json, string dataType, Func<string, string> codeConvert)
         {
             // An empty reply means no response arrived within the wait in SendData. The upload is
             // then reported as a success, because publishing did not fail; the result can only be
             // checked on the website.
-            if (string.IsNullOrEmpty(json)) return new CommonExecuteResult<string>(dateType+"上传完成，需要登录到网站查看上传结果") {IsSuccess = true};
+            if (string.IsNullOrEmpty(json)) return new CommonExecuteResult<string>(dataType+"上传完成，需要登录到网站查看上传结果") {IsSuccess = true};
             Result res = null;
             try
             {
@@ -328,12 +328,12 @@ namespace AlteNia
                     codeStr = codeConvert(code);
                 }
 
-                return new CommonExecuteResult<string>(new Exception($"上传{dateType}时，反序列化失败，服务器返回：" + json + " " + codeStr))
+                return new CommonExecuteResult<string>(new Exception($"上传{dataType}时，反序列化失败，服务器返回：" + json + " " + codeStr))
                     {IsSuccess = code == "0"};
             }
 
             else
-                return new CommonExecuteResult<string>("上传"+dateType+"时，服务器返回：" + json + " " + codeConvert(res.Code.ToString()))
+                return new CommonExecuteResult<string>("上传"+dataType+"时，服务器返回：" + json + " " + codeConvert(res.Code.ToString()))
                     {IsSuccess = res.Code == 0};
         }
 
@@ -393,7 +393,7 @@ namespace AlteNia
             var url = ApiRoot + "/api/data/addAll";
 
 
-            string requestContent = string.Empty;
+            string responseContent = string.Empty;
             try
             {
                 using (var handler = new HttpClientHandler())
@@ -415,13 +415,13 @@ namespace AlteNia
 
 
                         var res = await httpClient.SendAsync(request);
-                        requestContent = await res.Content.ReadAsStringAsync();
-                        var comRes = jss.Deserialize<commonRes>(requestContent);
+                        responseContent = await res.Content.ReadAsStringAsync();
+                        var comRes = jss.Deserialize<commonRes>(responseContent);
                         // The API's own code field, not the HTTP status, decides success. Only a
                         // code of 200 counts as success.
                         if (comRes == null || comRes.code!=200)
                         {
-                            return new CommonExecuteResult<string>(new Exception($"获取点ID失败，服务器返回：" + requestContent));
+                            return new CommonExecuteResult<string>(new Exception($"获取点ID失败，服务器返回：" + responseContent));
                         }
 
                         return CommonExecuteResult<string>.Success;

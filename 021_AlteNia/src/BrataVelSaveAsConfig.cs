@@ -63,9 +63,9 @@ namespace AlteNia
             // If listing points fails, the list from the failed call is returned without
             // reflectors attached.
             if (!new StudyPointBLL(dbName).ListAll(out var points)) return points;
-            var blBLL = new TMOSReflectorDefineBLL(dbName);
+            var reflectorBLL = new TMOSReflectorDefineBLL(dbName);
             var reflectors = new List<TMOSReflectorDefine>(TMOSReflectorDefineBLL.DefaultReflectors);
-            if (blBLL.ListAll(out var customReflector)) reflectors.AddRange(customReflector);
+            if (reflectorBLL.ListAll(out var customReflector)) reflectors.AddRange(customReflector);
 
             foreach (var sp in points)
             {
@@ -149,21 +149,21 @@ namespace AlteNia
             {
                 // This set is rebuilt from all observations for each station, not only that
                 // station's, so every group counts the same points.
-                List<long> pids2 = new List<long>(dataCollection.Chs.Count);
+                List<long> groupPids = new List<long>(dataCollection.Chs.Count);
                 foreach (OriginalData od in dataCollection.OriginalDatas)
                 {
-                    StudyPoint points2 = points.FirstOrDefault(t => t.ID == od.PointId);
-                    if (points2 == null) continue;
-                    if (!pids2.Contains(points2.ID))
+                    StudyPoint groupPoint = points.FirstOrDefault(t => t.ID == od.PointId);
+                    if (groupPoint == null) continue;
+                    if (!groupPids.Contains(groupPoint.ID))
                     {
-                        pids2.Add(points2.ID);
+                        groupPids.Add(groupPoint.ID);
                     }
                     else continue;
                 }
                 // CH is zero-based, so a maximum CH of 2 gives 3 rounds. Max throws if the cycle
                 // has no observations.
                 var maxCh = dataCollection.OriginalDatas.Max(t => t.CH) + 1;
-                sb.AppendLine($"{item.STATION_NAME + "_JC"},{pids2.Count},1,{maxCh},1");
+                sb.AppendLine($"{item.STATION_NAME + "_JC"},{groupPids.Count},1,{maxCh},1");
             }
             sb.AppendLine($"PointGroupItems");
             foreach (CycInfo item in dataCollection.CycInfos)

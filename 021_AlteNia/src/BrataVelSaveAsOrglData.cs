@@ -53,9 +53,9 @@ namespace AlteNia
         public static List<StudyPoint> GetStudyPoints(string dbName)
         {
             if (!new StudyPointBLL(dbName).ListAll(out var points)) return points;
-            var blBLL = new TMOSReflectorDefineBLL(dbName);
+            var reflectorBLL = new TMOSReflectorDefineBLL(dbName);
             var reflectors = new List<TMOSReflectorDefine>(TMOSReflectorDefineBLL.DefaultReflectors);
-            if (blBLL.ListAll(out var customReflector)) reflectors.AddRange(customReflector);
+            if (reflectorBLL.ListAll(out var customReflector)) reflectors.AddRange(customReflector);
 
             foreach (var sp in points)
             {
