@@ -40,7 +40,7 @@ namespace FShanghaiUpLoad
              };
         }
 
-        private void BLL_MsgBroadCastEvent(string arg1, object arg2)
+        private void BLL_MsgBroadCastEvent(string msg, object sender)
         {
             //投放到UI线程--------------------
             this.Dispatcher.Invoke(() =>
@@ -52,7 +52,7 @@ namespace FShanghaiUpLoad
                     return;
                 }
 
-                txt_log.AppendText(arg1);
+                txt_log.AppendText(msg);
 
                 txt_log.AppendText(Environment.NewLine);
                 // The log is cleared completely once it passes 1000 lines, which keeps its memory
@@ -137,31 +137,31 @@ namespace FShanghaiUpLoad
         /// </summary>
         private void initial()
         {
-            var a = UserData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            var fields = UserData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
             // All three credentials are assigned together or not at all. With fewer than three
             // fields they stay empty, and the request is still signed and sent.
-            if (a.Length >= 3)
+            if (fields.Length >= 3)
             {
-                pjName = a[0];
-                appId = a[1];
-                appkey = a[2];
+                pjName = fields[0];
+                appId = fields[1];
+                appkey = fields[2];
             }
 
             // A delay value that does not parse as a bool leaves the previous value in place.
-            if (a.Length >= 4 && bool.TryParse(a[3], out bool b))
+            if (fields.Length >= 4 && bool.TryParse(fields[3], out bool delay))
             {
-                isUpLoadDelay = b;
+                isUpLoadDelay = delay;
             }
 
-            if (a.Length >= 5)
+            if (fields.Length >= 5)
             {
-                team = a[4];
+                team = fields[4];
             }
 
-            if (a.Length >= 6)
+            if (fields.Length >= 6)
             {
-                com = a[5];
+                com = fields[5];
             }
         }
 
@@ -277,8 +277,8 @@ namespace FShanghaiUpLoad
             // not be changed after this point.
             string md5Input = appkey + data + appId + time;//md5加密字符 
             System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
-            byte[] strresult = md5.ComputeHash(Encoding.UTF8.GetBytes(md5Input));
-            string sign = BitConverter.ToString(strresult).Replace("-", "").ToLower();//md5加密  32位小写
+            byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(md5Input));
+            string sign = BitConverter.ToString(hash).Replace("-", "").ToLower();//md5加密  32位小写
 
             string action = "uploadFullMonitorData";//方法名
             string url = rootUrl ?? ""; //服务器地址
@@ -318,23 +318,23 @@ namespace FShanghaiUpLoad
 
             try
             {
-                var erobj = serializer.Deserialize<Er>(httpResult.Content);
+                var reply = serializer.Deserialize<Er>(httpResult.Content);
 
                 // The platform reports success as head.result == 0. Any other value is turned into
                 // a failure carrying head.reason. A null head or body throws, and the catch below
                 // reports it as a failure.
-                if (erobj.head.result == 0)
+                if (reply.head.result == 0)
                 {
                     handleResult.IsSuccess = true;
                 }
                 else
                 {
-                    handleResult.InnerException = new Exception("服务器返回错误提示：" + erobj.head.reason);
+                    handleResult.InnerException = new Exception("服务器返回错误提示：" + reply.head.reason);
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                handleResult.InnerException = e1;
+                handleResult.InnerException = ex;
             }
 
             return handleResult;

@@ -281,9 +281,9 @@ namespace FShanghaiUpLoad
             SelectTaskUpLoadParam.DateTask = SelectDateTask;
             SelectTaskUpLoadParam.Team = SelectTeam;
             SaveSettingFile();
-            TaskUpLoader ld = TaskUpLoaders.Find(t => t.RuningParameter == SelectTaskUpLoadParam);
+            TaskUpLoader uploader = TaskUpLoaders.Find(t => t.RuningParameter == SelectTaskUpLoadParam);
             // Restarting makes the uploader pick up the new schedule and team.
-            ld.ReStart();
+            uploader.ReStart();
         }
 
         void SaveSettingFile()
@@ -292,14 +292,14 @@ namespace FShanghaiUpLoad
             {
                 // FileMode.Create truncates the file, so every save replaces the whole list with
                 // the current TaskUpLoadParams.
-                using (System.IO.FileStream uu = new System.IO.FileStream(TaskUpLoadSettingFile, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                using (System.IO.FileStream stream = new System.IO.FileStream(TaskUpLoadSettingFile, System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
-                    List<TaskUpLoadSetting> sa = TaskUpLoadParams.Select(t => t.TaskUpLoadSetting).ToList();
+                    List<TaskUpLoadSetting> settings = TaskUpLoadParams.Select(t => t.TaskUpLoadSetting).ToList();
                     System.Web.Script.Serialization.JavaScriptSerializer js = new System.Web.Script.Serialization.JavaScriptSerializer();
-                    string json = js.Serialize(sa);
-                    using (System.IO.StreamWriter sr = new System.IO.StreamWriter(uu))
+                    string json = js.Serialize(settings);
+                    using (System.IO.StreamWriter writer = new System.IO.StreamWriter(stream))
                     {
-                        sr.Write(json);
+                        writer.Write(json);
                     }
                 }
             }
@@ -316,17 +316,17 @@ namespace FShanghaiUpLoad
         public void Test()
         {
             if (SelectedProject == null || SelectTask == null) return;
-            var ld = TaskUpLoaders.FirstOrDefault(t => t.RuningParameter.Task == SelectTask && t.RuningParameter.TMOSProject == SelectedProject);
+            var uploader = TaskUpLoaders.FirstOrDefault(t => t.RuningParameter.Task == SelectTask && t.RuningParameter.TMOSProject == SelectedProject);
             // Registers the current selection as a new uploader when none exists. Add can still
             // decline, for example when no schedule is selected, so the lookup is repeated and the
             // method stops if it still finds nothing.
-            if (ld == null) Add();
-            ld = TaskUpLoaders.FirstOrDefault(t => t.RuningParameter.Task == SelectTask && t.RuningParameter.TMOSProject == SelectedProject);
-            if (ld == null) return;
-            var bll = new CycInfoBLL(SelectedProject.DBName); bll.MsgBroadCast = new Action<string, object>(risMsgBroadCast); long taskId = SelectTask.ID;
+            if (uploader == null) Add();
+            uploader = TaskUpLoaders.FirstOrDefault(t => t.RuningParameter.Task == SelectTask && t.RuningParameter.TMOSProject == SelectedProject);
+            if (uploader == null) return;
+            var cycInfoBLL = new CycInfoBLL(SelectedProject.DBName); cycInfoBLL.MsgBroadCast = new Action<string, object>(risMsgBroadCast); long taskId = SelectTask.ID;
             var cyc = 0;
-            if (!bll.Max(t => t.CYC, t => t.TaskId == taskId, out cyc)) return;
-            var bll2 = new SendDataFailRecordBLL(SelectedProject.DBName); bll2.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
+            if (!cycInfoBLL.Max(t => t.CYC, t => t.TaskId == taskId, out cyc)) return;
+            var failRecordBLL = new SendDataFailRecordBLL(SelectedProject.DBName); failRecordBLL.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
             // Marks the latest cycle and the one before it for re-upload: with a maximum of 12, i
             // = 0 keeps 12 and i = 1 gives 11, since cyc is reduced in place rather than
             // recomputed from the maximum.
@@ -335,15 +335,15 @@ namespace FShanghaiUpLoad
                 cyc = cyc - i;
                 // An existing failure record is reset to zero retries so it is picked up again;
                 // otherwise a new record is inserted for the cycle.
-                if (bll2.Exists(t => t.CYC == cyc && t.TaskId == taskId, out bool ex) && ex)
+                if (failRecordBLL.Exists(t => t.CYC == cyc && t.TaskId == taskId, out bool exists) && exists)
                 {
-                    bll2.Update(t => t.ReTryTime, 0, t => t.CYC == cyc && t.TaskId == taskId);
+                    failRecordBLL.Update(t => t.ReTryTime, 0, t => t.CYC == cyc && t.TaskId == taskId);
                     risMsgBroadCast(string.Format("测试定时上传第{0}周期", cyc));
                 }
                 else
                 {
                     var sendData = new SendDataFailRecord() { TaskId = taskId, CYC = cyc };
-                    bll2.Add(sendData);
+                    failRecordBLL.Add(sendData);
                     risMsgBroadCast(string.Format("测试定时上传第{0}周期", cyc));
                 }
             }
@@ -355,26 +355,26 @@ namespace FShanghaiUpLoad
         public void Test2()
         {
             if (SelectedProject == null || SelectTask == null) return;
-            var ld = TaskUpLoaders.FirstOrDefault(t => t.RuningParameter.Task == SelectTask && t.RuningParameter.TMOSProject == SelectedProject);
-            if (ld == null) Add();
-            ld = TaskUpLoaders.FirstOrDefault(t => t.RuningParameter.Task == SelectTask && t.RuningParameter.TMOSProject == SelectedProject);
-            if (ld == null) return;
-            var bll = new CycInfoBLL(SelectedProject.DBName); bll.MsgBroadCast = new Action<string, object>(risMsgBroadCast); long taskId = SelectTask.ID;
+            var uploader = TaskUpLoaders.FirstOrDefault(t => t.RuningParameter.Task == SelectTask && t.RuningParameter.TMOSProject == SelectedProject);
+            if (uploader == null) Add();
+            uploader = TaskUpLoaders.FirstOrDefault(t => t.RuningParameter.Task == SelectTask && t.RuningParameter.TMOSProject == SelectedProject);
+            if (uploader == null) return;
+            var cycInfoBLL = new CycInfoBLL(SelectedProject.DBName); cycInfoBLL.MsgBroadCast = new Action<string, object>(risMsgBroadCast); long taskId = SelectTask.ID;
             int cyc = 0;
-            if (!bll.Max(t => t.CYC, t => t.TaskId == taskId, out cyc)) return;
-            var bll2 = new SendDataFailRecordBLL(SelectedProject.DBName); bll2.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
+            if (!cycInfoBLL.Max(t => t.CYC, t => t.TaskId == taskId, out cyc)) return;
+            var failRecordBLL = new SendDataFailRecordBLL(SelectedProject.DBName); failRecordBLL.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
             for (int i = 0; i < 2; i++)
             {
                 cyc = cyc - i;
-                if (bll2.Exists(t => t.CYC == cyc && t.TaskId == taskId, out bool ex) && ex)
+                if (failRecordBLL.Exists(t => t.CYC == cyc && t.TaskId == taskId, out bool exists) && exists)
                 {
-                    bll2.Update(t => t.ReTryTime, 0, t => t.CYC == cyc && t.TaskId == taskId);
+                    failRecordBLL.Update(t => t.ReTryTime, 0, t => t.CYC == cyc && t.TaskId == taskId);
                     risMsgBroadCast(string.Format("测试定时上传第{0}周期", cyc));
                 }
                 else
                 {
                     var sendData = new SendDataFailRecord() { TaskId = taskId, CYC = cyc };
-                    bll2.Add(sendData);
+                    failRecordBLL.Add(sendData);
                     risMsgBroadCast(string.Format("测试定时上传第{0}周期", cyc));
                 }
                 // Only the latest cycle has its observation times moved, and this happens after it
@@ -382,24 +382,24 @@ namespace FShanghaiUpLoad
                 if (i == 0)
                 {
                     risMsgBroadCast(string.Format("修改第{0}周期数据时间", cyc));
-                    var bll3 = new OriginalDataBLL(SelectedProject.DBName); bll3.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
+                    var originalDataBLL = new OriginalDataBLL(SelectedProject.DBName); originalDataBLL.MsgBroadCast = new Action<string, object>(risMsgBroadCast);
                     DateTime dtMin;
                     // Returns from the whole method if the cycle has no readable minimum time; the
                     // earlier cycle has already been queued by then.
-                    if (!bll3.Min(t => t.SEARCH_TIME, t => t.TaskId == taskId && t.CYC == cyc, out dtMin)) return;
+                    if (!originalDataBLL.Min(t => t.SEARCH_TIME, t => t.TaskId == taskId && t.CYC == cyc, out dtMin)) return;
                     // Offset that moves the earliest SEARCH_TIME of the cycle to now; every record
                     // gets the same offset, so the spacing between observations stays the same.
                     // With an earliest time of 08:00 and a current time of 10:30, every record
                     // moves forward 2.5 hours.
-                    TimeSpan tm = DateTime.Now - dtMin;
+                    TimeSpan shift = DateTime.Now - dtMin;
                     List<OriginalData> datas;
-                    if (bll3.List(t => t.TaskId == taskId && t.CYC == cyc, out datas))
+                    if (originalDataBLL.List(t => t.TaskId == taskId && t.CYC == cyc, out datas))
                     {
-                        datas.ForEach(t => { t.SEARCH_TIME += tm; });
+                        datas.ForEach(t => { t.SEARCH_TIME += shift; });
                         // Rows are deleted and inserted again instead of being updated one by one;
                         // the new times exist only in the loaded list until AddRange runs.
-                        bll3.Delete(t => t.TaskId == taskId && t.CYC == cyc);
-                        bll3.AddRange(datas);
+                        originalDataBLL.Delete(t => t.TaskId == taskId && t.CYC == cyc);
+                        originalDataBLL.AddRange(datas);
                     }
                 }
             }
@@ -435,7 +435,7 @@ namespace FShanghaiUpLoad
             new MainWindow(this).Show();
             return true;
         }
-        void bd(TaskUpLoadParam sender, string msg)
+        void broadcastUploaderMsg(TaskUpLoadParam sender, string msg)
         {
             risMsgBroadCast(sender.TMOSProject.ProjectName + "/" + sender.Task.TaskName + " : " + msg);
         }

@@ -168,11 +168,11 @@ namespace FShanghaiUpLoad
             // The signed text is key, data, appId and time concatenated in that order; the server
             // must rebuild the same string, so reordering breaks the signature check (result code
             // 3).
-            string md5 = appkey + data + appId + time;
-            MD5 c = new MD5CryptoServiceProvider();
-            byte[] bys = c.ComputeHash(Encoding.UTF8.GetBytes(md5));
+            string signText = appkey + data + appId + time;
+            MD5 md5 = new MD5CryptoServiceProvider();
+            byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(signText));
             // Lower-case hex with dashes removed, giving 32 characters for the 16-byte MD5 hash.
-            string signStr = BitConverter.ToString(bys).Replace("-", "").ToLower();
+            string signStr = BitConverter.ToString(hash).Replace("-", "").ToLower();
             return signStr;
         }
 
@@ -196,20 +196,20 @@ namespace FShanghaiUpLoad
                 action = keyValue.FirstOrDefault(t => t.Key == "action").Value;
             try
             {
-                T erobj = new JavaScriptSerializer().Deserialize<T>(httpResult.Content);
+                T reply = new JavaScriptSerializer().Deserialize<T>(httpResult.Content);
 
                 // Only head.result 0 counts as success; any other code fails the call and the
                 // reply, action and sign are kept in the error text.
-                if (erobj.head.result == 0)
+                if (reply.head.result == 0)
                 {
-                    exeRes = erobj;
+                    exeRes = reply;
                     httpResult.IsSuccess = true;
                 }
                 else
                 {
-                    string reson = CodeToReson(erobj.head.result);
+                    string reson = CodeToReson(reply.head.result);
                     httpResult.IsSuccess = false;
-                    httpResult.InnerException = new Exception($"服务器返回错误提示：{erobj.head.reason}，代码：{erobj.head.result}，代码解析：{reson}，返回原文：{httpResult.Content}，action：{action}，sign：{sign}");
+                    httpResult.InnerException = new Exception($"服务器返回错误提示：{reply.head.reason}，代码：{reply.head.result}，代码解析：{reson}，返回原文：{httpResult.Content}，action：{action}，sign：{sign}");
                 }
             }
             catch (Exception ex)
@@ -330,13 +330,13 @@ namespace FShanghaiUpLoad
             #region 获取上海上传点位
             StudyPointBLL studyPointBLL = new StudyPointBLL(dataCollection.TMOSProject.DBName);
             studyPointBLL.ListAll(out List<StudyPoint> sps);
-            TMOSReflectorDefineBLL tMOS_检核反射器BLL = new TMOSReflectorDefineBLL(dataCollection.TMOSProject.DBName);
-            tMOS_检核反射器BLL.ListIncludingDefines(out var tis);
+            TMOSReflectorDefineBLL reflectorBLL = new TMOSReflectorDefineBLL(dataCollection.TMOSProject.DBName);
+            reflectorBLL.ListIncludingDefines(out var reflectors);
 
             foreach (var item in sps)
             {
                 // A reflector matches by ID or by name, and the first match wins.
-                var reflector = tis.FirstOrDefault(t => t.ID == item.ReflectorId || t.NAME == item.ReflectorName);
+                var reflector = reflectors.FirstOrDefault(t => t.ID == item.ReflectorId || t.NAME == item.ReflectorName);
                 if (reflector != null)
                 {
                     item.Reflector = reflector;

@@ -172,14 +172,14 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
     private async System.Threading.Tasks.Task UpLoad(
         System.DateTime upLoadTime)
     {
-        TMOS_BLL.SendDataFailRecordBLL t = new TMOS_BLL.SendDataFailRecordBLL(RuningParameter.TMOSProject.DBName);
+        TMOS_BLL.SendDataFailRecordBLL failRecordBLL = new TMOS_BLL.SendDataFailRecordBLL(RuningParameter.TMOSProject.DBName);
 
         long taskId = RuningParameter.Task.ID;
 
         // Only records with fewer than three retries and a positive cycle count; an empty or
         // failed query ends the upload.
         if (
-        !t.List(p => p.TaskId == taskId && p.ReTryTime < 3 && p.CYC > 0, out System.Collections.Generic.List<TMOS_DAL.MODEL.SendDataFailRecord> list) ||
+        !failRecordBLL.List(p => p.TaskId == taskId && p.ReTryTime < 3 && p.CYC > 0, out System.Collections.Generic.List<TMOS_DAL.MODEL.SendDataFailRecord> list) ||
         list.Count < 1
         )
         {
@@ -215,9 +215,9 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
                 MsgBroadCastEvent?.Invoke(RuningParameter, msg);
             };
 
-        TMOS_BLL.OriginalDataBLL bll = new TMOS_BLL.OriginalDataBLL(RuningParameter.TMOSProject.DBName);
+        TMOS_BLL.OriginalDataBLL originalDataBLL = new TMOS_BLL.OriginalDataBLL(RuningParameter.TMOSProject.DBName);
 
-        bll.MsgBroadCast = (
+        originalDataBLL.MsgBroadCast = (
             msg,
             s) =>
             {
@@ -226,23 +226,23 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
 
         // Only a placeholder; it is overwritten when a cycle is chosen, and if none is chosen the
         // method returns first.
-        int moviedCyc = list.Min(t => t.CYC);
+        int chosenCyc = list.Min(t => t.CYC);
 
-        System.TimeSpan? movie = null;
+        System.TimeSpan? closestGap = null;
 
-        System.DateTime? dateTime = null;
+        System.DateTime? chosenCycTime = null;
 
         foreach (var item in list.OrderBy(t => t.CYC))
         {
             int rcyc = item.CYC;
             // The cycle's measurement time is its earliest SEARCH_TIME; cycles with no data are
             // skipped.
-            if (!bll.Min(t => t.SEARCH_TIME, t => t.CYC == rcyc && t.TaskId == taskId, out System.DateTime tmptime))
+            if (!originalDataBLL.Min(t => t.SEARCH_TIME, t => t.CYC == rcyc && t.TaskId == taskId, out System.DateTime cycTime))
             {
                 continue;
             }
 
-            if (tmptime > upLoadTime)
+            if (cycTime > upLoadTime)
             {
                 MsgBroadCastEvent?.Invoke(RuningParameter, $"第{item.CYC}周期时间大于当前时间，不符合上传条件");
                 continue;
@@ -253,37 +253,37 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
 
                 // With a target of 10:00, a cycle measured at 08:30 gives 1.5 hours and qualifies;
                 // one at 06:30 gives 3.5 hours and is rejected when the limit is 3.
-                var mv = upLoadTime - tmptime;
+                var gap = upLoadTime - cycTime;
 
-                if (mv.TotalHours > AllowMaxHousToCurrent)
+                if (gap.TotalHours > AllowMaxHousToCurrent)
                 {
-                    MsgBroadCastEvent?.Invoke(RuningParameter, $"当前时间 - 第{item.CYC}周期时间 = {mv.TotalHours:F2}小时 > {AllowMaxHousToCurrent}小时 ，不符合上传条件");
+                    MsgBroadCastEvent?.Invoke(RuningParameter, $"当前时间 - 第{item.CYC}周期时间 = {gap.TotalHours:F2}小时 > {AllowMaxHousToCurrent}小时 ，不符合上传条件");
                     continue;
                 }
                 // Strict less-than: on a tie the lower cycle, seen first in the ascending order,
                 // is kept.
-                if (movie == null || mv < movie)
+                if (closestGap == null || gap < closestGap)
                 {
-                    dateTime = tmptime;
-                    movie = mv;
-                    moviedCyc = item.CYC;
+                    chosenCycTime = cycTime;
+                    closestGap = gap;
+                    chosenCyc = item.CYC;
                 }
                 #endregion
             }
         }
 
-        if (movie == null)
+        if (closestGap == null)
         {
             MsgBroadCastEvent?.Invoke(RuningParameter, $"没有可以上传的周期");
             return;
         }
 
         MsgBroadCastEvent?.Invoke(RuningParameter,
-            $"准备上传第{moviedCyc}周期，实际测量时间{dateTime.Value.ToString("yyyy/MM/dd HH:mm")}，距离现在{movie.Value.TotalHours.ToString("F2")}小时");
+            $"准备上传第{chosenCyc}周期，实际测量时间{chosenCycTime.Value.ToString("yyyy/MM/dd HH:mm")}，距离现在{closestGap.Value.TotalHours.ToString("F2")}小时");
 
         #region 通过API上传数据
 
-        QuariLor.CommonExecuteResult result = await UpLoadData(RuningParameter.TMOSProject, RuningParameter.Task, platformInfo, moviedCyc);
+        QuariLor.CommonExecuteResult result = await UpLoadData(RuningParameter.TMOSProject, RuningParameter.Task, platformInfo, chosenCyc);
 
         if (!result.IsSuccess)
         {
@@ -291,7 +291,7 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
         }
         else
         {
-            MsgBroadCastEvent?.Invoke(RuningParameter, $"上传第{moviedCyc}周期成功");
+            MsgBroadCastEvent?.Invoke(RuningParameter, $"上传第{chosenCyc}周期成功");
         }
 
         #endregion
