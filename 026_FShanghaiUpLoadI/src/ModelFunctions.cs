@@ -15,26 +15,26 @@ namespace FShanghaiUpLoadI
         {
             foreach (var item in pointAlarmValues)
             {
-                AlarmValue tav;
+                AlarmValue alarm;
                 switch (alarmLeval)
                 {
                     case AlarmLeval.First:
-                        tav = alarms.Find(s => s.ALarmValueName == item.FirstAlarmName);
+                        alarm = alarms.Find(s => s.ALarmValueName == item.FirstAlarmName);
                         break;
                     case AlarmLeval.Second:
-                        tav = alarms.Find(s => s.ALarmValueName == item.SecondAlarmName);
+                        alarm = alarms.Find(s => s.ALarmValueName == item.SecondAlarmName);
                         break;
                     default:
-                        tav = alarms.Find(s => s.ALarmValueName == item.ThirdAlarmName);
+                        alarm = alarms.Find(s => s.ALarmValueName == item.ThirdAlarmName);
                         break;
                 }
                 item.AlarmLeval = alarmLeval;
-                item.This_rN = tav == null ? double.MaxValue : tav.This_rN;
-                item.This_rE = tav == null ? double.MaxValue : tav.This_rE;
-                item.This_rZ = tav == null ? double.MaxValue : tav.This_rZ;
-                item.Ac_rN = tav == null ? double.MaxValue : tav.Ac_rN;
-                item.Ac_rE = tav == null ? double.MaxValue : tav.Ac_rE;
-                item.Ac_rZ = tav == null ? double.MaxValue : tav.Ac_rZ;
+                item.This_rN = alarm == null ? double.MaxValue : alarm.This_rN;
+                item.This_rE = alarm == null ? double.MaxValue : alarm.This_rE;
+                item.This_rZ = alarm == null ? double.MaxValue : alarm.This_rZ;
+                item.Ac_rN = alarm == null ? double.MaxValue : alarm.Ac_rN;
+                item.Ac_rE = alarm == null ? double.MaxValue : alarm.Ac_rE;
+                item.Ac_rZ = alarm == null ? double.MaxValue : alarm.Ac_rZ;
             }
         }
     }

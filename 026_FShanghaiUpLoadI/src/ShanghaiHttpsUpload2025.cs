@@ -170,8 +170,8 @@ namespace FShanghaiUpLoadI
         //剔除超限点
         private void removeOverFlowPts(List<PointAlarmValue> pointAlarmValues, List<AlarmValue> alarms, List<Cyc> cycs)
         {
-            int ovf = 0;
-            int nowf = 0;
+            int overFirstCount = 0;
+            int overLowestCount = 0;
             List<Cyc> tempCycs = new List<Cyc>();
             for (int i = cycs.Count - 1; i >= 0; i--)
             {
@@ -184,10 +184,10 @@ namespace FShanghaiUpLoadI
                 else if (alarm.IsCycOverFlow(cyc))
                 {
                     //大地坐标超预警值，沉降位移
-                    var alarmV1 = alarms.FirstOrDefault(t => t.ALarmValueName == alarm.FirstAlarmName);
-                    if (alarmV1 != null && alarmV1.IsCycOverFlow(cyc))
+                    var firstAlarm = alarms.FirstOrDefault(t => t.ALarmValueName == alarm.FirstAlarmName);
+                    if (firstAlarm != null && firstAlarm.IsCycOverFlow(cyc))
                     {
-                        ovf++;
+                        overFirstCount++;
                         cycs.RemoveAt(i);
                     }
                     else
@@ -220,12 +220,12 @@ namespace FShanghaiUpLoadI
                             cyc.Ac_dZ = Math.Sign(cyc.Ac_dZ) * Math.Abs(alarm.Ac_rZ - 0.1);
                         }
 
-                        nowf++;
+                        overLowestCount++;
                     }
                 }
             }
-            this.Logs.Add(string.Format("共有超一级预警点{0}个", ovf));
-            this.Logs.Add(string.Format("共有超最低级预警点{0}个", nowf));
+            this.Logs.Add(string.Format("共有超一级预警点{0}个", overFirstCount));
+            this.Logs.Add(string.Format("共有超最低级预警点{0}个", overLowestCount));
         }
     }
 }
