@@ -262,11 +262,11 @@ namespace DalvoFen
                 object[] objs = dic["aaData"] as object[];
                 foreach (var item in objs)
                 {
-                    FMOS_COM_INTERFACE.XmInfo ss = new FMOS_COM_INTERFACE.XmInfo();
+                    FMOS_COM_INTERFACE.XmInfo project = new FMOS_COM_INTERFACE.XmInfo();
 
                     Dictionary<string, object> itemdic = item as Dictionary<string, object>;
-                    SetModelValueByDictionary(ss, itemdic);
-                    lxm.Add(ss);
+                    SetModelValueByDictionary(project, itemdic);
+                    lxm.Add(project);
                 }
                 risPropertyChangedEvent("Lxm");
 
@@ -299,11 +299,11 @@ namespace DalvoFen
                 object[] objs = dic["aaData"] as object[];
                 foreach (var item in objs)
                 {
-                    FMOS_COM_INTERFACE.Jcxm ss = new FMOS_COM_INTERFACE.Jcxm();
+                    FMOS_COM_INTERFACE.Jcxm monitorItem = new FMOS_COM_INTERFACE.Jcxm();
 
                     Dictionary<string, object> itemdic = item as Dictionary<string, object>;
-                    SetModelValueByDictionary(ss, itemdic);
-                    jcxm.Add(ss);
+                    SetModelValueByDictionary(monitorItem, itemdic);
+                    jcxm.Add(monitorItem);
                 }
                 risPropertyChangedEvent("Jcxm");
 
@@ -314,12 +314,12 @@ namespace DalvoFen
             }
         }
 
-        void SetModelValueByDictionary(object obj, Dictionary<string, object> prov)
+        void SetModelValueByDictionary(object obj, Dictionary<string, object> values)
         {
-            System.Reflection.PropertyInfo[] ps = obj.GetType().GetProperties();
-            foreach (var item in ps)
+            System.Reflection.PropertyInfo[] properties = obj.GetType().GetProperties();
+            foreach (var item in properties)
             {
-                foreach (var p in prov)
+                foreach (var p in values)
                 {
                     if (p.Key == item.Name)
                     {
@@ -450,13 +450,13 @@ namespace DalvoFen
         {
             iniHelper = new INIHelper();
             iniHelper.IniPath = Path.Combine(Application.StartupPath, "服务信息.ini");
-            System.Collections.ArrayList al = iniHelper.ReadSections();
-            if (al.Contains(section))
+            System.Collections.ArrayList sections = iniHelper.ReadSections();
+            if (sections.Contains(section))
             {
                 Host = iniHelper.IniReadValue(section, "服务器IP");
                 int port;
-                string sport = iniHelper.IniReadValue(section, "服务器端口");
-                if (int.TryParse(sport, out port))
+                string portText = iniHelper.IniReadValue(section, "服务器端口");
+                if (int.TryParse(portText, out port))
                 {
                     Port = port;
                 }
