@@ -91,8 +91,8 @@ namespace SeldeNex
                 return re;
             }
 
-            OriginalDataBLL OriginDatab = new OriginalDataBLL(this.SelectProject.DBName);
-            OriginDatab.MsgBroadCast = (string msg, object sender) =>
+            OriginalDataBLL originalDataBLL = new OriginalDataBLL(this.SelectProject.DBName);
+            originalDataBLL.MsgBroadCast = (string msg, object sender) =>
             {
                 LastError = msg;
             };
@@ -109,9 +109,9 @@ namespace SeldeNex
             };
             // Takes every observation of the task from the start cycle onward, with no upper cycle
             // bound; start 3 gives cycles 3, 4, 5 and later.
-            if (!OriginDatab.List(d => d.CYC >= dc.DataCyc && d.TaskId == SelectTask.ID, out var odata))
+            if (!originalDataBLL.List(d => d.CYC >= dc.DataCyc && d.TaskId == SelectTask.ID, out var odata))
             {
-                re.InnerException = OriginDatab.LastException;
+                re.InnerException = originalDataBLL.LastException;
                 re.IsSuccess = false;
                 return re;
             }

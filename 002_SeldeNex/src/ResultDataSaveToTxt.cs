@@ -40,8 +40,8 @@ namespace SeldeNex
         public CommonExecuteResult<string> DatasTofileString()
         {
             StringBuilder Content = new StringBuilder();
-            CycBLL tplBLL = new CycBLL(task.GetAdjustorName(), SelectProject.DBName);
-            tplBLL.MsgBroadCast = (string msg, object sender) =>
+            CycBLL cycBLL = new CycBLL(task.GetAdjustorName(), SelectProject.DBName);
+            cycBLL.MsgBroadCast = (string msg, object sender) =>
             {
                 LastError = msg;
             };
@@ -53,7 +53,7 @@ namespace SeldeNex
             };
             // Both cycle bounds are inclusive; start 3 and end 5 give cycles 3, 4 and 5 of the
             // selected task.
-            if (tplBLL.List(t => t.CYC >= this.SelectStartCyc && t.CYC <= this.SelectEndCyc &&
+            if (cycBLL.List(t => t.CYC >= this.SelectStartCyc && t.CYC <= this.SelectEndCyc &&
             t.TaskId == this.SelectTask.ID, out List<TMOS_DAL.MODEL.Cyc> cycs))
             {
                 dc.Cycs.AddRange(cycs);
@@ -61,7 +61,7 @@ namespace SeldeNex
             else
             {
                 // A failed query returns the BLL's exception, and nothing is written.
-                return new CommonExecuteResult<string>(tplBLL.LastException);
+                return new CommonExecuteResult<string>(cycBLL.LastException);
             }
             CommonExecuteResult<string> re = new CommonExecuteResult<string>();
             re.IsSuccess = true;
