@@ -150,7 +150,7 @@ namespace SeldeNex
         public CommonExecuteResult<List<string>> saveAs(string tempFile, DataCollection dataCollection)
         {
             string Content = SaveString(dataCollection);
-            CommonExecuteResult write_r = FileHelper.AppendString(tempFile, Content.ToString(), true);
+            CommonExecuteResult write_r = FileHelper.AppendString(tempFile, Content, true);
             if (!write_r.IsSuccess)
             {
                 return new CommonExecuteResult<List<string>>(write_r.InnerException);

@@ -112,7 +112,7 @@ namespace SeldeNex
         public CommonExecuteResult<List<string>> saveAs(string tempFile, DataCollection dataCollection)
         {
             string Content = SaveString(dataCollection);
-            CommonExecuteResult w_r = FileHelper.AppendString(tempFile, Content.ToString(), true);
+            CommonExecuteResult w_r = FileHelper.AppendString(tempFile, Content, true);
             if (w_r.IsSuccess)
             {
                 return new CommonExecuteResult<List<string>>(new List<string>() {

@@ -36,8 +36,7 @@ namespace SeldeNex
         {
             var str = sb.ToString();
             byte[] Content = Encoding.Unicode.GetBytes(str);
-            var re = await WriteData(Content);
-            return re;
+            return await WriteData(Content);
         }
 
         protected override async Task<CommonExecuteResult<string>> SendOrglD(DataCollection DataCollection)

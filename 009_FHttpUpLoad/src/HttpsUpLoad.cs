@@ -186,8 +186,7 @@ namespace FHttpUpLoad
         {
             using (var content = new FormUrlEncodedContent(nameValueCollection))
             {
-                var re = content.ReadAsStringAsync().Result;
-                return re;
+                return content.ReadAsStringAsync().Result;
             }
         }
 

@@ -119,8 +119,7 @@ namespace FHttpUpLoad
         public override string GetBase64UserData()
         {
             string json = js.Serialize(UpLoadArgs);
-            string base64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
-            return base64;
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
         }
         protected override async Task<QuariLor.CommonExecuteResult<string>> SendResultD(DataCollection DataCollection)
         {

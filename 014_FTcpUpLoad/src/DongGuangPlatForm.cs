@@ -60,9 +60,7 @@ namespace FTcpUpLoad
             JavaScriptSerializer jss = new JavaScriptSerializer();
 
             string json = jss.Serialize(TcpArgs);
-            var Base64String = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
-
-            return Base64String;
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
         }
 
         public override ISetArgsView GetSetArgsView(string userDataBase64String)

@@ -149,7 +149,7 @@ namespace FDorleRaUpLoad
             int tellCode = 0, staName = 0;
             // Cycle number is taken from the first item, so List must not be empty; all items are
             // assumed to share one cycle.
-            int Cyc = (List[0] as BaseCycData).CYC;
+            int Cyc = List[0].CYC;
             if (wholenum > 0)
             {
 

@@ -14,8 +14,7 @@ namespace FDorleRaUpLoad
             int iSum = 0;
             for (int i = begin; i < begin + len; i++)
                 iSum += cs[i];
-            byte m = (byte)iSum;
-            return m;
+            return (byte)iSum;
         }
 
         /// <summary>

@@ -172,8 +172,7 @@ namespace FShanghaiUpLoad
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(signText));
             // Lower-case hex with dashes removed, giving 32 characters for the 16-byte MD5 hash.
-            string signStr = BitConverter.ToString(hash).Replace("-", "").ToLower();
-            return signStr;
+            return BitConverter.ToString(hash).Replace("-", "").ToLower();
         }
 
 

@@ -307,13 +307,11 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
     {
         // Sends the chosen cycle's data collection to the platform; the caller reports the
         // outcome.
-        var result = await TMOS_BLL.MsBLL.AfterMsOneCycHandler.UpLoadOneCycData(
+        return await TMOS_BLL.MsBLL.AfterMsOneCycHandler.UpLoadOneCycData(
         platformInfo, TMOS_BLL.MsBLL.AfterMsOneCycHandler.GetDataCollection(pj, task, cyc, null),
         null
         ,
         true);
-
-        return result;
     }
 
 

@@ -67,8 +67,7 @@ namespace FShanghaiUpLoadI
         public override ISetArgsView GetSetArgsView(string userData)
         {
             Args = PlatFormTool.GetUserArgs<ShangHaiUpLoadArgs>(userData);
-            var view = new SetArgsView(this, false);
-            return view;
+            return new SetArgsView(this, false);
         }
 
 
@@ -136,12 +135,9 @@ namespace FShanghaiUpLoadI
             // read it ends the call with the data-layer exception.
             if (!cycInfoBLL.Max(t => t.CYC, t => t.TaskId == taskId, out int willUpLoadCyc))
             {
-                var res = new CommonExecuteResult(cycInfoBLL.LastException);
-                return res;
+                return new CommonExecuteResult(cycInfoBLL.LastException);
             }
-            var res2 = await UpLoadInitialDataAsync(dbName, SelectTask, willUpLoadCyc);
-
-            return res2;
+            return await UpLoadInitialDataAsync(dbName, SelectTask, willUpLoadCyc);
         }
 
         public async Task<CommonExecuteResult> UpLoadInitialDataAsync(string db,
@@ -212,7 +208,7 @@ namespace FShanghaiUpLoadI
                 }
                 // The row must belong to a known study point; otherwise it would be uploaded with
                 // no matching point details.
-                var stPoint = points.FirstOrDefault(t => t.ID == (data as BaseCycData).PointId);
+                var stPoint = points.FirstOrDefault(t => t.ID == data.PointId);
                 if (stPoint == null)
                     continue;
                 datas.Add(data!);
@@ -240,8 +236,7 @@ namespace FShanghaiUpLoadI
             {
                 return res;
             }
-            var res2 = await upLoadBaseCycData(datas, db, taskId);
-            return res2;
+            return await upLoadBaseCycData(datas, db, taskId);
         }
         private async Task<CommonExecuteResult> upLoadBaseCycData(List<Cyc> cycs, string dbName, long taskId)
         {
@@ -250,8 +245,7 @@ namespace FShanghaiUpLoadI
             {
                 initData.AddPointInitInfo(data);
             }
-            var res = await Task.Run(() => UpLoadInitialData(initData));
-            return res;
+            return await Task.Run(() => UpLoadInitialData(initData));
         }
 
         private async Task<CommonExecuteResult> upLoadPointInfo(List<Tuple<StudyPoint, List<StudyPoint>>> stPoints)
@@ -261,8 +255,7 @@ namespace FShanghaiUpLoadI
             {
                 pinfo.AddDeviceInfo(stPoint.Item1, stPoint.Item2, mainCatagory, subCatagory, railwayType);
             }
-            var res = await Task.Run(() => UpLoadPointInfo(pinfo));
-            return res;
+            return await Task.Run(() => UpLoadPointInfo(pinfo));
         }
 
 

@@ -80,8 +80,7 @@ namespace FHttpUpLoad.AllaVoPlatform
             {
                 return res;
             }
-            var res2 = await sendResultData(dataCollection, res.Content);
-            return res2;
+            return await sendResultData(dataCollection, res.Content);
         }
 
         /// <summary>
@@ -141,8 +140,7 @@ namespace FHttpUpLoad.AllaVoPlatform
                 }
                 token = res.Content;
             }
-            var reslut = await sendResultData(collection, token);
-            return reslut;
+            return await sendResultData(collection, token);
         }
        
     }

@@ -75,9 +75,7 @@ namespace FHttpUpLoad.EldaTor
         {
             JavaScriptSerializer jss = new JavaScriptSerializer();
             string str = jss.Serialize(Args);
-            string base64 = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(str));
-
-            return base64;
+            return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(str));
         }
 
         protected async override Task<QuariLor.CommonExecuteResult<string>> SendResultD(DataCollection dataCollection)

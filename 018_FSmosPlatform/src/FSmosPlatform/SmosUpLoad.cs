@@ -264,16 +264,14 @@ namespace FSmosPlatform
             var sha1Hex = SHA1(passWord);
             var md5Hex = MD5(sha1Hex);
 
-            var signature = HmacSHA256(dtStr, md5Hex);
-            return signature;
+            return HmacSHA256(dtStr, md5Hex);
         }
 
 
         public static async Task<CommonExecuteResult<string>> HttpPost2(string url, IEnumerable<KeyValuePair<string, string>> formValues, params KeyValuePair<string, string>[] headers)
         {
             // The blocking post runs on a pool thread so that callers can still await it.
-            var res = await Task.Run(() => httpPost2(url, formValues, headers));
-            return res;
+            return await Task.Run(() => httpPost2(url, formValues, headers));
         }
 
         /// <summary>

@@ -62,8 +62,7 @@ namespace FMOS_COM_INTERFACE
             {
                 HttpTool.WebClient webClient = new WebClient();
                 string url = string.Format("http://{0}:{1}/Machine/Account/Login?UserName={2}&Password={3}&Token={4}", ServerIp, Port, Uri.EscapeDataString(UserName ?? ""), Uri.EscapeDataString(Password ?? ""), Uri.EscapeDataString(Token ?? ""));
-                string responseText = webClient.OpenReadWithHttps(url, "");
-                return responseText;
+                return webClient.OpenReadWithHttps(url, "");
             }
             catch (Exception ex)
             {
@@ -88,8 +87,7 @@ namespace FMOS_COM_INTERFACE
             {
                 HttpTool.WebClient webClient = new WebClient();
                 string url = string.Format("http://{0}:{1}/Machine/Project/GetList?iDisplayStart=&iDisplayLength=&State=&IsAlarm=&keyword=", ServerIp, Port);
-                string responseText = webClient.OpenReadWithHttps(url, "");
-                return responseText;
+                return webClient.OpenReadWithHttps(url, "");
             }
             catch (Exception ex)
             {
@@ -104,8 +102,7 @@ namespace FMOS_COM_INTERFACE
             {
                 HttpTool.WebClient webClient = new WebClient();
                 string url = string.Format("http://{0}:{1}/Machine/ProjectSubject/List?ProjectID={2}", ServerIp, Port, projectId);
-                string responseText = webClient.OpenReadWithHttps(url, "");
-                return responseText;
+                return webClient.OpenReadWithHttps(url, "");
             }
             catch (Exception ex)
             {
@@ -119,8 +116,7 @@ namespace FMOS_COM_INTERFACE
             {
                 HttpTool.WebClient webClient = new WebClient();
                 string url = string.Format("http://{0}:{1}/Machine/Upload/UploadFile?fileType=TestPointData", ServerIp, Port);
-                string responseText = webClient.Upload_Request(url, path, System.IO.Path.GetFileName(path));
-                return responseText;
+                return webClient.Upload_Request(url, path, System.IO.Path.GetFileName(path));
             }
             catch (Exception ex)
             {
@@ -135,8 +131,7 @@ namespace FMOS_COM_INTERFACE
             {
                 HttpTool.WebClient webClient = new WebClient();
                 string url = string.Format("http://{0}:{1}/Machine/MonitorInfo/AddTemp?ProjectID={2}&SubjectID={3}&testPointDataSourceFile={4}", ServerIp, Port, proID, subID, path);
-                string responseText = webClient.OpenReadWithHttps(url, "");
-                return responseText;
+                return webClient.OpenReadWithHttps(url, "");
             }
             catch (Exception ex)
             {
