@@ -26,7 +26,7 @@ namespace FTcpUpLoad
             IsNeedUrl = false;
 
             IsEnableSelectFormat = false;
-            DefaultResultDFormat = "湖南长沙水库";
+            DefaultResultDFormat = ResultDataSaveToHunanFormat.NAME;
 
             IsEnableUpLoadOrglD = false;
             IsEnableUpLoadResultD = true;

@@ -201,7 +201,7 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
 
         // For this platform every "true"/"True" in UserData is rewritten to "false" before
         // sending.
-        if (platformInfo.PlatformName == "上海平台(旧)")
+        if (platformInfo.PlatformName == ShanghaiHttpsUploadII.PlatFormName)
         {
             platformInfo.UserData = platformInfo.UserData.Replace("true", "false").Replace("True", "false");
         }
