@@ -195,8 +195,8 @@ namespace AlveTix
                     MemoryStream ms = new MemoryStream(File.ReadAllBytes(fileName));
                     // The binder rejects every type except DBSetting, so a binary file naming any
                     // other type fails and gives null.
-                    BinaryFormatter fat = new BinaryFormatter { Binder = new DBSettingBinder() };
-                    setting = fat.Deserialize(ms) as DBSetting;
+                    BinaryFormatter formatter = new BinaryFormatter { Binder = new DBSettingBinder() };
+                    setting = formatter.Deserialize(ms) as DBSetting;
                 }
                 catch
                 {

@@ -19,10 +19,10 @@ namespace AlveTix
 		public static void XuLieHua(object tls, string fileName)
 		{
             if (fileName.Trim() == "") return;
-            using (Stream for_name = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite))
+            using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite))
 			{
 				BinaryFormatter bf = new BinaryFormatter();
-				bf.Serialize(for_name, tls);
+				bf.Serialize(stream, tls);
 			}
 		}
 
@@ -34,12 +34,12 @@ namespace AlveTix
 		public static object FanXuLieHua(string fileName)
 		{
             if (fileName.Trim() == "") return null;
-            using (Stream for_name = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Read))
+            using (Stream stream = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Read))
 			{
 				BinaryFormatter bf = new BinaryFormatter();
                 try
                 {
-                    return bf.Deserialize(for_name);
+                    return bf.Deserialize(stream);
                 }
                 catch
                 {
@@ -384,8 +384,8 @@ namespace AlveTix
 		/// <param name="ErrorMsg"></param>
 		public static bool ReadBytes(string Path, out byte[] content, out string ErrorMsg)
 		{
-			bool isExit = File.Exists(Path);
-			if (!isExit)
+			bool exists = File.Exists(Path);
+			if (!exists)
 			{
 				content = new byte[1];
 				ErrorMsg = "文件不存在";
@@ -442,7 +442,7 @@ namespace AlveTix
         /// <param name="FileFullName">文件完整路径</param>
         public static bool Clean(string FileFullName)
         {
-            bool exit = File.Exists(FileFullName);
+            bool exists = File.Exists(FileFullName);
 
             FileMode fm = FileMode.Create;
             try
@@ -478,8 +478,8 @@ namespace AlveTix
                     return Encoding.Default;
                 }
                 BinaryReader r = new BinaryReader(fs);
-                Byte[] ss = r.ReadBytes(2);//读取文件的前两个字节. 
-                return GetEncodingType(ss);
+                Byte[] header = r.ReadBytes(2);//读取文件的前两个字节. 
+                return GetEncodingType(header);
             }
         }
 

@@ -59,9 +59,9 @@ namespace AlveTix
         {
             byte[] buffer = new byte[2048];
             GetPrivateProfileSection(category, buffer, 2048, iniFile);
-            String[] tmp = Encoding.Default.GetString(buffer).Trim('\0').Split('\0');
+            String[] entries = Encoding.Default.GetString(buffer).Trim('\0').Split('\0');
             Dictionary<string, string> result = new Dictionary<string, string>();
-            foreach (String entry in tmp)
+            foreach (String entry in entries)
             {
                 string[] kv = entry.Split('=');
                 if (kv.Length > 1)
@@ -156,7 +156,7 @@ namespace AlveTix
             byte[] buf = new byte[65535];
             int len = GetPrivateProfileSectionNamesA(buf, buf.GetUpperBound(0), IniPath);
             int j = 0;
-            ArrayList tmpArray = new ArrayList();
+            ArrayList sectionNames = new ArrayList();
             if (len > 0)
             {
                 int iStart, iEnd;
@@ -166,15 +166,15 @@ namespace AlveTix
                     if (buf[j] == 0)
                     {
 
-                        string tmp = System.Text.Encoding.Default.GetString(buf, iEnd, j - iEnd).Trim();
+                        string sectionName = System.Text.Encoding.Default.GetString(buf, iEnd, j - iEnd).Trim();
                         iEnd = j + 1;
-                        if (tmp != "")
-                            tmpArray.Add(tmp);
+                        if (sectionName != "")
+                            sectionNames.Add(sectionName);
                     }
                 }
             }
 
-            return tmpArray;
+            return sectionNames;
         }
         /// <summary>
         /// 构造函数

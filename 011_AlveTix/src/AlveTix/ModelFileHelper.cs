@@ -87,10 +87,10 @@ namespace AlveTix
                     }
                     if (line.StartsWith("comment pointname"))
                     {//comment pointname I1 SB1
-                        var tem = line.Split(commentSpliter);
-                        if (tem.Length >= 4 && int.TryParse(tem[2], out int index))
+                        var fields = line.Split(commentSpliter);
+                        if (fields.Length >= 4 && int.TryParse(fields[2], out int index))
                         {
-                            pName.Add(index, tem[3]);
+                            pName.Add(index, fields[3]);
                         }
                     }
                 }
@@ -180,20 +180,20 @@ namespace AlveTix
         /// </summary>
         private static GeoPoint GetData(string line)
         {
-            var ss = line.Split(commentSpliter);
-            if (ss.Length < 3)
+            var fields = line.Split(commentSpliter);
+            if (fields.Length < 3)
             {
                 return null;
             }
-            if (!double.TryParse(ss[0], out double x))
+            if (!double.TryParse(fields[0], out double x))
             {
                 return null;
             }
-            if (!double.TryParse(ss[1], out double y))
+            if (!double.TryParse(fields[1], out double y))
             {
                 return null;
             }
-            if (!double.TryParse(ss[2], out double z))
+            if (!double.TryParse(fields[2], out double z))
             {
                 return null;
             }

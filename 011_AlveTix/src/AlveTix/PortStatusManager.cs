@@ -69,10 +69,10 @@ namespace AlveTix
         /// <param name="prop"></param>
         protected void risPropertyChanged(string prop)
         {
-            PropertyChangedEventHandler hand = this.PropertyChanged;
-            if (hand != null)
+            PropertyChangedEventHandler handler = this.PropertyChanged;
+            if (handler != null)
             {
-                hand(this, new PropertyChangedEventArgs(prop));
+                handler(this, new PropertyChangedEventArgs(prop));
             }
         }
         /// <summary>

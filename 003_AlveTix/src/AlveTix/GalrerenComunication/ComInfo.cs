@@ -31,8 +31,8 @@ namespace AlveTix.GalrerenComunication
             var ver = Environment.OSVersion.Version;
             // Version 6.2 is Windows 8. The WMI name lookup runs only below it. Otherwise, and
             // when the WMI query fails, Info is simply the port name.
-            var win7Ver = new Version("6.2");
-            if (GetDetials && ver.CompareTo(win7Ver) < 0)
+            var win8Version = new Version("6.2");
+            if (GetDetials && ver.CompareTo(win8Version) < 0)
             {
                 try
                 {

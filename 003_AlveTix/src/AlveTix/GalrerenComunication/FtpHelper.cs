@@ -94,23 +94,23 @@ namespace AlveTix.GalrerenComunication
         {
             // Fields are taken from the end of the line, so any leading columns such as
             // permissions or owner are ignored.
-            string[] text = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            if (text.Length < 5)
+            string[] fields = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (fields.Length < 5)
             {
                 return null;
             }
-            var fileName = text[text.Length - 1];
-            var day = text[text.Length - 2];
-            var min = text[text.Length - 3];
-            var month = text[text.Length - 4];
-            var sta = text[text.Length - 5];
+            var fileName = fields[fields.Length - 1];
+            var timeOrYear = fields[fields.Length - 2];
+            var day = fields[fields.Length - 3];
+            var month = fields[fields.Length - 4];
+            var sizeText = fields[fields.Length - 5];
             // A non-numeric size field leaves size at 0, and the entry is still kept.
-            long.TryParse(sta, out long size);
+            long.TryParse(sizeText, out long size);
             // The year is the current year unless the line shows a year in place of the time. For a line ending "1024 Mar 14 10:30 data.txt",
             // size is 1024, the name is data.txt, and the parsed text is the current year followed
             // by "Mar 14 10:30". Lines whose text does not parse are dropped.
-            var yearPrefix = day.Contains(":") ? $"{DateTime.Now.Year} " : "";
-            if (!DateTime.TryParse($"{yearPrefix}{month} {min} {day}", out DateTime time))
+            var yearPrefix = timeOrYear.Contains(":") ? $"{DateTime.Now.Year} " : "";
+            if (!DateTime.TryParse($"{yearPrefix}{month} {day} {timeOrYear}", out DateTime time))
             {
                 return null;
             }

@@ -35,8 +35,8 @@ namespace AlveTix.GalrerenSMS
                 {
                     if (type.IsDefined(typeof(ComSmsHardwareTypeAtrribute), false))
                     {
-                        ComSmsHardwareTypeAtrribute smsPlatformAll = (ComSmsHardwareTypeAtrribute)Attribute.GetCustomAttribute(type, typeof(ComSmsHardwareTypeAtrribute));
-                        _hardWareTypes.Add(smsPlatformAll.HardWareType);
+                        ComSmsHardwareTypeAtrribute hardwareTypeAttribute = (ComSmsHardwareTypeAtrribute)Attribute.GetCustomAttribute(type, typeof(ComSmsHardwareTypeAtrribute));
+                        _hardWareTypes.Add(hardwareTypeAttribute.HardWareType);
                     }
                 }
             }
@@ -59,8 +59,8 @@ namespace AlveTix.GalrerenSMS
                 {
                     if (type.IsDefined(typeof(ComSmsHardwareTypeAtrribute), false))
                     {
-                        ComSmsHardwareTypeAtrribute smsPlatformAll = (ComSmsHardwareTypeAtrribute)Attribute.GetCustomAttribute(type, typeof(ComSmsHardwareTypeAtrribute));
-                        if (smsPlatformAll.HardWareType == HardWareType)
+                        ComSmsHardwareTypeAtrribute hardwareTypeAttribute = (ComSmsHardwareTypeAtrribute)Attribute.GetCustomAttribute(type, typeof(ComSmsHardwareTypeAtrribute));
+                        if (hardwareTypeAttribute.HardWareType == HardWareType)
                         {
                             ICOMSMSSender instance = Activator.CreateInstance(type) as ICOMSMSSender;
                             instance.BaudRate = Param.BaudRate;

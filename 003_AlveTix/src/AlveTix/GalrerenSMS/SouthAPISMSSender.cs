@@ -37,14 +37,14 @@ namespace AlveTix.GalrerenSMS
                 ExcuteResult = "服务器没有返回正确的消息";
                 return false;
             }
-            var sss = srcString.Split(new char[] { '#' }, StringSplitOptions.RemoveEmptyEntries);
-            if (sss.Length < 2)
+            var parts = srcString.Split(new char[] { '#' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length < 2)
             {
                 ExcuteResult = "服务器没有返回正确的消息";
                 return false;
             }
-            ExcuteResult = sss[1];
-            return "1".Equals(sss[0]);
+            ExcuteResult = parts[1];
+            return "1".Equals(parts[0]);
         }
     }
 }

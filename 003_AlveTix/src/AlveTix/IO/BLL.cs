@@ -320,23 +320,23 @@ namespace AlveTix.IO
             }
             // Records split on the first character of End and on CR and LF, with empty entries
             // dropped. With End empty, '\0' stands in so that only line breaks split.
-            string[] sArray = readstr.Split(new char[] { End.Length > 0 ? End[0] : '\0', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < sArray.Length; i++)
+            string[] records = readstr.Split(new char[] { End.Length > 0 ? End[0] : '\0', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < records.Length; i++)
             {
-                risDisProcess(sArray.Length, i + 1, "正在读取数据");
+                risDisProcess(records.Length, i + 1, "正在读取数据");
                 // Interval is split on as a whole string, as the writer joins fields with it.
-                string[] property = sArray[i].Split(new string[] { Interval }, StringSplitOptions.None);
+                string[] fields = records[i].Split(new string[] { Interval }, StringSplitOptions.None);
                 T readdata = new T();
                 // Rows with fewer fields than chosen columns are skipped. Extra fields are
                 // ignored, and field n goes to chosen property n.
-                if (property.Length < HaveChooseProp.Count)
+                if (fields.Length < HaveChooseProp.Count)
                     continue;
                 returndatal.Add(readdata);
                 for (int n = 0; n < HaveChooseProp.Count; n++)
                 {
                     try
                     {
-                        SetInstanceValue(HaveChooseProp[n].PropertyInfo, readdata, property[n].Trim());
+                        SetInstanceValue(HaveChooseProp[n].PropertyInfo, readdata, fields[n].Trim());
                     }
                     catch
                     {

@@ -231,7 +231,7 @@ namespace AlveTix.Image
         {
             //surface是一个等高线图
             double[,] alphas = new double[width, height];
-            int alplaCount = width * height;
+            int pixelCount = width * height;
             for (int x = 0; x < width; x++)
             {
                 for (int y = 0; y < height; y++)
@@ -257,7 +257,7 @@ namespace AlveTix.Image
                 }
                 // Progress is reported once per column as (total pixels, pixels done); the final
                 // (1, 1) marks completion.
-                OnProcessChanged?.Invoke(alplaCount, x * height);
+                OnProcessChanged?.Invoke(pixelCount, x * height);
             }
             OnProcessChanged?.Invoke(1, 1);
 
@@ -401,14 +401,14 @@ namespace AlveTix.Image
             var stepG = valG / minStep;
             var stepB = valB / minStep;
 
-            // tou is the distance past the start of the band, and the step per unit alpha turns it
-            // into a colour change; at alpha 0.5 with four colours tou is 0 and the start colour
+            // offsetInBand is the distance past the start of the band, and the step per unit alpha turns it
+            // into a colour change; at alpha 0.5 with four colours offsetInBand is 0 and the start colour
             // is used as is.
-            var tou = alpha - minStep * (index + 1);
+            var offsetInBand = alpha - minStep * (index + 1);
 
-            rgb[0] = (startlv.R + stepR * tou);
-            rgb[1] = (startlv.G + stepG * tou);
-            rgb[2] = (startlv.B + stepB * tou);
+            rgb[0] = (startlv.R + stepR * offsetInBand);
+            rgb[1] = (startlv.G + stepG * offsetInBand);
+            rgb[2] = (startlv.B + stepB * offsetInBand);
 
         }
 
@@ -789,10 +789,10 @@ namespace AlveTix.Image
                 {
                     // Channel values are truncated to int and then clamped to 0..255, since
                     // blurring and blending can leave fractions and out-of-range values.
-                    int a = cast((int)pixels[x, y, 0]);
-                    int r = cast((int)pixels[x, y, 1]);
-                    int g = cast((int)pixels[x, y, 2]);
-                    int b = cast((int)pixels[x, y, 3]);
+                    int a = clampChannel((int)pixels[x, y, 0]);
+                    int r = clampChannel((int)pixels[x, y, 1]);
+                    int g = clampChannel((int)pixels[x, y, 2]);
+                    int b = clampChannel((int)pixels[x, y, 3]);
 
 
                     Color newColor = Color.FromArgb(a, r, g, b);
@@ -806,7 +806,7 @@ namespace AlveTix.Image
         /// <summary>
         /// 将颜色分量限制在0~255之间
         /// </summary>
-        private static int cast(int value)
+        private static int clampChannel(int value)
         {
             if (value > 255)
             {
@@ -823,7 +823,7 @@ namespace AlveTix.Image
         /// <summary>
         /// 将颜色分量限制在0~255之间
         /// </summary>
-        private static int cast(double value)
+        private static int clampChannel(double value)
         {
             if (value > 255)
             {
@@ -865,12 +865,12 @@ namespace AlveTix.Image
             // capped at 20 pixels, so dense or sparse layouts still get readable labels.
             var radius = xys.GetFittestPointSize();
 
-            double size1 = converter.GetScreenLenght(radius);
+            double markerSize = converter.GetScreenLenght(radius);
 
-            bool isBigger = size1 > 20;
+            bool isBigger = markerSize > 20;
             if (isBigger)
             {
-                size1 = 20;
+                markerSize = 20;
             }
 
             Pen pen = new Pen(new SolidBrush(Color.Purple));
@@ -884,14 +884,14 @@ namespace AlveTix.Image
                 if (DrawPointPosition)
                 {
                     // Zero values are drawn as "-" since only values above zero get "+".
-                    graphic.DrawString(p.Value > 0 ? "+" : "-", new Font("YouYuan", (float)size1 * 2), new SolidBrush(Color.Purple), (int)(ix - size1), (int)(iy - size1));
+                    graphic.DrawString(p.Value > 0 ? "+" : "-", new Font("YouYuan", (float)markerSize * 2), new SolidBrush(Color.Purple), (int)(ix - markerSize), (int)(iy - markerSize));
                 }
 
                 if (DrawPointName)
                 {
                     // Names are drawn to the right of and above the point, in white at half the
                     // size of the sign glyph.
-                    graphic.DrawString(p.PointName, new Font("YouYuan", (float)size1), new SolidBrush(Color.White), ix + (int)size1, iy - (int)size1);
+                    graphic.DrawString(p.PointName, new Font("YouYuan", (float)markerSize), new SolidBrush(Color.White), ix + (int)markerSize, iy - (int)markerSize);
                 }
 
             }

@@ -73,11 +73,11 @@ namespace AlveTix.OtherModel
                 }
                 else//如果还没有进行过测量
                 {
-                    var fd = findSpecialStartTime(out usefulTimeTask, out secondsToTimeOut);
+                    var found = findSpecialStartTime(out usefulTimeTask, out secondsToTimeOut);
 
-                    if (fd)
+                    if (found)
                         usefulTimeTask.HaveMsToday = true;
-                    return fd;
+                    return found;
                 }
             }
             else if (TimeTasks.Exists(t => t.StartTimeType == TimeTaskStartTime.Timing))//如果是定时测量
@@ -106,13 +106,13 @@ namespace AlveTix.OtherModel
             bool haveFind = false;
             for (int i = 0; i < TimeTasks.Count; i++)
             {
-                var tmpTast = TimeTasks[i];
-                if (tmpTast.HaveMsToday)
+                var task = TimeTasks[i];
+                if (task.HaveMsToday)
                     continue;
 
                 //找到第一个没有进行过测量的测量项，若是第一个测量项，它会动态计时
-                var tmpSec = tmpTast.getSecondsCount();
-                if (tmpSec < 0)
+                var seconds = task.getSecondsCount();
+                if (seconds < 0)
                 {
                     // If the first pending task is already past today, the whole round is treated
                     // as finished and the schedule rolls to tomorrow.
@@ -125,10 +125,10 @@ namespace AlveTix.OtherModel
                 }
                 else
                 {
-                    secondsToTimeOut = tmpSec;
-                    usefulTimeTask = tmpTast;
+                    secondsToTimeOut = seconds;
+                    usefulTimeTask = task;
                     usefulTimeTask.TargetExcuteTime = DateTime.Now.AddSeconds(secondsToTimeOut);
-                    tmpTast.HaveMsToday = true;
+                    task.HaveMsToday = true;
                     haveFind = true;
                     break;
                 }
@@ -139,17 +139,17 @@ namespace AlveTix.OtherModel
             }
             // Round finished: every flag is reset and the first task is scheduled for its hour and
             // minute tomorrow and marked as done.
-            foreach (var tmpTast in TimeTasks)//把所有的haveMsToday=false。
+            foreach (var task in TimeTasks)//把所有的haveMsToday=false。
             {
-                tmpTast.HaveMsToday = false;
+                task.HaveMsToday = false;
             }
             //如果一轮测量已经结束了,那么第二天来的时候就执行下一个任务
             usefulTimeTask = TimeTasks[0];
-            var endTime = DateTime.Now;
+            var now = DateTime.Now;
             // For a non-timed first task TimingHour and TimingMinute may be 0, which gives
             // midnight tomorrow.
-            usefulTimeTask.TargetExcuteTime = new DateTime(endTime.Year, endTime.Month, endTime.Day, usefulTimeTask.TimingHour, usefulTimeTask.TimingMinute, 0).AddDays(1);
-            secondsToTimeOut = (int)(usefulTimeTask.TargetExcuteTime - endTime).TotalSeconds;
+            usefulTimeTask.TargetExcuteTime = new DateTime(now.Year, now.Month, now.Day, usefulTimeTask.TimingHour, usefulTimeTask.TimingMinute, 0).AddDays(1);
+            secondsToTimeOut = (int)(usefulTimeTask.TargetExcuteTime - now).TotalSeconds;
             usefulTimeTask.HaveMsToday = true;
             return true;
 
@@ -160,19 +160,19 @@ namespace AlveTix.OtherModel
             usefulTimeTask = default(T);
             secondsToTimeOut = 0;//如果没有找到合适的项，那么默认就将超时时间设置为0
             bool haveFind = false;
-            foreach (var tmpTast in TimeTasks)
+            foreach (var task in TimeTasks)
             {
-                var tmpSec = tmpTast.getSecondsCount();
-                if (tmpTast.HaveMsToday)
+                var seconds = task.getSecondsCount();
+                if (task.HaveMsToday)
                     continue;
-                else if (tmpSec < 0)
+                else if (seconds < 0)
                     continue;//如果当前时间已经过了设置的时间了
                 else
                 {
-                    secondsToTimeOut = tmpSec;
-                    usefulTimeTask = tmpTast;
+                    secondsToTimeOut = seconds;
+                    usefulTimeTask = task;
                     usefulTimeTask.TargetExcuteTime = DateTime.Now.AddSeconds(secondsToTimeOut);
-                    tmpTast.HaveMsToday = true;
+                    task.HaveMsToday = true;
                     haveFind = true;
                     break;
                 }
@@ -187,13 +187,13 @@ namespace AlveTix.OtherModel
             secondsToTimeOut = 0;//如果没有找到合适的项，那么默认就将超时时间设置为0
             for (int i = 0; i < TimeTasks.Count; i++)
             {
-                var tmpTast = TimeTasks[i];
-                secondsToTimeOut = tmpTast.getSecondsCount();
+                var task = TimeTasks[i];
+                secondsToTimeOut = task.getSecondsCount();
                 // Strictly greater than zero, so a task due this very second is skipped and rolls
                 // over.
                 if (secondsToTimeOut > 0)
                 {
-                    usefulTimeTask = tmpTast;
+                    usefulTimeTask = task;
                     usefulTimeTask.TargetExcuteTime = DateTime.Now.AddSeconds(secondsToTimeOut);
                     haveFind = true;
                     break;
@@ -203,9 +203,9 @@ namespace AlveTix.OtherModel
             if (!haveFind)
             {
                 usefulTimeTask = TimeTasks[0];
-                var endTime = DateTime.Now;
-                usefulTimeTask.TargetExcuteTime = new DateTime(endTime.Year, endTime.Month, endTime.Day, usefulTimeTask.TimingHour, usefulTimeTask.TimingMinute, 0).AddDays(1);
-                secondsToTimeOut = (int)(usefulTimeTask.TargetExcuteTime - endTime).TotalSeconds;
+                var now = DateTime.Now;
+                usefulTimeTask.TargetExcuteTime = new DateTime(now.Year, now.Month, now.Day, usefulTimeTask.TimingHour, usefulTimeTask.TimingMinute, 0).AddDays(1);
+                secondsToTimeOut = (int)(usefulTimeTask.TargetExcuteTime - now).TotalSeconds;
                 haveFind = true;
             }
             // Always true; the rollover to tomorrow's first task guarantees a result.

@@ -111,21 +111,21 @@ namespace AlveTix.OtherModel
         public void DrawString(string Str, ScreenPoint Point)
         {
             Brush mybsh = new SolidBrush(shapeColor);
-            int tmpwidth = Point.X;
-            int tmpheight = Point.Y;
+            int x = Point.X;
+            int y = Point.Y;
             //当字符串位置靠近边界时调整位置
-            int tmppos = (int)(tmpwidth + font.Size - Width);
+            int overflow = (int)(x + font.Size - Width);
             // Pulls the text back by its overflow, using font.Size as its extent. With Width 1000,
             // size 21 and X 990, the overflow is 11, so the text is drawn at 979.
-            if (tmppos > 0)
-                tmpwidth -= tmppos;
-            tmppos = (int)(tmpheight + font.Size - Height);
-            if (tmppos > 0)
-                tmpheight -= tmppos;
+            if (overflow > 0)
+                x -= overflow;
+            overflow = (int)(y + font.Size - Height);
+            if (overflow > 0)
+                y -= overflow;
 
             // ThisBitmap must be set first; neither this method nor DrawLine checks for a null
             // Graphics.
-            Gh.DrawString(Str, font, mybsh, tmpwidth, tmpheight);
+            Gh.DrawString(Str, font, mybsh, x, y);
         }
         public void DrawLine(ScreenPoint startP, ScreenPoint endP)
         {

@@ -40,18 +40,18 @@ namespace AlveTix.OtherModel
             foreach (var file in files)
             {
                 string filename = Path.GetFileName(file);
-                bool parrenchecked = false;
+                bool matched = false;
                 // Only the file name is matched, and a file is kept if any pattern matches. With
                 // no patterns at all, every file is skipped.
-                foreach (var parren in nameParrents)
+                foreach (var pattern in nameParrents)
                 {
-                    if (Regex.IsMatch(filename, parren))
+                    if (Regex.IsMatch(filename, pattern))
                     {
-                        parrenchecked = true;
+                        matched = true;
                         break;
                     }
                 }
-                if (!parrenchecked)
+                if (!matched)
                     continue;
                 descriptions.AddRange(GetDescriptions<I, D>(file));
             }
@@ -102,7 +102,7 @@ namespace AlveTix.OtherModel
         public static List<D> GetDescriptions<I, D>(string file) where D : DescriptionAttribute
         {
             Type[] tys = null;
-            var tmpdis = new List<D>();
+            var descriptions = new List<D>();
             try
             {
                 // A file that cannot be loaded, such as a native DLL, is skipped; types that cannot
@@ -111,7 +111,7 @@ namespace AlveTix.OtherModel
             }
             catch
             {
-                return tmpdis;
+                return descriptions;
             }
             foreach (var ty in tys)
             {
@@ -127,7 +127,7 @@ namespace AlveTix.OtherModel
                     if (ty.IsDefined(typeof(D), false))  //存在DescriptionAttribute属性并实现了I
                     {
                         //实现I接口并存在DescriptionAttribute属性的类
-                        tmpdis.Add((D)ty.GetCustomAttribute<D>(false));
+                        descriptions.Add((D)ty.GetCustomAttribute<D>(false));
 
                         lock (InterfaceClasses)
                         {
@@ -139,7 +139,7 @@ namespace AlveTix.OtherModel
                 }
                 catch { }
             }
-            return tmpdis;
+            return descriptions;
         }
 
         /// <summary>
@@ -165,16 +165,16 @@ namespace AlveTix.OtherModel
             foreach (var file in files)
             {
                 string filename = Path.GetFileName(file);
-                bool parrenchecked = false;
-                foreach (var parren in nameParrents)
+                bool matched = false;
+                foreach (var pattern in nameParrents)
                 {
-                    if (Regex.IsMatch(filename, parren))
+                    if (Regex.IsMatch(filename, pattern))
                     {
-                        parrenchecked = true;
+                        matched = true;
                         break;
                     }
                 }
-                if (!parrenchecked)
+                if (!matched)
                     continue;
                 ls.AddRange(GetInterfaceInstances<I>(file));
             }
@@ -202,16 +202,16 @@ namespace AlveTix.OtherModel
             foreach (var file in files)
             {
                 string filename = Path.GetFileName(file);
-                bool parrenchecked = false;
-                foreach (var parren in nameParrents)
+                bool matched = false;
+                foreach (var pattern in nameParrents)
                 {
-                    if (Regex.IsMatch(filename, parren))
+                    if (Regex.IsMatch(filename, pattern))
                     {
-                        parrenchecked = true;
+                        matched = true;
                         break;
                     }
                 }
-                if (!parrenchecked)
+                if (!matched)
                     continue;
                 Type[] tys = null;
                 try
@@ -248,14 +248,14 @@ namespace AlveTix.OtherModel
         public static List<I> GetInterfaceInstances<I>(string file)
         {
             Type[] tys = null;
-            var tmpdis = new List<I>();
+            var instances = new List<I>();
             try
             {
                 tys = LoadTypes(file);
             }
             catch
             {
-                return tmpdis;
+                return instances;
             }
             foreach (var ty in tys)
             {
@@ -269,7 +269,7 @@ namespace AlveTix.OtherModel
                     // Needs a public parameterless constructor. A type whose construction fails is
                     // left out of both the result and the cache.
                     var ins = (I)Activator.CreateInstance(ty);
-                    tmpdis.Add(ins);
+                    instances.Add(ins);
                     lock (InterfaceClasses)
                     {
                         if (!InterfaceClasses[typeof(I)].Contains(ty))
@@ -278,7 +278,7 @@ namespace AlveTix.OtherModel
                 }
                 catch { }
             }
-            return tmpdis;
+            return instances;
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace AlveTix.OtherModel
         /// <returns></returns>
         public static Dictionary<T, Type> ListClassiesWithAttribute<T>(string plugInDllDir = "dll", Func<Type, bool> selectfunc = null, string nameParrent = "^F") where T : Attribute
         {
-            Dictionary<T, Type> tmpdic = new Dictionary<T, Type>();
+            Dictionary<T, Type> attributedTypes = new Dictionary<T, Type>();
             // plugInDllDir is appended to the base directory as plain text. Only *.dll files are
             // searched, and the default pattern keeps names starting with F.
             string[] files = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory + plugInDllDir, "*.dll");
@@ -322,13 +322,13 @@ namespace AlveTix.OtherModel
                                 // Attribute equality compares field values. Two classes carrying
                                 // equal T attributes collide here, and Add throws
                                 // ArgumentException, ending the whole scan.
-                                tmpdic.Add((T)att, ty);
+                                attributedTypes.Add((T)att, ty);
                             }
                         }
                     }
                 }
             }
-            return tmpdic;
+            return attributedTypes;
         }
     }
 }

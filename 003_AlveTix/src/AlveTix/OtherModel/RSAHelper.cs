@@ -44,23 +44,23 @@ namespace AlveTix.OtherModel
                 // chunks are 117, 117 and 16, giving three blocks and 384 bytes of ciphertext.
                 // Exactly 117 bytes go out as one chunk, and an empty input still makes one
                 // Encrypt call.
-                int post = 0;
+                int offset = 0;
                 while (true)
                 {
-                    if (post + 117 < input.Length)
+                    if (offset + 117 < input.Length)
                     {
-                        byte[] daStr = new byte[117];
-                        System.Array.Copy(input, post, daStr, 0, daStr.Length);
+                        byte[] chunk = new byte[117];
+                        System.Array.Copy(input, offset, chunk, 0, chunk.Length);
                         // false selects PKCS#1 v1.5 padding rather than OAEP; RSADecrypt uses the
                         // same setting.
-                        output.AddRange(rsa.Encrypt(daStr, false));
-                        post += 117;
+                        output.AddRange(rsa.Encrypt(chunk, false));
+                        offset += 117;
                     }
                     else
                     {
-                        byte[] daStr = new byte[input.Length - post];
-                        System.Array.Copy(input, post, daStr, 0, daStr.Length);
-                        output.AddRange(rsa.Encrypt(daStr, false));
+                        byte[] chunk = new byte[input.Length - offset];
+                        System.Array.Copy(input, offset, chunk, 0, chunk.Length);
+                        output.AddRange(rsa.Encrypt(chunk, false));
                         break;
                     }
                 }
@@ -85,21 +85,21 @@ namespace AlveTix.OtherModel
                 string xmlPrivateKey = RSAKeyConverter.ToXmlPrivateKey(base64PrivateKey);
                 rsa.FromXmlString(xmlPrivateKey);
 
-                int post = 0;
+                int offset = 0;
                 while (true)
                 {
-                    if (post + 128 < input.Length)
+                    if (offset + 128 < input.Length)
                     {
-                        byte[] daStr = new byte[128];
-                        System.Array.Copy(input, post, daStr, 0, daStr.Length);
-                        output.AddRange(rsa.Decrypt(daStr, false));
-                        post += 128;
+                        byte[] chunk = new byte[128];
+                        System.Array.Copy(input, offset, chunk, 0, chunk.Length);
+                        output.AddRange(rsa.Decrypt(chunk, false));
+                        offset += 128;
                     }
                     else
                     {
-                        byte[] daStr = new byte[input.Length - post];
-                        System.Array.Copy(input, post, daStr, 0, daStr.Length);
-                        output.AddRange(rsa.Decrypt(daStr, false));
+                        byte[] chunk = new byte[input.Length - offset];
+                        System.Array.Copy(input, offset, chunk, 0, chunk.Length);
+                        output.AddRange(rsa.Decrypt(chunk, false));
                         break;
                     }
                 }

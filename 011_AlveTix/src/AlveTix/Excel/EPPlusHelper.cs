@@ -41,19 +41,19 @@ namespace AlveTix.Excel
         #region functions
         public CommonExecuteResult Initial()
         {
-            var reuslt = new CommonExecuteResult();
+            var result = new CommonExecuteResult();
             try
             {
 
                 excel = new ExcelPackage();
-                reuslt.IsSuccess = true;
-                return reuslt;
+                result.IsSuccess = true;
+                return result;
             }
             catch (Exception ex)
             {
                 this.LastException = ex;
-                reuslt.InnerException = ex;
-                return reuslt;
+                result.InnerException = ex;
+                return result;
             }
         }
 

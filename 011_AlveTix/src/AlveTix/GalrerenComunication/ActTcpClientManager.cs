@@ -46,8 +46,8 @@ namespace AlveTix.GalrerenComunication
         /// </summary>
         public static void Test()
         {
-            var test = MulClientTcpServer.ListAllLocalIP();
-            ActTcpClientManager manager = new ActTcpClientManager(test[0], 8113, true, true, true);
+            var localIps = MulClientTcpServer.ListAllLocalIP();
+            ActTcpClientManager manager = new ActTcpClientManager(localIps[0], 8113, true, true, true);
 
             byte[] bytes = new byte[10240];
 

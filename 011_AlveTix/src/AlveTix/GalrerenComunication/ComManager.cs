@@ -146,10 +146,10 @@ namespace AlveTix.GalrerenComunication
                     sp.Write(Content, offset, sp.WriteBufferSize);
                     offset = offset + sp.WriteBufferSize;
                 }
-                int Rest = count - offset;
-                if (Rest > 0)
+                int rest = count - offset;
+                if (rest > 0)
                 {
-                    sp.Write(Content, offset, Rest);
+                    sp.Write(Content, offset, rest);
                 }
                
                 return CommonExecuteResult.Success;
@@ -264,11 +264,11 @@ namespace AlveTix.GalrerenComunication
             get
             {
                 // Exact, case-sensitive match against the port names the system reports.
-                List<string> blist = SerialPort.GetPortNames().ToList();
+                List<string> portNames = SerialPort.GetPortNames().ToList();
                 SerialPort sp = SP;
                 if (sp == null)
                     return false;
-                if (!blist.Contains(sp.PortName))
+                if (!portNames.Contains(sp.PortName))
                 {
                     risMsgBroadCast("所选串口不存在", false);
                     return false;

@@ -249,8 +249,8 @@ namespace AlveTix.GalrerenComunication
             #endregion
 
             MsgBroadCast?.Invoke("等待客户端", false);
-            CommonExecuteResult reslt = tcpListenterLoopListen();
-            if (reslt.IsSuccess)
+            CommonExecuteResult listenResult = tcpListenterLoopListen();
+            if (listenResult.IsSuccess)
             {
                 haveStarted = true;
                 if (TimedRefresh)
@@ -264,7 +264,7 @@ namespace AlveTix.GalrerenComunication
             }
             else
             {
-                res.InnerException = reslt.InnerException;
+                res.InnerException = listenResult.InnerException;
                 return res;
             }
         }
@@ -462,16 +462,16 @@ namespace AlveTix.GalrerenComunication
                 #endregion
                 // Disposed clients are removed here, each one raising ClientRemoveEvent while the
                 // list lock is held, so handlers must not call back into the server's list.
-                int i2 = 0;
-                while (i2 < TcpClients.Count)
+                int index = 0;
+                while (index < TcpClients.Count)
                 {
-                    if (TcpClients[i2].HaveDisposed)
+                    if (TcpClients[index].HaveDisposed)
                     {
-                        ClientRemoveEvent?.Invoke(this, TcpClients[i2]);
-                        TcpClients.RemoveAt(i2);
+                        ClientRemoveEvent?.Invoke(this, TcpClients[index]);
+                        TcpClients.RemoveAt(index);
                     }
                     else
-                        i2++;
+                        index++;
                 }
 
                 TcpClients.Add(tcpClient);
@@ -513,12 +513,12 @@ namespace AlveTix.GalrerenComunication
                 {
                     MsgBroadCast?.Invoke("一段时间后没有等到客户端，将重启监听", true);
                     //重启接口监听
-                    DisConnectArgs dis = new DisConnectArgs();
+                    DisConnectArgs args = new DisConnectArgs();
                     //如果无人响应重启监听事件，则进行重启监听，无人侦听则重启监听。
-                    OnSeverReStartListen?.Invoke(this, dis);
+                    OnSeverReStartListen?.Invoke(this, args);
                     // Handlers cancel the restart by setting CancelReConnect; with no handler
                     // subscribed the restart always happens.
-                    if (!dis.CancelReConnect)
+                    if (!args.CancelReConnect)
                     {
                         reNewTcpListenerAndStartListen();
                     }

@@ -663,9 +663,9 @@ namespace AlveTix.GalrerenComunication
             result.IsSuccess = TcpClientConnectServer();
             if (!result.IsSuccess) { return result; }
             //启动通讯线程
-            BeginReadResult reslt = newClientBeginRead();
-            result.IsSuccess = reslt.IsSuccess;
-            result.IsThreadStartException = reslt.IsThreadStartException;
+            BeginReadResult readResult = newClientBeginRead();
+            result.IsSuccess = readResult.IsSuccess;
+            result.IsThreadStartException = readResult.IsThreadStartException;
             return result;
         }
         public class ConnectSeverResult

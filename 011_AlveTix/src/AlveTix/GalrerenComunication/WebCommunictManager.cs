@@ -359,10 +359,10 @@ namespace AlveTix.GalrerenComunication
             {
                 for (int index = 0; index < clients.Length; index++)
                 {
-                    int rev = clients[index].Read(buffer, offset, bufferSize);
-                    if (rev > 0)
+                    int readCount = clients[index].Read(buffer, offset, bufferSize);
+                    if (readCount > 0)
                     {
-                        return rev;
+                        return readCount;
                     }
                 }
                 return -1;

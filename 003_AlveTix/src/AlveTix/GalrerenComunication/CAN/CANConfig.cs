@@ -98,11 +98,11 @@ namespace AlveTix.GalrerenComunication.CAN
             {
                 // A Timing0/Timing1 pair that is not in the table reads as 125, while the stored
                 // timings stay as they were set.
-                foreach (var ii in CANTOT1)
+                foreach (var entry in CANTOT1)
                 {
-                    if (ii.Value.Item1 == Timing0 && ii.Value.Item2 == Timing1)
+                    if (entry.Value.Item1 == Timing0 && entry.Value.Item2 == Timing1)
                     {
-                        return ii.Key;
+                        return entry.Key;
                     }
                 }
                 return 125;

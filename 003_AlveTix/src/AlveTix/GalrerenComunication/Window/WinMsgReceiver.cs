@@ -45,14 +45,14 @@ namespace AlveTix.GalrerenComunication.Window
         {
             if (msg == WM_COPYDATA)
             {
-                COPYDATASTRUCT mystr;
-                mystr = new COPYDATASTRUCT();
+                COPYDATASTRUCT copyData;
+                copyData = new COPYDATASTRUCT();
 
-                Type mytype;
-                mytype = mystr.GetType();
-                mystr = (COPYDATASTRUCT)Marshal.PtrToStructure(lParam, mytype);
-                byte[] bytes = new byte[mystr.cbData];
-                Marshal.Copy(mystr.lpData, bytes, 0, bytes.Length);
+                Type copyDataType;
+                copyDataType = copyData.GetType();
+                copyData = (COPYDATASTRUCT)Marshal.PtrToStructure(lParam, copyDataType);
+                byte[] bytes = new byte[copyData.cbData];
+                Marshal.Copy(copyData.lpData, bytes, 0, bytes.Length);
                 string msgstr = Encoding.UTF8.GetString(bytes);
 
                 if (WinMsgReceiveEvent != null)

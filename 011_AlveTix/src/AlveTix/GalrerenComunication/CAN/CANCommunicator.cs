@@ -180,12 +180,12 @@ namespace AlveTix.GalrerenComunication.CAN
         {
             lock (deviceLists)
             {
-                DeviceOpenState aSt = getDeviceOpenState(deviceType, deviceInd, cANChannel);
-                if (!aSt.IsOpened)
+                DeviceOpenState deviceState = getDeviceOpenState(deviceType, deviceInd, cANChannel);
+                if (!deviceState.IsOpened)
                 {
                     return;
                 }
-                aSt.IsOpened = false;
+                deviceState.IsOpened = false;
 
                 // The physical device is closed only once no channel on it is still marked open.
                 if (deviceLists.FirstOrDefault((t) => { return t.DeviceType == deviceType && t.DeviceInd == deviceInd && t.IsOpened; }) != null)
@@ -301,7 +301,7 @@ namespace AlveTix.GalrerenComunication.CAN
         public override void Dispose()
         {
             // The channel is reset and closed before the base loop is disposed.
-            var vv = CPPApi.VCI_ResetCAN(Config.m_devtype, Config.m_devind, Config.m_canind);
+            var resetResult = CPPApi.VCI_ResetCAN(Config.m_devtype, Config.m_devind, Config.m_canind);
             CloseDevice(Config.m_devtype, Config.m_devind, Config.CANChannel); 
             base.Dispose();
             if (readTimmer != null)

@@ -14,37 +14,37 @@ namespace AlveTix.OtherModel.APPTool
         /// </summary>
         public static void Initial<T>()
         {
-            var ob = typeof(T).Assembly.CreateInstance(typeof(T).FullName);
+            var instance = typeof(T).Assembly.CreateInstance(typeof(T).FullName);
 
-            var pys = ob.GetType().GetProperties();
-            foreach (var py in pys)
+            var properties = instance.GetType().GetProperties();
+            foreach (var property in properties)
             {
-                if (ConfigurationTool.IsAppSettingExist(py.Name))
+                if (ConfigurationTool.IsAppSettingExist(property.Name))
                 {
-                    var content = ConfigurationTool.GetAppSetting(py.Name);
+                    var content = ConfigurationTool.GetAppSetting(property.Name);
                     
                     // Enums are stored as their integer value; for example, a member with value 2
                     // is kept as "2".
-                    if (py.PropertyType.IsEnum)
+                    if (property.PropertyType.IsEnum)
                     {
-                        py.SetValue(ob, Convert.ToInt32(content), null);
+                        property.SetValue(instance, Convert.ToInt32(content), null);
                     }
                     else
                     {
-                        py.SetValue(ob, Convert.ChangeType(content, py.PropertyType), null);
+                        property.SetValue(instance, Convert.ChangeType(content, property.PropertyType), null);
 
                     }
                 }
                 else
                 {
-                    var content = py.GetValue(ob, null);
-                    if (py.PropertyType.IsEnum)
+                    var content = property.GetValue(instance, null);
+                    if (property.PropertyType.IsEnum)
                     {
-                        ConfigurationTool.SetConfigValue(py.Name, Convert.ToInt32(content).ToString());
+                        ConfigurationTool.SetConfigValue(property.Name, Convert.ToInt32(content).ToString());
                     }
                     else
                     {
-                        ConfigurationTool.SetConfigValue(py.Name, content.ToString());
+                        ConfigurationTool.SetConfigValue(property.Name, content.ToString());
                     }
                     
                 }

@@ -120,12 +120,12 @@ namespace AlveTix.OtherModel.APPTool
         {
             TargetProgram = ConfigurationTool.GetAppSetting("TargetProgram");
             TargetProgramActiveFile = ConfigurationTool.GetAppSetting("TargetProgramActiveFile");
-            var getboo = ConfigurationTool.GetAppSetting("useFile");
-            bool boo;
+            var useFileSetting = ConfigurationTool.GetAppSetting("useFile");
+            bool useFileValue;
             // UseFile stays false unless the setting parses as a boolean.
-            if (bool.TryParse(getboo, out boo))
+            if (bool.TryParse(useFileSetting, out useFileValue))
             {
-                UseFile = boo;
+                UseFile = useFileValue;
             }
         }
 
@@ -178,23 +178,23 @@ namespace AlveTix.OtherModel.APPTool
             {
                 return true;
             }
-            bool flag = false;
+            bool noActivity = false;
             if (UseFile)
             {
                 // A missing status file counts as active. Only a file last written more than 30
                 // seconds ago marks the program as inactive.
                 if (File.Exists(TargetProgramActiveFile))
                 {
-                    FileInfo li = new FileInfo(TargetProgramActiveFile);
-                    DateTime dt = li.LastWriteTime;
+                    FileInfo fileInfo = new FileInfo(TargetProgramActiveFile);
+                    DateTime dt = fileInfo.LastWriteTime;
 
-                    var ss = (DateTime.Now - dt).TotalSeconds;
+                    var secondsSinceWrite = (DateTime.Now - dt).TotalSeconds;
 
-                    flag = ss > 30;
+                    noActivity = secondsSinceWrite > 30;
                 }
             }
             
-            return flag;
+            return noActivity;
 
         }
 
@@ -278,8 +278,8 @@ namespace AlveTix.OtherModel.APPTool
 
             try
             {
-                Process[] pro2 = AppTool.GetProcessesByName(TargetProgram);
-                if (pro2.Length > 0) return CommonExecuteResult.Success;
+                Process[] runningProcesses = AppTool.GetProcessesByName(TargetProgram);
+                if (runningProcesses.Length > 0) return CommonExecuteResult.Success;
 
                 Process process = Process.Start(
                      new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, TargetProgram + ".exe"))
@@ -307,8 +307,8 @@ namespace AlveTix.OtherModel.APPTool
             try
             {
                 WriteActiveFile();
-                Process[] pro = AppTool.GetProcessesByName(TargetProgram);
-                if (pro.Length == 0)
+                Process[] processes = AppTool.GetProcessesByName(TargetProgram);
+                if (processes.Length == 0)
                 {
                     StartProgram();
                 }
