@@ -85,11 +85,10 @@ public class EmailHelper
     /// </summary>
     public async Task<CommonExecuteResult> SendAsync(string[] to, string body, string title, params string[] appendFiles)
     {
-        var res = await Task.Run(() =>
+        return await Task.Run(() =>
         {
             return this.Send(to, body, title, appendFiles);
         });
-        return res;
     }
     public  CommonExecuteResult Send(string[] to, string body, string title, params string[] appendFiles)
     {

@@ -83,12 +83,12 @@ namespace AlveTix.GalrerenSMS
         protected string GetHtmlFromUrl(string url)
         {
             string srcString = null;
-            if (url == null || url.Trim().ToString() == "")
+            if (url == null || url.Trim() == "")
             {
                 return srcString;
             }
 
-            string str = url.Trim().ToString();
+            string str = url.Trim();
             try
             {
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(str);

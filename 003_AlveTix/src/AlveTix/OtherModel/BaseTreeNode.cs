@@ -103,8 +103,7 @@ namespace AlveTix.OtherModel
                 // notification.
                 foreach (var item in Nodes)
                 {
-                    TreeNode<T, C> node = item;
-                    node.IsChoosed = value;
+                    item.IsChoosed = value;
                 }
             }
         }

@@ -19,8 +19,7 @@ namespace AlveTix.OtherModel
             // Serialises to JSON, encodes it as UTF-8, then as base64. GetUserArgs reverses these
             // steps.
             string json = js.Serialize(model);
-            string str = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
-            return str;
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
         }
         /// <summary>
         /// 将字符串解析成实体

@@ -127,7 +127,7 @@ namespace AlveTix.OtherModel
                     if (ty.IsDefined(typeof(D), false))  //存在DescriptionAttribute属性并实现了I
                     {
                         //实现I接口并存在DescriptionAttribute属性的类
-                        descriptions.Add((D)ty.GetCustomAttribute<D>(false));
+                        descriptions.Add(ty.GetCustomAttribute<D>(false));
 
                         lock (InterfaceClasses)
                         {

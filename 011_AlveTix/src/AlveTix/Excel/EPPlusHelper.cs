@@ -75,8 +75,7 @@ namespace AlveTix.Excel
         public double GetColumnWidth(int sheetIndex, int columnIndex)
         {
             var sheet = getSheet(sheetIndex);
-            var columnWidth = sheet.Column(columnIndex + 1).Width;
-            return columnWidth;
+            return sheet.Column(columnIndex + 1).Width;
         }
 
         /// <summary>
@@ -732,8 +731,7 @@ namespace AlveTix.Excel
                 // An out-of-range index never throws: it adds exactly one new sheet named
                 // "sheetN", where N is the new count, so index 5 on a one-sheet workbook returns a
                 // new second sheet, not a sixth.
-                var ws = excel.Workbook.Worksheets.Add("sheet" + (excel.Workbook.Worksheets.Count + 1).ToString());
-                return ws;
+                return excel.Workbook.Worksheets.Add("sheet" + (excel.Workbook.Worksheets.Count + 1).ToString());
             }
         }
 

@@ -197,9 +197,7 @@ namespace AlveTix.GalrerenComunication
             }
             haveStart = true;
 
-            CommonExecuteResult result = Server.Start();
-
-            return result;
+            return Server.Start();
         }
         public CommonExecuteResult WriteBytes(byte[] Content, int count)
         {
@@ -382,9 +380,7 @@ namespace AlveTix.GalrerenComunication
             }
             haveStart = true;
 
-            CommonExecuteResult result = Server.Start();
-
-            return result;
+            return Server.Start();
         }
         /// <summary>
         /// NewBytesReceive and OnSeverReStartListen are not cleared here, unlike the other events.

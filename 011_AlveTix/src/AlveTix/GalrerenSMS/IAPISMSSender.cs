@@ -125,8 +125,7 @@ namespace AlveTix.GalrerenSMS
                         {
                             // Needs a public parameterless constructor; the first matching type
                             // wins when platform names are duplicated.
-                            IAPISMSSender newType = (Activator.CreateInstance(type) as IAPISMSSender);
-                            return newType;
+                            return Activator.CreateInstance(type) as IAPISMSSender;
                         }
                     }
                 }

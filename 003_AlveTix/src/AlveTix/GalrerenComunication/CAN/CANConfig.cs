@@ -149,9 +149,8 @@ namespace AlveTix.GalrerenComunication.CAN
         public CANConfig Clone()
         {
             // 使用MemberwiseClone()方法创建当前对象的浅拷贝
-            CANConfig clonedConfig = MemberwiseClone() as CANConfig;
             // Every field is a value type, so the clone shares no state with the original.
-            return clonedConfig;
+            return MemberwiseClone() as CANConfig;
         }
         /// <summary>
         /// 判断两个设备参数是否发生了变化，若发生了变化则表示参数发生了变化
