@@ -73,7 +73,7 @@ namespace AlveTix.GalrerenComunication
                 // Reads go through GetOutputStream and writes through GetInputStream. Subclasses
                 // must keep that pairing.
                 var stream = GetOutputStream(client);
-                stream.BeginRead(state.buffer, 0, 10240, new AsyncCallback(ReceiveCallback), state);
+                stream.BeginRead(state.buffer, 0, StateObjectBluetooth<C>.BufferSize, new AsyncCallback(ReceiveCallback), state);
                 LoopRes.IsSuccess = true;
                 return LoopRes;
             }

@@ -512,7 +512,7 @@ namespace AlveTix.GalrerenComunication
             {
                 // The requested length is 2048, so StateObject.buffer must hold at least 2048
                 // bytes or BeginRead throws.
-                TcpClient.GetStream().BeginRead(AsyncState.buffer, 0, 2048, new AsyncCallback(ReceiveCallback), AsyncState);
+                TcpClient.GetStream().BeginRead(AsyncState.buffer, 0, StateObject.BufferSize, new AsyncCallback(ReceiveCallback), AsyncState);
                 CanReadAndWrite = true;
             }
             catch (SocketException ex)
@@ -610,7 +610,7 @@ namespace AlveTix.GalrerenComunication
             {
                 try
                 {
-                    client.GetStream().BeginRead(state.buffer, 0, 2048, new AsyncCallback(ReceiveCallback), state);
+                    client.GetStream().BeginRead(state.buffer, 0, StateObject.BufferSize, new AsyncCallback(ReceiveCallback), state);
                     CanReadAndWrite = true;
                 }
                 catch (SocketException ex)
@@ -783,7 +783,7 @@ namespace AlveTix.GalrerenComunication
                 try
                 {
                     var networkstream = TcpClient.GetStream();
-                    TcpClient.GetStream().BeginRead(AsyncState.buffer, 0, 2048, new AsyncCallback(ReceiveCallback2), AsyncState);
+                    TcpClient.GetStream().BeginRead(AsyncState.buffer, 0, StateObject.BufferSize, new AsyncCallback(ReceiveCallback2), AsyncState);
                     // If the read completes synchronously, its callback may Set before this Reset
                     // and the loop then waits forever; keeping this order relies on completion
                     // arriving later.

@@ -14,7 +14,7 @@ namespace AlveTix.GalrerenComunication.CAN
         /// <summary>
         /// 1.CAN接口卡设备类型。 USBCAN：3 USBCAN2：4 USBCAN-2E-U：21 USBCAN-4E-U：33
         /// </summary>
-        public uint m_devtype { get; set; } = 4;//USBCAN2
+        public uint m_devtype { get; set; } = DEV_USBCAN2;//USBCAN2
         /// <summary>
         /// 2.设备索引号，当只有1个CAN卡时，索引号为0，CAN卡数量为2时，索引号才分别为0和1
         /// </summary>
