@@ -130,13 +130,13 @@ namespace TcpSocket
         /// <returns>开启端口的结果</returns>
         public CommonExecuteResult Start()
         {
-            var resss = StartListen();
-            if (!resss.IsSuccess) return resss;
+            var listenResult = StartListen();
+            if (!listenResult.IsSuccess) return listenResult;
 
             // The idle-check thread starts only when the listen succeeds and timed refresh is on.
             if (TimedRefresh) StartCheckClientsCountThread();//定时检查客户端是否可用
             MsgBroadCast?.Invoke(FormatHelper.GetWord("WaitForClient"), false);
-            return resss;
+            return listenResult;
         }
 
         //开启检查客户端线程
@@ -178,8 +178,8 @@ namespace TcpSocket
                 }
                 else
                 {
-                    var aaa = InitiativeDisConnectClientsEvent;
-                    if (aaa != null)
+                    var disConnectClientsCall = InitiativeDisConnectClientsEvent;
+                    if (disConnectClientsCall != null)
                     {
                         bool existTimeOutClient = false;
                         lock (TcpClients)
@@ -190,11 +190,11 @@ namespace TcpSocket
 
                         if (existTimeOutClient)
                         {
-                            var ee = new DisConnectClientArgs();
-                            try { await aaa(this, ee); } catch (Exception ex) { risMsgBroadCast(ex.Message, true); }
+                            var disConnectArgs = new DisConnectClientArgs();
+                            try { await disConnectClientsCall(this, disConnectArgs); } catch (Exception ex) { risMsgBroadCast(ex.Message, true); }
                             // Idle clients are dropped only when a handler is set and does not
                             // cancel; with no handler nothing is dropped here.
-                            if (!haveDisposed && !ee.CancelReConnect) disposeLongTimeNoResponeClients();
+                            if (!haveDisposed && !disConnectArgs.CancelReConnect) disposeLongTimeNoResponeClients();
                         }
                     }
                 }

@@ -19,7 +19,7 @@ namespace TcpSocket
         private TcpSocketSaeaServerConfiguration config;
         protected override CommonExecuteResult StartListen()
         {
-            CommonExecuteResult R = new CommonExecuteResult();
+            CommonExecuteResult result = new CommonExecuteResult();
             try
             {
                 // The server is rebuilt on each call, so a restart of listening gets a fresh
@@ -27,8 +27,8 @@ namespace TcpSocket
                 Sever = new TcpSocketSaeaServer(iPAddress, LocalPort, this, config);
                 Sever.Listen();
 
-                R.IsSuccess = true;
-                return R;
+                result.IsSuccess = true;
+                return result;
             }
             catch (Exception ex)
             {
@@ -44,8 +44,8 @@ namespace TcpSocket
                 catch
                 {
                 }
-                R.InnerException = ex;
-                return R;
+                result.InnerException = ex;
+                return result;
             }
         }
 

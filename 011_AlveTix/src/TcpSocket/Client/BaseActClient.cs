@@ -97,17 +97,17 @@ namespace TcpSocket.Client
 
         public CommonExecuteResult Start()
         {
-            var Res = StartConnect();
-            if (!Res.IsSuccess)
+            var connectResult = StartConnect();
+            if (!connectResult.IsSuccess)
             {
-                return Res;
+                return connectResult;
             }
 
             if (TimeRefresh)
             {
                 StartHeartBreak();
             }
-            return Res;
+            return connectResult;
         }
         #endregion
 
@@ -146,11 +146,11 @@ namespace TcpSocket.Client
                 var callBack = OnInitiativeDisConnectClient;
                 if (callBack != null)
                 {
-                    DisConnectClientArgs ee = new DisConnectClientArgs();
-                    await callBack(this, ee);
+                    DisConnectClientArgs disConnectArgs = new DisConnectClientArgs();
+                    await callBack(this, disConnectArgs);
                     // A cancelled reconnect waits one interval and checks again, so the callback
                     // runs again every interval while silence lasts.
-                    if (HaveDisposed || ee.CancelReConnect)
+                    if (HaveDisposed || disConnectArgs.CancelReConnect)
                     {
                         Thread.Sleep(HeartBreakTimeSpan);
                         continue;

@@ -88,10 +88,10 @@ namespace TcpSocket.Client
             }
             else 
             {
-                var rse = ReconnectServerEvent;
-                if (rse != null)
+                var reconnectCall = ReconnectServerEvent;
+                if (reconnectCall != null)
                 {
-                    await rse(this);
+                    await reconnectCall(this);
                 }
             }
         }
@@ -589,10 +589,10 @@ namespace TcpSocket.Client
                 {
                     break;
                 }
-                AsyncTcpSocketClient cln = this.client;
+                AsyncTcpSocketClient currentClient = this.client;
                 // Skips the attempt if the client is connected or a connect is already in
                 // progress.
-                if (cln.State == TcpSocketConnectionState.Connected || cln.State == TcpSocketConnectionState.Connecting)
+                if (currentClient.State == TcpSocketConnectionState.Connected || currentClient.State == TcpSocketConnectionState.Connecting)
                 {
                     continue;
                 }
@@ -816,7 +816,7 @@ namespace TcpSocket.Client
         public static void Test()
         {
             // Connects to port 8111 on the first local IP and prints received bytes as UTF-8.
-            MyAsyncTcpSocketClient mat = new MyAsyncTcpSocketClient(MulClientTcpServer.ListAllLocalIP().First(),  8111, true) 
+            MyAsyncTcpSocketClient testClient = new MyAsyncTcpSocketClient(MulClientTcpServer.ListAllLocalIP().First(),  8111, true) 
             {
                 UnBufferedReceiveDataEvent = (bytes, count, s) => 
                 {
@@ -828,7 +828,7 @@ namespace TcpSocket.Client
                     Console.WriteLine(msg);
                 }
             };
-            mat.Start();
+            testClient.Start();
         }
 
         private static CommonExecuteResult notConnectedServerRes = new CommonExecuteResult().SetInnerExecption(FormatHelper.GetWord("UnConnectSever"));

@@ -92,16 +92,16 @@ namespace TcpSocket.Server
         {
             // The count is taken before disposed clients are removed; it counts only undisposed
             // ones, so removal does not change it.
-            int Count = this.UnDisposedClientsCount;
+            int clientCount = this.UnDisposedClientsCount;
             lock (severClients)
             {
                 severClients.RemoveAll(s => s.HaveDisposed);
             }
-            State = FormatHelper.GetFormatString(TCPCONST.ConnectedClientCountFormat, Count);
-            StateCode = Count > 0 ? ReceiverState.ClientConnected : ReceiverState.NoClientsOnLine;
+            State = FormatHelper.GetFormatString(TCPCONST.ConnectedClientCountFormat, clientCount);
+            StateCode = clientCount > 0 ? ReceiverState.ClientConnected : ReceiverState.NoClientsOnLine;
             // Fires when no undisposed clients remain, including when the closing one was the
             // last.
-            if (Count < 1)
+            if (clientCount < 1)
             {
                 var allDisposed = AllClientDisposedEvent;
                 if (allDisposed != null)
@@ -172,7 +172,7 @@ namespace TcpSocket.Server
                     BufferPool.Restore(bytesToReceive);
                 }
             };
-            var Count = this.UnDisposedClientsCount;
+            var clientCount = this.UnDisposedClientsCount;
 
             //将客户端上线广播出来
             if (Interlocked.Increment(ref haveBroadcastLineOn) == 1)
@@ -193,8 +193,8 @@ namespace TcpSocket.Server
                     await reLink(this);
                 }
             }
-            State = FormatHelper.GetFormatString(TCPCONST.ConnectedClientCountFormat, Count);
-            StateCode = Count > 0 ? ReceiverState.ClientConnected : ReceiverState.NoClientsOnLine;
+            State = FormatHelper.GetFormatString(TCPCONST.ConnectedClientCountFormat, clientCount);
+            StateCode = clientCount > 0 ? ReceiverState.ClientConnected : ReceiverState.NoClientsOnLine;
             var newClient = NewClientConnectEvent;
             if (newClient != null)
             {
@@ -260,8 +260,8 @@ namespace TcpSocket.Server
             {
                 haveStart = true;
             }
-            var Res = Server.Start();
-            if (Res.IsSuccess && TimeRefresh)
+            var startResult = Server.Start();
+            if (startResult.IsSuccess && TimeRefresh)
             {
                 // Only a successful start with TimeRefresh joins the static silence monitor.
                 AddToMonitorList(this);
@@ -269,7 +269,7 @@ namespace TcpSocket.Server
 
             }
 
-            return Res;
+            return startResult;
         }
 
         /// <summary>
@@ -281,21 +281,21 @@ namespace TcpSocket.Server
         public CommonExecuteResult WriteBytes(byte[] Content, int count)
         {
             // The shared default result is returned unchanged when the list is empty.
-            CommonExecuteResult Res = defaultRes;
+            CommonExecuteResult result = defaultRes;
 
             lock (severClients)
             {
                 foreach (var client in severClients.ToArray())
                 {
                     var res = client.WriteBytes(Content, count);
-                    if (!Res.IsSuccess)
+                    if (!result.IsSuccess)
                     {
-                        Res = res;
+                        result = res;
                     }
                 }
             }
 
-            return Res;
+            return result;
         }
 
         public CommonExecuteResult WriteLine(string Data)
