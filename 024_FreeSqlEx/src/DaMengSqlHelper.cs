@@ -123,7 +123,7 @@ namespace FreeSqlEx
                 }
                 else
                 {
-                    var yunqi = DataType.Dameng;
+                    var dataType = DataType.Dameng;
                     // Example: Server "localhost", Port 5236, user "SYSDBA", DB "APP" gives
                     // "server=localhost;port=5236;user=SYSDBA;password=...;database=APP;poolsize=5".
                     var conn = string.Format(daMengConnString, dBAccount.Server, dBAccount.Port, dBAccount.UserID, dBAccount.PassWord, DB);
@@ -131,7 +131,7 @@ namespace FreeSqlEx
                     {
                         CheckDbDir();
                     }
-                    var fsql = FreeSqlHelper.GetIFreeSql(conn, yunqi);
+                    var fsql = FreeSqlHelper.GetIFreeSql(conn, dataType);
                     fsql.Aop.SyncStructureBefore += (s, e) =>
                     {
                     };

@@ -16,13 +16,13 @@ namespace FreeSqlEx
         {
             try
             {
-                var idf = model.Id;
+                var idBeforeInsert = model.Id;
                 // The Id is overwritten with the identity the database returns, so any value set
                 // before the insert is discarded.
                 model.Id = fsql.Insert(model).AsTable(AsTable).ExecuteIdentity();
                 // Success means the Id changed; an insert that returns the same Id as before, such
                 // as 0 over 0, counts as a failure.
-                return idf != model.Id;
+                return idBeforeInsert != model.Id;
             }
             catch (Exception ex)
             {

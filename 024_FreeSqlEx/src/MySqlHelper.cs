@@ -134,10 +134,10 @@ namespace FreeSqlEx
                     return false;
                 }
 
-                var FreeSql = FreeSqls[k];
+                var cachedFreeSql = FreeSqls[k];
                 try
                 {
-                    FreeSql.Dispose();
+                    cachedFreeSql.Dispose();
                 }
                 catch (Exception e)
                 {
@@ -310,8 +310,8 @@ namespace FreeSqlEx
             try
             {
                 //in MySql tablename and indexname  can be same
-                var collumnstr = string.Join(",", Columns);
-                var sql = @"alter table " + GetTableName(Db, TableName) + " add index "+indexName + " (" + collumnstr+")";
+                var columnList = string.Join(",", Columns);
+                var sql = @"alter table " + GetTableName(Db, TableName) + " add index "+indexName + " (" + columnList+")";
                 fsql.Ado.ExecuteNonQuery(sql);
             }
             catch
@@ -351,8 +351,8 @@ namespace FreeSqlEx
                 }
                 if (item.IsDefined(typeof(FreeSql.DataAnnotations.ColumnAttribute), false))
                 {
-                    var column1 = (FreeSql.DataAnnotations.ColumnAttribute)item.GetCustomAttributes(typeof(FreeSql.DataAnnotations.ColumnAttribute), false)[0];
-                    if (column1.IsIgnore)
+                    var columnAttribute = (FreeSql.DataAnnotations.ColumnAttribute)item.GetCustomAttributes(typeof(FreeSql.DataAnnotations.ColumnAttribute), false)[0];
+                    if (columnAttribute.IsIgnore)
                     {
                         continue;
                     }

@@ -171,8 +171,8 @@ namespace FreeSqlEx
             try
             {
                 //in Sqlite table and indexname cannot be same
-                var collumnstr = string.Join("\",\"", Columns);
-                var sql = string.Format(@"CREATE INDEX ""main"".""{0}"" ON ""{1}"" (""{2}"");", indexName, TableName, collumnstr);
+                var columnList = string.Join("\",\"", Columns);
+                var sql = string.Format(@"CREATE INDEX ""main"".""{0}"" ON ""{1}"" (""{2}"");", indexName, TableName, columnList);
                 fsql.Ado.ExecuteNonQuery(sql);
             }
             catch
@@ -230,14 +230,14 @@ namespace FreeSqlEx
                 //CREATE INDEX "main"."MyTableName_MyIndexName" ON "MyTableName" ("DateInUtc" DESC,"Importance" DESC,"Urgency" DESC)
                 //sqlite 创建索引语法：CREATE INDEX "main"."索引名" ON "表名" ("字段名1","字段名2","字段名3");
 
-                var rg = @"^CREATE\s+INDEX\s+""\w+""\s+(ON|on)\s+""\w+""\s?\((\S+)\)";
-                Match match = Regex.Match(sqlStr, rg);
+                var indexSqlPattern = @"^CREATE\s+INDEX\s+""\w+""\s+(ON|on)\s+""\w+""\s?\((\S+)\)";
+                Match match = Regex.Match(sqlStr, indexSqlPattern);
                 if (match.Success)
                 {
                     // Group 2 is \S+, so a column list that contains spaces, such as "DateInUtc"
                     // DESC, fails to match and no columns are added.
-                    var idxs = match.Groups[2].Value.ToString().Replace("\"", "").Split(',');
-                    dbindex.Columns.AddRange(idxs);
+                    var columns = match.Groups[2].Value.ToString().Replace("\"", "").Split(',');
+                    dbindex.Columns.AddRange(columns);
                 }
             }
             return dbIndexes;
@@ -274,8 +274,8 @@ namespace FreeSqlEx
                 }
                 if (item.IsDefined(typeof(FreeSql.DataAnnotations.ColumnAttribute), false))
                 {
-                    var column1 = (FreeSql.DataAnnotations.ColumnAttribute)item.GetCustomAttributes(typeof(FreeSql.DataAnnotations.ColumnAttribute), false)[0];
-                    if (column1.IsIgnore)
+                    var columnAttribute = (FreeSql.DataAnnotations.ColumnAttribute)item.GetCustomAttributes(typeof(FreeSql.DataAnnotations.ColumnAttribute), false)[0];
+                    if (columnAttribute.IsIgnore)
                     {
                         continue;
                     }

@@ -30,8 +30,8 @@ namespace FreeSqlEx
                 if (!Tables.Keys.Contains(type))
                 {
                     // A type with no TableAttribute throws a NullReferenceException here.
-                    var Name = ((TableAttribute)type.GetCustomAttributes(typeof(TableAttribute), false).FirstOrDefault()).Name;
-                    Tables.Add(type, Name);
+                    var name = ((TableAttribute)type.GetCustomAttributes(typeof(TableAttribute), false).FirstOrDefault()).Name;
+                    Tables.Add(type, name);
                 }
             }
             return Tables[type];
@@ -43,8 +43,8 @@ namespace FreeSqlEx
         /// <param name="Db"></param>
         public static bool SyncStructure<T>(string Db, IDBAccount dBAccount)
         {
-            var TableName = GetTableName(typeof(T));
-            string dbTableName= dBAccount.DBType.ToString()+"."+Db + "." + TableName;
+            var tableName = GetTableName(typeof(T));
+            string dbTableName= dBAccount.DBType.ToString()+"."+Db + "." + tableName;
             if (haveCheckDbs.Contains(dbTableName))
             {
                 return true;
@@ -61,7 +61,7 @@ namespace FreeSqlEx
             // removed in finally.
             EventHandler<CommandBeforeEventArgs> handler = (s, e) =>
             {
-                helper.GetCommanBeforeHandler(Db, TableName)?.Invoke(e);
+                helper.GetCommanBeforeHandler(Db, tableName)?.Invoke(e);
             };
             fsql.Aop.CommandBefore += handler;
             try
@@ -81,7 +81,7 @@ namespace FreeSqlEx
             }
 
             // Reached only when the sync succeeded; obsolete columns are not dropped on this path.
-            CheckIndex<T>(fsql, Db, TableName, dBAccount);
+            CheckIndex<T>(fsql, Db, tableName, dBAccount);
             return true;
         }
 
