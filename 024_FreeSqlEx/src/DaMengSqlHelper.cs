@@ -159,8 +159,7 @@ namespace FreeSqlEx
                 // already cached connection.
                 IFreeSql sysdatabase = GetFreeSql(dBAccount.UserID, dBAccount);
                 var queryStr = "SELECT TABLESPACE_NAME FROM DBA_TABLESPACES;";
-                var res = sysdatabase.Ado.Query<string>(queryStr);
-                return res;
+                return sysdatabase.Ado.Query<string>(queryStr);
             }
             catch (Exception)
             {
@@ -228,9 +227,7 @@ namespace FreeSqlEx
 
         public string GetTableName(string db, string tableName)
         {
-            var curdb = db;
             // Example: db "APP" and tableName "user" give "APP_user".
-            var rt = $"{db}_{tableName}";
             return $"{db}_{tableName}";
         }
 

@@ -94,8 +94,7 @@ namespace FreeSqlEx
         {
             var helper = SqlHelperFactory.GetSqlHelper(dBAccount);
 
-            var fsql = helper.GetSpecificDbFreeSql(DB, dBAccount);
-            return fsql;
+            return helper.GetSpecificDbFreeSql(DB, dBAccount);
         }
         /// <summary>
         /// Handlers are added, never removed, so calling this twice on the same instance logs every

@@ -282,8 +282,7 @@ namespace FreeSqlEx
         public string GetTableName(string db, string tableName)
         {
             // Produces db.table for the statements below; neither part is quoted.
-            var dbTableName = db + "." + tableName;
-            return dbTableName;
+            return db + "." + tableName;
         }
 
         /// <summary>

@@ -115,9 +115,7 @@ namespace FreeSqlEx
             }
             catch { return files; }
             // Names are lower-cased to match the comparison the MySQL helper uses.
-            var list = files.Where(s => s.EndsWith(".db")).Select(s => Path.GetFileNameWithoutExtension(s).ToLower()).ToList();
-
-            return list;
+            return files.Where(s => s.EndsWith(".db")).Select(s => Path.GetFileNameWithoutExtension(s).ToLower()).ToList();
         }
 
 
@@ -236,7 +234,7 @@ namespace FreeSqlEx
                 {
                     // Group 2 is \S+, so a column list that contains spaces, such as "DateInUtc"
                     // DESC, fails to match and no columns are added.
-                    var columns = match.Groups[2].Value.ToString().Replace("\"", "").Split(',');
+                    var columns = match.Groups[2].Value.Replace("\"", "").Split(',');
                     dbindex.Columns.AddRange(columns);
                 }
             }
