@@ -15,13 +15,13 @@ namespace FreeSqlEx
             ISqlHelper helper ;
             switch (dBAccount.DBType)
             {
-                case 0:
+                case (int)DataBaseType.Mysql:
                     helper= new MySqlHelper(dBAccount);
                     break;
-                case 3:
+                case (int)DataBaseType.DM:
                     helper = new DaMengSqlHelper(dBAccount);
                     break;
-                case 2:
+                case (int)DataBaseType.Sqlite:
                     helper = new SqliteHelper(dBAccount);
                     break;
                 default:
@@ -39,13 +39,13 @@ namespace FreeSqlEx
             ISqlHelper helper;
             switch (dbType)
             {
-                case 0:
+                case (int)DataBaseType.Mysql:
                     helper = new MySqlHelper();
                     break;
-                case 3:
+                case (int)DataBaseType.DM:
                     helper = new DaMengSqlHelper();
                     break;
-                case 2:
+                case (int)DataBaseType.Sqlite:
                     helper = new SqliteHelper();
                     break;
                 default:

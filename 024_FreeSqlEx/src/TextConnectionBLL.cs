@@ -55,7 +55,7 @@ namespace FreeSqlEx
                 dbType = value;
                 switch (value)
                 {
-                    case 0://mysql
+                    case (int)DataBaseType.Mysql://mysql
                         NeedInputUserInfo = true;
                         IsNeedInputHost = true;
                         IsEnableUseSSL = true;//只有mysql能设置此项
