@@ -92,20 +92,20 @@ namespace AlveTix.GalrerenComunication
             {
                 MsgBroadCast?.Invoke(msg, this, isEx);
             };
-            TcpClient.ClientInvalidEvent += ActTcpClient_ClientInvalidEvent;
+            TcpClient.ClientInvalidEvent += TcpClient_ClientInvalidEvent;
             TcpClient.UnBufferedReceiveDataEvent += TcpClient_UnBufferedReceiveDataEvent;
         }
         public int Read(byte[] buffer, int offset, int bufferSize)
         {
             return TcpClient.Read(buffer, offset, bufferSize);
         }
-        private void TcpClient_UnBufferedReceiveDataEvent(byte[] buffer, int count, MyTcpClient arg3)
+        private void TcpClient_UnBufferedReceiveDataEvent(byte[] buffer, int count, MyTcpClient client)
         {
             // Data that arrives after Dispose closes the sending client instead of being
             // delivered.
             if (HaveDisposed)
             {
-                arg3.Dispose();
+                client.Dispose();
                 return;
             }
 
@@ -120,7 +120,7 @@ namespace AlveTix.GalrerenComunication
             }
         }
 
-        private void ActTcpClient_ClientInvalidEvent(MyTcpClient obj)
+        private void TcpClient_ClientInvalidEvent(MyTcpClient client)
         {
             // TryEnter drops a second invalid notification that overlaps one being handled, so
             // only one replacement client is created.

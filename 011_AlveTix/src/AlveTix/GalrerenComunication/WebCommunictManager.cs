@@ -72,26 +72,26 @@ namespace AlveTix.GalrerenComunication
             Server.OnSeverReStartListen += Server_OnSeverReStartListen;
         }
 
-        private void Server_NewBytesReceive(AllClientTcpManager arg1, byte[] arg2, int count)
+        private void Server_NewBytesReceive(AllClientTcpManager server, byte[] bytes, int count)
         {
             byte[] data = new byte[count];
-            Array.Copy(arg2, data, count);
+            Array.Copy(bytes, data, count);
             NewBytesReceive?.Invoke(this, data, count);
         }
 
-        private void Server_OnSeverReStartListen(AllClientTcpManager arg1, DisConnectArgs arg2)
+        private void Server_OnSeverReStartListen(AllClientTcpManager server, DisConnectArgs args)
         {
-            OnSeverReStartListen?.Invoke(this, arg2);
+            OnSeverReStartListen?.Invoke(this, args);
         }
 
-        private void Server_InitiativeDisConnectClientsEvent(AllClientTcpManager arg1, DisConnectClientArgs arg2)
+        private void Server_InitiativeDisConnectClientsEvent(AllClientTcpManager server, DisConnectClientArgs args)
         {
-            InitiativeDisConnectClientsEvent?.Invoke(this, arg2);
+            InitiativeDisConnectClientsEvent?.Invoke(this, args);
         }
 
-        private void Server_MsgBroadCast(string arg1, bool arg2)
+        private void Server_MsgBroadCast(string msg, bool isException)
         {
-            risMsgBroadCast(arg1, arg2);
+            risMsgBroadCast(msg, isException);
         }
 
         private void OneClientTcpManager_AcceptNewClientEvent(AllClientTcpManager Sender,
@@ -277,19 +277,19 @@ namespace AlveTix.GalrerenComunication
             Server.OnSeverReStartListen += Server_OnSeverReStartListen;
         }
 
-        private void Server_OnSeverReStartListen(MulClientTcpServer arg1, DisConnectArgs arg2)
+        private void Server_OnSeverReStartListen(MulClientTcpServer server, DisConnectArgs args)
         {
-            OnSeverReStartListen?.Invoke(this, arg2);
+            OnSeverReStartListen?.Invoke(this, args);
         }
 
-        private void Server_InitiativeDisConnectClientsEvent(MulClientTcpServer arg1, DisConnectClientArgs arg2)
+        private void Server_InitiativeDisConnectClientsEvent(MulClientTcpServer server, DisConnectClientArgs args)
         {
-            InitiativeDisConnectClientsEvent?.Invoke(this, arg2);
+            InitiativeDisConnectClientsEvent?.Invoke(this, args);
         }
 
-        private void Server_MsgBroadCast(string arg1, bool arg2)
+        private void Server_MsgBroadCast(string msg, bool isException)
         {
-            MsgBroadCast?.Invoke(arg1, arg2);
+            MsgBroadCast?.Invoke(msg, isException);
         }
 
         public event Action<string, bool> MsgBroadCast;

@@ -88,7 +88,7 @@ namespace TcpSocket.Server
         /// </summary>
         private int TimeOutClientCount { get { lock (severClients) { return severClients.Count(t => (DateTime.Now - t.LastReceiveDataTime).TotalMilliseconds >= ClientReceiveDataTimeOut); } } }
 
-        private async Task Server_OnClientClose(BaseTcpSocketServer arg1, string arg2)
+        private async Task Server_OnClientClose(BaseTcpSocketServer server, string sessionKey)
         {
             // The count is taken before disposed clients are removed; it counts only undisposed
             // ones, so removal does not change it.
@@ -111,24 +111,24 @@ namespace TcpSocket.Server
             }
         }
 
-        private async Task Server_OnSeverReStartListen(BaseTcpSocketServer arg1, DisConnectArgs arg2)
+        private async Task Server_OnSeverReStartListen(BaseTcpSocketServer server, DisConnectArgs args)
         {
             if (OnSeverReStartListen != null)
             {
-                await OnSeverReStartListen(this, arg2);
+                await OnSeverReStartListen(this, args);
             }
         }
 
-        private async Task Server_InitiativeDisConnectClientsEvent(BaseTcpSocketServer arg1, DisConnectClientArgs arg2)
+        private async Task Server_InitiativeDisConnectClientsEvent(BaseTcpSocketServer server, DisConnectClientArgs args)
         {
             if (InitiativeDisConnectClientsEvent != null)
             {
-                await InitiativeDisConnectClientsEvent(this, arg2);
+                await InitiativeDisConnectClientsEvent(this, args);
             }
         }
-        private void Server_MsgBroadCast(string arg1, bool arg2)
+        private void Server_MsgBroadCast(string msg, bool isException)
         {
-            risMsgBroadCast(arg1, arg2);
+            risMsgBroadCast(msg, isException);
         }
         /// <summary>
         /// Declared but never sent within this class.
