@@ -74,13 +74,13 @@ namespace AlveTix.GalrerenComunication
         {
             switch (sex.ErrorCode)
             {
-                case 10061:
+                case (int)SocketError.ConnectionRefused:
                     MsgBroadCast?.Invoke(string.Format("{0}代号：{1}。原因通常是服务器没有监听端口。{2}", sex.Message, sex.SocketErrorCode, tip), this, true);
                     break;
-                case 10053:
+                case (int)SocketError.ConnectionAborted:
                     MsgBroadCast?.Invoke(string.Format("{0}代号：{1}。原因通常是服务器中途主动断开。{2}", sex.Message, sex.SocketErrorCode, tip), this, true);
                     break;
-                case 10058:
+                case (int)SocketError.Shutdown:
                     MsgBroadCast?.Invoke(string.Format("{0}代号：{1}。原因通常是服务器中途关闭端口。{2}", sex.Message, sex.SocketErrorCode, tip), this, true);
                     break;
                 default:
@@ -239,7 +239,7 @@ namespace AlveTix.GalrerenComunication
             catch (SocketException e)
             {
                 // 10035 means the send would block, which still counts as connected.
-                if (e.NativeErrorCode.Equals(10035))
+                if (e.NativeErrorCode.Equals((int)SocketError.WouldBlock))
                     Console.WriteLine("Still Connected, but the Send would block");
                 else
                 {
@@ -436,23 +436,23 @@ namespace AlveTix.GalrerenComunication
             {
                 switch (ex.ErrorCode)
                 {
-                    case 10022:
+                    case (int)SocketError.InvalidArgument:
                         {
                             break;
                         }
-                    case 10051:
+                    case (int)SocketError.NetworkUnreachable:
                         {
                             break;
                         }
-                    case 10060:
+                    case (int)SocketError.TimedOut:
                         {
                             break;
                         }
-                    case 10061:
+                    case (int)SocketError.ConnectionRefused:
                         {
                             break;
                         }
-                    case 10065:
+                    case (int)SocketError.HostUnreachable:
                         {
                             break;
                         }
