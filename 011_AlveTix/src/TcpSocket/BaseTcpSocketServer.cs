@@ -42,7 +42,7 @@ namespace TcpSocket
         protected List<ISeverClient> TcpClients { get; } = new List<ISeverClient>();
 
         //依据刷新时间抽取客户端的线程
-        private Thread acceptClientThread;
+        private Thread checkClientsThread;
 
         //重启端口监听的锁
         private object reStartListenLocker = new object();
@@ -143,30 +143,30 @@ namespace TcpSocket
         private void StartCheckClientsCountThread()
         {
             // A background thread so it does not keep the process alive.
-            acceptClientThread = new Thread(acceptClientThreadCallBack)
+            checkClientsThread = new Thread(checkClientsThreadCallBack)
             { IsBackground = true };
-            acceptClientThread.Start();
+            checkClientsThread.Start();
         }
 
         /// <summary>
         /// Async void: an exception thrown after an await cannot be caught by a caller, so the
         /// handlers' exceptions are broadcast here.
         /// </summary>
-        private async void acceptClientThreadCallBack()
+        private async void checkClientsThreadCallBack()
         {
             while (!haveDisposed)
             {
                 // Sleeps first, so the first check comes a full 60 s after start; Stop is noticed
                 // only at the next wake-up.
                 Thread.Sleep(ClientReceiveDataTimeOut);//每60s执行一次检查
-                int usefulTcpClientcCount = 0;
+                int liveClientCount = 0;
                 lock (TcpClients)
                 {
-                    usefulTcpClientcCount = TcpClients.Count(s => !s.HaveDisposed);
+                    liveClientCount = TcpClients.Count(s => !s.HaveDisposed);
                 }
                 // With no live client and none accepted for over 60 s, the listener is rebuilt
                 // unless a handler cancels it.
-                if (usefulTcpClientcCount < 1 && (DateTime.Now - LastAccpetClientTime).TotalMilliseconds > ClientReceiveDataTimeOut)
+                if (liveClientCount < 1 && (DateTime.Now - LastAccpetClientTime).TotalMilliseconds > ClientReceiveDataTimeOut)
                 {
                     MsgBroadCast?.Invoke(FormatHelper.GetFormatString("NotClientConnectAndReStartListen", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")), true);
 

@@ -79,7 +79,7 @@ namespace AlveTix.GalrerenComunication
         /// <summary>
         /// 自动刷新进程
         /// </summary>
-        private Thread acceptClientThread;
+        private Thread checkClientsThread;
 
         /// <summary>
         /// 是否在 刷新线程中 刷新接口
@@ -89,7 +89,7 @@ namespace AlveTix.GalrerenComunication
         /// <summary>
         /// 监听结果
         /// </summary>
-        private CommonExecuteResult lopres = new CommonExecuteResult();
+        private CommonExecuteResult loopListenResult = new CommonExecuteResult();
 
         /// <summary>
         /// 楼中客户端
@@ -277,7 +277,7 @@ namespace AlveTix.GalrerenComunication
         {
             // The same result object is reused on every call, so a caller that keeps a reference
             // sees it overwritten by later restarts.
-            CommonExecuteResult res = lopres;
+            CommonExecuteResult res = loopListenResult;
             res.IsSuccess = false;
             //如果接口已被释放则退出
             if (haveDisposed)
@@ -402,18 +402,18 @@ namespace AlveTix.GalrerenComunication
         /// <summary>
         /// 添加监听客户端
         /// </summary>
-        /// <param name="Tcpclient"></param>
-        private void AddNewTcpClient(TcpClient Tcpclient)
+        /// <param name="acceptedClient"></param>
+        private void AddNewTcpClient(TcpClient acceptedClient)
         {
             LastAccpetClientTime = DateTime.Now;
 
 
             // Read before MyTcpClient takes the socket; it is only used for the log message.
-            string InterfaceInfo = Tcpclient.Client.RemoteEndPoint.ToString();
+            string interfaceInfo = acceptedClient.Client.RemoteEndPoint.ToString();
 
-            MsgBroadCast?.Invoke(string.Format("远程客户端{0}上线，网络已连接。", InterfaceInfo), true);
+            MsgBroadCast?.Invoke(string.Format("远程客户端{0}上线，网络已连接。", interfaceInfo), true);
             #region 初始化客户端的tcp通讯模块
-            MyTcpClient tcpClient = new MyTcpClient(Tcpclient, TcpClientUseIOThread, TcpClientUseThreadPool);
+            MyTcpClient tcpClient = new MyTcpClient(acceptedClient, TcpClientUseIOThread, TcpClientUseThreadPool);
             //每一个客户端启用单独一个线程监控收发状态
             tcpClient.MsgBroadCast += (msg, s, isEx) =>
             {
@@ -421,10 +421,10 @@ namespace AlveTix.GalrerenComunication
             };
             // Reading starts before the client is added to the list; a client that fails here is
             // never registered and AcceptNewClientEvent is not raised.
-            MyTcpClient.BeginReadResult rd = tcpClient.NewClientBeginRead();
-            if (!rd.IsSuccess)
+            MyTcpClient.BeginReadResult beginReadResult = tcpClient.NewClientBeginRead();
+            if (!beginReadResult.IsSuccess)
             {
-                if (rd.IsThreadStartException)
+                if (beginReadResult.IsThreadStartException)
                 {
                     GC.Collect();
                 }
@@ -486,15 +486,15 @@ namespace AlveTix.GalrerenComunication
         /// </summary>
         private void StartCheckClientsCountThread()
         {
-            acceptClientThread = new Thread(new ThreadStart(acceptClientThreadCallBack));
-            acceptClientThread.IsBackground = true;
-            acceptClientThread.Start();
+            checkClientsThread = new Thread(new ThreadStart(checkClientsThreadCallBack));
+            checkClientsThread.IsBackground = true;
+            checkClientsThread.Start();
         }
 
         /// <summary>
         /// 检查客户端，刷新客户端可用状态
         /// </summary>
-        private void acceptClientThreadCallBack()
+        private void checkClientsThreadCallBack()
         {
             while (!haveDisposed)
             {
@@ -537,11 +537,11 @@ namespace AlveTix.GalrerenComunication
                         //如果有超时没有发送数据的客户端断开连接（服务端一定时间接受不到客户端发送的数据）
                         if (haveTimeoutClient)
                         {
-                            DisConnectClientArgs disCli = new DisConnectClientArgs();
+                            DisConnectClientArgs disConnectArgs = new DisConnectClientArgs();
                             //检查客户端活动状态调用释放内存
                             //服务端主动断开连接客户端事件
-                            InitiativeDisConnectClientsEvent(this, disCli);
-                            if (!haveDisposed && !disCli.CancelReConnect)
+                            InitiativeDisConnectClientsEvent(this, disConnectArgs);
+                            if (!haveDisposed && !disConnectArgs.CancelReConnect)
                             {
                                 // Clients that have gone silent since the check above are also
                                 // dropped, since the timeout is evaluated again inside.
@@ -611,7 +611,7 @@ namespace AlveTix.GalrerenComunication
         /// </summary>
         private void disposeLongTimeNoResponeClients(params string[] excludeIps)
         {
-            List<string> disposeCli = new List<string>(MaxTcpClientCount);
+            List<string> disposedClientInfos = new List<string>(MaxTcpClientCount);
             lock (TcpClients)
             {
                 for (int i = 0; i < TcpClients.Count; i++)
@@ -623,15 +623,15 @@ namespace AlveTix.GalrerenComunication
                     //存在有客户端超过一分钟没有发送数据则释放客户端
                     if ((DateTime.Now - TcpClients[i].LastReceiveDataTime).TotalMilliseconds >= ClientReceiveDataTimeOut)
                     {
-                        disposeCli.Add(TcpClients[i].InterfaceInfo);
+                        disposedClientInfos.Add(TcpClients[i].InterfaceInfo);
                         // Clients are only disposed here; they are removed from the list on the
                         // next accept.
                         TcpClients[i].Dispose();
                     }
                 }
             }
-            if (disposeCli.Count > 0)
-                MsgBroadCast?.Invoke(string.Join(Environment.NewLine, disposeCli) + Environment.NewLine + "以上客户端一段时间没有数据交互，断开连接", true);
+            if (disposedClientInfos.Count > 0)
+                MsgBroadCast?.Invoke(string.Join(Environment.NewLine, disposedClientInfos) + Environment.NewLine + "以上客户端一段时间没有数据交互，断开连接", true);
         }
         #endregion
 
@@ -656,11 +656,11 @@ namespace AlveTix.GalrerenComunication
                 haveDisposed = true;
 
                 //如果刷新线程忙，则终止
-                if (acceptClientThread is object)
+                if (checkClientsThread is object)
                 {
                     try
                     {
-                        acceptClientThread.Abort();
+                        checkClientsThread.Abort();
                     }
                     catch { }
                 }
