@@ -37,11 +37,11 @@ namespace AlveTix.GalrerenComunication
         public ComManager(IComParam ConnArgs)
         {
 
-            System.IO.Ports.Parity Parity = System.IO.Ports.Parity.Even;
-            Enum.TryParse(ConnArgs.Parity.ToString(), out Parity);
-            System.IO.Ports.StopBits StopBits = System.IO.Ports.StopBits.One;
-            Enum.TryParse(ConnArgs.StopBits.ToString(), out StopBits);
-            initial(ConnArgs.COM, ConnArgs.BaudRate, Parity, ConnArgs.DataBits, StopBits);
+            System.IO.Ports.Parity parity = System.IO.Ports.Parity.Even;
+            Enum.TryParse(ConnArgs.Parity.ToString(), out parity);
+            System.IO.Ports.StopBits stopBits = System.IO.Ports.StopBits.One;
+            Enum.TryParse(ConnArgs.StopBits.ToString(), out stopBits);
+            initial(ConnArgs.COM, ConnArgs.BaudRate, parity, ConnArgs.DataBits, stopBits);
         }
         public ComManager(string COM, int BaudRate=9600, System.IO.Ports.Parity Parity= System.IO.Ports.Parity.None, int DataBits = 8, System.IO.Ports.StopBits StopBits = System.IO.Ports.StopBits.One)
         {

@@ -31,7 +31,7 @@ namespace AlveTix.GalrerenComunication.CAN
         /// <summary>
         /// 查找usb设备返回值
         /// </summary>
-        private VCI_BOARD_INFO[] vbi2 = new VCI_BOARD_INFO[50];
+        private VCI_BOARD_INFO[] boardInfos = new VCI_BOARD_INFO[50];
 
         public string InterfaceInfo { get; } = "CAN";
 
@@ -63,10 +63,10 @@ namespace AlveTix.GalrerenComunication.CAN
 
         public uint FindUsbDevice(out VCI_BOARD_INFO[] vbi)
         {
-            vbi = vbi2;
-            // The native call fills the shared vbi2 array in place, and the caller gets that same
+            vbi = boardInfos;
+            // The native call fills the shared boardInfos array in place, and the caller gets that same
             // array, not a copy.
-            return CPPApi.VCI_FindUsbDevice2(ref vbi2[0]);
+            return CPPApi.VCI_FindUsbDevice2(ref boardInfos[0]);
         }
 
         public bool IsOpened
@@ -132,8 +132,8 @@ namespace AlveTix.GalrerenComunication.CAN
         {
             lock (deviceLists)
             {
-                var aDeviceState = getDeviceOpenState(deviceType, deviceInd, cANChannel);
-                if (aDeviceState.IsOpened)
+                var deviceState = getDeviceOpenState(deviceType, deviceInd, cANChannel);
+                if (deviceState.IsOpened)
                 {
                     return QuariLor.CommonExecuteResult.Success;
                 }
@@ -143,7 +143,7 @@ namespace AlveTix.GalrerenComunication.CAN
                     CPPApi.VCI_CloseDevice(deviceType, deviceInd);
                     return new QuariLor.CommonExecuteResult(new Exception("打开设备失败,请检查设备类型和设备索引号是否正确"));
                 }
-                aDeviceState.IsOpened = true;
+                deviceState.IsOpened = true;
                 return QuariLor.CommonExecuteResult.Success;
             }
         }
@@ -251,7 +251,7 @@ namespace AlveTix.GalrerenComunication.CAN
 
         public System.Action<CANCommunicator, string> SendLog { get; set; } = null;
         private static QuariLor.CommonExecuteResult instrumetNoConnRes = new QuariLor.CommonExecuteResult(new Exception("CAN发送器：设备未连接"));
-        private static QuariLor.CommonExecuteResult sendRailRes = new QuariLor.CommonExecuteResult(new Exception("CAN发送器：发送失败"));
+        private static QuariLor.CommonExecuteResult sendFailRes = new QuariLor.CommonExecuteResult(new Exception("CAN发送器：发送失败"));
 
         public unsafe QuariLor.CommonExecuteResult Send(ref VCI_CAN_OBJ sendobj)
         {
@@ -260,7 +260,7 @@ namespace AlveTix.GalrerenComunication.CAN
             // Transmits exactly one frame.
             if (CPPApi.VCI_Transmit(Config.m_devtype, Config.m_devind, Config.m_canind, ref sendobj, 1) == 0)
             {
-                return sendRailRes;
+                return sendFailRes;
             }
             // The log line is built only when a SendLog handler is attached, because it allocates.
             if (SendLog != null)

@@ -292,15 +292,15 @@ namespace AlveTix.OtherModel.APPTool
         {
             readByteThread = new Thread(() =>
             {
-                int newCount = readBufCount;
+                int freeCount = readBufCount;
                 while (true == IsReading)
                 {
                     lock (readBufLocker)
                     {
                         // Reads at most 128 bytes per call, appended after the bytes not yet
                         // processed.
-                        newCount = readBuffSize - readBufCount;
-                        if (newCount > 128)
+                        freeCount = readBuffSize - readBufCount;
+                        if (freeCount > 128)
                         {
                             readBufCount += ReadBytesFunc(readbuf, readBufCount, 128);
                         }

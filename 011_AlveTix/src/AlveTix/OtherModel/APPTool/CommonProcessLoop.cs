@@ -67,10 +67,10 @@ namespace AlveTix.OtherModel.APPTool
                 // empty, and set again when an item came in between the two.
                 manual.WaitOne();
                 if (IsClosed) return;
-                T s;
-                if (baseDataCollections.TryDequeue(out s))
+                T item;
+                if (baseDataCollections.TryDequeue(out item))
                 {
-                    ProcessAction?.Invoke(s);
+                    ProcessAction?.Invoke(item);
                 }
                 else
                 {
