@@ -37,7 +37,7 @@ namespace AlveTix.Verification
             // Standard Modbus CRC-16: initial value 0xFFFF, reflected polynomial 0xA001, processed
             // least significant bit first.
             byte* outBytes = bytes;
-            ushort crcValue = (ushort)0xFFFF;
+            ushort crcValue = 0xFFFF;
             // A ushort counter compared with an int length means lengths above 65535 never end the
             // loop.
             for (ushort i = 0; i < lenght; i++)
@@ -45,11 +45,11 @@ namespace AlveTix.Verification
                 crcValue ^= outBytes[i];
                 for (ushort j = 0; j < 8; j++)
                 {
-                    temp = (ushort)(crcValue & (ushort)0x0001);
+                    temp = (ushort)(crcValue & 0x0001);
                     crcValue = (ushort)(crcValue >> 1);
-                    if (temp == (ushort)0x0001)
+                    if (temp == 0x0001)
                     {
-                        crcValue ^= (ushort)0xA001;
+                        crcValue ^= 0xA001;
                     }
                 }
             }
