@@ -68,10 +68,10 @@ namespace AlveTix.GalrerenComunication
             // decides whether the silence-watch thread runs.
             ActTcpClient = new ActTcpClient(serverIp, serverPort, heartBreak, true, isUseIOThread, isUseThreadPool);
             ActTcpClient.ConnectSeverSuccessEvent +=
-                ActTcpClientManager_ConnectSeverSuccessEvent;
+                ActTcpClient_ConnectSeverSuccessEvent;
 
             ActTcpClient.ConnectSeverBreakEvent +=
-                ActTCpClient_ConnectSeverBreakEvent;
+                ActTcpClient_ConnectSeverBreakEvent;
 
             // Forwards inner messages with this manager as the communicator, so listeners never
             // see the inner client.
@@ -93,14 +93,14 @@ namespace AlveTix.GalrerenComunication
             };
         }
 
-        private void ActTCpClient_ConnectSeverBreakEvent(ActTcpClient Client)
+        private void ActTcpClient_ConnectSeverBreakEvent(ActTcpClient client)
         {
             State = "未连接服务器";
             StateCode = ReceiverState.DisConnectedServer;
             ConnectSeverBreakEvent?.Invoke(this);
         }
 
-        private void ActTcpClientManager_ConnectSeverSuccessEvent(ActTcpClient Client)
+        private void ActTcpClient_ConnectSeverSuccessEvent(ActTcpClient client)
         {
             State = "已连接服务器";
             StateCode = ReceiverState.HaveConnectedServer;

@@ -39,8 +39,8 @@ namespace TcpSocket.Client
         {
             TimeRefresh = timeRefresh;
             this.ActTcpClient = new MyAsyncTcpSocketClient(serverIp, serverPort, false);
-            ActTcpClient.ConnectSeverSuccessEvent =ActTcpClientManager_ConnectSeverSuccessEvent;
-            ActTcpClient.ConnectSeverBreakEvent = ActTcpClientManager_ConnectSeverBreakEvent;
+            ActTcpClient.ConnectSeverSuccessEvent =ActTcpClient_ConnectSeverSuccessEvent;
+            ActTcpClient.ConnectSeverBreakEvent = ActTcpClient_ConnectSeverBreakEvent;
             // Rewrites the sender to this wrapper so listeners see the VELVIVIKTcpClient, not the
             // inner socket client.
             ActTcpClient.MsgBroadCast = (msg, send, isError) => this.MsgBroadCast?.Invoke(msg,this,isError);
@@ -69,9 +69,9 @@ namespace TcpSocket.Client
         /// <summary>
         /// 尝试建立连接之后的后续任务
         /// </summary>
-        /// <param name="Client"></param>
+        /// <param name="client"></param>
         /// <returns></returns>
-        private async Task ActTcpClientManager_ConnectSeverSuccessEvent(IActClient Client)
+        private async Task ActTcpClient_ConnectSeverSuccessEvent(IActClient client)
         {
             this.State = FormatHelper.GetWord("HaveConnectSever");
             this.StateCode = ReceiverState.HaveConnectedServer;
@@ -96,7 +96,7 @@ namespace TcpSocket.Client
             }
         }
 
-        private async Task ActTcpClientManager_ConnectSeverBreakEvent(IActClient Client)
+        private async Task ActTcpClient_ConnectSeverBreakEvent(IActClient client)
         {
             // The State text is set before StateCode, so PropertyChanged listeners for State may
             // still read the old StateCode.
