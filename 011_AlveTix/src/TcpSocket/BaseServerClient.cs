@@ -75,12 +75,12 @@ namespace TcpSocket
             // as soon as this returns.
             var bytes = CMDSenderBytesPool.GetBuffer(count);
             Array.Copy(content, bytes, count);
-            var t = SocketServer.WriteBytesAsync(SessionKey, bytes, 0, count);
+            var sendTask = SocketServer.WriteBytesAsync(SessionKey, bytes, 0, count);
             // The pooled buffer goes back only once the send finishes; Success is returned before
             // the send is known to succeed.
             Task.Run(async () =>
             {
-                await t;
+                await sendTask;
                 CMDSenderBytesPool.ReturnBuf(bytes);
             });
 

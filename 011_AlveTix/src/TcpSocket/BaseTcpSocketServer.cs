@@ -72,7 +72,7 @@ namespace TcpSocket
             // notifications go out.
             if (haveDisposed) return;
             haveDisposed = true;
-            disposeSever();
+            disposeSeverAndClients();
             TcpClients.Clear();
             InitiativeDisConnectClientsEvent = null;
             AcceptNewClientEvent = null;
@@ -90,7 +90,7 @@ namespace TcpSocket
         protected abstract void CloseClient(string key);
 
         //释放本地连接端口
-        private void disposeSever()
+        private void disposeSeverAndClients()
         {
             // The listener goes first: a client that dials again as its session closes is refused.
             DisposeSever();
@@ -208,7 +208,7 @@ namespace TcpSocket
             if (Monitor.TryEnter(reStartListenLocker))
             {
                 // Existing clients are disposed along with the listener before listening again.
-                disposeSever();
+                disposeSeverAndClients();
                 StartListen();
                 Monitor.Exit(reStartListenLocker);
             }
@@ -225,7 +225,7 @@ namespace TcpSocket
         }
         private void disposeLongTimeNoResponeClients(params string[] excludeIps)
         {
-            List<string> timeOuttCientKeys = new List<string>(MaxTcpClientCount);
+            List<string> timedOutClientInfos = new List<string>(MaxTcpClientCount);
             lock (TcpClients)
             {
                 for (int i = 0; i < TcpClients.Count; i++)
@@ -234,16 +234,16 @@ namespace TcpSocket
                     if (excludeIps.Contains(TcpClients[i].Ip)) continue;
                     if ((DateTime.Now - TcpClients[i].LastReceiveDataTime).TotalMilliseconds >= ClientReceiveDataTimeOut)
                     {
-                        timeOuttCientKeys.Add(TcpClients[i].InterfaceInfo);
+                        timedOutClientInfos.Add(TcpClients[i].InterfaceInfo);
                         // Disposed clients stay in the list and are removed only when the next
                         // client is added.
                         TcpClients[i].Dispose();
                     }
                 }
             }
-            if (timeOuttCientKeys.Count > 0)
+            if (timedOutClientInfos.Count > 0)
             {
-                MsgBroadCast?.Invoke(string.Join("\r\n", timeOuttCientKeys) + "\r\n" + FormatHelper.GetWord("TheseClienNoDataReceiveAndBreak"), true);
+                MsgBroadCast?.Invoke(string.Join("\r\n", timedOutClientInfos) + "\r\n" + FormatHelper.GetWord("TheseClienNoDataReceiveAndBreak"), true);
             }
         }
 
@@ -268,18 +268,18 @@ namespace TcpSocket
                 // one idle longest goes.
                 if (TcpClients.Count(s => !s.HaveDisposed) >= MaxTcpClientCount)
                 {
-                    bool haveRemoveSaveIpClient = false;
+                    bool haveRemovedSameIpClient = false;
                     for (int i = 0; i < TcpClients.Count; i++)
                     {
                         if (!TcpClients[i].HaveDisposed && TcpClients[i].Ip == tcpClient.Ip)
                         {
                             TcpClients[i].Dispose();
-                            haveRemoveSaveIpClient = true;
+                            haveRemovedSameIpClient = true;
                             break;
                         }
                     }
                     //为了安全
-                    if (!haveRemoveSaveIpClient)
+                    if (!haveRemovedSameIpClient)
                     {
                         var client = TcpClients.Where(s => !s.HaveDisposed).OrderBy(s => DateTime.Now - s.LastReceiveDataTime).Last();
                         client.Dispose();

@@ -53,10 +53,10 @@ namespace TcpSocket
                     // Raw frames pass bytes through unframed, so message boundaries are not kept.
                     configuration.FrameBuilder = new Cowboy.Sockets.RawBufferFrameBuilder();
                 }
-                catch (Exception ee)
+                catch (Exception ex)
                 {
-                    risMsgBroadCast(ee.Message, true);
-                    localResult.InnerException = ee;
+                    risMsgBroadCast(ex.Message, true);
+                    localResult.InnerException = ex;
                     return localResult;
                 }
             }
@@ -68,9 +68,9 @@ namespace TcpSocket
                 localResult.IsSuccess = true;
                 return localResult;
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
-                risMsgBroadCast(ee.StackTrace + @",发生在Start()", true);
+                risMsgBroadCast(ex.StackTrace + @",发生在Start()", true);
                 try
                 {
                     // Sever may be null or from an earlier start here; any error is ignored.
@@ -79,7 +79,7 @@ namespace TcpSocket
                 catch
                 {
                 }
-                localResult.InnerException = ee;
+                localResult.InnerException = ex;
                 return localResult;
             }
         }
@@ -111,11 +111,11 @@ namespace TcpSocket
                 await Sever.SendToAsync(sessionKey, content, offset, count);
                 return CommonExecuteResult.Success;
             }
-            catch (Exception eee)
+            catch (Exception ex)
             {
                 // Any send failure closes the session and disposes its client.
                 await base.OnSessionClosed(sessionKey);
-                return new CommonExecuteResult(eee);
+                return new CommonExecuteResult(ex);
             }
         }
 

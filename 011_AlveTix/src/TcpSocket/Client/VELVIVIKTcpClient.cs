@@ -400,24 +400,24 @@ namespace TcpSocket.Client
             if (client.IsExecutingRefreshProcess) return false;
             var now = DateTime.Now;
 
-            var epmpTimeSpanDataR =(now - client.ActTcpClient.LastReceiveDataTime).TotalMilliseconds;
-            if (epmpTimeSpanDataR < client.ActTcpClient.DataHeartBreakTimeOut)
+            var msSinceDataReceived =(now - client.ActTcpClient.LastReceiveDataTime).TotalMilliseconds;
+            if (msSinceDataReceived < client.ActTcpClient.DataHeartBreakTimeOut)
             {
                 return false;
             }
             //监测下一次，可能会是正在连接的过程中
             if (!client.ActTcpClient.HaveConnectServer)
             {
-                var epmpTimeSpanConnectServer = (now - client.ActTcpClient.LastConnectSeverTime).TotalMilliseconds;
-                if (epmpTimeSpanConnectServer < client.ActTcpClient.DataHeartBreakTimeOut)
+                var msSinceConnect = (now - client.ActTcpClient.LastConnectSeverTime).TotalMilliseconds;
+                if (msSinceConnect < client.ActTcpClient.DataHeartBreakTimeOut)
                 {
                     return false;
                 }
             }
 
             //检测再下一次，可能会是正在执行重启流程
-            var epmpTimeSpanExecuteRefresh = (now - client.LastFinishExecuteRefreshTime).TotalMilliseconds;
-            if (epmpTimeSpanExecuteRefresh < client.ActTcpClient.DataHeartBreakTimeOut)
+            var msSinceRefreshFinished = (now - client.LastFinishExecuteRefreshTime).TotalMilliseconds;
+            if (msSinceRefreshFinished < client.ActTcpClient.DataHeartBreakTimeOut)
             {
                 return false;
             }
