@@ -64,7 +64,7 @@ namespace AlveTix.GalrerenComunication
             { };
             interfaceInfo = string.Format("{0}:{1}", LocalIP, LocalPort);
 
-            Server.AcceptNewClientEvent += OneClientTcpManager_AcceptNewClientEvent;
+            Server.AcceptNewClientEvent += Server_AcceptNewClientEvent;
             Server.NewBytesReceive += Server_NewBytesReceive;
             Server.MsgBroadCast += Server_MsgBroadCast;
 
@@ -94,7 +94,7 @@ namespace AlveTix.GalrerenComunication
             risMsgBroadCast(msg, isException);
         }
 
-        private void OneClientTcpManager_AcceptNewClientEvent(AllClientTcpManager Sender,
+        private void Server_AcceptNewClientEvent(AllClientTcpManager Sender,
             MyTcpClient Tcpclient)
         {
             Tcpclient.ClientInvalidEvent += Tcpclient_ClientInvalidEvent;
@@ -171,7 +171,7 @@ namespace AlveTix.GalrerenComunication
             InitiativeDisConnectClientsEvent = null;
             MsgBroadCast = null;
 
-            Server.AcceptNewClientEvent -= OneClientTcpManager_AcceptNewClientEvent;
+            Server.AcceptNewClientEvent -= Server_AcceptNewClientEvent;
             Server.MsgBroadCast -= Server_MsgBroadCast;
             Server.NewBytesReceive -= Server_NewBytesReceive;
             Server.InitiativeDisConnectClientsEvent -= Server_InitiativeDisConnectClientsEvent;
@@ -272,7 +272,7 @@ namespace AlveTix.GalrerenComunication
         {
             Server = new MulClientTcpServer(LocalIP, LocalPort, timeRefresh, tcpClientUseIOThread,tcpClientUseThreadPool);
             Server.MsgBroadCast += Server_MsgBroadCast;
-            Server.AcceptNewClientEvent += AllClientTcpManager_AcceptNewClientEvent;
+            Server.AcceptNewClientEvent += Server_AcceptNewClientEvent;
             Server.InitiativeDisConnectClientsEvent += Server_InitiativeDisConnectClientsEvent;
             Server.OnSeverReStartListen += Server_OnSeverReStartListen;
         }
@@ -296,7 +296,7 @@ namespace AlveTix.GalrerenComunication
         public event Action<AllClientTcpManager, byte[], int> NewBytesReceive;
         public event Action<AllClientTcpManager, MyTcpClient> AcceptNewClientEvent;
 
-        private void AllClientTcpManager_AcceptNewClientEvent(MulClientTcpServer Sender, MyTcpClient Tcpclient)
+        private void Server_AcceptNewClientEvent(MulClientTcpServer Sender, MyTcpClient Tcpclient)
         {
             AcceptNewClientEvent?.Invoke(this, Tcpclient);
             // The receive handler is attached after AcceptNewClientEvent has been raised, so data
@@ -398,7 +398,7 @@ namespace AlveTix.GalrerenComunication
                 haveDisposed = true;
 
                 Server.MsgBroadCast -= Server_MsgBroadCast;
-                Server.AcceptNewClientEvent -= AllClientTcpManager_AcceptNewClientEvent;
+                Server.AcceptNewClientEvent -= Server_AcceptNewClientEvent;
                 Server.InitiativeDisConnectClientsEvent -= Server_InitiativeDisConnectClientsEvent;
                 Server.OnSeverReStartListen -= Server_OnSeverReStartListen;
 

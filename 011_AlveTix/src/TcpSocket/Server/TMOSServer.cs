@@ -70,7 +70,7 @@ namespace TcpSocket.Server
             // static monitor instead when TimeRefresh is set.
             Server = new MyAsyncTcpSocketServer(localIp, localPort, false);
             interfaceInfo = string.Format("{0}:{1}", localIp, localPort);
-            Server.AcceptNewClientEvent = OneClientTcpManager_AcceptNewClientEvent;
+            Server.AcceptNewClientEvent = Server_AcceptNewClientEvent;
             Server.MsgBroadCast += Server_MsgBroadCast;
             Server.InitiativeDisConnectClientsEvent = Server_InitiativeDisConnectClientsEvent;
             Server.OnSeverReStartListen = Server_OnSeverReStartListen;
@@ -146,7 +146,7 @@ namespace TcpSocket.Server
 
         #endregion
 
-        private async Task OneClientTcpManager_AcceptNewClientEvent(BaseTcpSocketServer sever, ISeverClient client)
+        private async Task Server_AcceptNewClientEvent(BaseTcpSocketServer sever, ISeverClient client)
         {
 
             lock (severClients)
