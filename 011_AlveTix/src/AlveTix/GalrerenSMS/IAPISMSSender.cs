@@ -60,7 +60,7 @@ namespace AlveTix.GalrerenSMS
 
             Type[] types = asm.GetTypes();
 
-            List<string> iapiplatformlist = new List<string>();
+            List<string> platforms = new List<string>();
             foreach (Type type in types)
             {
                 // Matching is by interface name only, so any interface called IAPISMSSender in any
@@ -69,13 +69,13 @@ namespace AlveTix.GalrerenSMS
                 {
                     if (type.IsDefined(typeof(SMSPlatformInfoAtrtibute), false))
                     {
-                        var atr = (SMSPlatformInfoAtrtibute)Attribute.GetCustomAttribute(type, typeof(SMSPlatformInfoAtrtibute));
+                        var platformAttribute = (SMSPlatformInfoAtrtibute)Attribute.GetCustomAttribute(type, typeof(SMSPlatformInfoAtrtibute));
 
-                        iapiplatformlist.Add(atr.Platform);
+                        platforms.Add(platformAttribute.Platform);
                     }
                 }
             }
-            return iapiplatformlist;
+            return platforms;
 
         }
         /// <summary>
@@ -120,8 +120,8 @@ namespace AlveTix.GalrerenSMS
                 {
                     if (type.IsDefined(typeof(SMSPlatformInfoAtrtibute), false))
                     {
-                        var atr = (SMSPlatformInfoAtrtibute)Attribute.GetCustomAttribute(type, typeof(SMSPlatformInfoAtrtibute));
-                        if (atr.Platform == Platform)
+                        var platformAttribute = (SMSPlatformInfoAtrtibute)Attribute.GetCustomAttribute(type, typeof(SMSPlatformInfoAtrtibute));
+                        if (platformAttribute.Platform == Platform)
                         {
                             // Needs a public parameterless constructor; the first matching type
                             // wins when platform names are duplicated.
