@@ -49,25 +49,25 @@ namespace AlveTix
         /// </summary>
         public static bool InitialCom(int portNum, int baudrate, Parity parity, int databit, StopBits stopbit, int bufferSize)
         {
-            byte stopbit_byte = 0;
+            byte stopBitCode = 0;
             // Stop-bit codes are not the enum order: One maps to 0, OnePointFive to 1 and Two to
             // 2. Any other value, such as None, falls through and sends 0.
             switch (stopbit)
             {
                 case StopBits.One:
-                    stopbit_byte = 0;
+                    stopBitCode = 0;
                     break;
                 case StopBits.Two:
-                    stopbit_byte = 2;
+                    stopBitCode = 2;
                     break;
                 case StopBits.OnePointFive:
-                    stopbit_byte = 1;
+                    stopBitCode = 1;
                     break;
 
             }
             // Returns whatever the native call reports; the wrapper adds no validation of port
             // number, baud rate or buffer size.
-            return initialCom(portNum, baudrate, (byte)parity, (byte)databit, stopbit_byte, bufferSize);
+            return initialCom(portNum, baudrate, (byte)parity, (byte)databit, stopBitCode, bufferSize);
         }
 
 

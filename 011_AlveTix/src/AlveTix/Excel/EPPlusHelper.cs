@@ -330,9 +330,9 @@ namespace AlveTix.Excel
         {
             // Only adds sheets, never removes them; a count at or below the current count does
             // nothing.
-            var ws_count = sheetCount - excel.Workbook.Worksheets.Count;
+            var sheetsToAdd = sheetCount - excel.Workbook.Worksheets.Count;
             // 创建sheet
-            for (var i = 0; i < ws_count; i++)
+            for (var i = 0; i < sheetsToAdd; i++)
             {
                 // Names use the running count, so with two sheets already present the next one is
                 // "sheet3".
