@@ -405,8 +405,8 @@ namespace WPF.VTK
         public void SetMousePosToPos(double[] mousePos)
         {
             var orgStart = GetMouseWordPosition();
-            var t = mousePos[0] - orgStart[0];
-            var t2 = mousePos[1] - orgStart[1];
+            var dx = mousePos[0] - orgStart[0];
+            var dy = mousePos[1] - orgStart[1];
 
             //屏幕的尺寸（单位是pixel）
             int[] WindowSize = this.RenderWindow.GetSize();
@@ -418,12 +418,12 @@ namespace WPF.VTK
             var all_RealWindow_Width = lastWindowXyz[0] - orgwindowXyz[0];
             var all_RealWindow_Heigth = lastWindowXyz[1] - orgwindowXyz[1];
 
-            //t和t2占屏幕的比例
-            var t_Percent = t / all_RealWindow_Width;
-            var t_Percent2 = t2 / all_RealWindow_Heigth;
+            //dx和dy占屏幕的比例
+            var dxPercent = dx / all_RealWindow_Width;
+            var dyPercent = dy / all_RealWindow_Heigth;
 
             double[] cameraWordPos = Camera.GetWindowCenter();
-            Camera.SetWindowCenter(cameraWordPos[0] + 2 * t_Percent, cameraWordPos[1] + 2 * t_Percent2);
+            Camera.SetWindowCenter(cameraWordPos[0] + 2 * dxPercent, cameraWordPos[1] + 2 * dyPercent);
 
 
             this.RenderWindow.Render();

@@ -234,47 +234,47 @@ namespace TMOS_DATA
                     // this point.
                     if (pn==rank.POINT_NAME)
                     {
-                        var oups = oneStPoints.Where(s => s.POINT_NAME != rank.POINT_NAME);
+                        var otherPoints = oneStPoints.Where(s => s.POINT_NAME != rank.POINT_NAME);
                         double ac = 0;
-                        foreach (var up in oups)
+                        foreach (var otherPoint in otherPoints)
                         {
-                            var dffd = up.PointDisDiffs.FirstOrDefault(t => t.POINT_NAME == rank.POINT_NAME);
+                            var disDiff = otherPoint.PointDisDiffs.FirstOrDefault(t => t.POINT_NAME == rank.POINT_NAME);
                             // Points with no difference record for this point are skipped in the
                             // sum but still counted in the divisor below, so they pull the mean
                             // toward zero.
-                            if (dffd == null)
+                            if (disDiff == null)
                                 continue;
                             if (isVer)
                             {
-                                ac += dffd.DdzDiffAbs;
+                                ac += disDiff.DdzDiffAbs;
                             }
                             else
                             {
-                                ac += dffd.HdDiffAbs;
+                                ac += disDiff.HdDiffAbs;
                             }
                         }
-                        // If only one point is given, oups is empty, 0 is divided by 0, and the
+                        // If only one point is given, otherPoints is empty, 0 is divided by 0, and the
                         // slot becomes NaN.
-                        ac = ac / (oups.Count());
+                        ac = ac / (otherPoints.Count());
                         yi[j] = ac;
                     }else
                     {
                         // When a partner is missing from this point's list, yi[j] is set to NaN,
                         // because the array is reused across points and would otherwise keep the
                         // value left by the previous series.
-                        var dffd = rank.PointDisDiffs.Find(t => t.POINT_NAME == pn);
-                        if (dffd == null)
+                        var disDiff = rank.PointDisDiffs.Find(t => t.POINT_NAME == pn);
+                        if (disDiff == null)
                         {
                             yi[j] = double.NaN;
                             continue;
                         }
                         if (isVer)
                         {
-                            yi[j] = dffd.DdzDiffAbs;
+                            yi[j] = disDiff.DdzDiffAbs;
                         }
                         else
                         {
-                            yi[j] = dffd.HdDiffAbs;
+                            yi[j] = disDiff.HdDiffAbs;
                         }
                     }
                 }
@@ -282,10 +282,10 @@ namespace TMOS_DATA
                 // its values at call time for the series to stay distinct.
                 ddZDiffChart.AddPoints(ptsName, yi, pname, chartAreaName);
             }
-            var clisted = oneStPoints.Where(t => t.IsChoosed);
+            var chosenPoints = oneStPoints.Where(t => t.IsChoosed);
             // Average and weighted-mean lines are drawn only when at least two points are chosen;
             // with one or none the chart shows just the per-point series.
-            if (clisted.Count() > 1)
+            if (chosenPoints.Count() > 1)
             {
                 double h_mean = 0, h_meanw = 0, v_mean = 0, v_meanw = 0;
                 double[] meansy = new double[ptsName.Length];
@@ -294,7 +294,7 @@ namespace TMOS_DATA
                 {
                     // GetMean writes all four means through out, and only the vertical or
                     // horizontal pair is kept, depending on isVer.
-                    QuariLor.TraverseNet.Adjust.RelativeVarAnalysor.GetMean(ptsName[i], clisted,
+                    QuariLor.TraverseNet.Adjust.RelativeVarAnalysor.GetMean(ptsName[i], chosenPoints,
                         out h_mean, out h_meanw, out v_mean, out v_meanw);
                     if (isVer)
                     {
@@ -403,31 +403,31 @@ namespace TMOS_DATA
         {
             #region 筛选填充数据
             var dts = dt.AsEnumerable();
-            var namess = pointNames.ToArray();
+            var names = pointNames.ToArray();
             #endregion
 
-            var dNs = new double[namess.Length];
-            var dEs = new double[namess.Length];
-            var dZs = new double[namess.Length];
-            var acdNs = new double[namess.Length];
-            var acdEs = new double[namess.Length];
-            var acdZs = new double[namess.Length];
-            int cycc = 0;
-            for (int i = 0; i < namess.Length; i++)
+            var dNs = new double[names.Length];
+            var dEs = new double[names.Length];
+            var dZs = new double[names.Length];
+            var acdNs = new double[names.Length];
+            var acdEs = new double[names.Length];
+            var acdZs = new double[names.Length];
+            int cyc = 0;
+            for (int i = 0; i < names.Length; i++)
             {
-                string name = namess[i];
+                string name = names[i];
                 bool isHas = false;
                 for (int j = 0; j < dt.Rows.Count; j++)
                 {
-                    if (cycc == 0)
+                    if (cyc == 0)
                     {
                         // The period shown in the title is taken from the first row of the table,
                         // so every row is assumed to belong to one period; it is left at 0 only
                         // when the table is empty or that first CYC is 0.
-                        cycc = Convert.ToInt32(dt.Rows[j]["CYC"]);
+                        cyc = Convert.ToInt32(dt.Rows[j]["CYC"]);
                     }
                     // If a name appears in several rows, only the first row is used.
-                    if (dt.Rows[j]["POINT_NAME"].ToString() == namess[i])
+                    if (dt.Rows[j]["POINT_NAME"].ToString() == names[i])
                     {
                         dNs[i] = Convert.ToDouble(dt.Rows[j]["This_dN"]);
                         dEs[i] = Convert.ToDouble(dt.Rows[j]["This_dE"]);
@@ -456,25 +456,25 @@ namespace TMOS_DATA
             // 变化量
             if (this_Var_chartViewer != null)
             {
-                var per_This = QuariLor.FormatHelper.GetFormatString("PeriodThisVarFormat", cycc);
+                var per_This = QuariLor.FormatHelper.GetFormatString("PeriodThisVarFormat", cyc);
                 this_Var_chartViewer.ClearALL();
                 this_Var_chartViewer.SeriesChartType = System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Spline;
                 this_Var_chartViewer.AddCharArea(per_This,
                     QuariLor.FormatHelper.GetWord("Period"), "mm", true);
-                this_Var_chartViewer.AddSeries(namess, dNs, "dN", per_This);
-                this_Var_chartViewer.AddSeries(namess, dEs, "dE", per_This);
-                this_Var_chartViewer.AddSeries(namess, dZs, "dZ", per_This);
+                this_Var_chartViewer.AddSeries(names, dNs, "dN", per_This);
+                this_Var_chartViewer.AddSeries(names, dEs, "dE", per_This);
+                this_Var_chartViewer.AddSeries(names, dZs, "dZ", per_This);
             }
 
             if (ac_Var_chartViewer != null)
             {
-                var per_Ac = QuariLor.FormatHelper.GetFormatString("PeriodAcVarFormat", cycc);
+                var per_Ac = QuariLor.FormatHelper.GetFormatString("PeriodAcVarFormat", cyc);
                 ac_Var_chartViewer.ClearALL();
                 ac_Var_chartViewer.SeriesChartType = System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Spline;
                 ac_Var_chartViewer.AddCharArea(per_Ac, QuariLor.FormatHelper.GetWord("Period"), "mm", true);
-                ac_Var_chartViewer.AddSeries(namess, acdNs, "dN", per_Ac);
-                ac_Var_chartViewer.AddSeries(namess, acdEs, "dE", per_Ac);
-                ac_Var_chartViewer.AddSeries(namess, acdZs, "dZ", per_Ac);
+                ac_Var_chartViewer.AddSeries(names, acdNs, "dN", per_Ac);
+                ac_Var_chartViewer.AddSeries(names, acdEs, "dE", per_Ac);
+                ac_Var_chartViewer.AddSeries(names, acdZs, "dZ", per_Ac);
             }
         }
 

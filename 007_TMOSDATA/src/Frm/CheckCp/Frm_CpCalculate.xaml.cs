@@ -119,7 +119,7 @@ namespace TMOS_DATA.Frm.CheckCp
         private void btn_UpdateSelectCp_Click(object sender, RoutedEventArgs e)
         {
             // Starts true, so an empty selection still reports completion.
-            bool bol = true;
+            bool updated = true;
             List<CpCyc> cps = new List<CpCyc>(dg.SelectedItems.Count);
             foreach (var item in dg.SelectedItems)
             {
@@ -137,12 +137,12 @@ namespace TMOS_DATA.Frm.CheckCp
                         cps.RemoveAll(t => t.CYC == cpcyc.CYC);
                         continue;
                     }
-                bol = BLL.UpdateStudyPoint(cpcyc);
-                if (bol)
+                updated = BLL.UpdateStudyPoint(cpcyc);
+                if (updated)
                     i++;
                 else break;
             }
-            if (bol)
+            if (updated)
                 msgbox.MessageShow(FormatHelper.GetWord("UpdateFinish"));//"更新完成"
         }
 

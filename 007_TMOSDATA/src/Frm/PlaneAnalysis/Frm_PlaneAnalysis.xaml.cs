@@ -486,20 +486,20 @@ namespace TMOS_DATA.Frm.PlaneAnalysis
         /// <returns></returns>
         private Point3D getCenter()
         {
-            var minN = 0.0;
-            var minE = 0.0;
+            var sumN = 0.0;
+            var sumE = 0.0;
             var count = 0;
             foreach (var plane in BLL.Planes)
                 foreach (var planePoint in plane.PlanePoints)
                 {
-                    minN += planePoint.PointData.N;
-                    minE += planePoint.PointData.E;
+                    sumN += planePoint.PointData.N;
+                    sumE += planePoint.PointData.E;
                     count++;
                 }
 
             // Averages the east and north of every plane point; Z stays 0 so the grid lies on the
             // ground. With no points count is zero and the result is NaN.
-            var coordinateCenter = new Point3D {X = minE / count, Y = minN / count};
+            var coordinateCenter = new Point3D {X = sumE / count, Y = sumN / count};
             return coordinateCenter;
         }
 

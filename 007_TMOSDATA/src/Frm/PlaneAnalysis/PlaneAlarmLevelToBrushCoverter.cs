@@ -13,8 +13,8 @@ namespace TMOS_DATA.Frm.PlaneAnalysis
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var aa = (TMOS_DAL.MODEL.PlaneAlarmLevel)value;
-            return new SolidColorBrush(Color.FromRgb((byte)aa.Red, (byte)aa.Green, (byte)aa.Blue));
+            var alarmLevel = (TMOS_DAL.MODEL.PlaneAlarmLevel)value;
+            return new SolidColorBrush(Color.FromRgb((byte)alarmLevel.Red, (byte)alarmLevel.Green, (byte)alarmLevel.Blue));
         }
 
         /// <summary>

@@ -103,9 +103,9 @@ namespace TMOS_DATA.Frm.SpaceConvergence
             {
                 // The start point is converted back to screen space on each move so it stays
                 // pinned after a zoom or pan.
-                double[] tem = ScreenMap.ScreenMapParmeties.GetScreenPoint(point1[0], point1[1]);
-                Line.X1 = tem[0];
-                Line.Y1 = tem[1];
+                double[] screenStart = ScreenMap.ScreenMapParmeties.GetScreenPoint(point1[0], point1[1]);
+                Line.X1 = screenStart[0];
+                Line.Y1 = screenStart[1];
                 Line.X2 = mousePosition.X;
                 Line.Y2 = mousePosition.Y;
             }

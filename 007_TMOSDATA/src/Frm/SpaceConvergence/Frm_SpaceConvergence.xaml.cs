@@ -187,9 +187,9 @@ namespace TMOS_DATA.Frm.SpaceConvergence
             StudyPoint result = null;
             foreach (var item in BLL.StudyPoints)
             {
-                double tem1 = item.N - coordinate.N;
-                double tem2 = item.E - coordinate.E;
-                double dis = Math.Sqrt(tem1 * tem1 + tem2 * tem2);
+                double dN = item.N - coordinate.N;
+                double dE = item.E - coordinate.E;
+                double dis = Math.Sqrt(dN * dN + dE * dE);
                 // The strict checks mean a point exactly 0.5 away is not matched and the first of
                 // equally close points wins.
                 if (dis < minDis && dis < 0.5)

@@ -60,8 +60,8 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
                 // Two points at unit distance along the circle's normal, starting at the centre,
                 // set the tunnel axis; the radius is the distance from the centre to a point on
                 // the circle.
-                var pilin= VectorTool.GetCoordinatesAlongVector(r.Content.SurfaceParmeties.GetNormal(), r.Content.Center,1);
-                frm_main.DrawTunnel(pilin[0], pilin[1],(r.Content.Center- r.Content.PointOnCircle).GetLenght());
+                var axisEnds= VectorTool.GetCoordinatesAlongVector(r.Content.SurfaceParmeties.GetNormal(), r.Content.Center,1);
+                frm_main.DrawTunnel(axisEnds[0], axisEnds[1],(r.Content.Center- r.Content.PointOnCircle).GetLenght());
             }
             // The command is always cancelled and replaced, whether the fit succeeds or fails, so
             // the double-click handler is never left attached.

@@ -194,12 +194,12 @@ namespace TMOS_DATA.Page.ChView
             // A closed or cancelled dialog gives false or null, and both stop the recalculation.
             if (!re.GetValueOrDefault())
                 return ;
-            Frm_ConfirmRecalCh frm1 = new Frm_ConfirmRecalCh();
-			var re1 = frm1.ShowDialog();
-			if (!re1.GetValueOrDefault())
+            Frm_ConfirmRecalCh confirmFrm = new Frm_ConfirmRecalCh();
+			var confirmed = confirmFrm.ShowDialog();
+			if (!confirmed.GetValueOrDefault())
 				return;
 
-            await CHViewBLL.ReCulCycAndReSearch(frm.SelectedCycs, frm1.IsCleanCycData);
+            await CHViewBLL.ReCulCycAndReSearch(frm.SelectedCycs, confirmFrm.IsCleanCycData);
         }
 
 		private async void btn_UpdateSpHarVarSd_Click(object sender, RoutedEventArgs e)

@@ -37,10 +37,10 @@ namespace MyUiLibrary.Model
         }
         protected override bool ReleaseHandle()
         {
-            bool tem = DestroyIcon(handle);
+            bool destroyed = DestroyIcon(handle);
             // Resetting to -1 marks the handle invalid after it is destroyed.
             handle = (IntPtr)(-1);
-            return tem;
+            return destroyed;
         }
     }
 }
