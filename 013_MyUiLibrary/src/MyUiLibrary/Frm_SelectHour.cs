@@ -56,7 +56,7 @@ namespace MyUiLibrary
         List<RowSelections> RowSelections { get; } = new List<RowSelections>();
         public ObservableCollection<RowValue> Selections { get; } = new ObservableCollection<RowValue>();
         public MySelectionMode SelectionMode { get; set; } = MySelectionMode.Extended;
-        DateTextBlock<RowValue> dateTextBlock1 { get; set; } = null;
+        DateTextBlock<RowValue> rangeAnchor { get; set; } = null;
         /// <summary>
         /// Row 0 holds the hour headers and column 0 holds the row headers, so cells start at row 1
         /// and column 1. The list's order sets the row order.
@@ -201,15 +201,15 @@ namespace MyUiLibrary
                 // The first press anchors the range and clears the old selection. A press while an
                 // anchor is held commits the range instead; release of the mouse on the window
                 // normally commits first.
-                if (dateTextBlock1 != null)
+                if (rangeAnchor != null)
                 {
                     FinishExtendSelect();
                 }
                 else
                 {
                     textBlocks.ForEach(t => t.IsSelected = false);
-                    dateTextBlock1 = cell;
-                    dateTextBlock1.IsChoosing = true;
+                    rangeAnchor = cell;
+                    rangeAnchor.IsChoosing = true;
                 }
                 // In ExtendedColumn the whole hour column of the pressed cell is selected
                 // directly, including cells marked not selectable.
@@ -253,7 +253,7 @@ namespace MyUiLibrary
             // Hovering only extends a range once a press has set the anchor.
             if (SelectionMode == MySelectionMode.Extended || SelectionMode == MySelectionMode.ExtendedColumn)
             {
-                if (dateTextBlock1 == null)
+                if (rangeAnchor == null)
                 {
                     return;
                 }
@@ -267,8 +267,8 @@ namespace MyUiLibrary
                 }
                 // Orders the two hours so that dragging left works too, e.g. anchor 15 and hover 9
                 // give the range 9..15.
-                int menor = dateTextBlock1.Value.Hour > txt.Value.Hour ? txt.Value.Hour : dateTextBlock1.Value.Hour;
-                int mayor = dateTextBlock1.Value.Hour < txt.Value.Hour ? txt.Value.Hour : dateTextBlock1.Value.Hour;
+                int menor = rangeAnchor.Value.Hour > txt.Value.Hour ? txt.Value.Hour : rangeAnchor.Value.Hour;
+                int mayor = rangeAnchor.Value.Hour < txt.Value.Hour ? txt.Value.Hour : rangeAnchor.Value.Hour;
                 // The range covers those hours in every row, not just the anchor's row, and it
                 // replaces the column preview above.
                 textBlocks.ForEach(s => s.IsChoosing = false);
@@ -280,14 +280,14 @@ namespace MyUiLibrary
         {
             if (SelectionMode == MySelectionMode.Extended || SelectionMode == MySelectionMode.ExtendedColumn)
             {
-                if (dateTextBlock1 == null) { return; }
+                if (rangeAnchor == null) { return; }
                 // Commits only previewed cells that are selectable, then clears the preview and
                 // the anchor so the next press starts a new range.
                 var choosing = textBlocks.Where(s => s.IsChoosing && s.IsSelectable);
                 choosing.ForEach(s => s.IsSelected = true);
                 risOnSelectionsChanged();
                 textBlocks.ForEach(t => t.IsChoosing = false);
-                dateTextBlock1 = null;
+                rangeAnchor = null;
             }
         }
         /// <summary>

@@ -60,7 +60,7 @@ namespace MyUiLibrary.WPF
 
         protected Grid MianGrid { get; set; }
 
-        private DateTextBlock<DateTime> dateTextBlock1 { get; set; } = null;
+        private DateTextBlock<DateTime> rangeAnchor { get; set; } = null;
 
         /// <summary>
         /// 标题悬浮时的背景颜色
@@ -253,7 +253,7 @@ namespace MyUiLibrary.WPF
             columnHeaderTextBlocks.Clear();
 
             //清除上次选择
-            dateTextBlock1 = null;
+            rangeAnchor = null;
             //清楚上次列行表格数据
             if (MianGrid.RowDefinitions.Count > 1)
             {
@@ -318,7 +318,7 @@ namespace MyUiLibrary.WPF
         {
             if (SelectionMode == SelectionMode.Extended)
             {
-                if (dateTextBlock1 == null) return;
+                if (rangeAnchor == null) return;
 
                 var doneChoose = textBlocks.Where(s => s.IsChoosing && s.IsSelectable);
                 doneChoose.ForEach(s => s.IsSelected = true);
@@ -338,7 +338,7 @@ namespace MyUiLibrary.WPF
                 }
 
                 textBlocks.ForEach(t => t.IsChoosing = false);
-                dateTextBlock1 = null;
+                rangeAnchor = null;
             }
         }
 
@@ -363,7 +363,7 @@ namespace MyUiLibrary.WPF
             }
 
             // A second press while a range is open finishes it instead of starting a new one.
-            if (dateTextBlock1 != null)
+            if (rangeAnchor != null)
             {
                 FinishExtendSelect();
                 return;
@@ -372,8 +372,8 @@ namespace MyUiLibrary.WPF
             // Starting a new range discards the previous selection.
             textBlocks.ForEach(t => t.IsSelected = false);
 
-            dateTextBlock1 = tb;
-            dateTextBlock1.IsChoosing = true;
+            rangeAnchor = tb;
+            rangeAnchor.IsChoosing = true;
         }
 
         /// <summary>
@@ -412,12 +412,12 @@ namespace MyUiLibrary.WPF
 
             if (SelectionMode == SelectionMode.Extended)
             {//选择多个日期时
-                if (dateTextBlock1 == null) return;
+                if (rangeAnchor == null) return;
                 s.IsChoosing = true;
                 // The range is ordered so dragging backwards selects the same span as dragging
                 // forwards.
-                var dt1 = dateTextBlock1.Value > s.Value ? s.Value : dateTextBlock1.Value;
-                var dt2 = dateTextBlock1.Value < s.Value ? s.Value : dateTextBlock1.Value;
+                var dt1 = rangeAnchor.Value > s.Value ? s.Value : rangeAnchor.Value;
+                var dt2 = rangeAnchor.Value < s.Value ? s.Value : rangeAnchor.Value;
 
                 textBlocks.ForEach(s2 => s2.IsChoosing = false);
 
