@@ -471,8 +471,7 @@ namespace WPF.VTK
             vtkCoordinate cd = vtkCoordinate.New();
             cd.SetCoordinateSystemToDisplay();
             cd.SetValue(screenX, screenY, 0);
-            var WindowOrg_Maybe = cd.GetComputedWorldValue(this.Render);
-            return WindowOrg_Maybe;
+            return cd.GetComputedWorldValue(this.Render);
         }
         [Description("通过滚轮缩小")]
         private void interactor_MouseWheelBackwardEvt(vtkObject sender, vtkObjectEventArgs e)
@@ -559,12 +558,11 @@ namespace WPF.VTK
             //高计算
             double _h = _a * Math.Tan(_Angle);
             //三个点的坐标
-            var vtkActor = this.DrawFace(new double[,] {
+            return this.DrawFace(new double[,] {
                                                    { x-_a,y-_h,z},
                                                    { x+_a,y-_h,z},
                                                    { x,y+_h*2,z}
                                                 , }, 3, color);
-            return vtkActor;
         }
 
         [Description("绘制平面圆形")]
@@ -591,8 +589,7 @@ namespace WPF.VTK
                 angel += dimer;
                 index++;
             }
-            var vtkActor = DrawFace(points, times, color);
-            return vtkActor;
+            return DrawFace(points, times, color);
         }
 
         [Description("绘制二维点")]

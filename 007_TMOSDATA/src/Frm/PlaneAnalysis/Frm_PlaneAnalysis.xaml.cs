@@ -499,8 +499,7 @@ namespace TMOS_DATA.Frm.PlaneAnalysis
 
             // Averages the east and north of every plane point; Z stays 0 so the grid lies on the
             // ground. With no points count is zero and the result is NaN.
-            var coordinateCenter = new Point3D {X = sumE / count, Y = sumN / count};
-            return coordinateCenter;
+            return new Point3D {X = sumE / count, Y = sumN / count};
         }
 
         /// <summary>

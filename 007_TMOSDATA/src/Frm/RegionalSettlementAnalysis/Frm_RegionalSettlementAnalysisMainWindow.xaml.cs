@@ -557,8 +557,7 @@ namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
             }
             // The reference and current periods picked in the dialog decide which two measurement
             // periods are compared.
-            var res = await suspectMovePointProvider.GetSuspectMovePointAsync(BLL.SelectProj.DBName, BLL.Task, frm.SelectedCyc1, frm.SelectedCyc2, false);
-            return res;
+            return await suspectMovePointProvider.GetSuspectMovePointAsync(BLL.SelectProj.DBName, BLL.Task, frm.SelectedCyc1, frm.SelectedCyc2, false);
         }
 
         /// <summary>
