@@ -51,14 +51,14 @@ namespace TMOS_DATA.Frm.ErrorEllipse
             //清空选择的点线
             foreach (var item in designStudyPoints)
             {
-                item.Value.Fill = (SolidColorBrush)Brushes.Gray;
-                item.Value.Stroke = (SolidColorBrush)Brushes.Gray;
+                item.Value.Fill = Brushes.Gray;
+                item.Value.Stroke = Brushes.Gray;
             }
             foreach (var item in designPaths)
             {
                 foreach (var line in item.Value)
                 {
-                    line.Stroke = (SolidColorBrush)Brushes.Gray;
+                    line.Stroke = Brushes.Gray;
                 }
             }
             //选择新的点线
@@ -69,7 +69,7 @@ namespace TMOS_DATA.Frm.ErrorEllipse
                 {
                     if (sd.Value == item)
                     {
-                        (item as Shape).Fill = (SolidColorBrush)Brushes.LightGreen;
+                        (item as Shape).Fill = Brushes.LightGreen;
                     }
                 }
                 //绘制选择的线
@@ -81,7 +81,7 @@ namespace TMOS_DATA.Frm.ErrorEllipse
                     {
                         foreach (var line in path.Value)
                         {
-                            line.Stroke = (SolidColorBrush)Brushes.LightGreen;
+                            line.Stroke = Brushes.LightGreen;
                         }
                     }
                 }
@@ -135,7 +135,7 @@ namespace TMOS_DATA.Frm.ErrorEllipse
                 {
                     var shape = this.map.DrawPoint(sp.E, sp.N, null, sp.IsControlPoint ? ShapeType.Triangle : ShapeType.Cell);
                     //显示点号
-                    this.map.DrawText(sp.E, sp.N, sp.POINT_NAME, (SolidColorBrush)Brushes.Gray);
+                    this.map.DrawText(sp.E, sp.N, sp.POINT_NAME, Brushes.Gray);
                 }
                 // Each key is a station and each value the points sighted from it; every sighting
                 // line is drawn as a yellow arrow from the station.
@@ -146,7 +146,7 @@ namespace TMOS_DATA.Frm.ErrorEllipse
                         var lines = this.map.DrawArrow(stpoint.Key.E, stpoint.Key.N, sp.E, sp.N);
                         foreach (var item in lines)
                         {
-                            item.Stroke = (SolidColorBrush)Brushes.Yellow;
+                            item.Stroke = Brushes.Yellow;
                         }
                     }
                 }
@@ -169,7 +169,7 @@ namespace TMOS_DATA.Frm.ErrorEllipse
             var lines = this.map.DrawArrow(st.Point1.E, st.Point1.N, st.Point2.E, st.Point2.N);
             foreach (var line in lines)
             {
-                line.Stroke = (SolidColorBrush)Brushes.Gray;
+                line.Stroke = Brushes.Gray;
             }
             this.designPaths.Add(st, lines);
         }
@@ -177,8 +177,8 @@ namespace TMOS_DATA.Frm.ErrorEllipse
         private void DrawDesignPoint(DesignStudyPoint s)
         {
             var shape = this.map.DrawPoint(s.E, s.N, null, s.IsControlPoint ? ShapeType.Triangle : ShapeType.Cell);
-            shape.Fill = (SolidColorBrush)Brushes.Gray;
-            var txt = this.map.DrawText(s.E, s.N, s.POINT_NAME, (SolidColorBrush)Brushes.Gray);
+            shape.Fill = Brushes.Gray;
+            var txt = this.map.DrawText(s.E, s.N, s.POINT_NAME, Brushes.Gray);
             // Add throws if the same design point is drawn twice, so each point must reach here
             // only once.
             this.designStudyPoints.Add(s, shape);
@@ -313,7 +313,7 @@ namespace TMOS_DATA.Frm.ErrorEllipse
             for (int i = 0; i < args.TheoryX.Length; i++)
             {
                 this.map.DrawPoint(args.TheoryX[i], args.TheoryY[i]);
-                this.map.DrawText(args.TheoryX[i], args.TheoryY[i], args.Errors[i].ToString("F4"), (SolidColorBrush)Brushes.Gray);
+                this.map.DrawText(args.TheoryX[i], args.TheoryY[i], args.Errors[i].ToString("F4"), Brushes.Gray);
             }
         }
     }

@@ -103,7 +103,7 @@ namespace MyUiLibrary.Chart
             // draws it.
             if (!IsVisible)
             {
-                var hiddenBrush = (Brush)SystemBrushes.GetBrush(classPrecent.Count);
+                var hiddenBrush = SystemBrushes.GetBrush(classPrecent.Count);
                 classPrecent.Add(classObj, precent);
                 classBrush.Add(classObj, hiddenBrush);
                 LengedStrs.Add(lengedStr);
@@ -189,7 +189,7 @@ namespace MyUiLibrary.Chart
             polygon.Points.Add(new System.Windows.Point(xEnd, yEnd));
             // With no brush given, the colour is chosen from the slice index.
             if (brush == null)
-                polygon.Fill = (Brush)SystemBrushes.GetBrush(index);
+                polygon.Fill = SystemBrushes.GetBrush(index);
             else
                 polygon.Fill = brush;
             canvas.Children.Add(polygon);
