@@ -164,12 +164,12 @@ namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
                 {
                     continue;
                 }
-                var xx = new CsPoint(item)
+                var csPoint = new CsPoint(item)
                 {
                     POINT_NAME = (pointNamePrefix.ContainsKey(item.POINT_NAME) ? pointNamePrefix[item.POINT_NAME] : string.Empty) + item.POINT_NAME,
                     IsControlPoint = item.IsControlPoint,
                 };
-                if (render.Editor.DrawPoint(xx, out var p, Color.Gray))
+                if (render.Editor.DrawPoint(csPoint, out var p, Color.Gray))
                 {
                     Points.Add(p);
                 }
@@ -229,7 +229,7 @@ namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
             double deltaY = maxy - miny, deltaX = maxx - minx;
             double rate = deltaY / deltaX;
             double height = rate * width;
-            var hp = new HeatMapHelper
+            var heatMapHelper = new HeatMapHelper
             {
                 DrawPointName = false,
                 IsIgnoreOutRange = true,
@@ -237,7 +237,7 @@ namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
                 MaxPositiveValue = MaxHeatMapValue,
                 MinPositiveValue = MinHeatMapValue,
             };
-            hp.OnProcessChanged = (max, value) => BLL_DisProcess(max, value, string.Empty);
+            heatMapHelper.OnProcessChanged = (max, value) => BLL_DisProcess(max, value, string.Empty);
             Bitmap bitmap = null;
             double screenLenght = 1;
             CoorConvert.ScreenMapParmeties map;
@@ -246,7 +246,7 @@ namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
             await Task.Run(() =>
             {
                 //生成场地云图
-                bitmap = hp.HeatMap(pdvdd, width, height, out map);
+                bitmap = heatMapHelper.HeatMap(pdvdd, width, height, out map);
                 //保存图片
                 CommonExecuteResult res = FileHelper.CheckDirectory(pictureDir);
                 if (!res.IsSuccess) return;

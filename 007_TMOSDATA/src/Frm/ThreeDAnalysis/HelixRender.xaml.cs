@@ -61,10 +61,10 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
 
             // The background runs vertically from white at the top to a light cyan at the middle
             // and bottom.
-            var gra = new LinearGradientBrush() { StartPoint = new System.Windows.Point(0.5, 0), EndPoint = new System.Windows.Point(0.5, 1) };
-            gra.GradientStops.Add(new GradientStop() { Offset = 0.0, Color = Colors.White });
-            gra.GradientStops.Add(new GradientStop() { Offset = 0.5, Color = System.Windows.Media.Color.FromRgb(224, 255, 255) });
-            renderView.Background = gra;
+            var backgroundBrush = new LinearGradientBrush() { StartPoint = new System.Windows.Point(0.5, 0), EndPoint = new System.Windows.Point(0.5, 1) };
+            backgroundBrush.GradientStops.Add(new GradientStop() { Offset = 0.0, Color = Colors.White });
+            backgroundBrush.GradientStops.Add(new GradientStop() { Offset = 0.5, Color = System.Windows.Media.Color.FromRgb(224, 255, 255) });
+            renderView.Background = backgroundBrush;
             Content = renderView;
         }
 
@@ -458,9 +458,9 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         /// </summary>
         public void DrawSurface(IEnumerable<ICoordinate> coordinates, Func<double, double, double> getFitingZFunc, int row = 90, int column = 90)
         {
-            var fa = renderView.DrawSurface(coordinates.Select(t=>t.GetPoint3D()), getFitingZFunc,
+            var surface = renderView.DrawSurface(coordinates.Select(t=>t.GetPoint3D()), getFitingZFunc,
                 getColorValues: null, brush:BrushHelper.CreateGradientBrush(new Color[] { Colors.Red, Colors.White, Colors.Blue }), rows:row, columns:column);
-            SupportFaces.Add(new FmosActor<Visual3D, IEnumerable<ICoordinate>>(fa,coordinates));
+            SupportFaces.Add(new FmosActor<Visual3D, IEnumerable<ICoordinate>>(surface,coordinates));
         }
 
         protected override void Remove(Visual3D visual)

@@ -74,10 +74,10 @@ namespace TMOS_DATA.Page.CycVerView
 
             double windowHeight = this.ActualWidth;
 
-            var ww = windowWidth > windowHeight ? windowHeight : windowWidth;
+            var squareSide = windowWidth > windowHeight ? windowHeight : windowWidth;
 
 
-            pictureWidth = ww;
+            pictureWidth = squareSide;
             var mapData = TMOS_BLL.OperationBLL.HeatMapBLL.ConvertCycList(Dt, true);
             HeatMapHelper heat = new HeatMapHelper();
             heat.DrawPointName = true;
@@ -127,8 +127,8 @@ namespace TMOS_DATA.Page.CycVerView
         {
 
             var datas = Dt.Select(t => new XYZ(t.E,t.N,t.Ac_dZ)).ToList();
-            var tt = new TripleSurfaceFiitor();
-            var res = tt.GetSurfaceParmeter(datas.Select(t => new Coordinate(t)));
+            var fitter = new TripleSurfaceFiitor();
+            var res = fitter.GetSurfaceParmeter(datas.Select(t => new Coordinate(t)));
 
             if (!res.IsSuccess)
                 return;
