@@ -119,34 +119,34 @@ namespace MyUiLibrary
 
         private static void valuePropertyChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            var BaseNumberPicker = sender as BaseNumberPicker;
+            var picker = sender as BaseNumberPicker;
 
             // Keeps the shown number in step when Value changes through a binding or code.
-            BaseNumberPicker.TextBoxValue = BaseNumberPicker.Value;
+            picker.TextBoxValue = picker.Value;
         }
 
         private static void maxPropertyChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            var BaseNumberPicker = sender as BaseNumberPicker;
+            var picker = sender as BaseNumberPicker;
             // Bounds are rounded to whole numbers, e.g. 10.7 becomes 11 and 2.5 becomes 2.
             int newvalue = Convert.ToInt32(e.NewValue);
-            BaseNumberPicker.max = newvalue;
+            picker.max = newvalue;
             // A lower Max pulls the current Value down with it.
-            if (BaseNumberPicker.Value > newvalue)
+            if (picker.Value > newvalue)
             {
-                BaseNumberPicker.Value = newvalue;
+                picker.Value = newvalue;
             }
         }
 
         private static void minPropertyChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            var BaseNumberPicker = sender as BaseNumberPicker;
+            var picker = sender as BaseNumberPicker;
             int newvalue = Convert.ToInt32(e.NewValue);
-            BaseNumberPicker.min = newvalue;
+            picker.min = newvalue;
 
-            if (BaseNumberPicker.Value < newvalue)
+            if (picker.Value < newvalue)
             {
-                BaseNumberPicker.Value = newvalue;
+                picker.Value = newvalue;
             }
         }
 

@@ -18,12 +18,12 @@ namespace MyUiLibrary
                 return new string[0];
             }
             var paths = (Array)e.Data.GetData(DataFormats.FileDrop);
-            var paths2 = new List<string>(paths.Length);
+            var fileNames = new List<string>(paths.Length);
             foreach (var path in paths)
             {
-                paths2.Add(path.ToString());
+                fileNames.Add(path.ToString());
             }
-            return paths2.ToArray();
+            return fileNames.ToArray();
         }
     }
 }

@@ -176,15 +176,15 @@ namespace MyUiLibrary
 
                     }
                 }
-                var myProcessBar_ = (lastGrid.Children[0] as MyProgressBar);
-                myProcessBar_.DisProcess(max, value, isCancel, msg);
+                var targetBar = (lastGrid.Children[0] as MyProgressBar);
+                targetBar.DisProcess(max, value, isCancel, msg);
                 sc.ScrollToBottom();
 
                 if (isCancel)
                 {
                     // Climbs to the top-level ancestor of the cancelled bar and moves it to the
                     // top of the list, so failures stay in view.
-                    var currentBar = myProcessBar_;
+                    var currentBar = targetBar;
                     var currentNode = currentBar.Father;
                     while (true)   
                     {
@@ -199,7 +199,7 @@ namespace MyUiLibrary
                 }
 
                 //一级节点
-                if (myProcessBar_.Level != 0)
+                if (targetBar.Level != 0)
                 {
 
                 }

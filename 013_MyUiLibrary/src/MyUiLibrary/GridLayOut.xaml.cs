@@ -316,11 +316,11 @@ namespace MyUiLibrary
                 {
                     if (ele is Grid child)
                     {
-                        var childGridInde = (int)child.GetValue(Grid.RowProperty);
-                        if (childGridInde > gridIndex)
+                        var childGridIndex = (int)child.GetValue(Grid.RowProperty);
+                        if (childGridIndex > gridIndex)
                         {
-                            child.SetValue(Grid.RowProperty, childGridInde - 1);
-                            gridNodePairs[child].RowIndex = childGridInde - 1;
+                            child.SetValue(Grid.RowProperty, childGridIndex - 1);
+                            gridNodePairs[child].RowIndex = childGridIndex - 1;
                         }
                     }
                 }
@@ -657,11 +657,11 @@ namespace MyUiLibrary
                     {
                         return;
                     }
-                    var propencent = 1 - percent;
+                    var proportion = 1 - percent;
                     // Only the column to the left of the dragged border changes its star weight.
                     // The other columns keep their weights, so their share of the space shifts
                     // relative to the changed one.
-                    var  curWidth = patnertGrid.ColumnDefinitions[index - 1].Width.Value * propencent;
+                    var  curWidth = patnertGrid.ColumnDefinitions[index - 1].Width.Value * proportion;
 
                     patnertGrid.ColumnDefinitions[index - 1].Width = new GridLength(curWidth, GridUnitType.Star);
                     mouseLastPosition = newPostion;
@@ -718,8 +718,8 @@ namespace MyUiLibrary
                     }
                     var proportion = 1 - percent;
 
-                    var curWidth = patnertGrid.RowDefinitions[index - 1].Height.Value * proportion;
-                    patnertGrid.RowDefinitions[index - 1].Height = new GridLength(curWidth, GridUnitType.Star);
+                    var curHeight = patnertGrid.RowDefinitions[index - 1].Height.Value * proportion;
+                    patnertGrid.RowDefinitions[index - 1].Height = new GridLength(curHeight, GridUnitType.Star);
 
                     mouseLastPosition = newPostion;
                 }

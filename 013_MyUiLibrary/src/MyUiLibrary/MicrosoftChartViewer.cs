@@ -219,9 +219,9 @@ namespace MyUiLibrary
         }
         public void AddPoints(string[] X, double[] Y, string seriesName, string chartAreaName)
         {
-          var d=  tryGetChartArea(chartAreaName);
-            if (d == null) { return; }
-            var sr = tryGetSeires(d, seriesName);
+          var area=  tryGetChartArea(chartAreaName);
+            if (area == null) { return; }
+            var sr = tryGetSeires(area, seriesName);
             if (sr == null) { return ; }
             // Y must be at least as long as X. Otherwise indexing throws partway, after some
             // points were already added.
@@ -232,9 +232,9 @@ namespace MyUiLibrary
         }
         public void AddPoints(IEnumerable<(double x, double y)> xys, string seriesName, string chartAreaName)
         {
-            var d = tryGetChartArea(chartAreaName);
-            if (d == null) { return; }
-            var sr = tryGetSeires(d, seriesName);
+            var area = tryGetChartArea(chartAreaName);
+            if (area == null) { return; }
+            var sr = tryGetSeires(area, seriesName);
             if (sr == null) { return; }
             foreach (var item in xys)
             {
@@ -244,9 +244,9 @@ namespace MyUiLibrary
         public void AddPoint(double X, double Y, string seriesName, string chartAreaName)
         {
 
-            var d = tryGetChartArea(chartAreaName);
-            if (d == null) { return; }
-            var sr = tryGetSeires(d, seriesName);
+            var area = tryGetChartArea(chartAreaName);
+            if (area == null) { return; }
+            var sr = tryGetSeires(area, seriesName);
             if (sr == null) { return; }
             sr.Points.AddXY(X, Y);
         }
@@ -259,9 +259,9 @@ namespace MyUiLibrary
         }
         private Series tryGetSeires(string chartAreaName,string seriesName)
         {
-              var d =  tryGetChartArea(chartAreaName);
-            if (d == null) { return null; }
-            return tryGetSeires(d, seriesName);
+              var area =  tryGetChartArea(chartAreaName);
+            if (area == null) { return null; }
+            return tryGetSeires(area, seriesName);
         }
         /// <summary>
         /// Never returns null for a non-null area.
@@ -399,18 +399,18 @@ namespace MyUiLibrary
         public void SetAxisInterval(int maxLabelCount,IEnumerable<DateTime> values,string format = "yyyy/MM/dd hh:mm") 
         {
             // TotalDays is cut to whole days, so a 1.9-day span counts as 1.
-            int d = (int)(values.Max() - values.Min()).TotalDays;
-            int is_ = d / maxLabelCount;
-            is_ = Math.Max(is_, 1);
-            SetAxisInterval(is_, DateTimeIntervalType.Days, format);
+            int span = (int)(values.Max() - values.Min()).TotalDays;
+            int interval = span / maxLabelCount;
+            interval = Math.Max(interval, 1);
+            SetAxisInterval(interval, DateTimeIntervalType.Days, format);
         }
 
         public void SetAxisInterval(int maxLabelCount, IEnumerable<int> values)
         {
-            int d = (int)(values.Max() - values.Min()) ;
-            int is_ = d / maxLabelCount;
-            is_ = Math.Max(is_, 1);
-            SetAxisInterval(is_, DateTimeIntervalType.Number, "");
+            int span = (int)(values.Max() - values.Min()) ;
+            int interval = span / maxLabelCount;
+            interval = Math.Max(interval, 1);
+            SetAxisInterval(interval, DateTimeIntervalType.Number, "");
         }
         protected override void Dispose(bool disposing)
         {

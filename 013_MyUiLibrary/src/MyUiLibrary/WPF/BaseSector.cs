@@ -101,19 +101,19 @@ namespace MyUiLibrary.WPF
             // from two half arcs.
             if(Radian % 360 == 0)
             {
-                var tar = CoordMap(x, y, r, 0);
-                var tar2 = CoordMap(x, y, r, 180);
+                var arcStart = CoordMap(x, y, r, 0);
+                var arcHalfway = CoordMap(x, y, r, 180);
                 // The leading moves to (0,0) and (2r,2r) stretch the path bounds to the full
                 // square, so a Stretch setting scales every sector consistently.
-                var data = FormattableString.Invariant($"M0 0 M{r2} {r2} M{tar.X} {tar.Y} A{r} {r} 0 0 1 {tar2.X} {tar2.Y} A{r} {r} 0 0 1 {tar.X} {tar.Y}");
+                var data = FormattableString.Invariant($"M0 0 M{r2} {r2} M{arcStart.X} {arcStart.Y} A{r} {r} 0 0 1 {arcHalfway.X} {arcHalfway.Y} A{r} {r} 0 0 1 {arcStart.X} {arcStart.Y}");
                 var geometry = Geometry.Parse(data);
                 geometry.Freeze();
                 return geometry;
             }
             else
             {
-                var sa = CoordMap(x, y, r, RadianStart);
-                var ea = CoordMap(x, y, r, RadianStart+Radian);
+                var arcStart = CoordMap(x, y, r, RadianStart);
+                var arcEnd = CoordMap(x, y, r, RadianStart+Radian);
                 // The large-arc flag must be set once the sweep exceeds 180 degrees, otherwise the
                 // short way round is drawn.
                 var l = Radian % 360 > 180 ? 1 : 0;
@@ -121,11 +121,11 @@ namespace MyUiLibrary.WPF
                 string data=null;
                 if(IsSector)
                 {
-                    data = FormattableString.Invariant($"M0 0 M{r2} {r2} M{x} {y} L{sa.X} {sa.Y} A{r} {r} 0 {l} 1 {ea.X} {ea.Y} Z");
+                    data = FormattableString.Invariant($"M0 0 M{r2} {r2} M{x} {y} L{arcStart.X} {arcStart.Y} A{r} {r} 0 {l} 1 {arcEnd.X} {arcEnd.Y} Z");
                 }
                 else
                 {
-                    data = FormattableString.Invariant($"M0 0 M{r2} {r2} M{sa.X} {sa.Y} A{r} {r} 0 {l} 1 {ea.X} {ea.Y}");
+                    data = FormattableString.Invariant($"M0 0 M{r2} {r2} M{arcStart.X} {arcStart.Y} A{r} {r} 0 {l} 1 {arcEnd.X} {arcEnd.Y}");
                 }
                 var geometry = Geometry.Parse(data);
                 geometry.Freeze();

@@ -331,10 +331,10 @@ namespace MyUiLibrary.WPF
                 }
 
                 /****发送选择不可选日期的事件****/
-                var can = textBlocks.Where(s => s.IsChoosing && !s.IsSelectable).Select(s => s.Value).ToList();
-                if (can.Count > 0)
+                var unselectableDates = textBlocks.Where(s => s.IsChoosing && !s.IsSelectable).Select(s => s.Value).ToList();
+                if (unselectableDates.Count > 0)
                 {
-                    this.OnSelectUnSelectableDates?.Invoke(this, can);
+                    this.OnSelectUnSelectableDates?.Invoke(this, unselectableDates);
                 }
 
                 textBlocks.ForEach(t => t.IsChoosing = false);
