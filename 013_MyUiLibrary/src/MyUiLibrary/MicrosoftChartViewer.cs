@@ -407,7 +407,7 @@ namespace MyUiLibrary
 
         public void SetAxisInterval(int maxLabelCount, IEnumerable<int> values)
         {
-            int span = (int)(values.Max() - values.Min()) ;
+            int span = values.Max() - values.Min();
             int interval = span / maxLabelCount;
             interval = Math.Max(interval, 1);
             SetAxisInterval(interval, DateTimeIntervalType.Number, "");
