@@ -436,11 +436,10 @@ namespace WPF.VTK
         [Description("将图片鼠标所在的位置，拉扯到屏幕中心。这个操作是不会影响相机的世界位置的。")]
         public void SetWindowCenterToMousePosition()
         {
-            var _this = this;
             //获得鼠标位置（单位是pixel）
-            int[] Position = _this.RenderWindow.GetInteractor().GetEventPosition();
+            int[] Position = this.RenderWindow.GetInteractor().GetEventPosition();
             //获得屏幕的尺寸（单位是pixel）
-            int[] WindowSize = _this.RenderWindow.GetSize();
+            int[] WindowSize = this.RenderWindow.GetSize();
 
             //计算鼠标的相对位置（0，1之间）
             double XPercent = Position[0] * 1.0 / WindowSize[0];
@@ -452,10 +451,10 @@ namespace WPF.VTK
 
 
             //设置图片的中心位置
-            double[] cameraWordPos = _this.Camera.GetWindowCenter();
-            _this.Camera.SetWindowCenter(cameraWordPos[0] - Xoffset * 2, cameraWordPos[1] - Yoffset * 2);
+            double[] cameraWordPos = this.Camera.GetWindowCenter();
+            this.Camera.SetWindowCenter(cameraWordPos[0] - Xoffset * 2, cameraWordPos[1] - Yoffset * 2);
 
-            _this.RenderWindow.Render();
+            this.RenderWindow.Render();
         }
 
         [Description("获得鼠标所在的世界坐标，返回(x,y,0)")]
@@ -797,13 +796,11 @@ namespace WPF.VTK
 
         public void ZoomAllXoy()
         {
-            var this_ = this;
+            this.Camera.SetPosition(0, 0, 0);//也是阳光的位置，朝向为(0,0,-1)平行光
+            this.Camera.SetFocalPoint(0, 0, -1);
+            this.Camera.SetViewUp(0, 1, 0);//y轴朝上 必须有，否则，还是进入3D效果
 
-            this_.Camera.SetPosition(0, 0, 0);//也是阳光的位置，朝向为(0,0,-1)平行光
-            this_.Camera.SetFocalPoint(0, 0, -1);
-            this_.Camera.SetViewUp(0, 1, 0);//y轴朝上 必须有，否则，还是进入3D效果
-
-            this_.Camera.SetWindowCenter(0, 0);
+            this.Camera.SetWindowCenter(0, 0);
 
             this.ZoomAuto();
         }

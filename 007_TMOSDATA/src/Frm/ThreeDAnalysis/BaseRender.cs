@@ -196,10 +196,9 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
 
         public void DrawPointOnGround(StudyPoint point)
         {
-            var p = point;
             // Points are placed on the ground plane by drawing them at Z = 0.
-            p.Z = 0;
-            SupportPoints.Add(DrawPlanePoint(p, pointSize / 2, Colors.Gray));
+            point.Z = 0;
+            SupportPoints.Add(DrawPlanePoint(point, pointSize / 2, Colors.Gray));
 
 
 
