@@ -189,20 +189,20 @@ namespace TMOS_DATA
             this.Dispatcher.Invoke(() =>
             {
                 lab_ProcessTips.Text = DoingWhat;
-                double per = 1;
+                double progress = 1;
                 if (max != 0)
                 {
                     // Fraction of the work done, 0 to 1. A zero max counts as finished, so the bar
                     // hides instead of dividing by zero. Example: max 40, value 10 gives 0.25.
-                    per = value * 1.0 / max;
+                    progress = value * 1.0 / max;
                 }
 
                 // The bar shows only while work is strictly in progress. A value of 0 (not
                 // started) or 1 or more (done or overshot) collapses it, so progress events reset
                 // the bar without a separate hide call.
-                if (per > 0 && per < 1)
+                if (progress > 0 && progress < 1)
                 {
-                    Process.Value = per;
+                    Process.Value = progress;
                     Process.Visibility = Visibility.Visible;
                 }
                 else

@@ -40,12 +40,12 @@ namespace TMOS_DATA.Frm.CheckCp
             // through the dispatcher.
             this.Dispatcher.Invoke(() =>
             {
-                var k = 1.0;
+                var progress = 1.0;
                 if (max != 0)
-                    k = value * 1.0 / max;
-                if (k > 0 && k < 1)
+                    progress = value * 1.0 / max;
+                if (progress > 0 && progress < 1)
                 {
-                    pc.Value = k;
+                    pc.Value = progress;
                     pc.Visibility = System.Windows.Visibility.Visible;
                 }
                 else

@@ -61,12 +61,12 @@ namespace TMOS_DATA.Frm.CheckCp
                 lab_ProcessTips.Text = DoingWhat;
                 // With ProgressBar Maximum=1, max 40 and value 10 give 0.25. A value of 0 or 40,
                 // or a max of 0, collapses the bar.
-                var k = 1.0;
+                var progress = 1.0;
                 if (max != 0)
-                  k = value * 1.0 / max;
-                if (k > 0 && k < 1)
+                  progress = value * 1.0 / max;
+                if (progress > 0 && progress < 1)
                 {
-                    Process.Value = k;
+                    Process.Value = progress;
                     Process.Visibility = System.Windows.Visibility.Visible;
                 }
                 else

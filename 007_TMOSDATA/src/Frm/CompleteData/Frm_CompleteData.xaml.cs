@@ -58,18 +58,18 @@ namespace TMOS_DATA.Frm.CompleteData
             {
                 this.lab_ProcessTips.Text = DoingWhat;
                 // A max of zero counts as finished, which avoids dividing by zero, e.g. max 0
-                // gives p = 1.
-                var p = 1.0;
+                // gives progress = 1.
+                var progress = 1.0;
                 if (max != 0)
                 {
-                    p = value * 1.0 / max;
+                    progress = value * 1.0 / max;
                 }
                 // The bar row is shown only while work is partway done; at 0 or 1 the row
                 // collapses and the bar is hidden.
-                if (p > 0 && p < 1)
+                if (progress > 0 && progress < 1)
                 {
                     this.Row_Process.Height = new GridLength(1, GridUnitType.Auto);
-                    this.Process.Value = p;
+                    this.Process.Value = progress;
                     this.Process.Visibility = Visibility.Visible;
                 }
                 else

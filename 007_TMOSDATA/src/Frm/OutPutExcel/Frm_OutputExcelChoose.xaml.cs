@@ -72,16 +72,16 @@ namespace TMOS_DATA.Frm.OutPutExcel
             {
                 this.lab_Tips.Text = DoingWhat;
 
-                double pp = 0;
+                double progress = 0;
                 if (max != 0)
                 {
-                    pp = value * 1.0 / max;
+                    progress = value * 1.0 / max;
                 }
 
-                if (pp < 1 && pp > 0)
+                if (progress < 1 && progress > 0)
                 {
                     this.Process.Opacity = 1;
-                    this.Process.Value = pp;
+                    this.Process.Value = progress;
                 }
                 else
                 {

@@ -57,19 +57,19 @@ namespace TMOS_DATA.Frm.OutPutExcel
 
                 // A max of zero counts as finished instead of dividing by zero. For example, value
                 // 3 and max 4 give 0.75.
-                double pp = 0;
+                double progress = 0;
                 if (max != 0)
                 {
-                    pp = value * 1.0 / max;
+                    progress = value * 1.0 / max;
                 }
 
                 // The bar is shown only strictly between 0 and 1; reaching 1 or 0 fills the bar,
                 // dims it and hides the panel.
-                if (pp < 1 && pp > 0)
+                if (progress < 1 && progress > 0)
                 {
                     this.grid_process.Visibility = Visibility.Visible;
                     this.Process.Opacity = 1;
-                    this.Process.Value = pp;
+                    this.Process.Value = progress;
                 }
                 else
                 {

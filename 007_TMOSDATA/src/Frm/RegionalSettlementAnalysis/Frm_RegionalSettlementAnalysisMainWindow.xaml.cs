@@ -489,17 +489,17 @@ namespace TMOS_DATA.Frm.RegionalSettlementAnalysis
             Dispatcher.Invoke(() =>
             {
                 lab_ProcessTips.Text = DoingWhat;
-                double process = 1;
+                double progress = 1;
                 // A max of zero counts as complete.
                 if (max != 0)
                 {
-                    process = value * 1.0 / max;
+                    progress = value * 1.0 / max;
                 }
                 // The bar is shown only while progress is strictly between 0 and 1. A value of 0
                 // or 1 hides it.
-                if (process > 0 && process < 1)
+                if (progress > 0 && progress < 1)
                 {
-                    Process.Value = process;
+                    Process.Value = progress;
                     Process.Visibility = Visibility.Visible;
                 }
                 else

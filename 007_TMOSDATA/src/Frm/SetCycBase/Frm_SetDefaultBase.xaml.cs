@@ -52,15 +52,15 @@ namespace TMOS_DATA.Frm.SetCycBase
             Dispatcher.Invoke(new Action(() =>
             {
                 lab_ProcessTips.Text = DoingWhat;
-                double tmp = 1;
+                double progress = 1;
                 if (max != 0)
                 {
-                    tmp = value * 1.0 / max;
+                    progress = value * 1.0 / max;
                 }
-                if (tmp > 0 && tmp < 1)
+                if (progress > 0 && progress < 1)
                 {
                     Row_Process.Height = new GridLength(1, GridUnitType.Auto);
-                    Process.Value = tmp;
+                    Process.Value = progress;
                     Process.Visibility = Visibility.Visible;
                 }
                 else

@@ -36,12 +36,12 @@ namespace TMOS_DATA.Frm.SetQusaiSteadyAdjust
         {
             this.Dispatcher.Invoke(()=> {
                 lab_ProcessTips.Text = DoingWhat;
-                double process = 1;
-                if (max != 0) { process = (value * 1.0) / max; }
-                if (process > 0 && process < 1)
+                double progress = 1;
+                if (max != 0) { progress = (value * 1.0) / max; }
+                if (progress > 0 && progress < 1)
                 {
                     Row_Process.Height =new GridLength(1,GridUnitType.Auto);
-                    Process.Value = process;
+                    Process.Value = progress;
                     Process.Visibility = System.Windows.Visibility.Visible;
                 }
                 else

@@ -49,15 +49,15 @@ namespace TMOS_DATA.Frm.TaskCalSet
             this.Dispatcher.Invoke(new Action(() =>
             {
                 this.lab_ProcessTips.Text = DoingWhat;
-                double precent = 1;
+                double progress = 1;
                 if (max != 0)
                 {
-                    precent = ((double)value) / max;
+                    progress = ((double)value) / max;
                 }
 
-                if (precent > 0.0 && precent < 1.0)
+                if (progress > 0.0 && progress < 1.0)
                 {
-                    this.Process.Value = precent;
+                    this.Process.Value = progress;
                     this.Process.Visibility = Visibility.Visible;
                 }
                 else

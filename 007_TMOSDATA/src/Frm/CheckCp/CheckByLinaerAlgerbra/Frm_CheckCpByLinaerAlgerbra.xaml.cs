@@ -52,14 +52,14 @@ namespace TMOS_DATA.Frm.CheckCp.CheckByLinaerAlgerbra
             // through the dispatcher.
             this.Dispatcher.Invoke(() =>
             {
-                double cent = 1;
+                double progress = 1;
                 if (max != 0)
                 {
-                    cent = ((value * 1.0) / max);
+                    progress = ((value * 1.0) / max);
                 }
-                if (cent > 0 && cent < 1)
+                if (progress > 0 && progress < 1)
                 {
-                    pc.Value = cent;
+                    pc.Value = progress;
                     pc.Visibility = Visibility.Visible;
                 }
                 else
