@@ -100,11 +100,11 @@ namespace TMOS_DATA
 
                     foreach (var point in item.PointMembers)
                     {
-                        Coordinate temp = new Coordinate();
-                        temp.N = point.StudyPoint.N;
-                        temp.E = point.StudyPoint.E;
-                        temp.Z = point.StudyPoint.Z;
-                        points.Add(temp);
+                        Coordinate coordinate = new Coordinate();
+                        coordinate.N = point.StudyPoint.N;
+                        coordinate.E = point.StudyPoint.E;
+                        coordinate.Z = point.StudyPoint.Z;
+                        points.Add(coordinate);
                     }
                    CommonExecuteResult<TunnelD> tunnelRes= BLL.GetTunnel(points.ToList());
                     if (!tunnelRes.IsSuccess)

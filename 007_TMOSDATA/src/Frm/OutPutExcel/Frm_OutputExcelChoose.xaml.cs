@@ -146,19 +146,19 @@ namespace TMOS_DATA.Frm.OutPutExcel
 
             // The as cast gives null if the handler is not an IExcelReportHandler, and the next
             // line would then throw.
-            var temp = BLL.SelectReportHandler as IExcelReportHandler;
-            if (!string.IsNullOrEmpty(temp.PreviewPicturePath) && File.Exists(temp.PreviewPicturePath))
+            var handler = BLL.SelectReportHandler as IExcelReportHandler;
+            if (!string.IsNullOrEmpty(handler.PreviewPicturePath) && File.Exists(handler.PreviewPicturePath))
             {
-                Process calculator = new Process();
-                calculator.StartInfo.FileName = temp.PreviewPicturePath;
-                calculator.StartInfo.Verb = "Open";
+                Process previewProcess = new Process();
+                previewProcess.StartInfo.FileName = handler.PreviewPicturePath;
+                previewProcess.StartInfo.Verb = "Open";
                 //不创建窗口
-                calculator.StartInfo.CreateNoWindow = true;
+                previewProcess.StartInfo.CreateNoWindow = true;
                 // Start can fail, for example when no program is registered for the file type;
                 // that failure is ignored on purpose.
                 try
                 {
-                    calculator.Start();
+                    previewProcess.Start();
                 }
                 catch
                 {

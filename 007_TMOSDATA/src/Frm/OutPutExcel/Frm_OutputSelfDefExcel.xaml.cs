@@ -149,10 +149,10 @@ namespace TMOS_DATA.Frm.OutPutExcel
             }
 
             // Only failures are reported here; on success no message is shown.
-            var rr = BLL.AddTemp(frm.InputString);
-            if (!rr.IsSuccess)
+            var result = BLL.AddTemp(frm.InputString);
+            if (!result.IsSuccess)
             {
-                msgbox.MessageShow(rr.ErrorMessage, 10);
+                msgbox.MessageShow(result.ErrorMessage, 10);
                 return;
 
             }
@@ -166,10 +166,10 @@ namespace TMOS_DATA.Frm.OutPutExcel
         private void btn_UpdateTemp_Click(object sender, RoutedEventArgs e)
         {
             // Unlike add and delete, a successful update is confirmed to the user.
-            var rr = BLL.UpdateTemp();
-            if (!rr.IsSuccess)
+            var result = BLL.UpdateTemp();
+            if (!result.IsSuccess)
             {
-                msgbox.MessageShow(rr.ErrorMessage, 10);
+                msgbox.MessageShow(result.ErrorMessage, 10);
                 return;
             }
 
