@@ -46,7 +46,7 @@ namespace TMOS_DATA.Frm.PlaneAnalysis
         /// <summary>
         ///     高度亮点
         /// </summary>
-        private Ellipse heightLightPoint;
+        private Ellipse highLightPoint;
 
         public bool ShowTip
         {
@@ -158,13 +158,13 @@ namespace TMOS_DATA.Frm.PlaneAnalysis
         /// <param name="arg2"></param>
         private void RenderView_GetPointEvent(HelixViewport3DExt arg1, Point3D arg2)
         {
-            if (heightLightPoint != null)
+            if (highLightPoint != null)
             {
-                renderView.Remove(heightLightPoint);
+                renderView.Remove(highLightPoint);
             }
             // Only one highlight point exists at a time; the previous one is removed before the
             // new one is drawn.
-            heightLightPoint = renderView.DrawPoint(arg2, pointSize, Brushes.Yellow);
+            highLightPoint = renderView.DrawPoint(arg2, pointSize, Brushes.Yellow);
 
         }
         /// <summary>

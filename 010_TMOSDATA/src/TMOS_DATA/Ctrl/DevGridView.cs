@@ -65,7 +65,7 @@ namespace TMOS_DATA.Ctrl
         /// Conditions are kept in registration order. That order decides which colour wins when
         /// several match.
         /// </summary>
-        List<HighLightCondition> heightLightConditions { get; } = new List<HighLightCondition>();
+        List<HighLightCondition> highLightConditions { get; } = new List<HighLightCondition>();
 
         public DevGridView()
         {
@@ -79,7 +79,7 @@ namespace TMOS_DATA.Ctrl
 
         public void RegistHeightLightRowColditions(HighLightCondition condition)
         {
-            this.heightLightConditions.Add(condition);
+            this.highLightConditions.Add(condition);
         }
 
         public void GroupByColumn(string group)
@@ -112,12 +112,12 @@ namespace TMOS_DATA.Ctrl
                 return;
             }
 
-            if (heightLightConditions.Count < 1)
+            if (highLightConditions.Count < 1)
             {
                 return;
             }
 
-            foreach (var item in this.heightLightConditions)
+            foreach (var item in this.highLightConditions)
             {
                 // A condition naming a column the grid does not have is skipped, not treated as a
                 // mismatch.
