@@ -75,10 +75,10 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         /// 选中点
         /// </summary>
         /// <param name="arg2"></param>
-        private void GetPointCallBack(Point3D arg2)
+        private void GetPointCallBack(Point3D pickedPoint)
         {
 
-            var sp = frm_main.GetNearestStudyPoints(arg2);
+            var sp = frm_main.GetNearestStudyPoints(pickedPoint);
             if (sp != null)
             {
                 // A snapped study point is stored in the order N, E, Z, as its survey coordinates.
@@ -90,9 +90,9 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             {
                 // A point not on any study point is stored as (Y, X, Z), in the same
                 // northing-first order as study points.
-                coordinates.Add(new Coordinate(arg2.Y, arg2.X, arg2.Z));
+                coordinates.Add(new Coordinate(pickedPoint.Y, pickedPoint.X, pickedPoint.Z));
             }
-            pickPoints.Add(frm_main.DrawSupportPoint(arg2, Brushes.LightGreen));
+            pickPoints.Add(frm_main.DrawSupportPoint(pickedPoint, Brushes.LightGreen));
             // The finish hint appears only from the fourth point on.
             if (coordinates.Count>3)
             {

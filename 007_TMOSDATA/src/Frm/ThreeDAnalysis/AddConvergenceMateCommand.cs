@@ -47,22 +47,22 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         /// 选中点
         /// </summary>
         /// <param name="arg2"></param>
-        private void GetPointCallBack(Point3D arg2)
+        private void GetPointCallBack(Point3D pickedPoint)
         {
             // Only study points count; clicks that hit no study point are ignored.
-            var sp=frm_main.GetNearestStudyPoints(arg2);
+            var sp=frm_main.GetNearestStudyPoints(pickedPoint);
             if (sp==null)
             {
                 return;
             }
-            frm_main.HightLigthPoint(arg2);
+            frm_main.HightLigthPoint(pickedPoint);
             // An empty ConvergenceMate1 means this is the first pick. The pair state is kept on
             // frm_main.BLL, not in this command.
             if (frm_main.BLL.ConvergenceMate1==null)
             {
                 frm_main.BLL.ConvergenceMate1 = sp;
                 frm_main.MessageShow(FormatHelper.GetWord("Pick") + sp.POINT_NAME+","+ FormatHelper.GetWord("PickSecondPointByMouseTips"));
-                pickPoint= frm_main.DrawSupportPoint(arg2, Brushes.LightGreen);
+                pickPoint= frm_main.DrawSupportPoint(pickedPoint, Brushes.LightGreen);
             }
             else
             {

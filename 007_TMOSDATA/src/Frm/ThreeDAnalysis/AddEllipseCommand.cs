@@ -74,10 +74,10 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         /// 选中点
         /// </summary>
         /// <param name="arg2"></param>
-        private void GetPointCallBack(Point3D arg2)
+        private void GetPointCallBack(Point3D pickedPoint)
         {
 
-            var sp = frm_main.GetNearestStudyPoints(arg2);
+            var sp = frm_main.GetNearestStudyPoints(pickedPoint);
             if (sp != null)
             {
                 coordinates.Add(new Coordinate (sp.N,sp.E,sp.Z));
@@ -88,9 +88,9 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             {
                 // A free click is stored as (Y, X, Z), matching the N, E, Z order used for study
                 // points.
-                coordinates.Add(new Coordinate(arg2.Y, arg2.X, arg2.Z));
+                coordinates.Add(new Coordinate(pickedPoint.Y, pickedPoint.X, pickedPoint.Z));
             }
-            pickPoints.Add(frm_main.DrawSupportPoint(arg2, Brushes.LightGreen));
+            pickPoints.Add(frm_main.DrawSupportPoint(pickedPoint, Brushes.LightGreen));
             // The finish hint appears only once more than three points have been picked.
             if (coordinates.Count>3)
             {

@@ -67,9 +67,9 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         }
 
         List<Coordinate> coordinates = new List<Coordinate>();
-        private void GetPointCallBack(System.Windows.Media.Media3D.Point3D arg2)
+        private void GetPointCallBack(System.Windows.Media.Media3D.Point3D pickedPoint)
         {
-            var nearestStudyPoint = this.frm_main.GetNearestStudyPoints(arg2);
+            var nearestStudyPoint = this.frm_main.GetNearestStudyPoints(pickedPoint);
             if (nearestStudyPoint != null)
             {
                 // A hit near a study point snaps to its stored N, E, Z rather than the raw click
@@ -81,9 +81,9 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             {
                 // Without a nearby study point the raw click is used, mapping scene Y to N and
                 // scene X to E.
-                coordinates.Add(new Coordinate(arg2.Y, arg2.X, arg2.Z));
+                coordinates.Add(new Coordinate(pickedPoint.Y, pickedPoint.X, pickedPoint.Z));
             }
-            pickPoints.Add(frm_main.DrawSupportPoint(arg2, Brushes.LightGreen));
+            pickPoints.Add(frm_main.DrawSupportPoint(pickedPoint, Brushes.LightGreen));
             // The hint to finish only appears from the fourth picked point on.
             if (coordinates.Count > 3)
             {

@@ -46,16 +46,16 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             this.frm_main.ExecuteCommand(new NoneCommand(this.frm_main));
         }
 
-        private void GetPointCallBack(Point3D arg2)
+        private void GetPointCallBack(Point3D pickedPoint)
         {
-            var nearestStudyPoint = this.frm_main.GetNearestStudyPoints(arg2);
+            var nearestStudyPoint = this.frm_main.GetNearestStudyPoints(pickedPoint);
             // Set even when it is null, so a miss clears the previous selection.
             frm_main.BLL.SelectedUnAddedSp = nearestStudyPoint;
             if (nearestStudyPoint == null)
             {
                 return;
             }
-            frm_main.HightLigthPoint(arg2);
+            frm_main.HightLigthPoint(pickedPoint);
             frm_main.MessageShow(FormatHelper.GetWord("Pick") + nearestStudyPoint.POINT_NAME);
             // Runs only after a study point is found near the click.
             frm_main.BLL.AddPointToProjectLine();

@@ -53,11 +53,11 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
 
         }
 
-        private void GetPointCallBack(Point3D arg2)
+        private void GetPointCallBack(Point3D pickedPoint)
         {
             // A nearby study point wins over a support point, and a support point wins over the
             // raw clicked position. The same order applies to both ends.
-            StudyPoint sp = frm_main.GetNearestStudyPoints(arg2);
+            StudyPoint sp = frm_main.GetNearestStudyPoints(pickedPoint);
             if (pickPoint==null)
             {
                 if(sp!=null)
@@ -65,32 +65,32 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
                     frm_main.BLL.StartN = sp.N;
                     frm_main.BLL.StartE = sp.E;
                     frm_main.BLL.StartZ = sp.Z;
-                    frm_main.HightLigthPoint(arg2);
+                    frm_main.HightLigthPoint(pickedPoint);
                     frm_main.MessageShow(QuariLor.FormatHelper.GetWord("Pick") + sp.POINT_NAME + "," + QuariLor.FormatHelper.GetWord("PickSecondPointByMouseTips") + "," + QuariLor.FormatHelper.GetWord("DoubleClickToExist"));
                 }
                 else
                 {
-                    Point3D? p = frm_main.GetNearestSupportPoint(arg2);
+                    Point3D? p = frm_main.GetNearestSupportPoint(pickedPoint);
                     if(!p.HasValue)
                     {
                         // The view's X and Y map to E and N, so a raw click is stored as N=Y, E=X.
-                        frm_main.BLL.StartN = arg2.Y;
-                        frm_main.BLL.StartE = arg2.X;
-                        frm_main.BLL.StartZ = arg2.Z;
+                        frm_main.BLL.StartN = pickedPoint.Y;
+                        frm_main.BLL.StartE = pickedPoint.X;
+                        frm_main.BLL.StartZ = pickedPoint.Z;
                     }
                     else
                     {
                         frm_main.BLL.StartN = p.Value.Y;
                         frm_main.BLL.StartE = p.Value.X;
                         frm_main.BLL.StartZ = p.Value.Z;
-                        frm_main.HightLigthPoint(arg2);
+                        frm_main.HightLigthPoint(pickedPoint);
                     }
                     frm_main.MessageShow(QuariLor.FormatHelper.GetWord("PickSecondPointByMouseTips") + "," + QuariLor.FormatHelper.GetWord("DoubleClickToExist"));
                 }
                 // The marker is placed at the clicked position even when the stored start was
                 // snapped to a study or support point. Setting pickPoint makes the next click take
                 // the end-point branch.
-                pickPoint = frm_main.DrawSupportPoint(arg2, System.Windows.Media.Brushes.LightGreen);
+                pickPoint = frm_main.DrawSupportPoint(pickedPoint, System.Windows.Media.Brushes.LightGreen);
             }
             else
             {
@@ -103,19 +103,19 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
                 }
                 else
                 {
-                    Point3D? p = frm_main.GetNearestSupportPoint(arg2);
+                    Point3D? p = frm_main.GetNearestSupportPoint(pickedPoint);
                     if (!p.HasValue)
                     {
-                        frm_main.BLL.EndN = arg2.Y;
-                        frm_main.BLL.EndE = arg2.X;
-                        frm_main.BLL.EndZ = arg2.Z;
+                        frm_main.BLL.EndN = pickedPoint.Y;
+                        frm_main.BLL.EndE = pickedPoint.X;
+                        frm_main.BLL.EndZ = pickedPoint.Z;
                     }
                     else
                     {
                         frm_main.BLL.EndN = p.Value.Y;
                         frm_main.BLL.EndE = p.Value.X;
                         frm_main.BLL.EndZ = p.Value.Z;
-                        frm_main.HightLigthPoint(arg2);
+                        frm_main.HightLigthPoint(pickedPoint);
                     }
                 }
                 // AddProjectLine may return null. Then nothing is drawn, but the command still

@@ -215,10 +215,10 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         /// within the current capture range; otherwise the result is null. Points are compared as
         /// Coordinate with E as X and N as Y, matching RenderView_GetPointEvent.
         /// </summary>
-        public StudyPoint GetNearestStudyPoints(Point3D arg2)
+        public StudyPoint GetNearestStudyPoints(Point3D pickedPoint)
         {
             StudyPoint nearest = null;
-            Coordinate pick = new Coordinate { E = arg2.X, N = arg2.Y, Z = arg2.Z };
+            Coordinate pick = new Coordinate { E = pickedPoint.X, N = pickedPoint.Y, Z = pickedPoint.Z };
             double minDistance = double.MaxValue;
             foreach (var point in this.BLL.SelectDisplayStudyPoints)
             {

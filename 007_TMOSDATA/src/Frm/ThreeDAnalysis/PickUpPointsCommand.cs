@@ -50,12 +50,12 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         /// <summary>
         /// No duplicate check is made here, so picking the same study point twice adds it twice.
         /// </summary>
-        private void GetPointCallBack(Point3D arg2)
+        private void GetPointCallBack(Point3D pickedPoint)
         {
-            StudyPoint p = frm_main.GetNearestStudyPoints(arg2);
+            StudyPoint p = frm_main.GetNearestStudyPoints(pickedPoint);
             if (p == null)
                 return;
-            frm_main.HightLigthPoint(arg2);
+            frm_main.HightLigthPoint(pickedPoint);
             frm_main.MessageShow(FormatHelper.GetWord("Pick") + p.POINT_NAME + "," + FormatHelper.GetWord("DoubleClickToExist"));
             PickPoints.Add(p);
         }

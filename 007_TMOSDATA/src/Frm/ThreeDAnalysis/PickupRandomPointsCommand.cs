@@ -50,10 +50,10 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
             frm_main.ExecuteCommand(new NoneCommand(frm_main));
         }
 
-        private void GetPointCallBack(Point3D arg2)
+        private void GetPointCallBack(Point3D pickedPoint)
         {
-            frm_main.DrawSupportPoint(arg2, System.Windows.Media.Brushes.Yellow);
-            PickPoints.Add( arg2);
+            frm_main.DrawSupportPoint(pickedPoint, System.Windows.Media.Brushes.Yellow);
+            PickPoints.Add( pickedPoint);
         }
     }
 }
