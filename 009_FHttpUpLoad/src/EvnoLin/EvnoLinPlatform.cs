@@ -14,7 +14,7 @@ using TMOS_BLL.OperationBLL;
 using TMOS_BLL.UpLoadToPlatFrom;
 using TMOS_DAL.MODEL;
 
-namespace FHttpUpLoad.NewFolder1
+namespace FHttpUpLoad.EvnoLin
 {
 	/// <summary>
 	/// 自动化监测平台
