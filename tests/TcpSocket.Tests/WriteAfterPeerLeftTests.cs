@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TcpSocket.Tests
 {
-    public class WriteAfterPeerLeftTests21
+    public class WriteAfterPeerLeftTests
     {
         [Fact]
         public async Task VELVIVIKServer_write_after_the_peer_left_fails_without_a_crash()

@@ -14,7 +14,7 @@ namespace BLL2.Tests
     /// Issue 29 item 2: the move ranks of the Ch tools window's dSd chart (CHViewBLL.GetMoveRanks) and of the
     /// AlarmPointDistanceDiff Excel report, on one station reading P1-P5 on both faces in three cycles.
     /// </summary>
-    public class MoveRankTests29
+    public class MoveRankTests
     {
         [Fact]
         public void Move_ranks_give_the_pair_distance_changes_of_a_point_that_moved()

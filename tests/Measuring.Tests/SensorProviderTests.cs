@@ -9,7 +9,7 @@ using Xunit;
 namespace Measuring.Tests
 {
     /// <summary>The allavo sensor box on the instrument's line, chosen for the instrument as its temperature/pressure and wind provider.</summary>
-    public class SensorProviderTests21 : Site
+    public class SensorProviderTests : Site
     {
         [Fact(Timeout = 120000)]
         public async Task The_stored_sensor_providers_read_the_sensor_box()

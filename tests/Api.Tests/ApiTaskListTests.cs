@@ -12,10 +12,10 @@ namespace Api.Tests
 {
     /// <summary>The API's task list after a project switch, and its answer for an unknown project.</summary>
     [Collection("measuring")]
-    public class ApiTaskListTests29
+    public class ApiTaskListTests
     {
         readonly Measuring m;
-        public ApiTaskListTests29(Measuring m) { this.m = m; }
+        public ApiTaskListTests(Measuring m) { this.m = m; }
 
         static IService Service(string url) => TMOSService.GetService().Single(s => s.URL == url);
 

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TcpSocket.Tests
 {
-    public class StopTests37
+    public class StopTests
     {
         [Fact]
         public async Task Server_stop_refuses_a_client_that_dials_again_as_its_session_closes()

@@ -10,7 +10,7 @@ using Xunit;
 namespace BLL.Tests
 {
     /// <summary>Issue 23 item 6: a window's Refresh run twice shows each entry once.</summary>
-    public class RefreshTwiceTests23
+    public class RefreshTwiceTests
     {
         [Fact]
         public async Task Centring_correction_and_report_export_windows_list_each_entry_once_after_a_second_refresh()

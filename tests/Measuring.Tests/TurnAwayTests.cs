@@ -11,7 +11,7 @@ using Xunit;
 namespace Measuring.Tests
 {
     /// <summary>A single-station task ended through RunningBLL parks the instrument it held (BaseTS.Release, issue 29).</summary>
-    public class TurnAwayTests29 : Site
+    public class TurnAwayTests : Site
     {
         [Fact(Timeout = 300000)]
         public async Task The_instrument_is_turned_away_when_its_task_ends()

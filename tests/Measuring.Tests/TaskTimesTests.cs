@@ -7,7 +7,7 @@ using Xunit;
 namespace Measuring.Tests
 {
     /// <summary>A task added over the API (/Task/AddOrUpdate) is listed back (/Task/ListAll) with the times it was given.</summary>
-    public class TaskTimesTests21 : Site
+    public class TaskTimesTests : Site
     {
         [Fact(Timeout = 120000)]
         public async Task A_task_added_with_two_times_lists_two()

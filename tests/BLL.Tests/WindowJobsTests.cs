@@ -16,7 +16,7 @@ namespace BLL.Tests
     /// Jobs of T-MOS-DATA windows run through the calls the windows make: the project page's repair button,
     /// the traverse reports of the Excel export window (Frm_OutputExcelChoose).
     /// </summary>
-    public class WindowJobsTests22
+    public class WindowJobsTests
     {
         [Fact]
         public async Task Project_page_repair_brings_back_a_lost_column_of_a_project_opened_in_this_process()

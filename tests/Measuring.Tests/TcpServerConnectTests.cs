@@ -11,7 +11,7 @@ using Xunit;
 namespace Measuring.Tests
 {
     /// <summary>An instrument linked in TCP-server mode: the program listens, the stand-in connects to it (as a DTU set up as a client does).</summary>
-    public class TcpServerConnectTests21 : Site
+    public class TcpServerConnectTests : Site
     {
         [Fact(Timeout = 120000)]
         public async Task A_tcp_server_instrument_is_initialised_without_a_timeout()

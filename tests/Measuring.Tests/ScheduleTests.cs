@@ -16,7 +16,7 @@ namespace Measuring.Tests
     /// after its last cycle, the instrument is powered off and on between cycles, the temperature/pressure step
     /// leads on to the cycle, and a cycle with a point that cannot be found is stored.
     /// </summary>
-    public class ScheduleTests20 : Site
+    public class ScheduleTests : Site
     {
         /// <summary>Station ST1 with P1 (the base direction) and P2 learnt from it, team and task "T1"
         /// with the setting given and, unless null, a schedule of these time tasks.</summary>

@@ -12,7 +12,7 @@ namespace BLL2.Tests
     /// Issue 45: the tunnel's automatic sections over a single ring of points, and a point saved into a
     /// project other than the current one joining that project's teams.
     /// </summary>
-    public class OperationTests45
+    public class OperationTests
     {
         [Fact]
         public void A_tunnel_with_a_single_ring_of_points_gets_one_section_at_the_start_mileage()

@@ -13,7 +13,7 @@ namespace BLL2.Tests
     /// property; every such path must name properties the BLL type really has, or the control shows
     /// and writes nothing.
     /// </summary>
-    public class ViewBindingPathTests26
+    public class ViewBindingPathTests
     {
         [Fact]
         public void Every_BLL_binding_path_of_the_T_MOS_DATA_views_names_real_properties()

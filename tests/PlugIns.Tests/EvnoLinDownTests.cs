@@ -11,7 +11,7 @@ namespace PlugIns.Tests
     /// Issue 29 item 5: EvnoLinPlatform with nothing listening at its address must fail the upload (so the
     /// after-cycle handler writes a failure record and resends the cycle), not answer success.
     /// </summary>
-    public class EvnoLinDownTests29
+    public class EvnoLinDownTests
     {
         [Fact]
         public async Task EvnoLinFailsWhenItsPlatformIsDown()

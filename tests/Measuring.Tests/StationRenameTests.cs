@@ -6,7 +6,7 @@ using Xunit;
 namespace Measuring.Tests
 {
     /// <summary>Issue 45: the station window refuses to rename the selected station to a name another point has.</summary>
-    public class StationRenameTests45 : Site
+    public class StationRenameTests : Site
     {
         [Fact(Timeout = 300000)]
         public async Task A_station_renamed_to_another_points_name_is_not_saved()

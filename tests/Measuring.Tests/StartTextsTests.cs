@@ -8,7 +8,7 @@ namespace Measuring.Tests
     /// The texts the measuring side's start (T-MOS.exe) registers: the start is run in an application domain of
     /// its own (it stops at the licence check), then the API answers an unknown project there.
     /// </summary>
-    public class StartTextsTests21
+    public class StartTextsTests
     {
         static void AskForAnUnknownProject()
         {

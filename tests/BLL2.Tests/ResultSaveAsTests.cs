@@ -14,7 +14,7 @@ namespace BLL2.Tests
     /// Issue 45: the result-data output window's Hunan format over a range of cycles writes one file
     /// per cycle.
     /// </summary>
-    public class ResultSaveAsTests45
+    public class ResultSaveAsTests
     {
         [Fact]
         public async Task Hunan_output_over_two_cycles_keeps_a_file_for_each_cycle()

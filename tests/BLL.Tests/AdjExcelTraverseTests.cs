@@ -13,7 +13,7 @@ using Xunit;
 namespace BLL.Tests
 {
     /// <summary>The classic adjustment report (AdjExcel) of an attached traverse, from the report window's job.</summary>
-    public class AdjExcelTraverseTests29
+    public class AdjExcelTraverseTests
     {
         readonly DBSetting account = ProjectDb.Account(DBSetting.DBTYPE_MYSQL);
 

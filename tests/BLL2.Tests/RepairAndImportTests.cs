@@ -14,7 +14,7 @@ namespace BLL2.Tests
     /// Issue 45: the station records repair of the data window (CycInfoController) and the import of
     /// traverse results into a project (MainBLL.AddSpToProject).
     /// </summary>
-    public class RepairAndImportTests45
+    public class RepairAndImportTests
     {
         [Fact]
         public async Task Repair_adds_the_missing_station_record_of_every_cycle_up_to_the_last()

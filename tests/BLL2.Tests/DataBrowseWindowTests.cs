@@ -17,7 +17,7 @@ namespace BLL2.Tests
     /// Issue 23 items 1, 3, 4, 5: the F test, the regression curves, space convergence and the raw-data
     /// replacement window, each through its window's call; expected values from scipy/numpy or by hand.
     /// </summary>
-    public class PlainSlipTests23
+    public class DataBrowseWindowTests
     {
         [Fact]
         public void The_F_test_tests_big_over_small_with_the_big_ones_freedom_first()
