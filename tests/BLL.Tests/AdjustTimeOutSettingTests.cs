@@ -7,7 +7,7 @@ using Xunit;
 namespace BLL.Tests
 {
     /// <summary>
-    /// Issue 23 item 7: the analysis time-out set in the settings window is kept in the config file, as the search limit beside it is.
+    /// The analysis time-out set in the settings window is kept in the config file, as the search limit beside it is.
     /// </summary>
     public class AdjustTimeOutSettingTests
     {

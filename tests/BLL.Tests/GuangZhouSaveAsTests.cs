@@ -12,7 +12,7 @@ using Xunit;
 namespace BLL.Tests
 {
     /// <summary>
-    /// Issue 23 item 9: the Guangzhou raw-data save-as (both observation methods) over cycles 1-3, from the raw-data
+    /// The Guangzhou raw-data save-as (both observation methods) over cycles 1-3, from the raw-data
     /// output window's job: a file per cycle, and the answer is success.
     /// </summary>
     public class GuangZhouSaveAsTests

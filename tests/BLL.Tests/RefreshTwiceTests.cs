@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BLL.Tests
 {
-    /// <summary>Issue 23 item 6: a window's Refresh run twice shows each entry once.</summary>
+    /// <summary>A window's Refresh run twice shows each entry once.</summary>
     public class RefreshTwiceTests
     {
         [Fact]

@@ -14,7 +14,7 @@ using Xunit;
 namespace BLL2.Tests
 {
     /// <summary>
-    /// Issue 23 items 1, 3, 4, 5: the F test, the regression curves, space convergence and the raw-data
+    /// The F test, the regression curves, space convergence and the raw-data
     /// replacement window, each through its window's call; expected values from scipy/numpy or by hand.
     /// </summary>
     public class DataBrowseWindowTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace BLL2.Tests
 {
     /// <summary>
-    /// Issue 29 item 2: the move ranks of the Ch tools window's dSd chart (CHViewBLL.GetMoveRanks) and of the
+    /// The move ranks of the Ch tools window's dSd chart (CHViewBLL.GetMoveRanks) and of the
     /// AlarmPointDistanceDiff Excel report, on one station reading P1-P5 on both faces in three cycles.
     /// </summary>
     public class MoveRankTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace BLL2.Tests
 {
     /// <summary>
-    /// Issue 45: the tunnel's automatic sections over a single ring of points, and a point saved into a
+    /// The tunnel's automatic sections over a single ring of points, and a point saved into a
     /// project other than the current one joining that project's teams.
     /// </summary>
     public class OperationTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace BLL2.Tests
 {
     /// <summary>
-    /// Issue 45: the station records repair of the data window (CycInfoController) and the import of
+    /// The station records repair of the data window (CycInfoController) and the import of
     /// traverse results into a project (MainBLL.AddSpToProject).
     /// </summary>
     public class RepairAndImportTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace BLL2.Tests
 {
     /// <summary>
-    /// Issue 45: the result-data output window's Hunan format over a range of cycles writes one file
+    /// The result-data output window's Hunan format over a range of cycles writes one file
     /// per cycle.
     /// </summary>
     public class ResultSaveAsTests

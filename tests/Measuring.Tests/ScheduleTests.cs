@@ -12,7 +12,7 @@ using Xunit;
 namespace Measuring.Tests
 {
     /// <summary>
-    /// A single-station task run by RunningBLL on the stand-in through its schedule (issue 20): the task ends
+    /// A single-station task run by RunningBLL on the stand-in through its schedule: the task ends
     /// after its last cycle, the instrument is powered off and on between cycles, the temperature/pressure step
     /// leads on to the cycle, and a cycle with a point that cannot be found is stored.
     /// </summary>

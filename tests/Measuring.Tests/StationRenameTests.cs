@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Measuring.Tests
 {
-    /// <summary>Issue 45: the station window refuses to rename the selected station to a name another point has.</summary>
+    /// <summary>The station window refuses to rename the selected station to a name another point has.</summary>
     public class StationRenameTests : Site
     {
         [Fact(Timeout = 300000)]

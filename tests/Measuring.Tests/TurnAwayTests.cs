@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Measuring.Tests
 {
-    /// <summary>A single-station task ended through RunningBLL parks the instrument it held (BaseTS.Release, issue 29).</summary>
+    /// <summary>A single-station task ended through RunningBLL parks the instrument it held (BaseTS.Release).</summary>
     public class TurnAwayTests : Site
     {
         [Fact(Timeout = 300000)]

@@ -8,7 +8,7 @@ using Xunit;
 namespace PlugIns.Tests
 {
     /// <summary>
-    /// Issue 29 item 5: EvnoLinPlatform with nothing listening at its address must fail the upload (so the
+    /// EvnoLinPlatform with nothing listening at its address must fail the upload (so the
     /// after-cycle handler writes a failure record and resends the cycle), not answer success.
     /// </summary>
     public class EvnoLinDownTests

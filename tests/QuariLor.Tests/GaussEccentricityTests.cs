@@ -3,7 +3,7 @@ using Xunit;
 
 namespace QuariLor.Tests
 {
-    /// <summary>Issue 23 item 2: the Gauss projection off the central meridian.</summary>
+    /// <summary>The Gauss projection off the central meridian.</summary>
     public class GaussEccentricityTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Viewers.Tests
 {
     /// <summary>
-    /// Issue 23 item 11: a DXF 3DFACE triangle (its fourth vertex repeating the third) becomes a three-vertex face of the PLY.
+    /// A DXF 3DFACE triangle (its fourth vertex repeating the third) becomes a three-vertex face of the PLY.
     /// </summary>
     public class Dxf2PlyTriangleTests
     {
