@@ -23,7 +23,7 @@ namespace Api.Tests
         public async Task After_a_project_switch_ListAll_gives_the_projects_own_tasks()
         {
             // another project (task TJ) opened and its lists loaded, then the API's project opened again
-            const string db = "i29c_other";
+            const string db = "apitest_other";
             var account = DBSetting.GetSetting();
             Assert.True(FreeSqlHelper.CreateDbWhileDbNoExisted(db, account).IsSuccess);
             Assert.True(MDbStructure.Structure(db, account, null));
@@ -50,10 +50,10 @@ namespace Api.Tests
         public async Task An_unknown_project_is_named_in_the_answer()
         {
             var texts = TsControlor.TSCSTR.Initial; // the program registers its texts at start
-            var list = await Service("/Task/ListAll").Action("{\"ProjectName\":\"none29\"}");
-            var delete = await Service("/Station/DeleteTemp").Action("{\"ProjectName\":\"none29\",\"StationName\":\"S1\"}");
-            Assert.Equal("项目none29不存在", list.ErrorMsg);
-            Assert.Equal("项目none29不存在", delete.ErrorMsg);
+            var list = await Service("/Task/ListAll").Action("{\"ProjectName\":\"NoSuchProject\"}");
+            var delete = await Service("/Station/DeleteTemp").Action("{\"ProjectName\":\"NoSuchProject\",\"StationName\":\"S1\"}");
+            Assert.Equal("项目NoSuchProject不存在", list.ErrorMsg);
+            Assert.Equal("项目NoSuchProject不存在", delete.ErrorMsg);
         }
     }
 }

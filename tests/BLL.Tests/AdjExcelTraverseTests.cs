@@ -20,8 +20,8 @@ namespace BLL.Tests
         [Fact]
         public async Task Classic_adjustment_report_of_an_attached_traverse_lists_the_known_sides_without_their_error()
         {
-            var db = ProjectDb.CreateProject("i29f_blltest_adjexcel", account);
-            var dir = Path.Combine(Path.GetTempPath(), "i29f_blltest_adjexcel");
+            var db = ProjectDb.CreateProject("blltest_adjexcel", account);
+            var dir = Path.Combine(Path.GetTempPath(), "blltest_adjexcel");
             Directory.CreateDirectory(dir);
             try
             {

@@ -22,8 +22,8 @@ namespace BLL.Tests
         [Fact]
         public async Task Guangzhou_save_as_over_a_range_of_cycles_succeeds_with_a_file_per_cycle()
         {
-            var db = ProjectDb.CreateProject("blltest_i23b_guangzhou", account);
-            var dir = Path.Combine(Path.GetTempPath(), "blltest_i23b_guangzhou");
+            var db = ProjectDb.CreateProject("blltest_guangzhou", account);
+            var dir = Path.Combine(Path.GetTempPath(), "blltest_guangzhou");
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
             Directory.CreateDirectory(dir);
             try

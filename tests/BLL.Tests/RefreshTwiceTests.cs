@@ -16,7 +16,7 @@ namespace BLL.Tests
         public async Task Centring_correction_and_report_export_windows_list_each_entry_once_after_a_second_refresh()
         {
             var account = ProjectDb.Account(DBSetting.DBTYPE_MYSQL);
-            var db = ProjectDb.CreateProject("blltest_i23a_refresh", account);
+            var db = ProjectDb.CreateProject("blltest_refresh", account);
             try
             {
                 ReportFamilyTests.ProgramStart();

@@ -22,7 +22,7 @@ namespace BLL.Tests
         public async Task Project_page_repair_brings_back_a_lost_column_of_a_project_opened_in_this_process()
         {
             var account = DBSetting.GetSetting();
-            var db = ProjectDb.CreateProject("blltest_i22_repair", account);
+            var db = ProjectDb.CreateProject("blltest_pagerepair", account);
             try
             {
                 var pj = new TMOSProject { ProjectName = "R", DBName = db };
@@ -44,8 +44,8 @@ namespace BLL.Tests
         public async Task Excel_export_window_writes_the_traverse_reports()
         {
             var account = ProjectDb.Account(DBSetting.DBTYPE_MYSQL);
-            var db = ProjectDb.CreateProject("blltest_i22_traverse", account);
-            var dir = Path.Combine(Path.GetTempPath(), "blltest_i22_traverse");
+            var db = ProjectDb.CreateProject("blltest_traverse_reports", account);
+            var dir = Path.Combine(Path.GetTempPath(), "blltest_traverse_reports");
             Directory.CreateDirectory(dir);
             try
             {

@@ -36,7 +36,7 @@ namespace BLL2.Tests
         [Fact]
         public void Regression_curves_of_order_1_2_3_are_each_their_own_fit()
         {
-            using (var p = new Project("i23a_lq"))
+            using (var p = new Project("bll2test_lqorders"))
             {
                 var sp = new StudyPoint { POINT_NAME = "P" };
                 Assert.True(new StudyPointBLL(p.Proj.DBName).Add(sp));
@@ -73,7 +73,7 @@ namespace BLL2.Tests
         [Fact]
         public void Space_convergence_compares_every_pair_with_the_previous_cycle_or_with_the_base()
         {
-            using (var p = new Project("i23a_conv"))
+            using (var p = new Project("bll2test_spaceconv"))
             {
                 // P-Q and R-S 10 m apart east-west; Q moves west 3 then 5 mm, S 1 then 4 mm (cycles 2, 3)
                 var sps = AdjustCycleTests.AddPoints(p, ("Q", 1050, 1070, 101.2, false), ("R", 1040, 1040, 100.8, false), ("S", 1040, 1050, 100.8, false));
@@ -114,7 +114,7 @@ namespace BLL2.Tests
         [Fact]
         public void Raw_data_replacement_pre_ticks_only_stations_set_up_in_the_cycle()
         {
-            using (var p = new Project("i23a_repl"))
+            using (var p = new Project("bll2test_replace"))
             {
                 var spbll = new StudyPointBLL(p.Proj.DBName);
                 var sps = new[]

@@ -71,7 +71,7 @@ namespace BLL2.Tests
         [Fact]
         public void Automatic_completion_fills_only_the_days_from_the_chosen_start_date()
         {
-            using (var p = new Project("bll2test_i25_complete"))
+            using (var p = new Project("bll2test_autocomplete"))
             {
                 var spbll = new StudyPointBLL(p.Proj.DBName);
                 var st = new StudyPoint { POINT_NAME = "ST", IsStation = true };

@@ -19,9 +19,9 @@ namespace BLL2.Tests
         [Fact]
         public void Move_ranks_give_the_pair_distance_changes_of_a_point_that_moved()
         {
-            using (var p = new Project("i29b_moverank"))
+            using (var p = new Project("bll2test_moverank"))
             {
-                var dir = Path.Combine(Path.GetTempPath(), "i29b_moverank");
+                var dir = Path.Combine(Path.GetTempPath(), "bll2test_moverank");
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
                 Directory.CreateDirectory(dir);
                 // station at N0 E0 Z0; P3 moved +12 mm N, +16 mm E, -10 mm Z by cycle 3

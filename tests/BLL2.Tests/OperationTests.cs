@@ -17,7 +17,7 @@ namespace BLL2.Tests
         [Fact]
         public void A_tunnel_with_a_single_ring_of_points_gets_one_section_at_the_start_mileage()
         {
-            using (var p = new Project("bll2test_g3_onering"))
+            using (var p = new Project("bll2test_onering"))
             {
                 // six points on a ring of radius 2 m across a tunnel running north: one cluster
                 var spbll = new StudyPointBLL(p.Proj.DBName);
@@ -38,8 +38,8 @@ namespace BLL2.Tests
         [Fact]
         public void A_point_saved_into_another_project_joins_that_projects_teams()
         {
-            using (var a = new Project("bll2test_g3_teams_a"))
-            using (var b = new Project("bll2test_g3_teams_b"))
+            using (var a = new Project("bll2test_teams_a"))
+            using (var b = new Project("bll2test_teams_b"))
             {
                 a.Proj.ProjectName = "A";
                 b.Proj.ProjectName = "B";

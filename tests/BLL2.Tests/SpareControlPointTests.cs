@@ -18,7 +18,7 @@ namespace BLL2.Tests
         [Fact]
         public void A_group_with_one_control_point_starts_from_the_spare_control_point()
         {
-            using (var p = new Project("bll2test_i25_spare"))
+            using (var p = new Project("bll2test_spare"))
             {
                 var spbll = new StudyPointBLL(p.Proj.DBName);
                 var s1 = new StudyPoint { POINT_NAME = "S1", N = 100, E = 100, Z = 10, IsControlPoint = true, IsStation = true };

@@ -22,7 +22,7 @@ namespace Measuring.Tests
         [Fact(Timeout = 300000)]
         public async Task Heartbeat_reply_and_api_state_of_an_answering_instrument()
         {
-            await OpenProjectAsync("i25_reply");
+            await OpenProjectAsync("mtest_reply");
             using (var station = new BehindModule())
             {
                 // an instrument with its communication module in use (the default), connected through ConnectionBLL

@@ -51,7 +51,7 @@ namespace Measuring.Tests
         [Fact(Timeout = 300000)]
         public async Task A_receive_task_acknowledges_batches_after_its_calculation_task_is_stopped()
         {
-            await OpenProjectAsync("i25_receive");
+            await OpenProjectAsync("mtest_receive");
             var db = Project.DBName;
             Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "ST", N = 1000, E = 1000, Z = 100, IsStation = true }));
             Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "P", N = 1050, E = 1060, Z = 100 }));
@@ -81,7 +81,7 @@ namespace Measuring.Tests
         [Fact(Timeout = 300000)]
         public async Task A_second_shorter_batch_is_stored_as_cycle_2()
         {
-            await OpenProjectAsync("i29e_receive");
+            await OpenProjectAsync("mtest_receive_short");
             var db = Project.DBName;
             Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "ST", N = 1000, E = 1000, Z = 100, IsStation = true }));
             Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "A", N = 1050, E = 1000, Z = 100 }));
@@ -120,7 +120,7 @@ namespace Measuring.Tests
         [Fact(Timeout = 300000)]
         public async Task A_batch_overlapping_its_stations_readings_in_the_cycle_is_reported_as_not_saved()
         {
-            await OpenProjectAsync("i43_saver");
+            await OpenProjectAsync("mtest_saver");
             var task = new TMOSTask { TaskName = "Receive", TaskType = TaskType.UniteSingleStDataReceiveTask };
             Assert.True(new TMOSTaskBLL(Project.DBName).Add(task));
             var saver = new TMOS_BLL.MsBLL.DefaultOrglDCollectionSaver(Project, task);

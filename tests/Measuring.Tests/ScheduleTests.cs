@@ -22,7 +22,7 @@ namespace Measuring.Tests
         /// with the setting given and, unless null, a schedule of these time tasks.</summary>
         async Task<TMOSTask> SetUpAsync(TMOSSetting setting, params TimeTask[] times)
         {
-            await OpenProjectAsync("mtest20");
+            await OpenProjectAsync("mtest_schedule");
             var ts = await ConnectAsync("TS1");
             var st = Main.SpBLL.AddOrUpdateStation(Project.DBName, "ST1", 1000, 2000, 50, 1.5, "TS1");
             Assert.True(st.IsSuccess, st.ErrorMessage);

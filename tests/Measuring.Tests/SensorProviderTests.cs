@@ -14,7 +14,7 @@ namespace Measuring.Tests
         [Fact(Timeout = 120000)]
         public async Task The_stored_sensor_providers_read_the_sensor_box()
         {
-            await OpenProjectAsync("mtest_sensors21");
+            await OpenProjectAsync("mtest_sensors");
             Station.Sensors = new SensorBox { Temperature = 12.5, Pressure = 1008.4, WindSpeed = 5.5 };
             var instrument = new Instrument
             {

@@ -12,7 +12,7 @@ namespace Measuring.Tests
     {
         static void AskForAnUnknownProject()
         {
-            var res = BaseService.GetModel<ProjectInfoArgs>("{\"ProjectName\":\"none21\"}", out _);
+            var res = BaseService.GetModel<ProjectInfoArgs>("{\"ProjectName\":\"NoSuchProject\"}", out _);
             AppDomain.CurrentDomain.SetData("answer", res.ErrorMessage);
         }
 
@@ -20,7 +20,7 @@ namespace Measuring.Tests
         public void After_the_start_an_API_error_answer_is_a_text_not_a_key()
         {
             var dir = AppDomain.CurrentDomain.BaseDirectory;
-            var domain = AppDomain.CreateDomain("start21", null, new AppDomainSetup { ApplicationBase = dir });
+            var domain = AppDomain.CreateDomain("start", null, new AppDomainSetup { ApplicationBase = dir });
             try
             {
                 Assert.Equal(1, domain.ExecuteAssembly(System.IO.Path.Combine(dir, "T-MOS.exe")));

@@ -11,7 +11,7 @@ namespace Measuring.Tests
         [Fact(Timeout = 300000)]
         public async Task A_station_renamed_to_another_points_name_is_not_saved()
         {
-            await OpenProjectAsync("mtest_g3_rename");
+            await OpenProjectAsync("mtest_rename");
             var st = Main.SpBLL.AddOrUpdateStation(Project.DBName, "ST1", 1000, 2000, 50, 1.5, "TS1");
             Assert.True(st.IsSuccess, st.ErrorMessage);
             Assert.True(new StudyPointBLL(Project.DBName).Add(new StudyPoint { POINT_NAME = "P1", N = 1010, E = 2010, Z = 50 }));

@@ -12,7 +12,7 @@ namespace Measuring.Tests
         [Fact(Timeout = 120000)]
         public async Task A_task_added_with_two_times_lists_two()
         {
-            await OpenProjectAsync("mtest_times21");
+            await OpenProjectAsync("mtest_times");
             var services = TMOSService.GetService();
             var add = await services.Single(s => s.URL == "/Task/AddOrUpdate").Action(
                 "{\"ProjectName\":\"" + Project.ProjectName + "\",\"Task\":{\"TaskName\":\"T21\",\"Times\":[{\"Hour\":8,\"Minute\":30},{\"Hour\":20,\"Minute\":0}]}}");

@@ -16,7 +16,7 @@ namespace Measuring.Tests
         [Fact(Timeout = 120000)]
         public async Task A_tcp_server_instrument_is_initialised_without_a_timeout()
         {
-            await OpenProjectAsync("mtest_tcpserver21");
+            await OpenProjectAsync("mtest_tcpserver");
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;

@@ -16,7 +16,7 @@ namespace Measuring.Tests
         [Fact(Timeout = 300000)]
         public async Task The_instrument_is_turned_away_when_its_task_ends()
         {
-            await OpenProjectAsync("i29a_turn");
+            await OpenProjectAsync("mtest_turn");
             await ConnectAsync("TS1");
             var st = Main.SpBLL.AddOrUpdateStation(Project.DBName, "ST1", 1000, 2000, 50, 1.5, "TS1");
             Assert.True(st.IsSuccess, st.ErrorMessage);
