@@ -33,7 +33,7 @@ namespace Measuring.Tests
             Assert.True(new WindSpeedProviderInfoBLL(Project.DBName).Add(new WindSpeedProviderInfo { InstrumentId = instrument.ID, ProviderName = "AllaVoWindSpeedProvider", MinReadTime = 2, MaxReadTime = 4, ReadInterval = 0 }));
             var res = await Main.ConnectionBLL.GetTs(Project, "TS1");
             Assert.True(res.IsSuccess, res.ErrorMessage);
-            var ts = (TMOS_BLL.Model.TMOSTS)res.Content;
+            var ts = res.Content;
             // the sensor shares the instrument's line: it is read once the connection's initialisation is done
             await InitialisedAsync();
 
