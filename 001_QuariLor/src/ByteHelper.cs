@@ -37,10 +37,10 @@ namespace QuariLor
             {
                 return bytes[0];
             }
-            short val1 = bytes[0];
+            short firstByte = bytes[0];
             // Only the last 8 bytes survive the shifts. Longer input drops its leading bytes, and
             // a high bit in the 8th-from-last byte makes the result negative.
-            long value = (val1 << 8) + bytes[1];
+            long value = (firstByte << 8) + bytes[1];
             for (var i = 2; i < bytes.Length; i++)
             {
                 value = (value << 8) + bytes[i];

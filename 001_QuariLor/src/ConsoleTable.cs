@@ -190,9 +190,9 @@ namespace QuariLor
                     {
                         if (startIndex + tlen > str.Length)
                             tlen = str.Length - startIndex;
-                        var str1 = str.Substring(startIndex, tlen);
+                        var cellPart = str.Substring(startIndex, tlen);
 
-                        sb.Append(str1);
+                        sb.Append(cellPart);
                     }
                     if (ColumnWidth - currentLene > 0)
                         sb.Append(new string(' ', ColumnWidth - currentLene));

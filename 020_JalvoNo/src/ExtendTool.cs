@@ -258,8 +258,8 @@ namespace JalvoNo
                 }
             }
             List<string> lstFiles = new List<string>();
-            int ii = 1;
-            string str1 = Path.GetFileNameWithoutExtension(saveFileName);
+            int partNo = 1;
+            string baseName = Path.GetFileNameWithoutExtension(saveFileName);
             foreach (var item in lstData)
             {
                 // Point names are taken from IndexOf, which finds the first equal array by
@@ -267,7 +267,7 @@ namespace JalvoNo
                 string pstring = ModelFileHelper.GetPLYString(item.Item2.Select(t => new GeoPoint(t) { Name = item.Item2.IndexOf(t).ToString() }).ToList(), item.Item3, new string[] { $"color {item.Item1}" });
                 // Files are named "<name>_partN.ply" with N counting from 1 in colour order.
                 // Existing files are overwritten.
-                string fileName = Path.Combine(dic, $"{str1}_part{ii++}.ply");
+                string fileName = Path.Combine(dic, $"{baseName}_part{partNo++}.ply");
                 try
                 {
                     // A write failure is swallowed, and that part is left out of the returned

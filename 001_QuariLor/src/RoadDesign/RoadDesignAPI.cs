@@ -813,13 +813,13 @@ namespace QuariLor.RoadDesign
             int brokenlinkcount = Broken_links_table.Count;
 
             // Preallocates enough rows for every grade, curve and broken-chain split, indexed by
-            // num. Unused rows are trimmed by GetRange at the end.
+            // rowCount. Unused rows are trimmed by GetRange at the end.
             for (int i = 0; i < Math.Max(100, 3 * pkcount + brokenlinkcount + 2); i++)
             {
                 Vertical_Element_table.Add(new VerDesignElement());
             }
 
-            int num = 0;//统计竖曲线数量
+            int rowCount = 0;//统计竖曲线数量
             // With only two PVIs there is no vertical curve, just one grade, split if a broken
             // chain falls inside it.
             if (pkcount == 2)
@@ -837,7 +837,7 @@ namespace QuariLor.RoadDesign
                 Vertical_Element_table[0][2] = x1;
                 Vertical_Element_table[0][3] = H0;
                 Vertical_Element_table[0][5] = slope0_1;
-                num++;
+                rowCount++;
 
                 for (int i = 0; i < brokenlinkcount; i++)
                 {
@@ -849,20 +849,20 @@ namespace QuariLor.RoadDesign
                         double lengthIntermittent = Broken_links_table[i][1];//断链长度
                         x1_0 -= lengthIntermittent - mileageIntermittent;
                         slope0_1 = y1_0 / x1_0;
-                        Vertical_Element_table[num - 1][5] = slope0_1;
-                        Vertical_Element_table[num - 1][2] = mileageIntermittent;
-                        double x1_disconnect = mileageIntermittent - Vertical_Element_table[num - 1][1];
-                        double disconnect_x_y = Vertical_Element_table[num - 1][3] + x1_disconnect * slope0_1;
-                        Vertical_Element_table[num - 1][2] = mileageIntermittent;
+                        Vertical_Element_table[rowCount - 1][5] = slope0_1;
+                        Vertical_Element_table[rowCount - 1][2] = mileageIntermittent;
+                        double x1_disconnect = mileageIntermittent - Vertical_Element_table[rowCount - 1][1];
+                        double disconnect_x_y = Vertical_Element_table[rowCount - 1][3] + x1_disconnect * slope0_1;
+                        Vertical_Element_table[rowCount - 1][2] = mileageIntermittent;
 
 
                         //第二个竖曲线要素
-                        Vertical_Element_table[num][0] = 0;
-                        Vertical_Element_table[num][1] = lengthIntermittent;
-                        Vertical_Element_table[num][2] = x1;
-                        Vertical_Element_table[num][3] = disconnect_x_y;
-                        Vertical_Element_table[num][5] = slope0_1;
-                        num++;
+                        Vertical_Element_table[rowCount][0] = 0;
+                        Vertical_Element_table[rowCount][1] = lengthIntermittent;
+                        Vertical_Element_table[rowCount][2] = x1;
+                        Vertical_Element_table[rowCount][3] = disconnect_x_y;
+                        Vertical_Element_table[rowCount][5] = slope0_1;
+                        rowCount++;
                     }
                 }
             }
@@ -936,42 +936,42 @@ namespace QuariLor.RoadDesign
                         double x1_disconnect = mileageIntermittent - x0;
                         var disconnect_y = H0 + x1_disconnect * Orthogonal_slope0_1;
                         //第一条
-                        Vertical_Element_table[num][0] = 0;
-                        Vertical_Element_table[num][1] = x0_1;
-                        Vertical_Element_table[num][2] = mileageIntermittent;
-                        Vertical_Element_table[num][3] = H0_1;
-                        Vertical_Element_table[num][5] = Orthogonal_slope0_1;
-                        num++;
+                        Vertical_Element_table[rowCount][0] = 0;
+                        Vertical_Element_table[rowCount][1] = x0_1;
+                        Vertical_Element_table[rowCount][2] = mileageIntermittent;
+                        Vertical_Element_table[rowCount][3] = H0_1;
+                        Vertical_Element_table[rowCount][5] = Orthogonal_slope0_1;
+                        rowCount++;
 
                         //第二条
-                        Vertical_Element_table[num][0] = 0;
-                        Vertical_Element_table[num][1] = lenghtIntermittent;
-                        Vertical_Element_table[num][2] = x1_1;
-                        Vertical_Element_table[num][3] = disconnect_y;
-                        Vertical_Element_table[num][5] = Orthogonal_slope0_1;
+                        Vertical_Element_table[rowCount][0] = 0;
+                        Vertical_Element_table[rowCount][1] = lenghtIntermittent;
+                        Vertical_Element_table[rowCount][2] = x1_1;
+                        Vertical_Element_table[rowCount][3] = disconnect_y;
+                        Vertical_Element_table[rowCount][5] = Orthogonal_slope0_1;
                     }
                     else
                     {
                         //第一条
-                        Vertical_Element_table[num][0] = 0;
-                        Vertical_Element_table[num][1] = x0_1;
-                        Vertical_Element_table[num][2] = x1_1;
-                        Vertical_Element_table[num][3] = H0_1;
-                        Vertical_Element_table[num][5] = Orthogonal_slope0_1;
+                        Vertical_Element_table[rowCount][0] = 0;
+                        Vertical_Element_table[rowCount][1] = x0_1;
+                        Vertical_Element_table[rowCount][2] = x1_1;
+                        Vertical_Element_table[rowCount][3] = H0_1;
+                        Vertical_Element_table[rowCount][5] = Orthogonal_slope0_1;
                     }
-                    // num moves on once for the single grade, or a second time after the
-                    // broken-chain split (the first num++ is inside that branch).
-                    num++;
+                    // rowCount moves on once for the single grade, or a second time after the
+                    // broken-chain split (the first rowCount++ is inside that branch).
+                    rowCount++;
                     //第三条
-                    Vertical_Element_table[num][0] = 1;
-                    Vertical_Element_table[num][1] = x1_1;
-                    Vertical_Element_table[num][2] = x1_2;
-                    Vertical_Element_table[num][3] = y1_1;
-                    Vertical_Element_table[num][4] = circle_verticals_radius1;
-                    Vertical_Element_table[num][5] = Orthogonal_slope0_1;
-                    Vertical_Element_table[num][6] = Orthogonal_slope1_1_2;
-                    Vertical_Element_table[num][7] = Tangent_length_1;
-                    num++;
+                    Vertical_Element_table[rowCount][0] = 1;
+                    Vertical_Element_table[rowCount][1] = x1_1;
+                    Vertical_Element_table[rowCount][2] = x1_2;
+                    Vertical_Element_table[rowCount][3] = y1_1;
+                    Vertical_Element_table[rowCount][4] = circle_verticals_radius1;
+                    Vertical_Element_table[rowCount][5] = Orthogonal_slope0_1;
+                    Vertical_Element_table[rowCount][6] = Orthogonal_slope1_1_2;
+                    Vertical_Element_table[rowCount][7] = Tangent_length_1;
+                    rowCount++;
 
                     circleDecimalOffset = Tangent_length_1;
                 }
@@ -981,10 +981,10 @@ namespace QuariLor.RoadDesign
                 double x1_n = Design_Vertical_Element_table[pkcount - 1][0];
                 double H0_n = Design_Vertical_Element_table[pkcount - 2][1];
                 double H1_n = Design_Vertical_Element_table[pkcount - 1][1];
-                // Row num−1 is the last vertical curve written by the loop; with pkcount > 2 the
+                // Row rowCount−1 is the last vertical curve written by the loop; with pkcount > 2 the
                 // loop runs at least once, so it exists.
-                double Tangent_length_0 = Vertical_Element_table[num - 1][7];
-                double y1_0 = Vertical_Element_table[num - 1][2];
+                double Tangent_length_0 = Vertical_Element_table[rowCount - 1][7];
+                double y1_0 = Vertical_Element_table[rowCount - 1][2];
 
                 double length_full2 = x1_n - x0_n;
 
@@ -1013,34 +1013,34 @@ namespace QuariLor.RoadDesign
                     double x1_disconnect = mileageIntermittentfinal - x0_n;
                     double disconnect_x_y = H0_n + x1_disconnect * Orthogonal_slope_final;
                     //第一条
-                    Vertical_Element_table[num][0] = 0;
-                    Vertical_Element_table[num][1] = y1_0;
-                    Vertical_Element_table[num][2] = mileageIntermittentfinal;
-                    Vertical_Element_table[num][3] = y1_0_x2;
-                    Vertical_Element_table[num][5] = Orthogonal_slope_final;
-                    num++;
+                    Vertical_Element_table[rowCount][0] = 0;
+                    Vertical_Element_table[rowCount][1] = y1_0;
+                    Vertical_Element_table[rowCount][2] = mileageIntermittentfinal;
+                    Vertical_Element_table[rowCount][3] = y1_0_x2;
+                    Vertical_Element_table[rowCount][5] = Orthogonal_slope_final;
+                    rowCount++;
                     //第二条
-                    Vertical_Element_table[num][0] = 0;
-                    Vertical_Element_table[num][1] = lenghtIntermittentfinal;
-                    Vertical_Element_table[num][2] = x1_n;
-                    Vertical_Element_table[num][3] = disconnect_x_y;
-                    Vertical_Element_table[num][5] = Orthogonal_slope_final;
-                    num++;
+                    Vertical_Element_table[rowCount][0] = 0;
+                    Vertical_Element_table[rowCount][1] = lenghtIntermittentfinal;
+                    Vertical_Element_table[rowCount][2] = x1_n;
+                    Vertical_Element_table[rowCount][3] = disconnect_x_y;
+                    Vertical_Element_table[rowCount][5] = Orthogonal_slope_final;
+                    rowCount++;
                 }
                 else
                 {
                     //第一条
-                    Vertical_Element_table[num][0] = 0;
-                    Vertical_Element_table[num][1] = y1_0;
-                    Vertical_Element_table[num][2] = x1_n;
-                    Vertical_Element_table[num][3] = y1_0_x2;
-                    Vertical_Element_table[num][5] = Orthogonal_slope_final;
-                    num++;
+                    Vertical_Element_table[rowCount][0] = 0;
+                    Vertical_Element_table[rowCount][1] = y1_0;
+                    Vertical_Element_table[rowCount][2] = x1_n;
+                    Vertical_Element_table[rowCount][3] = y1_0_x2;
+                    Vertical_Element_table[rowCount][5] = Orthogonal_slope_final;
+                    rowCount++;
                 }
             }
 
             //释放list
-            Vertical_Element_table = Vertical_Element_table.GetRange(0, num);
+            Vertical_Element_table = Vertical_Element_table.GetRange(0, rowCount);
             var lines = Vertical_Element_table.Select(t => t.ToVerLine()).ToList();
             for (int i = 0; i < lines.Count - 1; i++) lines[i].Next = lines[i + 1];
             return (lines, Vertical_Element_table);
@@ -2432,11 +2432,11 @@ namespace QuariLor.RoadDesign
             for (int i = 0; i < columns.Length; i++)
             {
                 nums[i] = 0;
-                if (!tryParse(columns[i].Trim(), out double num))
+                if (!tryParse(columns[i].Trim(), out double value))
                 {
                     return null;
                 }
-                nums[i] = num;
+                nums[i] = value;
             }
             return nums;
         }

@@ -9,9 +9,9 @@ namespace QuariLor.TIN
         /// </summary>
         public static double GetDistance(Point2d p1, Point2d p2)
         {
-            double num = p1.x - p2.x;
-            double num2 = p1.y - p2.y;
-            return Math.Sqrt(num * num + num2 * num2);
+            double dx = p1.x - p2.x;
+            double dy = p1.y - p2.y;
+            return Math.Sqrt(dx * dx + dy * dy);
         }
     }
 }

@@ -70,15 +70,15 @@ namespace QuariLor.TraverseNet.Adjust
 
             if (disOrderList.Count > 0)
             {
-                string str = string.Join(",", disOrderList.Select(s => s.StationName));
-                string str2 = string.Join(",", OrderList.Select(s => s.StationName));
+                string unjoinedNames = string.Join(",", disOrderList.Select(s => s.StationName));
+                string joinedNames = string.Join(",", OrderList.Select(s => s.StationName));
                 if (OrderList.Count > 0)
                 {
-                    this.risMsgBroadCast("警告：以下测站和" + str2 + "测站不能相接\r\n" + str);
+                    this.risMsgBroadCast("警告：以下测站和" + joinedNames + "测站不能相接\r\n" + unjoinedNames);
                 }
                 else
                 {
-                    this.risMsgBroadCast("警告：测站" + str + "没有测量公共点，也没有被其他测站测量，导致断开，不能推算。");
+                    this.risMsgBroadCast("警告：测站" + unjoinedNames + "没有测量公共点，也没有被其他测站测量，导致断开，不能推算。");
                 }
             }
             // Stations that could not be linked but sight at least two control points are still

@@ -119,7 +119,7 @@ namespace QuariLor.TraverseNet.Adjust
                     var dd = realvec.GetLenght();
                     dvsDic[item.Item1] = dd * 1000;
                 }
-                var num = nowPoints.Count;
+                var countBefore = nowPoints.Count;
                 var meanStdTuble = dvsDic.Values.MeanStandardDeviation();
                 var mean = meanStdTuble.Item1;
                 var meanError = 2 * meanStdTuble.Item2;
@@ -138,7 +138,7 @@ namespace QuariLor.TraverseNet.Adjust
                     nowPoints.RemoveAt(j);
                 }
                 i++;
-                if (num == nowPoints.Count || (!isUseIteration && i > 1))
+                if (countBefore == nowPoints.Count || (!isUseIteration && i > 1))
                 {
                     break;
                 }
@@ -1049,7 +1049,7 @@ namespace QuariLor.TraverseNet.Adjust
         private double LargeAnlge_SevenParameter_Adjustment(List<point> Point)
         {
             double tx = 0, ty = 0, tz = 0, k = 0, a = 0, b = 0, c = 0;
-            int num = 0;
+            int iterations = 0;
             int count = Point.Count;
             double[,] cov = new double[Point.Count * 3, Point.Count * 3];
             double mb = 0;
@@ -1065,9 +1065,9 @@ namespace QuariLor.TraverseNet.Adjust
                 P[i * 3 + 2, i * 3 + 2] = Point[i].PtZ;
             }
             int cycleNum = 0;
-            while (num < Math.Pow(10, 4))
+            while (iterations < Math.Pow(10, 4))
             {
-                num++;
+                iterations++;
                 var B = Matrix<double>.Build.Sparse(Point.Count * 3, 7);
                 var W = Matrix<double>.Build.Sparse(Point.Count * 3, 1);
                 Matrix<double> CurrPoint = Matrix<double>.Build.Sparse(3, 1);
