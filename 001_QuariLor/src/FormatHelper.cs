@@ -68,8 +68,7 @@ namespace QuariLor
             }
             // NORMAL_ANGLE packs the value as D.MMSS plus a tenth digit, e.g. 359.03572; SPA_ANGLE
             // gives 359°03′57.2″. Minutes and seconds are always padded to two digits.
-            var v = string.Format($"{sign}{d}{degreeChar}{m:00}{mimChar}{ms:00}{decimalSymbol}{dm}{secChar}");
-            return v;
+            return string.Format($"{sign}{d}{degreeChar}{m:00}{mimChar}{ms:00}{decimalSymbol}{dm}{secChar}");
         }
 
         /// <summary>

@@ -116,8 +116,7 @@ namespace QuariLor
         {
             Matrix<double> L = cholesky(A);
             Matrix<double> y = SolveOne(L, b);
-            Matrix<double> x = SolveTwo(L, y);
-            return x;
+            return SolveTwo(L, y);
         }
 
         /// <summary>
@@ -181,8 +180,7 @@ namespace QuariLor
                 }
                 result[i] = (y[i, 0] - sum) / L[i, i];
             }
-            Matrix<double> x = Matrix<double>.Build.DenseOfColumnArrays(new double[][] { result });
-            return x;
+            return Matrix<double>.Build.DenseOfColumnArrays(new double[][] { result });
         }
 
         /// <summary>
@@ -202,8 +200,7 @@ namespace QuariLor
                 }
                 result[i] = (b[i, 0] - sum) / L[i, i];
             }
-            Matrix<double> x = Matrix<double>.Build.DenseOfColumnArrays(new double[][] { result });
-            return x;
+            return Matrix<double>.Build.DenseOfColumnArrays(new double[][] { result });
         }
 
         /// <summary>

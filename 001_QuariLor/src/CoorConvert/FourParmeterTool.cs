@@ -119,8 +119,7 @@ namespace QuariLor.CoorConvert
             var mapMaxPotionX = mapPoints.Max(s => s.X);
             var mapMaxPotionY = mapPoints.Max(s => s.Y);
 
-            var r = GetScreenParmeties(screenWidth, screenHeight, mapMinPotionX, mapMinPotionY, mapMaxPotionX, mapMaxPotionY);
-            return r;
+            return GetScreenParmeties(screenWidth, screenHeight, mapMinPotionX, mapMinPotionY, mapMaxPotionX, mapMaxPotionY);
         }
 
         public static MapToScreenParmeties GetScreenParmeties(double screenWidth, double screenHeight, double minMapX, double minMapY, double maxMapX, double maxMapY)

@@ -400,8 +400,7 @@ namespace QuariLor.CoorConvert
         }
         public bool Initial(IEnumerable<IXY> mapPoints, double screenAcutalWidth, double screenAcutalHeight,double screenPadding=0 )
         {
-            var result=initial(mapPoints, screenAcutalWidth, screenAcutalHeight, screenPadding);
-            return result;
+            return initial(mapPoints, screenAcutalWidth, screenAcutalHeight, screenPadding);
         }
         //坐标转换
         /// <summary>

@@ -172,8 +172,7 @@ namespace QuariLor.Geometry
         }
         public new FmosTotalStation Move(double dx, double dy, double dz)
         {
-            var model = this.Move<FmosTotalStation>(new XYZ(dx, dy, dz));
-            return model;
+            return this.Move<FmosTotalStation>(new XYZ(dx, dy, dz));
         }
 
         /// <summary>

@@ -3210,8 +3210,7 @@ namespace QuariLor.RoadDesign
                 start += l;
             } while (Math.Abs(l) > 0.0001);
             l1 = VectorTool.GetDistance(pt.X, pt.Y, xi, yi);
-            var dL = new MileageBias() { Mileage = start, Bias = VectorTool.IsAtRightSize(yi - pt.Y, xi - pt.X, AngCoordCaculater.CaldE(pt.TangentAzimuth, 1), AngCoordCaculater.CaldN(pt.TangentAzimuth, 1)) ? l1 : -1 * l1 };
-            return dL;
+            return new MileageBias() { Mileage = start, Bias = VectorTool.IsAtRightSize(yi - pt.Y, xi - pt.X, AngCoordCaculater.CaldE(pt.TangentAzimuth, 1), AngCoordCaculater.CaldN(pt.TangentAzimuth, 1)) ? l1 : -1 * l1 };
 
         }
 

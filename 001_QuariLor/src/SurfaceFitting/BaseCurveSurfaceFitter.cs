@@ -137,8 +137,7 @@ namespace QuariLor.SurfaceFitting
             {
                 double e = t.E - x;
                 double n = t.N - y;
-                var d = Math.Sqrt(e * e + n * n);
-                return d;
+                return Math.Sqrt(e * e + n * n);
             }
 
             return coords;

@@ -580,8 +580,7 @@ namespace TraverseMxCadEditor
         private MxDrawPoint pickPoint()
         {
             MxDrawUtility utility = new MxDrawUtility();
-            MxDrawPoint p = utility.GetPoint(null, "点取一点");
-            return p;
+            return utility.GetPoint(null, "点取一点");
         }
 
         /// <summary>

@@ -36,8 +36,7 @@ namespace QuariLor.TraverseNet.Adjust
                     }
                 }
             }
-            TotalAdjResultPackage result = NEZInDirectAdjust(oneCopy, false);
-            return result;
+            return NEZInDirectAdjust(oneCopy, false);
         }
         /// <summary>
         /// 后方交会测试

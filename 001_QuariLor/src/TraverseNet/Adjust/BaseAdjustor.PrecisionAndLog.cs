@@ -441,8 +441,7 @@ namespace QuariLor.TraverseNet.Adjust
                           item.Z.ToString("F4")
                           );
             }
-            var str = tb.ToString();
-            return str;
+            return tb.ToString();
         }
 
         public static string DisplayCpsInfo(List<BaseApproximateValue> OneCYCPoints)
@@ -503,8 +502,7 @@ namespace QuariLor.TraverseNet.Adjust
                           item.ZPrioriAccuracy.ToString("F1")
                         );
             }
-            var str = tb.ToString();
-            return str;
+            return tb.ToString();
         }
 
         private string DisplayCpsNEInfo(List<BaseApproximateValue> OneCYCPoints)
@@ -543,8 +541,7 @@ namespace QuariLor.TraverseNet.Adjust
                           item.EPrioriAccuracy.ToString("F1")
                         );
             }
-            var str = tb.ToString();
-            return str;
+            return tb.ToString();
         }
 
         private string DisplayInversedNEZ(List<BaseApproximateValue> Cps, string stName)

@@ -129,8 +129,7 @@ namespace QuariLor.TraverseNet.Adjust
                 E = cp0.E + AngCoordCaculater.CaldE(d, Sl),
                 Z = Z
             };
-            var result = new CommonExecuteResult<Coordinate[]>(new Coordinate[] { c1, c2 });
-            return result;
+            return new CommonExecuteResult<Coordinate[]>(new Coordinate[] { c1, c2 });
         }
         /// <summary>
         /// 獲取測站點高程
@@ -976,8 +975,7 @@ namespace QuariLor.TraverseNet.Adjust
                 D = stSp3x3;
             }
             // Error propagation F·D·Fᵀ gives the 3×3 covariance of the target's N, E, Z.
-            var result = F * D * F.Transpose();
-            return result;
+            return F * D * F.Transpose();
         }
 
         [Description("计算点位的离散程度")]

@@ -45,8 +45,7 @@ namespace QuariLor.TraverseNet.Adjust
             // heights held by hdDatas, vdDatas, msps and the constraints stay scaled by 1000 after
             // this returns.
             Multipy(hdDatas, vdDatas, msps, appendConstrains, 1000);
-            var ret = GetWokingMatrixs(hdDatas, harDatas, vdDatas, msps, appendConstrains);
-            return ret;
+            return GetWokingMatrixs(hdDatas, harDatas, vdDatas, msps, appendConstrains);
         }
 
 
@@ -171,8 +170,7 @@ namespace QuariLor.TraverseNet.Adjust
             appendConstrains.RemoveAll(d => d.P1.IndexOfZ == -1 && d.P2.IndexOfZ == -1);
             SetDataValueIndex(new List<HarData>(), new List<HDData>(), vdDatas, appendConstrains);
             Multipy(new List<HDData>(), vdDatas, msps, appendConstrains, 1000);
-            var ret = GetWokingMatrixs(vdDatas, msps, appendConstrains);
-            return ret;
+            return GetWokingMatrixs(vdDatas, msps, appendConstrains);
         }
         /// <summary>
         /// The parameter count here is the number of free heights only, and no zero check is made

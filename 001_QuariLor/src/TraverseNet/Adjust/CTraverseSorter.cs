@@ -173,8 +173,7 @@ namespace QuariLor.TraverseNet.Adjust
             List<IPointInfo> ddps = msps.Where(c => c.IsDetailPoint).ToList();
             //从数据中剔除碎步点数据
             IEnumerable<IAdjData> pureAvgData = traverseLinePoint.Where(s => !ddps.Exists(t => t.POINT_NAME == s.POINT_NAME));
-            var trvDatas = GetTraverseDatas(pureAvgData, msps, instrumentPrecision, new List<TwoDCoordDiffConstrain>(), new List<BaseCenteringCorr>());
-            return trvDatas;
+            return GetTraverseDatas(pureAvgData, msps, instrumentPrecision, new List<TwoDCoordDiffConstrain>(), new List<BaseCenteringCorr>());
         }
 
         public TraverseDatas GetPureTraverseDatas(IEnumerable<IAdjData> datas, IEnumerable<IPointInfo> msps, IEnumerable<StInstrPrecision> instrumentPrecision,
@@ -771,8 +770,7 @@ namespace QuariLor.TraverseNet.Adjust
             // The result is the number of distinct points that link the two stations. Names are
             // counted once whether they come from common targets, coordinate-difference
             // constraints or centering corrections.
-            int rt = distnctPoint.Count;
-            return rt;
+            return distnctPoint.Count;
         }
 
         /// <summary>

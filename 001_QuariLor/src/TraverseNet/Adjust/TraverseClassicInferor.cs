@@ -403,8 +403,7 @@ namespace QuariLor.TraverseNet.Adjust
                     }
                 }
             }
-            var result = CommonExecuteResult.Success;
-            return result;
+            return CommonExecuteResult.Success;
         }
         /// <summary>
         /// 获取导线的类型，(闭合导线，附合导线，支导线）

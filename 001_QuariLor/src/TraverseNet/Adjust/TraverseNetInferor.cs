@@ -840,8 +840,7 @@ namespace QuariLor.TraverseNet.Adjust
                                                   if (!LogDetail) return;
                                                   AdjustLogMsgEvent?.Invoke(msg);
                                               };
-            var res = adjustor.NEZInDirectAdjust(pkg, false);
-            return res;
+            return adjustor.NEZInDirectAdjust(pkg, false);
         }
 
         private class CulStResult

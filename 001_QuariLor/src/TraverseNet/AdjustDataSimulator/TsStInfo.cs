@@ -134,8 +134,7 @@ namespace QuariLor.TraverseNet.AdjustDataSimulator
         {
             // MemberwiseClone copies references, so Dxyz and any event subscribers are shared with
             // the original.
-            TsStInfo str = (TsStInfo)this.MemberwiseClone();
-            return str;
+            return (TsStInfo)this.MemberwiseClone();
         }
     }
 }
