@@ -22,7 +22,7 @@ namespace QuariLor.Geometry
         /// </summary>
         public TMOSCoorsSys GetCoorsSys()
         {
-            return new TMOSCoorsSys((XYZ)YAxis.P1, (XYZ)YAxis.P1, (XYZ)YAxis.P2, (XYZ)XAxis.P1, (XYZ)XAxis.P2);
+            return new TMOSCoorsSys(YAxis.P1, YAxis.P1, YAxis.P2, XAxis.P1, XAxis.P2);
         }
 
         public FmosLine YAxis { set; get; }

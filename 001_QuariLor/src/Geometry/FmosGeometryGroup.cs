@@ -542,7 +542,7 @@ namespace QuariLor.Geometry
         {
             if (this.XAxis == null || this.YAxis == null)
                 return null;
-            return new TMOSCoorsSys((XYZ)this.YAxis.P1, (XYZ)this.YAxis.P1, (XYZ)this.YAxis.P2, (XYZ)this.XAxis.P1, (XYZ)this.XAxis.P2);
+            return new TMOSCoorsSys(this.YAxis.P1, this.YAxis.P1, this.YAxis.P2, this.XAxis.P1, this.XAxis.P2);
         }
     }
 }

@@ -359,9 +359,9 @@ namespace QuariLor.RoadDesign
 
                 //三个边对应的中点
 
-                var borderPts = new[] { XYExtend.GetCenter((XYZ)border.A, (XYZ)border.B),
-                                        XYExtend.GetCenter((XYZ)border.B, (XYZ)border.C),
-                                        XYExtend.GetCenter((XYZ)border.A, (XYZ)border.C)
+                var borderPts = new[] { XYExtend.GetCenter(border.A, border.B),
+                                        XYExtend.GetCenter(border.B, border.C),
+                                        XYExtend.GetCenter(border.A, border.C)
                                          };
 
                 //边界中点对应的几次，如果存在则两点是内部点，即相交的点所对应的边为内部边。同时该点就是新生成中线的起始点

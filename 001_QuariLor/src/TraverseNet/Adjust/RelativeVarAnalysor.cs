@@ -1126,7 +1126,7 @@ namespace QuariLor.TraverseNet.Adjust
                     b2 += inv[4, i] * curr3[i, 0];
                 }
                 dX = (BT * P * B).Inverse() * (BT * P * V);
-                cycleNum = (int)((V - B * dX).RowCount - 1);
+                cycleNum = (V - B * dX).RowCount - 1;
                 var VT = (V - B * dX).Transpose();
                 var VTPV = VT * P * (V - B * dX);
                 mb = Math.Sqrt(VTPV[0, 0] / (3 * Point.Count - 7));
