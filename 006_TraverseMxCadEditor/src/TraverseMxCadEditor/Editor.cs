@@ -580,7 +580,7 @@ namespace TraverseMxCadEditor
             double yNew = (y + height);
             for (int degree = 0; degree <= 180; degree++)
             {
-                axMxDrawX.PathLineTo(xNew - r * Math.Cos(((double)degree / 180) * 3.1415926535897931), yNew + r * Math.Sin((((double)degree / 180) * 3.1415926535897931)));
+                axMxDrawX.PathLineTo(xNew - r * Math.Cos(((double)degree / 180) * Math.PI), yNew + r * Math.Sin((((double)degree / 180) * Math.PI)));
             }
             axMxDrawX.PathLineTo(x, y);
             axMxDrawX.PathMakeClosed();

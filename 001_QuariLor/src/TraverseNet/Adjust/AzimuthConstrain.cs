@@ -63,13 +63,13 @@ namespace QuariLor.TraverseNet.Adjust
             // fixed.
             if (!this.P1.IsControlPoint)
             {
-                result.fdX1 = dE / m2 * 206264.80624709636;
-                result.fdY1 = -1.0 * dN / m2 * 206264.80624709636;
+                result.fdX1 = dE / m2 * BaseAdjustor.UnitParam;
+                result.fdY1 = -1.0 * dN / m2 * BaseAdjustor.UnitParam;
             }
             if (!this.P2.IsControlPoint)
             {
-                result.fdX2 = -1.0 * dE / m2 * 206264.80624709636;
-                result.fdY2 = dN / m2 * 206264.80624709636;
+                result.fdX2 = -1.0 * dE / m2 * BaseAdjustor.UnitParam;
+                result.fdY2 = dN / m2 * BaseAdjustor.UnitParam;
             }
             return new TaylorFullyPartialDerivative[] { result };
         }

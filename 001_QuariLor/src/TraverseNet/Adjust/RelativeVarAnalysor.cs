@@ -1288,17 +1288,17 @@ namespace QuariLor.TraverseNet.Adjust
                 item.Y = Cord.N;
                 item.Z = Cord.Z;
                 double SumPX = Math.Pow((Math.Sin(item.Var * RAngle) * Math.Cos(item.Har * RAngle)), 2) * Math.Pow((e.a + e.b * item.SD / 1 / 1000000), 2);
-                SumPX += Math.Pow((item.SD * Math.Cos(item.Har * RAngle) * Math.Cos(item.Var * RAngle)), 2) * Math.Pow(e.AngleP / 206264.80624709636, 2);
-                SumPX += Math.Pow((item.SD * Math.Sin(item.Var * RAngle) * Math.Sin(item.Har * RAngle)), 2) * Math.Pow(e.AngleP / 206264.80624709636, 2);
+                SumPX += Math.Pow((item.SD * Math.Cos(item.Har * RAngle) * Math.Cos(item.Var * RAngle)), 2) * Math.Pow(e.AngleP / BaseAdjustor.UnitParam, 2);
+                SumPX += Math.Pow((item.SD * Math.Sin(item.Var * RAngle) * Math.Sin(item.Har * RAngle)), 2) * Math.Pow(e.AngleP / BaseAdjustor.UnitParam, 2);
                 // Each weight is the reciprocal of a standard deviation that combines the distance
                 // term (a + b·ppm·SD) with the angle terms.
                 SumPX = 1 / Math.Sqrt(SumPX);
                 double SumPY = Math.Pow((Math.Sin(item.Var * RAngle) * Math.Sin(item.Var * RAngle)), 2) * Math.Pow((e.a + e.b * item.SD / 1 / 1000000), 2);
-                SumPY += Math.Pow((item.SD * Math.Cos(item.Var * RAngle) * Math.Sin(item.Var * RAngle)), 2) * Math.Pow(e.AngleP / 206264.80624709636, 2);
-                SumPY += Math.Pow((item.SD * Math.Sin(item.Var * RAngle) * Math.Cos(item.Var * RAngle)), 2) * Math.Pow(e.AngleP / 206264.80624709636, 2);
+                SumPY += Math.Pow((item.SD * Math.Cos(item.Var * RAngle) * Math.Sin(item.Var * RAngle)), 2) * Math.Pow(e.AngleP / BaseAdjustor.UnitParam, 2);
+                SumPY += Math.Pow((item.SD * Math.Sin(item.Var * RAngle) * Math.Cos(item.Var * RAngle)), 2) * Math.Pow(e.AngleP / BaseAdjustor.UnitParam, 2);
                 SumPY = 1 / Math.Sqrt(SumPY);
                 double SumPZ = Math.Pow((Math.Cos(item.Var * RAngle)), 2) * Math.Pow((e.a + e.b * item.SD / 1 / 1000000), 2);
-                SumPZ += Math.Pow((item.SD * Math.Sin(item.Var * RAngle)), 2) * Math.Pow(e.AngleP / 206264.80624709636, 2);
+                SumPZ += Math.Pow((item.SD * Math.Sin(item.Var * RAngle)), 2) * Math.Pow(e.AngleP / BaseAdjustor.UnitParam, 2);
                 SumPZ = 1 / Math.Sqrt(SumPZ);
                 item.px = SumPX;
                 item.py = SumPY;
