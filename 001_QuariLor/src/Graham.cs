@@ -26,18 +26,18 @@ namespace QuariLor
                 points.Add(new XYN() { X = c.E, Y = c.N, Src = c });
             }
 
-            // outerTrees4 keeps the element type, so the outline comes back as the same XYN
+            // OutlineByAzimuthWalk keeps the element type, so the outline comes back as the same XYN
             // objects.
-            return outerTrees4(points.ToArray());
+            return OutlineByAzimuthWalk(points.ToArray());
         }
 
         public static List<XY> GetOutLine(IEnumerable<XY> coordinates)
         {
             // ToArray copies the sequence, so the caller's collection is not reordered.
-            return outerTrees4(coordinates.ToArray());
+            return OutlineByAzimuthWalk(coordinates.ToArray());
         }
 
-        private static List<XY> outerTrees(XY[] points)
+        private static List<XY> OutlineByGrahamScan(XY[] points)
         {
             return GrahamScan(points);
         }
@@ -49,7 +49,7 @@ namespace QuariLor
             if (n < 3)
                 return new List<XY>(points);
             // Sorts the caller's array in place, by Y then X.
-            Array.Sort(points, new Comparator());
+            Array.Sort(points, new YThenXComparer());
             int[] res = new int[n + 2];
             int k = 0;
             // 构建下边界
@@ -106,7 +106,7 @@ namespace QuariLor
         }
 
 
-        private class Comparator : IComparer<XY>
+        private class YThenXComparer : IComparer<XY>
         {
             public int Compare(XY o1, XY o2)
             {
@@ -121,7 +121,7 @@ namespace QuariLor
          * 1 找出所有向量(i,j)使得剩余点都在向量(i,j)同侧或者(j,i)同侧
          * 2 上述情况中该向量的起始点和结束点为外边界点
          * */
-        private static List<XY> outerTrees2(XY[] points)
+        private static List<XY> OutlineByPointPairs(XY[] points)
         {
             // Brute force over every pair and every third point, O(n³); an endpoint is added once
             // per qualifying pair, so the list repeats points.
@@ -198,7 +198,7 @@ namespace QuariLor
        * 求点集外轮廓，轮廓要包裹所有点
        * 解决方案：找出所有外边界点
        * */
-        private static List<XY> outerTrees3(XY[] points)
+        private static List<XY> OutlineByQuickHull(XY[] points)
         {
             helper(points, true);
             helper(points, false);
@@ -218,7 +218,7 @@ namespace QuariLor
 
             // Sorts the passed array in place by X then Y, so start and end are the extreme
             // points.
-            Array.Sort(points, new Comparator2());
+            Array.Sort(points, new XThenYComparer());
             int start = 0;
             int end = points.Length - 1;
 
@@ -324,7 +324,7 @@ namespace QuariLor
         }
 
 
-        private class Comparator2 : IComparer<XY>
+        private class XThenYComparer : IComparer<XY>
         {
             public int Compare(XY o1, XY o2)
             {
@@ -333,7 +333,7 @@ namespace QuariLor
         }
 
         [Description("找出点集外轮廓，轮廓要包裹所有点，格林汉姆算法变种")]
-        private static List<T> outerTrees4<T>(T[] points) 
+        private static List<T> OutlineByAzimuthWalk<T>(T[] points) 
             where T:XY
         {
             int n = points.Length;
@@ -349,10 +349,10 @@ namespace QuariLor
             while (true)
             {
                 var p = result[result.Count - 1];
-                Dictionary<double, T> ff = new Dictionary<double, T>();//第一象限，以p为原点
-                Dictionary<double, T> ff2 = new Dictionary<double, T>();
-                Dictionary<double, T> ff3 = new Dictionary<double, T>();
-                Dictionary<double, T> ff4 = new Dictionary<double, T>();
+                Dictionary<double, T> azimuth0To90 = new Dictionary<double, T>();//第一象限，以p为原点
+                Dictionary<double, T> azimuth270To360 = new Dictionary<double, T>();
+                Dictionary<double, T> azimuth180To270 = new Dictionary<double, T>();
+                Dictionary<double, T> azimuth90To180 = new Dictionary<double, T>();
                 foreach (var v in points)
                 {
                     // Only the same object is skipped; a separate object with equal coordinates
@@ -366,30 +366,30 @@ namespace QuariLor
                     {
                         // Points sharing an azimuth from p keep only the first in array order, not
                         // the nearest or farthest.
-                        if (!ff.ContainsKey(azimuthPToV))
+                        if (!azimuth0To90.ContainsKey(azimuthPToV))
                         {
-                            ff.Add(azimuthPToV, v);
+                            azimuth0To90.Add(azimuthPToV, v);
                         }
                     }
                     else if (azimuthPToV >= 270 && azimuthPToV < 360)
                     {
-                        if (!ff2.ContainsKey(azimuthPToV))
+                        if (!azimuth270To360.ContainsKey(azimuthPToV))
                         {
-                            ff2.Add(azimuthPToV, v);
+                            azimuth270To360.Add(azimuthPToV, v);
                         }
                     }
                     else if (azimuthPToV >= 180 && azimuthPToV < 270)
                     {
-                        if (!ff3.ContainsKey(azimuthPToV))
+                        if (!azimuth180To270.ContainsKey(azimuthPToV))
                         {
-                            ff3.Add(azimuthPToV, v);
+                            azimuth180To270.Add(azimuthPToV, v);
                         }
                     }
                     else
                     {
-                        if (!ff4.ContainsKey(azimuthPToV))
+                        if (!azimuth90To180.ContainsKey(azimuthPToV))
                         {
-                            ff4.Add(azimuthPToV, v);
+                            azimuth90To180.Add(azimuthPToV, v);
                         }
                     }
                 }
@@ -399,22 +399,22 @@ namespace QuariLor
                     //选取下一个搜索方向
                     Dictionary<double, T> dic;
                     // Next vertex is the largest azimuth in the first non-empty bucket, searched
-                    // in the order ff, ff2, ff3, ff4.
-                    if (ff.Count > 0)
+                    // in the order azimuth0To90, azimuth270To360, azimuth180To270, azimuth90To180.
+                    if (azimuth0To90.Count > 0)
                     {
-                        dic = ff;
+                        dic = azimuth0To90;
                     }
-                    else if (ff2.Count > 0)
+                    else if (azimuth270To360.Count > 0)
                     {
-                        dic = ff2;
+                        dic = azimuth270To360;
                     }
-                    else if (ff3.Count > 0)
+                    else if (azimuth180To270.Count > 0)
                     {
-                        dic = ff3;
+                        dic = azimuth180To270;
                     }
                     else
                     {
-                        dic = ff4;
+                        dic = azimuth90To180;
                     }
 
                     var maxKey1 = dic.Keys.Max();
@@ -423,14 +423,14 @@ namespace QuariLor
                 else
                 { 
                     Dictionary<double, T> dic;
-                    // After a step to strictly lower Y (or west at the same Y), only ff3 and ff4 are searched.
-                    if (ff3.Count > 0)
+                    // After a step to strictly lower Y (or west at the same Y), only azimuth180To270 and azimuth90To180 are searched.
+                    if (azimuth180To270.Count > 0)
                     {
-                        dic = ff3;
+                        dic = azimuth180To270;
                     }
                     else
                     {
-                        dic = ff4;
+                        dic = azimuth90To180;
                     }
 
                     var maxKey = dic.Keys.Max();

@@ -113,8 +113,8 @@ namespace JalvoNo
             hostGrid.Children.Add(helixViewport3D); // this adds the viewport to the visual tree!
 
             // create an overlay canvas for 2D elements
-            overlay1 = new Canvas() { IsHitTestVisible = false, ClipToBounds = false };
-            hostGrid.Children.Add(overlay1);
+            overlayCanvas = new Canvas() { IsHitTestVisible = false, ClipToBounds = false };
+            hostGrid.Children.Add(overlayCanvas);
 
             // This handler runs on every rendered frame for the life of the application and is
             // never detached here.
@@ -606,7 +606,7 @@ namespace JalvoNo
                 Foreground = brush
             };
             Overlay.SetPosition3D(textBlock, position - basic);
-            overlay1.Children.Add(textBlock);
+            overlayCanvas.Children.Add(textBlock);
             return textBlock;
         }
 
@@ -855,7 +855,7 @@ namespace JalvoNo
                 Fill = brush
             };
             Overlay.SetPosition3D(ellipse, point - basic);
-            overlay1.Children.Add(ellipse);
+            overlayCanvas.Children.Add(ellipse);
             return ellipse;
         }
 
@@ -901,7 +901,7 @@ namespace JalvoNo
 
             // Every frame, each overlay element is projected from its stored 3D position to screen
             // coordinates and centred on that point by half its measured size.
-            foreach (FrameworkElement item in this.overlay1.Children)
+            foreach (FrameworkElement item in this.overlayCanvas.Children)
             {
                 Point3D p3 = Overlay.GetPosition3D(item);
                 Point3D p2d = matrix.Transform(p3);
@@ -935,7 +935,7 @@ namespace JalvoNo
         private Grid hostGrid;
         private HelixViewport3D helixViewport3D;
 
-        private Canvas overlay1;
+        private Canvas overlayCanvas;
 
         private GridLinesVisual3D grid;
         private RectangleVisual3D gridPlane;
@@ -989,7 +989,7 @@ namespace JalvoNo
             // The element is hidden before removal so it disappears even if it is not in the
             // overlay canvas.
             model.Visibility = Visibility.Hidden;
-            overlay1.Children.Remove(model);
+            overlayCanvas.Children.Remove(model);
         }
 
         public void Remove(Point3D point, string key = "default")
@@ -1019,9 +1019,9 @@ namespace JalvoNo
 
         public void Add(UIElement model)
         {
-            if (!overlay1.Children.Contains(model))
+            if (!overlayCanvas.Children.Contains(model))
             {
-                overlay1.Children.Add(model);
+                overlayCanvas.Children.Add(model);
             }
         }
 

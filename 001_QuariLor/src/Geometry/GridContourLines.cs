@@ -86,7 +86,7 @@ namespace QuariLor.Geometry
                     data[index].X = minX + i * gridWidth;
                     data[index].Y = minY + j * gridWidth;
                     // GetZValue, when set, replaces interpolation from the points.
-                    data[index].Z = GetZValue != null ? GetZValue(data[index].X, data[index].Y) : (float)GetValue2(points, data[index]);
+                    data[index].Z = GetZValue != null ? GetZValue(data[index].X, data[index].Y) : (float)GetIdwValue(points, data[index]);
                 }
             }
 
@@ -126,7 +126,7 @@ namespace QuariLor.Geometry
         /// </summary>
         /// <param name="points"></param>
         /// <returns></returns>
-        private float GetValue2(List<XYZ> points, XYZ gridPoint)
+        private float GetIdwValue(List<XYZ> points, XYZ gridPoint)
         {
             double v = 0;
             double[] ds = new double[points.Count];

@@ -47,7 +47,7 @@ namespace TraverseMxCadEditor
         {
             calltimerpan = new Timer() { Interval = 100, Enabled = false };
             cmdTimer = new Timer() { Interval = 100, Enabled = false };
-            cmdTimer.Tick += cmdTimer_Tick_1;
+            cmdTimer.Tick += cmdTimer_Tick;
             calltimerpan.Tick += calltimerpan_Tick;
             InitializeComponent();
 
@@ -241,7 +241,7 @@ namespace TraverseMxCadEditor
             this.axMxDrawX.Size = this.Size;
         }
 
-        private void cmdTimer_Tick_1(object sender, EventArgs e)
+        private void cmdTimer_Tick(object sender, EventArgs e)
         {
             cmdTimer.Stop();
             this.axMxDrawX.SendStringToExecute(cmdTimer.Tag as string);
