@@ -86,7 +86,7 @@ namespace QuariLor.Geometry
                     data[index].X = minX + i * gridWidth;
                     data[index].Y = minY + j * gridWidth;
                     // GetZValue, when set, replaces interpolation from the points.
-                    data[index].Z = GetZValue != null ? GetZValue(data[index].X, data[index].Y) : (float)GetIdwValue(points, data[index]);
+                    data[index].Z = GetZValue != null ? GetZValue(data[index].X, data[index].Y) : GetIdwValue(points, data[index]);
                 }
             }
 
