@@ -230,7 +230,7 @@ namespace JalvoNo
                 }
                 var lstPoints = find.Item2;
                 var lstFaces = find.Item3;
-                int l = 0;
+                int corner = 0;
                 // Every triangle corner gets its own new vertex, so shared positions are
                 // duplicated. This keeps face indices valid within the merged per-colour list.
                 for (int i = 0; i < gmt.TriangleIndices.Count; i++)
@@ -239,20 +239,20 @@ namespace JalvoNo
                     var triIndex = gmt.TriangleIndices[i];
                     var pt = gmt.Positions[triIndex];
                     lstPoints.Add(new double[] { pt.X, pt.Y, pt.Z });
-                    if (l == 0)
+                    if (corner == 0)
                     {
                         lstFaces.Add(new int[3]);
                     }
-                    int[] fouls = lstFaces[lstFaces.Count - 1];
-                    fouls[l++] = newIndex;
-                    if (l == 3)
+                    int[] face = lstFaces[lstFaces.Count - 1];
+                    face[corner++] = newIndex;
+                    if (corner == 3)
                     {
-                        l = 0;
+                        corner = 0;
                     }
                 }
                 // A trailing incomplete triangle, where the index count is not a multiple of 3, is
                 // dropped. Its vertices stay in the point list.
-                if (l == 1 || l == 2)
+                if (corner == 1 || corner == 2)
                 {
                     lstFaces.RemoveAt(lstFaces.Count - 1);
                 }

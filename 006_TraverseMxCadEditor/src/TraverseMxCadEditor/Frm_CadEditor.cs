@@ -468,10 +468,8 @@ namespace TraverseMxCadEditor
 
             foreach (MyDrawPoint p in drawPoints)
             {
-                // The names are crossed (dy holds the X difference, dx the Y difference), but the
-                // sum of squares is the same, so the distance is still correct.
-                double dy = p.Point.X - mouseX;
-                double dx = p.Point.Y - mouseY;
+                double dx = p.Point.X - mouseX;
+                double dy = p.Point.Y - mouseY;
                 double TmpDistance = Math.Sqrt(dx * dx + dy * dy);
                 if (TmpDistance < MinL)
                 {

@@ -147,19 +147,19 @@ namespace JalvoNo.Visual3DModel
             var model = Visual3DModel as Model3DGroup;
             foreach (var child in model.Children)
             {
-                var cc = child as GeometryModel3D;
-                if (cc == null) continue;
-                var ss = cc.Geometry as MeshGeometry3D;
-                if (ss == null) continue;
+                var geometryModel = child as GeometryModel3D;
+                if (geometryModel == null) continue;
+                var mesh = geometryModel.Geometry as MeshGeometry3D;
+                if (mesh == null) continue;
                 // Meshes with no positions get no colour, and they do not move the colour index
                 // forward either.
-                if (ss.Positions.Count == 0) continue;
+                if (mesh.Positions.Count == 0) continue;
                 // Each mesh takes the colour at the running index, and the index then moves on by
                 // that mesh's triangle count. So the file needs one line per triangle, not one per
                 // mesh. For meshes of 12 and 8 triangles, the second mesh uses line 12 and the
                 // next one line 20. A file with too few lines throws ArgumentOutOfRangeException.
-                cc.BackMaterial = cc.Material = MaterialHelper.CreateMaterial(colors[index]);
-                index += ss.TriangleIndices.Count / 3;
+                geometryModel.BackMaterial = geometryModel.Material = MaterialHelper.CreateMaterial(colors[index]);
+                index += mesh.TriangleIndices.Count / 3;
             }
 
         }
@@ -172,12 +172,12 @@ namespace JalvoNo.Visual3DModel
             var model = Visual3DModel as Model3DGroup;
             foreach (var child in model.Children)
             {
-                var cc = child as GeometryModel3D;
-                if (cc == null) continue;
-                var ss = cc.Geometry as MeshGeometry3D;
-                if (ss == null) continue;
-                if (ss.Positions.Count == 0) continue;
-                cc.BackMaterial = cc.Material = MaterialHelper.CreateMaterial(color);
+                var geometryModel = child as GeometryModel3D;
+                if (geometryModel == null) continue;
+                var mesh = geometryModel.Geometry as MeshGeometry3D;
+                if (mesh == null) continue;
+                if (mesh.Positions.Count == 0) continue;
+                geometryModel.BackMaterial = geometryModel.Material = MaterialHelper.CreateMaterial(color);
             }
 
         }
