@@ -2470,17 +2470,17 @@ namespace QuariLor.RoadDesign
             var realLines = 0;//统计没有则置回实际行
             foreach (var line in lines)
             {
-                var ll = line.Trim();
-                if (string.IsNullOrEmpty(ll)) { realLines++; continue; }
+                var trimmed = line.Trim();
+                if (string.IsNullOrEmpty(trimmed)) { realLines++; continue; }
 
-                if (ll == ConfigHeader)
+                if (trimmed == ConfigHeader)
                 {
                     IsInSection = true;
                     realLines++;
                     continue;
                 }
-                if (IsInSection && ll.Contains("[")) break;
-                var pair = ll.Split('=');
+                if (IsInSection && trimmed.Contains("[")) break;
+                var pair = trimmed.Split('=');
                 if (pair.Length != 2) continue;
                 var varName = pair[0].Trim();
                 if (!double.TryParse(pair[1].Trim(), out double varValue)) continue;
@@ -2501,11 +2501,11 @@ namespace QuariLor.RoadDesign
             int realLines = 0;
             foreach (var line in lines)
             {
-                var ll = line.Trim();
-                if (string.IsNullOrEmpty(ll)) { realLines++; continue; }
+                var trimmed = line.Trim();
+                if (string.IsNullOrEmpty(trimmed)) { realLines++; continue; }
                 if (!isInSection)
                 {
-                    if (ll == header)
+                    if (trimmed == header)
                     {
                         isInSection = true;
                         realLines++;
@@ -2514,8 +2514,8 @@ namespace QuariLor.RoadDesign
                 }
                 else
                 {
-                    if (ll.Contains("[")) break;
-                    var pair = ll.Split(',');
+                    if (trimmed.Contains("[")) break;
+                    var pair = trimmed.Split(',');
                     var row = parseDataLine(pair, rows.Count);
                     if (row == null) return new CommonExecuteResult<double[][]>(new Exception($"第{realLines}行数据有误，读取{header}失败"));
                     rows.Add(row);

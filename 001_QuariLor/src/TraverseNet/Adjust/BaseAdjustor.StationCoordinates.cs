@@ -33,11 +33,11 @@ namespace QuariLor.TraverseNet.Adjust
             }
             // Points whose approximate coordinates were inferred internally; only those of
             // PointType > 1 (stations) serve the centering fallback below.
-            IEnumerable<BaseApproximateValue> tt = approximateValues.Where(t => t.InfferedInternal == true);
-            var haveInferPoints = tt.Select(t => t.POINT_NAME).ToList();
+            IEnumerable<BaseApproximateValue> inferredPoints = approximateValues.Where(t => t.InfferedInternal == true);
+            var haveInferPoints = inferredPoints.Select(t => t.POINT_NAME).ToList();
 
             var cpNames = approximateValues.Where(t => t.PointType == 1).Select(t => t.POINT_NAME).ToList();
-            var haveInferSts = tt.Where(t => t.PointType > 1).Select(t => t.POINT_NAME).ToList();
+            var haveInferSts = inferredPoints.Where(t => t.PointType > 1).Select(t => t.POINT_NAME).ToList();
             var stationName = adjDatas.First().StationName;
             var stCP = approximateValues.FirstOrDefault(t => t.POINT_NAME == stationName);
             IAdjData backSight = null;
@@ -251,10 +251,10 @@ namespace QuariLor.TraverseNet.Adjust
                 // listing the 0 entry first.
                 if (cps[1].Value.dAvgHar - cps[0].Value.dAvgHar > 180)
                 {
-                    var mm = cps[1].Value.dAvgHar;
+                    var secondHar = cps[1].Value.dAvgHar;
                     foreach (var item in cps)
                     {
-                        item.Value.dAvgHar = AngCoordCaculater.CastAzimuth(item.Value.dAvgHar - mm);
+                        item.Value.dAvgHar = AngCoordCaculater.CastAzimuth(item.Value.dAvgHar - secondHar);
                     }
                     cps = new List<KeyValuePair<T, IAdjData>>()
                     {
@@ -405,9 +405,9 @@ namespace QuariLor.TraverseNet.Adjust
             Coordinate coordinate;
             // True when two clusters share a size. A tie is then broken by choosing the cluster
             // with the smallest maximum of the E and N variances among those of the largest size.
-            var tt = occur.Count > occur.Select(t => t.Count).Distinct().Count();
+            var hasSizeTie = occur.Count > occur.Select(t => t.Count).Distinct().Count();
 
-            if (!tt)//出现重复的数量
+            if (!hasSizeTie)//出现重复的数量
             {
                 var target = occur.FirstOrDefault(t => t.List.Count == maxCount).List;
                 coordinate = new Coordinate()

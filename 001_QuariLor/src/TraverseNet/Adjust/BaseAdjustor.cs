@@ -478,13 +478,13 @@ namespace QuariLor.TraverseNet.Adjust
                 // only for the other points.
                 if (pvv.IsControlPoint) continue;
                 var p = approximateValues.FirstOrDefault(t => t.POINT_NAME == z.POINT_NAME);
-                var zz = ze.ZResult.FirstOrDefault(m => m.POINT_NAME == z.POINT_NAME);
-                if (zz != null)
+                var zResult = ze.ZResult.FirstOrDefault(m => m.POINT_NAME == z.POINT_NAME);
+                if (zResult != null)
                 {
-                    z.Xz = zz.Xz;
-                    z.Z = zz.Z;
-                    z.AccZ = zz.AccZ;
-                    z.dZToNoInteration = zz.dZToNoInteration;
+                    z.Xz = zResult.Xz;
+                    z.Z = zResult.Z;
+                    z.AccZ = zResult.AccZ;
+                    z.dZToNoInteration = zResult.dZToNoInteration;
                 }
                 pvv.IndexOfZ = p.IndexOfZ;
             }

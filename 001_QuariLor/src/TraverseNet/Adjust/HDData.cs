@@ -104,11 +104,11 @@ namespace QuariLor.TraverseNet.Adjust
             };
             var dN = thiss.dNo;
             var dE = thiss.dEo;
-            var dd = thiss.HDApproximate;
+            var hdApprox = thiss.HDApproximate;
             // Unit direction from station to target, e.g. dN=3, dE=4, distance 5 gives 0.6 and
             // 0.8; the station takes the negative signs.
-            var sOfHD_X1 = dN / dd;
-            var sOfHD_Y1 = dE / dd;
+            var sOfHD_X1 = dN / hdApprox;
+            var sOfHD_Y1 = dE / hdApprox;
             if (!thiss.Station.IsControlPoint)
             {
                 HD_dat.fdX1 = -1 * sOfHD_X1;

@@ -116,8 +116,8 @@ namespace QuariLor.TraverseNet.Adjust
                 {
                     var nowConvCoord = CoorConverter.CulCoord(new double[] { item.Item2.X, item.Item2.Y, item.Item2.Z }, pMatrix, tMatrix);
                     var realvec = item.Item2 - item.Item3;
-                    var dd = realvec.GetLenght();
-                    dvsDic[item.Item1] = dd * 1000;
+                    var displacement = realvec.GetLenght();
+                    dvsDic[item.Item1] = displacement * 1000;
                 }
                 var countBefore = nowPoints.Count;
                 var meanStdTuble = dvsDic.Values.MeanStandardDeviation();
@@ -558,14 +558,14 @@ namespace QuariLor.TraverseNet.Adjust
             var cov = MathNet.Numerics.Statistics.ArrayStatistics.Covariance(p1Array, p2Array);
             var p1Varia = MathNet.Numerics.Statistics.ArrayStatistics.Variance(p1Array);
             var p2Varia = MathNet.Numerics.Statistics.ArrayStatistics.Variance(p2Array);
-            double cc = cov / (Math.Sqrt(p1Varia) * Math.Sqrt(p2Varia));
-            var cc2 = MathNet.Numerics.GoodnessOfFit.R(p1Array, p2Array);
+            double correlation = cov / (Math.Sqrt(p1Varia) * Math.Sqrt(p2Varia));
+            var pearsonR = MathNet.Numerics.GoodnessOfFit.R(p1Array, p2Array);
             // R is NaN when an array is constant, so such pairs never cluster.
-            if (double.IsNaN(cc2))
+            if (double.IsNaN(pearsonR))
             {
                 return double.MaxValue;
             }
-            return 1 - cc2;
+            return 1 - pearsonR;
         }
         /// <summary>
         /// 移动排行聚类方法，minpts往往设置为2或3,组小于minpts，中心点就设置为没分组，其余点加入分组.分组评判不满足minpts规则，全部点设置为没分组。

@@ -720,7 +720,7 @@ namespace QuariLor.TraverseNet.Adjust
             {
                 var ad1 = allCpDatas.FirstOrDefault(s => s.POINT_NAME == cps[0].POINT_NAME);
                 var ad2 = allCpDatas.FirstOrDefault(s => s.POINT_NAME == cps[1].POINT_NAME);
-                var ss = new List<KeyValuePair<ICoordinate, IAdjData>>
+                var cpObservations = new List<KeyValuePair<ICoordinate, IAdjData>>
                                      {
                                          new KeyValuePair<ICoordinate,
                                              IAdjData>(
@@ -733,7 +733,7 @@ namespace QuariLor.TraverseNet.Adjust
                                                  [1],
                                              ad2)
                                      };
-                var coordResult = BaseAdjustor.CountST(ss, st, st.StationHeight);
+                var coordResult = BaseAdjustor.CountST(cpObservations, st, st.StationHeight);
                 if (coordResult.IsSuccess)
                 {
                     result.Content = new CulStResult
