@@ -93,29 +93,28 @@ namespace QuariLor.TraverseNet.Adjust
 
         public override TaylorFullyPartialDerivative CalFirstFullyPartialDerivative()
         {
-            var thiss = this;
             TaylorFullyPartialDerivative HD_dat = new TaylorFullyPartialDerivative(this.Index)
             {
-                IndexOfX1 = thiss.P1.IndexOfX,
-                IndexOfY1 = thiss.P1.IndexOfY,
+                IndexOfX1 = this.P1.IndexOfX,
+                IndexOfY1 = this.P1.IndexOfY,
 
-                IndexOfX2 = thiss.P2.IndexOfX,
-                IndexOfY2 = thiss.P2.IndexOfY,
+                IndexOfX2 = this.P2.IndexOfX,
+                IndexOfY2 = this.P2.IndexOfY,
             };
-            var dN = thiss.dNo;
-            var dE = thiss.dEo;
-            var hdApprox = thiss.HDApproximate;
+            var dN = this.dNo;
+            var dE = this.dEo;
+            var hdApprox = this.HDApproximate;
             // Unit direction from station to target, e.g. dN=3, dE=4, distance 5 gives 0.6 and
             // 0.8; the station takes the negative signs.
             var sOfHD_X1 = dN / hdApprox;
             var sOfHD_Y1 = dE / hdApprox;
-            if (!thiss.Station.IsControlPoint)
+            if (!this.Station.IsControlPoint)
             {
                 HD_dat.fdX1 = -1 * sOfHD_X1;
                 HD_dat.fdY1 = -1 * sOfHD_Y1;
             }
 
-            if (!thiss.Target.IsControlPoint)
+            if (!this.Target.IsControlPoint)
             {
                 HD_dat.fdX2 = sOfHD_X1;
                 HD_dat.fdY2 = sOfHD_Y1;

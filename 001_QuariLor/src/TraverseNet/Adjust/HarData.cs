@@ -176,33 +176,32 @@ namespace QuariLor.TraverseNet.Adjust
         /// </summary>
         public override TaylorFullyPartialDerivative CalFirstFullyPartialDerivative()
         {
-            var thiss = this;
             TaylorFullyPartialDerivative harPartial = new TaylorFullyPartialDerivative(this.Index)
             {
-                IndexOfX1 = thiss.P1.IndexOfX,
-                IndexOfY1 = thiss.P1.IndexOfY,
+                IndexOfX1 = this.P1.IndexOfX,
+                IndexOfY1 = this.P1.IndexOfY,
 
-                IndexOfX2 = thiss.P2.IndexOfX,
-                IndexOfY2 = thiss.P2.IndexOfY,
-                IndexOfAngP = thiss.IndexOfAng,
+                IndexOfX2 = this.P2.IndexOfX,
+                IndexOfY2 = this.P2.IndexOfY,
+                IndexOfAngP = this.IndexOfAng,
             };
 
             //计算最终方程，法方程的结果需要进行，秒－＞弧度的转换
-            var dN = thiss.dNo;
-            var dE = thiss.dEo;
-            var sDD = thiss.HDApproximate;
+            var dN = this.dNo;
+            var dE = this.dEo;
+            var sDD = this.HDApproximate;
             var s2No = sDD * sDD;//边长平方
             // The derivatives are converted to seconds per metre so they match residuals that are
             // in seconds.
             var sOfHar_X1 = MathTool.RadToSec(dE / s2No);
             var sOfHar_Y1 = -1 * MathTool.RadToSec(dN / s2No);
             // Control points have no unknowns, so their coefficients stay 0.
-            if (!thiss.Station.IsControlPoint)
+            if (!this.Station.IsControlPoint)
             {
                 harPartial.fdX1 = sOfHar_X1;
                 harPartial.fdY1 = sOfHar_Y1;
             }
-            if (!thiss.Target.IsControlPoint)
+            if (!this.Target.IsControlPoint)
             {
                 harPartial.fdX2 = -1 * sOfHar_X1;
                 harPartial.fdY2 = -1 * sOfHar_Y1;
