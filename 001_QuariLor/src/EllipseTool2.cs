@@ -29,47 +29,47 @@ namespace QuariLor
         public static CommonExecuteResult<Ellipse3D> GetEllipse(List<ICoordinate> coordinates,LQFitArgs ellipseFitArgs,LQFitArgs planeFitArgs)
         {
             //将坐标转化到本地坐标系
-            var result1 = MathTool.GetBestCoorsSys(coordinates);
-            if (!result1.IsSuccess)
+            var bestSysResult = MathTool.GetBestCoorsSys(coordinates);
+            if (!bestSysResult.IsSuccess)
             {
-                return new CommonExecuteResult<Ellipse3D>(result1.InnerException);
+                return new CommonExecuteResult<Ellipse3D>(bestSysResult.InnerException);
             }
 
-            List<ICoordinate> coors1 = new List<ICoordinate>(coordinates.Count);
+            List<ICoordinate> bestSysCoors = new List<ICoordinate>(coordinates.Count);
 
             foreach (var item in coordinates)
             {
                 var p= new XYZ(item);
-                p= p.GetLocalCoord(result1.Content);
-                coors1.Add(new Coordinate(p));
+                p= p.GetLocalCoord(bestSysResult.Content);
+                bestSysCoors.Add(new Coordinate(p));
             }
 
             //拟合平面
-            var result2 = FlatSurfaceFitterLS.GetPlaneParmeties(coors1, planeFitArgs);
-            if (!result2.IsSuccess)
+            var planeResult = FlatSurfaceFitterLS.GetPlaneParmeties(bestSysCoors, planeFitArgs);
+            if (!planeResult.IsSuccess)
             {
-                return new CommonExecuteResult<Ellipse3D>(result2.InnerException);
+                return new CommonExecuteResult<Ellipse3D>(planeResult.InnerException);
             }
 
             //将各点投影到平面
-            List<ICoordinate> coors2 = new List<ICoordinate>(coordinates.Count);
-            foreach (var item in coors1)
+            List<ICoordinate> projectedCoors = new List<ICoordinate>(coordinates.Count);
+            foreach (var item in bestSysCoors)
             {
-                coors2.Add(VectorTool.ProjectTo<Coordinate>(item, result2.Content));
+                projectedCoors.Add(VectorTool.ProjectTo<Coordinate>(item, planeResult.Content));
             }
 
             //建立局部坐标系XYZ，XY位于平面，原点与坐标系无关
-            var result3 = MathTool.GetBestCoorsSys(coors2);
-            if (!result3.IsSuccess)
+            var planeSysResult = MathTool.GetBestCoorsSys(projectedCoors);
+            if (!planeSysResult.IsSuccess)
             {
-                return new CommonExecuteResult<Ellipse3D>(result3.InnerException);
+                return new CommonExecuteResult<Ellipse3D>(planeSysResult.InnerException);
             }
 
             //计算各点局部坐标
-            List<XYZ> localCoors = new List<XYZ>(coors2.Count);
-            foreach (var item3 in coors2)
+            List<XYZ> localCoors = new List<XYZ>(projectedCoors.Count);
+            foreach (var coor in projectedCoors)
             {
-                localCoors.Add(item3.GetLocalCoord<XYZ>(result3.Content));
+                localCoors.Add(coor.GetLocalCoord<XYZ>(planeSysResult.Content));
             }
 
             //迭代求最佳拟合圆，剔除最差点
@@ -113,9 +113,9 @@ namespace QuariLor
             var args2 = lqFilter2.IterationSolve(ellipseFitResult.Content, localCoors);
 
 
-            // Transforms are undone in reverse order: result3 is applied inside GetEllipse3DF0,
-            // result1 here.
-            var resultEllipse = args2.GetEllipse3DF0(result3.Content).ConvertBack(result1.Content);
+            // Transforms are undone in reverse order: planeSysResult is applied inside GetEllipse3DF0,
+            // bestSysResult here.
+            var resultEllipse = args2.GetEllipse3DF0(planeSysResult.Content).ConvertBack(bestSysResult.Content);
 
             return new CommonExecuteResult<Ellipse3D>(resultEllipse);
         }

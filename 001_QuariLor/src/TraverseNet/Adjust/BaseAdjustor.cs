@@ -69,7 +69,7 @@ namespace QuariLor.TraverseNet.Adjust
             }
             // Coordinate and height unknowns continue after the orientation unknowns, so a column
             // in B is orientation, then X/Y/Z mixed by point order.
-            var tmp = index;
+            var nextColumn = index;
             #region //设置参数序号
             foreach (var v in msps)
             {
@@ -88,8 +88,8 @@ namespace QuariLor.TraverseNet.Adjust
                     // singular normal matrix.
                     if (harDatas.Exists(t => t.StationName == v.POINT_NAME || t.TargetName == v.POINT_NAME) || hDDatas.Exists(t => t.StationName == v.POINT_NAME || t.TargetName == v.POINT_NAME))
                     {
-                        v.IndexOfX = tmp++;
-                        v.IndexOfY = tmp++;
+                        v.IndexOfX = nextColumn++;
+                        v.IndexOfY = nextColumn++;
                     }
                     else
                     {
@@ -112,7 +112,7 @@ namespace QuariLor.TraverseNet.Adjust
                     // plane and height, the angles take 0 and 1, X=2, Y=3, Z=4.
                     if (vDDatas.Exists(t => t.StationName == v.POINT_NAME || t.TargetName == v.POINT_NAME))
                     {
-                        v.IndexOfZ = tmp++;
+                        v.IndexOfZ = nextColumn++;
                     }
                     else
                     {
@@ -207,18 +207,18 @@ namespace QuariLor.TraverseNet.Adjust
             // setPowerMartrix and SetlB depend on d.Index to write each item's rows.
             List<TsMeasureData> dt = new List<TsMeasureData>();
             dt.AddRange(Hars); dt.AddRange(HDs); dt.AddRange(VDs);
-            int tmp = 0;
+            int nextRow = 0;
             foreach (var d in dt)
             {
-                d.Index = tmp;
+                d.Index = nextRow;
                 // A datum spanning several equations takes FuncCount consecutive rows; for
                 // example, a constraint with FuncCount 3 at Index 10 fills rows 10 to 12.
-                tmp += d.FuncCount;
+                nextRow += d.FuncCount;
             }
             foreach (var d in distanceConstraints)
             {
-                d.Index = tmp;
-                tmp += d.FuncCount;
+                d.Index = nextRow;
+                nextRow += d.FuncCount;
             }
         }
 
@@ -417,9 +417,9 @@ namespace QuariLor.TraverseNet.Adjust
             List<TNAppendConstrain> TwoDconstrains = new List<TNAppendConstrain>(appendCostrains.Count);
             foreach (var constrain in appendCostrains)
             {
-                var tmp = constrain as IThreeDConstrain;
+                var threeDConstrain = constrain as IThreeDConstrain;
                 // Constraints that are not IThreeDConstrain are left out of the plane list.
-                if (tmp != null) TwoDconstrains.Add(tmp.GetTowDConstrain());
+                if (threeDConstrain != null) TwoDconstrains.Add(threeDConstrain.GetTowDConstrain());
             }
             return TwoDconstrains;
         }
@@ -428,8 +428,8 @@ namespace QuariLor.TraverseNet.Adjust
             List<TNAppendConstrain> vertionConstrains = new List<TNAppendConstrain>(appendCostrains.Count);
             foreach (var constrain in appendCostrains)
             {
-                var tmp = constrain as IThreeDConstrain;
-                if (tmp != null) vertionConstrains.Add(tmp.GetVerConstrain());
+                var threeDConstrain = constrain as IThreeDConstrain;
+                if (threeDConstrain != null) vertionConstrains.Add(threeDConstrain.GetVerConstrain());
             }
             return vertionConstrains;
         }
