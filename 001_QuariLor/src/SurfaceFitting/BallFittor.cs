@@ -38,12 +38,12 @@ namespace QuariLor.SurfaceFitting
             {
                 // With only three points, the best-fit local frame puts them in its XY plane, so
                 // the circle can be solved in 2D.
-                var res1 = MathTool.GetBestCoorsSys(coords.ToList<ICoordinate>());
-                if (res1.IsSuccess == false)
+                var coordSysResult = MathTool.GetBestCoorsSys(coords.ToList<ICoordinate>());
+                if (coordSysResult.IsSuccess == false)
                 {
-                    return new CommonExecuteResult<BallParmeter>(res1.InnerException);
+                    return new CommonExecuteResult<BallParmeter>(coordSysResult.InnerException);
                 }
-                var fmosCoordSys = res1.Content;
+                var fmosCoordSys = coordSysResult.Content;
                 var newXYZs = coords.Select(t => t.GetLocalCoord(fmosCoordSys)).ToList();
                 var lqRes = MathTool.GetLqCircle(newXYZs.Select(t => t.X).ToArray(), newXYZs.Select(t => t.Y).ToArray(), out double cx, out double cy, out double r);
                 if (lqRes.IsSuccess == false)

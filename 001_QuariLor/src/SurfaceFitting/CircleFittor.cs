@@ -47,12 +47,12 @@ namespace QuariLor.SurfaceFitting
             // Points are projected onto the plane so that the local frame's XY plane matches the
             // fitted plane before the 2D circle fit.
             var newPs = coords.Select(t => VectorTool.GetPointToPlaneProjection(faceArgs, t));
-            var res1 = MathTool.GetBestCoorsSys(newPs.ToList<ICoordinate>());
-            if (res1.IsSuccess == false)
+            var coordSysResult = MathTool.GetBestCoorsSys(newPs.ToList<ICoordinate>());
+            if (coordSysResult.IsSuccess == false)
             {
-                return new CommonExecuteResult<Circle3D>(res1.InnerException);
+                return new CommonExecuteResult<Circle3D>(coordSysResult.InnerException);
             }
-            var fmosCoordSys = res1.Content;
+            var fmosCoordSys = coordSysResult.Content;
 
             var newXYZs = newPs.Select(t => t.GetLocalCoord(fmosCoordSys)).ToList();
             var lqRes = MathTool.GetLqCircle(newXYZs.Select(t => t.X).ToArray(), newXYZs.Select(t => t.Y).ToArray(), out double cx, out double cy, out double r);

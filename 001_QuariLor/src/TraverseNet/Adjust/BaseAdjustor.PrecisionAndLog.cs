@@ -209,13 +209,13 @@ namespace QuariLor.TraverseNet.Adjust
         {
             // Block-diagonal 6×6 covariance: point 1 in the upper-left block, point 2 in the
             // lower-right. The two points' errors are assumed independent.
-            var res1 = Matrix<double>.Build.Sparse(6, 6);
+            var jointCovariance = Matrix<double>.Build.Sparse(6, 6);
 
             for (int i = 0; i < dnez1.RowCount; i++)
             {
                 for (int j = 0; j < dnez1.ColumnCount; j++)
                 {
-                    res1[i, j] = dnez1[i, j];
+                    jointCovariance[i, j] = dnez1[i, j];
                 }
             }
 
@@ -223,7 +223,7 @@ namespace QuariLor.TraverseNet.Adjust
             {
                 for (int j = 0; j < dnez2.ColumnCount; j++)
                 {
-                    res1[3 + i, 3 + j] = dnez2[i, j];
+                    jointCovariance[3 + i, 3 + j] = dnez2[i, j];
                 }
             }
             var L = Matrix<double>.Build.Sparse(1, 6);
@@ -241,7 +241,7 @@ namespace QuariLor.TraverseNet.Adjust
             L[0, 0] = -1 * dn / dl; L[0, 1] = -1 * de / dl; L[0, 2] = -1 * dz / dl;
             L[0, 3] = 1 * dn / dl; L[0, 4] = 1 * de / dl; L[0, 5] = 1 * dz / dl;
 
-            return Math.Sqrt((L * res1 * L.Transpose())[0, 0]);
+            return Math.Sqrt((L * jointCovariance * L.Transpose())[0, 0]);
         }
 
         /// <summary>
@@ -269,13 +269,13 @@ namespace QuariLor.TraverseNet.Adjust
         {
             // Only the upper-left 2×2 (N, E) part of each input is used, so 3×3 NEZ matrices are
             // accepted.
-            var res1 = Matrix<double>.Build.Sparse(4, 4);
+            var jointCovariance = Matrix<double>.Build.Sparse(4, 4);
 
             for (int i = 0; i < 2; i++)
             {
                 for (int j = 0; j < 2; j++)
                 {
-                    res1[i, j] = dne1[i, j];
+                    jointCovariance[i, j] = dne1[i, j];
                 }
             }
 
@@ -283,7 +283,7 @@ namespace QuariLor.TraverseNet.Adjust
             {
                 for (int j = 0; j < 2; j++)
                 {
-                    res1[2 + i, 2 + j] = dne2[i, j];
+                    jointCovariance[2 + i, 2 + j] = dne2[i, j];
                 }
             }
 
@@ -295,7 +295,7 @@ namespace QuariLor.TraverseNet.Adjust
             dl = Math.Sqrt(dn * dn + de * de);
             L[0, 0] = -1 * dn / dl; L[0, 1] = -1 * de / dl;
             L[0, 2] = 1 * dn / dl; L[0, 3] = 1 * de / dl;
-            return Math.Sqrt((L * res1 * L.Transpose())[0, 0]);
+            return Math.Sqrt((L * jointCovariance * L.Transpose())[0, 0]);
         }
 
         #region 坐标差的方差
@@ -305,13 +305,13 @@ namespace QuariLor.TraverseNet.Adjust
         [Description("获取坐标差的协方差阵")]
         public static Matrix<double> GetdNEZAcc(Matrix<double> dnez1, Matrix<double> dnez2)
         {
-            var res1 = Matrix<double>.Build.Sparse(6, 6);
+            var jointCovariance = Matrix<double>.Build.Sparse(6, 6);
 
             for (int i = 0; i < dnez1.RowCount; i++)
             {
                 for (int j = 0; j < dnez1.ColumnCount; j++)
                 {
-                    res1[i, j] = dnez1[i, j];
+                    jointCovariance[i, j] = dnez1[i, j];
                 }
             }
 
@@ -319,7 +319,7 @@ namespace QuariLor.TraverseNet.Adjust
             {
                 for (int j = 0; j < dnez2.ColumnCount; j++)
                 {
-                    res1[3 + i, 3 + j] = dnez2[i, j];
+                    jointCovariance[3 + i, 3 + j] = dnez2[i, j];
                 }
             }
 
@@ -330,7 +330,7 @@ namespace QuariLor.TraverseNet.Adjust
             L[1, 1] = 1; L[1, 4] = -1;
             L[2, 2] = 1; L[2, 5] = -1;
 
-            return L * res1 * L.Transpose();
+            return L * jointCovariance * L.Transpose();
         }
 
         /// <summary>

@@ -267,29 +267,29 @@ namespace QuariLor.TraverseNet.Adjust
                     return countST(cps, stHight);
                 }
 
-                var res1 = countStation<T>(cps[0], cps[1], stHight);
+                var twoSolutions = countStation<T>(cps[0], cps[1], stHight);
 
-                if (!res1.IsSuccess)
+                if (!twoSolutions.IsSuccess)
                 {
                     // Intersection is retried with the roles swapped, because it can fail in one
                     // order and still succeed in the other.
-                    res1 = countStation<T>(cps[1], cps[0], stHight);
+                    twoSolutions = countStation<T>(cps[1], cps[0], stHight);
                 }
-                if (!res1.IsSuccess)
+                if (!twoSolutions.IsSuccess)
                 {
                     return new CommonExecuteResult<Coordinate>
                     {
-                        InnerException = new Exception(FormatHelper.GetWord("Approximate_coordinate_calculation_error_format", new object[] { res1.ErrorMessage }))
+                        InnerException = new Exception(FormatHelper.GetWord("Approximate_coordinate_calculation_error_format", new object[] { twoSolutions.ErrorMessage }))
                     };
                 }
-                var hd1 = AngCoordCaculater.GetHD(res1.Content[0], referSt);
-                var hd2 = AngCoordCaculater.GetHD(res1.Content[1], referSt);
+                var hd1 = AngCoordCaculater.GetHD(twoSolutions.Content[0], referSt);
+                var hd2 = AngCoordCaculater.GetHD(twoSolutions.Content[1], referSt);
                 // A solution within 1 m of the reference station is accepted directly, with no
                 // ambiguity selection.
-                if (hd1 < 1) return new CommonExecuteResult<Coordinate>(res1.Content[0]);
-                if (hd2 < 1) return new CommonExecuteResult<Coordinate>(res1.Content[1]);
+                if (hd1 < 1) return new CommonExecuteResult<Coordinate>(twoSolutions.Content[0]);
+                if (hd2 < 1) return new CommonExecuteResult<Coordinate>(twoSolutions.Content[1]);
 
-                return new CommonExecuteResult<Coordinate>(ChooseStation<T>(cps, res1.Content));
+                return new CommonExecuteResult<Coordinate>(ChooseStation<T>(cps, twoSolutions.Content));
             }
             else
             {
