@@ -337,9 +337,7 @@ namespace QuariLor
             double dVAngle = Var.DegToRad();
             // Var is a zenith angle, so cos gives the vertical component; it is positive above the
             // horizon.
-            var TempValue = SD * Math.Cos(dVAngle);
-
-            return TempValue;
+            return SD * Math.Cos(dVAngle);
         }
 
         /// <summary>

@@ -288,9 +288,7 @@ namespace QuariLor
             W_bigger.SetSubMatrix(0, 0, W);
             W_bigger.SetSubMatrix(W.RowCount, 0, Wx);
 
-            var x = IterationSolve(N_bigger, W_bigger);
-
-            return x;
+            return IterationSolve(N_bigger, W_bigger);
         }
 
         /// <summary>

@@ -19,9 +19,7 @@ namespace QuariLor
             // target axes, then the shift by target origin.
             var localPt = sourceCoord.GetLocalCoord<T>(source);
             var tmp = localPt.LinearCombination<T>(target);
-            var res = tmp.Move<T>(target.Origin);
-
-            return res;
+            return tmp.Move<T>(target.Origin);
         }
 
         public static T Move<T>(this IXYZ xyz1, IXYZ xyz2) where T : IXYZ, new()

@@ -15,9 +15,7 @@ namespace QuariLor
         /// </summary>
         public static string ToTJString(this Color color)
         {
-            string curMatJsCode = string.Format(" new THREE.Color(0x{0:x2}{1:x2}{2:x2})", color.R, color.G, color.B);
-            
-            return curMatJsCode;
+            return string.Format(" new THREE.Color(0x{0:x2}{1:x2}{2:x2})", color.R, color.G, color.B);
         }
         public static string ToCSSColor(this Color color)
         {
