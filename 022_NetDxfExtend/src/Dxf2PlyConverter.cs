@@ -69,13 +69,13 @@ namespace NetDxfExtend
             {
                 if (entityObject is Insert insert)
                 {
-                    var polys1 = new List<Polyline>(100);
-                    var polys2 = new List<Polyline>(100);
+                    var blockPolylines = new List<Polyline>(100);
+                    var extraPolylines = new List<Polyline>(100);
                     // Nested inserts start at the zero origin; block coordinates are used as
                     // stored, without the insert transform.
-                    getPolylines(insert, new Vector3(), polys1, polys2);
-                    polylines.AddRange(polys1);
-                    polylines.AddRange(polys2);
+                    getPolylines(insert, new Vector3(), blockPolylines, extraPolylines);
+                    polylines.AddRange(blockPolylines);
+                    polylines.AddRange(extraPolylines);
                 }
             }
             if (IsSplitToTraingles)
