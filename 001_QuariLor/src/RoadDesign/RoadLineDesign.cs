@@ -386,7 +386,7 @@ namespace QuariLor.RoadDesign
                     return null;
                 }
 
-                return RoadDesignAPI.CommonGetArray(7, columns);
+                return RoadDesignAPI.CommonGetArray(SuperelevationCorrection.PropertiesCount, columns);
 
             });
             if (!result.IsSuccess)
@@ -411,7 +411,7 @@ namespace QuariLor.RoadDesign
                 {
                     return null;
                 }
-                return RoadDesignAPI.CommonGetArray(3, columns);
+                return RoadDesignAPI.CommonGetArray(VerRawDesignElement.PropertiesCount, columns);
             });
             if (!result.IsSuccess)
             {
@@ -495,7 +495,7 @@ namespace QuariLor.RoadDesign
 
 
                 // Rows need all ten columns; shorter rows are dropped.
-                return RoadDesignAPI.CommonGetArray(10, columns);
+                return RoadDesignAPI.CommonGetArray(HorDesignElement.PropertiesCount, columns);
 
             });
             if (!result.IsSuccess)

@@ -83,7 +83,7 @@ namespace QuariLor.RoadDesign
                     {
                         return null;
                     }
-                    return RoadDesignAPI.CommonGetArray(5, columns);
+                    return RoadDesignAPI.CommonGetArray(TunnelBiasShift.PropertiesCount, columns);
                 }
             );
 
@@ -105,7 +105,7 @@ namespace QuariLor.RoadDesign
                     {
                         return null;
                     }
-                    return RoadDesignAPI.CommonGetArray(5, columns);
+                    return RoadDesignAPI.CommonGetArray(TunnelHShift.PropertiesCount, columns);
                 }
             );
 
