@@ -470,8 +470,8 @@ namespace TraverseMxCadEditor
                 axMxDrawX.PathLineToEx(point.Point.X, numY, xLength, 0, 0);
                 axMxDrawX.PathLineTo(point.Point.X, numY + yLength);
 
-                var backRes = axMxDrawX.DrawPathToPolyline();
-                point.MxID = backRes;
+                var polylineId = axMxDrawX.DrawPathToPolyline();
+                point.MxID = polylineId;
             }
             else
             {
@@ -585,8 +585,8 @@ namespace TraverseMxCadEditor
             axMxDrawX.PathLineTo(x, y);
             axMxDrawX.PathMakeClosed();
 
-            var reuslt = axMxDrawX.DrawPathToHatch(1);
-            pushpin.MxID = reuslt;
+            var hatchId = axMxDrawX.DrawPathToHatch(1);
+            pushpin.MxID = hatchId;
             pushpin.MxTextID = DrawText(x - SpWidth / 2, yNew + r * 1.5, pushpin.Text);
         }
 

@@ -213,17 +213,17 @@ namespace TraverseMxCadEditor
 
         public List<MyDrawPoint> GetSelectedPoints()
         {
-            var pointss = new List<MyDrawPoint>(drawPoints.Count);
+            var selectedPoints = new List<MyDrawPoint>(drawPoints.Count);
             var ids = Editor.GetSelectedItemIds();
             MyDrawPoint point;
             foreach (long id in ids)
             {
                 if ((point = drawPoints.FirstOrDefault(p => p.MxID == id)) != null)
                 {
-                    pointss.Add(point);
+                    selectedPoints.Add(point);
                 }
             }
-            return pointss;
+            return selectedPoints;
         }
 
         /// <summary>
@@ -724,8 +724,8 @@ namespace TraverseMxCadEditor
                         continue;
                     MyDrawPoint p1 = drawPoints.FirstOrDefault(t => t.Point.POINT_NAME == stP.Key.POINT_NAME);
                     MyDrawPoint p2 = drawPoints.FirstOrDefault(t => t.Point.POINT_NAME == p.POINT_NAME);
-                    var dp1 = new MyMeasurePath() { Point1 = stP.Key.POINT_NAME, Point2 = p.POINT_NAME };
-                    MyDrawLine Line = new MyDrawLine(dp1) { Point1Coord = p1, Point2Coord = p2 };
+                    var measurePath = new MyMeasurePath() { Point1 = stP.Key.POINT_NAME, Point2 = p.POINT_NAME };
+                    MyDrawLine Line = new MyDrawLine(measurePath) { Point1Coord = p1, Point2Coord = p2 };
                     drawLines.Add(Line);
                     DrawMeasurePath(Line);
                 }
@@ -776,9 +776,9 @@ namespace TraverseMxCadEditor
                 string p2 = d.Path.Point2;
                 // Paths were built from names only, so the path objects from sketchData are put
                 // back in their place, which keeps any extra data on them.
-                var TrispathAbsoltely = sketchData.MeasurePaths.Find(p => p.Point1 == p1 && p.Point2 == p2);
-                if (TrispathAbsoltely != null)
-                    d.Path = TrispathAbsoltely;
+                var sketchPath = sketchData.MeasurePaths.Find(p => p.Point1 == p1 && p.Point2 == p2);
+                if (sketchPath != null)
+                    d.Path = sketchPath;
 
             }
         }
