@@ -201,8 +201,8 @@ namespace JalvoNo
         /// <returns></returns>
         public static CommonExecuteResult<string[]> ConvertToPLYs(string modelFileName, string saveFileName)
         {
-            string dic = Path.GetDirectoryName(saveFileName);
-            var check = FileHelper.CheckDirectory(dic);
+            string directory = Path.GetDirectoryName(saveFileName);
+            var check = FileHelper.CheckDirectory(directory);
             if (!check.IsSuccess)
             {
                 return new CommonExecuteResult<string[]>(check.InnerException);
@@ -267,7 +267,7 @@ namespace JalvoNo
                 string pstring = ModelFileHelper.GetPLYString(item.Item2.Select(t => new GeoPoint(t) { Name = item.Item2.IndexOf(t).ToString() }).ToList(), item.Item3, new string[] { $"color {item.Item1}" });
                 // Files are named "<name>_partN.ply" with N counting from 1 in colour order.
                 // Existing files are overwritten.
-                string fileName = Path.Combine(dic, $"{baseName}_part{partNo++}.ply");
+                string fileName = Path.Combine(directory, $"{baseName}_part{partNo++}.ply");
                 try
                 {
                     // A write failure is swallowed, and that part is left out of the returned
