@@ -124,7 +124,7 @@ namespace QuariLor
         public static void TestFirstIndexOf()
         {
             byte[] seg = Encoding.UTF8.GetBytes("END OF HEADER");
-            byte[] bytes = Encoding.UTF8.GetBytes(str);
+            byte[] bytes = Encoding.UTF8.GetBytes(sampleRinexText);
 
             var index = bytes.IndexOf(seg);
             index = bytes.FirstIndexOf(index, 10);
@@ -136,7 +136,7 @@ namespace QuariLor
         public static void TestIndexOf()
         {
             byte[] seg = Encoding.UTF8.GetBytes("END OF HEADER");
-            byte[] bytes = Encoding.UTF8.GetBytes(str);
+            byte[] bytes = Encoding.UTF8.GetBytes(sampleRinexText);
 
             var index = bytes.IndexOf(seg);
             var head = Encoding.UTF8.GetString(bytes.GetRange(0, index));
@@ -146,7 +146,7 @@ namespace QuariLor
         /// <summary>
         /// Sample text with a header and one observation line, used by the two demos.
         /// </summary>
-        static string str = "     2.10           OBSERVATION DATA    M (MIXED)           RINEX VERSION / TYPE\r\n" +
+        static string sampleRinexText = "     2.10           OBSERVATION DATA    M (MIXED)           RINEX VERSION / TYPE\r\n" +
                          "                                        20210225 010000 UTC PGM / RUN BY / DATE \r\n" +
                          "                                                            MARKER NAME         \r\n" +
                          "                                                            MARKER NUMBER       \r\n" +
