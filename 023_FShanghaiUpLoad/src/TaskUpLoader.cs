@@ -101,9 +101,9 @@ public class TaskUpLoader : System.ComponentModel.INotifyPropertyChanged
 
     #endregion
 
-    #region 计算从现在到周期开始时间有多少秒/毫秒
+    #region 计算从现在到周期开始时间有多少秒
 
-    public long GetSecondsToNewCycStartMs()
+    public long GetSecondsToNewCycStart()
     {
         // Truncates toward zero and goes negative once the target time has passed.
         return (long)(MeasuringTimeTask.TargetExcuteTime - System.DateTime.Now).TotalSeconds;

@@ -296,7 +296,7 @@ namespace TMOS_BLL.MsBLL
                         }
                         // A 180-second gap before the next cycle means the telescope is lowered;
                         // this runs even when the power-off below is refused.
-                        if (manager.SingleStAutoManager.GetSecondsToNewCycStartMs() > 180)
+                        if (manager.SingleStAutoManager.GetSecondsToNewCycStart() > 180)
                         {                            
                             await manager.SingleStAutoManager.SetTelescopeDown();
                         }

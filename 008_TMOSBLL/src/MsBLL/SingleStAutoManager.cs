@@ -1925,7 +1925,7 @@ namespace TMOS_BLL.MsBLL
                 return false;
             }
             //2.自动开关机间隔要大于一个周期消耗时间
-            if (GetSecondsToNewCycStartMs() < (this.RuningParameter.TMOSSetting.PowerOffAllowInterval) * 60)
+            if (GetSecondsToNewCycStart() < (this.RuningParameter.TMOSSetting.PowerOffAllowInterval) * 60)
             {
                 return false;
             }
@@ -2449,7 +2449,7 @@ namespace TMOS_BLL.MsBLL
             }
             return points;
         }
-        public long GetSecondsToNewCycStartMs()
+        public long GetSecondsToNewCycStart()
         {
             return (long)(this.RuningParameter.MeasuringTimeTask.TargetExcuteTime - DateTime.Now).TotalSeconds;
         }
@@ -2728,7 +2728,7 @@ namespace TMOS_BLL.MsBLL
             Log(FormatHelper.GetWord("TaskControllerMeasureRoundsRightNowFormat", chCount));
             // A task can be inserted only when at least one whole minute remains before the next
             // cycle. Because of integer division, 119 s counts as 1 minute.
-            var dateSpan = GetSecondsToNewCycStartMs() / 60;
+            var dateSpan = GetSecondsToNewCycStart() / 60;
             if (dateSpan < 1)
             {
                 Log(FormatHelper.GetFormatString("ProhibitSettingTimeFormat", dateSpan.ToString("00")));

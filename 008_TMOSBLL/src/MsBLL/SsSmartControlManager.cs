@@ -467,7 +467,7 @@ namespace TMOS_BLL.MsBLL
                     {
                         // At 0 or fewer seconds left, the cycle time has passed, and the checks
                         // below decide what happens.
-                        if (manager.SingleStAutoManager.GetSecondsToNewCycStartMs() > 0)
+                        if (manager.SingleStAutoManager.GetSecondsToNewCycStart() > 0)
                         {
                             this.Invoke(LastState, async () =>
                             {
