@@ -46,7 +46,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         /// <summary>
         /// 选中点
         /// </summary>
-        /// <param name="arg2"></param>
+        /// <param name="pickedPoint"></param>
         private void GetPointCallBack(Point3D pickedPoint)
         {
             // Only study points count; clicks that hit no study point are ignored.

@@ -73,7 +73,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
         /// <summary>
         /// 选中点
         /// </summary>
-        /// <param name="arg2"></param>
+        /// <param name="pickedPoint"></param>
         private void GetPointCallBack(Point3D pickedPoint)
         {
 
