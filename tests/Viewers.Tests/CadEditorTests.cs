@@ -60,6 +60,25 @@ namespace Viewers.Tests
         }
 
         [SkippableFact]
+        public void AGuideLineToAPointInNoPathIsDrawn()
+        {
+            Skip.IfNot(XvfbDisplay.Ensure(), "no X display and no Xvfb");
+            using (var form = new Frm_CadEditor())
+            {
+                form.Show();
+                var sketch = Sketch(out _, out var b, out _);
+                var d = new BaseCsPoint { POINT_NAME = "D", X = 200, Y = 0, IsControlPoint = true };
+                sketch.CsPoints.Add(d);
+                sketch.GuideLines.Add(new KeyValuePair<ICsPoint, ICsPoint>(b, d));
+
+                form.Display(sketch, 2);
+
+                Assert.Contains("D", Entities(form).Select(t => t.Text));
+                Assert.Single(Entities(form), t => t.ObjectName == "McDbLine" && t.Points[0].x == 100 && t.Points[1].x == 200);
+            }
+        }
+
+        [SkippableFact]
         public void DeletingASelectedPointTakesItsNameAndPathsWithIt()
         {
             Skip.IfNot(XvfbDisplay.Ensure(), "no X display and no Xvfb");

@@ -752,7 +752,6 @@ namespace TraverseMxCadEditor
                     stPoints[p].Add(e);
             }
             Display(stPoints, PointSize, NeedZoomAll);
-            DrawGuideLines(sketchData.GuideLines);
 
             //将没有绘制的点绘制出来
             foreach (var p in sketchData.CsPoints)
@@ -766,6 +765,7 @@ namespace TraverseMxCadEditor
                     drawPoints.Add(mp);
                 }
             }
+            DrawGuideLines(sketchData.GuideLines);
 
 
             //观测路线和测站信息已经绘制完成，将绘制结果矫正为数据文件中限指定的
