@@ -60,7 +60,7 @@ namespace Viewers.Tests
         }
 
         [SkippableFact]
-        public void AGuideLineToAPointInNoPathIsDrawn()
+        public void AGuideLineToAPointInNoPathIsDrawnOnTheGuideLayer()
         {
             Skip.IfNot(XvfbDisplay.Ensure(), "no X display and no Xvfb");
             using (var form = new Frm_CadEditor())
@@ -74,7 +74,7 @@ namespace Viewers.Tests
                 form.Display(sketch, 2);
 
                 Assert.Contains("D", Entities(form).Select(t => t.Text));
-                Assert.Single(Entities(form), t => t.ObjectName == "McDbLine" && t.Points[0].x == 100 && t.Points[1].x == 200);
+                Assert.Single(Entities(form), t => t.ObjectName == "McDbLine" && t.Points[0].x == 100 && t.Points[1].x == 200 && t.Layer == "辅助线");
             }
         }
 

@@ -803,7 +803,7 @@ namespace TraverseMxCadEditor
                     Path = new MyMeasurePath() { Point1 = MyDrawPoint1.Point.POINT_NAME, Point2 = MyDrawPoint2.Point.POINT_NAME }
                 };
                 drawLines.Add(line);
-                Editor.DrawLine(line);
+                Editor.DrawLine(line, GuideLineLayer);
             }
         }
         public long DrawLine(double x1, double y1, double x2, double y2, Color? color = null)
