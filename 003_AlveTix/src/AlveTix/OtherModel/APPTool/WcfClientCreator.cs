@@ -4,6 +4,7 @@ using System.Net.Security;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Configuration;
+using System.ServiceModel.Description;
 
 
 namespace AlveTix.OtherModel.APPTool
@@ -41,6 +42,9 @@ namespace AlveTix.OtherModel.APPTool
             var address = new EndpointAddress(url);
             var binding = CreateBinding(bing, timeOutSpan);
             var factory = new ChannelFactory<T>(binding, address);
+            // A web http binding sends plain HTTP requests, which the endpoint builds only with the
+            // web http behavior.
+            if (binding is WebHttpBinding) factory.Endpoint.Behaviors.Add(new WebHttpBehavior());
             // Each call builds a new ChannelFactory. T must be a service contract interface.
             return factory.CreateChannel();
         }
@@ -88,6 +92,9 @@ namespace AlveTix.OtherModel.APPTool
             }
             else if (binding.ToLower() == "webhttpbinding")
             {
+                WebHttpBinding a = new WebHttpBinding();
+                a.MaxReceivedMessageSize = 65535000;
+                way = a;
             }
             else if (binding.ToLower() == "wsfederationhttpbinding")
             {
@@ -102,6 +109,10 @@ namespace AlveTix.OtherModel.APPTool
                 a.Security.Message.ClientCredentialType = MessageCredentialType.Windows;
                 a.Security.Transport.ClientCredentialType = HttpClientCredentialType.Windows;
                 way = a;
+            }
+            else
+            {
+                throw new NotSupportedException("this binding isn`t supported: " + binding);
             }
 
             // One span sets all four timeouts.
