@@ -73,7 +73,7 @@ namespace TMOS_DATA.Frm.ThreeDAnalysis
 
         private void btn_Cancel_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = false;
+            Close();
         }
 
         private void TS_Loaded(object sender, RoutedEventArgs e)
