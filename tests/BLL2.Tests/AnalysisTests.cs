@@ -189,5 +189,38 @@ namespace BLL2.Tests
                 Assert.Equal(0, vectors.Single(t => t.StudyPoint.ID == upper.ID).ProjectVector.GetLenght(), 1);
             }
         }
+
+        [Fact]
+        public void The_ellipse_fit_of_a_section_moves_each_point_by_its_central_correction()
+        {
+            using (var p = new Project("bll2test_ellipsefit"))
+            {
+                var spbll = new StudyPointBLL(p.Proj.DBName);
+                // points made and removed first, so that the point ids differ from the section members' ids
+                for (int i = 0; i < 10; i++)
+                {
+                    Assert.True(spbll.Add(new StudyPoint { POINT_NAME = $"X{i}" }));
+                }
+                Assert.True(spbll.Delete(t => t.POINT_NAME.StartsWith("X")));
+                // eight points on an ellipse round (N 500, E 200), each with a central correction of 0.5 m east
+                var ccbll = new SpCentralCorrectionBLL(p.Proj.DBName);
+                for (int i = 0; i < 8; i++)
+                {
+                    double a = i * Math.PI / 4;
+                    var sp = new StudyPoint { POINT_NAME = $"E{i}", N = 500 + 2 * Math.Sin(a), E = 200 + 3 * Math.Cos(a), Z = 10, Mileage = "DK0+300" };
+                    Assert.True(spbll.Add(sp));
+                    Assert.True(ccbll.Add(new SpCentralCorrection { PointId = sp.ID, POINT_NAME = sp.POINT_NAME, dE = 0.5 }));
+                }
+
+                var bll = new ThreeDAnalysisBLL { SelectProj = p.Proj };
+                bll.SetTask(p.Task).Wait();
+                var section = bll.Sections.Single(s => s.Name == "DK0+300");
+                section.FitType = FitType.Ellipse;
+                section.IsChoosed = true;
+                var center = bll.GetSpEllipse3DBySections()["DK0+300"].Center;
+                Assert.Equal(200.5, center.E, 3);
+                Assert.Equal(500, center.N, 3);
+            }
+        }
     }
 }

@@ -1575,9 +1575,9 @@ namespace TMOS_BLL.DataBrowseBLL
 
                     if (IsUseCentralCorrection)
                     {
-                        // The correction is matched on the member's ID, while GetCycEllipse
-                        // lookups use PointId for the cycle row.
-                        var cc = spCentralCorrections.Find(ss => ss.PointId == sp.ID);
+                        // The correction is matched on the member's PointId, as the GetCycEllipse
+                        // lookups match the cycle row.
+                        var cc = spCentralCorrections.Find(ss => ss.PointId == sp.PointId);
                         if (cc != null)
                         {
                             c.N += cc.dN;
@@ -1659,7 +1659,7 @@ namespace TMOS_BLL.DataBrowseBLL
 
                     if (IsUseCentralCorrection)
                     {
-                        var cc = spCentralCorrections.Find(ss => ss.PointId == pid.ID);
+                        var cc = spCentralCorrections.Find(ss => ss.PointId == pid.PointId);
                         if (cc != null)
                         {
                             c.N += cc.dN;
@@ -1722,7 +1722,7 @@ namespace TMOS_BLL.DataBrowseBLL
 
                     if (IsUseCentralCorrection)
                     {
-                        var cc = spCentralCorrections.Find(ss => ss.PointId == pid.ID);
+                        var cc = spCentralCorrections.Find(ss => ss.PointId == pid.PointId);
                         if (cc != null)
                         {
                             c.N += cc.dN;
@@ -1772,7 +1772,7 @@ namespace TMOS_BLL.DataBrowseBLL
 
                     if (IsUseCentralCorrection)
                     {
-                        var cc = spCentralCorrections.Find(ss => ss.PointId == sp.ID);
+                        var cc = spCentralCorrections.Find(ss => ss.PointId == sp.PointId);
                         if (cc != null)
                         {
                             c.N += cc.dN;
