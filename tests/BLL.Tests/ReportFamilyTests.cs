@@ -421,5 +421,50 @@ namespace BLL.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public async Task The_log_of_a_separate_plane_and_height_adjustment_sums_up_the_height_adjustment_with_its_own_error()
+        {
+            var db = ProjectDb.CreateProject("blltest_adjlogz", account);
+            var dir = Path.Combine(Path.GetTempPath(), "blltest_adjlogz");
+            Directory.CreateDirectory(dir);
+            try
+            {
+                ReportFamilyTests.ProgramStart();
+                var (project, task) = Measure(db, account, "AutoSplitStAdjustor",
+                    new[] { ("ST", 1000.0, 1000.0, 100.0, false), ("A", 1100.0, 1000.0, 100.5, true), ("B", 1000.0, 1120.0, 99.5, true), ("C", 930.0, 950.0, 101.0, true), ("P", 1050.0, 1060.0, 101.2, false) },
+                    ("ST", new[] { "A", "B", "C", "P" }));
+                task.NezCombAdj = false;
+                Assert.True(new TMOSTaskBLL(db, account).Update(task));
+                // errors in the vertical angles alone: the height adjustment has a posterior error, the plane one next to none
+                foreach (var (target, sec) in new[] { ("A", 3.0), ("B", -4.0), ("C", 2.0) })
+                    Assert.True(new ChBLL(db, account).Update(c => c.dAvgVar, c => c.dAvgVar + sec / 3600, c => c.TaskId == task.ID && c.POINT_NAME == target));
+
+                var view = new CYCViewBLL();
+                await view.SetSelectProj(project);
+                await view.SetTask(task);
+                view.IsOutputLog = true;
+                CYCViewBLL.ExcelLogPath = dir;
+                string log = null;
+                view.OnLogSave = path => log = path;
+                var res = view.ReCalTheCYC(new System.Collections.Generic.List<int> { 1 });
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                using (var pkg = new ExcelPackage(new FileInfo(log)))
+                {
+                    // the summaries' value rows (title, header, values): the height adjustment's first, then the plane one's
+                    var sheet = pkg.Workbook.Worksheets[1];
+                    var errors = Enumerable.Range(1, sheet.Dimension.End.Row).Where(r => sheet.Cells[r, 1].Text == FormatHelper.GetWord("Overview_Table"))
+                        .Select(r => Convert.ToDouble(sheet.Cells[r + 2, 4].Value)).ToList();
+                    Assert.Equal(2, errors.Count);
+                    Assert.InRange(errors[0], 1, 10);
+                    Assert.InRange(errors[1], 0, 0.1);
+                }
+            }
+            finally
+            {
+                ProjectDb.Drop(db, account);
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

@@ -36,9 +36,9 @@ namespace TMOS_BLL.ExcelReport
             // joint 3D layout in the else branch is written.
             if (resultPackage.ZAdjResultPackage != null)
             {
-                DisplaySummy(resultPackage.ZAdjResultPackage.FunctionCount, resultPackage.ZAdjResultPackage.ParameterCount, resultPackage.ZAdjResultPackage.F, resultPackage.PlaneMeanError, resultPackage.PlaneIterationTimes, excel, sheetIndex, ref rowIndex);
+                DisplaySummy(resultPackage.ZAdjResultPackage.FunctionCount, resultPackage.ZAdjResultPackage.ParameterCount, resultPackage.ZAdjResultPackage.F, resultPackage.ZAdjResultPackage.Sigma, resultPackage.ZAdjResultPackage.IterationTimes, excel, sheetIndex, ref rowIndex);
                 DisplaySpZInfos(resultPackage.ApproximateValues, excel, sheetIndex, ref rowIndex);
-                DisplayVDResidual(resultPackage.VdDatas, resultPackage.PlaneIterationTimes, excel, sheetIndex, ref rowIndex);
+                DisplayVDResidual(resultPackage.VdDatas, resultPackage.ZAdjResultPackage.IterationTimes, excel, sheetIndex, ref rowIndex);
                 // In the height part, the constraints and the iteration count come from the height
                 // package, so these residuals match the height iterations.
                 DisplayDisConstrainResidual(resultPackage.ZAdjResultPackage.AppendConstrains, resultPackage.ZAdjResultPackage.IterationTimes, excel, sheetIndex, ref rowIndex);//输出距离约束残差数据   
