@@ -64,5 +64,18 @@ namespace BLL2.Tests
                 Assert.All(res.Result.Where(t => t.POINT_NAME == "T1"), t => Assert.Equal((250.0, 150.0), (Math.Round(t.N, 3), Math.Round(t.E, 3))));
             }
         }
+
+        [Fact]
+        public void A_spare_control_point_recovered_after_a_calculation_is_a_study_point_and_can_be_set_again()
+        {
+            var input = new TMOS_BLL.Model.MathMethod.Adjust.AdjustInput();
+            input.Csps.Add(new Csp { ID = 3, POINT_NAME = "P1", IsSpareControlPoint = true });
+            input.SetSpareControlPointAsControlPoint();
+            input.RecoverSpareControlPointAsStudyPoint();
+            Assert.False(input.Csps[0].IsControlPoint);
+            Assert.False(input.Csps[0].IsVerControlPoint);
+            input.SetSpareControlPointAsControlPoint();
+            Assert.True(input.Csps[0].IsControlPoint && input.Csps[0].IsVerControlPoint);
+        }
     }
 }

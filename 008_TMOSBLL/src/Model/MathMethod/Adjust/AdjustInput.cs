@@ -347,9 +347,10 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
         [Description("恢复候选控制点为学习点")]
         public void RecoverSpareControlPointAsStudyPoint()
         {
-            // Only IsControlPoint is reset on the remembered clones. Csps still holds those
-            // clones, and the list is not emptied.
-            SpareControlPoints.ForEach(s => s.IsControlPoint = false);
+            // Both control flags are reset on the remembered clones, which Csps still holds, and
+            // the list is emptied for the next set call.
+            SpareControlPoints.ForEach(s => s.IsControlPoint = s.IsVerControlPoint = false);
+            SpareControlPoints.Clear();
         }
 
         [Description("获取包括测站控制点在内的，所有控制点个数")]
