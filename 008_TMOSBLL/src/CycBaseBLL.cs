@@ -541,12 +541,11 @@ namespace TMOS_BLL
             // 执行操作
             //执行前的清理
             var taskId = Task.ID;
-            // The range is cleared here, before the two end cycles are rebuilt from their own
-            // current rows. Because of this, the rows UpdateRangeBinding reads for an end cycle
-            // are already empty at that point.
+            // Only the cycles between the two ends are cleared here. The two end cycles are
+            // rebuilt from their own current rows, which UpdateBinding then replaces.
             cBBKbll.Delete(t => t.TaskId == taskId
-                                && t.CYC >= beginCyc
-                                && t.CYC <= endCyc);
+                                && t.CYC > beginCyc
+                                && t.CYC < endCyc);
             // Clearing the inherit point keeps a stale selection from being shown after a range
             // write. Range mode sets each point's inherit point itself.
             SelectedInheritPoint = null;

@@ -14,6 +14,7 @@ namespace BLL2.Tests
     /// <summary>
     /// Recalculating a cycle through AdjustCycDataBLL: one station with three control points of
     /// known coordinates and one new point; error-free readings made from the true coordinates.
+    /// Also the binding of a cycle range to its base cycle (CycBaseBLL).
     /// </summary>
     public class AdjustCycleTests
     {
@@ -220,6 +221,35 @@ namespace BLL2.Tests
                 Assert.True(chi.MeanError < 1e-6);
                 // error-free readings lie far below the known mean error of 1
                 Assert.True(chi.IsDiffObv());
+            }
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task Binding_a_cycle_range_rebinds_the_end_cycles_own_rows_and_clears_the_cycles_between()
+        {
+            using (var p = new Project("bll2test_rangebind"))
+            {
+                var sps = AddPoints(p);
+                // cycles 1 to 3 measured, each with its own binding of every point: base cycle 1, inherit cycle 1
+                var keys = new CycBindingBaseKeyBLL(p.Proj.DBName);
+                foreach (var cyc in new[] { 1, 2, 3 })
+                {
+                    Assert.True(new CycInfoBLL(p.Proj.DBName).Add(new StInfo { TaskId = p.Task.ID, CYC = cyc, PointId = sps[0].ID, STATION_NAME = "ST" }));
+                    Assert.True(keys.AddRange(sps.Select(sp => new CycBindingBaseKey { TaskId = p.Task.ID, CYC = cyc, PointId = sp.ID, POINT_NAME = sp.POINT_NAME, BaseKey = "1", InheritCyc = "1" }).ToList()));
+                }
+
+                var bll = new CycBaseBLL(p.Proj, p.Task);
+                await bll.RefreshAsync();
+                bll.SelectMinCyc = 1;
+                bll.SelectMaxCyc = 3;
+                bll.SelectbaseKey = 2;
+                await bll.SetRangeBinding();
+
+                // one row per point in each end cycle, with the new base cycle and its own inherit cycle
+                Assert.True(keys.List(t => t.TaskId == p.Task.ID, out var rows));
+                Assert.Equal(new[] { 1, 3 }, rows.Select(t => t.CYC).Distinct().OrderBy(c => c));
+                Assert.Equal(2 * sps.Count, rows.Count);
+                Assert.All(rows, t => Assert.Equal(("2", "1"), (t.BaseKey, t.InheritCyc)));
             }
         }
     }
