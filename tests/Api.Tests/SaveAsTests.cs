@@ -57,6 +57,30 @@ namespace Api.Tests
         }
 
         [Fact]
+        public async Task The_Shenzhen_format_writes_no_block_for_readings_whose_station_has_no_station_record()
+        {
+            var task = new TMOSTask { TaskName = "SZ" };
+            Assert.True(new TMOSTaskBLL(Measuring.Db).Add(task));
+            Assert.True(new OriginalDataBLL(Measuring.Db).AddRange(new[]
+            {
+                new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.1234 },
+                new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 9, StationName = "ST9", PointId = 3, POINT_NAME = "P2", Har = 20.5, Var = 89.5, SD = 60.5 },
+            }));
+            Assert.True(new CycInfoBLL(Measuring.Db).Add(new CycInfo { TaskId = task.ID, CYC = 1, PointId = 1, STATION_NAME = "ST" }));
+
+            var dir = Path.Combine(Path.GetTempPath(), "apitest_saveas_sz");
+            Directory.CreateDirectory(dir);
+            var bll = new OrglDOutputBLL(m.Main.SpBLL) { CurrentProject = m.Proj, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+            bll.SelectSaveAs = bll.AllSaveAs.Single(s => s.GetType() == typeof(OrglDSaveToShenZhen));
+            var res = await bll.OutPutAsync();
+
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            var lines = File.ReadAllLines(Assert.Single(res.Content));
+            Assert.Equal(new[] { "Start", "End" }, lines.Where(l => l == "Start" || l == "End"));
+            Assert.DoesNotContain(lines, l => l.StartsWith("Measure,P2,"));
+        }
+
+        [Fact]
         public void A_line_whose_station_name_is_empty_reads_back_into_its_own_columns()
         {
             var row = new OriginalData { TaskId = 7, CYC = 3, CH = 2, StationId = 1, StationName = "", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.1234, POINT_HAR = "10.3000", POINT_VAR = "89.1500" };

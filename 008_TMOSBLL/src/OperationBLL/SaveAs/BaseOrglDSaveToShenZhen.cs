@@ -36,19 +36,18 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         protected virtual void FillDatas(StringBuilder sb, IEnumerable<OriginalData> orglDatas, IEnumerable<CycInfo> stations, IEnumerable<IAdjIniPoint> studyPoints)
         {
             // Each station id group becomes one Start…End block. Groups whose station is not found
-            // are skipped after "Start" has already been written.
+            // are skipped before anything of them is written.
             var datas = orglDatas.GroupBy(s => s.StationId);
             foreach (var stPoints in datas)
             {
-                //添加头
-                sb.AppendLine("Start");
                 //得到测站信息
                 var st = stations.FirstOrDefault(s => s.PointId == stPoints.Key);
                 if (st == null)
                 {
-                    // The "Start" line written above stays in the output with no matching "End".
                     continue;
                 }
+                //添加头
+                sb.AppendLine("Start");
 
                 //仪器型号
                 var oType = st.InstrumentType;
