@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using TMOS_BLL;
 using TMOS_BLL.OperationBLL;
@@ -78,6 +79,24 @@ namespace Api.Tests
             var lines = File.ReadAllLines(Assert.Single(res.Content));
             Assert.Equal(new[] { "Start", "End" }, lines.Where(l => l == "Start" || l == "End"));
             Assert.DoesNotContain(lines, l => l.StartsWith("Measure,P2,"));
+        }
+
+        [Fact]
+        public async Task The_JSON_format_writes_in_the_chosen_encoding()
+        {
+            var task = new TMOSTask { TaskName = "JS" };
+            Assert.True(new TMOSTaskBLL(Measuring.Db).Add(task));
+            Assert.True(new OriginalDataBLL(Measuring.Db).Add(new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.1234 }));
+
+            var dir = Path.Combine(Path.GetTempPath(), "apitest_saveas_json");
+            Directory.CreateDirectory(dir);
+            var bll = new OrglDOutputBLL(m.Main.SpBLL) { CurrentProject = m.Proj, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+            bll.SelectSaveAs = bll.AllSaveAs.Single(s => s is OrglDataSaveToJson);
+            bll.SelectSaveAs.EnCoding = Encoding.Unicode;
+            var res = await bll.OutPutAsync();
+
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            Assert.Contains("\"POINT_NAME\":\"P1\"", File.ReadAllText(Assert.Single(res.Content), Encoding.Unicode));
         }
 
         [Fact]

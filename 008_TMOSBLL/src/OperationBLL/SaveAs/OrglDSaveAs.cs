@@ -175,7 +175,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         /// <summary>
         /// 编码格式
         /// </summary>
-        private Encoding enCoding = Encoding.UTF8;
+        private Encoding enCoding = new UTF8Encoding(false);
         public Encoding EnCoding
         {
             get { return enCoding; }

@@ -45,26 +45,27 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 res.InnerException = mbll.LastException;
                 return res;
             }
-            return await Output(FileName, orglList.ToList<object>(), risProcessChange);
+            return await Output(FileName, orglList.ToList<object>(), risProcessChange, EnCoding);
         }
         public async Task<CommonExecuteResult<List<string>>> SaveAs(string tempFileName, Model.DataCollection dataCollection)
         {
-            return await Output(tempFileName, dataCollection.OriginalDatas.ToList<object>());
+            return await Output(tempFileName, dataCollection.OriginalDatas.ToList<object>(), null, EnCoding);
         }
 
 
         /// <summary>
-        /// Serializes each object as one JSON line. The progress callback receives (total, 1-based
-        /// current, "") after each line.
+        /// Serializes each object as one JSON line in the given encoding (UTF-8 without a byte order
+        /// mark when none is given). The progress callback receives (total, 1-based current, "")
+        /// after each line.
         /// </summary>
-        public  async static Task<CommonExecuteResult<List<string>>> Output(string FileName, List<object> list, System.Action<int, int, string> precessDis = null)
+        public  async static Task<CommonExecuteResult<List<string>>> Output(string FileName, List<object> list, System.Action<int, int, string> precessDis = null, System.Text.Encoding encoding = null)
         {
             return await Task.Run(() =>
             {
-                return output(FileName, list, precessDis);
+                return output(FileName, list, precessDis, encoding);
             });
         }
-        private static CommonExecuteResult<List<string>> output(string FileName, List<object> list, System.Action<int, int, string> precessDis = null)
+        private static CommonExecuteResult<List<string>> output(string FileName, List<object> list, System.Action<int, int, string> precessDis = null, System.Text.Encoding encoding = null)
         {
             CommonExecuteResult<List<string>> res = new CommonExecuteResult<List<string>>();
 
@@ -79,9 +80,8 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 JavaScriptSerializer j = new JavaScriptSerializer();
                 using (Stream s = new FileStream(FileName, FileMode.Create, FileAccess.Write))
                 {
-                    // The writer uses StreamWriter's default encoding, so the selectable encoding
-                    // is not applied here. Its output is flushed before the stream is disposed.
-                    StreamWriter sw = new StreamWriter(s);
+                    // The writer's output is flushed before the stream is disposed.
+                    StreamWriter sw = new StreamWriter(s, encoding ?? new System.Text.UTF8Encoding(false));
                     for (int i = 0; i < list.Count; i++)
                     {
                         sw.WriteLine(j.Serialize(list[i]));

@@ -45,7 +45,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
             }
             return await OrglDataSaveToJson.Output(FileName,
                 orglList.ToList<Object>(),
-                risProcessChange);
+                risProcessChange, EnCoding);
         }
         public async Task<CommonExecuteResult<List<string>>> OutPut()
         {
@@ -54,7 +54,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
 
         public async Task<CommonExecuteResult<List<string>>> SaveAs(string tempFile, DataCollection dataCollection)
         {
-            return await OrglDataSaveToJson.Output(tempFile, dataCollection.Cycs.ToList<Object>(), null);
+            return await OrglDataSaveToJson.Output(tempFile, dataCollection.Cycs.ToList<Object>(), null, EnCoding);
         }
 
         /// <summary>
