@@ -116,6 +116,40 @@ namespace Measuring.Tests
             }
         }
 
+        /// <summary>A calculation task opened after its receive task has stored two cycles numbers its own cycles from 1; the receive task's own numbering goes on.</summary>
+        [Fact(Timeout = 300000)]
+        public async Task A_receive_task_stores_later_batches_in_its_next_cycles_after_a_calculation_task_joins()
+        {
+            await OpenProjectAsync("mtest_receive_join");
+            var db = Project.DBName;
+            Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "ST", N = 1000, E = 1000, Z = 100, IsStation = true }));
+            Assert.True(new StudyPointBLL(db).Add(new StudyPoint { POINT_NAME = "P", N = 1050, E = 1060, Z = 100 }));
+            var (receive, cal, port) = AddReceiveTask(db);
+            Func<string, string> batch = time => "Station,ST,1000.0000,1000.0000,100.0000,1.5000\r\n"
+                + "Measure,P,1060.0000,1050.0000,100.0000,50.19443,90.00000,78.1025,0.0000,0," + time + "\r\n";
+            var running = Main.RunningBLL;
+            var opened = await running.OpenOneTaskAsync(Project, receive.ID);
+            Assert.True(opened.IsSuccess, opened.ErrorMessage);
+            try
+            {
+                // three hours apart, so each batch is a cycle of its own
+                Assert.Equal("success", await SendBatch(port, batch("2024-01-01 10:00:00")));
+                Assert.Equal("success", await SendBatch(port, batch("2024-01-01 13:00:00")));
+                opened = await running.OpenOneTaskAsync(Project, cal.ID);
+                Assert.True(opened.IsSuccess, opened.ErrorMessage);
+                Assert.Equal("success", await SendBatch(port, batch("2024-01-01 16:00:00")));
+                Assert.Equal("success", await SendBatch(port, batch("2024-01-01 19:00:00")));
+
+                Assert.True(new OriginalDataBLL(db).List(t => t.TaskId == receive.ID, out List<OriginalData> stored));
+                Assert.Equal(new[] { 1, 2, 3, 4 }, stored.Select(t => t.CYC).OrderBy(c => c));
+            }
+            finally
+            {
+                await running.EndATask(db, cal.ID);
+                await running.EndATask(db, receive.ID);
+            }
+        }
+
         /// <summary>The receive task's saver refuses a batch whose readings overlap its station's readings in that cycle, and says so.</summary>
         [Fact(Timeout = 300000)]
         public async Task A_batch_overlapping_its_stations_readings_in_the_cycle_is_reported_as_not_saved()

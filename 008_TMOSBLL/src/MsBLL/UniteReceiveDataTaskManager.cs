@@ -158,7 +158,10 @@ namespace TMOS_BLL.MsBLL
                 ProcessDataCollection processDataCollection = new ProcessDataCollection() { DataCollection = dataCollection, HandleTimes = 1 };//这里默认 第一次就处理了、后面只是处理n-1次
                 foreach (var handler in handlers)
                 {
-                    handler.AddCollectionToProcessQueue(dataCollection, (string guid) =>
+                    // Each handler gets its own deep clone, because its saver stamps its own task
+                    // and cycle on the rows, and this task's saver keeps the original station rows
+                    // in its cache.
+                    handler.AddCollectionToProcessQueue(dataCollection.DeepClone(), (string guid) =>
                     {
                         processDataCollection.HandleTimes++;
                         if (processDataCollection.HandleTimes >= 1 + handlers.Count)
