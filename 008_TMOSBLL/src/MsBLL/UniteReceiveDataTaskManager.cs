@@ -163,10 +163,16 @@ namespace TMOS_BLL.MsBLL
                     // in its cache.
                     handler.AddCollectionToProcessQueue(dataCollection.DeepClone(), (string guid) =>
                     {
-                        processDataCollection.HandleTimes++;
-                        if (processDataCollection.HandleTimes >= 1 + handlers.Count)
+                        // Handlers call back from their own threads, so the count is raised and
+                        // read under a lock; otherwise two at once could lose a raise, or both see
+                        // the total and fire the caller's callback twice.
+                        lock (processDataCollection)
                         {
-                            processContent.ProcessCallBack?.Invoke(dataCollection.Guid);
+                            processDataCollection.HandleTimes++;
+                            if (processDataCollection.HandleTimes >= 1 + handlers.Count)
+                            {
+                                processContent.ProcessCallBack?.Invoke(dataCollection.Guid);
+                            }
                         }
                     });
                 }
