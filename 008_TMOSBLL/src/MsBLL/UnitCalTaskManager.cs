@@ -20,6 +20,11 @@ namespace TMOS_BLL.MsBLL
         private readonly ICalTaskRelateProvider CalTaskRelateProvider;
         private readonly CancellationTokenSource CancellationTokenSource
             = new CancellationTokenSource();
+        /// <summary>
+        /// The source's token, taken once: Close disposes the source while a collection may still
+        /// be in hand, and reading Token from a disposed source throws.
+        /// </summary>
+        private readonly CancellationToken cancellationToken;
 
         /// <summary>
         /// 任务关联
@@ -202,6 +207,7 @@ namespace TMOS_BLL.MsBLL
             this.CalTaskRelateProvider.OnUniteSingleStTaskStart += CalTaskRelateProvider_OnUniteSingleStTaskStart;
             this.CalTaskRelateProvider.OnUniteReceiceDataTaskStart += CalTaskRelateProvider_OnUniteReceiceDataTaskStart;
             this.taskId = task.ID;
+            this.cancellationToken = this.CancellationTokenSource.Token;
 
             AfterMsOneCycHandler = afterMsOneCycHandler;
             // Messages from the cycle handler go to this task's log so calculation results appear
@@ -284,7 +290,7 @@ namespace TMOS_BLL.MsBLL
             {
                 // Blocking with Wait keeps the processing loop strictly one item at a time, so the
                 // next collection is not saved until this cycle's calculation has finished.
-                this.AfterMsOneCycHandler.HandleWholeNewCycDatasAsync(calcCyc, this.TMOSSetting, this.CancellationTokenSource.Token).Wait();
+                this.AfterMsOneCycHandler.HandleWholeNewCycDatasAsync(calcCyc, this.TMOSSetting, this.cancellationToken).Wait();
                 return;
             }
 
@@ -297,7 +303,7 @@ namespace TMOS_BLL.MsBLL
             isnInfoBLL.SelectDistinct(t => t.PointId,
                t => t.TaskId == taskId && t.CYC == calcCyc, out List<long> pointIds);
             if (pointIds.Count < this.Task.UniteMsStCount) return;
-            this.AfterMsOneCycHandler.HandleWholeNewCycDatasAsync(calcCyc, this.TMOSSetting, this.CancellationTokenSource.Token).Wait();
+            this.AfterMsOneCycHandler.HandleWholeNewCycDatasAsync(calcCyc, this.TMOSSetting, this.cancellationToken).Wait();
         }
 
         [Description("设置单站任务周期测量完成回调")]
