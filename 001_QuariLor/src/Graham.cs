@@ -423,14 +423,20 @@ namespace QuariLor
                 else
                 { 
                     Dictionary<double, T> dic;
-                    // After a step to strictly lower Y (or west at the same Y), only azimuth180To270 and azimuth90To180 are searched.
+                    // After a step to strictly lower Y (or west at the same Y), azimuth180To270 and
+                    // azimuth90To180 are searched; when both are empty the walk stands at the west
+                    // end of a level bottom edge, and azimuth0To90 holds the step east along it.
                     if (azimuth180To270.Count > 0)
                     {
                         dic = azimuth180To270;
                     }
-                    else
+                    else if (azimuth90To180.Count > 0)
                     {
                         dic = azimuth90To180;
+                    }
+                    else
+                    {
+                        dic = azimuth0To90;
                     }
 
                     var maxKey = dic.Keys.Max();

@@ -136,6 +136,15 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void OutlineOfARectangleStartingAtItsSouthEastCorner()
+        {
+            // The walk starts at the east end of the level bottom edge, comes down the west side
+            // and closes by stepping east along the bottom edge.
+            var rect = new List<XY> { new XY(10, 0), new XY(0, 0), new XY(10, 5), new XY(0, 5) };
+            Assert.Equal(new[] { rect[0], rect[2], rect[3], rect[1], rect[0] }, Graham.GetOutLine(rect));
+        }
+
+        [Fact]
         public void ContourLinesOfAPlane()
         {
             // Height equals X on a 3 x 3 grid: the contour at 0.5 runs along X = 0.5.
