@@ -85,6 +85,19 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void RoadAlignmentSavedAndReadBack()
+        {
+            // The straight line above, written out without its [Config] section and read back.
+            var text = "[JDTable]\nQD,1000,0,0,0,0,0,0,0\nZD,1100,100,0,0,0,0,0,0\n[VerElements]\n1000,10,0\n1100,20,0";
+            var saved = RoadLineDesign.ReadFromString(text.Split('\n')).Content.GetFileString();
+            var road = RoadLineDesign.ReadFromString(saved.Split('\n'));
+            Assert.True(road.IsSuccess, road.ErrorMessage);
+            var xy = RoadDesignAPI.GetXYPoint(1030, 2, road.Content.HorLines);
+            Assert.Equal(30, xy.Content.X, 6);
+            Assert.Equal(2, xy.Content.Y, 6);
+        }
+
+        [Fact]
         public void CoordinateTransforms()
         {
             // Seven parameters of a pure shift (+10, -20, +5).

@@ -548,7 +548,7 @@ namespace QuariLor.RoadDesign
         public string GetFileString()
         {
             // Writes each non-null table under its header in a fixed order, in the format
-            // ReadFromString reads back. StartMileage is not written here.
+            // ReadFromString reads back. The [Config] StartMileage is not written here.
             StringBuilder content = new StringBuilder(10000);
             if (this.PointElements != null)
             {
@@ -556,15 +556,10 @@ namespace QuariLor.RoadDesign
                 foreach (var element in this.PointElements)
                 {
 
-                    // Index 1, the start chainage, is skipped. A comma follows every written value
-                    // except index 8, so a row holds eight values: 0 and 2 to 8.
+                    // A comma follows every value except index 8, so a row holds all nine values,
+                    // the start chainage at index 1 included.
                     for (int attr = 0; attr < 9; attr++)
                     {
-                        //起点不需要保存
-                        if (attr == 1)
-                        {
-                            continue;
-                        }
                         content.Append(element[attr].ToString("F5"));
                         if (attr % 8 > 0 || attr == 0)
                         {
