@@ -110,6 +110,20 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void RefitWithTheReportedMethodKeepsTheCubicSurface()
+        {
+            // z = E³ on a grid: a second fit with the method the first fit reports, as the
+            // surface-fitting adjustment does for the last cycle, is still the cubic surface.
+            var pts = new List<Coordinate>();
+            for (int i = 0; i < 6; i++)
+                for (int j = 0; j < 6; j++)
+                    pts.Add(new Coordinate(i, j, j * j * j));
+            var fitter = new BaseLQCurveSurfaceFitter { LQSurfaceFitMethod = LQSurfaceFitMethod.Triple };
+            fitter.LQSurfaceFitMethod = fitter.GetSurfaceParmeter(pts, out _).Content.LQSurfaceFitMethod;
+            Assert.Equal(0.125, fitter.GetSurfaceParmeter(pts, out _).Content.GetZValue(0.5, 1), 6);
+        }
+
+        [Fact]
         public void ClusteringOutlineAndRectangle()
         {
             // Two groups of four points 100 m apart.

@@ -20,9 +20,9 @@ namespace QuariLor.SurfaceFitting
             }
         }
         /// <summary>
-        /// Reports Square as its method type, the same value the quadratic parameter reports.
+        /// Reports Triple as its method type, so a fit with this method gives the cubic surface again.
         /// </summary>
-        public LQSurfaceFitMethod LQSurfaceFitMethod { get; } = LQSurfaceFitMethod.Square;
+        public LQSurfaceFitMethod LQSurfaceFitMethod { get; } = LQSurfaceFitMethod.Triple;
         /// <summary>
         /// Expects uncentred x and y; the means are subtracted here, and defaultZ is never used.
         /// </summary>
