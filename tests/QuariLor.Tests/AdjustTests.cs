@@ -135,6 +135,20 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void StationThatOnlySightsThePreviousStationIsOrdered()
+        {
+            // S sights the control points; T sights S and the new point P only, and shares no
+            // target with S.
+            var pkg = FreeStation(0);
+            pkg.CycApproValues.Add(new BaseApproximateValue { POINT_NAME = "T", N = 80, E = 50, Z = 1, IsStation = true });
+            pkg.CycDatas.RemoveAll(d => d.POINT_NAME == "P");
+            pkg.CycDatas.Add(Obs("T", "S", new double[] { 80, 50, 1 }, Net["S"]));
+            pkg.CycDatas.Add(Obs("T", "P", new double[] { 80, 50, 1 }, Net["P"]));
+            var tra = BaseAdjustor.GetTraverseDatas(pkg, m => { });
+            Assert.Equal(new[] { "S", "T" }, tra.OrderStDatas.Select(t => t.StationName));
+        }
+
+        [Fact]
         public void TraverseClosingOnANorthAzimuth()
         {
             // As above, but B lies due north of S4 and the last direction reads 2" short, so the

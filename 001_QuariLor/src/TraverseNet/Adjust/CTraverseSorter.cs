@@ -115,8 +115,8 @@ namespace QuariLor.TraverseNet.Adjust
 
         /// <summary>
         /// Depth-first ordering. Stations directly sighted from current are preferred. Only when
-        /// there are none does it fall back to stations sharing points, constraints or centering
-        /// corrections.
+        /// there are none does it fall back to stations that sight current or share points,
+        /// constraints or centering corrections with it.
         /// </summary>
         private static void Arrange(StDatas current, List<StDatas> OrderList, List<StDatas> disOrderList, IEnumerable<IConstrainPair> coordDiffConstrains, IEnumerable<ICenralCorrection> centeringCorrs)
         {
@@ -757,6 +757,7 @@ namespace QuariLor.TraverseNet.Adjust
             {
                 if (!distnctPoint.Contains(item))
                 {
+                    count++;
                     distnctPoint.Add(item);
                 }
             }
@@ -764,13 +765,14 @@ namespace QuariLor.TraverseNet.Adjust
             {
                 if (!distnctPoint.Contains(item))
                 {
+                    count++;
                     distnctPoint.Add(item);
                 }
             }
-            // The result is the number of distinct points that link the two stations. Names are
-            // counted once whether they come from common targets, coordinate-difference
-            // constraints or centering corrections.
-            return distnctPoint.Count;
+            // The result is the number of sights of one station from the other plus the number of
+            // distinct points that link the two stations. Names are counted once whether they come
+            // from common targets, coordinate-difference constraints or centering corrections.
+            return count;
         }
 
         /// <summary>
