@@ -409,7 +409,6 @@ namespace QuariLor.TraverseNet.Adjust
                 ZAjdust(vdDatas, approximateValues, appendCostrains, ret);
             }
             ShowTotalLog(ret);
-            ret.IsSuccess = true;
             return ret;
         }
         private static List<TNAppendConstrain> GetTwoDConstrains(List<TNAppendConstrain> appendCostrains)
