@@ -23,5 +23,23 @@ namespace QuariLor.Tests
                 Assert.Equal(2, turned.Origin.Z, 9);
             }
         }
+
+        [Fact]
+        public void MovedOrConvertedCircleKeepsItsNormal()
+        {
+            // normal (0,0,1), moved by (5,5,5) inside a group, and taken into a system whose origin
+            // lies at (10,20,30) with the same axes
+            var circle = new FmosCircle { Origin = new GeoPoint(1, 2, 3), Normal = new XYZ(0, 0, 1), Radius = 2 };
+            var group = new FmosGeometryGroup();
+            group.Circles.Add(circle);
+            var world = new TMOSCoorsSys(new XYZ(0, 0, 0), new XYZ(1, 0, 0), new XYZ(0, 1, 0), new XYZ(0, 0, 1));
+            var shifted = new TMOSCoorsSys(new XYZ(10, 20, 30), new XYZ(1, 0, 0), new XYZ(0, 1, 0), new XYZ(0, 0, 1));
+            foreach (var moved in new[] { group.Move(new XYZ(5, 5, 5)).Circles[0], circle.Convert(world, shifted), circle.GetLocalCoord(shifted) })
+            {
+                Assert.Equal(0, moved.Normal.X, 9);
+                Assert.Equal(0, moved.Normal.Y, 9);
+                Assert.Equal(1, moved.Normal.Z, 9);
+            }
+        }
     }
 }

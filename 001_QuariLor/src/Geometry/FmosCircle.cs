@@ -28,9 +28,7 @@ namespace QuariLor.Geometry
         {
             var result = this.DeepClone();
             result.Origin = (GeoPoint)result.Origin.Move(vector);
-            // Normal is a direction, yet it is shifted here like a point, so after a move it no
-            // longer equals the plain direction it had.
-            result.Normal = result.Normal.Move(vector);
+            // Normal is a direction, so a move leaves the cloned normal as it was.
             return result;
         }
 
@@ -78,8 +76,9 @@ namespace QuariLor.Geometry
             var result = this.DeepClone();
 
             result.Origin = (GeoPoint)result.Origin.Convert(source, target);
-            // The normal goes through the same conversion as the centre, origin offset included.
-            result.Normal = (XYZ)result.Normal.Convert(source, target);
+            // The centre plus the normal is converted and the centre taken off again, as in
+            // Rotate, so the origin offset cancels out.
+            result.Normal = (this.Origin + this.Normal).Convert(source, target) - result.Origin;
 
             return result;
         }
@@ -89,7 +88,7 @@ namespace QuariLor.Geometry
             var result = this.DeepClone();
 
             result.Origin = (GeoPoint)result.Origin.GetLocalCoord(coorsSys);
-            result.Normal = (XYZ)result.Normal.GetLocalCoord(coorsSys);
+            result.Normal = (this.Origin + this.Normal).GetLocalCoord(coorsSys) - result.Origin;
 
             return result;
         }
