@@ -373,6 +373,26 @@ namespace BLL.Tests
             Assert.Equal(FormatHelper.GetWord("An_algorithm_must_be_selected"), res.ErrorMessage);
         }
 
+        /// <summary>A free station ST sighting the control points A, B, C and the new point P, measured in cycle 1.</summary>
+        (TMOSProject, TMOSTask) MeasureFreeStation(string db) => Measure(db, account, "AutoSplitStAdjustor",
+            new[] { ("ST", 1000.0, 1000.0, 100.0, false), ("A", 1100.0, 1000.0, 100.5, true), ("B", 1000.0, 1120.0, 99.5, true), ("C", 930.0, 950.0, 101.0, true), ("P", 1050.0, 1060.0, 101.2, false) },
+            ("ST", new[] { "A", "B", "C", "P" }));
+
+        /// <summary>Recalculates cycle 1 from the data browse with the log workbook on, and returns the workbook's path.</summary>
+        static async Task<string> RecalculateCycleOneWithLog(TMOSProject project, TMOSTask task, string dir)
+        {
+            var view = new CYCViewBLL();
+            await view.SetSelectProj(project);
+            await view.SetTask(task);
+            view.IsOutputLog = true;
+            CYCViewBLL.ExcelLogPath = dir;
+            string log = null;
+            view.OnLogSave = path => log = path;
+            var res = view.ReCalTheCYC(new System.Collections.Generic.List<int> { 1 });
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            return log;
+        }
+
         [Fact]
         public async Task An_adjusted_cycle_gives_its_log_workbook_and_the_classic_adjustment_report()
         {
@@ -382,20 +402,8 @@ namespace BLL.Tests
             try
             {
                 ReportFamilyTests.ProgramStart();
-                // a free station ST sighting the control points A, B, C and the new point P
-                var (project, task) = Measure(db, account, "AutoSplitStAdjustor",
-                    new[] { ("ST", 1000.0, 1000.0, 100.0, false), ("A", 1100.0, 1000.0, 100.5, true), ("B", 1000.0, 1120.0, 99.5, true), ("C", 930.0, 950.0, 101.0, true), ("P", 1050.0, 1060.0, 101.2, false) },
-                    ("ST", new[] { "A", "B", "C", "P" }));
-
-                var view = new CYCViewBLL();
-                await view.SetSelectProj(project);
-                await view.SetTask(task);
-                view.IsOutputLog = true;
-                CYCViewBLL.ExcelLogPath = dir;
-                string log = null;
-                view.OnLogSave = path => log = path;
-                var res = view.ReCalTheCYC(new System.Collections.Generic.List<int> { 1 });
-                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var (project, task) = MeasureFreeStation(db);
+                var log = await RecalculateCycleOneWithLog(project, task, dir);
                 using (var pkg = new ExcelPackage(new FileInfo(log)))
                 {
                     var sheet = pkg.Workbook.Worksheets[1];
@@ -431,24 +439,14 @@ namespace BLL.Tests
             try
             {
                 ReportFamilyTests.ProgramStart();
-                var (project, task) = Measure(db, account, "AutoSplitStAdjustor",
-                    new[] { ("ST", 1000.0, 1000.0, 100.0, false), ("A", 1100.0, 1000.0, 100.5, true), ("B", 1000.0, 1120.0, 99.5, true), ("C", 930.0, 950.0, 101.0, true), ("P", 1050.0, 1060.0, 101.2, false) },
-                    ("ST", new[] { "A", "B", "C", "P" }));
+                var (project, task) = MeasureFreeStation(db);
                 task.NezCombAdj = false;
                 Assert.True(new TMOSTaskBLL(db, account).Update(task));
                 // errors in the vertical angles alone: the height adjustment has a posterior error, the plane one next to none
                 foreach (var (target, sec) in new[] { ("A", 3.0), ("B", -4.0), ("C", 2.0) })
                     Assert.True(new ChBLL(db, account).Update(c => c.dAvgVar, c => c.dAvgVar + sec / 3600, c => c.TaskId == task.ID && c.POINT_NAME == target));
 
-                var view = new CYCViewBLL();
-                await view.SetSelectProj(project);
-                await view.SetTask(task);
-                view.IsOutputLog = true;
-                CYCViewBLL.ExcelLogPath = dir;
-                string log = null;
-                view.OnLogSave = path => log = path;
-                var res = view.ReCalTheCYC(new System.Collections.Generic.List<int> { 1 });
-                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var log = await RecalculateCycleOneWithLog(project, task, dir);
                 using (var pkg = new ExcelPackage(new FileInfo(log)))
                 {
                     // the summaries' value rows (title, header, values): the height adjustment's first, then the plane one's
