@@ -80,6 +80,19 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void PlaneControlPointWithFreeHeightTakesItsAdjustedHeight()
+        {
+            // Separate mode; C is fixed in plane but free in height, its approximate height 5 mm off.
+            var pkg = FreeStation(1);
+            var c = pkg.CycApproValues.Single(a => a.POINT_NAME == "C");
+            c.IsVerControlPoint = false;
+            c.Z = 2.005;
+            var res = new BaseAdjustor(new BaseCalParam { NezCombAdj = false }).NEZInDirectAdjust(pkg, true);
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            Assert.Equal(2, res.AdjResults.Single(r => r.POINT_NAME == "C").Z, 4);
+        }
+
+        [Fact]
         public void ApproximateCoordinatesAndResection()
         {
             var pkg = FreeStation(0);

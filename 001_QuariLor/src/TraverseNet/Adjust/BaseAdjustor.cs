@@ -473,9 +473,9 @@ namespace QuariLor.TraverseNet.Adjust
             foreach (var z in package.AdjResults)
             {
                 var pvv = approximateValues.FirstOrDefault(t => t.POINT_NAME == z.POINT_NAME);
-                // Plane control points keep their results unchanged; height results are copied
-                // only for the other points.
-                if (pvv.IsControlPoint) continue;
+                // Points fixed in both plane and height keep their results unchanged; height
+                // results are copied for the other points.
+                if (pvv.IsControlPoint && pvv.IsVerControlPoint) continue;
                 var p = approximateValues.FirstOrDefault(t => t.POINT_NAME == z.POINT_NAME);
                 var zResult = ze.ZResult.FirstOrDefault(m => m.POINT_NAME == z.POINT_NAME);
                 if (zResult != null)
