@@ -93,6 +93,18 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void PseudoInverseSolveGivesTheParameterCovariance()
+        {
+            // One unknown measured three times as 1, 2 and 3 with unit weights: x = 2, VPV = 2,
+            // f = 2, so the unit variance is 1 and the variance of x is 1/3.
+            var wm = new WokingMatrixs(3, 1);
+            for (int i = 0; i < 3; i++) { wm.B[i, 0] = 1; wm.P[i, i] = 1; wm.l[i, 0] = i + 1; }
+            Assert.True(wm.SolveByPseudo().IsSuccess);
+            Assert.Equal(2, wm.X[0, 0], 9);
+            Assert.Equal(1.0 / 3, wm.Dxx[0, 0], 9);
+        }
+
+        [Fact]
         public void ApproximateCoordinatesAndResection()
         {
             var pkg = FreeStation(0);

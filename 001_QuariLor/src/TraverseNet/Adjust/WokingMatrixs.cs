@@ -248,12 +248,12 @@ namespace QuariLor.TraverseNet.Adjust
                 // normal equations.
                 this.NbbInv = Nbb.PseudoInverse();
 
-                this.Dxx = this.SigmaSq * this.NbbInv;
-
                 this.X = this.NbbInv * Nbl;
                 // V = BX − l, with l filled by the SetL overloads.
                 this.V = this.B * this.X - this.l;
                 this.VPV = (V.Transpose() * this.P * this.V)[0, 0];
+
+                this.Dxx = this.SigmaSq * this.NbbInv;
 
             }
             catch (Exception ex)
