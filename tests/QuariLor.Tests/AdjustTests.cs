@@ -240,6 +240,17 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void StationRadiiLeaveOutTheStationsTurn()
+        {
+            // Nothing moved, but the instrument's zero direction turned by 36": every radius is 0.
+            var names = new List<string> { "A", "B", "C", "P" };
+            var baseCyc = names.Select(k => (IAdjData)Obs("S", k, Net["S"], Net[k], 30)).ToList();
+            var thisCyc = names.Select(k => (IAdjData)Obs("S", k, Net["S"], Net[k], 30.01)).ToList();
+            var radii = RelativeVarAnalysor.CalSameStICPRadius(names, thisCyc, baseCyc, false, 3.0);
+            Assert.All(names, k => Assert.Equal(0, radii[k], 6));
+        }
+
+        [Fact]
         public void PrecisionOfAPolarPoint()
         {
             // A sight due north: N carries only the distance error, E only the angle error, which

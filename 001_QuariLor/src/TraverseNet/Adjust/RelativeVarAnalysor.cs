@@ -75,7 +75,8 @@ namespace QuariLor.TraverseNet.Adjust
         }
         /// <summary>
         /// Returns one entry per name in pvds, holding the coordinate-difference length between the
-        /// cycles times 1000. Names missing from either cycle stay 0, and they still count in the
+        /// cycles times 1000, after this cycle is fitted onto the base cycle by a rigid
+        /// transformation. Names missing from either cycle stay 0, and they still count in the
         /// mean and standard deviation below.
         /// </summary>
         public static Dictionary<string, double> CalSameStICPRadius(IList<string> pvds, IEnumerable<IAdjData> thisOneSt, IEnumerable<IAdjData> baseOneSt, bool isUseIteration, double threshold = 1.5)
@@ -115,7 +116,7 @@ namespace QuariLor.TraverseNet.Adjust
                 foreach (var item in points)
                 {
                     var nowConvCoord = CoorConverter.CulCoord(new double[] { item.Item2.X, item.Item2.Y, item.Item2.Z }, pMatrix, tMatrix);
-                    var realvec = item.Item2 - item.Item3;
+                    var realvec = new XYZ(nowConvCoord) - item.Item3;
                     var displacement = realvec.GetLenght();
                     dvsDic[item.Item1] = displacement * 1000;
                 }
