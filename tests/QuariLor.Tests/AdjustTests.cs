@@ -248,6 +248,18 @@ namespace QuariLor.Tests
             var thisCyc = names.Select(k => (IAdjData)Obs("S", k, Net["S"], Net[k], 30.01)).ToList();
             var radii = RelativeVarAnalysor.CalSameStICPRadius(names, thisCyc, baseCyc, false, 3.0);
             Assert.All(names, k => Assert.Equal(0, radii[k], 6));
+
+            // D added and P moved 20 mm east: P is left out of the refit, so the rest stay at 0
+            // and P shows its whole 20 mm.
+            names.Add("D");
+            var d = new double[] { 100, 100, 3 };
+            var p = new double[] { 80, 80.02, 3 };
+            baseCyc.Add(Obs("S", "D", Net["S"], d, 30));
+            thisCyc.Add(Obs("S", "D", Net["S"], d, 30.01));
+            thisCyc[3] = Obs("S", "P", Net["S"], p, 30.01);
+            radii = RelativeVarAnalysor.CalSameStICPRadius(names, thisCyc, baseCyc, false, 3.0);
+            Assert.All(names.Where(k => k != "P"), k => Assert.Equal(0, radii[k], 6));
+            Assert.Equal(20, radii["P"], 6);
         }
 
         [Fact]

@@ -105,12 +105,13 @@ namespace QuariLor.TraverseNet.Adjust
             var nowPoints = new List<Tuple<string, PXYZ, PXYZ>>(points);
             var outLimit = 3 * threshold;
             int i = 0;
-            // Repeats only while more than three points are kept. It stops once a pass removes
-            // nothing, or after one pass when isUseIteration is false.
+            // Each pass fits only the points still kept. Repeats only while more than three points
+            // are kept. It stops once a pass removes nothing, or after the second pass (the refit
+            // without the points the first pass removed) when isUseIteration is false.
             while (nowPoints.Count > 3)
             {
-                var sCoords = points.Select(t => t.Item2).ToArray();
-                var tCoords = points.Select(t => t.Item3).ToArray();
+                var sCoords = nowPoints.Select(t => t.Item2).ToArray();
+                var tCoords = nowPoints.Select(t => t.Item3).ToArray();
                 Matrix<double> pMatrix, tMatrix;
                 CoorConverter.GetSVDKRT(sCoords, tCoords, out pMatrix, out tMatrix);
                 foreach (var item in points)
