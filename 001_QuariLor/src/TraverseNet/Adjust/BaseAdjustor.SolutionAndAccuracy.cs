@@ -378,6 +378,7 @@ namespace QuariLor.TraverseNet.Adjust
             var interRes = Interation(new List<HDData>(), new List<HarData>(), vdDatas, msps, mat, appendConstrains, false);
             if (!interRes.IsSuccess)
             {
+                Multipy(new List<HDData>(), vdDatas, msps, appendConstrains, 0.001);
                 return new ZAdjResultPackage { IsAvaliable = false, InnerException = interRes.InnerException };
             }
             var iterationTimes = interRes.Content;
@@ -482,6 +483,7 @@ namespace QuariLor.TraverseNet.Adjust
             var interRes = Interation(hDDatas, harDatas, vDDatas, apps, mat, appendConstrains, userInterationSolveMatrix);
             if (!interRes.IsSuccess)
             {
+                Multipy(hDDatas, vDDatas, apps, appendConstrains, 0.001);
                 return new NEAdjResultPackage { IsSuccess = false, InnerException = interRes.InnerException };
             }
             //2.改正数计算
