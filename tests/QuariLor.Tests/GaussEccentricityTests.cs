@@ -14,5 +14,13 @@ namespace QuariLor.Tests
             Assert.Equal(756202.1288, g[0], 3);
             Assert.Equal(4433842.5939, g[1], 3);
         }
+
+        [Fact]
+        public void Central_meridian_of_the_zone_holding_a_longitude()
+        {
+            // 6° zone 21 spans 120°-126°; the 3° zone around 120° spans 118.5°-121.5°.
+            Assert.Equal(123, GaussConvert.Getlongitude0(121, 6));
+            Assert.Equal(120, GaussConvert.Getlongitude0(119, 3));
+        }
     }
 }

@@ -82,20 +82,22 @@ namespace QuariLor.CoorConvert
         }
 
         /// <summary>
-        /// 6-degree zones are centred on 3, 9, 15…; any other ZoneWide is treated as 3-degree,
-        /// centred on multiples of 3. Example: 117.5 gives 117 (3°) or 117 (6°). The int cast
-        /// truncates toward zero, so negative longitudes round toward zero.
+        /// Returns the central meridian of the zone holding lon. 6-degree zones span 0-6, 6-12…
+        /// and are centred on 3, 9, 15…; any other ZoneWide is treated as 3-degree, spanning 1.5
+        /// either side of a multiple of 3. Examples: 121 gives 123 (6°) and 120 (3°); 117.5 gives
+        /// 117 in both. The int cast truncates toward zero, so negative longitudes are not placed
+        /// in their zone.
         /// </summary>
         public static double Getlongitude0(double lon, double ZoneWide = 3)
         {
             if (ZoneWide == 6)
             {
-                int iAuxNum = (int)((lon + 3.0) / 6.0);
+                int iAuxNum = (int)(lon / 6.0) + 1;
                 return 6 * iAuxNum - 3;
             }
             else//(ZoneWide==3)
             {
-                int iAuxNum = (int)(lon / 3.0);
+                int iAuxNum = (int)((lon + 1.5) / 3.0);
                 return 3 * iAuxNum;
             }
         }
