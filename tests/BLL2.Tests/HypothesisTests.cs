@@ -58,6 +58,26 @@ namespace BLL2.Tests
         }
 
         [Fact]
+        public void A_point_with_one_base_record_keeps_the_earlier_values_and_the_test_still_runs()
+        {
+            using (var p = new Project("bll2test_t50one"))
+            {
+                // the point was measured only in base cycle 5 of the range 1-5, and in check cycle 6
+                var sp = new StudyPoint { POINT_NAME = "P" };
+                Assert.True(new StudyPointBLL(p.Proj.DBName).Add(sp));
+                var orgl = new OriginalDataBLL(p.Proj.DBName);
+                Assert.True(orgl.Add(new OriginalData { TaskId = p.Task.ID, CYC = 5, PointId = sp.ID, POINT_NAME = "P", SD = 100.000 }));
+                Assert.True(orgl.Add(new OriginalData { TaskId = p.Task.ID, CYC = 6, PointId = sp.ID, POINT_NAME = "P", SD = 100.020 }));
+                var t = new StudentTBLL(p.Proj, p.Task);
+                t.SelectedPoint = Assert.Single(t.Points);
+                t.GetDataAndSetProperties();
+                Assert.Equal(2, t.Freedom);
+                Assert.Equal(1, t.MeanError);
+                Assert.False(t.IsDiffObv());
+            }
+        }
+
+        [Fact]
         public void The_u_test_takes_the_instruments_1_mm_plus_1_ppm_of_the_mean_distance_as_its_error()
         {
             using (var p = new Project("bll2test_usame"))

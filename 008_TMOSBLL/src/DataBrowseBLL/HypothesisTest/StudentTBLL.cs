@@ -171,13 +171,12 @@ namespace TMOS_BLL.DataBrowseBLL.HypothesisTest
                 && c.CYC >= SelectedMinCyc && c.CYC <= SelectedMaxCyc
                 && c.PointId == id, out sds))
             {
-                // With no base data the check-period mean is not read either, and the earlier
-                // values stay.
-                if (sds.Count == 0) { return; }
+                // With fewer than two base records there is no sample error, so the check-period
+                // mean is not read either, and the earlier values stay.
+                if (sds.Count < 2) { return; }
 
                 //均值
                 AvgValue = sds.Average();
-                // A single record gives Freedom 0 and a division by zero in the sample error.
                 Freedom = sds.Count - 1;
 
                 //中误差
