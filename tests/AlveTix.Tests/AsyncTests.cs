@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using QuataLor.Async;
@@ -98,6 +99,29 @@ namespace AlveTix.Tests
                 return 1;
             }, 50);
             await Assert.ThrowsAsync<OperationCanceledException>(() => op.Start());
+        }
+
+        [Fact]
+        public async Task DisposingTheLastStepCancelsTheChain()
+        {
+            // ExampleTest3 chains two steps onto a reply and disposes the last step 10 ms after Start
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(output));
+            try
+            {
+                CancelableOperation<int>.ExampleTest3();
+                for (int i = 0; i < 100 && !output.ToString().Contains("final result") && !output.ToString().Contains("Exception"); i++)
+                    await Task.Delay(50);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            // the chain ends in an exception (a cancel, or the disposed step refusing to start), and no step runs its function
+            Assert.Contains("Exception", output.ToString());
+            Assert.DoesNotContain("done1", output.ToString());
+            Assert.DoesNotContain("final result", output.ToString());
         }
 
         [Fact]

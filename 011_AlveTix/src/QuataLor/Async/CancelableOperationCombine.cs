@@ -107,9 +107,7 @@ namespace QuataLor.Async
         public override void Dispose()
         {
             if (_disposed) return;
-            // The flag is set before base.Dispose, so base.Dispose returns at once because it sees
-            // _disposed already true.
-            _disposed = true;
+            // base.Dispose sets the flag, cancels this step and releases its token sources.
 
             base.Dispose();
 
