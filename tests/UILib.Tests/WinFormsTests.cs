@@ -36,5 +36,22 @@ namespace UILib.Tests
                 Assert.Equal(DialogResult.OK, frm.DialogResult);
             }
         }
+
+        [Fact]
+        public void Frm_Select_ReturnsAFractionalEntryAsChosen()
+        {
+            using (var frm = new Frm_Select(0, 2, 0.5))
+            {
+                frm.Show();
+                Application.DoEvents();
+
+                var list = frm.Controls.OfType<ListBox>().Single();
+                Assert.Equal(new[] { 0, 0.5, 1, 1.5, 2 }, list.Items.Cast<double>());
+
+                list.SelectedIndex = 3;
+
+                Assert.Equal(1.5, frm.SelectNum);
+            }
+        }
     }
 }

@@ -7,8 +7,8 @@ namespace MyUiLibrary
     {
         // Fields
         private ListBox listBox1;
-        private int selectNum;
-        public int SelectNum
+        private double selectNum;
+        public double SelectNum
         {
             get { return selectNum; }
             set { selectNum = value; }
@@ -48,7 +48,7 @@ namespace MyUiLibrary
         {
             if (this.listBox1.SelectedItem != null)
             {
-                this.SelectNum = Convert.ToInt32(listBox1.SelectedItem);
+                this.SelectNum = Convert.ToDouble(listBox1.SelectedItem);
                 this.DialogResult = DialogResult.OK;
             }
         }
