@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using TotalStation;
 using TsControl.Manager.AllaVo;
@@ -55,6 +56,19 @@ namespace TsControlor.Tests
             var w = await wind.GetValueAsync(5000).Start();
             Assert.True(w.IsSuccess, w.ErrorMessage);
             Assert.Equal(5.5, w.Content.Value, 3);
+        }
+
+        [Fact]
+        public void Replies_AreParsedOnlyUpToTheBytesReceived()
+        {
+            // a shorter reply lands on the buffer that still holds the tail of the one before
+            var rain = new AllaVoRainFallProtocol();
+            Assert.Equal(12.5, rain.GetValue(Encoding.ASCII.GetBytes("Response,rainfall,12.5\r\n"), 24).Value, 3);
+            Assert.Equal(7, rain.GetValue(Encoding.ASCII.GetBytes("Response,rainfall,7"), 19).Value, 3);
+
+            var pt = new AllaVoTempPressureProtocol();
+            Assert.Equal(55, pt.GetValue(Encoding.ASCII.GetBytes("Response,PT,12.5,100840,55\r\n"), 28).Humidity, 3);
+            Assert.Equal(0, pt.GetValue(Encoding.ASCII.GetBytes("Response,PT,12.5,100840\r\n"), 25).Humidity, 3);
         }
 
         [Fact(Timeout = 30000)]

@@ -35,7 +35,7 @@ namespace TsControlor.Manager
             int idx;
             if (MathTool.Contains(buffers, bufferCount, ResponseSymbol, out idx))
             {
-                string str = System.Text.Encoding.UTF8.GetString(buffers, idx, buffers.Length - idx);
+                string str = System.Text.Encoding.UTF8.GetString(buffers, idx, bufferCount - idx);
                 var items = str.Split(new char[] { ',', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 if (items.Length < 4)
                 {
