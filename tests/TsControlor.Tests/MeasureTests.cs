@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TsControlor.CMD;
@@ -60,6 +61,32 @@ namespace TsControlor.Tests
             Assert.Contains("%R1Q,17008:3", Station.Received);
             Assert.Equal(2, Station.Received.Count(l => l.StartsWith("%R1Q,9028:")));
             Assert.True(Station.Received.Count(l => l.StartsWith("%R1Q,9037:")) >= 4);
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task ShortSight_IsAveragedFromTheOneFaceMeasured()
+        {
+            await ConnectAsync();
+            // the telescope starts in face two, and a 42.5 m sight is under the 100 m limit
+            Station.Azimuth = (TargetAzimuth + 180) * Rad;
+            Station.Zenith = (360 - TargetZenith) * Rad;
+            var done = new TaskCompletionSource<ChSdResult>();
+            var parmeter = new GetSdParmeter<ChSdResult>(true)
+            {
+                GetSdDataCallBack = (ts, ch) => done.TrySetResult(ch),
+                NotIgnorableErrorCallBack = (ts, er) => done.TrySetException(new Exception(er.ResultCode.ToString())),
+            };
+            parmeter.CheckReadingDiffParam.GetSdRepeatTime = 2;
+            Assert.True(Ts.GetOneChSdWhileSdOverLenght(ReflectorDefine.LEICA_360_PRISM, parmeter).IsSuccess);
+            var chs = new List<ChSdResult> { await done.Task };
+
+            var avg = chs.GetAvg();
+            Assert.Equal(TargetAzimuth, avg.Har, 4);
+            Assert.Equal(TargetZenith, avg.Var, 4);
+            Assert.Equal(TargetSd, avg.SD, 4);
+            Assert.Equal(2, avg.GetSdTimes);
+            Assert.Null(chs[0].LSd);
+            Assert.Single(chs.GetSdDatas());
         }
 
         [Fact(Timeout = 30000)]

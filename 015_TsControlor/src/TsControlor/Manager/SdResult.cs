@@ -60,6 +60,9 @@ namespace TsControlor.Manager
         /// <returns></returns>
         public ChAvgSdData GetAvg()
         {
+            // A face measured alone stands in for the other one here, in locals, so the result
+            // keeps its faces as measured.
+            AvgSdData LSd = this.LSd, RSd = this.RSd;
             if (LSd == null)
             {
                 LSd = RSd;
@@ -89,7 +92,7 @@ namespace TsControlor.Manager
 
             avgSdData.CrossIncl = (LSd.CrossIncl + RSd.CrossIncl) / 2.0; ;
             avgSdData.LenIncl = (LSd.LenIncl + RSd.LenIncl) / 2.0; ;
-            avgSdData.GetSdTimes = LSd.GetSdTimes + RSd.GetSdTimes;
+            avgSdData.GetSdTimes = LSd == RSd ? LSd.GetSdTimes : LSd.GetSdTimes + RSd.GetSdTimes;
 
             avgSdData.MaxHarDiff = LSd.MaxHarDiff > RSd.MaxHarDiff ? LSd.MaxHarDiff : RSd.MaxHarDiff;
             avgSdData.MaxVarDiff = LSd.MaxVarDiff > RSd.MaxVarDiff ? LSd.MaxVarDiff : RSd.MaxVarDiff;
