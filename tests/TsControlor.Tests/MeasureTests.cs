@@ -85,6 +85,8 @@ namespace TsControlor.Tests
             Assert.Equal(TargetZenith, avg.Var, 4);
             Assert.Equal(TargetSd, avg.SD, 4);
             Assert.Equal(2, avg.GetSdTimes);
+            Assert.Equal(0, avg.DoubleC, 4);
+            Assert.Equal(0, avg.IndexError, 4);
             Assert.Null(chs[0].LSd);
             Assert.Single(chs.GetSdDatas());
         }

@@ -99,7 +99,7 @@ namespace TsControlor.Manager
             avgSdData.MaxSdDiff = LSd.MaxSdDiff > RSd.MaxSdDiff ? LSd.MaxSdDiff : RSd.MaxSdDiff;
 
             avgSdData.DoubleC = AngCoordCaculater.DoubleC(LSd.Har, RSd.Har);
-            avgSdData.IndexError = AngCoordCaculater.IndexError(LSd.Var, RSd.Var);
+            avgSdData.IndexError = AngCoordCaculater.IndexError(ttLeft, RSd.Var);
             avgSdData.TwoFaceSdDiff = Math.Abs(LSd.SD - RSd.SD) * 1000;
 
             return avgSdData;
