@@ -133,10 +133,9 @@ namespace AlteNia
                 }
                 else
                 {
-                    // This fallback matches on task and cycle only, not on point, so it returns
-                    // whichever row GetModel yields for that cycle. Keys with no matching row at
-                    // all are skipped silently.
-                    if (cycBLL.GetModel(p => p.TaskId == taskId
+                    // This fallback reads the point's own row of its base cycle. Keys with no
+                    // matching row at all are skipped silently.
+                    if (cycBLL.GetModel(p => p.TaskId == taskId && p.PointId == key.PointId
                                              && p.CYC == baseCyc, out model))
                     {
                         dataCollection.Cycs.Add(model);

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Threading.Tasks;
 using AlveTix;
 using FreeSqlEx;
 using TMOS_BLL;
@@ -10,7 +12,8 @@ namespace PlugIns.Tests
 {
     /// <summary>
     /// 021 AlteNia, the files AlteNiaPlanform publishes for a cycle: the configuration (BrataVelSaveAsConfig) and the
-    /// original observations (BrataVelSaveAsOrglData), built from the project's points and reflectors.
+    /// original observations (BrataVelSaveAsOrglData), built from the project's points and reflectors; and the initial
+    /// values (UpLoadInitial), each point's row of the base cycle it is bound to.
     /// </summary>
     public class AlteNiaFilesTests
     {
@@ -41,6 +44,31 @@ namespace PlugIns.Tests
             {
                 FreeSqlHelper.ReleaseAllHelpers(account);
                 FreeSqlHelper.GetFreeSql("information_schema", account).Ado.ExecuteNonQuery("DROP DATABASE IF EXISTS `" + db + "`");
+            }
+        }
+
+        [Fact]
+        public async Task EachPointsInitialValueComesFromItsOwnBaseCycle()
+        {
+            using (var db = new ProjectDb("plugins_altenia_initial"))
+            using (var platform = new Platforms.AlteNiaMqttPlatform())
+            {
+                var task = new TMOSTask { ID = 3, TaskName = "T1", AdjustorName = "AutoSplitStAdjustor" };
+                var spbll = new StudyPointBLL(db.Name);
+                foreach (var name in new[] { "P1", "P2", "P3" }) Assert.True(spbll.Add(new StudyPoint { POINT_NAME = name }));
+                Assert.True(spbll.ListAll(out var sps));
+                // from cycle 2 on, P2 is measured against cycle 2; P1 and P3 against cycle 1, the most common base
+                Assert.True(new CycBindingBaseKeyBLL(db.Name).AddRange(sps.Select(sp => new CycBindingBaseKey { TaskId = 3, CYC = 2, PointId = sp.ID, POINT_NAME = sp.POINT_NAME, BaseKey = sp.POINT_NAME == "P2" ? "2" : "1" }).ToList()));
+                Assert.True(new CycBLL(task.GetAdjustorName(), db.Name).AddRange(new[] { 1, 2 }.SelectMany(c => sps.Select(sp => new Cyc { TaskId = 3, CYC = c, PointId = sp.ID, StationId = 1, POINT_NAME = sp.POINT_NAME, N = 1000 + c, E = 2000, Z = 10, Time = new DateTime(2026, 5, c, 13, 0, 0) }))));
+                AlteNia.AlteNiaPlanform.MqttHost = "127.0.0.1";
+                AlteNia.AlteNiaPlanform.MqttPort = platform.Port;
+                var plat = new AlteNia.AlteNiaPlanform { SelectProject = new TMOSProject { ProjectName = "PRJ", DBName = db.Name }, SelectTask = task, UserData = "42" };
+
+                var res = await plat.UpLoadInitial(2);
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var lines = platform.Messages.Single(m => m.Topic == "dalribex/cjpt/init/42").Payload.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(new[] { "P1,2026-05-01 13:00:00,1001,2000,10", "P2,2026-05-02 13:00:00,1002,2000,10", "P3,2026-05-01 13:00:00,1001,2000,10" }, lines.OrderBy(l => l));
             }
         }
     }
