@@ -123,11 +123,10 @@ namespace FShanghaiUpLoad
         private bool isUpLoadDelay = false;
         private string team = string.Empty;
         /// <summary>
-        /// Defaults to "com3", so uploads go through the serial relay unless user data sets a sixth
-        /// field. A sixth field that is empty is dropped by RemoveEmptyEntries, so it cannot switch
-        /// to direct HTTP.
+        /// Empty unless user data sets a sixth field, so uploads go directly over HTTP; a sixth field
+        /// names the serial port the relay sends through.
         /// </summary>
-        private string com = "com3";
+        private string com = string.Empty;
 
         /// <summary>
         /// Parses UserData fields separated by commas: project, APP_ID, APP_KEY, delay, group,

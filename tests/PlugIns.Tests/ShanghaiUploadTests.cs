@@ -14,6 +14,8 @@ namespace PlugIns.Tests
     /// 023/026 Shanghai platforms (2024, derived from 023's ShanghaiHttpsUploadIII through IV): forms signed with
     /// md5(appKey + data + appId + time), data RSA-encrypted with the platform's public key (user data); shakeHand_S
     /// gives a token, then uploadMonitorData_S carries the cycle (coordinates and changes in hundredths of mm).
+    /// 023's old platform (ShanghaiHttpsUploadII) posts uploadFullMonitorData, through the serial relay only when
+    /// its user data names a port.
     /// </summary>
     public class ShanghaiUploadTests
     {
@@ -42,6 +44,26 @@ namespace PlugIns.Tests
                 Assert.Equal(150, p1["zOffset"]);
                 Assert.Equal(1025000, p1["z"]);
                 Assert.Equal(2, data["oriData"].Length);
+            }
+        }
+
+        [Fact]
+        public async Task TheOldPlatformIsPostedToDirectlyWhenNoSerialPortIsGiven()
+        {
+            using (var platform = new ShanghaiPlatform { AppId = "APP1", AppKey = "key1" })
+            {
+                var dc = Cycle.Make();
+                dc.OriginalDatas.Add(new OriginalData { TaskId = 3, CYC = 7, StationId = 1, StationName = "ST1", PointId = 11, POINT_NAME = "P1", Har = 90, Var = 90, SD = 50, SEARCH_TIME = Cycle.Time });
+
+                // the user data the platform's introduction asks for: project, APP_ID, APP_KEY, delay, group
+                var res = await Cycle.Send(new PlatformInfo { PlatformName = "上海平台(旧)", Url = platform.Root + "/std_monitor/dataSwap", UserData = "SH-PJ,APP1,key1,false,点组1" }, dc);
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                var upload = platform.Requests.Single().Form;
+                Assert.Equal("uploadFullMonitorData", upload["action"]);
+                dynamic data = new JavaScriptSerializer().DeserializeObject(upload["data"]);
+                Assert.Equal("SH-PJ", data["projectCode"]);
+                Assert.Equal("ST1", data["deviceNo"]);
             }
         }
 
