@@ -62,6 +62,7 @@ namespace TMOS_BLL.API
                 ts.StopMeasureAndMotor();
                 ts.MaskSignal();
             });
+            TsConnController.UnLockTs(ts);
 
             return executeRes;
         }
