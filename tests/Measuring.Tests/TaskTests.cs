@@ -86,6 +86,26 @@ namespace Measuring.Tests
         }
 
         [Fact(Timeout = 300000)]
+        public async Task Continuing_a_task_that_is_not_paused_is_refused()
+        {
+            var task = await SetUpTaskAsync();
+
+            var open = await Main.RunningBLL.MoblieOpenOneTaskAsync(Project, task);
+            Assert.True(open.IsSuccess, open.ErrorMessage);
+            try
+            {
+                // no state but the user pause takes a continue
+                var goon = await open.Content.GoonByUser();
+                Assert.False(goon.IsSuccess);
+                Assert.False(open.Content.IsPauseByUserState);
+            }
+            finally
+            {
+                await Main.RunningBLL.EndATask(open.Content);
+            }
+        }
+
+        [Fact(Timeout = 300000)]
         public async Task One_cycle_of_a_single_station_task_is_measured_and_stored()
         {
             var task = await SetUpTaskAsync();

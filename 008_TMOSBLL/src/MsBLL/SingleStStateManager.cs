@@ -524,8 +524,7 @@ namespace TMOS_BLL.MsBLL
                     }
 
                     //此调用为保障全局状态锁的情况下，可以让UI操作测量展示，但此时无线程硬件通信
-                    currentSnapState.Handle(action, args);
-                    return CommonExecuteResult.Success;
+                    return await currentSnapState.Handle(action, args);
             }
         }
 
@@ -706,10 +705,7 @@ namespace TMOS_BLL.MsBLL
                 }
             }
 
-            // Not awaited, so the caller gets Success before the state has finished.
-            currentSnapState.Handle(DeformationMonitoring.MonitorEvent.OnCycTimingFinish);
-
-            return CommonExecuteResult.Success;
+            return await currentSnapState.Handle(DeformationMonitoring.MonitorEvent.OnCycTimingFinish);
         }
         #endregion
 
