@@ -1386,7 +1386,7 @@ namespace TMOS_BLL
             FormatHelper.AddFormat(Circle, $"圆");
             FormatHelper.AddFormat(Ellipse, $"椭圆");
             FormatHelper.AddFormat(Plane, $"平面");
-            FormatHelper.AddFormat(Plane, $"管道");
+            FormatHelper.AddFormat(Tunnel, $"管道");
             FormatHelper.AddFormat(Line, $"直线");
             FormatHelper.AddFormat(ProjectionComponent, $"投影分量");
             FormatHelper.AddFormat(Variation, $"变化量");

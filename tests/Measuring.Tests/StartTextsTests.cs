@@ -34,5 +34,13 @@ namespace Measuring.Tests
                 AppDomain.Unload(domain);
             }
         }
+
+        [Fact]
+        public void The_plane_and_the_tunnel_fit_have_words_of_their_own()
+        {
+            var texts = TsControlor.TSCSTR.Initial + TMOS_BLL.TMOSBLLCONSTR.Initial;
+            Assert.Equal("平面", QuariLor.FormatHelper.GetWord("Plane"));
+            Assert.Equal("管道", QuariLor.FormatHelper.GetWord("Tunnel"));
+        }
     }
 }
