@@ -57,8 +57,9 @@ namespace TMOS_BLL.OperationBLL
             TaskControlPlatForms.Clear();
             SelectTaskControlPlatform = null;
             this.platformInfo = null;
-            // Only platforms whose SupportType matches the task type are offered.
-            TaskControlPlatForms.AddRange(taskControllPlatForm.Where(t => t.SupportType == Task.TaskType));
+            // Only platforms whose SupportType matches the task type are offered. They are fresh
+            // instances, because Dispose releases the selected one.
+            TaskControlPlatForms.AddRange(GetTaskControlPlatforms().Where(t => t.SupportType == Task.TaskType));
             // When no record exists for the task, a blank one is created and stored, so Save can
             // always update an existing row.
             if (this.platformInfoBLL.GetModel(P => P.TaskId == TaskId, out TaskControlPlatformInfo info))
