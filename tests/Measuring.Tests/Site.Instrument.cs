@@ -24,6 +24,11 @@ namespace Measuring.Tests
             /// <summary>The first request starting with this gets no answer, nor does any after it while PoweredOn is false.</summary>
             public string FallSilentAt { get; set; }
 
+            /// <summary>Seconds by which every other distance measurement's zenith reading is higher.</summary>
+            public double ZenithSpread { get; set; }
+
+            int distances;
+
             protected override System.Collections.Generic.IEnumerable<string> Answer(string line)
             {
                 if (FallSilentAt != null && line.StartsWith(FallSilentAt))
@@ -31,7 +36,13 @@ namespace Measuring.Tests
                     FallSilentAt = null;
                     PoweredOn = false;
                 }
-                return base.Answer(line);
+                if (ZenithSpread == 0 || !line.StartsWith("%R1Q,2167:"))
+                    return base.Answer(line);
+                // "%R1P,0,0:RC,Hz,V,..."
+                var parts = base.Answer(line).Single().Split(',');
+                parts[4] = (double.Parse(parts[4], System.Globalization.CultureInfo.InvariantCulture) + distances++ % 2 * ZenithSpread / 3600 * Rad)
+                    .ToString("0.##########", System.Globalization.CultureInfo.InvariantCulture);
+                return new[] { string.Join(",", parts) };
             }
         }
 

@@ -820,7 +820,7 @@ namespace TMOS_BLL.OperationBLL
             var getSdPara = InitialGetSdParmeter();
             getSdPara.CheckReadingDiffParam.SdReadingDiff = TMOSSetting.SdReadingDiff;
             getSdPara.CheckReadingDiffParam.HarReadingDiff = TMOSSetting.HarReadingDiff;
-            getSdPara.CheckReadingDiffParam.VarReadingDiff = TMOSSetting.HarReadingDiff;
+            getSdPara.CheckReadingDiffParam.VarReadingDiff = TMOSSetting.VarReadingDiff;
             // Measurement is asynchronous: Success only means the request was sent. The outcome
             // arrives in OnGetSd or OnGetSdError.
             if (!SetTempPress)
