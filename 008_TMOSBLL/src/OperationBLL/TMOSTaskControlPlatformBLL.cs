@@ -12,8 +12,8 @@ namespace TMOS_BLL.OperationBLL
     public class TMOSTaskControlPlatformBLL : MsgBroadcaster
     {
         /// <summary>
-        /// Shared by all instances and filled once by the static constructor from the plug-in
-        /// folder.
+        /// Filled once by the static constructor from the plug-in folder. Refresh does not offer
+        /// these shared instances, because Dispose releases the selected platform.
         /// </summary>
         private static ObservableRangeCollection<ITaskControlPlatform> taskControllPlatForm;
 
