@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using QuariLor.TraverseNet.Adjust;
 using TMOS_BLL;
+using TMOS_BLL.DataBrowseBLL;
 using TMOS_BLL.OperationBLL;
 using TMOS_DAL.MODEL;
 using TsControlor.Model;
@@ -12,7 +14,8 @@ namespace BLL2.Tests
 {
     /// <summary>
     /// The station records repair of the data window (CycInfoController) and the import of
-    /// traverse results into a project (MainBLL.AddSpToProject).
+    /// traverse results into a project (MainBLL.AddSpToProject) and of cycle results
+    /// (CYCViewBLL.ImportData).
     /// </summary>
     public class RepairAndImportTests
     {
@@ -57,6 +60,26 @@ namespace BLL2.Tests
                 Assert.True(new StudyPointBLL(p.Proj.DBName).GetModel(s => s.POINT_NAME == "P1", out var saved));
                 Assert.Equal("R1", saved.ReflectorName);
                 Assert.Equal(r1.ID, saved.ReflectorId);
+            }
+        }
+
+        [Fact]
+        public async Task A_failed_import_of_cycle_results_keeps_the_stored_results()
+        {
+            using (var p = new Project("bll2test_cycimport"))
+            {
+                var view = new CYCViewBLL();
+                await view.SetSelectProj(p.Proj);
+                await view.SetTask(p.Task);
+                var cycbll = new CycBLL(p.Task.AdjustorName, p.Proj.DBName);
+                Assert.True(cycbll.AddRange(new[] { new Cyc { TaskId = p.Task.ID, CYC = 1, StationName = "ST", POINT_NAME = "A", N = 10 } }));
+
+                // a row whose accumulated change was not a number: the insert refuses it
+                var result = view.ImportData(new List<Cyc> { new Cyc { CYC = 1, StationName = "ST", POINT_NAME = "A", N = 11, Ac_dN = double.NaN } });
+
+                Assert.False(result.IsSuccess);
+                Assert.True(cycbll.List(t => t.TaskId == p.Task.ID, out var stored));
+                Assert.Equal(10, Assert.Single(stored).N);
             }
         }
     }

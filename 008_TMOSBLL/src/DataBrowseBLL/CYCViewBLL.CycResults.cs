@@ -377,17 +377,10 @@ namespace TMOS_BLL.DataBrowseBLL
 
             long taskId = Task.ID;
             var pointBLL = new StudyPointBLL(this.SelectProj.DBName);
-            // For each cycle and station, existing rows are deleted before the new ones are
-            // inserted, so imported stations replace stored results.
             foreach (var g in cycs.GroupBy(t => t.CYC))
             {
-                var cyc = g.Key;
                 foreach (var sg in g.GroupBy(t => t.StationName))
                 {
-                    var stName = sg.Key;
-                    this.cycbll.Delete(t => t.CYC == cyc
-                    && t.TaskId == taskId
-                    && t.StationName == stName);
                     foreach (var ch in sg)
                     {
                         PointNameID pnip = this.pointNameIDs.FirstOrDefault(t => t.POINT_NAME == ch.POINT_NAME);
@@ -428,9 +421,35 @@ namespace TMOS_BLL.DataBrowseBLL
                 }
             }
             var returnResult = new CommonExecuteResult();
-            // All rows are inserted in one AddRange after every delete has run.
-            returnResult.IsSuccess = this.cycbll.AddRange(cycs);
-            returnResult.InnerException = this.cycbll.LastException;
+            var bll = this.cycbll;
+            try
+            {
+                // For each cycle and station, existing rows are deleted and all rows are inserted in
+                // one AddRange, in one transaction: imported stations replace stored results, and a
+                // failed insert keeps them.
+                FreeSqlEx.FreeSqlHelper.GetFreeSql(this.SelectProj.DBName, DBSetting.GetSetting()).Transaction(() =>
+                {
+                    foreach (var g in cycs.GroupBy(t => t.CYC))
+                    {
+                        var cyc = g.Key;
+                        foreach (var stName in g.Select(t => t.StationName).Distinct())
+                        {
+                            bll.Delete(t => t.CYC == cyc
+                            && t.TaskId == taskId
+                            && t.StationName == stName);
+                        }
+                    }
+                    if (!bll.AddRange(cycs))
+                    {
+                        throw bll.LastException;
+                    }
+                });
+                returnResult.IsSuccess = true;
+            }
+            catch (Exception e)
+            {
+                returnResult.InnerException = e;
+            }
             return returnResult;
         }
         #region 输出
