@@ -1509,7 +1509,7 @@ namespace TMOS_BLL
             FormatHelper.AddFormat(ImportSuccess, $"导入成功");
             FormatHelper.AddFormat(ImportFail, $"导入失败");
             FormatHelper.AddFormat(OutputSuccess, $"导出完成");
-            FormatHelper.AddFormat(StudyPointNotFoundFormat, $"(共有 {{0}} 等{{1}}个点没有找到学习点)");
+            FormatHelper.AddFormat(StudyPointNotFoundFormat2, $"(共有 {{0}} 等{{1}}个点没有找到学习点)");
             FormatHelper.AddFormat(StudyPointNotFoundFormat, $"{{0}}没有找到学习点");
             // Arguments are first period, last period, then the count of valid records.
             FormatHelper.AddFormat(ImportPeriodsDataTipsFormat, $"导入{{0}}—{{1}}周期共{{2}}条有效数据，是否导入并覆盖？");

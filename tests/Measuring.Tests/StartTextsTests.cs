@@ -42,5 +42,13 @@ namespace Measuring.Tests
             Assert.Equal("平面", QuariLor.FormatHelper.GetWord("Plane"));
             Assert.Equal("管道", QuariLor.FormatHelper.GetWord("Tunnel"));
         }
+
+        [Fact]
+        public void The_study_point_not_found_texts_for_one_point_and_for_a_count_are_both_registered()
+        {
+            var texts = TMOS_BLL.TMOSBLLCONSTR.Initial;
+            Assert.Equal("P1没有找到学习点", string.Format(QuariLor.FormatHelper.GetWord("StudyPointNotFoundFormat"), "P1"));
+            Assert.Equal("(共有 P1 等3个点没有找到学习点)", string.Format(QuariLor.FormatHelper.GetWord("StudyPointNotFoundFormat2"), "P1", 3));
+        }
     }
 }
