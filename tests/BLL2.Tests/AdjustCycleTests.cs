@@ -90,6 +90,18 @@ namespace BLL2.Tests
         }
 
         [Fact]
+        public void Directions_read_from_an_in2_text_count_from_the_first_direction_to_a_known_station()
+        {
+            // ST1 sights P1 first, then the other station ST2
+            var input = new AdjustInput();
+            var res = input.ReadFromString(new TMOS_BLL.OperationBLL.SaveAs.ResultDataSaveToKeSha(), "ST1\nP1,L,10\nST2,L,30\nST2\nST1,L,0\n");
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            var st1 = input.UnAdjustCycData.Where(t => t.StationName == "ST1").ToDictionary(t => t.POINT_NAME, t => t.dAvgZeroAng);
+            Assert.Equal(0, st1["ST2"], 6);
+            Assert.Equal(340, st1["P1"], 6);
+        }
+
+        [Fact]
         public void The_change_of_a_point_between_two_cycles_is_computed_and_browsed()
         {
             using (var p = new Project("bll2test_change"))

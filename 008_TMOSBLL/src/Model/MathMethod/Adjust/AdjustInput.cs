@@ -468,13 +468,13 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
 
                 foreach(var groupBySt in UnAdjustCycData.GroupBy(t => t.StationName))
                 { 
-                // The predicate checks only the group key. So stCyc is the group's first record
-                // when the station is known, and null otherwise.
-                var stCyc = groupBySt.FirstOrDefault(t => stationNames.Contains(groupBySt.Key));
+                // stCyc is the group's first record that sights a known station, and null when
+                // none does.
+                var stCyc = groupBySt.FirstOrDefault(t => stationNames.Contains(t.POINT_NAME));
                     if (stCyc == null) { }
                     else
                     {
-                        // Every direction in the group is reduced by that first record's dAvgHar.
+                        // Every direction in the group is reduced by that record's dAvgHar.
                         // For example, zero angle 10 with doo 30 passes -20 to CastAzimuth.
                         double doo = stCyc.dAvgHar;
                         foreach (var csp in groupBySt)
