@@ -54,5 +54,18 @@ namespace BLL.Tests
                 setting.SaveSetting();
             }
         }
+
+        [Fact]
+        public void Saving_an_instrument_with_the_bundled_module_names_its_power_control()
+        {
+            var bll = new TMOS_BLL.OperationBLL.InstrumentSettingBLL { NewInstru = new TMOS_DAL.MODEL.Instrument() };
+            bll.ConnM = AlveTix.GalrerenComunication.ConnectMethod.TcpClient;
+            bll.CommunicationModule = new BundledModule();
+            Assert.True(bll.Save().IsSuccess);
+            Assert.Equal("AllaVoPowerControl", ((TMOS_DAL.MODEL.Instrument)bll.NewInstru).PowerControlName);
+        }
+
+        /// <summary>The bundled module as the plug-in list offers it.</summary>
+        class BundledModule : TMOS_BLL.Model.AllavoCmnModule.AllaVoCommunicationModule, TMOS_BLL.Model.ICommunicationModule { }
     }
 }

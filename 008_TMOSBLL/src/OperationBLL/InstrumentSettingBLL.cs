@@ -160,12 +160,13 @@ namespace TMOS_BLL.OperationBLL
             //功能性捆绑
             if (CommunicationModule is Model.AllavoCmnModule.AllaVoCommunicationModule)
             {
+                // The power control name is set on the instrument itself, so it is saved with it.
+                newInstru.PowerControlName = nameof(TsControlor.Manager.AllaVoPowerControl);
                 // The bundled provider names are written on a background task that Save neither
                 // awaits nor reports on, so the returned result covers only base.Save; a failure
                 // in these updates is not seen by the caller.
                 Task.Run(() =>
                 {
-                    newInstru.PowerControlName = nameof(TsControlor.Manager.AllaVoPowerControl);
                     //外设
                     TMOSProtectCoverConnArgsBLL tmosProtectCoverBll = new TMOSProtectCoverConnArgsBLL(newInstru.TMOSProject.DBName);
                     // The ID is copied into a local so the update predicates compare against a
