@@ -60,12 +60,11 @@ namespace BLL.Tests
         {
             var bll = new TMOS_BLL.OperationBLL.InstrumentSettingBLL { NewInstru = new TMOS_DAL.MODEL.Instrument() };
             bll.ConnM = AlveTix.GalrerenComunication.ConnectMethod.TcpClient;
-            bll.CommunicationModule = new BundledModule();
+            // chosen from the modules the setting screen offers (InstrumentSettingBLL.Initial)
+            bll.CommunicationModule = System.Linq.Enumerable.Single(PlugInTool.GetInstances<TMOS_BLL.Model.ICommunicationModule>(Config.PlugInDllDir, Config.CoreDllPatterns),
+                t => t.Name == "AllaVoCommunicationModule");
             Assert.True(bll.Save().IsSuccess);
             Assert.Equal("AllaVoPowerControl", ((TMOS_DAL.MODEL.Instrument)bll.NewInstru).PowerControlName);
         }
-
-        /// <summary>The bundled module as the plug-in list offers it.</summary>
-        class BundledModule : TMOS_BLL.Model.AllavoCmnModule.AllaVoCommunicationModule, TMOS_BLL.Model.ICommunicationModule { }
     }
 }

@@ -11,7 +11,7 @@ namespace TMOS_BLL.Model.AllavoCmnModule
     /// Communication module that probes the link by sending "Request,ID" and treats any reply
     /// containing "Response" as a live heartbeat.
     /// </summary>
-    public class AllaVoCommunicationModule : BaseCommunicationModule
+    public class AllaVoCommunicationModule : BaseCommunicationModule, ICommunicationModule
     {
         private const string NAME = "AllaVoCommunicationModule";
 
