@@ -90,14 +90,16 @@ namespace FreeSqlEx
                                                            );
 
         /// <summary>
-        /// Always connects to information_schema, whatever db is passed, and releases that cached
-        /// connection afterwards when the probe created it, so a probe leaves no pooled instance behind.
+        /// Always connects to information_schema with the given account, whatever db is passed, on
+        /// an instance of its own that it releases afterwards, so a probe leaves no pooled instance
+        /// behind; an instance cached before for information_schema is set aside meanwhile and kept.
         /// </summary>
         public CommonExecuteResult TestConnection(IDBAccount dBAccount, string db = MysqlSysDb)
         {
             lock (FreeSqls)
             {
-            bool existed = FreeSqls.ContainsKey(MysqlSysDb);
+            FreeSqls.TryGetValue(MysqlSysDb, out var cached);
+            FreeSqls.Remove(MysqlSysDb);
             try
             {
                 var fsql = FreeSqlHelper.GetSpecificDbFreeSql(MysqlSysDb, dBAccount);
@@ -113,9 +115,10 @@ namespace FreeSqlEx
             }
             finally
             {
-                if (!existed)
+                TryRelease(MysqlSysDb);
+                if (cached != null)
                 {
-                    TryRelease(MysqlSysDb);
+                    FreeSqls.Add(MysqlSysDb, cached);
                 }
             }
             }

@@ -244,6 +244,16 @@ namespace FreeSqlEx.Tests
             Assert.False(result.IsSuccess);
             Assert.Contains("Access denied", result.InnerException.Message);
         }
+
+        [Fact]
+        public void TestConnection_fails_with_a_wrong_password_while_the_right_account_is_cached()
+        {
+            FreeSqlHelper.ReleaseAllHelpers(Account());
+            Assert.NotEmpty(FreeSqlHelper.GetExistedDbNames(Account()));
+            var result = FreeSqlHelper.TestConnection(Account("wrong-password"), "tmos");
+            Assert.False(result.IsSuccess);
+            Assert.NotEmpty(FreeSqlHelper.GetExistedDbNames(Account()));
+        }
     }
 
     public class SqliteJobsTests : DbManagerRulesTests
