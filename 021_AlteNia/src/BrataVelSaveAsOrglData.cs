@@ -40,7 +40,10 @@ namespace AlteNia
                         File.WriteAllText(file, GetFileContent(dataCollection));
                         files.Add(file);
                     }
-                    catch { }
+                    catch (Exception e)
+                    {
+                        return new CommonExecuteResult<List<string>>(e);
+                    }
                 }
                 return new CommonExecuteResult<List<string>>(files);
             });
