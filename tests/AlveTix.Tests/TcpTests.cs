@@ -67,5 +67,36 @@ namespace AlveTix.Tests
                 server.Stop();
             }
         }
+
+        [Fact]
+        public async Task ClientWithoutIOThreadReceivesAndSeesServerClose()
+        {
+            int port = FreePort();
+            var listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            var client = new ActTcpClientManager("127.0.0.1", port, false, false, true);
+            var clientGot = new TaskCompletionSource<string>();
+            var broken = new TaskCompletionSource<bool>();
+            client.NewBytesReceive = (r, bytes, count) => { clientGot.TrySetResult(Encoding.ASCII.GetString(bytes, 0, count)); return Task.CompletedTask; };
+            client.ConnectSeverBreakEvent += c => broken.TrySetResult(true);
+            try
+            {
+                Assert.True(client.Start().IsSuccess);
+                using (var accepted = await listener.AcceptTcpClientAsync())
+                {
+                    byte[] reply = Encoding.ASCII.GetBytes("hello client");
+                    accepted.GetStream().Write(reply, 0, reply.Length);
+                    Assert.True(await Task.WhenAny(clientGot.Task, Task.Delay(5000)) == clientGot.Task, "client got nothing");
+                    Assert.Equal("hello client", await clientGot.Task);
+                }
+                // the server closing the link ends the client's receive, so it reconnects
+                Assert.True(await Task.WhenAny(broken.Task, Task.Delay(5000)) == broken.Task, "client did not see the close");
+            }
+            finally
+            {
+                client.Stop();
+                listener.Stop();
+            }
+        }
     }
 }

@@ -687,8 +687,8 @@ namespace AlveTix.GalrerenComunication
         private BeginReadResult newClientBeginRead()
         {
             BeginReadResult beginReadResult = new BeginReadResult();
-            // Without the IO-thread option no receive is started here; the client is only marked
-            // usable and nothing reads from the socket.
+            // Without the IO-thread option the receive loop runs on its own thread (or the
+            // thread pool) instead.
             if (IsUseIOThread)
             {
                 beginReadResult.IsSuccess = TcpClientBeginReceive();
@@ -697,8 +697,8 @@ namespace AlveTix.GalrerenComunication
             }
             else
             {
-                beginReadResult.IsSuccess = true;
                 CanReadAndWrite = true;
+                beginReadResult.IsSuccess = StartReceiveThread();
             }
             return beginReadResult;
         }
@@ -831,9 +831,13 @@ namespace AlveTix.GalrerenComunication
             if (bytesRead > 0)
             {
                 LastReceiveDataTime = DateTime.Now;
-                // Unlike ReceiveCallback, a zero-byte read, meaning the peer has closed, does not
-                // dispose the client here; the loop simply posts another read.
                 UnBufferedReceiveDataEvent?.Invoke(state.buffer, bytesRead, this);
+            }
+            else
+            {
+                // As in ReceiveCallback, a zero-byte read means the peer has closed.
+                Dispose();
+                return;
             }
             if (!HaveDisposed && manual != null)
             {
