@@ -267,9 +267,9 @@ namespace AlveTix.IO
                 {
                     str.AppendLine(this.ModelToStr(obj, this.Interval, this.End));
                 }
-                // Output is appended to the file in the system default encoding rather than
-                // overwriting it.
-                return FileHelper.AppendString(FileFullName, str.ToString(), Encoding.Default, true);
+                // Output is appended to the file in the chosen Encoding rather than overwriting
+                // it.
+                return FileHelper.AppendString(FileFullName, str.ToString(), this.Encoding, true);
             }
         }
 
@@ -293,7 +293,7 @@ namespace AlveTix.IO
                 {
                     str.AppendLine(this.ModelToString(dt.Rows[i], this.Interval, this.End));
                 }
-                return FileHelper.AppendString(FileFullName, str.ToString(), Encoding.Default, true);
+                return FileHelper.AppendString(FileFullName, str.ToString(), this.Encoding, true);
             }
         }
 
