@@ -12,6 +12,7 @@ namespace QuataLor.Async
     {
         private readonly Func<InnerToken, T1, Task<T2>> _asyncFunc;
         private readonly CancelableOperation<T1> _lastOpt;
+        private readonly TaskCompletionSource<bool> _lastOptDone = new TaskCompletionSource<bool>();
 
         /// <param name="timeoutMs">-1为无限</param>
         public CancelableOperationCombine(
@@ -41,9 +42,9 @@ namespace QuataLor.Async
 
             if (timeOutMs != Timeout.InfiniteTimeSpan)
             {
-                // This step's timer begins at Start, which includes the time spent waiting for the
-                // previous step, not just this step's own work.
-                var timeoutTask = Task.Delay(timeOutMs, _internalCts.Token);
+                // This step's timer begins when the previous step has finished, so it counts this
+                // step's own work only, not the time spent waiting.
+                var timeoutTask = _lastOptDone.Task.ContinueWith(_ => Task.Delay(timeOutMs, _internalCts.Token), TaskScheduler.Default).Unwrap();
 
                 timeoutTask.ContinueWith(_ =>
                 {
@@ -75,12 +76,13 @@ namespace QuataLor.Async
             // Starting the previous step is done here, so starting the last step in a chain runs
             // the whole chain in order.
             var res = await lastOption.Start().ConfigureAwait(false);
+            _lastOptDone.TrySetResult(true);
 
             if (System.Diagnostics.Debugger.IsAttached)
                 Console.WriteLine($"[{Name}] 前序任务[{lastOption.Name}]完成，开始执行");
 
-            // Checked after the previous step finishes, so a cancel or timeout during the wait
-            // skips this step's function.
+            // Checked after the previous step finishes, so a cancel during the wait skips this
+            // step's function.
             ct.Token.ThrowIfCancellationRequested();
 
             var result = await asyncFunc(ct, res).ConfigureAwait(false);
