@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using AlveTix.GalrerenComunication;
+using TotalStation;
+using TsControl.Model;
 using TsControlor.CMD;
 using TsControlor.Manager;
 using TsControlor.Model;
@@ -127,6 +131,53 @@ namespace TsControlor.Tests
             var face = await Ts.GetSingleFaceSdDatasAsync(ReflectorDefine.LEICA_360_PRISM, new GetSdParmeter(false));
             Assert.False(face.IsSuccess);
             Assert.Equal(ExecuteResult.Leica_Accuracy_Cannot_Be_Guaranteed.ToFullExplainString(), face.ErrorMessage);
+        }
+
+        /// <summary>The stand-in, answering the requests listed (by GeoCOM RPC number) with the reply given.</summary>
+        class ScriptedStation : GeoComInstrument
+        {
+            internal readonly Dictionary<int, string> Replies = new Dictionary<int, string>();
+
+            protected override IEnumerable<string> Answer(string line)
+            {
+                var rpc = Replies.Keys.FirstOrDefault(k => line.StartsWith("%R1Q," + k + ":"));
+                return rpc != 0 ? new[] { "%R1P,0,0:" + Replies[rpc] } : base.Answer(line);
+            }
+        }
+
+        static async Task<TestTs> ConnectAsync(ScriptedStation station)
+        {
+            var ts = new TestTs(new BaseInstrument
+            {
+                InstrumentType = InstrumentType.LeicaTSTM50,
+                Connect_METHOD = ConnectMethod.TcpClient,
+                RemoteIP = "127.0.0.1",
+                RemotePort = station.Port,
+                ReceiveTimeOut = 2,
+            });
+            Assert.True(ts.Start().IsSuccess);
+            for (int i = 0; i < 100 && !ts.IsConnected; i++)
+                await Task.Delay(50);
+            return ts;
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task SlopeDistCorr_ReadsThePrismConstantAsGetPrismCorrDoes()
+        {
+            using (var station = new ScriptedStation())
+            {
+                station.Replies[2023] = "0,0.0344";     // TMC_GetPrismCorr: the 0 mm prism
+                station.Replies[2126] = "0,0,0.0344";   // TMC_GetSlopeDistCorr: 0 ppm, the same prism
+                var ts = await ConnectAsync(station);
+                var sender = (LeicaTCA2003CMDSender)ts.GetCMDSender();
+                var prism = new TaskCompletionSource<double>();
+                sender.GetPrismCorr(r => prism.TrySetResult(r.PrismCorr));
+                Assert.Equal(0, await prism.Task, 6);
+                var slope = new TaskCompletionSource<double>();
+                sender.GetSlopeDistCorr(r => slope.TrySetResult(r.dPrismCorr));
+                Assert.Equal(0, await slope.Task, 6);
+                ts.Stop();
+            }
         }
     }
 }

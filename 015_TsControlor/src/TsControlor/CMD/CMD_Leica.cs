@@ -864,9 +864,9 @@ namespace TsControlor.CMD
             {
                 SR = (ExecuteResult)Convert.ToInt32(mc.Groups["RC"].Value);
                 PpmCorr = Convert.ToDouble(mc.Groups["PpmCorr"].Value);
-                // This value is only scaled by 1000. The 34.4 offset used by the other prism
-                // conversions is not removed here.
-                PrismCorr = Convert.ToDouble(mc.Groups["PrismCorr"].Value) * 1000;
+                // The prism correction comes back in the same form as isPrismCorr's, so it goes
+                // through LeicaPrismToPrismConst the same way.
+                PrismCorr = LeicaPrismToPrismConst(Convert.ToDouble(mc.Groups["PrismCorr"].Value));
             }
             return mc;
         }
