@@ -162,6 +162,22 @@ namespace TsControlor.Tests
         }
 
         [Fact(Timeout = 30000)]
+        public async Task StationCoord_AnErrorReplyIsNoCoordinate()
+        {
+            using (var station = new ScriptedStation())
+            {
+                station.Replies[2009] = "13,0,0,0,0";   // GRC_SYSBUSY
+                var ts = await ConnectAsync(station);
+                var read = new TaskCompletionSource<string>();
+                ts.DoAfterGetStationCoord = (t, c, h) => read.TrySetResult("coordinate");
+                ts.DoAfterGetStationCoordTimeOut = t => read.TrySetResult("timeout");
+                ts.GetStationCoord();
+                Assert.Equal("timeout", await read.Task);
+                ts.Stop();
+            }
+        }
+
+        [Fact(Timeout = 30000)]
         public async Task SlopeDistCorr_ReadsThePrismConstantAsGetPrismCorrDoes()
         {
             using (var station = new ScriptedStation())

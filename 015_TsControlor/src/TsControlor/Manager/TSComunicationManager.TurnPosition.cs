@@ -902,12 +902,12 @@ namespace TsControlor.Manager
         }
 
         /// <summary>
-        /// The timer is stopped, but the result code is not checked. Any reply is turned into a
-        /// Coordinate built in N, E, H order, plus the instrument height dHi.
+        /// An OK reply stops the timer and is turned into a Coordinate built in N, E, H order, plus
+        /// the instrument height dHi. An error reply is left to the timer, as one without values is.
         /// </summary>
         private void doAfterGetGetStationCoord(GetStationResult coord)
         {
-            if (haveDisposed)
+            if (haveDisposed || coord.SR != ExecuteResult.OK)
             {
                 return;
             }
