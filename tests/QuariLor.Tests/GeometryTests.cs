@@ -67,6 +67,15 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void LineFitOfExactlyCollinearPoints()
+        {
+            // Four points exactly on the line (1, 2, 3) + t·(1, 2, 0.5): the fit runs through the outer two.
+            var line = LineFitting.GetLine(new double[] { 1, 2, 3, 4 }, new double[] { 2, 4, 6, 8 }, new double[] { 3, 3.5, 4, 4.5 });
+            Assert.True(line.IsSuccess);
+            Assert.Equal(new[] { 1, 2, 3, 4, 8, 4.5 }, new[] { line.X1, line.Y1, line.Z1, line.X2, line.Y2, line.Z2 }.Select(v => Math.Round(v, 9)));
+        }
+
+        [Fact]
         public void EllipseAndCylinderFits()
         {
             // Horizontal ellipse at Z = 2 with semi-axes 4 (along E) and 2 (along N) around N=-1, E=1.

@@ -84,8 +84,11 @@ namespace QuariLor.SurfaceFitting
             var VT = V.Transpose();
 
             // Solves the normal equations. Only the first plane (a, b, c) is used below to place
-            // the endpoints.
+            // the endpoints. Exactly collinear points leave V'V singular and the solve gives NaN;
+            // every plane through their line then fits, so the least-norm one is taken.
             var x = (VT * V).Solve(VT * W);
+            if (x.Exists(v => double.IsNaN(v) || double.IsInfinity(v)))
+                x = V.PseudoInverse() * W;
             var a = x[0, 0];
             var b = x[1, 0];
             var c = x[2, 0];
