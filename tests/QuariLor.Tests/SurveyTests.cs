@@ -163,6 +163,14 @@ namespace QuariLor.Tests
         }
 
         [Fact]
+        public void WholeScanStartsAtTheSetMinVar()
+        {
+            // Vertical range 30..120 at the default 0.5° resolution: the first angle is half a degree above MinVar.
+            var scan = new DispersedScanProductor { MinVar = 30, MaxVar = 120 };
+            Assert.Equal(30.5, scan.GetNext().Var, 9);
+        }
+
+        [Fact]
         public void DmsAngleText()
         {
             // 59.96" rounds to 60" and carries into the minutes and degrees.

@@ -75,7 +75,7 @@ namespace QuariLor.TsScan
         /// <summary>
         /// 垂直起始位置
         /// </summary>
-        double currentVarStartPosition = 45;
+        double currentVarStartPosition = 0;
         /// <summary>
         /// 横向分屏间距
         /// </summary>
@@ -125,7 +125,7 @@ namespace QuariLor.TsScan
                 {
                     currentVarPositionIndex = 0;
                     currentVarStartPosition += dAngleDegree;
-                    if (currentVarStartPosition > MinVar +varInterVal)
+                    if (currentVarStartPosition > varInterVal)
                     {
                         // null marks the end of the sequence once the vertical offset goes past
                         // one vertical interval above MinVar.
@@ -136,7 +136,7 @@ namespace QuariLor.TsScan
             // Every angle carries an extra dAngleDegree offset, so the first target is never
             // exactly at the start angle.
             double tsHar = currentHarStartPosition + currentHarPositionIndex * harInterVal + dAngleDegree;
-            double tsVar = currentVarStartPosition + currentVarPositionIndex * varInterVal + dAngleDegree;
+            double tsVar = MinVar + currentVarStartPosition + currentVarPositionIndex * varInterVal + dAngleDegree;
 
             //递进规则
             currentHarPositionIndex++;
@@ -160,7 +160,7 @@ namespace QuariLor.TsScan
 		public void RecoverPosition(TsAngle lastAngle)
         {
             double currentHar = currentHarStartPosition;
-            double currentVar = currentVarStartPosition;
+            double currentVar = MinVar + currentVarStartPosition;
             // This moves forward through indices until the interval position passes the last
             // angle, then steps back one and keeps the remainder as the start offset.
             while (lastAngle.Har - currentHar > 0)
@@ -177,7 +177,7 @@ namespace QuariLor.TsScan
                 currentVar = MinVar + currentVarPositionIndex * varInterVal;
             }
             currentVarPositionIndex--;
-            currentVarStartPosition = MinVar + (lastAngle.Var - (MinVar + currentVarPositionIndex * varInterVal));
+            currentVarStartPosition = lastAngle.Var - (MinVar + currentVarPositionIndex * varInterVal);
         }
     }
 
