@@ -242,8 +242,8 @@ namespace TMOS_DATA.Ctrl
 
                             if (!string.IsNullOrEmpty(groupGolumn))
                             {
-                                // The grouping column also gets integer sorting, so its values
-                                // must convert to int.
+                                // The grouping column also gets integer sorting; values that are
+                                // not whole numbers keep the grid's own order.
                                 this.sortByInt(groupGolumn);
                             }
                         }
@@ -292,9 +292,11 @@ namespace TMOS_DATA.Ctrl
                                     string right = z.Value2.ToString();
                                     // The values are compared as whole numbers, not as text. For
                                     // example, 9 sorts before 10, where text order would put "10"
-                                    // first. Text that Convert.ToInt32 cannot parse throws
-                                    // FormatException.
-                                    int result = Comparer<int>.Default.Compare(Convert.ToInt32(left), Convert.ToInt32(right));
+                                    // first. A pair that is not two whole numbers is left to the
+                                    // grid's own comparison.
+                                    if (!int.TryParse(left, out int leftInt) || !int.TryParse(right, out int rightInt))
+                                        return;
+                                    int result = Comparer<int>.Default.Compare(leftInt, rightInt);
                                     z.Result = result;
                                     z.Handled = true;
                                 }
