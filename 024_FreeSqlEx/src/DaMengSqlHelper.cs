@@ -61,15 +61,16 @@ namespace FreeSqlEx
         /// <returns></returns>
         public CommonExecuteResult TestConnection(IDBAccount dBAccount, string sysdb = "SYSDBA")
         {
-            bool wasCached;
+            IFreeSql cached;
             lock (FreeSqls)
             {
-                wasCached = FreeSqls.ContainsKey(sysdb);
+                FreeSqls.TryGetValue(sysdb, out cached);
+                FreeSqls.Remove(sysdb);
             }
             try
             {
-                // Registers the sysdb connection in the shared cache; the finally block removes
-                // and disposes it again unless it was cached before the test.
+                // Registers a sysdb connection with the given account in the shared cache; the finally
+                // block removes and disposes it again and puts back one cached before the test.
                 IFreeSql fsql = GetSpecificDbFreeSql(sysdb, dBAccount);
                 var sql = "SELECT TABLESPACE_NAME FROM DBA_TABLESPACES";
                 var storageTableSql = " SELECT COUNT(*) from \"SYSDBA\".\"##HISTOGRAMS_TABLE\" ";
@@ -83,9 +84,13 @@ namespace FreeSqlEx
             finally
             {
                 //测试过后不保存子数据库的连接字符串．
-                if (!wasCached)
+                TryRelease(sysdb);
+                if (cached != null)
                 {
-                    TryRelease(sysdb);
+                    lock (FreeSqls)
+                    {
+                        FreeSqls[sysdb] = cached;
+                    }
                 }
             }
         }
