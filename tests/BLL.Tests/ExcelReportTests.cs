@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using AlveTix;
 using OfficeOpenXml;
 using TMOS_BLL;
@@ -47,6 +48,38 @@ namespace BLL.Tests
                     Assert.Equal("ST1_P1", sheet.Cells[1, 1].Text);
                     Assert.Equal("1", sheet.Cells[3, 1].Text);
                     Assert.Equal(50.0, Convert.ToDouble(sheet.Cells[3, 9].Value));
+                }
+            }
+            finally
+            {
+                ProjectDb.Drop(db, account);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void Accuracy_check_sheet_keeps_the_epochs_before_the_batch_where_the_point_turns_abnormal()
+        {
+            var db = ProjectDb.CreateProject("blltest_calacc2", account);
+            var dir = Path.Combine(Path.GetTempPath(), "blltest_calacc2");
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var task = new TMOSTask { ID = 1, TaskName = "T1" };
+                // epoch 1 agrees with its raw data; epoch 52, in the second batch of 51, states 50 mm in N
+                var cycs = new CycBLL(task.GetAdjustorName(), db, account);
+                Assert.True(cycs.AddRange(new[] { 1, 52 }.Select(c => new Cyc { TaskId = 1, CYC = c, PointId = 7, POINT_NAME = "P1", StationName = "ST1",
+                    dAvgSD = 100, dAvgHar = 45, dAvgVar = 90, This_dN = c == 52 ? 50 : 0, Time = new DateTime(2024, 1, 1) })), cycs.LastException?.ToString());
+
+                var report = new CalAccCheckExcel { SelectProject = new TMOSProject { DBName = db }, SelectTask = task, SelectStartCyc = 1, SelectEndCyc = 52, UserData = "1", FileDir = dir };
+                var res = report.outPut();
+
+                Assert.True(res.IsSuccess, res.InnerException?.ToString());
+                using (var pkg = new ExcelPackage(new FileInfo(res.Content[0])))
+                {
+                    var sheet = pkg.Workbook.Worksheets[1];
+                    Assert.Equal("1", sheet.Cells[3, 1].Text);
+                    Assert.Equal("52", sheet.Cells[4, 1].Text);
                 }
             }
             finally

@@ -79,6 +79,7 @@ namespace TMOS_BLL.ExcelReport
                     takeNum = 50;
                 }
                 long taskId = SelectTask.ID;
+                var allCycs = new List<Cyc>();
                 for (int cyc = SelectStartCyc; cyc <= SelectEndCyc; cyc += takeNum + 1)
                 {
                     int endCyc = cyc + takeNum;
@@ -86,15 +87,15 @@ namespace TMOS_BLL.ExcelReport
                     {
                         endCyc = SelectEndCyc;
                     }
-                    // If a query fails, the remaining batches are skipped, but whatever was filled
-                    // so far is still charted and saved.
+                    // If a query fails, the remaining batches are skipped, but whatever was read
+                    // so far is still written, charted and saved.
                     if (!cycBLL.List(t => t.TaskId == taskId && t.CYC >= cyc && t.CYC <= endCyc, out List<Cyc> cycs))
                     {
                         break;
                     }
-                    // Abnormal epochs must be recorded before FillTable so that this batch's rows
-                    // get a sheet. A point gets rows only from the batch where it is first found
-                    // abnormal onward, because earlier batches have already been written.
+                    // Abnormal epochs of every batch are recorded before FillTable, which runs once
+                    // after the last batch, so a point first found abnormal in a later batch still
+                    // gets its epochs from the earlier batches.
                     foreach (var item in cycs)
                     {
                         bool isOverFlow = item.IsCalAccAbornomal(autoCorrectVal);
@@ -110,12 +111,13 @@ namespace TMOS_BLL.ExcelReport
                         }
                         errorPointCycs[item.PointId].Add(item.CYC);
                     }
-                    FillTable(cycs,excel);
+                    allCycs.AddRange(cycs);
                     // Progress is the batch's start offset over the whole span, so it lags by one
                     // batch until the final reset.
                     risProcessChange(SelectEndCyc - SelectStartCyc, cyc - SelectStartCyc, FormatHelper.GetWord("ExportIng"));
 
                 }
+                FillTable(allCycs, excel);
                 DrawChart(excel);
                 //保存文档
                 var saveResult = excel.Save(fileName);
@@ -155,8 +157,7 @@ namespace TMOS_BLL.ExcelReport
         {
 
             // Grouping by station and then ordering by epoch writes each sheet's rows in ascending
-            // epoch order within a batch. Because batches themselves ascend, the order holds
-            // across the whole sheet.
+            // epoch order.
             var group = cycs.GroupBy(t => t.StationName);
             foreach (var subgroup in group)
             {
