@@ -40,5 +40,25 @@ namespace BLL2.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public async Task Hunan_output_answers_the_path_of_the_file_it_wrote()
+        {
+            using (var p = new Project("bll2test_hunan_path"))
+            {
+                var dir = Path.Combine(Path.GetTempPath(), "bll2test_hunan_path");
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+                Directory.CreateDirectory(dir);
+                Assert.True(new CycBLL(p.Task.GetAdjustorName(), p.Proj.DBName).AddRange(new[] { new Cyc { TaskId = p.Task.ID, CYC = 1, PointId = 1, POINT_NAME = "P1", Z = 5, dAvgHar = 10, Time = new DateTime(2024, 1, 1, 8, 0, 0) } }));
+
+                var bll = new ResultDSaveAsBLL(null) { CurrentProject = p.Proj, Task = p.Task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+                bll.SelectSaveAs = bll.AllSaveAs.Single(s => s is ResultDataSaveToHunanFormat);
+                var res = await bll.OutPutAsync();
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                Assert.Contains("2024-01-01 08:00:00", File.ReadAllText(Assert.Single(res.Content)));
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

@@ -88,7 +88,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 var r = SaveFile(tempFileName, group);
                 if (r.IsSuccess)
                 {
-                    result.Content.Add(r.Content);
+                    result.Content.Add(tempFileName);
                 }
             }
             result.IsSuccess = result.Content.Count > 0;
