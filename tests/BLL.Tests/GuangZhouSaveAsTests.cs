@@ -61,5 +61,43 @@ namespace BLL.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public async Task Guangzhou_CH_save_as_writes_every_round_of_a_cycle()
+        {
+            var db = ProjectDb.CreateProject("blltest_guangzhou_ch", account);
+            var dir = Path.Combine(Path.GetTempPath(), "blltest_guangzhou_ch");
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            Directory.CreateDirectory(dir);
+            try
+            {
+                ReportFamilyTests.ProgramStart();
+                var task = new TMOSTask { TaskName = "T1" };
+                Assert.True(new TMOSTaskBLL(db, account).Add(task));
+                var st = new StudyPoint { POINT_NAME = "ST", IsStation = true };
+                var p = new StudyPoint { POINT_NAME = "P1" };
+                Assert.True(new StudyPointBLL(db, account).Add(st));
+                Assert.True(new StudyPointBLL(db, account).Add(p));
+                // P1 face left and face right in rounds 1 and 2 of cycle 1
+                foreach (var ch in new[] { 1, 2 })
+                    foreach (var v in new[] { 90.0, 270.0 })
+                        Assert.True(new OriginalDataBLL(db, account).Add(new OriginalData { TaskId = task.ID, CYC = 1, CH = ch, StationId = st.ID, StationName = "ST",
+                            PointId = p.ID, POINT_NAME = "P1", Har = 10, Var = v, SD = 50, SEARCH_TIME = new DateTime(2024, 1, 1, 8, ch * 10 + (int)v / 90, 0) }));
+                Assert.True(new CycInfoBLL(db, account).Add(new CycInfo { TaskId = task.ID, CYC = 1, PointId = st.ID, STATION_NAME = "ST",
+                    DirMethod = TsControlor.BLL.DirMethod.Resection }));
+
+                var bll = new OrglDOutputBLL(null) { CurrentProject = new TMOSProject { DBName = db, ProjectName = "PRJ" }, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+                bll.SelectSaveAs = bll.AllSaveAs.Single(s => s.GetType() == typeof(OrglDSaveToGuangZhouCh));
+                var res = await bll.OutPutAsync();
+
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                Assert.Equal(4, File.ReadAllLines(Assert.Single(res.Content)).Count(l => l.StartsWith("Measure,P1")));
+            }
+            finally
+            {
+                ProjectDb.Drop(db, account);
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

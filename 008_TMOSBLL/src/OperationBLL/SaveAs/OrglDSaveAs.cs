@@ -215,8 +215,7 @@ namespace TMOS_BLL.OperationBLL.SaveAs
         public static List<OriginalData> ArrangeByChMethod(List<OriginalData> datas)
         {
             var result = new List<OriginalData>();
-            // Only the lowest CH round is processed, because the loop breaks after its first
-            // iteration. An empty input gives an empty list.
+            // Each CH round is arranged in turn, lowest first. An empty input gives an empty list.
             foreach (var pointIndexs in datas.GroupBy(d => d.CH).OrderBy(c=>c.Key))
             {
                 //第一步：取测量值数量最多的点，观测顺序：正倒镜观测顺序：正镜-》倒镜
@@ -292,9 +291,6 @@ namespace TMOS_BLL.OperationBLL.SaveAs
                 }
 
                 result.AddRange(bast);
-
-                // Rounds after the first are never reached.
-                break;
             }
 
             return result;
