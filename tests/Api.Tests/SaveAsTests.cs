@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using OfficeOpenXml;
 using TMOS_BLL;
 using TMOS_BLL.OperationBLL;
 using TMOS_BLL.OperationBLL.SaveAs;
@@ -79,6 +80,32 @@ namespace Api.Tests
             var lines = File.ReadAllLines(Assert.Single(res.Content));
             Assert.Equal(new[] { "Start", "End" }, lines.Where(l => l == "Start" || l == "End"));
             Assert.DoesNotContain(lines, l => l.StartsWith("Measure,P2,"));
+        }
+
+        [Fact]
+        public async Task The_Dongguan_format_writes_each_observation_once()
+        {
+            var task = new TMOSTask { TaskName = "DG" };
+            Assert.True(new TMOSTaskBLL(Measuring.Db).Add(task));
+            Assert.True(new OriginalDataBLL(Measuring.Db).AddRange(new[]
+            {
+                new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.1234 },
+                new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 190.5, Var = 270.75, SD = 50.1234 },
+            }));
+            Assert.True(new CycInfoBLL(Measuring.Db).Add(new CycInfo { TaskId = task.ID, CYC = 1, PointId = 1, STATION_NAME = "ST" }));
+
+            var dir = Path.Combine(Path.GetTempPath(), "apitest_saveas_dg");
+            Directory.CreateDirectory(dir);
+            var bll = new OrglDOutputBLL(m.Main.SpBLL) { CurrentProject = m.Proj, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+            bll.SelectSaveAs = bll.AllSaveAs.Single(s => s is OrgldSaveToDongGuan);
+            var res = await bll.OutPutAsync();
+
+            Assert.True(res.IsSuccess, res.ErrorMessage);
+            using (var pkg = new ExcelPackage(new FileInfo(Assert.Single(res.Content))))
+            {
+                var sheet = pkg.Workbook.Worksheets[1];
+                Assert.Equal(2, Enumerable.Range(1, sheet.Dimension.End.Row).Count(r => sheet.Cells[r, 1].Text == "Measure"));
+            }
         }
 
         [Fact]

@@ -85,14 +85,11 @@ namespace TMOS_BLL.OperationBLL.SaveAs
             sb.SetCellValue(currentRow, 0, "Start", sheetIndex);
             currentRow++;
             CycInfo st;
-            // The station row, backsight and first measure are written only when the station
-            // lookup succeeds and finds a station.
+            // The station row and backsight are written only when the station lookup succeeds
+            // and finds a station.
             if (AppendStInfo(sb, datas[0].CYC, datas[0].StationId, SelectTask.ID, ref currentRow, sheetIndex, out st) && st != null)
             {
                 AppendBackSight(sb, st, datas[0], ref currentRow, sheetIndex);
-                // The first observation is written here as a measure and again by
-                // AppendOneCycOrglData below, so it appears twice when the station is found.
-                AppendOneOriginalData(sb, datas[0], ref currentRow, sheetIndex);
             }
             AppendOneCycOrglData(sb, datas, ref currentRow, sheetIndex);
             sb.SetCellValue(currentRow, 0, "End", sheetIndex);
