@@ -89,7 +89,6 @@ namespace TMOS_BLL.OperationBLL.SaveAs
             {
                 //后视
                 AppendBackSight(sb, st, datas[0], dbName);
-                AppendOneOriginalData(sb, datas[0]);
             }
             AppendOneCycOrglData(sb, datas);
             sb.AppendLine("End");
