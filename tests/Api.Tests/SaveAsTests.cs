@@ -83,52 +83,36 @@ namespace Api.Tests
         }
 
         [Fact]
-        public async Task The_Dongguan_format_writes_each_observation_once()
+        public async Task The_Dongguan_and_Foshan_formats_write_each_observation_once()
         {
-            var task = new TMOSTask { TaskName = "DG" };
-            Assert.True(new TMOSTaskBLL(Measuring.Db).Add(task));
-            Assert.True(new OriginalDataBLL(Measuring.Db).AddRange(new[]
+            // P1 on both faces from station ST in cycle 1, saved in the chosen format
+            async Task<string> save(string name, Func<ISaveAs, bool> format)
             {
-                new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.1234 },
-                new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 190.5, Var = 270.75, SD = 50.1234 },
-            }));
-            Assert.True(new CycInfoBLL(Measuring.Db).Add(new CycInfo { TaskId = task.ID, CYC = 1, PointId = 1, STATION_NAME = "ST" }));
+                var task = new TMOSTask { TaskName = name };
+                Assert.True(new TMOSTaskBLL(Measuring.Db).Add(task));
+                Assert.True(new OriginalDataBLL(Measuring.Db).AddRange(new[]
+                {
+                    new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.1234 },
+                    new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 190.5, Var = 270.75, SD = 50.1234 },
+                }));
+                Assert.True(new CycInfoBLL(Measuring.Db).Add(new CycInfo { TaskId = task.ID, CYC = 1, PointId = 1, STATION_NAME = "ST" }));
 
-            var dir = Path.Combine(Path.GetTempPath(), "apitest_saveas_dg");
-            Directory.CreateDirectory(dir);
-            var bll = new OrglDOutputBLL(m.Main.SpBLL) { CurrentProject = m.Proj, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
-            bll.SelectSaveAs = bll.AllSaveAs.Single(s => s is OrgldSaveToDongGuan);
-            var res = await bll.OutPutAsync();
+                var dir = Path.Combine(Path.GetTempPath(), "apitest_saveas_" + name);
+                if (Directory.Exists(dir)) Directory.Delete(dir, true); // the Foshan format appends to its file
+                Directory.CreateDirectory(dir);
+                var bll = new OrglDOutputBLL(m.Main.SpBLL) { CurrentProject = m.Proj, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
+                bll.SelectSaveAs = bll.AllSaveAs.Single(format);
+                var res = await bll.OutPutAsync();
+                Assert.True(res.IsSuccess, res.ErrorMessage);
+                return Assert.Single(res.Content);
+            }
 
-            Assert.True(res.IsSuccess, res.ErrorMessage);
-            using (var pkg = new ExcelPackage(new FileInfo(Assert.Single(res.Content))))
+            using (var pkg = new ExcelPackage(new FileInfo(await save("dg", s => s is OrgldSaveToDongGuan))))
             {
                 var sheet = pkg.Workbook.Worksheets[1];
                 Assert.Equal(2, Enumerable.Range(1, sheet.Dimension.End.Row).Count(r => sheet.Cells[r, 1].Text == "Measure"));
             }
-        }
-
-        [Fact]
-        public async Task The_Foshan_format_writes_each_observation_once()
-        {
-            var task = new TMOSTask { TaskName = "FS" };
-            Assert.True(new TMOSTaskBLL(Measuring.Db).Add(task));
-            Assert.True(new OriginalDataBLL(Measuring.Db).AddRange(new[]
-            {
-                new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 10.5, Var = 89.25, SD = 50.1234 },
-                new OriginalData { TaskId = task.ID, CYC = 1, CH = 1, StationId = 1, StationName = "ST", PointId = 2, POINT_NAME = "P1", Har = 190.5, Var = 270.75, SD = 50.1234 },
-            }));
-            Assert.True(new CycInfoBLL(Measuring.Db).Add(new CycInfo { TaskId = task.ID, CYC = 1, PointId = 1, STATION_NAME = "ST" }));
-
-            var dir = Path.Combine(Path.GetTempPath(), "apitest_saveas_fs");
-            if (Directory.Exists(dir)) Directory.Delete(dir, true); // the format appends to its file
-            Directory.CreateDirectory(dir);
-            var bll = new OrglDOutputBLL(m.Main.SpBLL) { CurrentProject = m.Proj, Task = task, SelectMinCyc = 1, SelectMaxCyc = 1, DirPath = dir };
-            bll.SelectSaveAs = bll.AllSaveAs.Single(s => s is OrgldSaveToFoshanleicaTM30);
-            var res = await bll.OutPutAsync();
-
-            Assert.True(res.IsSuccess, res.ErrorMessage);
-            Assert.Equal(2, File.ReadAllLines(Assert.Single(res.Content)).Count(l => l.StartsWith("Measure,")));
+            Assert.Equal(2, File.ReadAllLines(await save("fs", s => s is OrgldSaveToFoshanleicaTM30)).Count(l => l.StartsWith("Measure,")));
         }
 
         [Fact]
