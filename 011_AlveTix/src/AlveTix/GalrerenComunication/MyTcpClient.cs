@@ -783,12 +783,11 @@ namespace AlveTix.GalrerenComunication
                 try
                 {
                     var networkstream = TcpClient.GetStream();
-                    TcpClient.GetStream().BeginRead(AsyncState.buffer, 0, StateObject.BufferSize, new AsyncCallback(ReceiveCallback2), AsyncState);
-                    // If the read completes synchronously, its callback may Set before this Reset
-                    // and the loop then waits forever; keeping this order relies on completion
-                    // arriving later.
+                    // Reset before the read is posted, so a read that completes at once (its
+                    // callback setting the event) still lets the loop post the next one.
                     if (!HaveDisposed)
                         manual.Reset();
+                    TcpClient.GetStream().BeginRead(AsyncState.buffer, 0, StateObject.BufferSize, new AsyncCallback(ReceiveCallback2), AsyncState);
                 }
                 catch (SocketException ex)
                 {
