@@ -14,8 +14,8 @@ using Xunit;
 namespace BLL2.Tests
 {
     /// <summary>
-    /// The F test, the regression curves, space convergence and the raw-data
-    /// replacement window, each through its window's call; expected values from scipy/numpy or by hand.
+    /// The F test, the regression curves, space convergence, the raw-data replacement
+    /// window and the multi-point view's alarm filter, each through its window's call; expected values from scipy/numpy or by hand.
     /// </summary>
     public class DataBrowseWindowTests
     {
@@ -142,6 +142,34 @@ namespace BLL2.Tests
                 bll.OrgldIds.Single(t => t.POINT_NAME == "P").IsChoose = true;
                 bll.Add();
                 Assert.Equal(new[] { "P", "ST2" }, bll.OriglDataReplaces.Select(t => t.POINT_NAME).OrderBy(t => t));
+            }
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task The_alarm_filter_leaves_only_the_points_over_their_limit_chosen()
+        {
+            using (var p = new Project("bll2test_alarmfilt"))
+            {
+                // cycle 1 holds P (12 mm) and Q (1 mm), both with an accumulated N limit of 5 mm, and no rows of A, B, C
+                var sps = AdjustCycleTests.AddPoints(p, ("Q", 1040, 1040, 100.8, false)).ToDictionary(t => t.POINT_NAME);
+                Assert.True(new AlarmValueBLL(p.Proj.DBName).Add(new AlarmValue { ALarmValueName = "L5", Ac_rN = 5 }));
+                foreach (var (name, dn) in new[] { ("P", 12.0), ("Q", 1.0) })
+                {
+                    Assert.True(new PointAlarmValueBLL(p.Proj.DBName).Add(new PointAlarmValue { TaskId = p.Task.ID, PointId = sps[name].ID, POINT_NAME = name, FirstAlarmName = "L5", SecondAlarmName = "L5", ThirdAlarmName = "L5" }));
+                    Assert.True(new CycBLL(p.Task.GetAdjustorName(), p.Proj.DBName).AddRange(new List<Cyc> { new Cyc { TaskId = p.Task.ID, CYC = 1, PointId = sps[name].ID, POINT_NAME = name, StationId = sps["ST"].ID, Ac_dN = dn } }));
+                }
+
+                // the multi-point view opened with every point chosen, then the alarm filter run
+                var view = new CYCVBLL();
+                await view.SetSelectProj(p.Proj);
+                await view.SetTask(p.Task);
+                await view.SetSelectMinCyc(1);
+                await view.SetSelectMaxCyc(1);
+                Assert.True(await view.Refresh());
+                var bll = new ReportBLL(view);
+                await bll.RefreshAsync();
+                await bll.FiltPoint();
+                Assert.Equal(new[] { "P" }, bll.SelectPoints.Where(t => t.IsChoosed).Select(t => t.POINT_NAME));
             }
         }
     }

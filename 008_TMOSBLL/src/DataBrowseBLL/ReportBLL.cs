@@ -593,12 +593,13 @@ namespace TMOS_BLL.DataBrowseBLL
             {
                 return;
             }
-            // Only the top-level group flags are cleared; point selections are only ever set to
-            // true below, so points chosen before stay chosen.
+            // The group flags and every point's selection are cleared, so only the points found
+            // over their limit below stay chosen.
             foreach (var item in Groups)
             {
                 item.IsChoosed = false;
             }
+            SelecteAll(false);
             await System.Threading.Tasks.Task.Run(() =>
             {
                 List<DataRow> rows = new List<DataRow>(CycData.Rows.Count);
