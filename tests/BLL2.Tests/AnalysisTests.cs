@@ -222,5 +222,26 @@ namespace BLL2.Tests
                 Assert.Equal(500, center.N, 3);
             }
         }
+
+        [Fact]
+        public void A_group_added_or_merged_in_the_3D_window_keeps_the_fit_type_set_on_it()
+        {
+            using (var p = new Project("bll2test_groupfit"))
+            {
+                var bll = new ThreeDAnalysisBLL { SelectProj = p.Proj };
+                bll.SetTask(p.Task).Wait();
+                bll.AddGroup("G");
+                bll.AddGroupByMultGroup(bll.Sections.ToList(), "M");
+                foreach (var s in bll.Sections)
+                {
+                    s.FitType = FitType.Ellipse;
+                }
+
+                // the window opened again reads the groups back
+                var again = new ThreeDAnalysisBLL { SelectProj = p.Proj };
+                again.SetTask(p.Task).Wait();
+                Assert.Equal(new[] { "Ellipse", "Ellipse" }, again.Sections.OrderBy(s => s.Name).Select(s => s.FitType.ToString()));
+            }
+        }
     }
 }

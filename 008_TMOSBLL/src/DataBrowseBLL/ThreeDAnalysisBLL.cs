@@ -556,7 +556,7 @@ namespace TMOS_BLL.DataBrowseBLL
             foreach (var t in Sections)
             {
                 // Each property change on a group saves the whole group; handlers are attached
-                // once, at load.
+                // once, at load (or when a group is made).
                 t.PropertyChanged += (se, e) =>
                 {
                     groupBLL.Update(se as ThreeDPointGroup);
@@ -605,6 +605,7 @@ namespace TMOS_BLL.DataBrowseBLL
             if (groupBLL.Add(sec))
             {
                 Sections.Add(sec);
+                sec.PropertyChanged += (se, e) => groupBLL.Update(se as ThreeDPointGroup);
             }
         }
 
@@ -649,6 +650,7 @@ namespace TMOS_BLL.DataBrowseBLL
                 // The group is shown even when saving it fails, unlike AddGroup.
                 groupBLL.Add(sec);
                 Sections.Add(sec);
+                sec.PropertyChanged += (se, e) => groupBLL.Update(se as ThreeDPointGroup);
             }
 
         }
@@ -766,6 +768,7 @@ namespace TMOS_BLL.DataBrowseBLL
             if (groupBLL.Add(sec))
             {
                 Sections.Add(sec);
+                sec.PropertyChanged += (se, e) => groupBLL.Update(se as ThreeDPointGroup);
             }
         }
         #endregion
