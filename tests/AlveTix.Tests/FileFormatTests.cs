@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -40,6 +41,22 @@ namespace AlveTix.Tests
             var e = Assert.Single(extraPts);
             Assert.Equal(new[] { 5.0, 6.0, 0.0 }, new[] { e.X, e.Y, e.Z });
             File.Delete(file);
+        }
+
+        [Fact]
+        public void PlyIsWrittenWithDotDecimalsUnderACommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string ply = ModelFileHelper.GetPLYString(new List<GeoPoint> { new GeoPoint(0.5, 1, 2) }, new List<int[]>(), new List<double[]> { new[] { 1.25 } });
+                Assert.EndsWith("0.5 1 2" + Environment.NewLine + "1.25 0 0" + Environment.NewLine, ply);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

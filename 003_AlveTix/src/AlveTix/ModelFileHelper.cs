@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -221,7 +222,7 @@ namespace AlveTix
             for (int i = 0; i < pts.Count; i++)
             {
                 var item = pts[i];
-                sb.AppendLine(string.Join(" ", item.X, item.Y, item.Z));
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", item.X, item.Y, item.Z));
             }
             for (int i = 0; i < extraPts.Count; i++)
             {
@@ -232,7 +233,7 @@ namespace AlveTix
                     Array.Copy(item, tmp, item.Length);
                     item = tmp;
                 }
-                sb.AppendLine(string.Join(" ", item));
+                sb.AppendLine(string.Join(" ", item.Select(t => t.ToString(CultureInfo.InvariantCulture))));
             }
             for (int i = 0; i < faceIndices.Count; i++)
             {

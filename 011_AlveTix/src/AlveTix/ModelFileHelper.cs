@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.IO;
@@ -255,7 +256,7 @@ namespace AlveTix
             for (i = 0; i < pts.Count; i++)
             {
                 var p = pts[i];
-                sb.AppendLine(string.Join(" ", p.X, p.Y, p.Z));
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", p.X, p.Y, p.Z));
             }
             //添加额外的点
             for (i = 0; i < extraPts.Count; i++)
@@ -269,7 +270,7 @@ namespace AlveTix
                     Array.Copy(p, newData, p.Length);
                     p = newData;
                 }
-                sb.AppendLine(string.Join(" ", p));
+                sb.AppendLine(string.Join(" ", p.Select(t => t.ToString(CultureInfo.InvariantCulture))));
             }
             //添加数据
             for (i = 0; i < faceIndices.Count; i++)
