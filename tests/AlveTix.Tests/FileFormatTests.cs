@@ -60,6 +60,26 @@ namespace AlveTix.Tests
         }
 
         [Fact]
+        public void DotDecimalPlyIsLoadedUnderACommaCulture()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "alvetix-" + Guid.NewGuid().ToString("N") + ".ply");
+            File.WriteAllText(file, "ply\nelement vertex 3\nelement face 1\nend_header\n0 0 0\n1.5 0 0\n0 1 0.25\n3 0 1 2\n");
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var (res, faces, _) = ModelFileHelper.LoadPLY(file);
+                Assert.True(res.IsSuccess);
+                Assert.Equal(new[] { 1.5, 0.25 }, new[] { faces[0][1].X, faces[0][2].Z });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void MissingPlyFileIsReported()
         {
             var (res, faces, _) = ModelFileHelper.LoadPLY(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ply"));

@@ -162,15 +162,15 @@ namespace AlveTix
             {
                 return null;
             }
-            if (!double.TryParse(datas[0], out double x))
+            if (!double.TryParse(datas[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double x))
             {
                 return null;
             }
-            if (!double.TryParse(datas[1], out double y))
+            if (!double.TryParse(datas[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double y))
             {
                 return null;
             }
-            if (!double.TryParse(datas[2], out double z))
+            if (!double.TryParse(datas[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double z))
             {
                 return null;
             }

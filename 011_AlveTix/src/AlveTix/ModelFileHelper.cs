@@ -186,15 +186,15 @@ namespace AlveTix
             {
                 return null;
             }
-            if (!double.TryParse(fields[0], out double x))
+            if (!double.TryParse(fields[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double x))
             {
                 return null;
             }
-            if (!double.TryParse(fields[1], out double y))
+            if (!double.TryParse(fields[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double y))
             {
                 return null;
             }
-            if (!double.TryParse(fields[2], out double z))
+            if (!double.TryParse(fields[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double z))
             {
                 return null;
             }
