@@ -117,6 +117,22 @@ namespace AlveTix.Tests
             Assert.False(ModelFileHelper.GetXYZ("1,2", out pts));
             Assert.Null(pts);
         }
+
+        [Fact]
+        public void XyzDotDecimalsAreReadUnderACommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(ModelFileHelper.GetXYZ("P1 100.5 200.25 3", out GeoPoint[] pts));
+                Assert.Equal(new[] { 100.5, 200.25, 3.0 }, new[] { pts[0].X, pts[0].Y, pts[0].Z });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 
     public class ColumnFileTests

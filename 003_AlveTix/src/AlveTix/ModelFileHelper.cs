@@ -272,7 +272,7 @@ namespace AlveTix
                 {
                     continue;
                 }
-                if (!double.TryParse(tmpStr, out double value))
+                if (!double.TryParse(tmpStr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value))
                 {
                     if(string.IsNullOrEmpty(name))
                         name = tmpStr;

@@ -327,7 +327,7 @@ namespace AlveTix
                 {
                     continue;
                 }
-                if (!double.TryParse(str, out double n))
+                if (!double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double n))
                 {
                     // The first non-numeric field before each triple becomes that point's name;
                     // later ones are dropped.
