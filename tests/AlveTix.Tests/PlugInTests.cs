@@ -12,7 +12,7 @@ namespace AlveTix.Tests
     public class PlugInTests
     {
         /// <summary>Compiles a plug-in dll into a fresh folder (returned relative to the base directory); its Greeter implements the named interface.</summary>
-        private static string MakePlugInFolder(string dllName, string interfaceName)
+        private static string MakePlugInFolder(string dllName, string interfaceName, string moreClasses = "")
         {
             // a folder under the program's own, named relative to it as the program names its plug-in folder
             string relative = "plugins-" + Guid.NewGuid().ToString("N");
@@ -28,6 +28,7 @@ namespace SamplePlugIn
         public string Greet(string name) { return ""hello "" + name; }
     }
     public class NotAPlugIn { }
+" + moreClasses + @"
 }";
             var options = new CompilerParameters
             {
@@ -71,6 +72,15 @@ namespace SamplePlugIn
         {
             string dir = MakePlugInFolder("XSkipped.dll", nameof(ISkippedGreeter));
             Assert.Empty(PlugInTool.GetInstances<ISkippedGreeter>(dir, "^F"));
+        }
+
+        [Fact]
+        public void ClassesWithEqualAttributesAreAllListed()
+        {
+            string dir = MakePlugInFolder("FTwins.dll", nameof(IGreeterPlugIn), @"[Description(""hello plug-in"")] public class Welcomer { }");
+            // this method appends the folder to the base directory as text; the test host's has no trailing separator
+            var found = PlugInTool.ListClassiesWithAttribute<DescriptionAttribute>(Path.DirectorySeparatorChar + dir);
+            Assert.Equal(new[] { "Greeter", "Welcomer" }, found.Values.Select(t => t.Name).OrderBy(t => t));
         }
     }
 

@@ -291,7 +291,7 @@ namespace AlveTix.OtherModel
         /// <returns></returns>
         public static Dictionary<T, Type> ListClassiesWithAttribute<T>(string plugInDllDir = "dll", Func<Type, bool> selectfunc = null, string nameParrent = "^F") where T : Attribute
         {
-            Dictionary<T, Type> attributedTypes = new Dictionary<T, Type>();
+            Dictionary<T, Type> attributedTypes = new Dictionary<T, Type>(new ReferenceComparer<T>());
             // plugInDllDir is appended to the base directory as plain text. Only *.dll files are
             // searched, and the default pattern keeps names starting with F.
             string[] files = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory + plugInDllDir, "*.dll");
@@ -319,9 +319,8 @@ namespace AlveTix.OtherModel
                         {
                             if (selectfunc == null || (selectfunc != null && selectfunc(ty)))
                             {
-                                // Attribute equality compares field values. Two classes carrying
-                                // equal T attributes collide here, and Add throws
-                                // ArgumentException, ending the whole scan.
+                                // Keys are compared by reference (attribute equality compares field
+                                // values), so two classes carrying equal T attributes are both listed.
                                 attributedTypes.Add((T)att, ty);
                             }
                         }
@@ -329,6 +328,22 @@ namespace AlveTix.OtherModel
                 }
             }
             return attributedTypes;
+        }
+
+        /// <summary>
+        /// Compares keys by reference, so equal attributes of different classes stay separate keys.
+        /// </summary>
+        private class ReferenceComparer<T> : IEqualityComparer<T> where T : class
+        {
+            public bool Equals(T x, T y)
+            {
+                return ReferenceEquals(x, y);
+            }
+
+            public int GetHashCode(T obj)
+            {
+                return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
+            }
         }
     }
 }
