@@ -87,6 +87,17 @@ namespace TsControlor.Tests
         }
 
         [Fact(Timeout = 30000)]
+        public async Task ProtectCover_NoReplyToOpenIsNoSuccess()
+        {
+            await ConnectAsync();
+            // the line's cover takes plain-text commands; the stand-in leaves "oonn" unanswered
+            var cover = new ProtectCover((BaseLineCmdSendReceiver)Ts.GetCMDSender()) { ConnectState = ConnectState.Connected };
+            var until = System.DateTime.Now.AddSeconds(3);
+            var rise = await cover.RiseCoverAsync(() => System.DateTime.Now < until);
+            Assert.False(rise.IsSuccess);
+        }
+
+        [Fact(Timeout = 30000)]
         public async Task PowerRelay_SwitchesOnAndOff()
         {
             await ConnectAsync();

@@ -279,9 +279,9 @@ namespace TsControlor
                 return res;
             }
             await Wait(() => ProtectCoverOpenState == ProtectCoverOpenState.UnKnow || ProtectCoverOpenState == ProtectCoverOpenState.Opening);
-            // UnKnow after the wait, meaning a timeout or no reply, is reported as success; only
-            // Stuck, Closed or Closing fail.
-            if (ProtectCoverOpenState == ProtectCoverOpenState.UnKnow ||
+            // Success is Opened or Opening, as for closing; UnKnow after the wait, meaning a
+            // timeout or no reply, fails, as do Stuck, Closed and Closing.
+            if (ProtectCoverOpenState == ProtectCoverOpenState.Opening ||
                 ProtectCoverOpenState == ProtectCoverOpenState.Opened)
             {
                 return res;
@@ -352,8 +352,8 @@ namespace TsControlor
                 return res;
             }
             await Wait(() => ProtectCoverOpenState == ProtectCoverOpenState.UnKnow || ProtectCoverOpenState == ProtectCoverOpenState.Closing);
-            // Success is Closed or Closing, unlike opening, where a leftover UnKnow counts as
-            // success.
+            // Success is Closed or Closing, as for opening; a leftover UnKnow, meaning a timeout
+            // or no reply, fails.
             if (ProtectCoverOpenState == ProtectCoverOpenState.Closed || ProtectCoverOpenState == ProtectCoverOpenState.Closing)
             {
                 return res;
