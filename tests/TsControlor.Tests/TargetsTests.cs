@@ -51,5 +51,22 @@ namespace TsControlor.Tests
             Assert.Equal(TargetSd, search.SdDatas[0].SD, 4);
             Assert.Equal(20, search.SdDatas[1].SD, 4);
         }
+
+        [Fact(Timeout = 30000)]
+        public async Task PrismSearchState_RefusedChangeLogsTheCurrentState()
+        {
+            var texts = TSCSTR.Initial;
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "PrismSearchStateTest", "log.txt");
+            if (System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(file)))
+                System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(file), true);
+            var logger = new TsControlor.BLL.DeformationMonitoring.BaseMsLogger(() => file);
+            var logged = new TaskCompletionSource<string>();
+            logger.LogAppendEvent += (l, msg, t) => logged.TrySetResult(msg);
+            var states = new PrismSearchStateManager(new PrismSearchManager(Ts, new QuariLor.SearchAreaDefine[0]), logger);
+            states.CurrentState = new SearchingState(states);
+            // a paused search asks to resume, but the search is already running
+            Assert.False(states.SetStateByState(new PauseByUserState(states), states.CurrentState));
+            Assert.StartsWith("当前状态：" + states.CurrentState.Description, await logged.Task);
+        }
     }
 }

@@ -136,7 +136,7 @@ namespace TsControlor
         {
             if (this.CurrentState.GetType() != fromState.GetType())
             {
-                SetMsg(FormatHelper.GetWord("State5F53524D"));
+                SetMsg(FormatHelper.GetWord("State5F53524D", this.CurrentState.Description));
                 return false;
             }
             this.CurrentState = toState;

@@ -596,9 +596,8 @@ namespace TsControlor
 			FormatHelper.AddFormat(MaxTask5DF28FBE, "任务已达到最大上限");
 			FormatHelper.AddFormat(ProtectCover522465AD, "判断保护罩已开启");
 			FormatHelper.AddFormat(MustName586B5199, "必须填写名称");
-			// This text contains a named brace, {CurrentState.Description}. It is not a numeric
-			// placeholder, so the caller must supply the text by other means.
-			FormatHelper.AddFormat(State5F53524D, "当前状态：{CurrentState.Description}");
+			// Takes one argument, {0}: the description of the current state.
+			FormatHelper.AddFormat(State5F53524D, "当前状态：{0}");
 			FormatHelper.AddFormat(Instrument5F53524DFormat, "当前仪器ID：{0}");
 			FormatHelper.AddFormat(Automatic_leveling_and_seat_adjustment_completed, "自动安平基坐调整完成");
 			FormatHelper.AddFormat(CompletedRead, "读取完成");
