@@ -71,8 +71,8 @@ namespace NetDxfExtend
                 {
                     var blockPolylines = new List<Polyline>(100);
                     var extraPolylines = new List<Polyline>(100);
-                    // Nested inserts start at the zero origin; block coordinates are used as
-                    // stored, without the insert transform.
+                    // Top-level inserts start at the zero origin; each insert's position is
+                    // added to its block's coordinates.
                     getPolylines(insert, new Vector3(), blockPolylines, extraPolylines);
                     polylines.AddRange(blockPolylines);
                     polylines.AddRange(extraPolylines);
@@ -256,7 +256,7 @@ namespace NetDxfExtend
             // Start counts mark which entries of the shared lists belong to this block.
             int start_index = polylines.Count;
             int extra_start_index = extralPolylines.Count;
-            Vector3 newOrigin = origin;
+            Vector3 newOrigin = new Vector3(origin.X + insert.Position.X, origin.Y + insert.Position.Y, origin.Z + insert.Position.Z);
             Polyline polyline = new Polyline()
             {
                 Insert = insert,
@@ -269,14 +269,16 @@ namespace NetDxfExtend
                 if (!names.Contains(entityObject.ToString())) names.Add(entityObject.ToString());
                 if (entityObject is Insert child_insert)
                 {
-                    // The same origin is passed on, so nested blocks are not offset.
+                    // This block's origin is passed on, so nested blocks are offset from it.
                     getPolylines(child_insert, newOrigin, polylines, extralPolylines);
                     continue;
                 }
 
                 if (entityObject is netDxf.Entities.Line line)
                 {
-                    var isLineAdded = polyline.AddPoint(line.StartPoint, line.EndPoint, out var lineDis, out var isLineClose);
+                    var startPoint = new Vector3(line.StartPoint.X + newOrigin.X, line.StartPoint.Y + newOrigin.Y, line.StartPoint.Z + newOrigin.Z);
+                    var endPoint = new Vector3(line.EndPoint.X + newOrigin.X, line.EndPoint.Y + newOrigin.Y, line.EndPoint.Z + newOrigin.Z);
+                    var isLineAdded = polyline.AddPoint(startPoint, endPoint, out var lineDis, out var isLineClose);
                     // A line that neither connects to the chain nor has zero length closes the
                     // current chain and starts a new one from itself.
                     if (!isLineAdded)
@@ -291,7 +293,7 @@ namespace NetDxfExtend
                             polylines.Add(polyline);
                         }
                         polyline = new Polyline() { Insert = insert, BlockName = insert.Block.Name, Color = getRandomColor() };
-                        polyline.AddPoint(line.StartPoint, line.EndPoint, out _,out _);
+                        polyline.AddPoint(startPoint, endPoint, out _,out _);
                     }
                     else
                     {
@@ -318,6 +320,7 @@ namespace NetDxfExtend
                 {
                     // Faces from Face3D get their own Index, like faces built from lines.
                     var facePolyline = GetPolyline(face3D, insert.Block.Name);
+                    facePolyline.Points = facePolyline.Points.Select(t => new Vector3(t.X + newOrigin.X, t.Y + newOrigin.Y, t.Z + newOrigin.Z)).ToList();
                     facePolyline.Index = polylines.Count;
                     polylines.Add(facePolyline);
                     continue;

@@ -144,6 +144,20 @@ namespace Viewers.Tests
         }
 
         [Fact]
+        public void BlockFacesAndLinesAreMovedToTheInsertPosition()
+        {
+            var dxf = Dxf(Face(new[] { 0.0, 0, 1 }, new[] { 2.0, 0, 1 }, new[] { 2.0, 3, 1 }, new[] { 0.0, 3, 1 }),
+                Line(0, 0, 0, 1, 0, 0), Line(1, 0, 0, 1, 1, 0), Line(1, 1, 0, 0, 1, 0), Line(0, 1, 0, 0, 0, 0))
+                .Replace("2\nPART\n10\n0\n20\n0\n30\n0\n", "2\nPART\n10\n10\n20\n20\n30\n30\n");
+            var doc = DxfDocument.Load(new MemoryStream(Encoding.ASCII.GetBytes(dxf)));
+
+            var faces = new Dxf2PlyConverter { IsSuppleFace = false }.GetPolylines(doc);
+
+            Assert.Equal(new[] { "10,20,31 12,20,31 12,23,31 10,23,31", "10,20,30 11,20,30 11,21,30 10,21,30" },
+                faces.Select(f => string.Join(" ", f.Points.Select(p => FormattableString.Invariant($"{p.X},{p.Y},{p.Z}")))));
+        }
+
+        [Fact]
         public void ModelSpaceEntitiesOutsideInsertsAreIgnored()
         {
             var dxf = Dxf().Replace("0\nINSERT\n8\n0\n2\nPART\n10\n0\n20\n0\n30\n0\n",
