@@ -36,7 +36,7 @@ namespace AlteNia
                 {
                     DataCollection dataCollection = AfterMsOneCycHandler
                         .GetDataCollection(SelectProject, SelectTask, i);
-                    string file = Path.Combine(folder, $"{SelectTask.TaskName}第{i}周期原始数据.txt");
+                    string file = Path.Combine(folder, $"{SelectTask.TaskName}第{i}周期初始值.txt");
                     try
                     {
                         File.WriteAllText(file, GetFileContent(dataCollection));

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using AlveTix;
@@ -69,6 +70,26 @@ namespace PlugIns.Tests
                 Assert.True(res.IsSuccess, res.ErrorMessage);
                 var lines = platform.Messages.Single(m => m.Topic == "dalribex/cjpt/init/42").Payload.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
                 Assert.Equal(new[] { "P1,2026-05-01 13:00:00,1001,2000,10", "P2,2026-05-02 13:00:00,1002,2000,10", "P3,2026-05-01 13:00:00,1001,2000,10" }, lines.OrderBy(l => l));
+            }
+        }
+
+        [Fact]
+        public async Task TheResultExportKeepsItsFileBesideTheRawDataExport()
+        {
+            using (var db = new ProjectDb("plugins_altenia_saveas"))
+            {
+                var task = new TMOSTask { ID = 3, TaskName = "T1", AdjustorName = "AutoSplitStAdjustor" };
+                Assert.True(new CycBLL(task.GetAdjustorName(), db.Name).AddRange(new[] { new Cyc { TaskId = 3, CYC = 1, PointId = 1, StationId = 1, POINT_NAME = "P1", N = 1001, E = 2000, Z = 10, Time = new DateTime(2026, 5, 1, 13, 0, 0) } }));
+                var dir = Path.Combine(Path.GetTempPath(), "plugins_altenia_saveas");
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+                Directory.CreateDirectory(dir);
+                var project = new TMOSProject { ProjectName = "PRJ", DBName = db.Name };
+
+                var result = await new AlteNia.BrataVelSaveAsInitialData { SelectProject = project, SelectTask = task, SelectStartCyc = 1, SelectEndCyc = 1, FileName = Path.Combine(dir, "a.txt") }.OutPut();
+                var orgl = await new AlteNia.BrataVelSaveAsOrglData { SelectProject = project, SelectTask = task, SelectStartCyc = 1, SelectEndCyc = 1, FileName = Path.Combine(dir, "a.txt") }.OutPut();
+
+                Assert.True(orgl.IsSuccess, orgl.ErrorMessage);
+                Assert.Equal("P1,2026-05-01 13:00:00,1001,2000,10", File.ReadAllText(result.Content.Single()).Trim());
             }
         }
     }
