@@ -102,6 +102,14 @@ namespace BLL2.Tests
         }
 
         [Fact]
+        public void A_cloned_input_keeps_the_base_cycle_of_each_point()
+        {
+            var input = new AdjustInput(new CalParam());
+            input.PointBaseCycInfos.Add(new AccVarBaseInfo { PointId = 5, BaseCyc = 2 });
+            Assert.Equal(2, Assert.Single(input.Clone().PointBaseCycInfos).BaseCyc);
+        }
+
+        [Fact]
         public void The_change_of_a_point_between_two_cycles_is_computed_and_browsed()
         {
             using (var p = new Project("bll2test_change"))

@@ -395,6 +395,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             AdjustInput.LastAjustCoords.AddRange(LastAjustCoords);
             AdjustInput.UniteCoordBase.AddRange(UniteCoordBase);
             AdjustInput.InheritedAcVariation.AddRange(InheritedAcVariation);
+            AdjustInput.PointBaseCycInfos.AddRange(PointBaseCycInfos);
             AdjustInput.IsJustCalSpecificStations = this.IsJustCalSpecificStations;
             AdjustInput.SpecificStations.AddRange(this.SpecificStations);
             AdjustInput.UnStablePoints.AddRange(UnStablePoints);
