@@ -193,7 +193,10 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 QuasiSteadyResult baseVerResults = null;
                 // The base comparison and the previous-cycle comparison run concurrently. Each
                 // writes to its own buffer and merges under a lock on resultPackage, so shared
-                // lists and the logger are not appended to concurrently.
+                // lists and the logger are not appended to concurrently. The previous-cycle
+                // comparison works on its own copy of the input, so the control flags each sets
+                // for its quasi-stable points never reach the other.
+                AdjustInput thisVerInput = input.Clone();
                 tasks[0] = Task.Run(() =>
                 {
                     StringBuilder words = new StringBuilder(300000);
@@ -212,7 +215,7 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 tasks[1] = Task.Run(() =>
                 {
                     StringBuilder words = new StringBuilder(300000);
-                    QuasiSteadyResult lastVerResults = AdjustCalThisVer(input, words);
+                    QuasiSteadyResult lastVerResults = AdjustCalThisVer(thisVerInput, words);
                     lock (resultPackage)
                     {
                         if (lastVerResults.IsAvaliable)

@@ -161,8 +161,8 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             }
 
             tsInferInput.Cyc = Cyc;
-            // Throws if CalParam is null.
-            tsInferInput.CalParam = CalParam.Clone();
+            // An input without CalParam (an empty previous cycle) gives a copy without it.
+            tsInferInput.CalParam = CalParam?.Clone();
         }
         /// <summary>
         /// 获取所有的点和ID
