@@ -382,11 +382,9 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
             #region 整理坐标
             foreach (var findCoord in package.Results)
             {
-                // Coordinates come from index 1 of TotalAdjResultPackages. This depends on the
-                // base-version task adding its two packages before the other task, and this is not
-                // ordered by the parallel tasks. It also throws when fewer than two packages were
-                // added.
-                var adjResult = package.TotalAdjResultPackages[1].AdjResults.FirstOrDefault(t => t.POINT_NAME == findCoord.POINT_NAME);
+                // Coordinates come from this cycle's result of the base-version comparison,
+                // whichever of the parallel tasks added its packages first.
+                var adjResult = package.BaseSteadyResult.ThisCycResult.AdjResults.FirstOrDefault(t => t.POINT_NAME == findCoord.POINT_NAME);
                 if (adjResult != null)
                 {
                     findCoord.N = adjResult.N;
