@@ -234,6 +234,9 @@ namespace TMOS_BLL.Model.MathMethod.Adjust
                 // Only the cumulative (base) adjustment is mandatory for success. A failed
                 // per-cycle adjustment alone does not fail the group.
                 if (!baseVerResults.IsAvaliable) return res.SetInnerExecption(baseVerResults.InnerException);
+                // The previous cycle as the previous-cycle comparison left it (its station names
+                // matched to the control points), as setThsVer looks its rows up by station.
+                input.LastCycData = thisVerInput.LastCycData;
                 ArrangeReuslts(input, resultPackage);
                 res.IsSuccess = true;
                 return res;
