@@ -256,7 +256,7 @@ namespace NetDxfExtend
             // Start counts mark which entries of the shared lists belong to this block.
             int start_index = polylines.Count;
             int extra_start_index = extralPolylines.Count;
-            Vector3 newOrigin = new Vector3(origin.X + insert.Position.X, origin.Y + insert.Position.Y, origin.Z + insert.Position.Z);
+            Vector3 newOrigin = origin + insert.Position;
             Polyline polyline = new Polyline()
             {
                 Insert = insert,
@@ -276,8 +276,8 @@ namespace NetDxfExtend
 
                 if (entityObject is netDxf.Entities.Line line)
                 {
-                    var startPoint = new Vector3(line.StartPoint.X + newOrigin.X, line.StartPoint.Y + newOrigin.Y, line.StartPoint.Z + newOrigin.Z);
-                    var endPoint = new Vector3(line.EndPoint.X + newOrigin.X, line.EndPoint.Y + newOrigin.Y, line.EndPoint.Z + newOrigin.Z);
+                    var startPoint = line.StartPoint + newOrigin;
+                    var endPoint = line.EndPoint + newOrigin;
                     var isLineAdded = polyline.AddPoint(startPoint, endPoint, out var lineDis, out var isLineClose);
                     // A line that neither connects to the chain nor has zero length closes the
                     // current chain and starts a new one from itself.
@@ -320,7 +320,7 @@ namespace NetDxfExtend
                 {
                     // Faces from Face3D get their own Index, like faces built from lines.
                     var facePolyline = GetPolyline(face3D, insert.Block.Name);
-                    facePolyline.Points = facePolyline.Points.Select(t => new Vector3(t.X + newOrigin.X, t.Y + newOrigin.Y, t.Z + newOrigin.Z)).ToList();
+                    facePolyline.Points = facePolyline.Points.Select(t => t + newOrigin).ToList();
                     facePolyline.Index = polylines.Count;
                     polylines.Add(facePolyline);
                     continue;

@@ -14,6 +14,11 @@ namespace netDxf
         public double Y { get; set; }
         public double Z { get; set; }
 
+        public static Vector3 operator +(Vector3 u, Vector3 v)
+        {
+            return new Vector3(u.X + v.X, u.Y + v.Y, u.Z + v.Z);
+        }
+
         public override string ToString()
         {
             return $"{X}, {Y}, {Z}";
